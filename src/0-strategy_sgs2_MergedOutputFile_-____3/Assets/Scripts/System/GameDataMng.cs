@@ -1,0 +1,49 @@
+using UnityEngine;
+
+public class GameDataMng: MonoBehaviour
+{
+	static GameDataMng instance;
+
+    // Update is called once per frame
+    void Update()
+
+	{
+    }
+
+    public void InitializeNewGame()
+	{
+		if (MainController.Instance.saveManager.djw())
+
+		{
+			TownMng.Instance.AddCoin(300);
+
+			TownMng.Instance.AddHonor(10);
+
+			TownMng.Instance.PlaceBuildingAndHero(Strings.StringTable.ww(), Strings.StringTable.ww(), Strings.StringTable.StringAt1019());
+			TownMng.Instance.SlotStates[Strings.StringTable.goa()] = new();
+			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);
+			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);
+
+
+
+			TownMng.Instance.SetAutoSpawnActive(true);
+		}
+		else
+		{
+            Debug.Log(Strings.StringTable.irg());
+			TownMng.Instance.SetAutoSpawnActive(false);
+			TownMng.Instance.SlotStates[Strings.StringTable.goa()] = new();
+			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);
+			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);
+
+		}
+
+
+	}
+
+	public static GameDataMng Instance
+	{
+		get { return instance; }
+		private set { instance = value; }
+	}
+}

@@ -1,0 +1,397 @@
+using Newtonsoft.Json;
+
+[System.Serializable]
+public class AltarUnit
+{
+	public int level;
+
+	public bool CDphase;
+
+	public float riteCDremaining;
+
+	public int current_rite_count;
+
+	public float currentRiteReadyProcess;
+
+	public bool riteReady;
+
+	public float RiteDuration()
+	{
+		return float.Parse(LevelFormatter.fkm(level.ToString()).fjt());
+	}
+
+	public bool IsRiteOpen
+	{
+		get
+		{
+			return (LevelFormatter.fkm(level.ToString()).fjr() == Strings.StringTable.wx());
+		}
+	}
+
+	public float RiteSpeed()
+	{
+		return float.Parse(LevelFormatter.fkm(level.ToString()).fjz());
+	}
+
+	public float RiteCooldown
+	{
+		get
+		{
+			return float.Parse(LevelFormatter.fkm(level.ToString()).fjz());
+		}
+	}
+
+	public int RiteCount
+	{
+		get
+		{
+			return int.Parse(LevelFormatter.fkm(level.ToString()).fjv());
+		}
+	}
+	public bool HasPipeEntry(string a)
+	{
+		if (string.IsNullOrEmpty(RiteData))
+		{
+			return false;
+		}
+		string[] b = RiteData.Split('|');
+		foreach (string str in b)
+		{
+			if (str.Trim() == a)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public int MaxRiteCount()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fjv());
+	}
+
+	public int RiteLimit()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fkb());
+	}
+
+	public string RiteData
+	{
+		get
+		{
+			return LevelFormatter.fkm(level.ToString()).fkf();
+		}
+	}
+	public void Initialize(int a)
+	{
+		level = a;
+		currentRiteReadyProcess = 0f;
+		riteReady = false;
+		CDphase = false;
+		riteCDremaining = 0f;
+		current_rite_count = RiteCount;
+	}
+
+	public bool IsRiteLocked()
+	{
+		return (LevelFormatter.fkm(level.ToString()).fjr() == Strings.StringTable.StringAt775());
+	}
+
+	public float RiteDelay()
+	{
+		return float.Parse(LevelFormatter.fkm(level.ToString()).fjz());
+	}
+	public bool CanPerformRite()
+	{
+		return (current_rite_count < RiteCount);
+	}
+
+	public bool HasUnusedRiteSlots()
+	{
+		return (current_rite_count < RiteCount);
+	}
+
+	public bool IsRiteFlagged()
+	{
+		return (LevelFormatter.fkm(level.ToString()).fjj() == Strings.StringTable.StringAt776());
+	}
+
+	public bool IsRiteDisabled()
+	{
+		return (LevelFormatter.fkm(level.ToString()).fjr() == Strings.StringTable.StringAt777());
+	}
+	public int CountRites()
+	{
+		return CountPipeEntries(RiteData);
+	}
+	public static int CountPipeEntries(string a)
+	{
+		if (string.IsNullOrEmpty(a))
+		{
+			return 0;
+		}
+		string[] obj = a.Split('|');
+		int num = 0;
+		for (int i = 0; i < obj.Length; i++)
+		{
+			if (!string.IsNullOrEmpty(obj[i].Trim()))
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public bool IsRiteEnabled()
+	{
+		return (LevelFormatter.fkm(level.ToString()).fjr() == Strings.StringTable.StringAt778());
+	}
+
+	public int RiteCapacity()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fjv());
+	}
+
+	public int RiteMinimum()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fkb());
+	}
+
+	public bool IsRiteSpecial()
+	{
+		return (LevelFormatter.fkm(level.ToString()).fjj() == Strings.StringTable.StringAt779());
+	}
+
+	public int RiteSlotWidth()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fjh());
+	}
+	public AltarUnit()
+	{
+	}
+
+	public int RiteBonus()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fjh());
+	}
+
+	public float RiteTimeOffset()
+	{
+		return float.Parse(LevelFormatter.fkm(level.ToString()).fjt());
+	}
+	public bool HasExclusiveEntry(string a)
+	{
+		if (string.IsNullOrEmpty(RiteData))
+		{
+			return false;
+		}
+		string[] b = RiteData.Split('!');
+		foreach (string str in b)
+		{
+			if (str.Trim() == a)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+	public void ConsumeRite()
+	{
+		if (current_rite_count > 0)
+		{
+			current_rite_count--;
+		}
+	}
+
+	public int RiteWeight()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fjx());
+	}
+
+	public string RiteNameData()
+	{
+		return LevelFormatter.fkm(level.ToString()).fkf();
+	}
+	public bool HasParenthesizedEntry(string a)
+	{
+		if (string.IsNullOrEmpty(RiteData))
+		{
+			return false;
+		}
+		string[] b = RiteData.Split(')');
+		foreach (string str in b)
+		{
+			if (str.Trim() == a)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public int RiteTier()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fkb());
+	}
+	public void UseRite()
+	{
+		if (current_rite_count > 0)
+		{
+			current_rite_count--;
+		}
+	}
+	public void RestoreRite()
+	{
+		if (current_rite_count < RiteCount)
+		{
+			current_rite_count++;
+		}
+	}
+
+	public int RiteLevelCost()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fjx());
+	}
+
+	public float RiteTimeBase
+	{
+		get
+		{
+			return float.Parse(LevelFormatter.fkm(level.ToString()).fjt());
+		}
+	}
+
+	public int RiteRewardTier()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fkb());
+	}
+	public void ReplenishRite()
+	{
+		if (current_rite_count < RiteCount)
+		{
+			current_rite_count++;
+		}
+	}
+	[JsonIgnore]
+	public int RiteBaseWeight
+	{
+		get
+		{
+			return int.Parse(LevelFormatter.fkm(level.ToString()).fjx());
+		}
+	}
+
+	public bool HasAvailableRites()
+	{
+		return (current_rite_count > 0);
+	}
+
+	public int RiteStrength()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fjx());
+	}
+
+	public int RiteSpan()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fjx());
+	}
+
+	public bool IsRiteSelected
+	{
+		get
+		{
+			return (LevelFormatter.fkm(level.ToString()).fjj() == Strings.StringTable.wx());
+		}
+	}
+	public void ResetWithDefaults(int a)
+	{
+		level = a;
+		currentRiteReadyProcess = 7156f;
+		riteReady = false;
+		CDphase = false;
+		riteCDremaining = -3776f;
+		current_rite_count = RiteCount;
+	}
+
+	public int RiteSlotIndex
+	{
+		get
+		{
+			return int.Parse(LevelFormatter.fkm(level.ToString()).fjh());
+		}
+	}
+
+	public bool HasFreeRiteSlot()
+	{
+		return (current_rite_count < RiteCount);
+	}
+	public bool HasRitesLeft()
+	{
+		return (current_rite_count > 0);
+	}
+
+	public int RiteRecordCount()
+	{
+		return int.Parse(LevelFormatter.fkm(level.ToString()).fjv());
+	}
+	public void ConsumeRiteOnce()
+	{
+		if (current_rite_count > 0)
+		{
+			current_rite_count--;
+		}
+	}
+	public bool HasBackspaceEntry(string a)
+	{
+		if (string.IsNullOrEmpty(RiteData))
+		{
+			return false;
+		}
+		string[] b = RiteData.Split('\b');
+		foreach (string str in b)
+		{
+			if (str.Trim() == a)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public int RiteIndexLimit
+	{
+		get
+		{
+			return int.Parse(LevelFormatter.fkm(level.ToString()).fkb());
+		}
+	}
+	public void AdvanceLevel()
+	{
+		int a = RiteCount;
+		level++;
+		if (RiteCount > a)
+		{
+			current_rite_count += RiteCount - a;
+		}
+	}
+
+	public int CountRiteEntries()
+	{
+		return CountPipeEntries(RiteData);
+	}
+
+	public int CountRiteTokens()
+	{
+		return CountPipeEntries(RiteData);
+	}
+
+	public string RiteDescriptor()
+	{
+		return LevelFormatter.fkm(level.ToString()).fkf();
+	}
+
+	public int CountRiteSegments()
+	{
+		return CountPipeEntries(RiteData);
+	}
+}

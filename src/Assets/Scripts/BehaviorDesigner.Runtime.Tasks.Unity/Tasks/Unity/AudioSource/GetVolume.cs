@@ -1,0 +1,59 @@
+using OPS.Obfuscator.Attribute;
+using UnityEngine;
+using Strings;
+
+namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityAudioSource
+{
+	[TaskCategory("Unity/AudioSource")]
+	[TaskDescription("Stores the volume value of the AudioSource. Returns Success.")]
+	
+	[DoNotRenameClass] [DoNotRenameNamespace]
+	public class GetVolume : Action
+	{
+		[Tooltip("The GameObject that the task operates on. If null the task GameObject is used.")]
+		[DoNotRename]
+		public SharedGameObject targetGameObject;
+		[Tooltip("The volume value of the AudioSource")]
+		[RequiredField]
+		[DoNotRename]
+		public SharedFloat storeValue;
+		
+		// cached component reference
+		[DoNotRename]
+		private AudioSource audioSource;
+		[DoNotRename]
+		private GameObject prevGameObject;
+		
+		[DoNotRename]
+		public override void OnReset()
+		{
+			targetGameObject = null;
+			storeValue = 1f;
+		}
+		
+		[DoNotRename]
+		public override void OnStart()
+		{
+			GameObject gameObject = GetDefaultGameObject(targetGameObject.Value);
+			if (gameObject != prevGameObject) {
+				audioSource = gameObject.GetComponent<AudioSource>();
+				prevGameObject = gameObject;
+			}
+		}
+		
+		[DoNotRename]
+		public override TaskStatus OnUpdate()
+		{
+			if (audioSource == null) {
+				Debug.LogWarning(StringTable.MissingAudioSourceWarning());
+				return TaskStatus.Failure;
+			}
+			storeValue.Value = audioSource.volume;
+			return TaskStatus.Success;
+		}
+		
+		public GetVolume()
+		{
+		}
+	}
+}

@@ -1,0 +1,126 @@
+using UnityEngine;
+
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+
+public class BTMoveToSleep : Action {
+    public SharedFloat MoveSpeed;
+    GameObject MyTarget;
+
+  // This method is called once before the OnUpdate method.
+    public override void OnStart() {
+        HeroManager heroManager = GetComponent<HeroManager>();
+
+        if (heroManager.AssignedBuilding == null) {
+            Debug.LogWarning("Non-player hero " + gameObject.name + " couldn't find the home bed.");
+        } else {
+            MyTarget = heroManager.AssignedBuilding.gameObject;
+            MoveSpeed = heroManager.heroUnit.GetUnitValue("speed") * 0.8f;
+        }
+    }
+
+  // This method is called once per frame while the task runs.
+  public override TaskStatus OnUpdate() {
+    HeroManager heroManager = GetComponent<HeroManager>();
+
+    if (MyTarget == null) {
+            Debug.LogError("Non-player hero " + gameObject.name + " MyTarget == null.");
+            return TaskStatus.Failure;
+    }
+    if (heroManager.AssignedBuilding == null) {
+            Debug.LogWarning("Non-player hero " + gameObject.name + " HomeBed_obj ==null");
+            return TaskStatus.Failure;
+    }
+
+    // 일상으로 돌리기
+    if(heroManager.heroUnit.isInHouse) { 
+        return TaskStatus.Running;
+    }
+
+    Vector3 destination = new Vector3(MyTarget.transform.position.x, MyTarget.transform.position.y, transform.position.z);
+
+    if (Vector3.Distance(transform.position, destination) < heroManager.heroUnit.interactRange) {
+            heroManager.EnterHouse();
+            return TaskStatus.Running;
+    }
+
+    if (MyTarget.transform.position.x > transform.position.x) {
+      transform.Find(AssetSys.local_scale_right).localScale = new Vector3(1,1,1);
+    } else {
+      transform.Find(AssetSys.local_scale_right).localScale = new Vector3(-1,1,1);
+    }
+
+    if (Vector3.Distance(transform.position, destination) >= heroManager.heroUnit.interactRange) {
+            transform.position = Vector3.MoveTowards(transform.position, new Vector3(destination.x, transform.position.y, transform.position.z), MoveSpeed.Value * 5.5f * (1f + TownMng.Instance.GetParamRate(AssetSys.TrainingBedToSleepTime)) * Time.deltaTime);
+            heroManager.AnimatorHelp.PlayAnimation(AssetSys.Walk);
+            if (heroManager.emoji == null) {
+              heroManager.SetEmoji( FXController.Instance.fx_emoji_sleepy);
+            }
+    }
+
+    return TaskStatus.Running;
+  }
+}
+
+public class BTMoveToTarget : Action {
+    public SharedFloat ChaseSpeed;
+    GameObject MyTarget;
+    int sign = 1;
+    private float runningTimeout = 5;
+
+  // This method is called once before the OnUpdate method.
+  public override void OnStart() {
+    if (GetComponent<HeroManager>().target != null) MyTarget = GetComponent<HeroManager>().target;
+    if (GetComponent<HeroManager>().target == null) MyTarget = null;
+
+    ChaseSpeed = GetComponent<HeroManager>().heroUnit.GetUnitValue("speed");
+
+    runningTimeout = 5;
+
+    if(GetComponent<HeroManager>().attackType == AbilityKind.heal || GetComponent<HeroManager>().attackType == AbilityKind.shield) {
+      GetComponent<CapsuleCollider>().excludeLayers = (1 << 8); // 플레이어 콜라이더와 안 부딪힘, 별 기여도 없음
+    }
+  }
+
+  // This method is called once per frame until the task is complete. Returns success to indicate the task
+  // has already reached its destination.
+  public override TaskStatus OnUpdate() {
+    if (MyTarget == null) return TaskStatus.Failure;
+
+    runningTimeout -= Time.deltaTime;
+    if(runningTimeout <= 0f)
+    {
+      Debug.Log("Running timeout");
+      return TaskStatus.Failure;
+    }
+
+    // Move towards the target until it is within attack range. Return running if we haven't reached the
+    // target yet. Return success if we've reached the target.
+    Vector3 destination = new Vector3(MyTarget.transform.position.x, MyTarget.transform.position.y, transform.position.z);
+
+    if (Vector3.Distance(new Vector3(transform.position.x,0,0), new Vector3(destination.x, 0, 0)) - MyTarget.GetComponent<CapsuleCollider>().radius + 4f < GetComponent<HeroManager>().heroUnit.AttackRange) 
+      {
+        return TaskStatus.Success;
+      }
+
+    if (MyTarget.transform.position.x > transform.position.x) {
+      sign = 1;
+    } else {
+      sign = -1;
+    }
+
+    if (Vector3.Distance(new Vector3(transform.position.x,0,0), new Vector3(destination.x, 0,0)) - MyTarget.GetComponent<CapsuleCollider>().radius + 4f >= GetComponent<HeroManager>().heroUnit.AttackRange) {
+      if(GetComponent<HeroManager>().knockbackVelocity.magnitude == 0)
+          GetComponent<Rigidbody>().velocity = new Vector3(sign * GetComponent<HeroManager>().heroUnit.GetUnitValue("speed") * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0f);
+        GetComponent<HeroManager>().AnimatorHelp.PlayAnimation(AssetSys.Walk);
+    }
+
+    if (transform.position.x < destination.x) {
+      transform.Find(AssetSys.local_scale_right).localScale = new Vector3(1,1,1);
+    } else {
+      transform.Find(AssetSys.local_scale_right).localScale = new Vector3(-1,1,1);
+    }
+
+    return TaskStatus.Running;
+  }
+}

@@ -1,0 +1,49 @@
+using CSVTool;
+using UnityEngine;
+
+[System.Serializable]
+public class AutoGenMonsterData
+{
+    public bool is_auto_gen_mode;
+
+    public int dif_level;
+
+    public SerializableDictionary<int, string> slot_monster_id;
+
+    public void LoadUniformSlots()
+    {
+        //当前怪物生成策略为自适应
+        dif_level = 1;
+        slot_monster_id = new SerializableDictionary<int, string>(){{0, Strings.StringTable.GetString114()}, {1, Strings.StringTable.GetString114()}, {2, Strings.StringTable.GetString114()}, {3, Strings.StringTable.GetString114()}};   
+    }
+
+    public int GetDifficultyLevel()
+    {
+        return dif_level;
+    }
+
+    public string GetSlotMonsterName(int select_dif_level)
+    {
+        return SpawnDataTable.GetLevelData()[select_dif_level].name;
+    }
+    public float GetSpawnDelay(int select_dif_level)
+    {
+        return float.Parse(SpawnDataTable.GetLevelData()[select_dif_level].mps);
+    }
+    public float GetSpawnWeight(int select_dif_level)
+    {
+        return float.Parse(SpawnDataTable.GetLevelData()[select_dif_level].attr);
+    }
+    public float GetSpawnInterval(int select_dif_level)
+    {
+        return float.Parse(SpawnDataTable.GetLevelData()[select_dif_level].attr_multi);
+    }
+    public int GetAltarUnitIndex()
+    {
+        return int.Parse(SpawnDataTable.GetLevelData()[TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.type].select_level);
+    }
+    public int GetLastEntryLevel()
+    {
+        return int.Parse(SpawnDataTable.GetLevelData()[SpawnDataTable.GetLevelData().Count - 1].select_level);
+    }
+}

@@ -1,0 +1,14 @@
+public interface IPausable
+{
+    void Pause();
+}
+
+public interface IRefreshable
+{
+    void Refresh();
+}
+
+public interface IResettable
+{
+    void Reset();
+}

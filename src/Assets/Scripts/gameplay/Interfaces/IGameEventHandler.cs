@@ -1,0 +1,5 @@
+public interface IGameEventHandler
+{
+    void OnStageEnter();
+    void OnStageExit();
+}

@@ -1,0 +1,5 @@
+public interface IStageController
+{
+    void Begin();
+    void End();
+}

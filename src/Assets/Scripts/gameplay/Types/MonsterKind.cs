@@ -1,0 +1,8 @@
+public enum MonsterKind
+{
+    normal,
+    theif,
+    slime,
+    boss,
+    fox
+}

@@ -1,0 +1,5 @@
+public enum DialogueStage
+{
+    StepStart,
+    LastDialogue
+}

@@ -1,0 +1,20 @@
+public enum TutorialStep
+{
+    NotStarted,
+    WelcomeIntro,
+    OnBuildingCompleted,
+    MonsterIntro,
+    CollectTax,
+    SummonMonster,
+    SummonAndKillBoss,
+    BossFightTip,
+    UpgradeHouse,
+    RecruitHero,
+    FinalWords,
+    Completed,
+    SacrificeStart,
+    GetEgg,
+    Hatch,
+    HatchEnd,
+    ExtraTutorialCompleted
+}

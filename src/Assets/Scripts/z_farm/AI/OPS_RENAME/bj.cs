@@ -1,0 +1,345 @@
+using System;
+
+[OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
+
+public class HeroAttackState : HeroStateBase
+{
+
+    #region 变量
+    private Brain brain;
+    private FSM hfsm;
+    private HeroManager heroManager;
+    private UnityEngine.GameObject target;
+    private float heal_start;
+    private bool isheal;
+    #endregion
+
+    private float heal_delay = 1f;
+
+    public void OnEnter()
+    {
+        this.brain.isWorking = true;
+        bool flag = this.heroManager.target != null;
+        if (flag)
+        {
+            this.target = this.heroManager.target;
+        }
+        bool flag2 = this.target == null;
+        if (flag2)
+        {
+            UnityEngine.Debug.Log(Strings.StringTable.CachedString2896());
+            this.hfsm.bfv(NpcBehavior.patrol);
+        }
+        else
+        {
+            this.isheal = false;
+        }
+    }
+
+    private bool IsAttackFinished()
+    {
+        bool flag = this.heroManager.target == null;
+        bool result;
+        if (flag)
+        {
+            this.hfsm.bfv(NpcBehavior.patrol);
+            result = false;
+        }
+        else
+        {
+            bool flag2 = this.target.TryGetComponent(out MonsterManager monsterManager2);
+            if (flag2)
+            {
+                bool flag3 = monsterManager2.afw.currentState == monsterManager2.afw.states[MonsterState.grab];
+                if (flag3)
+                {
+                    this.heroManager.target = null;
+                    this.hfsm.bfv(NpcBehavior.patrol);
+                    return false;
+                }
+                bool heroHealth2 = monsterManager2.monsterUnit.isDead;
+                if (heroHealth2)
+                {
+                    this.heroManager.target = null;
+                    this.hfsm.bfv(NpcBehavior.patrol);
+                    return false;
+                }
+            }
+            bool flag4 = this.target.TryGetComponent(out HeroManager heroManager);
+            if (flag4)
+            {
+                bool heroHealth = heroManager.heroUnit.isInHouse;
+                if (heroHealth)
+                {
+                    this.heroManager.target = null;
+                    this.hfsm.bfv(NpcBehavior.patrol);
+                    return false;
+                }
+                bool flag5 = this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.bpb(Strings.StringTable.StringAt761());
+                if (flag5)
+                {
+                    this.heroManager.target = null;
+                    this.hfsm.bfv(NpcBehavior.patrol);
+                    return false;
+                }
+                bool flag6 = this.heroManager.attackType == AbilityKind.shield && heroManager.heroUnit.isDead;
+                if (flag6)
+                {
+                    this.heroManager.target = null;
+                    this.hfsm.bfv(NpcBehavior.patrol);
+                    return false;
+                }
+            }
+            bool flag7 = this.heal_start + this.heal_delay >= UnityEngine.Time.time;
+            bool result2;
+            if (flag7)
+            {
+                result2 = false;
+            }
+            else
+            {
+                result2 = true;
+            }
+            result = result2;
+        }
+        return result;
+    }
+
+    public void OnExit()
+    {
+        this.brain.isWorking = false;
+        this.isheal = false;
+    }
+
+    public void OnStart()
+    {
+        this.brain.isWorking = true;
+        bool flag = this.heroManager.target != null;
+        if (flag)
+        {
+            this.target = this.heroManager.target;
+        }
+        bool flag2 = this.target == null;
+        if (flag2)
+        {
+            UnityEngine.Debug.Log(Strings.StringTable.CachedString2897());
+            this.hfsm.bfv(NpcBehavior.patrol);
+        }
+        else
+        {
+            this.isheal = false;
+        }
+    }
+
+    private bool TryStartAttack()
+    {
+        bool flag = this.target == null;
+        bool result;
+        if (flag)
+        {
+            UnityEngine.Debug.Log(Strings.StringTable.bzr());
+            result = false;
+        }
+        else
+        {
+            bool flag2 = this.target.TryGetComponent(out MonsterManager monsterManager2);
+            if (flag2)
+            {
+                if (monsterManager2.afw.currentState == monsterManager2.afw.states[MonsterState.grab])
+                {
+                    UnityEngine.Debug.Log(Strings.StringTable.bzs() + this.target.name + Strings.StringTable.bzt());
+                    return false;
+                }
+                bool flag3 = monsterManager2.monsterUnit.isDead;
+                if (flag3)
+                {
+                    UnityEngine.Debug.LogWarning(Strings.StringTable.bzs() + this.target.name + Strings.StringTable.ccq());
+                    return false;
+                }
+            }
+            bool flag4 = this.target.TryGetComponent(out HeroManager heroManager);
+            if (flag4)
+            {
+                bool heroHealth = heroManager.heroUnit.isInHouse;
+                if (heroHealth)
+                {
+                    UnityEngine.Debug.Log(Strings.StringTable.bzs() + this.target.name + Strings.StringTable.bzu());
+                    return false;
+                }
+                if (this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.bpb(Strings.StringTable.StringAt761()))
+                {
+                    UnityEngine.Debug.Log(string.Format(Strings.StringTable.bzv(), this.target.name, heroManager.heroUnit.hp, heroManager.heroUnit.bpb(Strings.StringTable.StringAt761())));
+                    return false;
+                }
+                if (this.heroManager.attackType == AbilityKind.shield && heroManager.heroUnit.isDead)
+                {
+                    UnityEngine.Debug.Log(Strings.StringTable.bzs() + this.target.name + Strings.StringTable.ccq());
+                    return false;
+                }
+            }
+            if (this.target.transform.position.x > this.heroManager.transform.position.x)
+            {
+                this.heroManager.transform.Find(Strings.StringTable.bxy()).localScale = new UnityEngine.Vector3(1f, 1f, 1f);
+            }
+            else
+            {
+                this.heroManager.transform.Find(Strings.StringTable.bxy()).localScale = new UnityEngine.Vector3(-1f, 1f, 1f);
+            }
+            this.heroManager.AnimatorHelp.dqz(Strings.StringTable.cid());
+            result = true;
+        }
+        return result;
+    }
+
+    public void OnAbort()
+    {
+        this.brain.isWorking = false;
+        this.isheal = false;
+    }
+
+    public void Tick()
+    {
+        if (!this.isheal)
+        {
+            bool flag = this.TryStartAttack();
+            if (flag)
+            {
+                this.isheal = true;
+                this.heal_start = UnityEngine.Time.time;
+            }
+            else
+            {
+                this.heroManager.target = null;
+                this.hfsm.bfv(NpcBehavior.patrol);
+            }
+        }
+        else
+        {
+            bool flag2 = this.IsAttackFinished();
+            if (flag2)
+            {
+                this.hfsm.bfv(NpcBehavior.fight);
+            }
+        }
+    }
+
+    public void OnResume()
+    {
+        this.brain.isWorking = true;
+        bool flag = this.heroManager.target != null;
+        if (flag)
+        {
+            this.target = this.heroManager.target;
+        }
+        bool flag2 = this.target == null;
+        if (flag2)
+        {
+            UnityEngine.Debug.Log(Strings.StringTable.CachedString2898());
+            this.hfsm.bfv(NpcBehavior.patrol);
+        }
+        else
+        {
+            this.isheal = false;
+        }
+    }
+
+    public void Update()
+    {
+        if (!this.isheal)
+        {
+            bool flag = this.TryStartAttack();
+            if (flag)
+            {
+                this.isheal = true;
+                this.heal_start = UnityEngine.Time.time;
+            }
+            else
+            {
+                this.heroManager.target = null;
+                this.hfsm.bfv(NpcBehavior.patrol);
+            }
+        }
+        else
+        {
+            bool flag2 = this.IsAttackFinished();
+            if (flag2)
+            {
+                this.hfsm.bfv(NpcBehavior.fight);
+            }
+        }
+    }
+
+    public HeroAttackState(FSM fsm)
+    {
+        this.hfsm = fsm;
+        this.heroManager = fsm.heroManager;
+        this.brain = fsm.brain;
+    }
+
+
+    public void Process()
+    {
+        if (!this.isheal)
+        {
+            bool flag = this.TryStartAttack();
+            if (flag)
+            {
+                this.isheal = true;
+                this.heal_start = UnityEngine.Time.time;
+            }
+            else
+            {
+                this.heroManager.target = null;
+                this.hfsm.bfv(NpcBehavior.patrol);
+            }
+        }
+        else
+        {
+            bool flag2 = this.IsAttackFinished();
+            if (flag2)
+            {
+                this.hfsm.bfv(NpcBehavior.fight);
+            }
+        }
+    }
+
+    public void OnWake()
+    {
+        this.brain.isWorking = true;
+        bool flag = this.heroManager.target != null;
+        if (flag)
+        {
+            this.target = this.heroManager.target;
+        }
+        bool flag2 = this.target == null;
+        if (flag2)
+        {
+            UnityEngine.Debug.Log(Strings.StringTable.CachedString2899());
+            this.hfsm.bfv(NpcBehavior.patrol);
+        }
+        else
+        {
+            this.isheal = false;
+        }
+    }
+
+    public void OnRestart()
+    {
+        this.brain.isWorking = true;
+        bool flag = this.heroManager.target != null;
+        if (flag)
+        {
+            this.target = this.heroManager.target;
+        }
+        bool flag2 = this.target == null;
+        if (flag2)
+        {
+            UnityEngine.Debug.Log(Strings.StringTable.caa());
+            this.hfsm.bfv(NpcBehavior.patrol);
+        }
+        else
+        {
+            this.isheal = false;
+        }
+    }
+}

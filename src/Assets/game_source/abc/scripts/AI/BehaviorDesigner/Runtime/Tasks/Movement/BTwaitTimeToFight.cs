@@ -1,0 +1,112 @@
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+using DG.Tweening;
+using UnityEngine;
+using TaskStatus = BehaviorDesigner.Runtime.Tasks.TaskStatus;
+
+public class BTwaitTimeToFight : Action
+{
+    private float _waitTime;
+    private float _currentWaitTime;
+    private float PauseTime;
+    private float timer = 1f;
+
+    public BTwaitTimeToFight()
+    {
+    }
+
+    public override void OnReset()
+    {
+        timer = 1f / GetComponent<HeroManager>().heroUnit.attackSpeed;
+    }
+
+
+    public override void OnStart()
+    {
+        timer = 1f;
+        _currentWaitTime = Time.time;
+        _waitTime = timer;
+    }
+
+
+// Update is called once per frame
+    public override TaskStatus OnUpdate()
+    {
+        if (GetComponent<HeroManager>().target == null)
+        {
+            Debug.Log("RemoveTarget");
+            return TaskStatus.Failure;
+        }
+
+        var target = GetComponent<HeroManager>().target;
+        MonsterManager monster;
+        var hasMonster = target.TryGetComponent(out monster);
+        var hasHero = target.TryGetComponent(out HeroManager hero);
+        if (hasMonster)
+        {
+            if (monster.fsm.currentState == monster.fsm.states[MonsterState.grab])
+            {
+                Debug.Log("目标 " + target.name + " 正在抓握英雄，放弃攻击");
+                return TaskStatus.Failure;
+            }
+
+            if (monster.monsterUnit.isDead == true)
+            {
+                return TaskStatus.Failure;
+            }
+        }
+
+        if (hasHero)
+        {
+
+            if (hero.heroUnit.isInHouse)
+            {
+                Debug.Log("目标 " + target.name + " 已经在屋里了，停止攻击");
+                return TaskStatus.Failure;
+            }
+
+
+            if (GetComponent<HeroManager>().attackType == AbilityKind.heal &&
+                hero.heroUnit.hp >= hero.heroUnit.GetPropertyValue(SkuPropertyKey.maxHp))
+            {
+                Debug.Log("目标 " + target.name + " 满血就停止攻击");
+
+                return TaskStatus.Failure;
+            }
+
+
+            if (GetComponent<HeroManager>().attackType == AbilityKind.shield &&
+                hero.heroUnit.isDead == true)
+            {
+                Debug.Log("目标 " + target.name + " 已经死亡了，停止攻击");
+                return TaskStatus.Failure;
+            }
+        }
+
+
+        if (_currentWaitTime + _waitTime < Time.time)
+        {
+            GetComponent<HeroManager>().fsm
+                .ChangeState(NpcBehavior.fight);
+            return TaskStatus.Success;
+        }
+
+
+        return TaskStatus.Running;
+    }
+
+    public override void OnPause(bool paused)
+    {
+        //paused为true，则游戏暂停  
+        //paused为false，则游戏没暂停  
+        //当暂停与没暂停的时候，计算方式不同。  
+        if (paused)
+        {
+            PauseTime = Time.time;
+        }
+        else
+        {
+            _currentWaitTime += Time.time - PauseTime;
+        }
+    }
+}

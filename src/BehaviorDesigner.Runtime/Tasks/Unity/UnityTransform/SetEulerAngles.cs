@@ -1,0 +1,62 @@
+using UnityEngine;
+using OPS.Obfuscator.Attribute;
+
+namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform
+{
+    [TaskCategory("Unity/Transform")]
+    [TaskDescription("Sets the euler angles of the Transform. Returns Success.")]
+    [NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
+    [NotObfuscatedCause("Class: Because of some type skipping settings.")]
+    [NotObfuscatedCause("Namespace: Because of some type skipping settings.")]
+    [NotObfuscatedCause("Class: Because of compatibility component: Unity - Compatibility : The class or base class contains some serializeable fields and the 'Serialize Fields' settings is deactivated.")]
+    [NotObfuscatedCause("Namespace: Because of compatibility component: Unity - Compatibility : The class or base class contains some serializeable fields and the 'Serialize Fields' settings is deactivated.")]
+    public class SetEulerAngles : Action
+    {
+        [Tooltip("The GameObject that the task operates on. If null the task GameObject is used.")]
+        [NotObfuscatedCause("Because of some type skipping settings.")]
+        public SharedGameObject targetGameObject;
+        [Tooltip("The euler angles of the Transform")]
+        [NotObfuscatedCause("Because of some type skipping settings.")]
+        public SharedVector3 eulerAngles;
+
+        [NotObfuscatedCause("Because of some type skipping settings.")]
+        private Transform targetTransform;
+        [NotObfuscatedCause("Because of some type skipping settings.")]
+        private GameObject prevGameObject;
+
+        [NotObfuscatedCause("Because of some type skipping settings.")]
+        public override TaskStatus OnUpdate()
+        {
+            if (targetTransform == null) {
+                Debug.LogWarning("Transform is null");
+                return TaskStatus.Failure;
+            }
+
+            targetTransform.eulerAngles = eulerAngles.Value;
+
+            return TaskStatus.Success;
+        }
+
+        [NotObfuscatedCause("Because of some type skipping settings.")]
+        public override void OnStart()
+        {
+            GameObject defaultGameObject = this.GetDefaultGameObject(this.targetGameObject.Value);
+            if ((Object) defaultGameObject != (Object) this.prevGameObject)
+            {
+                this.targetTransform = defaultGameObject.GetComponent<Transform>();
+                this.prevGameObject = defaultGameObject;
+            }
+        }
+
+        public SetEulerAngles()
+        {
+
+        }
+        [NotObfuscatedCause("Because of some type skipping settings.")]
+        public override void OnReset()
+        {
+            this.targetGameObject = (SharedGameObject)null;
+            this.eulerAngles = (SharedVector3)Vector3.zero;
+        }
+    }
+}

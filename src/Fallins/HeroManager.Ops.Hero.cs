@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.TextCore;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+using EnumTools;
+using Quabemex;
+using DG.Tweening;
+
+// 命名空间过混淆
+[OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
+public class WalkToTargetState : HeroStateBase
+{
+    Brain brain;
+    FSM fsm;
+    HeroManager hero;
+    GameObject target;
+    float speed;
+
+    public WalkToTargetState(global::FSM owner)
+    {
+        fsm = owner;
+        hero = owner.heroManager;
+        brain = owner.brain;
+    }
+
+    public void EnterWalk()
+    {
+        hero.GetComponent<Collider>().excludeLayers = LayerMask.GetMask("Invincible", "Invisible");
+        brain.isWorking = true;
+        if (hero.AssignedBuilding != null)
+        {
+            target = hero.AssignedBuilding.gameObject;
+            speed = hero.heroUnit.GetStat(Strings.StringTable.GetString293()) * 0.8f;
+        }
+        else
+            fsm.ChangeState(NpcBehavior.WaitToRegister);
+        
+    }
+    public void ExitWalk()
+    {
+        brain.isWorking = false;
+    }
+    public void UpdateWalk()
+    {
+        if (target == null)
+        {
+            Debug.LogError(Strings.StringTable.HeroLogPrefix() + hero.gameObject.name + Strings.StringTable.MissingTargetSuffix());
+            fsm.ChangeState(NpcBehavior.patrol);
+            return;
+        }
+        if (hero.AssignedBuilding == null)
+        {
+            Debug.LogWarning(Strings.StringTable.HeroLogPrefix() + hero.gameObject.name + Strings.StringTable.MissingBuildingSuffix());
+            fsm.ChangeState(NpcBehavior.patrol);
+            return;
+        }
+        if (hero.heroUnit.isInHouse)
+        {
+            return;
+        }
+        Vector3 vector = new Vector3(target.transform.position.x, target.transform.position.y, hero.transform.position.z);
+        if (Vector3.Distance(hero.transform.position, vector) < hero.heroUnit.interactRange)
+        {
+            hero.EnterHouse();
+            return;
+        }
+        if (target.transform.position.x > hero.transform.position.x)
+        {
+            hero.transform.Find(Strings.StringTable.BodyNodeName()).localScale = new Vector3(1f, 1f, 1f);
+        }
+        else
+        {
+            hero.transform.Find(Strings.StringTable.BodyNodeName()).localScale = new Vector3(-1f, 1f, 1f);
+        }
+        if (Vector3.Distance(hero.transform.position, vector) >= hero.heroUnit.interactRange)
+        {
+            hero.transform.position = Vector3.MoveTowards(hero.transform.position, new Vector3(vector.x, hero.transform.position.y, hero.transform.position.z), speed * 5.5f * (1f + TownMng.Instance.GetParamRate(Strings.StringTable.MoveSpeedParam())) * Time.deltaTime);
+            hero.AnimatorHelp.Play(Strings.StringTable.WalkAnimName());
+            if (hero.emoji == null)
+            {
+                hero.SetEmoji(FXController.Instance.fx_emoji_sleepy);
+            }
+        }
+    }
+}
+
+// 命名空间过混淆
+[OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
+public class KnockedOutState : HeroStateBase
+{
+    Brain brain;
+    FSM fsm;
+    HeroManager hero;
+    private bool recovered;
+    private bool standingUp;
+    public KnockedOutState(FSM owner)
+    {
+        fsm = owner;
+        hero = owner.heroManager;
+        brain = owner.brain;
+    }
+    private void OnRecovered()
+    {
+        recovered = true;
+        hero.GetComponent<Collider>().excludeLayers = LayerMask.GetMask("Invincible");
+        UnityEngine.Object.Destroy(hero.emoji);
+    }
+
+    public void EnterFainted()
+    {
+        brain.isWorking = true;
+        recovered = false;
+        standingUp = false;
+        hero.AnimatorHelp.Play(Strings.StringTable.FaintAnimName());
+        hero.GetComponent<Collider>().excludeLayers =  LayerMask.GetMask("Invincible", "Invisible");
+        hero.SetEmoji(FXController.Instance.fx_emoji_dead);
+    }
+    public void UpdateFainted()
+    {
+        if (standingUp == false)
+        {
+            if (hero.heroUnit.hp >= hero.heroUnit.GetStat(Strings.StringTable.StringAt761()))
+            {
+                standingUp = true;
+                hero.AnimatorHelp.PlayOnce(Strings.StringTable.RecoverAnimName(), new System.Action(OnRecovered), true);
+            }
+            return;
+        }
+        if (recovered == true)
+        {
+            hero.heroUnit.isDead = false;
+            if (TownMng.Instance.game_mode == ModeType.Peaceful)
+            {
+                fsm.ChangeState(NpcBehavior.patrol);
+                return;
+            }
+            GameObject value = this.FindNearestMonster();
+            if (value != null)
+            {
+                hero.target = value;
+                fsm.ChangeState(NpcBehavior.fight);
+                return;
+            }
+            fsm.ChangeState(NpcBehavior.formation);
+            return;
+        }
+        else
+        {
+            return;
+        }
+    }
+
+    private GameObject FindNearestMonster()
+    {
+        GameObject result = null;
+        float num = float.MaxValue;
+        using (List<GameObject>.Enumerator enumerator = TownMng.Instance.monsters.GetEnumerator())
+        {
+            while (enumerator.MoveNext())
+            {
+                GameObject gameObject = enumerator.Current;
+                if (!gameObject.GetComponent<MonsterManager>().monsterUnit.isDead && !gameObject.GetComponent<MonsterManager>().monsterUnit.isSlave)
+                {
+                    float num2 = Vector3.Distance(hero.transform.position, gameObject.transform.position);
+                    if (num2 < num)
+                    {
+                        num = num2;
+                        result = gameObject;
+                    }
+                }
+            }
+        }
+        return result;
+    }
+
+    public void ExitStunned()
+    {
+        brain.isWorking = false;
+        hero.heroUnit.isDead = false;
+        hero.GetComponent<Collider>().excludeLayers = LayerMask.GetMask("Invincible");
+    }
+}
+
+// 命名空间过混淆
+[OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
+public class LevelUpState : HeroStateBase
+{
+    Brain brain;
+    FSM fsm;
+    HeroManager hero;
+    BehaviorTree behaviorTree;
+
+    private void OnLevelUpAnimationEnd()
+    {
+        if (hero.GetComponent<HeroManager>().fsm.currentState == hero.GetComponent<HeroManager>().fsm.states[NpcBehavior.levelup])
+        {
+            hero.fsm.ChangeState(NpcBehavior.patrol);
+        }
+    }
+
+    public void OnUpdateIdle()
+    {
+
+    }
+    public void EnterLevelUp()
+    {
+        brain.isWorking = true;
+        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_lvup, hero.GetComponent<HeroManager>().bubbleAnchor, 15f);
+        hero.AnimatorHelp.PlayOnce(Strings.StringTable.LevelUpAnimName(), new System.Action(OnLevelUpAnimationEnd), true);
+        if (hero.heroUnit.isChild == true)
+        {
+            hero.fsm.ChangeState(NpcBehavior.patrol);
+        }
+    }
+    public void ExitLevelUp()
+    {
+        brain.isWorking = false;
+    }
+    public LevelUpState(FSM owner)
+    {
+        fsm = owner;
+        hero = owner.heroManager;
+        brain = owner.brain;
+        behaviorTree = hero.GetComponent<BehaviorTree>();
+    }
+}

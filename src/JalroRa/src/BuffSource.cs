@@ -1,0 +1,7 @@
+public enum BuffSource
+{
+	SpecialAbility,
+	Blessed,
+	Buff,
+	TownBuff
+}

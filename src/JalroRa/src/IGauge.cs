@@ -1,0 +1,4 @@
+public interface IGauge
+{
+	float Amount { get; set; }
+}

@@ -1,0 +1,7 @@
+public enum UnitState
+{
+	Born,
+	Following,
+	Attacking,
+	Dead
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+// Defense Data
+[Serializable]
+public class DefenseData : ScriptableObject
+{
+    [SerializeField]
+    public List<DefenseDataItem> defenceDataItems;
+
+    public DefenseDataItem FindItemById(string id) 
+    {
+        foreach (DefenseDataItem entry in defenceDataItems)
+        {
+            if (entry.id == id)
+            {
+                return entry;
+            }
+        }
+        return null;
+    }
+
+    public DefenseDataItem FindEntryById(string id)
+    {
+        foreach (DefenseDataItem entry in defenceDataItems)
+        {
+            if (entry.id == id)
+            {
+                return entry;
+            }
+        }
+        return null;
+    }
+
+    public DefenseDataItem FindRecordById(string id)
+    {
+        foreach (DefenseDataItem entry in defenceDataItems)
+        {
+            if (entry.id == id)
+            {
+                return entry;
+            }
+        }
+        return null;
+    }
+
+    public void LoadItems()
+    {
+        defenceDataItems = new List<DefenseDataItem>();
+        for (int i = 0; i < TownFormulas.fsp().Count; i++)
+        {
+            DefenseDataItem item = new DefenseDataItem();
+            item.id = TownFormulas.fsp()[i].fru();
+            item.monsters = new List<DefenseMonsterData>();
+            string[] monstersInfo = TownFormulas.fsp()[i].frw().Split(new string[] { "\n" }, StringSplitOptions.None);
+            for (int k = 0; k < monstersInfo.Length; k++)
+            {
+                string[] dataStr = monstersInfo[k].Split(new string[] { "," }, StringSplitOptions.None);
+                if (dataStr.Length < 3)
+                {
+                    Debug.LogError($"DefenseData - InitData: {i}, {k}, {dataStr.Length}, {monstersInfo[k]}");
+                    continue;
+                }
+                item.monsters.Add(new DefenseMonsterData(dataStr[0], dataStr[1], dataStr[2]));
+            }
+            item.rate = float.Parse(TownFormulas.fsp()[i].fry());
+            item.gen_amount = int.Parse(TownFormulas.fsp()[i].fsa());
+            item.duration = float.Parse(TownFormulas.fsp()[i].fsc());
+            item.crystal_hp = int.Parse(TownFormulas.fsp()[i].fse());
+            item.drop_id = TownFormulas.fsp()[i].fsg();
+            item.drop_count = int.Parse(TownFormulas.fsp()[i].fsi());
+            defenceDataItems.Add(item);
+        }
+    }
+
+    public DefenseDataItem FindDataItemById(string id) 
+    {
+        foreach (DefenseDataItem entry in defenceDataItems)
+        {
+            if (entry.id == id)
+            {
+                return entry;
+            }
+        }
+        return null;
+    }
+}

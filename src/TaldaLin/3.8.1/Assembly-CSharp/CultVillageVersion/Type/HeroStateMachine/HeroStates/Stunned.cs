@@ -1,0 +1,69 @@
+using System;
+using UnityEngine;
+
+[OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
+public class IdleState : HeroStateBase
+{
+    private Brain brain;
+    private FSM fsm;
+    private HeroManager heroManager;
+
+    public IdleState(FSM fsm)
+    {
+        this.fsm = fsm;
+        this.heroManager = fsm.heroManager;
+        this.brain = fsm.brain;
+    }
+    public void Tick()
+    {
+        if (this.heroManager.heroUnit.isChild)
+        {
+            this.heroManager.AnimatorHelp.dqz(Strings.StringTable.bxx());
+        }
+        else
+        {
+            this.heroManager.AnimatorHelp.dqz(Strings.StringTable.clb());
+        }
+        if (!this.heroManager.isGrab)
+        {
+            if (this.heroManager.isGround)
+            {
+                if (this.heroManager.heroUnit.isChild)
+                {
+                    this.fsm.bfv(NpcBehavior.child);
+                    return;
+                }
+                this.fsm.bfv(NpcBehavior.patrol);
+            }
+        }
+    }
+    public void StopWorking()
+    {
+        this.brain.isWorking = false;
+    }
+
+    public void HaltWorking()
+    {
+        this.brain.isWorking = false;
+    }
+    public void StartWorking()
+    {
+        this.brain.isWorking = true;
+    }
+    public void PauseWorking()
+    {
+        this.brain.isWorking = false;
+    }
+    public void ClearWorking()
+    {
+        this.brain.isWorking = false;
+    }
+    public void ResumeWorking()
+    {
+        this.brain.isWorking = true;
+    }
+    public void SuspendWorking()
+    {
+        this.brain.isWorking = false;
+    }
+}
