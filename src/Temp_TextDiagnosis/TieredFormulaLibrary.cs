@@ -24,7 +24,7 @@ public static class TieredFormulaLibrary
 			value *= Mathf.Pow(1f - decayRate / 20f, (float)(level - 20));
 			return value;
 		}
-		if (level > 500)
+		if (level >= 500)
 		{
 			value *= Mathf.Pow(1f - decayRate / 50f, 300f);
 		}

@@ -1,5 +1,4 @@
 using System;
-using Com.LuisPedroFonseca.ProCamera2D;
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
 using OPS.Obfuscator.Attribute;

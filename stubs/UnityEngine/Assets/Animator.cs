@@ -1,0 +1,88 @@
+// Stand-in for Unity's Animator: there are no controllers, so it only knows the state it was last told to play
+// (Play / CrossFade) and stores parameters (a trigger or bool does not change the state). The state's normalizedTime
+// advances by one per second of game time (times speed) since the state began, so code waiting for a clip's end goes on.
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        RuntimeAnimatorController _controller;
+        float _speed = 1f;
+        string stateName = "";
+        float stateTime0, stateStart;   // normalizedTime when the state (or the last speed change) began, and the Time.time then
+        Dictionary<int, object> parameters = new Dictionary<int, object>();
+        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+
+        public RuntimeAnimatorController runtimeAnimatorController { get => _controller; set => _controller = value; }
+
+        public float speed
+        {
+            get => _speed;
+            set { stateTime0 = NormalizedTime; stateStart = Time.time; _speed = value; }
+        }
+
+        float NormalizedTime => stateTime0 + (Time.time - stateStart) * _speed;
+
+        // Unity's hash of a name is its CRC32.
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+            }
+            int h = (int)~crc;
+            lock (names) names[h] = name;
+            return h;
+        }
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            if (float.IsNegativeInfinity(normalizedTime))
+            {
+                if (stateName == this.stateName) return;
+                normalizedTime = 0f;
+            }
+            this.stateName = stateName ?? "";
+            stateTime0 = normalizedTime; stateStart = Time.time;
+        }
+
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
+            Play(NameOf(stateNameHash), layer, normalizedTime);
+
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) =>
+            Play(stateName, layer, normalizedTimeOffset);
+
+        static string NameOf(int hash) { lock (names) return names.TryGetValue(hash, out var n) ? n : hash.ToString(); }
+
+        void Set(string name, object value) => parameters[StringToHash(name)] = value;
+
+        public void SetTrigger(string name) => Set(name, true);
+        public void ResetTrigger(string name) => Set(name, false);
+        public void SetBool(string name, bool value) => Set(name, value);
+        public bool GetBool(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is bool b && b;
+        public void SetFloat(string name, float value) => Set(name, value);
+        public float GetFloat(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is float f ? f : 0f;
+        public void SetInteger(string name, int value) => Set(name, value);
+        public int GetInteger(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is int i ? i : 0;
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(stateName, NormalizedTime);
+    }
+
+    public struct AnimatorStateInfo
+    {
+        readonly string name;
+        readonly float time;
+        internal AnimatorStateInfo(string name, float time) { this.name = name; this.time = time; }
+
+        public bool IsName(string name) => name == this.name || name == "Base Layer." + this.name;
+        public float normalizedTime => time;
+        public float length => 1f;
+        public bool loop => false;
+        public int shortNameHash => Animator.StringToHash(name);
+        public int fullPathHash => Animator.StringToHash("Base Layer." + name);
+    }
+}
