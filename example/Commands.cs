@@ -59,7 +59,8 @@ namespace Example
             return Camera.main.WorldToScreenPoint(go.transform.position);
         }
 
-        void Frame() { Player.Frame(); FramesRun++; }
+        // One frame; the mouse events run inside it, after input is read and before Update, as in Unity.
+        void Frame(Action inputEvents = null) { Player.Frame(inputEvents); FramesRun++; }
 
         public void Click(string name)
         {
@@ -68,15 +69,20 @@ namespace Example
             var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(go) };
             Player.SetMouse(data.position);
             Player.SetMouseButton(0, true);
-            foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-            go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
-            Frame();
+            Frame(() =>
+            {
+                foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+                go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            });
             Player.SetMouseButton(0, false);
-            foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-            go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
-            go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
-            foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
-            Frame();
+            Frame(() =>
+            {
+                if (go == null) return;
+                foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+                go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+                go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+                foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+            });
         }
 
         // Mouse down on one object, the mouse carried over some frames, released over the other.
@@ -88,32 +94,37 @@ namespace Example
             var data = new PointerEventData(EventSystem.current) { position = a };
             Player.SetMouse(a);
             Player.SetMouseButton(0, true);
-            foreach (var h in from.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-            from.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
-            Frame();
-            foreach (var h in from.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+            Frame(() =>
+            {
+                foreach (var h in from.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+                from.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            });
             const int steps = 10;
             for (int i = 1; i <= steps; i++)
             {
                 Vector3 p = Vector3.Lerp(a, b, i / (float)steps);
-                data.position = p;
                 Player.SetMouse(p);
-                if (from != null)
+                bool first = i == 1;
+                Frame(() =>
                 {
+                    data.position = p;
+                    if (from == null) return;
+                    if (first) foreach (var h in from.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
                     foreach (var h in from.GetComponents<IDragHandler>()) h.OnDrag(data);
                     from.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
-                }
-                Frame();
+                });
             }
             Player.SetMouseButton(0, false);
-            if (from != null)
+            Frame(() =>
             {
-                foreach (var h in from.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
-                foreach (var h in from.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-                from.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
-            }
-            if (to != null) foreach (var h in to.GetComponents<IDropHandler>()) h.OnDrop(data);
-            Frame();
+                if (from != null)
+                {
+                    foreach (var h in from.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+                    foreach (var h in from.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+                    from.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+                }
+                if (to != null) foreach (var h in to.GetComponents<IDropHandler>()) h.OnDrop(data);
+            });
         }
 
         // Prints the active texts under an object: the headless way to look at a panel.

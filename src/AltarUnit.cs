@@ -303,6 +303,18 @@ public class AltarUnit
 			return (LevelFormatter.fkm(level.ToString()).fjj() == Strings.StringTable.wx());
 		}
 	}
+	[JsonIgnore] public bool is_operating => IsRiteSelected;
+	[JsonIgnore] public bool isResearched => IsRiteSelected;
+	[JsonIgnore] public int rite_count => RiteCount;
+
+	// the four gene kinds a rite blesses (the same letters as the heroes' race labels)
+	public static class RiteKey
+	{
+		public const string Love = "A";
+		public const string Might = "B";
+		public const string Wisdom = "C";
+		public const string Mystery = "D";
+	}
 	public void ResetWithDefaults(int a)
 	{
 		level = a;

@@ -70,10 +70,10 @@ public class BtnCreateEgg : MonoBehaviour
 				component.fx_lightning_r.SetActive(value: false);
 			}
 			component.CreateNewHeroEgg();
-			TownMng.Instance.townData.SaveTownHeroData();
+			TownMng.Instance.townData.IncrementRiteCount();
 			SteamAchievementMng.Instance.CheckRiteCount();
-			TownMng.Instance.townData.PresaveUserInfos();
-			TownMng.Instance.townData.SaveOtherHeroInfos();
+			TownMng.Instance.townData.IncrementBlessRiteCount();
+			TownMng.Instance.townData.IncrementBlessedHeroCount();
 			GetComponent<InfoMouseEvent>().IsPointerInside = false;
 		}
 		else
@@ -88,7 +88,7 @@ public class BtnCreateEgg : MonoBehaviour
 			component.fx_book.SetActive(value: false);
 			component.GetSpecialHeroForEgg();
 			component.ActiveRandomHeroUpgradeBook();
-			TownMng.Instance.townData.SaveTownHeroData();
+			TownMng.Instance.townData.IncrementRiteCount();
 			SteamAchievementMng.Instance.CheckRiteCount();
 			GetComponent<InfoMouseEvent>().IsPointerInside = false;
 		}

@@ -187,7 +187,7 @@ public class ChaosEndDataCollector : MonoBehaviour
         else
         {
             // 如果没有传入参数，根据游戏模式和BOSS剩余时间判断
-            if (TownMng.Instance.game_mode == GameModeEnum.Free)
+            if (TownMng.Instance.game_mode == WaveType.Normal)
             {
                 info.result = "完成"; // 自由模式直接算完成
             }

@@ -91,6 +91,7 @@ public class I18N_Controller : MonoBehaviour
                 pnCodex.RefreshAllEntries();
             }
         }
+        UIController.Instance.uIMainMenu.GetComponent<UIMainMenu>().ClearAllPanels();
         UIController.Instance.uIMainMenu.GetComponent<UIMainMenu>().ShowSettingPanel();
     }
 
@@ -162,6 +163,7 @@ public class I18N_Controller : MonoBehaviour
         }
         return result;
     }
+    public string GetImagePath(string key) => GetDefaultEntryText(key);
 
     public void ApplyFontToGameObject(GameObject obj)
     {
@@ -273,6 +275,7 @@ public class I18N_Controller : MonoBehaviour
         }
         return translatedText;
     }
+    public string dfq(string key, params object[] parameters) => TranslateFormat(key, parameters);
 
     public string Translate(string key, GameObject textMeshPro = null)
     {
@@ -340,10 +343,40 @@ public class I18N_Controller : MonoBehaviour
                 break;
         }
 
+        if (string.IsNullOrEmpty(result))
+        {
+            result = data.English;
+        }
+
         result = result.Replace("\\n", "\n");
 
         return result;
     }
+
+    public string GetText(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetString(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string dfo(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string Localize(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string I18N_Get(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetTranslation(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetContent(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetValueByKey(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string Get(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetLanguage_CommonStr(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetLocalizedString(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetUiContent(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetI18NText(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string BaseContent(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string LocalizedContent(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetValue(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetLocalizedValue(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetI18NValue(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string Get1003Data(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetTranslate(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetTipContent(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetLocalizationText(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string GetLanguage(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
+    public string EN(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
 
     public string FindKeyByText(string englishText)
     {
@@ -485,4 +518,6 @@ public class I18N_Controller : MonoBehaviour
 
         return result;
     }
+    public string dfs(string text, GameObject textMeshPro = null) => TryTranslate(text, textMeshPro);
+    public string TranslateText(string text, GameObject textMeshPro = null) => TryTranslate(text, textMeshPro);
 }

@@ -86,7 +86,7 @@ public class MinionManager : MonoBehaviour
 
 		if (AnimatorHelp == null)
 		{
-			AnimatorHelp = gameObject.dsv<AnimatorUtil>();
+			AnimatorHelp = gameObject.GetOrAddComponent<AnimatorUtil>();
 			
 			if (AnimatorHelp.kmu == null)
 			{
@@ -398,7 +398,7 @@ public class MinionManager : MonoBehaviour
 		if (animator == null)
 			animator = GetComponent<Animator>();
 		if (AnimatorHelp == null)
-			AnimatorHelp = gameObject.dsv<AnimatorUtil>();
+			AnimatorHelp = gameObject.GetOrAddComponent<AnimatorUtil>();
 		
 		
 		if (AnimatorHelp.kmu==null)

@@ -103,7 +103,7 @@ public class MonsterAction : MonoBehaviour {
         }
 
         // 死亡或受伤不移动
-        if (mm.monsterUnit.StateCheck(StringTable.GetString202()) || mm.monsterUnit.StateCheck(StringTable.GetString207())) {
+        if (mm.monsterUnit.IsBuffActive(StringTable.GetString202()) || mm.monsterUnit.IsBuffActive(StringTable.GetString207())) {
             StopMoving();
             return;
         }
@@ -272,7 +272,7 @@ public class MonsterAction : MonoBehaviour {
         rb.angularDrag = 0;
         rb.useGravity = false;
         rb.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotation;
-        Invoke("FlyEnd", time);
+        Invoke("StopMoving", time);
     }
 
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because the method might be a method called through reflection.")]

@@ -43,6 +43,7 @@ public class MonsterCombatAi : HeroStateBase
 		this.fsm = a;
 		this.monster = a.monsterManager;
 		this.brain = a.brain;
+		this.Bind(this.BeginBehaviour, this.UpdateMonsterState, this.StopWorking);
 	}
 
 	private void DisableWeaponCollider()
@@ -131,7 +132,7 @@ public class MonsterCombatAi : HeroStateBase
 		}
 		else if (this.currentTarget.TryGetComponent(out MinionManager minion))
 		{
-			if (minion.currentState == UnitState.Dead || minion.currentState == UnitState.None || minion.minionUnit.hp <= 0f)
+			if (minion.currentState == UnitState.Dead || minion.currentState == UnitState.Born || minion.minionUnit.hp <= 0f)
 			{
 				return false;
 			}
@@ -175,7 +176,7 @@ public class MonsterCombatAi : HeroStateBase
 							this.stealTimer -= Time.deltaTime;
 							if (!(this.stealTimer > 0f))
 							{
-                                TownMng.Instance.townData.cua(component3.taxStation.transform.position, 0.2f);
+                                TownMng.Instance.townData.TrySpawnGoblin(component3.taxStation.transform.position, 0.2f);
                                 component3.taxStation.data.stealTotalCoin = 0;
                                 component3.DestroySelf();
                             }
@@ -268,8 +269,8 @@ public class MonsterCombatAi : HeroStateBase
 			}
 			else
 			{
-				Debug.Log(Strings.StringTable.CachedString3111() + component.buildingUnit.tax + Strings.StringTable.CachedString3112() + (1f + float.Parse(this.monster.GetComponent<MonsterTheif>().taxStation.data.ckl()[3]) / 100f));
-				int num3 = (int)((float)component.buildingUnit.tax * (1f + float.Parse(this.monster.GetComponent<MonsterTheif>().taxStation.data.ckl()[3]) / 100f));
+				Debug.Log(Strings.StringTable.CachedString3111() + component.buildingUnit.tax + Strings.StringTable.CachedString3112() + (1f + float.Parse(this.monster.GetComponent<MonsterTheif>().taxStation.data.ReadEntryStatsA()[3]) / 100f));
+				int num3 = (int)((float)component.buildingUnit.tax * (1f + float.Parse(this.monster.GetComponent<MonsterTheif>().taxStation.data.ReadEntryStatsA()[3]) / 100f));
 				Debug.Log(Strings.StringTable.CachedString3113() + num3);
 				this.monster.GetComponent<MonsterTheif>().taxStation.data.stealTotalCoin += num3;
 				component.OnNightTick();

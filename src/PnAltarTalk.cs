@@ -192,7 +192,7 @@ public class PnAltarTalk : MonoBehaviour
     {
         fullText = _text;
         lastLineCount = 0;
-        MainController.Instance.i18N_Controller.dfl(talk_msg_text);
+        MainController.Instance.i18N_Controller.ApplyFontToGameObject(talk_msg_text);
         if (gameObject.activeInHierarchy)
         {
             isTyping = true;

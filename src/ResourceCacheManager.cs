@@ -136,6 +136,37 @@ public partial class ResourceCacheManager : MonoBehaviour
         }
     }
     /// <summary>
+    /// 从缓存取资源；缓存中没有时从Resources加载并缓存
+    /// </summary>
+    public T Load<T>(string key) where T : UnityEngine.Object
+    {
+        if (cachedResources.TryGetValue(key, out UnityEngine.Object cached) && cached != null)
+        {
+            lastAccessTimes[key] = Time.time;
+            return cached as T;
+        }
+        return LoadAndCache<T>(key);
+    }
+
+    private T LoadAndCache<T>(string key) where T : UnityEngine.Object
+    {
+        T resource = Resources.Load<T>(key);
+        if (cachedResources.Count >= maxCacheSize)
+        {
+            // 超出容量时移除最久未使用的资源
+            string oldest = null;
+            foreach (var entry in lastAccessTimes)
+            {
+                if (oldest == null || entry.Value < lastAccessTimes[oldest]) oldest = entry.Key;
+            }
+            RemoveEntry(oldest);
+        }
+        cachedResources[key] = resource;
+        lastAccessTimes[key] = Time.time;
+        return resource;
+    }
+
+    /// <summary>
     /// 查询缓存中如果不存在对应的资源则缓存当前查询的资源
     /// </summary>
     public void EnsureLoaded<T>(string key) where T : UnityEngine.Object

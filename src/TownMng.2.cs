@@ -34,7 +34,7 @@ public partial class TownMng : MonoBehaviour {
 		}
 		TimeOfDay = GameTime.GameTimeDay;
 		if (IsAutoSpawnActive && !tutorial_ban_auto_spawn) {
-			czl();
+			GenerateMonster();
 		}
 		bool flag = false;
 		if (ActivityEventManager.Instance != null && ActivityEventManager.Instance.eventDict != null) {
@@ -93,6 +93,9 @@ public partial class TownMng : MonoBehaviour {
 		}
 	}
 	public void ReservedHook() {
+	}
+	private IEnumerator StartupSequence() {
+		return new CrystalPlacementRoutine(0) { owner = this };
 	}
 	public int CountFreeResidentSlots2() {
 		int num = 0;

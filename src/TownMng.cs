@@ -602,7 +602,7 @@ public partial class TownMng : MonoBehaviour{
 
     public void AddHot(float value){
         HotPoints += value;
-        if (HotPoints < 0 && game_mode == HotModeName.SurvivalMode){
+        if (HotPoints < 0 && game_mode == WaveType.Normal){
             HotPoints = 0;
         }
         
@@ -616,7 +616,7 @@ public partial class TownMng : MonoBehaviour{
 
     private IEnumerator RunSummonSequence(float delay, GameObject summoned)
     {
-        return new AltarSummonIterator(0) { Owner = this, Delay = delay, SummonedObject = summoned };
+        return new CrystalDefenseStateMachine(0) { owner = this, delaySeconds = delay, effectObject = summoned };
     }
 
     public void AddResourceReward(string resourceId, int amount, GameObject source){

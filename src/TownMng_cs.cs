@@ -195,7 +195,7 @@ public partial class TownMng : MonoBehaviour
         if (dayPeakMonsters.Count == 0 || dayPeakMonsters.Values.Sum() <= 0)
         {
             Debug.LogWarning("Not found boss pool, return random pool!");
-            return GetMonsterRandomPool();
+            return GenerateBossId();
         }
         //生成随机数，判断结果落在哪一段区间
         int randomValue = UnityEngine.Random.Range(0, dayPeakMonsters.Values.Sum());
@@ -224,7 +224,7 @@ public partial class TownMng : MonoBehaviour
         }
 
         // 如果字典为空（虽然之前已经加了保护，但仍然留个保底机制）
-        return GetMonsterRandomPool();
+        return GenerateBossId();
     }
 
     public EggManager FindEgg2(string guid)
@@ -383,7 +383,7 @@ public partial class TownMng : MonoBehaviour
                 return false;  // 停止
             }
 
-            if (!CanAfford(key, kvp.Value))
+            if (!CanAffordBuilding(key, kvp.Value))
             {
                 return false;//  停止该操作
             }
@@ -677,11 +677,11 @@ public partial class TownMng : MonoBehaviour
 
     public float GetUnitRatio(string monsterID)
     {
-        if (dab(monsterID) == null)
+        if (FindTownBuffInstanceData(monsterID) == null)
         {
             return 8572f;
         }
-        return dab(monsterID).param / 2474f;
+        return FindTownBuffInstanceData(monsterID).param / 2474f;
     }
 
     public float GetSpawnTime()
@@ -861,7 +861,7 @@ public partial class TownMng : MonoBehaviour
 
         foreach (var kvp in requirements)
         {
-            if (!SpendResource(int.Parse(kvp.Key), kvp.Value))
+            if (!TrySpendCurrency(int.Parse(kvp.Key), kvp.Value))
             {
                 return false;
             }
@@ -884,7 +884,7 @@ public partial class TownMng : MonoBehaviour
         Tier = 0;
         game_mode = WaveType.Normal;
         altarController = altar.GetComponent<AltarController>();
-        altarController.xl();
+        altarController.init_default();
     }
 
     public bool TrySpendCurrency(int itemId, int value)

@@ -154,7 +154,7 @@ public class TutorialTester : MonoBehaviour
     // 当步骤选择器的值发生变化时调用
     public void OnStepSelectionChanged(int index)
     {
-        if (tutorialManager != null)
+        if (tutorialManager != null && index != (int)tutorialManager.currentStep)
         {
             tutorialManager.GoToStep((TutorialStep)index);
         }

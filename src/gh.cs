@@ -13,4 +13,6 @@ public static class ComponentExtensions
         }
         return val;
     }
+
+    public static T GetOrAddComponent<T>(this Component component) where T : Component => component.gameObject.GetOrAddComponent<T>();
 }

@@ -15,6 +15,7 @@ public class IdleState3 : HeroStateBase
         中文_怪物有限状态机 = 中文_状态机;
         中文_怪物管理器 = 中文_状态机.monsterManager;
         中文_怪物大脑 = 中文_状态机.brain;
+        Bind(StartWorking, null, StopWorking);
     }
 
     public void StopWorking()

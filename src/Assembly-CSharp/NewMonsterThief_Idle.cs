@@ -53,7 +53,7 @@ public class ThiefDeathState : HeroStateBase
                         num8 = 150;
                     TownMng.Instance.SpawnItem(Strings.StringTable.CachedString3158(), Random.Range(num7, num8), this.中文_怪物管理器.transform.position, this.中文_怪物管理器.monsterUnit.id.ToString(), Strings.StringTable.GetString114());
                 }
-                TownMng.Instance.townData.cua(this.中文_怪物管理器.transform.position, 0.05f);
+                TownMng.Instance.townData.TrySpawnGoblin(this.中文_怪物管理器.transform.position, 0.05f);
             }
             this.中文_怪物管理器.AnimatorHelp.dqz(Strings.StringTable.cmy());
             this.中文_怪物管理器.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
@@ -73,6 +73,7 @@ public class ThiefDeathState : HeroStateBase
         中文_怪物有限状态机 = 中文_状态机;
         中文_怪物管理器 = 中文_状态机.monsterManager;
         中文_怪物大脑 = 中文_状态机.brain;
+        Bind(StartWorking, ProcessThiefLootDefault, StopWorking);
     }
 
     public void StartWorking() => this.中文_怪物大脑.isWorking = true;

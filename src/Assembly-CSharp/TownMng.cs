@@ -19,7 +19,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         TimeOfDay = GameTime.GameTimeDay;
         if (IsAutoSpawnActive && !tutorial_ban_auto_spawn)
         {
-            RecordAutoSpawnTime();
+            GenerateMonster();
         }
         bool anyEventSummoning = false;
         if (ActivityEventManager.Instance != null && ActivityEventManager.Instance.eventDict != null)
@@ -52,7 +52,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         if (boss_time_remain > 0)
         {
             boss_time_remain -= UnityEngine.Time.deltaTime;
-            if (boss_time_remain <= 1.5F)
+            if (boss_time_remain <= 1.5F && boss_time_remain + UnityEngine.Time.deltaTime > 1.5F)
             {
                 if (TutorialManager.Instance != null)
                 {
@@ -193,7 +193,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         {
             if (decorates != null)
             {
-                return decorates.Any(IsBigBackpackFlagged);
+                return decorates.Any(DelegateCache.Instance.IsBigBackpackFlagged);
             }
             return false;
         }
@@ -209,7 +209,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
 
         ShowHonorPopup(value);
 
-        townData.AddInventoryValue(value);
+        townData.AddHonorGet(value);
     }
 
     public void RegisterDecorate(UnityEngine.GameObject go_from, string from)
@@ -281,18 +281,18 @@ public partial class TownMng : UnityEngine.MonoBehaviour
     {
         heros.Add(go);
         RegisterObject(go);
-        townData.CountHeroAdded();
+        townData.IncrementHeroGainAndRefresh();
         if (go.GetComponent<HeroManager>().heroUnit.quality == Strings.StringTable.QualityKeyA())
         {
-            townData.CountQualityA();
+            townData.IncrementGoldHeroTotal();
         }
         if (go.GetComponent<HeroManager>().heroUnit.quality == Strings.StringTable.QualityKeyB())
         {
-            townData.CountQualityB();
+            townData.IncrementUrHeroTally();
         }
         if (go.GetComponent<HeroManager>().heroUnit.quality == Strings.StringTable.QualityKeyC())
         {
-            townData.CountQualityC();
+            townData.IncrementLrHeroGainTotal();
         }
         UpdateDecorates();
     }
@@ -309,7 +309,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         {
 
             FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, -1107f);
-            int id = GetNextSummonedHeroId();
+            int id = PickWeightedHeroIndex();
             string quality = RollRecruitId();
 
             UnityEngine.Debug.Log(string.Format("[BUG-HUNT] BugHunt [SSR保底调试] 状态: 累计次数={0}, isSSRGuaranteeUsed={1}, isSSSRGuaranteeUsed={2}", townData.AccumulatedRecruitHeroCount, townData.isSSRGuaranteeUsed, townData.isSSSRGuaranteeUsed));
@@ -780,13 +780,13 @@ public partial class TownMng : UnityEngine.MonoBehaviour
             {
                 UIController.Instance.ShowMessageBox(MainController.Instance.i18N_Controller.GetText("1064", null), "log_fail", null, 0f);
             }
-            UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1.5F, MainController.Instance.i18N_Controller.GetFormattedText("1009", null), ColorPalette.ClayRed, false, false);
+            UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1.5F, MainController.Instance.i18N_Controller.Translate("1009", null), ColorPalette.ClayRed, false, false);
         }
         else
         {
 
             UIController.Instance.ShowMessageBox(MainController.Instance.i18N_Controller.GetText("1065", null), "log_succeed", null, 0f);
-            UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1.5F, MainController.Instance.i18N_Controller.GetFormattedText("2951", null), ColorPalette.OliveGreen, false, false);
+            UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1.5F, MainController.Instance.i18N_Controller.Translate("2951", null), ColorPalette.OliveGreen, false, false);
         }
     }
 
@@ -856,4 +856,6 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         }
         return result;
     }
+
+    public int GetRandomHeroId() => PickWeightedHeroIndex();
 }

@@ -10,7 +10,8 @@ public class SpecialAbility
         attack_buff,
         self_buff,
         house_buff,
-        relate_buff
+        relate_buff,
+        After_Attack = attack_buff
     }
 
     public string id;

@@ -92,12 +92,12 @@ public class Tomb : MonoBehaviour, IGauge
 
     public void OpenInfoPanel()
     {
-        UIController.nuo.pnTombInfo.GetComponent<PnTombInfo>().eya(this);
+        UIController.nuo.pnTombInfo.GetComponent<PnTombInfo>().InitIdolDescrip(this);
     }
 
     public void ShowInfoPanel()
     {
-        UIController.nuo.pnTombInfo.GetComponent<PnTombInfo>().eyb();
+        UIController.nuo.pnTombInfo.GetComponent<PnTombInfo>().ResetCloseTime();
     }
 
     public void PressDown()
@@ -143,6 +143,8 @@ public class Tomb : MonoBehaviour, IGauge
         transform.position = new Vector3(MainController.Instance.playerController.mousePosition.x, MainController.Instance.playerController.mousePosition.y - ((IGauge)this).Amount / 2f + 5f, transform.position.z);
         MainController.Instance.playerController.GrabGobj = gameObject;
     }
+
+    public void SetGoldAndHeroAlt(int gold, HeroUnit heroUnit) => SetGoldAndHero(gold, heroUnit);
 
     public void SetGoldAndHero(int gold, HeroUnit heroUnit)
     {

@@ -19,7 +19,7 @@ public class SummomNum : MonoBehaviour
         }
         if (fx_mouse_follow_obj == null)
         {
-            fx_mouse_follow_obj = FXController.Instance.SpawnAtSelfWithDepthB(FXController.Instance.fx_mouse_follow_light, 3f);
+            fx_mouse_follow_obj = FXController.Instance.SpawnAtSelfWithDepth(FXController.Instance.fx_mouse_follow_light, 3f);
         }
     }
 

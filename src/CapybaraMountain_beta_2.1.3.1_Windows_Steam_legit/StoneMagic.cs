@@ -137,7 +137,7 @@ public class StoneMagic : MonoBehaviour, IGameEventHandler
 			for (int i = 0; i < this.magic_unit.param2; i++)
 			{
 				GameObject gameObject = Object.Instantiate<GameObject>(base.gameObject, base.transform.position, Quaternion.identity);
-				StoneMagic component = ComponentExtensions.GetComponentFast<StoneMagic>(gameObject);
+				StoneMagic component = gameObject.GetComponent<StoneMagic>();
 				component.Health = this.magic_unit.base_damage * 1f / 2f;
 				component.magic_unit.base_damage = this.magic_unit.base_damage * 1f / 2f;
 				component.explode_time++;

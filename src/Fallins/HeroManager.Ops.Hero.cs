@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.TextCore;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using EnumTools;
-using Quabemex;
 using DG.Tweening;
 
 // 命名空间过混淆
@@ -23,6 +21,7 @@ public class WalkToTargetState : HeroStateBase
         fsm = owner;
         hero = owner.heroManager;
         brain = owner.brain;
+        Bind(EnterWalk, UpdateWalk, ExitWalk);
     }
 
     public void EnterWalk()
@@ -100,6 +99,7 @@ public class KnockedOutState : HeroStateBase
         fsm = owner;
         hero = owner.heroManager;
         brain = owner.brain;
+        Bind(EnterFainted, UpdateFainted, ExitStunned);
     }
     private void OnRecovered()
     {
@@ -131,7 +131,7 @@ public class KnockedOutState : HeroStateBase
         if (recovered == true)
         {
             hero.heroUnit.isDead = false;
-            if (TownMng.Instance.game_mode == ModeType.Peaceful)
+            if (TownMng.Instance.game_mode == WaveType.Normal)
             {
                 fsm.ChangeState(NpcBehavior.patrol);
                 return;
@@ -224,5 +224,6 @@ public class LevelUpState : HeroStateBase
         hero = owner.heroManager;
         brain = owner.brain;
         behaviorTree = hero.GetComponent<BehaviorTree>();
+        Bind(EnterLevelUp, OnUpdateIdle, ExitLevelUp);
     }
 }

@@ -199,7 +199,7 @@ public class PnDropInfo : MonoBehaviour
 
         if (t_drop_coin != null)
         {
-            MainController.Instance.i18N_Controller.ApplyFont(t_drop_coin);
+            MainController.Instance.i18N_Controller.ApplyFontToGameObject(t_drop_coin);
             t_drop_coin.GetComponent<TextMeshProUGUI>().text = dropInfo.coinDrop.ToString();
         }
 

@@ -279,7 +279,7 @@ public class DamageTextManager : MonoBehaviour
         {
             Vector3 worldStartPos = parent.position;
             damageWord.transform.position = worldStartPos;
-            damageWord.ShowDamage(damage, damageType, isCrit, Vector3.zero);
+            damageWord.InitDamage(damage, damageType, isCrit, Vector3.zero);
         }
         else
         {

@@ -9,6 +9,10 @@ using UnityEngine;
 [Serializable]
 public abstract class Buff
 {
+	public static string FrozenBuffId => StringTable.GetString202();
+
+	public static string LoveBuffId => StringTable.GetString203();
+
 	public virtual void OnApply(MemberUnit target)
 	{
 	}

@@ -96,6 +96,8 @@ public class BuffManager : MonoBehaviour
 		}
 	}
 
+	public void vw(Buff buff) => this.AddBuff(buff);
+
 	private List<string> expiredBuffKeys = new List<string>();
 
 	public void AssignOwner(MemberUnit unit)

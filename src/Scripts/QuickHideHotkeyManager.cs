@@ -117,7 +117,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
         
         if (MainController.Instance?.btnSun != null)
         {
-            MainController.Instance.btnSun.QuickClick();
+            MainController.Instance.btnSun.SwitchSkyOrMoon();
             Debug.Log(LM.GetText2("IDS_d_kuaijiejianjixianc_830"));
         }
     }

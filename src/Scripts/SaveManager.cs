@@ -474,7 +474,7 @@ public class SaveManager : MonoBehaviour
         bool[] slots = new bool[MAX_SAVE_SLOTS];
         for (int i = 0; i < MAX_SAVE_SLOTS; i++)
         {
-            slots[i] = SlotFileEncrypted(i);
+            slots[i] = HasSaveInSlot(i);
         }
         return slots;
     }
@@ -492,6 +492,26 @@ public class SaveManager : MonoBehaviour
     {
         return isTutorialCompleted;
     }
+
+    // 设置基础教程完成状态并保存
+    public void SaveBasicTutorialCompleted(bool isCompleted)
+    {
+        SetTutorialCompleted(isCompleted);
+        if (currentSlot != -1)
+        {
+            SaveCurrentSlot();
+        }
+    }
+
+    public void EnableFunctionalLock() => SaveBasicTutorialCompleted(true);
+    public bool djw() => !IsTutorialDone(); // 新开存档（教程未完成）时发放新手资源
+    public bool IsBasicTutorialCompleted() => IsTutorialDone();
+    public bool IsAdvancedTutorialCompleted() => AdvancedTutorialFlag();
+    public void SaveAdvancedTutorialCompleted(bool isCompleted) => SetAdvancedFlagAndSaveB(isCompleted);
+    public void SaveTutorialData(TutorialSaveData tutorialData) => StoreTutorialData(tutorialData);
+    public TutorialSaveData GetLoadedTutorialSaveData() => GetTutorialData();
+    public void ClearTutorialProgress() => ClearTutorialAndSave();
+    public void SavePlayerData(bool _) => SaveCurrentSlot();
 
     public void ResolveStartupSlot()
     {
@@ -512,7 +532,7 @@ public class SaveManager : MonoBehaviour
 
             if (MainController.Instance != null && MainController.Instance.dLC_Checker != null)
             {
-                MainController.Instance.dLC_Checker.ReloadMusic();
+                MainController.Instance.dLC_Checker.RefreshAltarSkin();
             }
             return;
         }
@@ -553,13 +573,13 @@ public class SaveManager : MonoBehaviour
 
             isTutorialCompleted = false;
             isAdvancedTutorialCompleted = false;
-            MainController.Instance.gameDataMng.init();
+            MainController.Instance.gameDataMng.InitializeNewGame();
             SaveCurrentSlot();
 
             UIController.Instance.pnSetting.GetComponent<PnSetting>().PnSaveData.GetComponent<PnSaveData>().ReloadSaveData();
             UIController.Instance.pnSetting.GetComponent<PnSetting>().PnSaveData.GetComponent<PnSaveData>().RefreshSaveButtonCover(currentSlot);
             Debug.Log(string.Format(StringTable.okr(), currentSlot));
-            MainController.Instance.dLC_Checker.ReloadMusic();
+            MainController.Instance.dLC_Checker.RefreshAltarSkin();
             return;
         }
 
@@ -580,7 +600,7 @@ public class SaveManager : MonoBehaviour
 
         if (MainController.Instance != null && MainController.Instance.dLC_Checker != null)
         {
-            MainController.Instance.dLC_Checker.ReloadMusic();
+            MainController.Instance.dLC_Checker.RefreshAltarSkin();
         }
     }
 
@@ -1301,7 +1321,7 @@ public class SaveManager : MonoBehaviour
         currentSlot = slot;
         isTutorialCompleted = false;
         isAdvancedTutorialCompleted = false;
-        MainController.Instance.gameDataMng.init();
+        MainController.Instance.gameDataMng.InitializeNewGame();
         if (RedDotManager.Instance != null)
         {
             RedDotManager.Instance.ResetAllRedDots();
@@ -1410,11 +1430,11 @@ public class SaveManager : MonoBehaviour
         // 清理现有数据
         if (TownMng.Instance.altar.GetComponent<AltarController>().hero1 != null)
         {
-            TownMng.Instance.altar.GetComponent<AltarController>().RemoveHero(TownMng.Instance.altar.GetComponent<AltarController>().hero1);
+            TownMng.Instance.altar.GetComponent<AltarController>().InvokeAltarHeroInteract_Interface(TownMng.Instance.altar.GetComponent<AltarController>().hero1);
         }
         if (TownMng.Instance.altar.GetComponent<AltarController>().hero2 != null)
         {
-            TownMng.Instance.altar.GetComponent<AltarController>().RemoveHero(TownMng.Instance.altar.GetComponent<AltarController>().hero2);
+            TownMng.Instance.altar.GetComponent<AltarController>().InvokeAltarHeroInteract_Interface(TownMng.Instance.altar.GetComponent<AltarController>().hero2);
         }
         for (int i = TownMng.Instance.buildings.Count - 1; i >= 0; i--)
         {
@@ -1564,7 +1584,7 @@ public class SaveManager : MonoBehaviour
         }
 
         GameTime.CurrentTime = saveData.gameTime;
-        TownMng.Instance.altar.GetComponent<AltarController>().ResetBuff(saveData.altar.altarUnit);
+        TownMng.Instance.altar.GetComponent<AltarController>().init(saveData.altar.altarUnit);
 
         // 恢复限时活动数据
         if (MainController.Instance.activityEventManager != null)
@@ -1690,7 +1710,7 @@ public class SaveManager : MonoBehaviour
                 var portrait = UIController.Instance.GetPortraitByBuilding(buildingController);
                 if (portrait != null)
                 {
-                    portrait.UpdateRemoveButtonState();
+                    portrait.RebuildResidentFrames();
                 }
             }
         }
@@ -1764,6 +1784,7 @@ public class SaveManager : MonoBehaviour
             TownMng.Instance.SpawnItem(item.itemID, item.Quantity, item.position, item.monster_id, item.decorateId);
         }
         TownMng.Instance.SlotStates = saveData.monsterCanBeUnlockDict;
+        UnlockConditionMng.Instance.unlockCondition.monsterUnlockDataList = saveData.monsterUnlockConditions;
         ProcessDecorateDataLoad(saveData.decorateDataList);
         UIController.Instance.pnDecorate.GetComponent<PnDecorate>().ResetBars();
         foreach (var decorateData in MenuDataManager.Instance.decorateDataList)

@@ -330,6 +330,9 @@ public class MonsterUnit : MemberUnit
         }
         return value;
     }
+    public float bpb(string statName) => ComputeScaledStatC(statName);
+    public float FindAttrOfKeyType(string statName) => ComputeScaledStatC(statName);
+    public float GetValue(string statName) => ComputeScaledStatC(statName);
 
     /// <summary>
     /// Boss 对控制类效果的数值修正
@@ -449,5 +452,8 @@ public class MonsterUnit : MemberUnit
         }
         ccBuffResistanceCount[buffId]++;
     }
+    public bool HasEpitaph(string buffId) => IsImmuneBuffC(buffId);
+    public float GetEpitaph(string buffId) => GetCcResistance(buffId);
+    public void RemoveMonsterEpitaph(string buffId) => IncreaseCcResistance(buffId);
     #endregion
 }

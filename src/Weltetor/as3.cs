@@ -32,6 +32,7 @@ public class HeroManager : CreatureManager, IGauge
     public HeroPara heroPara;
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public FSM fsm;
+    public StateType state;
 
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public Vector3 knockbackVelocity = Vector3.zero;    //击飞增速度
@@ -461,7 +462,7 @@ public class HeroManager : CreatureManager, IGauge
             buffManager.ClearActiveBuffs();
             ApplyAnimBlend();
             heroUnit.hp = 0;
-            TownMng.Instance.townData.RefreshLogical();
+            TownMng.Instance.townData.IncrementHeroDeadCount();
             if (fsm.currentState != fsm.states[NpcBehavior.heal])
             {
                 fsm.ChangeState(NpcBehavior.heal);
@@ -475,7 +476,7 @@ public class HeroManager : CreatureManager, IGauge
     {
         int num = Mathf.FloorToInt(coin * (SumAbilityBonus(StringTable.GetString209(), 0f) + SumAbilityBonus(StringTable.CachedString3477(), 0f) + 1f));
         heroUnit.coin += num;
-        MainController.Instance.goldTracker.AddPicksCount(num);
+        MainController.Instance.goldTracker.RecordCoinIncome(num);
     }
 
     /// <summary>

@@ -25,6 +25,7 @@ public class PatrolState2 : HeroStateBase
         _fsm = fsm;
         hm = fsm.heroManager;
         _brain = fsm.brain;
+        Bind(BeginPatrolFourth, UpdatePatrol, StopPatrol);
     }
 
     void drawPatrolMarkPosNow()

@@ -9,6 +9,7 @@ using BehaviorDesigner.Runtime;
 [System.Serializable]
 public class FrozenBuff : Buff
 {
+    public static string FrozenBuffName = "Frozen";
     public GameObject frozenEffectPrefab;
     public GameObject buff_effect;
 
@@ -57,7 +58,7 @@ public class FrozenBuff : Buff
 
         if(monsterManager != null)
         {
-            if(monsterManager.monsterID == 177 && monsterAction != null)
+            if(monsterManager.monsterID == Strings.StringTable.GetString295() && monsterAction != null)
             {
                 monsterAction.StopMoving();
             }

@@ -13,6 +13,7 @@ using BehaviorDesigner.Runtime;
 [System.Serializable]
 public class LoveBuff : Buff
 {
+    public static string LoveBuffName = "Charm";
     private GameObject fx;
     public GameObject loveEffectPrefab;
 

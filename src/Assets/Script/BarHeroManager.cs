@@ -201,7 +201,7 @@ public class BarHeroManager : MonoBehaviour
             return;
         }
 
-        GameObject bar = TownMng.Instance.FindDecorate("酒吧");
+        GameObject bar = TownMng.Instance.FindDecorate(StringTable.CachedString3335());
         if (bar == null)
         {
             UIController.Instance.ShowFadeMessage(MainController.Instance.i18N_Controller.GetString("BARHERO-4", null), StringTable.GetString154(), null, 0f);
@@ -249,7 +249,7 @@ public class BarHeroManager : MonoBehaviour
         // 如果在阁楼上，先下楼
         if (hero.heroUnit.isInHouse && hero.AssignedBuilding != null)
         {
-            hero.AssignedBuilding.onDownGL(hero.heroUnit);
+            hero.AssignedBuilding.EvictHeroResident(hero.heroUnit);
         }
 
         hero.SitInDecorateBar(barLogic);
@@ -439,7 +439,7 @@ public class BarHeroManager : MonoBehaviour
             return;
         }
 
-        hero.AssignedBuilding.onDownGL(hero.heroUnit);
+        hero.AssignedBuilding.EvictHeroResident(hero.heroUnit);
         UIController.Instance.ShowFadeMessage(MainController.Instance.i18N_Controller.GetString("BARHERO-59", null), "paidSuccess", null, 0f);
         if (UIController.Instance != null && UIController.Instance.pnHeroInfo != null)
         {
@@ -696,7 +696,7 @@ public class BarHeroManager : MonoBehaviour
         }
         if (btn_bar != null)
         {
-            if (TownMng.Instance != null && TownMng.Instance.FindDecorate("酒吧") != null)
+            if (TownMng.Instance != null && TownMng.Instance.FindDecorate(StringTable.CachedString3335()) != null)
             {
                 btn_bar.gameObject.SetActive(true);
             }

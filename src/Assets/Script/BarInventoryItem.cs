@@ -68,7 +68,7 @@ public class BarInventoryItem : MonoBehaviour
     private void BarInventoryClick()
     {
         Debug.Log("Inventory Item Clicked: " + itemID);
-        parentInventory.SetSelectedItemAlt(this);
+        parentInventory.SetSelectedItem(this);
 
         // 显示选中背景
         selected_outline.SetActive(true);

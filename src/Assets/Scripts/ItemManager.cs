@@ -87,7 +87,7 @@ public class ItemManager : MonoBehaviour
 
                         Debug.Log(string.Format(ContentTemp.aa.jgc, itemUnit.monster_id, decorateId, decorate.is_unlock));
                         UIController.Instance.ShowMessage(
-                        MainController.Instance.i18N_Controller.Get_I18N_Text(ContentTemp.aa.jgd),
+                        MainController.Instance.i18N_Controller.Translate(ContentTemp.aa.jgd),
                         ContentTemp.aa.jge,
                         null,
                         0f);
@@ -108,13 +108,13 @@ public class ItemManager : MonoBehaviour
             PickedUp();
 
         }
-        UIController.Instance.pnInventory.GetComponent<PnInventory>().RefreshItemsPublicAlt();
+        UIController.Instance.pnInventory.GetComponent<PnInventory>().RefreshItemsPublic();
 
     }
 
     public void Setup(string _itemNo, int _quantity, Vector3 _instPos, string _monster_id, string _decorateId = "")
     {
-        animatorUtil = ComponentExtensions.getAddCompScript<AnimatorUtil>(this.gameObject);
+        animatorUtil = ComponentExtensions.GetOrAddComponent<AnimatorUtil>(this.gameObject);
         animatorUtil._Animator = GetComponent<Animator>();
 
         if (int.Parse(_itemNo) >= 15)
@@ -306,7 +306,7 @@ public class ItemManager : MonoBehaviour
         if ((cachedItemId ?? itemUnit.itemID) != ContentTemp.aa.jfu && Time.time - startTime >= autoPickupTime)
         {
             PickedUp();
-            UIController.Instance.pnInventory.GetComponent<PnInventory>().RefreshItemsPublicAlt();
+            UIController.Instance.pnInventory.GetComponent<PnInventory>().RefreshItemsPublic();
             return;
         }
 

@@ -56,7 +56,7 @@ public class PnMonster : MonoBehaviour
         if (int.Parse(LevelTable2.GetRows()[MenuDataManager.Instance.genMonsterData.level].GetCost()) <= TownMng.Instance.CoinCount)
         {
             TownMng.Instance.TrySpendCurrency("1", int.Parse(LevelTable2.GetRows()[MenuDataManager.Instance.genMonsterData.level].GetCost()), StringTable.GetString114());
-            MenuDataManager.Instance.genMonsterData.LevelUp();
+            MenuDataManager.Instance.genMonsterData.IncrementLevel();
             UpdateGenInfo();
             CloseLevelUpInfoPanels();
             ShowLevelUpCostInfo();
@@ -140,14 +140,14 @@ public class PnMonster : MonoBehaviour
     public void IncreaseDifficulty()
     {
 
-        if (MenuDataManager.Instance.autoGenMonsterData.dif_level < MenuDataManager.Instance.autoGenMonsterData.GetUnlockedMaxDifficulty())
+        if (MenuDataManager.Instance.autoGenMonsterData.dif_level < MenuDataManager.Instance.autoGenMonsterData.GetAltarUnitIndex())
         {
             MenuDataManager.Instance.autoGenMonsterData.dif_level += 1;
             UpdateDifficultyLabel();
         }
         else
         {
-            if (MenuDataManager.Instance.autoGenMonsterData.dif_level < MenuDataManager.Instance.autoGenMonsterData.GetMaxDifficulty())
+            if (MenuDataManager.Instance.autoGenMonsterData.dif_level < MenuDataManager.Instance.autoGenMonsterData.GetLastEntryLevel())
             {
                 UIController.Instance.ShowTip(MainController.Instance.i18N_Controller.GetText("must_upgrade_max_diff", null), StringTable.GetString154(), null, 0f);
             }
@@ -198,14 +198,14 @@ public class PnMonster : MonoBehaviour
         }
 
         GenProgress.value = MenuDataManager.Instance.genMonsterData.current_progress_time / MenuDataManager.Instance.genMonsterData.total_time;
-        GenCountTotal.GetComponent<TextMeshProUGUI>().text = MenuDataManager.Instance.genMonsterData.TotalGenCount.ToString();
+        GenCountTotal.GetComponent<TextMeshProUGUI>().text = MenuDataManager.Instance.genMonsterData.MaxGenCount.ToString();
         GenCountRemain.GetComponent<TextMeshProUGUI>().text = MenuDataManager.Instance.genMonsterData.gen_count_remain.ToString();
         UpdateLevelUpButtonInteratable();
     }
 
     private void UpdateLevelUpButtonInteratable()
     {
-        if (MenuDataManager.Instance.genMonsterData.TotalGenCount >= int.Parse(LevelTable2.GetRows()[LevelTable2.GetRows().Count - 1].GetGenCount()))
+        if (MenuDataManager.Instance.genMonsterData.MaxGenCount >= int.Parse(LevelTable2.GetRows()[LevelTable2.GetRows().Count - 1].GetGenCount()))
         {
             btnLevelUp.interactable = false;
         }
@@ -229,7 +229,7 @@ public class PnMonster : MonoBehaviour
     {
         if (toggle_auto.interactable == false)
         {
-            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetRichText("cannot_toggle_auto", null), StringTable.GetString114(), toggle_auto.transform.Find("Img_On").position);
+            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.Translate("cannot_toggle_auto", null), StringTable.GetString114(), toggle_auto.transform.Find("Img_On").position);
         }
         else
         {
@@ -263,7 +263,7 @@ public class PnMonster : MonoBehaviour
 
     public void ShowManualGenerationInfo()
     {
-        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetRichText(StringTable.ManualGenerationInfoKey(), null), StringTable.GetString114(), gen_manual.transform.position);
+        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.Translate(StringTable.ManualGenerationInfoKey(), null), StringTable.GetString114(), gen_manual.transform.position);
     }
 
     public void CloseGeneralInfoOnManualExit()
@@ -321,7 +321,7 @@ public class PnMonster : MonoBehaviour
             slots.SetActive(false);
             gen_manual.SetActive(true);
         }
-        if (TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.Level >= 1)
+        if (TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level >= 1)
         {
             toggle_auto.interactable = true;
         }

@@ -37,7 +37,7 @@ public class BTMonsterMoveAndAttack : Action
 		if (base.GetComponent<MonsterManager>().target == null)
 		{
 			targetGO = null;
-			Debug.Log(base.GetComponent<MonsterManager>().textGuide.GetText(131));
+			Debug.Log(StringTable.caa());
 		}
 		ChaseDistance = (SharedFloat)base.GetComponent<MonsterManager>().monsterUnit.GetValue(StringTable.GetString293());
 	}
@@ -85,7 +85,7 @@ public class BTMonsterMoveAndAttack : Action
 		radius -= Time.deltaTime;
 		if (radius <= 0f)
 		{
-			Debug.Log(base.GetComponent<MonsterManager>().textGuide.GetText(134));
+			Debug.Log(StringTable.MoveTimeoutLog());
 			base.GetComponent<MonsterManager>().target = null;
 			return TaskStatus.Failure;
 		}

@@ -36,7 +36,7 @@ public class DecorateTaxStation : DecorateController
 
     public override void OnChildRemoved(GameObject target)
     {
-        if (target.GetComponent<MonsterManager>().monsterType == MonsterKind.theif)
+        if (target.GetComponent<MonsterManager>()?.monsterType == MonsterKind.theif)
         {
             BindThiefCore(target);
             SendTownNotice();
@@ -63,7 +63,7 @@ public class DecorateTaxStation : DecorateController
             UIController.Instance.ShowMessage(MainController.Instance.i18N_Controller.GetText(StringTable.ThiefAlreadyBoundKey(), null), StringTable.GetString154(), null, 0f);
             return;
         }
-        if (!target.GetComponent<MonsterManager>().monsterUnit.isDead)
+        if (target != null && !target.GetComponent<MonsterManager>().monsterUnit.isDead)
         {
             UIController.Instance.ShowMessage(MainController.Instance.i18N_Controller.GetText(StringTable.ThiefNotDefeatedKey(), null), StringTable.GetString154(), null, 0f);
             return;
@@ -77,7 +77,7 @@ public class DecorateTaxStation : DecorateController
                 UIController.Instance.ShowMessage(MainController.Instance.i18N_Controller.GetText(StringTable.ThiefBoundKey(),
                     null), StringTable.GetString158(), null, 0f);
                 theif.GetComponent<MonsterTheif>().ShackleAtTaxStationFull(this);
-                TownMng.Instance.townData.RecordThiefCaught();
+                TownMng.Instance.townData.IncrementGoblinCatch();
                 SteamAchievementMng.Instance.CheckCatchGoblin();
                 data.monster_bind_guid = theif.GetComponent<MonsterManager>().monsterUnit.guid;
                 Debug.Log(StringTable.TaxBonusLogPrefix() + (1 + float.Parse(data.ReadEntryStatsA()[3]) / 100f).ToString());

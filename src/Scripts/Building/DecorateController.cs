@@ -46,7 +46,7 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 	public virtual void LoadData(DecorateData newData, bool notify = true) {
 		data = newData;
 		_material = sprite.GetComponent<SpriteRenderer>().material;
-		animatorHelp = ComponentExtensions.dsv<AnimatorUtil>(gameObject);
+		animatorHelp = ComponentExtensions.GetOrAddComponent<AnimatorUtil>(gameObject);
 		animatorHelp.kmu = GetComponent<Animator>();
 
 		if (newData.is_build && notify) {
@@ -111,6 +111,8 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 
 	public virtual void OnAttachChild(GameObject child) {
 	}
+
+	public virtual void OnChildRemoved(GameObject child) => OnAttachChild(child);
 
 	public virtual void SetPreviewPosition(Vector3 position) {
 		transform.position = position;

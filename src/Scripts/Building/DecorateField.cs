@@ -4,6 +4,7 @@ using Strings;
 
 public class DecorateField : DecorateController {
 	public bool is_cd;
+	public bool is_produce => !is_cd;
 	public GameObject btn_harvest;
 	public Sprite sprite_harvest;
 	public Sprite sprite_harvest_cd;

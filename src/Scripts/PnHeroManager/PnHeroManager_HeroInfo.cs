@@ -418,7 +418,7 @@ public class PnHeroInfo : MonoBehaviour
         }
         #endregion
         #region 推荐按钮
-        if (TownMng.Instance.FindDecorate(nameof(F10010_RestaurantController)) != null && !cur_hero.heroUnit.isHeroicSpirit)
+        if (TownMng.Instance.FindDecorate(Strings.StringTable.CachedString3335()) != null && !cur_hero.heroUnit.isHeroicSpirit)
         {
             btn_bar.gameObject.SetActive(true);
         }
@@ -876,7 +876,7 @@ public class PnHeroInfo : MonoBehaviour
             UIController.Instance.PopUpDialog(MainController.Instance.i18N_Controller.I18N_Get(StringTable.tru(), null), StringTable.GetString154(), null, 0f);
             return;
         }
-        cur_hero.AssignedBuilding.RemoveHero(cur_hero.heroUnit);
+        cur_hero.AssignedBuilding.EvictHeroResident(cur_hero.heroUnit);
         UIController.Instance.PopUpDialog(MainController.Instance.i18N_Controller.I18N_Get("80138", null), StringTable.se(), null, 0f);
         UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>().RebuildAbilityIconsOnShow();
     }
@@ -930,7 +930,7 @@ public class PnHeroInfo : MonoBehaviour
             UIController.Instance.PopUpDialog(MainController.Instance.i18N_Controller.I18N_Get("66032", null), StringTable.se(), null, 0f);
             return;
         }
-        GameObject obj = TownMng.Instance.FindDecorate(nameof(F10010_RestaurantController));
+        GameObject obj = TownMng.Instance.FindDecorate(Strings.StringTable.CachedString3335());
         if (obj == null)
         {
             UIController.Instance.PopUpDialog(MainController.Instance.i18N_Controller.I18N_Get("66029", null), StringTable.GetString154(), null, 0f);
@@ -963,7 +963,7 @@ public class PnHeroInfo : MonoBehaviour
         }
         if (cur_hero.heroUnit.isInHouse && cur_hero.AssignedBuilding != null)
         {
-            cur_hero.AssignedBuilding.RemoveHero(cur_hero.heroUnit);
+            cur_hero.AssignedBuilding.EvictHeroResident(cur_hero.heroUnit);
         }
         cur_hero.SitInDecorateBar(bar);
         UIController.Instance.PopUpDialog(MainController.Instance.i18N_Controller.I18N_Get("66035", null), StringTable.se(), null, 0f);

@@ -63,7 +63,7 @@ public class BTBossVampireAttack : BehaviorDesigner.Runtime.Tasks.Action {
                 }
                 else if (this.currentTarget.GetComponent<MinionManager>() != null) {
                     MinionManager minionManager = this.currentTarget.GetComponent<MinionManager>();
-                    if (minionManager.currentState == UnitState.Dead || minionManager.currentState == UnitState.None || minionManager.minionUnit.hp <= 0.0f) {
+                    if (minionManager.currentState == UnitState.Dead || minionManager.currentState == UnitState.Born || minionManager.minionUnit.hp <= 0.0f) {
                         this.GetComponent<MonsterManager>().target = null;
                         return TaskStatus.Failure;
                     }
@@ -189,36 +189,9 @@ public class BTBossVampireAttack : BehaviorDesigner.Runtime.Tasks.Action {
 
             component.AnimatorHelp.dre("attack2", () => {
                 if (!component) return;
-                component.particle_eff_col.GetComponent<MonsterParticleCol>().openParticle();
-                this.StartCoroutine(del());
+                component.weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
+                component.weapon_col.enabled = false;
             }, false);
-
-            IEnumerator del() {
-                this.GetComponent<MonsterAction>().dlg();
-                yield return new WaitForSeconds(1f);
-
-                if (component != null && !component.monsterUnit.isDead) {
-                    if (component.monsterUnit.getEffInfo(true, ca.map, bc.enemy, be.control, bd.warp_weak_foot_L, this.gameObject)) {
-                        Vector3 newPosWithDistance = this.GetComponent<MonsterAction>().getNewPosWithDistance(50f, 50f);
-
-                        if (Mathf.Abs(newPosWithDistance.y - this.transform.position.y) > 16f) {
-                            Debug.Log("[NNL]" + component.monsterUnit.getName() + "的自身跟目标距离过远，取消瞬移。");
-                        }
-                        else {
-                            this.GetComponent<MonsterAction>().moveToPos(newPosWithDistance);
-                            this.GetComponent<RegisterManager>().createEff(0, 5, this.gameObject);
-                            component.monsterUnit.hp = component.monsterUnit.hp / 2f;
-                            component.monsterUnit.resetHpNow();
-                        }
-                    }
-                    else {
-                        Debug.Log("[NNL]无法应用控制效果");
-                        component.monsterUnit.sendEffFlyText("Dispel");
-                    }
-
-                    component.GetComponent<MonsterAction>().dlg();
-                }
-            }
         }
     }
 }

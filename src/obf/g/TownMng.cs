@@ -78,7 +78,7 @@ public partial class TownMng : MonoBehaviour
         {
             this.GoldAmount = 0L;
         }
-        this.ShowHonorGain(value, target);
+        this.ShowHonorEffect(value, target);
         this.townData.AddHonorGain(value);
     }
 
@@ -294,7 +294,7 @@ public partial class TownMng : MonoBehaviour
 
     public float GetParamRate(string id)
     {
-        Building building = this.FindBuildingData(id);
+        TownBuff building = this.FindTownBuffInstanceData(id);
         if (building == null)
         {
             return 0f;
@@ -411,7 +411,7 @@ public partial class TownMng : MonoBehaviour
         }
         foreach (KeyValuePair<string, int> keyValuePair2 in consumeDatas)
         {
-            if (!this.SpendCurrency(int.Parse(keyValuePair2.Key), keyValuePair2.Value))
+            if (!this.TrySpendCurrency(int.Parse(keyValuePair2.Key), keyValuePair2.Value))
             {
                 return false;
             }
@@ -595,11 +595,11 @@ public partial class TownMng : MonoBehaviour
             {
                 UIController.Instance.ShowMessage(MainController.Instance.i18N_Controller.GetText(StringTable.StringAt8533(), null), StringTable.StringAt8534(), null, -4978f);
             }
-            UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(70f, MainController.Instance.i18N_Controller.GetDialogueText(StringTable.StringAt8535(), null), ColorPalette.ClayRed, false, false);
+            UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(70f, MainController.Instance.i18N_Controller.Translate(StringTable.StringAt8535(), null), ColorPalette.ClayRed, false, false);
             return;
         }
         UIController.Instance.ShowMessage(MainController.Instance.i18N_Controller.GetText(StringTable.StringAt8536(), null), StringTable.StringAt8537(), null, -9431f);
-        UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1284f, MainController.Instance.i18N_Controller.GetDialogueText(StringTable.StringAt8538(), null), ColorPalette.OliveGreen, false, false);
+        UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1284f, MainController.Instance.i18N_Controller.Translate(StringTable.StringAt8538(), null), ColorPalette.OliveGreen, false, false);
     }
 
     public void SetTownScore(long value)
@@ -641,7 +641,7 @@ public partial class TownMng : MonoBehaviour
         this.Tier = 0;
         this.game_mode = WaveType.Normal;
         this.altarController = this.altar.GetComponent<AltarController>();
-        this.altarController.Init();
+        this.altarController.init_default();
     }
 
     public void UpdateMonsterSpawning()

@@ -29,7 +29,9 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        internal int width = 1, height = 1;
+        internal int _width = 1, _height = 1;
+        public int width { get => _width; internal set => _width = value; }
+        public int height { get => _height; internal set => _height = value; }
         internal Texture() { }
     }
 

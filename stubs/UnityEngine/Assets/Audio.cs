@@ -1,4 +1,4 @@
-// Stand-in for Unity's AudioSource: nothing is heard; it keeps its settings and reports isPlaying from Play/PlayOneShot
+// Stand-in for Unity's AudioSource: nothing is heard; Play and PlayOneShot log what is played, and isPlaying holds
 // until the clip's length has passed (game time). A blank clip is 0 s long, so it
 // stops being "playing" on the next frame.
 using System;
@@ -29,12 +29,14 @@ namespace UnityEngine
 
         public void Play()
         {
+            Debug.Log("[Audio] " + gameObject.name + " plays " + (_clip == null ? "nothing" : _clip.name));
             playing = true; playFrame = Time.frameCount; startTime = Time.time;
             endTime = startTime + Length(_clip) / Rate;
         }
 
         public void PlayOneShot(AudioClip clip)
         {
+            Debug.Log("[Audio] " + gameObject.name + " plays " + (clip == null ? "nothing" : clip.name));
             if (!isPlaying) { playing = true; startTime = Time.time; endTime = startTime; }
             playFrame = Time.frameCount;
             endTime = Math.Max(endTime, Time.time + Length(clip) / Rate);

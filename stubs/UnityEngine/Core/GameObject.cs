@@ -113,6 +113,14 @@ namespace UnityEngine
             return list.ToArray();
         }
 
+        public Component[] GetComponents(Type type)
+        {
+            var list = new List<Component>();
+            foreach (var c in components)
+                if (type.IsInstanceOfType(c)) list.Add(c);
+            return list.ToArray();
+        }
+
         // Only active objects are searched (this one included).
         public T GetComponentInChildren<T>()
         {

@@ -91,6 +91,11 @@ namespace UnityEngine
 
         internal static void HoldPlaceholders() => holdDepth++;
 
+        // Fields that a prefab description sets to null on purpose (None in the inspector) get no placeholder.
+        static readonly ConditionalWeakTable<object, HashSet<string>> keptNull = new ConditionalWeakTable<object, HashSet<string>>();
+
+        internal static void KeepNull(object target, string field) => keptNull.GetOrCreateValue(target).Add(field);
+
         internal static void ReleasePlaceholders()
         {
             if (--holdDepth > 0) return;
@@ -125,7 +130,7 @@ namespace UnityEngine
                     if (ft == typeof(string)) value = "";
                     else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
                     else if (ElementType(ft) is not null) value = Activator.CreateInstance(ft);
-                    else if (typeof(Object).IsAssignableFrom(ft)) value = placeholders && IsStub(ft) ? Placeholder(ft, f.Name, owner) : null;
+                    else if (typeof(Object).IsAssignableFrom(ft)) value = placeholders && IsStub(ft) && !(keptNull.TryGetValue(target, out var kept) && kept.Contains(f.Name)) ? Placeholder(ft, f.Name, owner) : null;
                     else if (IsSerializableClass(ft) && depth < MaxDepth)
                     {
                         value = New(ft);

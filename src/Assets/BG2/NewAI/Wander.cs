@@ -31,6 +31,7 @@ public class HeroFollowBehaviour : HeroStateBase
         hm = _f.heroManager;
         brain = _f.brain;
         bt = hm.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>();
+        Bind(BeginPatrolA, UpdateFollowHero, ExitPatrol);
     }
 
 

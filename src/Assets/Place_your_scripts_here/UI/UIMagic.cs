@@ -129,11 +129,11 @@ public class UIMagic : MonoBehaviour {
 				return;
 			}
 
-			MagicManager.instance.CastMagicAtRaised (current_magic, decorate_magic_tower.data.lv.ToString (), new Vector3(MainController.Instance.playerController.mousePosition.x, 0, -10));
+			MagicManager.instance.CastMagicAt (current_magic, decorate_magic_tower.data.lv.ToString (), new Vector3(MainController.Instance.playerController.mousePosition.x, 0, -10));
 
 		}
 
-		TownMng.Instance.townData.saveGoldBar ();
+		TownMng.Instance.townData.RecordMagicUse ();
 
 		is_cast_ready = false;
 		magic_arrow.SetActive (false);
@@ -145,7 +145,7 @@ public class UIMagic : MonoBehaviour {
 	}
 
 	public float GetCastRange(){
-		return decorate_magic_tower.data.GetRangeRadius ();
+		return decorate_magic_tower.data.ReadScaledValueC ();
 	}
 
 	public void UpdateMagicArrow(){
@@ -170,7 +170,7 @@ public class UIMagic : MonoBehaviour {
 
 			visual.ApplyColor (new Color (1f, 1f, 1f, 0.25f));
 			float buffer = GetCastRange ();
-			visual.ApplyRadius (buffer);
+			visual.SetRadius (buffer);
 			magic_range.SetActive (true);
 		}
 	}
@@ -186,7 +186,7 @@ public class UIMagic : MonoBehaviour {
 
 	public void ShowMouseFollowFx(){
 		if (fx_mouse_follow_obj == null) {
-			fx_mouse_follow_obj = FXController.Instance.SpawnAtSelfWithDepthB (FXController.Instance.fx_mouse_follow_light, 0);
+			fx_mouse_follow_obj = FXController.Instance.SpawnAtSelfWithDepth (FXController.Instance.fx_mouse_follow_light, 0);
 		}
 	}
 	#endregion

@@ -286,7 +286,7 @@ public class BtnSun : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointer
 
     private void OnBtnCoinEnter()
     {
-        UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.BindLanguage(LanguageKey.CoinInfo), "", btn_coin.transform.position + new Vector3(0, -5, 0));
+        UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.Translate(LanguageKey.CoinInfo), "", btn_coin.transform.position + new Vector3(0, -5, 0));
     }
     private void OnBtnCoinExit()
     {

@@ -361,7 +361,7 @@ public class WeaponCol : MonoBehaviour, IPausable
                         isRepeat = true;
                     }
                 }
-                else if (heroScript.attackType == AbilityKind.normal)
+                else if (heroScript.attackType == AbilityKind.melee)
                 {
                     heroScript.AttackMonster(other.gameObject, 1f);
                     GameObject temp99 = GameObject.Instantiate(skillParticle, FXController.Instance.FXTransform.transform);

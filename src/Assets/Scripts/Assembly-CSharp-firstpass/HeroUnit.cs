@@ -83,6 +83,8 @@ public class HeroUnit : MemberUnit
             return Mathf.Round((1f + ComputeScaledStatC(StringTable.StringAt760()) * 1f) * ComputeScaledStatC(StringTable.GetString358()) * ComputeScaledStatC(StringTable.GetString294()));
         }
     }
+    [JsonIgnore] public float nld => BlessedMultiplier;
+    [JsonIgnore] public float bathos => BlessedMultiplier;
 
     public string RaceLabel
     {
@@ -91,6 +93,11 @@ public class HeroUnit : MemberUnit
             return BuildingDataTable2.Get(id).GetRaceLabel();
         }
     }
+    [JsonIgnore] public string nlo => RaceLabel;
+    [JsonIgnore] public string germ => RaceLabel;
+    [JsonIgnore] public string contraband_map => RaceLabel;
+    [JsonIgnore] public string geneTable => RaceLabel;
+    [JsonIgnore] public string tag => RaceLabel;
 
     public float RecoveryRate
     {
@@ -146,6 +153,9 @@ public class HeroUnit : MemberUnit
             return 50;
         }
     }
+    [JsonIgnore] public int nln => ProductionRate;
+    [JsonIgnore] public int EnterBuildingCoin => ProductionRate;
+    [JsonIgnore] public int SalaryNumber => ProductionRate;
 
     protected override float GetBaseValue(string x)
     {
@@ -265,6 +275,7 @@ public class HeroUnit : MemberUnit
     {
         return this.abilityUnits.Where((a) => a.id == StringTable.ChildAbilityId()).Sum((s) => (int)s.chance);
     }
+    public int GetAddBulletNum() => TotalChildAbilityCount();
 
     public void RefreshBlessingsAlt()
     {
@@ -290,6 +301,7 @@ public class HeroUnit : MemberUnit
     {
         return base.GetBuffOrNull(v0);
     }
+    public Buff bpj(string v0) => GetBuffOrNull(v0);
 
     public float DefenseRatio
     {
@@ -335,6 +347,7 @@ public class HeroUnit : MemberUnit
             return 0;
         return geneBlessCount[x];
     }
+    public int bps(string x) => GetBlessCount(x);
 
     public void SetupWithDefaultName(string x, bool v1 = false, string v2 = "N")
     {
@@ -551,6 +564,7 @@ public class HeroUnit : MemberUnit
             return StringTable.QualityCode7();
         return StringTable.QualityCode1();
     }
+    public string box(string x) => CanonicalQuality(x);
 
     public override float ComputeScaledStatC(string x)
     {
@@ -583,6 +597,39 @@ public class HeroUnit : MemberUnit
         }
         return num;
     }
+    public float bpb(string x) => ComputeScaledStatC(x);
+    public float GetStat(string x) => ComputeScaledStatC(x);
+    public float GetAttribute(string x) => ComputeScaledStatC(x);
+    public float returnAttrByLevel(string x) => ComputeScaledStatC(x);
+    public float GetProperty(string x) => ComputeScaledStatC(x);
+    public float GetPropertyValue(string x) => ComputeScaledStatC(x);
+    public float GetAttributeValue(string x) => ComputeScaledStatC(x);
+    public float GetUnitValue(string x) => ComputeScaledStatC(x);
+    public float GetSpeedValue(string x) => ComputeScaledStatC(x);
+    public float GetValue(string x) => ComputeScaledStatC(x);
+    public float GetFinalValue(string x) => ComputeScaledStatC(x);
+    public float GetAttr(string x) => ComputeScaledStatC(x);
+    public float getLuck(string x) => ComputeScaledStatC(x);
+    public float GetHpMax(string unused) => ComputeScaledStatC(StringTable.StringAt761());
+    [JsonIgnore] public float nlc => ComputeScaledStatC(StringTable.StringAt761());
+    [JsonIgnore] public float maxhp => nlc;
+    [JsonIgnore] public float MaxHp => nlc;
+    [JsonIgnore] public float posi => nlc;
+    [JsonIgnore] public float nlk => ComputeScaledStatC(StringTable.GetString358());
+    [JsonIgnore] public float power => nlk;
+    public float GetAddAttack(string unused) => nlk;
+    [JsonIgnore] public float attackSpeed => ComputeScaledStatC(StringTable.GetString294());
+
+    // How near a target must be for the hero's attack, heal or shield to reach it (StatDatabase "attack_range").
+    [JsonIgnore] public float attackRange => float.TryParse(GetLevelRecord()?.GetAttackRange(), out float range) ? range : 30f;
+    [JsonIgnore] public float AttackRange => attackRange;
+    [JsonIgnore] public float attackRangeSqr => attackRange;
+    [JsonIgnore] public float nlg => attackRange;
+    [JsonIgnore] public float nlj => attackRange;
+    [JsonIgnore] public float 攻击范围绘制距离 => attackRange;
+    [JsonIgnore] public float healAttackDistance => attackRange;
+    [JsonIgnore] public float summonRange => attackRange;
+    [JsonIgnore] public float 友好度 => attackRange;
 
     public void ResetAllCaches()
     {
@@ -608,11 +655,16 @@ public class HeroUnit : MemberUnit
         stamina = float.Parse(memberData.GetBaseStamina());
         patrolView = float.Parse(memberData.GetPatrolView());
     }
+    public void SetupLevel(int x, int y) => ReloadLevelStats(x, y);
+    public void SetRarityData(int x, int y) => ReloadLevelStats(x, y);
+    public void InitHero(int x, int y) => ReloadLevelStats(x, y);
 
     public int TotalHouseAbilityPower()
     {
         return this.abilityUnits.Where((a) => a.id == StringTable.HouseAbilityId()).Sum((s) => (int)s.chance);
     }
+    public int GetSummonLevelValue() => TotalHouseAbilityPower();
+    public int GetAddMinionSummonLimit() => TotalHouseAbilityPower();
 
     private QualityRecord GetQualityRecord()
     {
@@ -642,6 +694,7 @@ public class HeroUnit : MemberUnit
             return 100f;
         }
     }
+    [JsonIgnore] public float nlh => ReachRange;
 
     public bool IsCivilian
     {
@@ -650,6 +703,7 @@ public class HeroUnit : MemberUnit
             return BuildingDataTable2.Get(id).GetCategory() == StringTable.CivilianCategory();
         }
     }
+    [JsonIgnore] public bool nlq => IsCivilian;
 
     public override IEnumerable<Buff> GetBuffs()
     {

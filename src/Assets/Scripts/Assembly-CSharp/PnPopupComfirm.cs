@@ -15,7 +15,7 @@ public class PnPopupComfirm : MonoBehaviour
         RectTransform component = base.GetComponent<RectTransform>();
         this.b_confirm.onClick.RemoveAllListeners();
         this.b_cancel.onClick.RemoveAllListeners();
-        if (mode == "OKCancel")
+        if (mode != "Close")
         {
             this.b_confirm.gameObject.SetActive(true);
             this.b_cancel.gameObject.SetActive(true);

@@ -131,7 +131,7 @@ public class FireWallMagic : MonoBehaviour
     {
         if (mm.buffManager != null)  //当怪物管理器的buff管理器不是空时执行
         {
-            var debuff = Buff.CreateBuff("麻痹", "失去行动能力", this.gameObject, mm.gameObject, 1, null);  //创建怪物麻痹buff
+            var debuff = Buff.CreateBuff(Strings.StringTable.GetString207(), Strings.StringTable.GetString197(), this.gameObject, mm.gameObject, 1, null);  //创建怪物麻痹buff
             if (debuff != null)
             {
                 mm.buffManager.AddBuff(debuff);

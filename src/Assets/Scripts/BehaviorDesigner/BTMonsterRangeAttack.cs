@@ -1,6 +1,5 @@
 using BehaviorDesigner.Runtime.Tasks;
 using BehaviorDesigner.Runtime;
-using BehaviorDesigner.Runtime.Tasks.Unity.UnityAnimator;
 using UnityEngine;
 using UnityEngine.UI;
 using BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform;
@@ -69,7 +68,7 @@ public class BTMonsterRangeAttack : Action
             else if (target_.GetComponent<MinionManager>() != null)
             {
                 MinionManager minion_script = target_.GetComponent<MinionManager>();
-                if (minion_script.currentState == UnitState.Dead || minion_script.currentState == UnitState.none || minion_script.minionUnit.hp <= 0)
+                if (minion_script.currentState == UnitState.Dead || minion_script.currentState == UnitState.Born || minion_script.minionUnit.hp <= 0)
                 {
                     GetComponent<MonsterManager>().target = null;
                     return TaskStatus.Failure;
@@ -129,7 +128,7 @@ public class BTMonsterRangeAttack : Action
         {
             target_ = GetComponent<MonsterManager>().target;
         }
-        RangeValue = (SharedFloat)GetComponent<MonsterManager>().monsterUnit.GetStatValue(StringTable.GetString294());
+        RangeValue = (SharedFloat)GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(StringTable.GetString294());
 
     }
 }

@@ -142,7 +142,7 @@ public class ShieldBuff : Buff
     {
         if (currentHaloInstance != null)
         {
-            FXController.Instance.DestroyEffectC(currentHaloInstance);
+            FXController.Instance.DestroyEffect(currentHaloInstance);
             currentHaloInstance = null;
         }
     }

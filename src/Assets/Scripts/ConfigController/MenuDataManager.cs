@@ -87,7 +87,7 @@ public class MenuDataManager : MonoBehaviour
         for (int i = 0; i < BuildingDataTable2.GetAll().Count; i++)
         {
             CodexData codexData = new CodexData();
-            codexData.hero_id = int.Parse(BuildingDataTable2.GetAll()[i].GetHeroId());
+            codexData.hero_id = int.Parse(BuildingDataTable2.GetAll().Values.ElementAt(i).GetHeroId());
             codexData.quality = 0;
             codexData.is_unlock = false;
             codexDataDict[codexData.hero_id] = codexData;
@@ -248,7 +248,7 @@ public class MenuDataManager : MonoBehaviour
                 decorateData.is_unlock = true;
                 if(RedDotManager.Instance != null)
                 {
-                    string key = $"装饰-{decorate_id}";
+                    string key = $"DecorateMenu_RedDot_{decorate_id}";
                     RedDotManager.Instance.RegisterRedDot(key, Strings.StringTable.DecorateRedDotType());
                     RedDotManager.Instance.TriggerRedDot(key);
                     UnityEngine.Debug.Log($"装饰解锁红点: {key}");

@@ -534,7 +534,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
         UpdateCachedComponents();
         if (target == null)
         {
-            UIController.Instance.CreatAlert(MainController.Instance.i18N_Controller.GetTextByKey("i18n_43", null), "", null, 0f);
+            UIController.Instance.CreatAlert(MainController.Instance.i18N_Controller.Translate("i18n_43", null), "", null, 0f);
             return;
         }
         

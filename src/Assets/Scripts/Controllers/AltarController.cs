@@ -112,7 +112,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
             {
                 SetSigil_WaitHero_Active();
                 
-                MainController.Instance.hintController.HintCommonAltarUnusable();
+                MainController.Instance.hintController.StartAltarLoop();
             }
         }
     }
@@ -347,7 +347,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
 
     public void OnClickBuildNewBuilding()
     {
-        TownMng.Instance.BuildNewBuilding();
+        TownMng.Instance.TryBuildBuilding();
         OnClickAltar_Animation_Complete();
     }
 
@@ -413,7 +413,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         UIController.Instance.pnAltar.GetComponent<PnAltarDefault>().RefreshData();
         OnHeroRecruited?.Invoke();
         
-        TownMng.Instance.townData.RiteHeroRecord();
+        TownMng.Instance.townData.IncrementSummonHeroCount();
     }
 
     public void OnClickAltarRiteBtn_in_PnAltarRite()
@@ -486,7 +486,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         
         if (hero.GetComponent<HeroManager>().heroUnit.age < 10)
         {
-            UIController.Instance.PopupMessage(MainController.Instance.i18N_Controller.GetContent_2("hint_48"), "hint_title_1", null, 0f);
+            UIController.Instance.PopupMessage(MainController.Instance.i18N_Controller.Translate("hint_48"), "hint_title_1", null, 0f);
             return false;
         }
         
@@ -515,14 +515,18 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
             return;
         }
 
-        TownMng.Instance.TrySpendCurrency(StringTable.AltarCurrencyKey(), altarUnit.RiteBaseWeight, StringTable.GetString114());
+        if (!TownMng.Instance.TrySpendCurrency(StringTable.AltarCurrencyKey(), altarUnit.RiteBaseWeight, StringTable.GetString114()))
+        {
+            UIController.Instance.PopupMessage(MainController.Instance.i18N_Controller.GetContent(StringTable.RiteCostHintKey()), StringTable.GetString154(), null, 0f);
+            return;
+        }
         
         altarUnit.AdvanceLevel();
         
         ActivityEventManager.Instance.Alter_Event();
         UIController.Instance.pnAltar.GetComponent<PnAltarDefault>().RefreshData();
         
-        MainController.Instance.wallAutoAdapter.CalculateAltarHeight();
+        MainController.Instance.wallAutoAdapter.RefreshWallLayout();
         
         show_upgrade_and_repair_info();
         
@@ -680,7 +684,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
             altarUnit.riteCDremaining = altarUnit.RiteTimeBase;
         }
         
-        MainController.Instance.hintController.ResetHintCommonAltarInfoUseable();
+        MainController.Instance.hintController.StopAltarLoop();
     }
 
     private void RiteAutoBlessHero()
@@ -1086,5 +1090,51 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     {
         AnimatorHelp.SetAnimTrigger(trigger);
     }
+
+    /// <summary>
+    /// 播放祭坛动画状态（引导对话、模式切换）
+    /// </summary>
+    public void SetState(string state)
+    {
+        AnimatorHelp.ChangeState(state);
+    }
+
+    public void ChangeAltarDefenseState(string state) => SetState(state);
+    public void xo(string state) => ChangeAltarDefenseState(state);
+    public void SetTipBoard(string state) => ChangeAltarDefenseState(state);
+    public void OnTrySetText(string state) => ChangeAltarDefenseState(state);
+    public void ShowMessage(string state) => ChangeAltarDefenseState(state);
+    public void DisableAltarColliderForSeconds(string state) => ChangeAltarDefenseState(state);
+
+    public void PlaySpecialAnimation()
+    {
+        SetState("Hi");
+    }
+
+    public void AltarLoopAnimation()
+    {
+        SetState("默认");
+    }
+
+    public void ActiveRandomHeroUpgradeBook()
+    {
+        UpdateLightningBook();
+    }
+
+    public void Init() => init_default();
+    public void xl() => init_default();
+    public void ResetBuff(AltarUnit unit) => init(unit);
+    public bool addAltar(GameObject hero) => Check_Hero_CanbeInAltar(hero);
+    public bool addInAltar(GameObject hero) => Check_Hero_CanbeInAltar(hero);
+    public bool AddHero(GameObject hero) => CheckHeroAndSetToAltar(hero);
+    public bool setAltar(GameObject hero) => CheckHeroAndSetToAltar(hero);
+    public bool placeHeroInAltarPosition(GameObject hero) => CheckHeroAndSetToAltar(hero);
+    public void RemoveHero(GameObject hero) => InvokeAltarHeroInteract_Interface(hero);
+    public void DeleteHero(GameObject hero) => InvokeAltarHeroInteract_Interface(hero);
+    public void DownAltar(GameObject hero) => InvokeAltarHeroInteract_Interface(hero);
+    public void removeInAltar(GameObject hero) => InvokeAltarHeroInteract_Interface(hero);
+    public void addTimesPlusTo(GameObject hero, int count) => RiteByRandomGene(hero, count);
+    public void CreateNewHeroEgg() => OnClickAltarRiteBtn_in_PnAltarRite();
+    public void GetSpecialHeroForEgg() => OnClickAltarCreateEgg();
     #endregion
 }

@@ -38,7 +38,7 @@ public class HeroFormationManager : MonoBehaviour
         {
             if(!hero.GetComponent<HeroManager>().heroUnit.isDead &&!hero.GetComponent<HeroManager>().heroUnit.isWaitToRegister && !hero.GetComponent<HeroManager>().heroUnit.isInAltar && !hero.GetComponent<HeroManager>().heroUnit.isChild )
             {
-                hero.GetComponent<HeroManager>().fsm.SendEvent(NpcBehavior.meet);                
+                hero.GetComponent<HeroManager>().fsm.SendEvent(NpcBehavior.formation);                
             }
 
         }
@@ -73,7 +73,7 @@ public class HeroFormationManager : MonoBehaviour
         {
             if (!hero.GetComponent<HeroManager>().heroUnit.isDead && !hero.GetComponent<HeroManager>().heroUnit.isWaitToRegister && !hero.GetComponent<HeroManager>().heroUnit.isInAltar && !hero.GetComponent<HeroManager>().heroUnit.isChild)
             {
-                hero.GetComponent<HeroManager>().fsm.SendEvent(NpcBehavior.grouping);
+                hero.GetComponent<HeroManager>().fsm.SendEvent(NpcBehavior.formation);
             }
         }
     }
@@ -89,7 +89,7 @@ public class HeroFormationManager : MonoBehaviour
         {
             if (!hero.GetComponent<HeroManager>().heroUnit.isDead && !hero.GetComponent<HeroManager>().heroUnit.isWaitToRegister && !hero.GetComponent<HeroManager>().heroUnit.isInAltar && !hero.GetComponent<HeroManager>().heroUnit.isChild)
             {
-                hero.GetComponent<HeroManager>().fsm.SendEvent(NpcBehavior.gather);
+                hero.GetComponent<HeroManager>().fsm.SendEvent(NpcBehavior.formation);
             }
         }
     }

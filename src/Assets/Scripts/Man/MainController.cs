@@ -144,7 +144,7 @@ public class MainController : MonoBehaviour
                          ?? this.gameObject.AddComponent<HintController>();
         fxController = this.gameObject.GetComponent<FXController>()
                        ?? this.gameObject.AddComponent<FXController>();
-        fxController.LoadEffectPrefabsB();
+        fxController.LoadEffectPrefabsA();
         if (weaponPoolGobj.GetComponent<WeaponPool>() == null)
         {
             weaponPoolGobj.AddComponent<WeaponPool>();
@@ -191,7 +191,7 @@ public class MainController : MonoBehaviour
         goldTracker = this.gameObject.GetComponent<GoldTracker>() ?? this.gameObject.AddComponent<GoldTracker>();
         heroPseudoRandomManager = this.gameObject.GetComponent<HeroPseudoRandomManager>()
                                   ?? this.gameObject.AddComponent<HeroPseudoRandomManager>();
-        AudioManager.Instance.PlayMusicOnce("村城_平静", true);
+        AudioManager.Instance.PlayMusic("村城_平静", true);
 
         gameDataMng = this.gameObject.GetComponent<GameDataMng>() ?? this.gameObject.AddComponent<GameDataMng>();
         uIController.pnSetting.GetComponent<PnSetting>().PnSaveData.GetComponent<PnSaveData>().LoadDataIndex();

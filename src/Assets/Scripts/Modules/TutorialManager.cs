@@ -42,6 +42,13 @@ public class TutorialManager : MonoBehaviour
     public float defaultDialogueDelay = 0.5f; // 默认对话间隔延迟时间
     public float repeatInterval = 10.0f; // 重复提示间隔时间
 
+    // 测试面板用的事件名
+    public const string EVENT_TUTORIAL_START = "TutorialStart";
+    public const string EVENT_STONE_BUTTON_SHOW = "StoneButtonShow";
+    public const string EVENT_STONE_CLICKED = "StoneClicked";
+    public const string EVENT_PRIZE_ARRIVED = "PrizeArrived";
+    public const string EVENT_TUTORIAL_COMPLETE = "TutorialComplete";
+
     // 事件处理函数
     private Dictionary<string, System.Action> eventHandlers = new Dictionary<string, System.Action>();
 
@@ -643,7 +650,7 @@ public class TutorialManager : MonoBehaviour
         if (altarTalkPanel != null)
         {
             altarTalkPanel.ShowDialogueWithDelay(remainingDisplayTime,
-                MainController.Instance.i18N_Controller.GetLanguageWordByKey(dialogueText,
+                MainController.Instance.i18N_Controller.Translate(dialogueText,
                     altarTalkPanel.talk_msg_text), default(Color), false, true);
 
             if (tutorialData != null && TownMng.Instance != null && TownMng.Instance.altar != null)
@@ -836,6 +843,7 @@ public class TutorialManager : MonoBehaviour
                 UIController.Instance.pnSetting.GetComponent<PnSetting>().toggleAltarHint.interactable = true;
                 break;
             case TutorialStep.Completed:
+                ActivateAllButtons();
                 break;
         }
     }
@@ -1065,7 +1073,7 @@ public class TutorialManager : MonoBehaviour
             if (altarTalkPanel != null)
             {
                 altarTalkPanel.ShowDialogueWithDelay(displayTime,
-                    MainController.Instance.i18N_Controller.GetLanguageWordByKey(dialogueText,
+                    MainController.Instance.i18N_Controller.Translate(dialogueText,
                         altarTalkPanel.talk_msg_text), default(Color), false, true);
                 Debug.Log($"教程系统：重复播放最后一条台词: {dialogueText}，对话时间: {displayTime}，延迟时间: {nextDialogueDelay}");
             }
@@ -1159,6 +1167,10 @@ public class TutorialManager : MonoBehaviour
             altarTalkPanel.ClosePanel();
         }
 
+        // 删除存档
+        MainController.Instance.saveManager.SaveTutorialData(null);
+        Debug.Log("教程：清除存档");
+
         // 保存引导设置
         if (currentStep == TutorialStep.ExtraTutorialCompleted)
         {
@@ -1176,10 +1188,6 @@ public class TutorialManager : MonoBehaviour
 
             Debug.Log("教程：完成基础引导");
         }
-
-        // 删除存档
-        MainController.Instance.saveManager.SaveTutorialData(null);
-        Debug.Log("教程：清除存档");
     }
 
     #endregion

@@ -17,7 +17,7 @@ public partial class BTBossDragonAttack : Action
         {
             target = GetComponent<MonsterManager>().target;
         }
-        SharedAttackDelay = (SharedFloat)GetComponent<MonsterManager>().monsterUnit.getProperty(E_Property.Interval);
+        SharedAttackDelay = (SharedFloat)GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(E_Property.Interval);
     }
 
     public void ResetWeaponState()
@@ -44,7 +44,7 @@ public partial class BTBossDragonAttack : Action
                 HeroManager hero = collider.gameObject.GetComponent<HeroManager>();
                 if (hero != null && !hero.heroUnit.isDead && !hero.heroUnit.isInHouse && hero.isGround && !hero.heroUnit.isInAltar && !hero.heroUnit.isWaitToRegister)
                 {
-                    if (hero.attackType == AbilityKind.skinny)
+                    if (hero.attackType == AbilityKind.melee)
                     {
                         closeEnemies++; // 近战英雄
                     }
@@ -96,6 +96,14 @@ public partial class BTBossDragonAttack : Action
         MonsterManager mgr = GetComponent<MonsterManager>();
         mgr.AnimatorHelp.playOnce(UnitAniStateName.attack2, tryHitOver2, false);
     }
+    // 攻击动画结束：关闭武器碰撞体
+    void tryHitOver()
+    {
+        MonsterManager mgr = GetComponent<MonsterManager>();
+        mgr.weapon_col.enabled = false;
+        mgr.weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
+    }
+    void tryHitOver2() => tryHitOver();
     public override TaskStatus OnUpdate()
     {
         if (GetComponent<MonsterManager>().monsterUnit.isDead) { return TaskStatus.Running; }
@@ -171,7 +179,7 @@ public partial class BTBossDragonAttack : Action
         {
             MinionManager m = target.GetComponent<MinionManager>();
             if (m.currentState == UnitState.Dead ||
-                m.currentState == UnitState.None ||
+                m.currentState == UnitState.Born ||
                 m.minionUnit.hp <= 0
                 )
             {

@@ -94,7 +94,7 @@ public class BTMonsterPatrol_theif : Action
             {
                 GetComponent<Rigidbody>().velocity =
                     new Vector3(
-                        dirTemp * GetComponent<MonsterManager>().monsterUnit.monsterMoveSpeed(HASH.MoveSpeed) *
+                        dirTemp * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(HASH.MoveSpeed) *
                         Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
             }
 
@@ -165,10 +165,10 @@ public class BTMonsterPatrol_theif : Action
         for (int i = 0; i < TownMng.Instance.buildings.Count; i++)
         {
             var building = TownMng.Instance.buildings[i].GetComponent<BuildingController>();
-            if (building.buildingUnit.tax > 0 && building.buildingUnit.maxHp > 0)
+            if (building.buildingUnit.tax > 0 && building.buildingUnit.TaxValue > 0)
             {
                 
-                float consumingHpRATIO = (float)building.buildingUnit.tax / building.buildingUnit.maxHp;
+                float consumingHpRATIO = (float)building.buildingUnit.tax / building.buildingUnit.TaxValue;
                 if (consumingHpRATIO > maxConsumingHpRATIO)
                 {
                     maxConsumingHpRATIO = consumingHpRATIO;

@@ -30,18 +30,25 @@ public class AutoGenMonsterData
     {
         return float.Parse(SpawnDataTable.GetLevelData()[select_dif_level].mps);
     }
+    public float GetDifLevelSpeed(int select_dif_level) => GetSpawnDelay(select_dif_level);
+    public float GetDifficultyBonus(int select_dif_level) => GetSpawnDelay(select_dif_level);
     public float GetSpawnWeight(int select_dif_level)
     {
         return float.Parse(SpawnDataTable.GetLevelData()[select_dif_level].attr);
     }
+    public float GetDiffCoin(int select_dif_level) => GetSpawnWeight(select_dif_level);
+    public float GetCoinRate(int select_dif_level) => GetSpawnWeight(select_dif_level);
     public float GetSpawnInterval(int select_dif_level)
     {
         return float.Parse(SpawnDataTable.GetLevelData()[select_dif_level].attr_multi);
     }
+    public float GetDiffExtraDropRate(int select_dif_level) => GetSpawnInterval(select_dif_level);
+    public float GetExtraDropRate(int select_dif_level) => GetSpawnInterval(select_dif_level);
     public int GetAltarUnitIndex()
     {
-        return int.Parse(SpawnDataTable.GetLevelData()[TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.type].select_level);
+        return int.Parse(SpawnDataTable.GetLevelData()[TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level].select_level);
     }
+    public int GetMaxGenMonsterLevel() => GetAltarUnitIndex();
     public int GetLastEntryLevel()
     {
         return int.Parse(SpawnDataTable.GetLevelData()[SpawnDataTable.GetLevelData().Count - 1].select_level);

@@ -58,6 +58,11 @@ public class GenMonsterData
 
     }
     
+    public void RecalculateTotalTime()
+    {
+        total_time = 120;
+    }
+
     public void ResetGenerationDefaults()
     {
         current_progress_time = 119;

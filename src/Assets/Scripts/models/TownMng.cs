@@ -11,7 +11,7 @@ public partial class TownMng : MonoBehaviour
 	private void PruneFinishedEntries()
 	{
 		this.refreshTimer += Time.deltaTime;
-		if (this.refreshTimer >= this.DefaultRemainTime)
+		if (this.refreshTimer >= DefaultRemainTime)
 		{
 			this.refreshTimer = 0f;
 			this.heroesByGuid = this.heroesByGuid.Where((KeyValuePair<string, HeroManager> keyValuePair) => keyValuePair.Value != null).ToDictionary((KeyValuePair<string, HeroManager> keyValuePair) => keyValuePair.Key, (KeyValuePair<string, HeroManager> keyValuePair) => keyValuePair.Value);
@@ -67,7 +67,7 @@ public partial class TownMng : MonoBehaviour
 		if (dictionary.Count == 0 || dictionary.Values.Sum() <= 0)
 		{
 			Debug.LogWarning(StringTable.RecruitTableEmptyWarning());
-			return this.GetFallbackRecruitId();
+			return this.GenerateBossId();
 		}
 		int num = UnityEngine.Random.Range(0, dictionary.Values.Sum());
 		int num2 = 0;
@@ -99,7 +99,7 @@ public partial class TownMng : MonoBehaviour
 			Debug.LogError(StringTable.RecruitRollFallbackError());
 			return dictionary.Keys.Last<string>();
 		}
-		return this.GetFallbackRecruitId();
+		return this.GenerateBossId();
 	}
 
 	public int CountAvailableSlots()
@@ -155,7 +155,7 @@ public partial class TownMng : MonoBehaviour
 			this.CoinCount = 0L;
 		}
 		this.ShowCoinPopup(value);
-		this.townData.AddCoinRecord(value);
+		this.townData.AddCoinGet(value);
 	}
 
 	public void RemoveTownBuff(string buffId)
@@ -177,8 +177,8 @@ public partial class TownMng : MonoBehaviour
 		{
 			this.GoldAmount = 0L;
 		}
-		this.ShowHonorPopup(value, target);
-		this.townData.AddHonorRecord(value);
+		this.ShowHonorEffect(value, target);
+		this.townData.AddHonorGet(value);
 	}
 
 	public MemberUnit GetMemberUnit(string uniqueID)
@@ -235,43 +235,6 @@ public partial class TownMng : MonoBehaviour
 			}
 		}
 		return true;
-	}
-
-	public void SummonHero()
-	{
-		if (this.heros.Count >= DataRecordTable.GetAll().Count)
-		{
-			UIController.Instance.ShowNotice(MainController.Instance.i18N_Controller.Translate(StringTable.HeroLimitMessageKey(), null), StringTable.HeroLimitMessageStyle(), null, -7326f);
-			Debug.LogError(StringTable.HeroLimitLog());
-			return;
-		}
-		if (this.TrySpendCurrency(StringTable.RecruitProductId(), this.ResolveMaxPopulation(), StringTable.RecruitCurrencyType()))
-		{
-			FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, this.altarController.summon_anchor.transform, 3117f);
-			int partnerID = this.NextHeroTemplateId();
-			string partnerID2 = this.RollRecruitId();
-			Debug.Log(string.Format(StringTable.RecruitGuaranteeStateFormat(), this.townData.AccumulatedRecruitHeroCount, this.townData.isSSRGuaranteeUsed, this.townData.isSSSRGuaranteeUsed));
-			Debug.Log(string.Format(StringTable.RecruitOwnedQualityFormat(), this.HasHeroOfQuality(StringTable.QualitySsr()), this.HasHeroOfQuality(StringTable.QualitySssr())));
-			if (this.townData.AccumulatedRecruitHeroCount == 1 && !this.townData.isSSRGuaranteeUsed && !this.HasHeroOfQuality(StringTable.SsrGuaranteeQuality()))
-			{
-				partnerID2 = StringTable.SsrGuaranteeHeroId();
-				this.townData.isSSRGuaranteeUsed = true;
-				Debug.Log(StringTable.SsrGuaranteeLog());
-			}
-			else if (this.townData.AccumulatedRecruitHeroCount == 3 && !this.townData.isSSSRGuaranteeUsed && !this.HasHeroOfQuality(StringTable.SssrGuaranteeQuality()))
-			{
-				partnerID2 = StringTable.SssrGuaranteeHeroId();
-				this.townData.isSSSRGuaranteeUsed = true;
-				Debug.Log(StringTable.SssrGuaranteeLog());
-			}
-			Debug.Log(StringTable.RecruitResultLog() + partnerID2);
-			this.townData.AddRecruitCount();
-			GameObject gameObject = this.SpawnHero(partnerID.ToString(), this.altarController.summon_anchor.transform.position - new Vector3(1166f, 7837f, 6580f), partnerID2, false, true);
-			PnHeroManager.Instance.RefreshHeroList();
-			base.StartCoroutine(this.DelayedHeroReveal(8211f, gameObject));
-			return;
-		}
-		UIController.Instance.ShowNotice(MainController.Instance.i18N_Controller.Translate(StringTable.RecruitNotAffordableKey(), null), StringTable.RecruitNotAffordableStyle(), null, 5923f);
 	}
 
 	public float StageTimeLimit
@@ -548,7 +511,7 @@ public partial class TownMng : MonoBehaviour
 
 	public void ProcessStageEvent()
 	{
-		if (this.game_mode == WaveType.Unlimited)
+		if (this.game_mode == WaveType.Normal)
 		{
 			if (ConfigTable.Get(this.HotLevel.ToString()).GetEventType() == StringTable.StageEventBoss())
 			{
@@ -558,13 +521,13 @@ public partial class TownMng : MonoBehaviour
 			}
 			if (ConfigTable.Get(this.HotLevel.ToString()).GetEventType() == StringTable.StageEventCrystal())
 			{
-				this.StartCrystalMode();
+				this.BossSummon_Step0();
 				HeroFormationManager.Instance.FormHeroes();
 				this.SpawnCrystal();
 				this.ReservedHook();
 			}
 		}
-		this.townData.RecordStageEvent();
+		this.townData.IncrementBossSummoned();
 		TutorialManager.Instance.InvokeEvent(StringTable.StageEventTutorialKey());
 	}
 

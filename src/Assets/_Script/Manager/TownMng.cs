@@ -104,7 +104,7 @@ public partial class TownMng : MonoBehaviour
         GameObject monster_prefab = null;
         if (ResourceCacheManager.Instance != null)
         {
-            monster_prefab = ResourceCacheManager.Instance.GetPrefab<GameObject>(path);
+            monster_prefab = ResourceCacheManager.Instance.Load<GameObject>(path);
         }
         else
         {
@@ -496,7 +496,7 @@ public partial class TownMng : MonoBehaviour
     }
     public bool HasActiveDecorate()
     {
-        return decorates is not null && decorates.Any(obj => obj.GetComponent<DecorateField>().is_produce);
+        return decorates is not null && decorates.Any(obj => !obj.GetComponent<DecorateField>().is_cd);
     }
 
     public void AddBuildingChangeHandler(Action value)
@@ -558,60 +558,6 @@ public partial class TownMng : MonoBehaviour
         genMonsterPos.transform.localScale = new Vector3(Mathf.Lerp(0f, 1.8f, t), 1f, 1f);
     }
 
-    private IEnumerator RunDefenseRoutine(float duration, int genMonsterValue, List<DefenseMonsterData> datas)
-    {
-        List<GameObject> spawnedMonsters = new List<GameObject>();
-        List<GameObject> spawnedEggs = new List<GameObject>();
-        foreach (var item in datas)
-        {
-            var monster = SpawnMonster2(item.monster_ID);
-            monster.GetComponent<MonsterManager>().TransMonsterAiState(MonsterDataLookup.GetData(item.monster_ID).GetFirst_ACTION());
-            ApplyGeneralMonsterBoost(monster);
-            monster.GetComponent<MonsterManager>().StartMoveSequence();
-
-            spawnedMonsters.Add(monster);
-
-            if (UnityEngine.Random.Range(0, 201) < 1)
-            {
-                GameObject egg_prefab = monsterEggPrefab;
-                Transform parentTile = monster.transform.parent;
-                GameObject newHero = SpawnerEggToTile(
-    egg_prefab,
-    parentTile,
-    monster.transform.position
-);
-                spawnedEggs.Add(newHero);
-            }
-            SpawnHotItem(UnityEngine.Random.Range(0, 31), monster.transform.position);
-        }
-
-        if (Random.Range(0, 101) < genMonsterValue)
-        {
-            var monsterID = MonsterDataLookup.GetData("13");
-            var monster = SpawnMonster2(monsterID.GetIndex());
-            monster.GetComponent<MonsterManager>().TransMonsterAiState(MonsterDataLookup.GetData(monsterID.GetIndex()).GetFirst_ACTION());
-            ApplyGeneralMonsterBoost(monster);
-            monster.GetComponent<MonsterManager>().StartMoveSequence();
-
-            spawnedMonsters.Add(monster);
-
-            if (UnityEngine.Random.Range(0, 301) < 1)
-            {
-                GameObject egg_prefab = monsterEggPrefab;
-                Transform parentTile = monster.transform.parent;
-                GameObject newHero = SpawnerEggToTile(
-    egg_prefab,
-    parentTile,
-    monster.transform.position
-);
-                spawnedEggs.Add(newHero);
-            }
-            SpawnHotItem(UnityEngine.Random.Range(0, 31), monster.transform.position);
-        }
-
-        OnSpawnCompleted?.Invoke(spawnedMonsters, spawnedEggs);
-        yield break;
-    }
     private void ApplyGeneralMonsterBoost(GameObject monster)
     {
         MonsterUnit unit = monster.GetComponent<MonsterManager>().monsterUnit;
@@ -628,12 +574,12 @@ public partial class TownMng : MonoBehaviour
     }
     public float GetBuffParam2(string s)
     {
-        if (GetTownBuff(s) == null)
+        if (FindTownBuffInstanceData(s) == null)
         {
             return -8078f;
         }
 
-        return GetTownBuff(s).param / 3078f;
+        return FindTownBuffInstanceData(s).param / 3078f;
     }
     public void AddTownBuff3(TownBuff townBuff)
     {

@@ -54,6 +54,20 @@ public class MonsterManager : CreatureManager, IGauge
     [NotObfuscatedCause(
         "Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public MonsterFSM afw;
+    public MonsterFSM fsm => afw;
+    public MonsterFSM FSM => afw;
+    public MonsterFSM monsterFSM => afw;
+    public MonsterFSM monsterFsm => afw;
+    public MonsterFSM MonsterMachine => afw;
+    public MonsterFSM MonsterBehaviour => afw;
+    public MonsterFSM StateMachine => afw;
+    public MonsterFSM stateMachine => afw;
+    public MonsterFSM aiFSM => afw;
+    public MonsterFSM ai => afw;
+    public MonsterFSM agent => afw;
+    public MonsterFSM RFSM => afw;
+    public MonsterFSM fsmBase => afw;
+    public MonsterFSM fsmManager => afw;
 
     [NotObfuscatedCause(
         "Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
@@ -240,7 +254,7 @@ public class MonsterManager : CreatureManager, IGauge
             col.enabled = false;
             monsterUnit.isDead = true;
             GetComponent<CapsuleCollider>().excludeLayers = 1 << 8 | 1 << 9;
-            TownMng.Instance.townData.SavingKillMonster(monsterID);
+            TownMng.Instance.townData.RecordMonsterKill(monsterID);
             PlayDeathAnimation();
         }
     }
@@ -304,7 +318,7 @@ public class MonsterManager : CreatureManager, IGauge
     {
         if (MenuDataManager.Instance.genMonsterData.total_time == 0) {
             UIController.Instance.ShowFailMessage(MainController.Instance.i18N_Controller.GetString(StringTable.nbn(), null), StringTable.GetString154(), null, 0f);
-            MenuDataManager.Instance.genMonsterData.ResetGenMonsters();
+            MenuDataManager.Instance.genMonsterData.ResetGenerationDefaults();
             return;
         } else if (MenuDataManager.Instance.genMonsterData.gen_count_remain <= 0) {
             UIController.Instance.ShowFailMessage(MainController.Instance.i18N_Controller.GetString(StringTable.jlh(), null), StringTable.GetString154(), null, 0f);
@@ -399,7 +413,7 @@ public class MonsterManager : CreatureManager, IGauge
         if (monsterType != MonsterKind.theif && monsterType != MonsterKind.fox) {
             DestroySelf();
         } else {
-            TownMng.Instance.townData.SealedCountAdd();
+            TownMng.Instance.townData.IncrementGoblinKilled();
             SteamAchievementMng.Instance.CheckGoblinKills();
         }
     }
@@ -482,7 +496,7 @@ public class MonsterManager : CreatureManager, IGauge
             }
         }
 
-        if (TownMng.Instance.game_mode != GameMode.Normal && !monsterUnit.isBoss) {
+        if (TownMng.Instance.game_mode != WaveType.Normal && !monsterUnit.isBoss) {
             return;
         }
 

@@ -121,7 +121,7 @@ public class MonsterFoxMerchant : MonsterManager
             isCreditsState = true; // 标记为金币状态
             monsterUnit.hp = 0; // 确保血量归零
             monsterUnit.isDead = true;
-            buffManager?.OnDead();
+            buffManager?.ClearActiveBuffs();
             col.enabled = false;
             GetComponent<CapsuleCollider>().excludeLayers = 768;
             PlayDeathAnimation();

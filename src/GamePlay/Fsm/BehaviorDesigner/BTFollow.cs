@@ -102,7 +102,7 @@ public class BTFollow : Action
 
         Collider[] monsterColliders = Physics.OverlapSphere(followTarget.transform.position, followTarget.GetComponent<HeroManager>().heroUnit.patrolView);//怪物列表
 
-        if (this.GetComponent<HeroManager>().attackType == AbilityKind.attack
+        if (this.GetComponent<HeroManager>().attackType == AbilityKind.melee
             || this.GetComponent<HeroManager>().attackType == AbilityKind.range
             || this.GetComponent<HeroManager>().attackType == AbilityKind.point_range
             || this.GetComponent<HeroManager>().attackType == AbilityKind.point_magic
@@ -200,7 +200,7 @@ public class BTFollow : Action
                         minSheildHeroDis = dis;
                         heroSheildObj = c.gameObject;
                     }
-                    if (otherHeroM.attackType == AbilityKind.attack && dis < minSheildCommonHeroDis)//------II
+                    if (otherHeroM.attackType == AbilityKind.melee && dis < minSheildCommonHeroDis)//------II
                     {
                         minSheildCommonHeroDis = dis;
                         heroSheildCommonObj = c.gameObject;

@@ -348,7 +348,7 @@ public class ResolutionChange : MonoBehaviour
 
         rawImage.GetComponent<RawImage>().texture = renderTexture;
         rectTransform.anchoredPosition = new Vector2(prev_x * fix_user_resolution.x, prev_y * fix_user_resolution.y);
-        if (MainController.Instance.wallAutoAdapter != null) MainController.Instance.wallAutoAdapter.Run();
+        if (MainController.Instance.wallAutoAdapter != null) MainController.Instance.wallAutoAdapter.RefreshWallLayout();
         if (MainController.Instance.sceneCamera != null) MainController.Instance.sceneCamera.CameraOrthographicSizeAdapter();
         float SunXscale = lastx * fix_user_resolution.x;
         float SunYscale = lasty * fix_user_resolution.y;

@@ -83,7 +83,7 @@ public class BarMonsterPurchase : MonoBehaviour
             UIController.nuo.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(hintText18T, hintText19T, null, null, textYT);
 
             // 直接创建怪物
-            GameObject createdMonster = TownMng.Instance.SpawnMonster(monster_id, false, "由月度商店购买免费创建，没有投入坑位");
+            GameObject createdMonster = TownMng.Instance.SpawnMonster(monster_id, false, Strings.StringTable.ww());
 
             // 将怪物设置为已购买状态
             createdMonster.GetComponent<MonsterManager>().isPurchase = true;
@@ -140,7 +140,7 @@ public class BarMonsterPurchase : MonoBehaviour
     public bool CheckConditionSatisfied()
     {
         // 检查怪物是否在解锁条件字典中
-        if (!IsAvailable || UnlockConditionMng.Instance.FindMonsterData(monster_id).dak())
+        if (!IsAvailable || UnlockConditionMng.Instance.FindMonsterData(monster_id).IsUnlocked())
         {
             return true;
         }
@@ -309,7 +309,7 @@ public class BarMonsterPurchase : MonoBehaviour
         if (IsAvailable)
         {
             // 锁定悬停
-            UIController.nuo.pnLockInfo.GetComponent<PnLockInfo>().ReopenPanelNow();
+            UIController.nuo.pnLockInfo.GetComponent<PnLockInfo>().ReopenPanel();
             UIController.nuo.pnLockInfo.GetComponent<PnLockInfo>().monster_id = monster_id;
             UIController.nuo.pnLockInfo.GetComponent<PnLockInfo>().RefreshCondition(condition_id, monster_id);
         }

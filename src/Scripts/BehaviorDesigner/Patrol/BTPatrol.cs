@@ -94,7 +94,7 @@ public class BTPatrol : Action
 			return TaskStatus.Failure;
 		}
 
-		if (GetComponent<HeroManager>().AssignedBuilding != null && TownMng.Instance.game_mode == TownMng.GameMode.PvE && GetComponent<HeroManager>().AssignedBuilding.buildingUnit.isBuild)
+		if (GetComponent<HeroManager>().AssignedBuilding != null && TownMng.Instance.game_mode == GameMode.PvE && GetComponent<HeroManager>().AssignedBuilding.buildingUnit.isBuild)
 		{
 			GetComponent<HeroManager>().fsm.bfv(NpcBehavior.build);
 			return TaskStatus.Failure;
@@ -108,7 +108,7 @@ public class BTPatrol : Action
 
 		}
 
-		if (TownMng.Instance.game_mode == TownMng.GameMode.PvE && GetComponent<HeroManager>().heroUnit.coin >= GetComponent<HeroManager>().heroUnit.nln)
+		if (TownMng.Instance.game_mode == GameMode.PvE && GetComponent<HeroManager>().heroUnit.coin >= GetComponent<HeroManager>().heroUnit.nln)
 		{
 			GetComponent<HeroManager>().CheckCoinStorage();
 			return TaskStatus.Failure;

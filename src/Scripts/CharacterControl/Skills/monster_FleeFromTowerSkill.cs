@@ -16,7 +16,7 @@ public class MonsterFleeState : HeroStateBase
         brain.isWorking = true;
         if (monster == null || monster.monsterUnit == null || monster.monsterUnit.isDead)
             return;
-        Buff b = monster.monsterUnit.GetBuff("Buff_MobBT");
+        Buff b = monster.monsterUnit.GetBuffOrNull("Buff_MobBT");
         if (b == null)
         {
             Debug.LogError("<color=#ffff00>找不到对应buff，默认已到：</color>" + monster.monsterUnit.id + Strings.StringTable.CachedString3175());
@@ -65,6 +65,7 @@ public class MonsterFleeState : HeroStateBase
         this.FSM = FSM;
         this.monster = FSM.monsterManager;
         this.brain = FSM.brain;
+        Bind(EnterFlee, UpdateRunMovement, ExitFlee);
     }
 
     public void UpdateRunMovement()
@@ -92,7 +93,7 @@ public class MonsterFleeState : HeroStateBase
             monster.transform.localScale = new Vector3(-1, 1, 1);
         }
 
-        monster.GetComponent<Rigidbody>().velocity = new Vector3(dir * monster.monsterUnit.GetMoveSpeed("runSpeedL") * Time.fixedDeltaTime * 450, monster.GetComponent<Rigidbody>().velocity.y, 0);
+        monster.GetComponent<Rigidbody>().velocity = new Vector3(dir * monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, monster.GetComponent<Rigidbody>().velocity.y, 0);
         monster.AnimatorHelp.SetAnimation(CONSTANTS.RunAnimationName);
     }
 }

@@ -118,6 +118,6 @@ public class BtnSave : MonoBehaviour
 
     public void OnClickDelete()
     {
-        UIController.Instance.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(MainController.Instance.i18N_Controller.GetValue("lli", null), "2+-", () => imgUpdate(), null, 510f);
+        UIController.Instance.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(MainController.Instance.i18N_Controller.GetValue("lli", null), "OKCancel", () => imgUpdate(), null, 510f);
     }
 }

@@ -21,7 +21,7 @@ public class UISceneMsg : MonoBehaviour
     }
     public void SetMessageText(string msg)
     {
-        MainController.Instance.i18N_Controller.ApplyLanguageFont(t_msg);
+        MainController.Instance.i18N_Controller.ApplyFontToGameObject(t_msg);
         t_msg.GetComponent<TextMeshProUGUI>().text = msg;
     }
     public void ShowMessageAtPosition(string msg, string msg_type, Transform target = null, float _delay = 0)

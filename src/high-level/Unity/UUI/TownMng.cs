@@ -128,7 +128,7 @@ public partial class TownMng : MonoBehaviour
 				}
 			}
 		}
-		townStateTracker.dfc();
+		townStateTracker.ProcessTrackedThiefLoot();
 	}
 
 	public void RemoveSpawnHandler(Action value)
@@ -297,7 +297,7 @@ public partial class TownMng : MonoBehaviour
 
 		GameObject gameObject = Instantiate<GameObject>(Resources.Load<GameObject>(StringTable.mhv()), new Vector3(c.x, c.y, MainController.Instance.GameScene.transform.Find(StringTable.StringAt1067()).transform.position.z - 1), Quaternion.identity);
 		gameObject.transform.parent = MainController.Instance.GameScene.transform.Find(StringTable.StringAt1067());
-		gameObject.GetComponent<ItemManager>().SetupQuaternary(a, b, gameObject.transform.position, d, e);
+		gameObject.GetComponent<ItemManager>().Setup(a, b, gameObject.transform.position, d, e);
 		this.items.Add(gameObject);
 	}
 
@@ -321,7 +321,7 @@ public partial class TownMng : MonoBehaviour
 		Debug.Log(StringTable.mhw() + this.heros.Count.ToString() + StringTable.mhx() + this.CountBuildings().ToString());
 		if (this.heros.Count >= DataRecordTable.gcn().Count)
 		{
-			UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(StringTable.mhy(), null), StringTable.mhz(), null, 4866f);
+			UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(StringTable.mhy(), null), StringTable.mhz(), null, 0f);
 			Debug.LogError(StringTable.mia());
 			return;
 		}
@@ -346,7 +346,7 @@ public partial class TownMng : MonoBehaviour
 		}
 		else
 		{
-			UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(StringTable.mif(), null), StringTable.mig(), null, -6841f);
+			UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(StringTable.mif(), null), StringTable.mig(), null, 0f);
 		}
 	}
 
@@ -471,7 +471,7 @@ public partial class TownMng : MonoBehaviour
 		Tier = 0;
 		game_mode = WaveType.Normal;
 		altarController = altar.GetComponent<AltarController>();
-		altarController.xl();
+		altarController.init_default();
 	}
 
 	public void SetGameTime(long a)

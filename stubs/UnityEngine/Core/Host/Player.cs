@@ -13,6 +13,13 @@ namespace UnityEngine.Host
     {
         const float DefaultDeltaTime = 1f / 30f;
 
+        // As in Unity's player, an exception that escapes a script's own thread is logged and the game runs on.
+        static Player() => System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e =>
+        {
+            Debug.LogException(e);
+            return true;
+        });
+
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         internal static string pendingScene;
         internal static Scene activeScene = new Scene("", -1);
@@ -61,7 +68,9 @@ namespace UnityEngine.Host
             if (!initializersRun) { initializersRun = true; RunInitializers(scenes[index].build, false); }
         }
 
-        public static void Frame()
+        // inputEvents: the host's mouse events for this frame (OnMouseDown, pointer handlers...), sent where Unity sends
+        // them: after the physics steps, before Update, with this frame's input state.
+        public static void Frame(Action inputEvents = null)
         {
             Engine.Compact();
             Time.frames++;
@@ -84,6 +93,9 @@ namespace UnityEngine.Host
                 catch (Exception e) { Debug.LogException(e); }
                 finally { Time.inFixedStep = false; }
             }
+            if (inputEvents is not null)
+                try { inputEvents(); }
+                catch (Exception e) { Debug.LogException(e); }
             Engine.RunPendingStarts();
             Engine.RunUpdates(Engine.updates, m => m.Update);
             Invokes.Run();
@@ -143,6 +155,13 @@ namespace UnityEngine.Host
         }
 
         // Input for the coming frame: the key goes down in the next frame and comes up in the one after.
+        // For a scene builder: these fields of a component stay None (null), as an unassigned inspector field does,
+        // instead of getting a blank placeholder.
+        public static void KeepNull(Component component, params string[] fields)
+        {
+            foreach (var f in fields) Serializer.KeepNull(component, f);
+        }
+
         public static void PressKey(KeyCode key) => Input.pendingPresses.Add(key);
         public static void SetMouse(Vector3 screenPosition) => Input.mousePos = screenPosition;
         public static void SetMouseButton(int button, bool down) => Input.mouseWanted[button] = down;

@@ -19,7 +19,7 @@ public class GameDataMng: MonoBehaviour
 
 			TownMng.Instance.AddHonor(10);
 
-			TownMng.Instance.PlaceBuildingAndHero(Strings.StringTable.ww(), Strings.StringTable.ww(), Strings.StringTable.StringAt1019());
+			TownMng.Instance.PlaceBuildingWithHero(Strings.StringTable.ww(), Strings.StringTable.ww(), Strings.StringTable.StringAt1019());
 			TownMng.Instance.SlotStates[Strings.StringTable.goa()] = new();
 			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);
 			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);

@@ -85,7 +85,7 @@ public class GameTime : MonoBehaviour
             UpdateClock();
             foreach (Countdown timer in ActiveTimers)
             {
-                timer.csp(Time.deltaTime);
+                timer.UpdateTimer(Time.deltaTime);
             }
         }
     }

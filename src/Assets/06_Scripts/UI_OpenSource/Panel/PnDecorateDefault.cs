@@ -252,7 +252,7 @@ public class PnDecorateDefault : MonoBehaviour
 
     public void RefreshAfterLevelUp()
     {
-        UIController.instance.pnDecorate.GetComponent<PnDecorate>().FindBarByIdThird(building.GetComponent<DecorateController>()).LevelUpOne();
+        UIController.instance.pnDecorate.GetComponent<PnDecorate>().FindBarByIdThird(building.GetComponent<DecorateController>()).TryUpgradeFromPanel();
         if (building.GetComponent<DecorateController>() is DecorateBar)
         {
             RefreshResidents();
@@ -279,7 +279,7 @@ public class PnDecorateDefault : MonoBehaviour
         }
         else
         {
-            UIController.instance.pnDecorate.GetComponent<PnDecorate>().FindBarByIdThird(building.GetComponent<DecorateController>()).Dismantle();
+            UIController.instance.pnDecorate.GetComponent<PnDecorate>().FindBarByIdThird(building.GetComponent<DecorateController>()).PlaceDecorateFromDetail();
             UIController.instance.HideCellMask();
         }
     }

@@ -51,6 +51,16 @@ public class BuildingUnit{
     public int CurrentTime { get { return UpgradeTimes[level - 1]; } }
     public float CurrentStamina { get { return UpgradeStaminas[level - 1]; } }
     public int CurrentOutput { get { return UpgradeOutputs[level - 1]; } }
+    [JsonIgnore] public int capacity => CurrentCapacity;
+    [JsonIgnore] public int Capacity => CurrentCapacity;
+    [JsonIgnore] public int MaxResidents => CurrentCapacity;
+    [JsonIgnore] public int default_residents_num => CurrentCapacity;
+    [JsonIgnore] public int nkc => CurrentCapacity;
+    [JsonIgnore] public int residentCount => CurrentCapacity;
+    [JsonIgnore] public int maxLevel => CurrentCost;
+    [JsonIgnore] public List<int> levels => UpgradeCosts;
+    [JsonIgnore] public int taxMax => CurrentIncome;
+    [JsonIgnore] public float housePatrolRadius => CapacityLimit;
 
     public List<int> UpgradeCapacities { get { if (_upgrade_capacities == null || cached_id != id) {
                 _upgrade_capacities = BuildingDataTable.GetById(id.ToString()).GetUpgradeCapacity().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();

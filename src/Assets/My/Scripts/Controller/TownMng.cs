@@ -377,7 +377,7 @@ public partial class TownMng : MonoBehaviour
 
             // SAVE Value in TownData Class
             UnityEngine.Debug.Log(StringTable.SummonedHeroLogPrefix() + heroId);
-            townData.acknowledgeSummonHero();
+            townData.IncrementRecruitHeroCount();
 
             GameObject hero = SpawnHero(rarity.ToString(), altarController.summon_anchor.transform.position - new Vector3(-5769f, -3034f, 9492f), heroId, false, true);
 
@@ -423,7 +423,7 @@ public partial class TownMng : MonoBehaviour
         UIController.instance.uISceneTop.GetComponent<UISceneTop>().StopBgm();
         UIController.instance.CreateToastMessage(MainController.Instance.i18N_Controller.GetLocalizedString(StringTable.DungeonClearKey(), null), StringTable.GetString154(), null, 0f);
 
-        UIController.instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1.5f, MainController.Instance.i18N_Controller.GetLocalizedText(StringTable.DungeonClearTalkKey(), null), ColorPalette.ClayRed, false, false);
+        UIController.instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1.5f, MainController.Instance.i18N_Controller.Translate(StringTable.DungeonClearTalkKey(), null), ColorPalette.ClayRed, false, false);
                 
                 
         game_mode = WaveType.Normal;
@@ -447,7 +447,7 @@ public partial class TownMng : MonoBehaviour
         }
         boss.GetComponent<MonsterManager>().isGround = false;
         boss.transform.position = new Vector3(altarController.summon_anchor.transform.position.x, altarController.summon_anchor.transform.position.y - 1000, boss.transform.position.z);
-        StartCoroutine(RunDefenseWave(3.5f, boss));
+        StartCoroutine(SpawnDelayed(3.5f, boss));
     }
 
     public void AddHeroSpawnedHandler(Action value)
@@ -556,7 +556,7 @@ public partial class TownMng : MonoBehaviour
         ShowGainPopup(value, target);
 
         // SAVE Value in TownData Class
-        townData.acknowledgeGetGem(value);
+        townData.AddGemGet(value);
     }
 
     public MemberUnit ReturnUnitByGuid(string guid)
@@ -624,8 +624,8 @@ public partial class TownMng : MonoBehaviour
             HotLevel = ConfigTable.GetAllRows().Count - 1;
         }
 
-        townStateTracker.InitializeMonsterPool(monsters, altar, genMonsterPos, HotLevel);
-        goblinThief = townStateTracker.CreateMonster();
+        townStateTracker.TickFieldSpawn(monsters, altar, genMonsterPos, HotLevel);
+        goblinThief = townStateTracker.GetTrackedMonster();
 
         // 몬스터 갯수 제한 알고리즘
         if (RemoveDeadMonsters() < int.Parse(ConfigTable.GetRow(HotLevel.ToString()).GetMonsterLimit()))
@@ -747,8 +747,10 @@ public partial class TownMng : MonoBehaviour
     public TownBuff FindTownBuffInstanceData(string specific_Buff_Id)
     {
         // TownBuffs안에 있는 TownBufferData ID와 일치하는 지 확인
-        return townBuffs.Find(townbuff => townbuff.townBufferData.id == specific_Buff_Id);
+        return townBuffs.Find(townbuff => townbuff.TBuffId == specific_Buff_Id);
     }
+
+    public TownBuff FindTownBuff(string specific_Buff_Id) => FindTownBuffInstanceData(specific_Buff_Id);
 
 
     IEnumerator FoodConsumption(float time, GameObject hero)
@@ -782,7 +784,7 @@ public partial class TownMng : MonoBehaviour
                 ReservedHook();
             }
         }
-        townData.acknowledgeStageChallenge();
+        townData.IncrementBossSummoned();
         TutorialManager.Instance.InvokeEvent(StringTable.StageChallengeTutorialEvent());
     }
 

@@ -23,7 +23,7 @@ public partial class TownMng : MonoBehaviour {
         TimeOfDay = GameTime.GameTimeDay;
 
         if (IsAutoSpawnActive && !tutorial_ban_auto_spawn) {
-            GenerationAutoSpawn ();
+            GenerateMonster ();
         }
 
         bool isInSummonEvent = false;
@@ -90,7 +90,7 @@ public partial class TownMng : MonoBehaviour {
             bag_info[itemName] = quantity;
 
         if (quantity > 0)
-            townData.RecordItemAcquisition (itemName, quantity);
+            townData.AddItemQuantity (itemName, quantity);
 
         inventoryChangedHandlers?.Invoke ();
     }
@@ -235,7 +235,7 @@ public partial class TownMng : MonoBehaviour {
         }
         boss_mon.GetComponent<MonsterManager> ().isGround = false;
         boss_mon.transform.position = new Vector3 (altarController.summon_anchor.transform.position.x, altarController.summon_anchor.transform.position.y - 6063f, boss_mon.transform.position.z);
-        StartCoroutine (RunDefenseWave (7132f, boss_mon));
+        StartCoroutine (SpawnDelayed (7132f, boss_mon));
     }
 
     ///<summary>
@@ -279,7 +279,7 @@ public partial class TownMng : MonoBehaviour {
         if (TrySpendCurrency ("town.import24", ResolveMaxPopulation (), "town.import25")) {
             FXController.Instance.SpawnAtTransformWithDepthB (FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 2539f);
 
-            int nextIDToGenerate = SpawnNewHeroGoldenEggByPercentage ();
+            int nextIDToGenerate = PickWeightedHeroIndex ();
             string recruitType = RollRecruitId ();
 
             Debug.Log (string.Format ("townmng.import1", townData.AccumulatedRecruitHeroCount, townData.isSSRGuaranteeUsed, townData.isSSSRGuaranteeUsed));
@@ -299,7 +299,7 @@ public partial class TownMng : MonoBehaviour {
 
             Debug.Log ("townmng.import11" + recruitType);
 
-            townData.IncrementAccumulatedRecruitHeroCount ();
+            townData.IncrementRecruitHeroCount ();
 
             GameObject newEgg = SpawnHero (nextIDToGenerate.ToString (), altarController.summon_anchor.transform.position - new Vector3 (1547f, 9347f, -9741f), recruitType, false, true);
             PnHeroManager.Instance.RefreshHeroList ();
@@ -510,8 +510,8 @@ public partial class TownMng : MonoBehaviour {
         // 随机传入的数据
         float mainBuffBonus = TownBuff.RollDurationSeconds ();
 
-        TownBuff selectedBuff1 = PickRandomTownBuff ("import7", count, mainBuffBonus);
-        TownBuff selectedBuff2 = PickRandomTownBuff ("import8", count, mainBuffBonus);
+        TownBuff selectedBuff1 = PickRandomTownBuff ("BubbleBuilding", count, mainBuffBonus);
+        TownBuff selectedBuff2 = PickRandomTownBuff ("BubbleKill", count, mainBuffBonus);
 
         if (selectedBuff1 != null && selectedBuff2 != null) {
             Debug.Log (string.Format ("import9", mainBuffBonus / 60f));
@@ -705,7 +705,7 @@ public partial class TownMng : MonoBehaviour {
         if (GoldAmount < 0)
             GoldAmount = 0; // 确保荣誉值不为负数
         ShowHonorPopup (value);
-        townData.RecordHonorGained (value);
+        townData.AddHonorGet (value);
     }
 
     ///<summary>

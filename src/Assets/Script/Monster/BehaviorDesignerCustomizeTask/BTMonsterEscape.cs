@@ -50,7 +50,7 @@ public class BTMonsterEscape : Action
             face = 1;
             transform.localScale = new Vector3(1, 1, 1);
         }
-        GetComponent<Rigidbody>().velocity = new Vector3(face * GetComponent<MonsterManager>().monsterUnit.moveSpeed * 1.7f * Time.fixedDeltaTime * 800, GetComponent<Rigidbody>().velocity.y, 0f);
+        GetComponent<Rigidbody>().velocity = new Vector3(face * GetComponent<MonsterManager>().monsterUnit.movespeed * 1.7f * Time.fixedDeltaTime * 800, GetComponent<Rigidbody>().velocity.y, 0f);
         GetComponent<MonsterManager>().AnimatorHelp.SetAnimatorBool(AnimatorParameter.isRun);
         return TaskStatus.Running;
     }
@@ -66,6 +66,6 @@ public class BTMonsterEscape : Action
             target = null;
             Debug.Log("近戰攻擊找不到Target");
         }
-        SharedSpeed = GetComponent<MonsterManager>().monsterUnit.moveSpeed;
+        SharedSpeed = GetComponent<MonsterManager>().monsterUnit.movespeed;
     }
 }

@@ -43,7 +43,7 @@ public class BTMonsterFear : Action
             face = -1;
             transform.localScale = new Vector3(-1, 1, 1);
         }
-        GetComponent<Rigidbody>().velocity = new Vector3(face * mon.monsterUnit.moveSpeed * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0f);
+        GetComponent<Rigidbody>().velocity = new Vector3(face * mon.monsterUnit.movespeed * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0f);
         mon.AnimatorHelp.SetAnimatorBool(AnimatorParameter.isRun);
         return TaskStatus.Running;
     }
@@ -53,7 +53,7 @@ public class BTMonsterFear : Action
         mon = GetComponent<MonsterManager>();
         if (mon == null || mon.monsterUnit == null || mon.monsterUnit.isDead)
             return;
-        time = mon.monsterUnit.fearTime.duration;
+        time = mon.monsterUnit.GetBuffOrNull("Buff_MobBT").duration;
         if (mon.target != null) 
         { 
             direction = this.transform.position - mon.target.transform.position; 

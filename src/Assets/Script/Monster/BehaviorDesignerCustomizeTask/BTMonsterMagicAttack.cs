@@ -88,7 +88,7 @@ public class BTMonsterMagicAttack : Action
         else if (target.GetComponent<MinionManager>() != null)
         {
             MinionManager minion = target.GetComponent<MinionManager>();
-            if (minion.currentState == UnitState.Dead || minion.currentState == UnitState.Launching || minion.minionUnit.hp <= 0)
+            if (minion.currentState == UnitState.Dead || minion.currentState == UnitState.Born || minion.minionUnit.hp <= 0)
             {
                 GetComponent<MonsterManager>().target = null;
                 return TaskStatus.Success;

@@ -62,7 +62,7 @@ public class BTMonsterStealFight : Action
                     {
 
                         //对比怪偷的跟税收增加的总数
-                        string levelData = monsterTheif.taxStation.GetData(1);
+                        string levelData = monsterTheif.taxStation.GetLabelText(1);
                         int samDay;
                         if (!string.IsNullOrEmpty(levelData) && int.TryParse(levelData, out samDay))
                         {

@@ -23,7 +23,7 @@ public class BTMoveTo : Action
             target = null;
             Debug.Log(Strings.StringTable.MoveNoTargetLog());
         }
-        Speed = (SharedFloat)GetComponent<HeroManager>().heroUnit.FindAttrOfKeyType(Strings.StringTable.GetString293());
+        Speed = (SharedFloat)GetComponent<HeroManager>().heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293());
     }
 
     public override TaskStatus OnUpdate()
@@ -35,7 +35,7 @@ public class BTMoveTo : Action
         }
         Vector3 tartget = new Vector3(target.transform.position.x, transform.position.y, transform.position.z);//水平移动
 
-        if (Vector3.Distance(transform.position, tartget) - target.GetComponent<CapsuleCollider>().radius < transform.GetComponent<HeroManager>().heroUnit.attk_dist)
+        if (Vector3.Distance(transform.position, tartget) - target.GetComponent<CapsuleCollider>().radius < transform.GetComponent<HeroManager>().heroUnit.attackRange)
         {
 
             return TaskStatus.Success;

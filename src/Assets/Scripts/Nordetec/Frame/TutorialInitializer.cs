@@ -133,7 +133,7 @@ public class TutorialInitializer : MonoBehaviour {
 
     public void StopTutorial() {
         if (tutorialManager != null) {
-            tutorialManager.ResetTutorialProgress();
+            tutorialManager.GoToStep(TutorialStep.Completed);
             return;
         }
         MainController.Instance.saveManager.EnableFunctionalLock();

@@ -23,7 +23,7 @@ public class IceStone : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (other.gameObject.CompareTag("Monster_Mage"))
+        if (other.gameObject.CompareTag("Monster"))
         {
             other.gameObject.GetComponent<MonsterManager>().TakeDamage(this.base_damage, null, this.base_hor_force, this.base_ver_force, default(Vector3), Strings.StringTable.se(), false);
 

@@ -18,6 +18,7 @@ public class HeroFormationState : HeroStateBase
         this.Fsm = fsm;
         this.heroManager = fsm.heroManager;
         this.brain = fsm.brain;
+        Bind(EnterFormation, UpdateFormationPhase, ReleaseBrain);
     }
 
     public void EnterFormation()

@@ -112,18 +112,18 @@ public class BarDecorate : MonoBehaviour
     {
         if (data.is_build)
         {
-            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.tear_ornament, null), Language.EN, btn_build.transform.position);
+            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.tear_ornament, null), I18N.c_language, btn_build.transform.position);
         }
         else
         {
-            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.place_ornament, null), Language.EN, btn_build.transform.position);
+            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.place_ornament, null), I18N.c_language, btn_build.transform.position);
         }
     }
 
     // 鼠标进入btn
     public void OpenRecycleTip()
     {
-        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.tear_ornament, null), Language.EN, btn_recycle.transform.position);
+        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.tear_ornament, null), I18N.c_language, btn_recycle.transform.position);
     }
 
     // 鼠标离开btn
@@ -628,7 +628,7 @@ public class BarDecorate : MonoBehaviour
     {
         if (data.id == 20038 && MenuDataManager.Instance.bar_data.residents.Count > 0)
         {
-            UIController.Instance.ShowSimplePanel(MainController.Instance.i18N_Controller.GetContentByKey(CommonStr.clean_board_has_board, null), UIController.tiptexttype.WARNING, null, 0f);
+            UIController.Instance.ShowSimplePanel(MainController.Instance.i18N_Controller.Translate(CommonStr.clean_board_has_board, null), UIController.tiptexttype.WARNING, null, 0f);
             return;
         }
         UIController.Instance.pnDecorateDefault.GetComponent<PnDecorateDefault>().ClosePanel();
@@ -641,7 +641,7 @@ public class BarDecorate : MonoBehaviour
     {
         if (data.lv >= int.Parse(data.GetMaxLevelLabel()))
         {
-            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.building_upgrate_fail_has_max, null), Language.EN, btn_lvup.transform.position);
+            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.building_upgrate_fail_has_max, null), I18N.c_language, btn_lvup.transform.position);
             return;
         }
         UIController.Instance.pnDecorateLvupInfo.GetComponent<PnDecorateLvupInfo>().Show(data, null);

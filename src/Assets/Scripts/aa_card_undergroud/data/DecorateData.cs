@@ -38,6 +38,8 @@ public class DecorateData
         build_pos = new Vector3(0f, 0f, 0f);
     }
 
+    [Newtonsoft.Json.JsonIgnore] public string bvr => id.ToString();
+
     public string Description
     {
         get { return DataRegistry.Instance.ResolveName(this.id.ToString()); }
@@ -114,6 +116,8 @@ public class DecorateData
         return dictionary;
     }
 
+    public Dictionary<string, int> GetLevelUpRequirements(int a) => ReadPipeCounts(a);
+
     public Dictionary<string, int> ReadPipeCounts(int a)
     {
         string[] strArray = AbilityTable.frm(this.GetEntryKey(this.id, a)).fqu().Split('|');
@@ -140,6 +144,8 @@ public class DecorateData
         }
     }
 
+    public string GetMaxLevel() => GetMaxLevelLabel();
+
     public string GetMaxLevelLabel()
     {
         BuildCache();
@@ -157,6 +163,8 @@ public class DecorateData
     {
         return a.gmg() == this.id.ToString();
     }
+
+    public string GetRequiredCoins(int a) => GetEntryTitle(a);
 
     public string GetEntryTitle(int a)
     {
@@ -212,6 +220,9 @@ public class DecorateData
         }
     }
 
+    public string[] GetParams() => ReadEntryStatsA();
+    public string[] GetStealSettings() => ReadEntryStatsA();
+
     public string[] ReadEntryStatsA()
     {
         string scaleText = Strings.StringTable.GetString114();
@@ -237,6 +248,8 @@ public class DecorateData
         }
         return new string[] { scaleText, buffKey, kind, detailA, detailB };
     }
+
+    [Newtonsoft.Json.JsonIgnore] public float range => ReadScaledValueC();
 
     public float ReadScaledValueC()
     {

@@ -164,4 +164,5 @@ public class MagicUnit
     public float base_hor_force;
     public float base_ver_force;
     public float cast_radius_mul;
+    public float overAfterDestTime = 1f;
 }

@@ -144,6 +144,8 @@ public class SceneGuidArrow : MonoBehaviour, IPausable
             targets.Remove(go);
     }
 
+    public void RemoveTargetByRef(GameObject go) => RemoveTarget(go);
+
     public void HideRightArrow()
     {
         rightArrow.SetActive(false);

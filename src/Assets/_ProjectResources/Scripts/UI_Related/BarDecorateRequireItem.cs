@@ -59,7 +59,7 @@ public class BarDecorateRequireItem : MonoBehaviour
         if (monsterUseSkill.Count == 0)
         {
             if (require_item_id == "monster_evolve_2_require_item_unknown_fossil...")
-                str = MainController.Instance.i18N_Controller.GetTranslateByKey("item_unknown_fossil_upgrade_use");
+                str = MainController.Instance.i18N_Controller.Translate("item_unknown_fossil_upgrade_use");
             else
                 str = MainController.Instance.i18N_Controller.GetTranslate(CurrencyTable.GetItemBaseBasicData(require_item_id).item_name);
         }
@@ -114,7 +114,7 @@ public class BarDecorateRequireItem : MonoBehaviour
         if (monsterUseSkill.Count == 0)
         {
             if (require_item_id == "enhance_mode_require_item_mystical...")
-                str = MainController.Instance.i18N_Controller.GetTranslateByKey("item_enhance_item_mystical_check");
+                str = MainController.Instance.i18N_Controller.Translate("item_enhance_item_mystical_check");
             else
                 str = MainController.Instance.i18N_Controller.GetTranslate(CurrencyTable.GetItemBaseBasicData(this.require_item_id).item_name);
         }

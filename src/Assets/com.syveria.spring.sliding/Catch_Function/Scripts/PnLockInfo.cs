@@ -68,9 +68,9 @@ public class PnLockInfo : MonoBehaviour
             return;
         }
         
-        MainController.Instance.i18N_Controller.dfl(t_desc);
+        MainController.Instance.i18N_Controller.ApplyFontToGameObject(t_desc);
         
-        UnlockConditionMng.Instance.FindMonsterData(monsterId).dak();
+        UnlockConditionMng.Instance.FindMonsterData(monsterId).IsUnlocked();
         UnlockCondition.Unit_Condition condition = UnlockConditionMng.Instance.FindUnitCondition(conditionId, monsterId);
         SetDescriptionText(MainController.Instance.i18N_Controller.dfo(condition.ConditionLabel, null), condition.TargetId, condition.Threshold.ToString(), condition.current_value.ToString());
         SetSliderValue(condition.current_value / condition.Threshold);

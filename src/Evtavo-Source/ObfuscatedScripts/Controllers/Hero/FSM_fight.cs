@@ -20,6 +20,7 @@ public class IdleState2 : HeroStateBase
 		heroManager = a.heroManager;
 		brain = a.brain;
 		behaviorTree = heroManager.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>();
+		Bind(EnterMove, UpdateMove, ExitWait);
 	}
 
 	public void EnterMove()

@@ -78,7 +78,7 @@ public class PatrolState : HeroStateBase
 			return;
 		}
 		searchTimer = 0f;
-		GameObject[] buildings = TownMng.Instance.buildings;
+		GameObject[] buildings = TownMng.Instance.buildings.ToArray();
 		foreach (GameObject building in buildings)
 		{
 			if (!(building == null))
@@ -168,6 +168,7 @@ public class PatrolState : HeroStateBase
 		heroManager = a.heroManager;
 		brain = a.brain;
 		behaviorTree = heroManager.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>();
+		Bind(StartIdle, UpdatePatrol, ExitPatrol);
 	}
 
 	private void MoveTowards(Vector3 a)

@@ -45,6 +45,10 @@ public class DefenseData : ScriptableObject
         return null;
     }
 
+    public DefenseDataItem FindLevel(string id) => FindRecordById(id);
+
+    public DefenseDataItem GetByCategory(string id) => FindRecordById(id);
+
     public void LoadItems()
     {
         defenceDataItems = new List<DefenseDataItem>();

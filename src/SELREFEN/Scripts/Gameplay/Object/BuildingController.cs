@@ -385,6 +385,9 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
         pnp.RebuildResidentFrames();
     }
 
+    public void RemoveHero(HeroUnit hero) => EvictHeroResident(hero);
+    public void onDownGL(HeroUnit hero) => EvictHeroResident(hero);
+
     public void EvictHeroResident(HeroUnit hero)
     {
         if (buildingUnit == null)
@@ -575,7 +578,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
             foreach (string residentGuid in buildingUnit.residents)
             {
                 HeroManager hero = TownMng.Instance.GetHeroById(residentGuid);
-                if (hero != null && hero.heroUnit != null)
+                if (hero != null && hero.heroUnit != null && overflowGuids.Count < buildingUnit.residents.Count - buildingUnit.CurrentCapacity)
                 {
                     overflowGuids.Add(residentGuid);
                 }
@@ -681,6 +684,11 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
 
     public void CompleteConstruction()
     {
+        if (!TownMng.Instance.CanMeetLimit(StringTable.GetString490(), buildingUnit.CurrentOutput, StringTable.GetString114())
+            || !TownMng.Instance.CanMeetLimit(StringTable.StringAt1017(), buildingUnit.CurrentTime, StringTable.GetString114()))
+        {
+            return;
+        }
         TownMng.Instance.TrySpendCurrency(StringTable.GetString490(), buildingUnit.CurrentOutput, StringTable.GetString114());
         TownMng.Instance.TrySpendCurrency(StringTable.StringAt1017(), buildingUnit.CurrentTime, StringTable.GetString114());
         buildingUnit.AdvanceLevel();
@@ -689,7 +697,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
         buildingUnit.isBuild = true;
         RefreshSprite(true);
         ResetBuildTimeB();
-        UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1f, MainController.Instance.i18N_Controller.DynamicI18NText(StringTable.StringAt1041(), null), default(Color), false, false);
+        UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1f, MainController.Instance.i18N_Controller.Translate(StringTable.StringAt1041(), null), default(Color), false, false);
         Debug.Log(StringTable.StringAt1042() + buildingUnit.residents.Count.ToString());
 
         foreach (string residentGuid in buildingUnit.residents)
@@ -697,7 +705,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
             if (TownMng.Instance.GetHeroById(residentGuid) != null
                 && !TownMng.Instance.GetHeroById(residentGuid).heroUnit.isChild
                 && !TownMng.Instance.GetHeroById(residentGuid).heroUnit.isInAltar
-                && TownMng.Instance.game_mode == TownMng.GameMode.Game)
+                && TownMng.Instance.game_mode == GameMode.Game)
             {
                 TownMng.Instance.GetHeroById(residentGuid).fsm.ChangeState(NpcBehavior.build);
             }
@@ -722,7 +730,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
             ratio = 1f - (float)residentCount / (float)capacity;
             ratio = Mathf.Max(0f, ratio);
         }
-        return ratio * buildingUnit.UpgradeStaminas[buildingUnit.level - 2];
+        return ratio * buildingUnit.UpgradeStaminas[buildingUnit.level - 1];
     }
 
     public void TickBuildTimer()
@@ -904,7 +912,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
             hero = TownMng.Instance.SpawnHero(TownMng.Instance.GetRandomHeroId().ToString(), new Vector3(position.x, position.y, 0f), StringTable.StringAt1019(), false, false);
         }
 
-        TownMng.Instance.townData.Save();
+        TownMng.Instance.townData.IncrementSummonHeroCount();
         SteamAchievementMng.Instance.CheckBuildingMilestones(buildingUnit.id.ToString());
         hero.transform.position = new Vector3(position.x, hero.transform.position.y, hero.transform.position.z);
         TownMng.Instance.AssignResidentChecked(hero, gameObject);

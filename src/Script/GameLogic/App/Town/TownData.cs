@@ -216,6 +216,8 @@ public class TownData
         sacrifice_hero_count += count;
     }
 
+    public void SetHeroNum(int count) => AddSacrificeHeroCount(count);
+
     public void IncrementHeroDeadCount()
     {
         hero_dead_count++;
@@ -566,6 +568,8 @@ public class TownData
         }
     }
 
+    public void RemoveHeroGuid(string heroId) => RecordHeroSacrificeById(heroId);
+
     public void TallyHeroSacrificeById(string heroId)
     {
         if (AccumulatedHeroIdSacrifice == null)
@@ -763,6 +767,8 @@ public class TownData
         }
         return false;
     }
+
+    public bool cua(Vector3 position, float dropRate) => TrySpawnGoblin(position, dropRate);
 
     private void SpawnGoblinEgg(Vector3 position)
     {

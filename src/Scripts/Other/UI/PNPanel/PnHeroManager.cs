@@ -225,6 +225,7 @@ public class PnHeroManager : MonoBehaviour,
             return item_obj.gameObject;
         }
     }
+    public UnityEngine.GameObject GetObject(int _idx) => AcquireBarCell(_idx);
     
     /// <summary>
     /// 归还对象到对象池
@@ -237,6 +238,7 @@ public class PnHeroManager : MonoBehaviour,
         trans.SetParent(this.transform, false);
         pool.Push(trans);
     }
+    public void ReturnObject(Transform trans) => RecycleBarCell(trans);
     
     /// <summary>
     /// 设置指定Transform对象的索引。
@@ -253,6 +255,7 @@ public class PnHeroManager : MonoBehaviour,
             _item.SendMessage("ScrollCellIndex", _idx, SendMessageOptions.DontRequireReceiver);
         }
     }
+    public void ProvideData(Transform _item, int _idx) => SetCellIndex(_item, _idx);
     
     /// <summary>
     /// 获取指定索引的英雄
@@ -701,7 +704,7 @@ public class PnHeroManager : MonoBehaviour,
             {
                 if (gameObject.activeInHierarchy && enabled)
                 {
-                    loopScrollRect.SetTotalCount(0, 0f);
+                    loopScrollRect.RefillCells(0, 0f);
                     StartCoroutine(RestoreScrollPosition(loopScrollRect, normalizedPosition));
 
                     StartCoroutine(RefreshBarsDelayed(loopScrollRect));
@@ -798,7 +801,7 @@ public class PnHeroManager : MonoBehaviour,
         {
             if (gameObject.activeInHierarchy && enabled && item != null)
             {
-                loopScrollRect.SetTotalCount(0, 0f);
+                loopScrollRect.RefillCells(0, 0f);
             }
             return;
         }

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using GameEvents;
 using OPS.Obfuscator.Attribute;
 
 public class FXController : MonoBehaviour
@@ -197,7 +196,7 @@ public class FXController : MonoBehaviour
         fx_point_grace_magic=Resources.Load<GameObject>(FilePath.ANIMATION_EFFECT_POINT_GRACE_MAGIC);
         fx_ui_patrol_range=Resources.Load<GameObject>(FilePath.ANIMATION_EFFECT_UI_PATROL_RANGE);
 
-        animator = this.gameObject.GetComponentHander<AnimatorUtil>();
+        animator = this.gameObject.GetOrAddComponent<AnimatorUtil>();
             
         
     }
@@ -209,6 +208,7 @@ public class FXController : MonoBehaviour
         fxInstance.transform.position = new Vector3(fxInstance.transform.position.x, fxInstance.transform.position.y, fxInstance.transform.position.z-zOffset);
         return fxInstance;
     }
+    public GameObject SpawnAtTransformWithDepthB(GameObject prefab, Transform parent, float zOffset = 15f) => SpawnAtTransformWithDepth(prefab, parent, zOffset);
     public void DestroyEffect(GameObject obj)
     {
         GameObject.Destroy(obj);
@@ -301,6 +301,7 @@ public class FXController : MonoBehaviour
         fxInstance.SetActive(true);
         return fxInstance;
     }
+    public GameObject SpawnUnderParentC(GameObject prefab, Transform target) => SpawnUnderParent(prefab, target);
     public GameObject SpawnWithOffset(GameObject prefab, Transform parent, Vector3 offset)
     {
         GameObject fxInstance = GameObject.Instantiate(prefab, parent.position, parent.rotation);

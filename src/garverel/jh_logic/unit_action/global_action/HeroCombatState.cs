@@ -47,6 +47,7 @@ public class HeroCombatState : HeroStateBase
         this.fsm = fsm;
         this.heroManager = fsm.heroManager;
         this.brain = fsm.brain;
+        Bind(BeginChase, UpdateShieldScan, PauseCombat);
     }
 
     private void TryAttack()

@@ -19,21 +19,19 @@ public class DefenseEgg : HeroManager
     /// </summary>
     public GameObject egg_sprite;
 
-    public override void OnCollisionEnter2(GameObject target)
+    public void OnCollisionEnter2(GameObject target)
     {
     }
 
-    public override void OnEnable()
+    public void OnEnable()
     {
-        base.RemoveHeroB();
     }
 
-    public override void OnDisable()
+    public void OnDisable()
     {
-        base.RemoveHeroB();
     }
 
-    public override void OnUpdate()
+    public override void Update()
     {
     }
 
@@ -49,7 +47,7 @@ public class DefenseEgg : HeroManager
     {
     }
 
-    public override void OnQualityChanged(int quality)
+    public void OnQualityChanged(int quality)
     {
     }
 
@@ -70,7 +68,7 @@ public class DefenseEgg : HeroManager
         {
             heroUnit.isDead = true;
             AnimatorHelp.ChangeAnimator(StringTable.EggDestroyState());
-            TownMng.Instance.GameOver();
+            TownMng.Instance.HandleCrystalDestroyed();
         }
         else if (heroUnit.hp > 0)
         {
@@ -80,7 +78,7 @@ public class DefenseEgg : HeroManager
         }
     }
 
-    public override void OnSpawned(GameObject target)
+    public void OnSpawned(GameObject target)
     {
     }
 
@@ -89,13 +87,13 @@ public class DefenseEgg : HeroManager
         base.RemoveHeroB();
     }
 
-    public override void OnStatusChanged(int status)
+    public void OnStatusChanged(int status)
     {
     }
 
     public void Initialize(string id)
     {
-        AnimatorHelp = ComponentExtensions.GetComp<AnimatorUtil>(gameObject);
+        AnimatorHelp = ComponentExtensions.GetOrAddComponent<AnimatorUtil>(gameObject);
         AnimatorHelp.animator = GetComponent<Animator>();
         heroUnit = new HeroUnit();
         heroUnit.id = StringTable.EggHeroId();
@@ -103,7 +101,7 @@ public class DefenseEgg : HeroManager
         heroUnit.quality = StringTable.StringAt1019();
         heroUnit.guid = Guid.NewGuid().ToString();
         heroUnit.heroName = (StringTable.EggHeroName());
-        var gameRow = TownMng.Instance.defenseData.GetRowByKey(id);
+        var gameRow = TownMng.Instance.defenseData.FindItemById(id);
         float hp = gameRow.crystal_hp;
         heroUnit.hp = hp;
         heroUnit.isCrystal = true;
@@ -116,25 +114,25 @@ public class DefenseEgg : HeroManager
         bar.GetComponent<pnCrystalHp>().SetCrystalSecondary(this.gameObject);
     }
 
-    public override void OnTargetFound(GameObject target)
+    public void OnTargetFound(GameObject target)
     {
     }
 
-    public override void OnRevive()
-    {
-        base.RemoveHeroB();
-    }
-
-    public override void OnDeathAnimationEnd()
+    public void OnRevive()
     {
         base.RemoveHeroB();
     }
 
-    public override void OnAttackStart()
+    public void OnDeathAnimationEnd()
+    {
+        base.RemoveHeroB();
+    }
+
+    public void OnAttackStart()
     {
     }
 
-    public override void OnTargetLost(GameObject target)
+    public void OnTargetLost(GameObject target)
     {
     }
 }

@@ -12,6 +12,8 @@ public class PnDecorateData
             return int.Parse(LevelTable.fot((lv - 1).ToString()).fop());
         }
     }
+    public int now => PreviousLevelValue;
+
     public void ResetProgress()
     {
         lv = 1;

@@ -274,6 +274,7 @@ public class HeroAttackState : HeroStateBase
         this.hfsm = fsm;
         this.heroManager = fsm.heroManager;
         this.brain = fsm.brain;
+        Bind(OnEnter, Tick, OnExit);
     }
 
 

@@ -23,6 +23,7 @@ public class RageBuff : Buff
     private float lastAppliedAttackSpeedBonus; // 마지막으로 적용한 공격속도 보너스
     private GameObject rageEffectInstance; // 현재 재생 중인 이펙트 인스턴스
     
+    [JsonIgnore]
     private Coroutine effectCoroutine; // 이펙트 변경 코루틴 참조
 
     /// <summary>
@@ -311,7 +312,7 @@ public class RageBuff : Buff
             // 분노 이펙트 제거
             if (rageEffectInstance != null)
             {
-                FXController.Instance.DestroyEffectC(rageEffectInstance);
+                FXController.Instance.DestroyEffect(rageEffectInstance);
                 rageEffectInstance = null;
             }        
             

@@ -12,7 +12,7 @@ public partial class TownMng : MonoBehaviour
     {
         // 1. 翻译 saleTarget → ItemID
         var actualKey = physicalKey;
-        if (actualKey == "none")
+        if (actualKey == "")
         {
             foreach (var entry in CurrencyTable.GetAll())
             {
@@ -23,7 +23,7 @@ public partial class TownMng : MonoBehaviour
             }
         }
 
-        if (actualKey == "none")
+        if (actualKey == "")
         {
             Debug.Log($"意外的saleTarget : {saleTarget} , 或 costAmount : {costAmount}");
             return false;
@@ -361,7 +361,7 @@ public partial class TownMng : MonoBehaviour
         GameObject prefab = null;
         if (ResourceCacheManager.Instance != null)
         {
-            prefab = ResourceCacheManager.Instance.LoadCached<GameObject>(fName);
+            prefab = ResourceCacheManager.Instance.Load<GameObject>(fName);
         }
         else
         {
@@ -412,7 +412,7 @@ public partial class TownMng : MonoBehaviour
 
         foreach (var cost in costDict)
         {
-            if (!ConsumeResource(int.Parse(cost.Key), cost.Value)) return false;
+            if (!TrySpendCurrency(int.Parse(cost.Key), cost.Value)) return false;
         }
         return true;
     }
@@ -426,10 +426,10 @@ public partial class TownMng : MonoBehaviour
             return;
         }
 
-        if (TrySpendCurrency("money", ResolveMaxPopulation(), "none"))
+        if (TrySpendCurrency("money", ResolveMaxPopulation(), ""))
         {
             FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 5);
-            var num = RollHeroIndex();
+            var num = PickWeightedHeroIndex();
             var specialEffectQuality = RollRecruitId();
 
             // 调试日志，实时追踪变量状态
@@ -452,7 +452,7 @@ public partial class TownMng : MonoBehaviour
             }
             Debug.Log("召唤英雄的降临特效品质: " + specialEffectQuality);
 
-            townData.AddRecruitCount();
+            townData.IncrementRecruitHeroCount();
 
             var h = SpawnHero((num).ToString(),
                 altarController.summon_anchor.transform.position - new Vector3(0, 400, 0), specialEffectQuality,
@@ -471,12 +471,12 @@ public partial class TownMng : MonoBehaviour
     {
         foreach (var cost in costDict)
         {
-            if (!CanAfford(int.Parse(cost.Key), cost.Value)) return false;
+            if (!CanAffordBuilding(int.Parse(cost.Key), cost.Value)) return false;
         }
 
         foreach (var cost in costDict)
         {
-            if (!ConsumeResource(int.Parse(cost.Key), cost.Value)) return false;
+            if (!HasSufficientCost(int.Parse(cost.Key), cost.Value)) return false;
         }
         return true;
     }
@@ -852,7 +852,7 @@ public partial class TownMng : MonoBehaviour
         }
 
         ShowGemFloatText(value);
-        townData.AddGems(value);
+        townData.AddGemGet(value);
     }
 
     private void UpdateGenMonsterScale3()

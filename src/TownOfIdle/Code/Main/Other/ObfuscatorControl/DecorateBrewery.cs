@@ -229,7 +229,7 @@ public class DecorateBrewery : DecorateController
 		}
 	}
 
-	public override void UpdateBrewing()
+	public void UpdateBrewing()
 	{
 		base.Update();
 		int num = int.Parse(ConsumeCount);
@@ -261,7 +261,7 @@ public class DecorateBrewery : DecorateController
 		}
 	}
 
-	public override void UpdateBrewingAnim()
+	public void UpdateBrewingAnim()
 	{
 		base.Update();
 		int num = int.Parse(ConsumeCount);
@@ -299,7 +299,7 @@ public class DecorateBrewery : DecorateController
 		OnBuilt();
 	}
 
-	public override void OnBrewRefresh()
+	public void OnBrewRefresh()
 	{
 		OnTierLocked();
 		OnBuilt();
@@ -342,7 +342,7 @@ public class DecorateBrewery : DecorateController
 		}
 	}
 
-	public override void ApplyAbilityWithTiming()
+	public void ApplyAbilityWithTiming()
 	{
 		OnTierLocked();
 		if (string.IsNullOrEmpty(AbilityName) || string.IsNullOrEmpty(AbilityValue))
@@ -363,7 +363,7 @@ public class DecorateBrewery : DecorateController
 		}
 	}
 
-	public override void ApplyAbilityDeferred()
+	public void ApplyAbilityDeferred()
 	{
 		if (string.IsNullOrEmpty(AbilityName) || string.IsNullOrEmpty(AbilityValue))
 		{
@@ -379,7 +379,7 @@ public class DecorateBrewery : DecorateController
 		}
 	}
 
-	public override void ApplyAbilityOnRemove()
+	public void ApplyAbilityOnRemove()
 	{
 		if (string.IsNullOrEmpty(AbilityName) || string.IsNullOrEmpty(AbilityValue))
 		{
@@ -400,7 +400,7 @@ public class DecorateBrewery : DecorateController
 		base.RecycleBuilding();
 	}
 
-	public override void OnRecycled()
+	public void OnRecycled()
 	{
 		base.RecycleBuilding();
 	}
@@ -428,7 +428,7 @@ public class DecorateBrewery : DecorateController
 		UpdateBrewingState();
 	}
 
-	public override void OnDecorateStarted(DecorateData _data, bool _b = true)
+	public void OnDecorateStarted(DecorateData _data, bool _b = true)
 	{
 		base.LoadData(_data, _b);
 		Debug.Log(StringTable.GetString4153());
@@ -439,7 +439,7 @@ public class DecorateBrewery : DecorateController
 		UpdateBrewingState();
 	}
 
-	public override void OnDecorateFinished(DecorateData _data, bool _b = true)
+	public void OnDecorateFinished(DecorateData _data, bool _b = true)
 	{
 		base.LoadData(_data, _b);
 		Debug.Log(StringTable.GetString4180());
@@ -450,7 +450,7 @@ public class DecorateBrewery : DecorateController
 		UpdateBrewingState();
 	}
 
-	public override void OnDecorateReset(DecorateData _data, bool _b = true)
+	public void OnDecorateReset(DecorateData _data, bool _b = true)
 	{
 		base.LoadData(_data, _b);
 		Debug.Log(StringTable.GetString4189());
@@ -461,7 +461,7 @@ public class DecorateBrewery : DecorateController
 		UpdateBrewingState();
 	}
 
-	public override void OnDecorateAdded(DecorateData _data, bool _b = true)
+	public void OnDecorateAdded(DecorateData _data, bool _b = true)
 	{
 		base.LoadData(_data, _b);
 		Debug.Log(StringTable.GetString4201());

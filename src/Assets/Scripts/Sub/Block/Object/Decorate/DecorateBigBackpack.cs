@@ -3,17 +3,17 @@ using UnityEngine;
 
 public class DecorateBigBackpack : DecorateController
 {
-    public override void UpdateFromBase()
+    public void UpdateFromBase()
     {
         base.Update();
     }
-    public override void OnBackpackOpened(DecorateData a, bool b = true)
+    public void OnBackpackOpened(DecorateData a, bool b = true)
     {
         base.LoadData(a, b);
         Debug.Log("大背包释放");
     }
 
-    public override void OnBackpackClosed(DecorateData a, bool b = true)
+    public void OnBackpackClosed(DecorateData a, bool b = true)
     {
         base.LoadData(a, b);
         Debug.Log(StringTable.gaw());
@@ -106,7 +106,7 @@ public class DecorateBigBackpack : DecorateController
     /// <summary>
     /// 所有英雄小技能增加
     /// </summary>
-    public override void ApplyBonusAbilities()
+    public void ApplyBonusAbilities()
     {
         OnTierLocked();
         if (!JoinEggEnabled)
@@ -154,7 +154,7 @@ public class DecorateBigBackpack : DecorateController
         
     }
     
-    public override void ApplyTrainingAbilities()
+    public void ApplyTrainingAbilities()
     {
         foreach (GameObject hero in TownMng.Instance.heros)
         {
@@ -236,7 +236,7 @@ public class DecorateBigBackpack : DecorateController
         Debug.Log("給已有英雄小技能加額外的小技能增長");
     }
 
-    public override void ApplyBuffAbilities()
+    public void ApplyBuffAbilities()
     {
         OnTierLocked();
         if (!JoinEggEnabled)
@@ -283,7 +283,7 @@ public class DecorateBigBackpack : DecorateController
         Debug.Log(StringTable.gby());
     }
 
-    public override void ApplyDebuffAbilities()
+    public void ApplyDebuffAbilities()
     {
         OnTierLocked();
         if (!JoinEggEnabled)
@@ -330,7 +330,7 @@ public class DecorateBigBackpack : DecorateController
         Debug.Log(StringTable.gcl());
     }
 
-    public override void ApplyDefenseAbilities()
+    public void ApplyDefenseAbilities()
     {
         OnTierLocked();
         if (!JoinEggEnabled)
@@ -377,18 +377,18 @@ public class DecorateBigBackpack : DecorateController
         Debug.Log(StringTable.gcz());
     }
 
-    public override void UpdateBase()
+    public void UpdateBase()
     {
         base.Update();
     }
-    public override void ResetBaseStateFinal()
+    public void ResetBaseStateFinal()
     {
         base.PlayConfirmSound();
     }
 
     #region 移除
     
-    public override void ApplyPassiveBonuses()
+    public void ApplyPassiveBonuses()
     {
         foreach (GameObject hero in TownMng.Instance.heros)
         {
@@ -423,7 +423,7 @@ public class DecorateBigBackpack : DecorateController
         
     }
     
-    public override void ApplyPassiveAbilities()
+    public void ApplyPassiveAbilities()
     {
         foreach (GameObject hero in TownMng.Instance.heros)
         {
@@ -458,45 +458,45 @@ public class DecorateBigBackpack : DecorateController
         
     }
     
-    public override void ReapplyAndRecycle()
+    public void ReapplyAndRecycle()
     {
         OnTierLocked();
         base.RecycleBuilding();
     }
     
-    public override void ResetBaseAgain()
+    public void ResetBaseAgain()
     {
         base.PlayConfirmSound();
     }
     
-    public override void RecycleWithAbilities()
+    public void RecycleWithAbilities()
     {
         OnTierLocked();
         base.RecycleBuilding();
     }
     
-    public override void ApplyAndRecycle()
+    public void ApplyAndRecycle()
     {
         OnTierLocked();
         base.RecycleBuilding();
     }
     
     
-    public override void ResetBaseLast()
+    public void ResetBaseLast()
     {
         base.PlayConfirmSound();
     }
     
-    public override void RefreshFromUpdate()
+    public void RefreshFromUpdate()
     {
         base.Update();
     }
     
-    public override void ResetBaseState()
+    public void ResetBaseState()
     {
         base.PlayConfirmSound();
     }
-    public override void OnDataRefreshed(DecorateData a, bool b = true)
+    public void OnDataRefreshed(DecorateData a, bool b = true)
     {
         base.LoadData(a, b);
         Debug.Log("大背包禁用");

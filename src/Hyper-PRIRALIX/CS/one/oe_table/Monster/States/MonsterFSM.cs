@@ -31,6 +31,7 @@ public class MonsterBehaviour2 : HeroStateBase
     this.fsm = fsm;
     this.monster = fsm.monsterManager;
     this.brain = fsm.brain;
+    this.Bind(this.ActivateAndPatrol, this.ApplyModeUpdate, this.StopWorking);
   }
 
   public void ActivateAndPatrol()
@@ -124,7 +125,7 @@ public class MonsterBehaviour2 : HeroStateBase
       if (component != null && component.buildingUnit != null)
       {
         Vector3 position = buildingObj.transform.position;
-        float num = component.buildingUnit.nkk + 100f;
+        float num = component.buildingUnit.CapacityLimit + 100f;
         this.patrolPoints[0] = position + new Vector3(UnityEngine.Random.Range(-num, -num * 0.3f), 0.0f, 0.0f);
         this.patrolPoints[1] = position + new Vector3(UnityEngine.Random.Range(num * 0.3f, num), 0.0f, 0.0f);
         this.patrolPoints[0].y = this.monster.transform.position.y;
@@ -135,13 +136,11 @@ public class MonsterBehaviour2 : HeroStateBase
       else
       {
         this.SetupBonfirePatrolPoints();
-        return;
       }
     }
     else
     {
       this.SetupBonfirePatrolPoints();
-      return;
     }
     float num1 = this.monster.GetComponent<CapsuleCollider>().radius + 5f;
     for (int index = 0; index < this.patrolPoints.Length; ++index)
@@ -291,9 +290,9 @@ public class MonsterBehaviour2 : HeroStateBase
     foreach (GameObject building in TownMng.Instance.buildings)
     {
       BuildingController component = building.GetComponent<BuildingController>();
-      if (component.buildingUnit.tax > 0 && component.buildingUnit.nki > 0)
+      if (component.buildingUnit.tax > 0 && component.buildingUnit.TaxValue > 0)
       {
-        float num1 = (float) component.buildingUnit.tax / (float) component.buildingUnit.nki;
+        float num1 = (float) component.buildingUnit.tax / (float) component.buildingUnit.TaxValue;
         if (num1 > num)
         {
           num = num1;
@@ -337,7 +336,7 @@ public class MonsterBehaviour2 : HeroStateBase
         this.monster.transform.localScale = new Vector3(-1f, 1f, 1f);
       }
       if (this.monster.knockbackVelocity.magnitude == 0.0f)
-        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb("LH") * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       this.monster.AnimatorHelp.dqz("Walk");
       if (TownMng.Instance.crystal != null)
       {
@@ -396,7 +395,7 @@ public class MonsterBehaviour2 : HeroStateBase
     {
       this.moveDirection = this.currentPoint.x <= this.monster.transform.position.x ? -1 : 1;
       if (this.monster.knockbackVelocity.magnitude == 0.0f)
-        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb("LH") * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -454,7 +453,7 @@ public class MonsterBehaviour2 : HeroStateBase
     {
       this.moveDirection = this.currentPoint.x <= this.monster.transform.position.x ? -1 : 1;
       if (this.monster.knockbackVelocity.magnitude == 0.0f)
-        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb("LH") * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -517,7 +516,7 @@ public class MonsterBehaviour2 : HeroStateBase
     else
     {
       this.moveDirection = this.currentPoint.x <= this.monster.transform.position.x ? -1 : 1;
-      this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb("LH") * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+      this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -579,7 +578,7 @@ public class MonsterBehaviour2 : HeroStateBase
     else
     {
       this.moveDirection = this.currentPoint.x <= this.monster.transform.position.x ? -1 : 1;
-      this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb("LH") * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+      this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -642,7 +641,7 @@ public class MonsterBehaviour2 : HeroStateBase
     {
       this.moveDirection = this.currentPoint.x <= this.monster.transform.position.x ? -1 : 1;
       if (this.monster.knockbackVelocity.magnitude == 0.0f)
-        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb("LH") * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);

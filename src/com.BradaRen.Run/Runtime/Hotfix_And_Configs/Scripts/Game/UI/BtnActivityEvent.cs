@@ -61,7 +61,7 @@ public class BtnActivityEvent : MonoBehaviour
         btn_img.color = new Color(0.6f,0.6f,0.6f,1);
         text_name.gameObject.SetActive(true);
 
-        TownMng.Instance.townData.SaveData();
+        TownMng.Instance.townData.IncrementEventCount();
 
         SteamAchievementMng.Instance.CheckNamedEventTwelve(EventKey);
 

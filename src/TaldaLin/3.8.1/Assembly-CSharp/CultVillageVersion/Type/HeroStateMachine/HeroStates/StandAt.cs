@@ -41,6 +41,7 @@ public class BuildingWorkState : HeroStateBase
         this.fsm = fsm;
         this.heroManager = fsm.heroManager;
         this.brain = fsm.brain;
+        Bind(BeginWork, UpdateApproach, StopWorking);
     }
     public void UpdateApproach()
     {

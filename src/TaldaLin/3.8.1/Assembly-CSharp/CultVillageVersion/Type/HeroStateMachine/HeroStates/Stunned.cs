@@ -13,6 +13,7 @@ public class IdleState : HeroStateBase
         this.fsm = fsm;
         this.heroManager = fsm.heroManager;
         this.brain = fsm.brain;
+        Bind(StartWorking, Tick, StopWorking);
     }
     public void Tick()
     {

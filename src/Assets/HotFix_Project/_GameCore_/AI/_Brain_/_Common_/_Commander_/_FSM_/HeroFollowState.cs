@@ -1,7 +1,5 @@
-using BaseFramework;
 using UnityEngine;
 using OPS.Obfuscator.Attribute;
-using BaseFramework.data;
 using BehaviorDesigner.Runtime;
 using Strings;
 
@@ -20,6 +18,7 @@ public class HeroFollowState : HeroStateBase
         heroManager_ = heroFSM.heroManager;
         brain_ = heroFSM.brain;
         behaviorTree_ = heroManager_.GetComponent<BehaviorTree>();
+        Bind(EnterIdleMode, DecideNextAction, ExitPatrolMode);
     }
 
     /// <summary>
@@ -221,7 +220,7 @@ public class HeroFollowState : HeroStateBase
                     followingTarget.GetComponent<HeroManager>().heroUnit.patrolView); // 当前范围
             switch (heroManager_.attackType)
             {
-                case AbilityKind.attack:
+                case AbilityKind.melee:
                 case AbilityKind.range:
                 case AbilityKind.point_range:
                 case AbilityKind.point_magic:
@@ -449,7 +448,7 @@ public class HeroFollowState : HeroStateBase
                 }
 
                 // 血量比例最低的坦克
-                if (other_heroManager.attackType == AbilityKind.attack && ManHP < minTankHP)
+                if (other_heroManager.attackType == AbilityKind.melee && ManHP < minTankHP)
                 {
                     minTankHP = ManHP;
                     nearestEnemy_tank = collider.gameObject;

@@ -1,0 +1,5 @@
+public enum StateType
+{
+    Idle,
+    Move
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// A marker for the background strollers that DecisionMaker spawns.
+public class StrollingObject : MonoBehaviour
+{
+}

@@ -1,0 +1,9 @@
+using Strings;
+
+// Stat keys the hero wait tasks read (HeroUnit.ComputeScaledStatC).
+public static class SkuPropertyKey
+{
+    public static readonly string attackSpeed = StringTable.GetString294();
+    public static readonly string maxHp = StringTable.StringAt761();
+    public static readonly string moveSpeed = StringTable.GetString293();
+}

@@ -1,0 +1,18 @@
+using CSVTool;
+
+// A town buff of BuffRepository: its card type ("BubbleBuilding", "BubbleKill"), the town level it needs, the values
+// it may roll ("|") with their weights ("|", summed for the buff's own weight), and its texts and icon.
+public class BuffDefinition : CsvRow
+{
+    public string GetIndex() => Cell("id");
+    public string GetTypes() => Cell("type");
+    public string GetLevel() => Cell("level");
+    public string GetWeight() => Cell("weights");
+    public string gts() => GetWeight();
+    public string gtq() => Cell("params");
+    public string GetName() => Cell("name");
+    public string gtm() => GetName();
+    public string gti() => Cell("desc");
+    public string gtk() => Cell("tooltip");
+    public string gtu() => Cell("icon");
+}

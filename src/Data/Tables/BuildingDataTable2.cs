@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using CSVTool;
+
+// The hero table (despite its name), keyed by hero id: "0".."3" are the summoned heroes, 4..23 the heroic spirits.
+public static class BuildingDataTable2
+{
+    private static readonly CsvTable<HeroCodex> table = new CsvTable<HeroCodex>("Data/BuildingDataTable2");
+
+    public static void Load() => table.Load();
+
+    public static HeroCodex Get(string id) => table.Get(id);
+    public static HeroCodex gab(string id) => Get(id);
+    public static HeroCodex Find(string id) => Get(id);
+    public static HeroCodex GetById(string id) => Get(id);
+    public static HeroCodex GetDataById(string id) => Get(id);
+    public static HeroCodex GetRecord(string id) => Get(id);
+    public static HeroCodex GetMyRecord(string id) => Get(id);
+    public static HeroCodex GetSceneData(string id) => Get(id);
+
+    public static Dictionary<string, HeroCodex> GetAll()
+    {
+        Dictionary<string, HeroCodex> all = new Dictionary<string, HeroCodex>();
+        foreach (HeroCodex hero in table.Rows) all[hero.GetHeroId()] = hero;
+        return all;
+    }
+}

@@ -1,0 +1,24 @@
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// 资源栏：荣誉、金币、宝石，跟随城镇数值
+/// </summary>
+public class PnResource : MonoBehaviour
+{
+    public TextMeshProUGUI text_honor;
+    public TextMeshProUGUI text_coin;
+    public TextMeshProUGUI text_gem;
+
+    private void Update()
+    {
+        RefreshDisplay();
+    }
+
+    public void RefreshDisplay()
+    {
+        text_honor.text = TortaVio.FormatAbbreviatedNumber(TownMng.Instance.GoldAmount.ToString(), "F1");
+        text_coin.text = TortaVio.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), "F1");
+        text_gem.text = TortaVio.FormatAbbreviatedNumber(TownMng.Instance.Tier.ToString(), "F1");
+    }
+}

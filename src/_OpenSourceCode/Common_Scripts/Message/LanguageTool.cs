@@ -1,0 +1,12 @@
+/// <summary>
+/// 浮动消息的类型（UISceneMsg 按类型换颜色）
+/// </summary>
+public static class LanguageTool
+{
+    // 红色：失败、不足
+    public const string refresh = "red";
+    // 绿色：成功、获得
+    public const string message = "green";
+    // 默认颜色
+    public const string warning = "normal";
+}

@@ -1,0 +1,56 @@
+// Resources paths of the effect prefabs that FXController loads.
+public static class FilePath
+{
+    public const string ANIMATION_EFFECT_LVUP = "Prefabs/FX/fx_lvup";
+    public const string ANIMATION_EFFECT_HEAL = "Prefabs/FX/fx_heal";
+    public const string ANIMATION_EFFECT_MONSTER_FOUND = "Prefabs/FX/fx_monster_born";
+    public const string ANIMATION_EFFECT_COIN = "Prefabs/FX/fx_coin";
+    public const string ANIMATION_EFFECT_HONOR = "Prefabs/FX/fx_honor";
+    public const string ANIMATION_EFFECT_TREASURE = "Prefabs/FX/fx_treasure";
+    public const string ANIMATION_EFFECT_GEM = "Prefabs/FX/fx_gem";
+    public const string ANIMATION_EFFECT_ITEM = "Prefabs/FX/fx_item";
+    public const string ANIMATION_EFFECT_TEAM_UP = "Prefabs/FX/fx_teamup";
+    public const string ANIMATION_EFFECT_DIS_TEAM_UP = "Prefabs/FX/fx_disteamup";
+    public const string ANIMATION_EFFECT_WAIT_REGISTER = "Prefabs/FX/fx_wait_to_register";
+    public const string ANIMATION_FINGER = "Prefabs/FX/fx_finger";
+    public const string ANIMATION_EMPTY_ROOM_ARROW = "Prefabs/FX/fx_empty_room_arrow";
+    public const string ANIMATION_EMOJI_SLEEP = "Prefabs/FX/fx_emoji_sleep";
+    public const string ANIMATION_EMOJI_SLEEPY = "Prefabs/FX/fx_emoji_sleepy";
+    public const string ANIMATION_EMOJI_DEAD = "Prefabs/FX/fx_emoji_dead";
+    public const string ANIMATION_EMOJI_STORAGE = "Prefabs/FX/fx_emoji_storage";
+    public const string ANIMATION_EMOJI_SHACKLE = "Prefabs/FX/fx_emoji_shackle";
+    public const string ANIMATION_EMOJI_FEAR = "Prefabs/FX/fx_emoji_fear";
+    public const string ANIMATION_EFFECT_SPIRITE = "Prefabs/FX/fx_spirite";
+    public const string ANIMATION_EFFECT_SMOKE = "Prefabs/FX/fx_smoke";
+    public const string ANIMATION_EFFECT_HERO_BORN = "Prefabs/FX/fx_hero_born";
+    public const string ANIMATION_EFFECT_BOSS_BORN = "Prefabs/FX/fx_boss_born";
+    public const string ANIMATION_EFFECT_DAMAGE_WORD = "Prefabs/FX/fx_damage_word";
+    public const string ANIMATION_EFFECT_EVADE_WORD = "Prefabs/FX/fx_evade_word";
+    public const string ANIMATION_EFFECT_STONE_MAGIC_EXPLODE = "Prefabs/FX/fx_stone_magic_explode";
+    public const string ANIMATION_EFFECT_RUNNING_SMOKE = "Prefabs/FX/fx_run_smoke";
+    public const string ANIMATION_EFFECT_COIN_PARTICLE = "Prefabs/FX/fx_coin_particle";
+    public const string ANIMATION_EFFECT_MOUSE_FOLLOW_LIGHT = "Prefabs/FX/fx_mouse_follow_light";
+    public const string ANIMATION_EFFECT_SLIME_FRAGMENT = "Prefabs/FX/fx_slime_fragment";
+    public const string ANIMATION_EFFECT_BEATTACK_HIT = "Prefabs/FX/fx_beAttack";
+    public const string ANIMATION_EFFECT_BUFF_FROZE = "Prefabs/FX/fx_buff_frozen";
+    public const string ANIMATION_EFFECT_BUFF_BURN = "Prefabs/FX/fx_buff_burn";
+    public const string ANIMATION_EFFECT_BUFF_POISON = "Prefabs/FX/fx_buff_poison";
+    public const string ANIMATION_EFFECT_BUFF_LOVE = "Prefabs/FX/fx_buff_love";
+    public const string ANIMATION_EFFECT_BUFF_COIN_MARK = "Prefabs/FX/fx_buff_coin_mark";
+    public const string ANIMATION_EFFECT_BUFF_STUN = "Prefabs/FX/fx_buff_stun";
+    public const string ANIMATION_EFFECT_UI_MAGIC_FIELD = "Prefabs/FX/fx_ui_magic_field";
+    public const string ANIMATION_EFFECT_SHIELD_WORD = "Prefabs/FX/fx_shield_word";
+    public const string ANIMATION_EFFECT_GAIN_SHIELD = "Prefabs/FX/fx_gain_shield";
+    public const string ANIMATION_EFFECT_MAGIC_SHIELD = "Prefabs/FX/fx_magic_shield";
+    public const string ANIMATION_EFFECT_SHIELD_BEATTACK = "Prefabs/FX/fx_shield_beAttack";
+    public const string ANIMATION_EFFECT_BUFF_SHIELD = "Prefabs/FX/fx_shield_buff";
+    public const string ANIMATION_EFFECT_RAGE = "Prefabs/FX/fx_rage";
+    public const string ANIMATION_EFFECT_CARD_APPLY = "Prefabs/FX/fx_card_apply";
+    public const string ANIMATION_EVENT_BURNING_PARTICLE = "Prefabs/FX/fx_event_burning_particle";
+    public const string ANIMATION_EVENT_HEROIC_SPIRIT_SMOKE = "Prefabs/FX/fx_event_heroic_spirit_smoke";
+    public const string ANIMATION_EVENT_DEMON_GIFT = "Prefabs/FX/fx_event_demon_gift";
+    public const string ANIMATION_BLESS_LIGHT = "Prefabs/FX/fx_bless_light";
+    public const string ANIMATION_EFFECT_POINT_GOBLIN_MAGIC = "Prefabs/FX/fx_point_goblin_magic";
+    public const string ANIMATION_EFFECT_POINT_GRACE_MAGIC = "Prefabs/FX/fx_point_grace_magic";
+    public const string ANIMATION_EFFECT_UI_PATROL_RANGE = "Prefabs/FX/fx_ui_patrol_range";
+}
