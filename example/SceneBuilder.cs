@@ -10,9 +10,23 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    public static class SceneBuilder
+    public static partial class SceneBuilder
     {
         public const string SceneName = "GameScene";
+
+        // What the area parts of the builder (SceneBuilder.*.cs) wire into.
+        static MainController main;
+        static UIController ui;
+        static Transform town, sceneUI, canvasUI;
+
+        // The area parts: each adds and wires what its classes need.
+        static partial void BuildTown();
+        static partial void BuildHeroes();
+        static partial void BuildMonsters();
+        static partial void BuildBuildings();
+        static partial void BuildCombat();
+        static partial void BuildSaveAndTutorial();
+        static partial void BuildItemsAndAudio();
 
         // Registers the scene and loads it, as the player does at launch.
         public static void Start()
@@ -82,12 +96,13 @@ namespace Example
             canvasGo.AddComponent<GraphicRaycaster>();
             var renderTexture = Ui("RenderTexture", canvasGo.transform);
             renderTexture.AddComponent<RawImage>();
-            var sceneUI = Ui("SceneUI", canvasGo.transform).transform;
+            canvasUI = canvasGo.transform;
+            sceneUI = Ui("SceneUI", canvasGo.transform).transform;
             var sceneHandle = Ui("SceneHandle", canvasGo.transform);
 
             // The town.
             var gameScene = Obj("GameScene");
-            var town = gameScene.transform;
+            town = gameScene.transform;
             var ground = Obj("Ground", town, 0f, -20f);
             ground.tag = "Ground";
             ground.AddComponent<BoxCollider>().size = new Vector3(4000f, 40f, 200f);
@@ -134,7 +149,7 @@ namespace Example
 
             // MainController's object, with the managers that its Start fetches and never adds.
             var mainGo = Obj("MainController");
-            var ui = mainGo.AddComponent<UIController>();
+            ui = mainGo.AddComponent<UIController>();
             var townMng = mainGo.AddComponent<TownMng>();
             townMng.altar = altarGo;
             townMng.genMonsterPos = genMonsterPos;
@@ -148,7 +163,7 @@ namespace Example
             Player.KeepNull(townMng, "crystal", "goblinThief", "foxMerchant");
             var fx = mainGo.AddComponent<FXController>();
             fx.FXTransform = Obj("FX", town);
-            var main = mainGo.AddComponent<MainController>();
+            main = mainGo.AddComponent<MainController>();
             main.UICamera = uiCamera.gameObject;
             main.ObjectsCamera = objectsCamera;
             main.RenderTexture = renderTexture;
@@ -274,6 +289,18 @@ namespace Example
             var tutorial = Add<TutorialInitializer>("Tutorial");
             tutorial.altarTalkPanel = ui.pnAltarTalk.GetComponent<PnAltarTalk>();
             main.tutorialGobj = tutorial.gameObject;
+
+            BuildTown();
+            BuildHeroes();
+            BuildMonsters();
+            BuildBuildings();
+            BuildCombat();
+            BuildSaveAndTutorial();
+            BuildItemsAndAudio();
+
+            // Panels start hidden, as in the scene file; the game opens them.
+            foreach (Transform panel in sceneUI)
+                if ((panel.name.StartsWith("pn") && panel.name != "pnResource") || panel.name.StartsWith("bar") || panel.name == "UIMagic") panel.gameObject.SetActive(false);
         }
     }
 }

@@ -32,7 +32,21 @@ namespace Game.Tests
             if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) Errors.Add(message);
         }
 
+        // Builds the scene as the start does (MainController's Awake runs; its Start comes with the first frame).
+        public Game Start()
+        {
+            Example.SceneBuilder.Start();
+            return this;
+        }
+
+        // The player's clicks, drags and keys, as the start reads them.
+        public Example.Commands Input => input ??= new Example.Commands(Console.Out);
+        Example.Commands input;
+
         public void Frames(int n) { for (int i = 0; i < n; i++) Player.Frame(); }
+
+        // Errors and exceptions other than the Windows-only calls (user32/kernel32), which fail on this machine.
+        public List<string> GameErrors => Errors.FindAll(e => !e.Contains("user32") && !e.Contains("kernel32"));
 
         public void Dispose()
         {

@@ -149,7 +149,13 @@ namespace UnityEngine
         {
             var t = Concrete(type);
             if (t is null) return null;
-            if (t == typeof(GameObject)) return new GameObject(fieldName, false, owner.transformRef);
+            if (t == typeof(GameObject))
+            {
+                // under a UI object, a child is a UI object too (it has a RectTransform, as every UI object has)
+                var go = new GameObject(fieldName, false, owner.transformRef);
+                if (owner.transformRef is RectTransform) go.transformRef.ReplaceWithRect();
+                return go;
+            }
             if (typeof(Component).IsAssignableFrom(t))
             {
                 var child = new GameObject(fieldName, false, owner.transformRef);
