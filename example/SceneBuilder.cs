@@ -71,6 +71,9 @@ namespace Example
 
         public static void Build()
         {
+            // The project's physics setting: the world is measured in pixels.
+            Physics.gravity = new Vector3(0f, -1000f, 0f);
+
             // The window position the game saves when the player moves its view: a first run without it places the
             // view at the Windows taskbar through user32, which this machine lacks.
             if (!PlayerPrefs.HasKey("GameViewPosX")) { PlayerPrefs.SetFloat("GameViewPosX", 0f); PlayerPrefs.SetFloat("GameViewPosY", 1f); }
@@ -108,7 +111,7 @@ namespace Example
             ground.AddComponent<BoxCollider>().size = new Vector3(4000f, 40f, 200f);
             var plots = Obj("Buildings", town).transform;
             for (int i = 2; i <= 29; i++) Obj("plot_" + i, plots, -900f + i * 60f, 0f);
-            foreach (var name in new[] { "Arch", "Heros", "character", "monsters", "decorate", "EggContainer", "EggSpawnZone", "BulletPool", "BulletContainer" })
+            foreach (var name in new[] { "Arch", "Heros", "character", "monsters", "decorate", "EggContainer", "EggSpawnZone", "BulletPool", "BulletContainer", "Canvas" })
                 Obj(name, town);
             Obj("building", Obj("Vfx", town).transform);
             Obj("decorates", town.Find("Vfx"));
@@ -203,8 +206,8 @@ namespace Example
             ui.pnAltarTalk = Panel<PnAltarTalk>("pnAltarTalk", sceneUI);
             ui.ScreenGuidArrow = Panel<SceneGuidArrow>("ScreenGuidArrow", sceneUI);
             ui.UIMagic = Panel<UIMagic>("UIMagic", sceneUI);
-            ui.barBossHp = Panel<BarBossHp>("barBossHp", sceneUI);
-            ui.barCrystalHp = Panel<pnCrystalHp>("barCrystalHp", sceneUI);
+            ui.barBossHp = Resources.Load<GameObject>("Prefabs/UI/BarBossHp");
+            ui.barCrystalHp = Resources.Load<GameObject>("Prefabs/UI/BarCrystalHp");
             ui.pnMonster = Panel<PnMonster>("pnMonster", sceneUI);
             ui.pnCodex = Panel<PnCodex>("pnCodex", sceneUI);
             ui.pnCodex.GetComponent<PnCodex>().codexUnitPrefab = Resources.Load<GameObject>("Prefabs/UI/BarCodexUnit").GetComponent<BarCodexUnit>();

@@ -59,7 +59,7 @@ public class AnimatorUtil : MonoBehaviour
     public void Play(string state, Action onEnd, bool restart)
     {
         if (animator == null || string.IsNullOrEmpty(state)) { onEnd?.Invoke(); return; }
-        if (restart || currentState != state) animator.Play(state, -1, 0f);
+        if (restart || currentState != state || animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f) animator.Play(state, -1, 0f);
         currentState = state;
         onceState = state;
         onceEnd = onEnd;

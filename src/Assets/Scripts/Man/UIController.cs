@@ -91,6 +91,7 @@ public class UIController : MonoBehaviour
     public void Init()
     {
         Instance = this;
+        foreach (PnHeroManager pn in FindObjectsOfType<PnHeroManager>(true)) pn.InitializeSingleton();
         closeAllPanel();
     }
 

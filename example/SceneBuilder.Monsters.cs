@@ -1,0 +1,72 @@
+// The monsters' part of the scene: the monster shop panel (generator, auto slots, difficulty, the purchase bars) and
+// the HP-bar templates that the code instantiates for a boss and for the crystal.
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    public static partial class SceneBuilder
+    {
+        // The monsters the shop sells, one purchase bar each.
+        static readonly string[] ShopMonsters = { "Slime", "Goblin", "Skeleton", "Wolf", "13" };
+
+        static partial void BuildMonsters()
+        {
+            // In Unity these fields reference prefab assets: the code instantiates them under SceneUI.
+            ui.barBossHp = Resources.Load<GameObject>("Prefabs/UI/BarBossHp");
+            ui.barCrystalHp = Resources.Load<GameObject>("Prefabs/UI/BarCrystalHp");
+
+            var shop = ui.pnMonster.GetComponent<PnMonster>();
+            var t = shop.transform;
+            shop.Content = Ui("Content", t).transform;
+            foreach (var id in ShopMonsters) PurchaseBar(id, shop.Content);
+            shop.GenProgress = Ui("GenProgress", t).AddComponent<Slider>();
+            shop.GenCountTotal = Ui("GenCountTotal", t);
+            shop.GenCountTotal.AddComponent<TextMeshProUGUI>();
+            shop.GenCountRemain = Ui("GenCountRemain", t);
+            shop.GenCountRemain.AddComponent<TextMeshProUGUI>();
+            shop.btnLevelUp = Ui("btnLevelUp", t).AddComponent<Button>();
+            shop.btnLevelUp.gameObject.AddComponent<InfoMouseEvent>();
+            shop.toggle_auto = Ui("toggle_auto", t).AddComponent<Toggle>();
+            shop.toggle_auto.gameObject.AddComponent<InfoMouseEvent>();
+            Ui("Img_On", shop.toggle_auto.transform).AddComponent<Image>();
+            shop.slots = Ui("slots", t);
+            shop.GenSlots = new GameObject[4];
+            for (int i = 0; i < 4; i++)
+            {
+                var slot = Ui("GenSlot" + i, shop.slots.transform);
+                Ui("monster", Ui("Mask", slot.transform).transform).AddComponent<Image>();
+                Ui("Img_Bg_OutRing", slot.transform).AddComponent<Image>();
+                shop.GenSlots[i] = slot;
+            }
+            shop.gen_manual = Ui("gen_manual", t);
+            shop.gen_manual.AddComponent<InfoMouseEvent>();
+            shop.btn_clear = Ui("btn_clear", t).AddComponent<Button>();
+            shop.btn_dif_up = Ui("btn_dif_up", t).AddComponent<Button>();
+            shop.btn_dif_down = Ui("btn_dif_down", t).AddComponent<Button>();
+            shop.txt_dif_level = Ui("txt_dif_level", t).AddComponent<TextMeshProUGUI>();
+            shop.bg_dif = Ui("bg_dif", t);
+            shop.bg_dif.AddComponent<InfoMouseEvent>();
+            shop.debug_gen_add_btn = Ui("debug_gen_add_btn", t);
+            shop.debug_gen_add_btn.AddComponent<Button>();
+        }
+
+        // A monster card: clicking it (the Button's persistent listener) unlocks, buys or slots the monster.
+        static void PurchaseBar(string monsterId, Transform parent)
+        {
+            var go = Ui("bar_" + monsterId, parent);
+            var button = go.AddComponent<Button>();
+            go.AddComponent<InfoMouseEvent>();
+            var bar = go.AddComponent<BarMonsterPurchase>();
+            bar.monster_id = monsterId;
+            bar.img_monster = Ui("img_monster", go.transform);
+            bar.img_monster.AddComponent<Image>();
+            foreach (var name in new[] { "tps_lock_icon", "img_monsterMask", "img_mark" }) Ui(name, bar.img_monster.transform);
+            bar.monster_cost = Ui("monster_cost", go.transform);
+            bar.monster_cost.AddComponent<TextMeshProUGUI>();
+            bar.red_point = Ui("red_point", go.transform);
+            button.onClick.AddListener(bar.OnClick);
+        }
+    }
+}
