@@ -2,6 +2,7 @@
 // the HP-bar templates that the code instantiates for a boss and for the crystal.
 using TMPro;
 using UnityEngine;
+using UnityEngine.Host;
 using UnityEngine.UI;
 
 namespace Example
@@ -9,13 +10,19 @@ namespace Example
     public static partial class SceneBuilder
     {
         // The monsters the shop sells, one purchase bar each.
-        static readonly string[] ShopMonsters = { "Slime", "Goblin", "Skeleton", "Wolf", "13" };
+        static readonly string[] ShopMonsters = { "GreenSlime", "Goblin", "Skeleton", "Wolf", "13" };
 
         static partial void BuildMonsters()
         {
             // In Unity these fields reference prefab assets: the code instantiates them under SceneUI.
             ui.barBossHp = Resources.Load<GameObject>("Prefabs/UI/BarBossHp");
             ui.barCrystalHp = Resources.Load<GameObject>("Prefabs/UI/BarCrystalHp");
+
+            // The main menu's ticket counter that follows the mouse while a bought monster waits to be placed.
+            var menu = ui.uIMainMenu.GetComponent<UIMainMenu>();
+            menu.summon_num = Ui("summon_num", menu.transform);
+            Player.KeepNull(menu.summon_num.AddComponent<SummomNum>(), "fx_mouse_follow_obj");
+            menu.summon_num.SetActive(false);
 
             var shop = ui.pnMonster.GetComponent<PnMonster>();
             var t = shop.transform;

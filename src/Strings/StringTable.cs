@@ -53,7 +53,7 @@ namespace Strings
         public static string GetString594() => "2";
         public static string GetString595() => "30";
         public static string GetString596() => "building_bounce";
-        public static string StringAt760() => "crit";
+        public static string StringAt760() => "EVA";
         public static string StringAt761() => "HpMax";
         public static string StringAt762() => "character";
         public static string StringAt775() => "locked";
@@ -2334,7 +2334,7 @@ namespace Strings
         public static string upq() => "显示任务栏图标";
         public static string upr() => "隐藏任务栏图标";
         public static string uq() => "D";
-        public static string uyc() => "UISceneTop";
+        public static string uyc() => "SceneUI";
         public static string uyd() => "ClosePanel";
         public static string uye() => "已取消对话自动隐藏";
         public static string uzs() => "PnBuildingPortrait.ShowForBuilding: 建筑为空";

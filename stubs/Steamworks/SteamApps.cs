@@ -7,6 +7,8 @@ namespace Steamworks
     {
         private static readonly HashSet<uint> installedDlc = new HashSet<uint>();
 
+        static SteamApps() => UnityEngine.Host.Player.Resetting += installedDlc.Clear;
+
         public static bool BIsDlcInstalled(AppId_t appID) => installedDlc.Contains(appID.m_AppId);
 
         // Test-only: not part of Steamworks; the game never calls it.

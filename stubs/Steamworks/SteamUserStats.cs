@@ -1,5 +1,5 @@
-// Stand-in for Steamworks.NET's Steamworks.SteamUserStats: stats and achievements are kept in memory for the
-// process and every change is logged, so that an unlock can be seen.
+// Stand-in for Steamworks.NET's Steamworks.SteamUserStats: stats and achievements are kept in memory (until
+// Player.Reset) and every change is logged, so that an unlock can be seen.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -9,6 +9,8 @@ namespace Steamworks
     {
         private static readonly Dictionary<string, int> intStats = new Dictionary<string, int>();
         private static readonly HashSet<string> achieved = new HashSet<string>();
+
+        static SteamUserStats() => UnityEngine.Host.Player.Resetting += () => { intStats.Clear(); achieved.Clear(); };
 
         public static bool GetStat(string pchName, out int pData)
         {

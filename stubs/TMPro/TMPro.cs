@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -64,7 +65,9 @@ namespace TMPro
         }
     }
 
-    public class TMP_Dropdown : Selectable
+    // A click opens the option list as TMP does: a "Dropdown List" child with a Toggle "Item i: text" per option;
+    // clicking an item selects that option and closes the list.
+    public class TMP_Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -91,5 +94,24 @@ namespace TMPro
         }
 
         public void RefreshShownValue() { }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+            if (transform.Find("Dropdown List") != null) return;
+            var list = new GameObject("Dropdown List");
+            list.AddComponent<RectTransform>();
+            list.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                int index = i;
+                var item = new GameObject("Item " + i + ": " + m_Options[i].text);
+                item.AddComponent<RectTransform>();
+                item.transform.SetParent(list.transform, false);
+                var toggle = item.AddComponent<Toggle>();
+                toggle.isOn = i == m_Value;
+                toggle.onValueChanged.AddListener(_ => { Destroy(list); value = index; });
+            }
+        }
     }
 }

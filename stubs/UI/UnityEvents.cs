@@ -21,7 +21,7 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
-        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+        [SerializeField, Newtonsoft.Json.JsonProperty] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();  // a prefab description sets it
 
         public void RemoveAllListeners() => listeners.Clear();
 

@@ -64,14 +64,19 @@ namespace UnityEngine
             return x < y ? (x, y) : (y, x);
         }
 
-        // Pushes the dynamic side(s) apart along the contact normal (pointing from b to a) and stops their approach.
+        // Pushes the dynamic side(s) apart along the contact normal (pointing from b to a) and ends their approach, as
+        // PhysX's solver does with no bounce: against a static or kinematic side the approach stops; two moving bodies
+        // go on together at their common, momentum-weighted speed along the normal (OnCollisionEnter sees that speed).
         static void Resolve(Collider a, Rigidbody ra, bool dynA, Collider b, Rigidbody rb, bool dynB, Vector3 n, float depth)
         {
             if (depth <= 0f) return;
             float wa = dynA ? (dynB ? rb.mass / (ra.mass + rb.mass) : 1f) : 0f;
             float wb = dynB ? 1f - wa : 0f;
-            if (dynA) { ra.PushOut(n * (depth * wa)); ra.StopAlong(n); }
-            if (dynB) { rb.PushOut(n * (-depth * wb)); rb.StopAlong(n * -1f); }
+            if (dynA) ra.PushOut(n * (depth * wa));
+            if (dynB) rb.PushOut(n * (-depth * wb));
+            if (dynA && dynB) Rigidbody.EndApproach(ra, rb, n);
+            else if (dynA) ra.StopAlong(n);
+            else rb.StopAlong(n * -1f);
         }
 
         static void Send(Component to, string msg, object arg)

@@ -71,11 +71,25 @@ namespace UnityEngine
 
         internal void PushOut(Vector3 delta) => transform.position += Free(delta);
 
-        // Removes the part of the velocity that moves against the contact normal n.
+        // Removes the part of the velocity that moves against the contact normal n, and the default physic material's
+        // friction (0.6) takes up to 0.6 times that much off the sliding along the contact.
         internal void StopAlong(Vector3 n)
         {
             float d = Shape.Dot(_velocity, n);
-            if (d < 0f) _velocity -= n * d;
+            if (d >= 0f) return;
+            _velocity -= n * d;
+            float slide = Shape.Len(_velocity);
+            if (slide > 0f) _velocity -= _velocity * (Math.Min(slide, -0.6f * d) / slide);
+        }
+
+        // Two bodies in contact along n (pointing from b to a) that approach each other end at their common speed.
+        internal static void EndApproach(Rigidbody a, Rigidbody b, Vector3 n)
+        {
+            float va = Shape.Dot(a._velocity, n), vb = Shape.Dot(b._velocity, n);
+            if (va >= vb) return;
+            float v = (a._mass * va + b._mass * vb) / (a._mass + b._mass);
+            a._velocity += n * (v - va);
+            b._velocity += n * (v - vb);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace UnityEngine
         }
 
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "TownGame_Data");
-        public static string version => "2.1.3.1";
+        public static string version => "2.1.3";
         public static string productName => "TownGame";
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;

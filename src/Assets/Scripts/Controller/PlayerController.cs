@@ -7,8 +7,8 @@ using UnityEngine;
 public class PlayerController : MonoBehaviour
 {
     public Vector3 mousePosition;       // the mouse in world space; what is held follows it
-    public GameObject GrabGobj;         // what the hand holds: a hero, a monster (also one bought in the shop) or a tomb
-    public GameObject mouseDownHero;    // the hero pressed, by the mouse or from a portrait
+    [System.NonSerialized] public GameObject GrabGobj;         // what the hand holds: a hero, a monster (also one bought in the shop) or a tomb
+    [System.NonSerialized] public GameObject mouseDownHero;    // the hero pressed, by the mouse or from a portrait
     GameObject heldAtPress;             // what was already held when the mouse went down
     Tomb mouseDownTomb;
     Component pressedPlace;             // the altar, decoration or building pressed
@@ -27,6 +27,7 @@ public class PlayerController : MonoBehaviour
     void OnLeftMouseDown(Vector3 screenPos)
     {
         mousePosition = TortaVio.GetMouseWorldPos(transform);
+        if (UIController.Instance.UIMagic.GetComponent<UIMagic>().is_cast_ready) { UIController.Instance.UIMagic.GetComponent<UIMagic>().CastMagicGroundLane(); return; }
         heldAtPress = GrabGobj;
         if (GrabGobj != null)
         {

@@ -486,7 +486,7 @@ public class MonsterManager : CreatureManager, IGauge
                     TownMng.Instance.townData.AccumulatedMonsterIdKilled[monsterUnit.id.ToString()] > enemied[i] &&
                     Random.Range(0, 1000) < rate[i]) {
                     TownMng.Instance.SpawnItem(
-                        "EXPU",
+                        Strings.StringTable.hkn(),
                         1,
                         transform.position,
                         monsterUnit.id.ToString(),

@@ -37,6 +37,7 @@ public class GameDataMng: MonoBehaviour
 			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);
 
 		}
+		UIController.Instance.pnDecorate.GetComponent<PnDecorate>().ResetBars();
 
 
 	}

@@ -68,7 +68,7 @@ public class DefenseEgg : HeroManager
         {
             heroUnit.isDead = true;
             AnimatorHelp.ChangeAnimator(StringTable.EggDestroyState());
-            TownMng.Instance.HandleCrystalDestroyed();
+            TownMng.Instance.DungeonClear();
         }
         else if (heroUnit.hp > 0)
         {

@@ -1,0 +1,23 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BootTests
+    {
+        [Fact]
+        public void NewGameStartsInSlotZeroWithTheStartingKit()
+        {
+            using var game = new Game().Start();
+            game.Frames(10);
+            Assert.Empty(game.GameErrors);
+            var town = TownMng.Instance;
+            Assert.Equal(300, town.CoinCount);
+            Assert.Equal(10, town.GoldAmount);
+            Assert.Single(town.heros);
+            Assert.Single(town.buildings);
+            Assert.Equal(0, MainController.Instance.saveManager.currentSlot);
+            Assert.True(UIController.Instance.uISceneTop.activeSelf);
+        }
+    }
+}

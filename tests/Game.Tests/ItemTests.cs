@@ -1,0 +1,264 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Items and inventory, the codex, the language switch, audio, Steam achievements and the DLC check, and the
+    // quick-hide hotkey: each played from the start through the scene, frames and the player's clicks.
+    public class ItemTests
+    {
+        // What `show NAME` prints for a panel.
+        static string Shown(string name)
+        {
+            var text = new StringWriter();
+            new Example.Commands(text).Show(name);
+            return text.ToString();
+        }
+
+        // The mouse moving onto an object before it is pressed: Unity sends the pointer-enter and OnMouseEnter.
+        static void Hover(GameObject go)
+        {
+            foreach (var h in go.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData(EventSystem.current));
+            go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+        }
+
+        static Game AfterTutorial()
+        {
+            var game = new Game().Start();
+            game.Frames(10);
+            TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
+            game.Frames(10);
+            return game;
+        }
+
+        static int Stock(string id) => MenuDataManager.Instance.inventoryDataDict.TryGetValue(id, out int n) ? n : 0;
+
+        [Fact]
+        public void AMonsterDropIsPickedUpAndListedInTheInventoryPanel()
+        {
+            using var game = AfterTutorial();
+            var hero = TownMng.Instance.heros[0];
+            var monster = TownMng.Instance.SpawnMonster("Slime", "0");
+            monster.transform.position = hero.transform.position + new Vector3(60f, 0f, 0f);
+            var unit = monster.GetComponent<MonsterManager>().monsterUnit;
+            // The monster's own extra drop, made certain so that the outcome does not depend on the roll.
+            unit.extraDropItemId = "3002";
+            unit.extraDropItemRate = "1000";
+            unit.extraDropItemQuantity = 2;
+            for (int i = 0; i < 200 && Stock("3002") == 0; i++) game.Frames(10);
+
+            Assert.Equal(2, Stock("3002"));
+            game.Input.Click("inventoryTab");
+            Assert.Contains("Quantity: 2", Shown("pnInventory"));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void SellingAnItemPaysItsPriceAndTheLastOneLeavesThePanel()
+        {
+            using var game = AfterTutorial();
+            TownMng.Instance.SpawnItem("3001", 2, TownMng.Instance.altar.transform.position, "Slime", "");
+            game.Frames(120);
+            game.Input.Click("inventoryTab");
+            long coin = TownMng.Instance.CoinCount;
+            game.Input.Click("BarInventoryItem(Clone)");
+            Hover(Example.Commands.Find("BtnSell"));
+            game.Input.Click("BtnSell");
+            Assert.Equal(coin + 5, TownMng.Instance.CoinCount);
+            Assert.Equal(1, Stock("3001"));
+            Assert.Contains("Quantity: 1", Shown("pnInventory"));
+
+            Hover(Example.Commands.Find("BtnSell"));
+            game.Input.Click("BtnSell");
+            game.Frames(1);
+            Assert.Equal(coin + 10, TownMng.Instance.CoinCount);
+            Assert.False(MenuDataManager.Instance.inventoryDataDict.ContainsKey("3001"));
+            Assert.DoesNotContain("Quantity", Shown("pnInventory"));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void CoinsGoToTheTownAndNotToTheInventory()
+        {
+            using var game = AfterTutorial();
+            long coin = TownMng.Instance.CoinCount;
+            TownMng.Instance.SpawnItem("1001", 7, TownMng.Instance.altar.transform.position, "Slime", "");
+            game.Frames(120);
+            Assert.Equal(coin + 7, TownMng.Instance.CoinCount);
+            Assert.Empty(MenuDataManager.Instance.inventoryDataDict);
+            Assert.Empty(TownMng.Instance.items);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void AMonstersLootTableDropsABlueprintThatTheMouseTurnsIntoItsDecoration()
+        {
+            using var game = AfterTutorial();
+            var monster = TownMng.Instance.SpawnMonster("Slime", "0").GetComponent<MonsterManager>();
+            TownMng.Instance.townData.RecordMonsterKill("Slime");
+            // The blueprint comes at 10 % a roll: roll until it does, with a cap.
+            GameObject blueprint = null;
+            for (int i = 0; i < 300 && blueprint == null; i++)
+            {
+                monster.DropRewardsGamma();
+                blueprint = TownMng.Instance.items.FirstOrDefault(g => g.GetComponent<ItemManager>().itemUnit.itemID == Strings.StringTable.hkn());
+            }
+            Assert.NotNull(blueprint);
+            Assert.Equal("20001", blueprint.GetComponent<ItemManager>().itemUnit.decorateId);
+            game.Frames(150);
+            Assert.Contains(blueprint, TownMng.Instance.items);
+
+            Hover(blueprint);
+            game.Frames(1);
+            Assert.True(MenuDataManager.Instance.decorateDataList.First(d => d.id == 20001).is_unlock);
+            Assert.DoesNotContain(blueprint, TownMng.Instance.items);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TheCodexListsTheFirstHero()
+        {
+            using var game = AfterTutorial();
+            game.Input.Click("CodexTab");
+            string codex = Shown("pnCodex");
+            Assert.Contains("Name: " + HeroName(0), codex);
+            Assert.Contains("t_progress: 1/", codex);
+            Assert.Contains("Name: ???", codex);
+        }
+
+        static string HeroName(int heroId) =>
+            MainController.Instance.i18N_Controller.Translate(BuildingDataTable2.GetMyRecord(heroId.ToString()).Name);
+
+        [Fact]
+        public void TheLanguageDropdownSwitchesTheOpenPanelsTextsAndBack()
+        {
+            using var game = new Game().Start();
+            game.Frames(30);
+            game.Input.Click("settingTab");
+            Assert.Contains("t_language: Language", Shown("pnSetting"));
+            game.Input.Click("languageDropdown");
+            game.Input.Click("Item 1: Chinese_simplified");
+            Assert.Contains("t_language: 语言", Shown("pnSetting"));
+            game.Input.Click("languageDropdown");
+            game.Input.Click("Item 0: English");
+            Assert.Contains("t_language: Language", Shown("pnSetting"));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void ALanguageWithoutATranslationShowsTheEnglishText()
+        {
+            using var game = new Game().Start();
+            game.Frames(30);
+            game.Input.Click("settingTab");
+            game.Input.Click("languageDropdown");
+            game.Input.Click("Item 7: German");
+            Assert.Equal(Language.German, MainController.Instance.i18N_Controller.language);
+            Assert.Contains("t_language: Language", Shown("pnSetting"));
+        }
+
+        [Fact]
+        public void MusicStartsAtBootAndAButtonClickPlaysItsSound()
+        {
+            using var game = new Game().Start();
+            game.Frames(10);
+            Assert.Contains("[Audio] musicSource plays 村城_平静", game.Logs);
+            Assert.True(AudioManager.Instance.musicSource.isPlaying);
+            int before = game.Logs.Count;
+            game.Input.Click("settingTab");
+            Assert.Contains(game.Logs.Skip(before), l => l.StartsWith("[Audio]") && l.EndsWith("plays ui_click"));
+        }
+
+        [Fact]
+        public void TheMuteTogglesSilenceTheMusicAndTheClicks()
+        {
+            using var game = new Game().Start();
+            game.Frames(10);
+            game.Input.Click("settingTab");
+            game.Input.Click("toggleMuteMusic");
+            Assert.Equal(0f, AudioManager.Instance.musicSource.volume);
+            game.Input.Click("toggleMuteSFX");
+            game.Frames(30);
+            game.Input.Click("settingTab");
+            Assert.All(AudioSourcePool.Instance.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying), a => Assert.Equal(0f, a.volume));
+
+            game.Input.Click("toggleMuteMusic");
+            Assert.Equal(UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.musicVolume, AudioManager.Instance.musicSource.volume);
+        }
+
+        [Fact]
+        public void SummoningHeroesAtTheAltarUnlocksTheFirstSummonAchievement()
+        {
+            using var game = AfterTutorial();
+            game.Input.Click("Altar");
+            game.Input.Click("HeroJoin_Button");
+            game.Frames(30);
+            game.Input.Click("HeroJoin_Button");
+            game.Frames(30);
+            Assert.Equal(3, TownMng.Instance.heros.Count);
+            Assert.Single(game.Logs, "[Steam] achievement unlocked: ACH_SUMMON_1");
+            Assert.Empty(game.GameErrors);
+        }
+
+        static GameObject AltarSkinRow() =>
+            UIController.Instance.pnSetting.GetComponent<PnSetting>().toggleDevSupportAltarSkin.transform.parent.gameObject;
+
+        [Fact]
+        public void TheSupporterAltarSkinStaysLockedWithoutTheDlc()
+        {
+            using var first = AfterTutorial();
+            first.Input.Click("settingTab");
+            Assert.False(AltarSkinRow().activeInHierarchy);
+            UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.devSupportAltarSkin = true;
+
+            using var game = Relaunch.Again(first);
+            game.Frames(10);
+            Assert.False(MainController.Instance.dLC_Checker.DLC_DEV_SUPPORT);
+            Assert.False(UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.devSupportAltarSkin);
+            Assert.False(AltarSkinRow().activeSelf);
+        }
+
+        [Fact]
+        public void WithTheDlcOwnedTheAltarSkinRowIsOffered()
+        {
+            using var first = AfterTutorial();
+            using var game = Relaunch.Again(first);
+            Steamworks.SteamApps.SetDlcInstalledForTests(new Steamworks.AppId_t(0), true);
+            game.Frames(10);
+            Assert.True(MainController.Instance.dLC_Checker.DLC_DEV_SUPPORT);
+            Assert.True(AltarSkinRow().activeSelf);
+        }
+
+        [Fact]
+        public void TheQuickHideHotkeyFailsOutsideWindowsAndTheGameRunsOn()
+        {
+            using var game = new Game().Start();
+            game.Frames(10);
+            Assert.Contains(game.Errors, e => e.Contains("kernel32"));
+            Assert.Contains("Quick hide settings loaded: enabled = True, hotkey = Ctrl + W", game.Logs);
+            double t = GameTime.CurrentTime;
+            game.Frames(30);
+            Assert.True(GameTime.CurrentTime > t);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void ACustomQuickHideKeyIsShownAndKeptForTheNextLaunch()
+        {
+            using var first = new Game().Start();
+            first.Frames(10);
+            first.Input.Click("settingTab");
+            first.Input.Click("btnQuickHideCustomHotkeyEdit");
+            first.Input.Run("key F");
+            first.Frames(3);
+            Assert.Contains("txtQuickHideCustomHotkey: Ctrl + F", Shown("pnSetting"));
+
+            using var game = Relaunch.Again(first);
+            game.Frames(10);
+            Assert.Equal(KeyCode.F, QuickHideHotkeyManager.Instance.primaryKey);
+        }
+    }
+}
