@@ -62,12 +62,29 @@ namespace Example
         // One frame; the mouse events run inside it, after input is read and before Update, as in Unity.
         void Frame(Action inputEvents = null) { Player.Frame(inputEvents); FramesRun++; }
 
+        GameObject hovered;
+
+        // The mouse moves onto an object: the one it leaves gets exit, this one enter (pointer handlers, OnMouse*).
+        void MoveOnto(GameObject go, PointerEventData data)
+        {
+            if (go == hovered) return;
+            if (hovered != null)
+            {
+                foreach (var h in hovered.GetComponents<IPointerExitHandler>()) h.OnPointerExit(data);
+                hovered.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+            }
+            hovered = go;
+            foreach (var h in go.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(data);
+            go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+        }
+
         public void Click(string name)
         {
             GameObject go = Find(name);
             if (go == null) { output.WriteLine("[host] nothing to click: " + name); return; }
             var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(go) };
             Player.SetMouse(data.position);
+            Frame(() => MoveOnto(go, data));
             Player.SetMouseButton(0, true);
             Frame(() =>
             {
@@ -93,6 +110,7 @@ namespace Example
             Vector3 a = ScreenPoint(from), b = ScreenPoint(to);
             var data = new PointerEventData(EventSystem.current) { position = a };
             Player.SetMouse(a);
+            Frame(() => MoveOnto(from, data));
             Player.SetMouseButton(0, true);
             Frame(() =>
             {
@@ -123,7 +141,11 @@ namespace Example
                     foreach (var h in from.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
                     from.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
                 }
-                if (to != null) foreach (var h in to.GetComponents<IDropHandler>()) h.OnDrop(data);
+                if (to != null)
+                {
+                    foreach (var h in to.GetComponents<IDropHandler>()) h.OnDrop(data);
+                    MoveOnto(to, data);
+                }
             });
         }
 

@@ -15,6 +15,10 @@ namespace Example
         {
             // Heroes and monsters walk past the altar: its collider only catches the mouse and what is dropped on it.
             town.Find("Altar").GetComponent<BoxCollider>().isTrigger = true;
+            // The ground's position is its surface, where units stand: a hero held by the mouse is kept above it.
+            var ground = town.Find("Ground");
+            ground.localPosition = Vector3.zero;
+            ground.GetComponent<BoxCollider>().center = new Vector3(0f, -20f, 0f);
 
             // The hero info panel: PnHeroInfo.init wires its buttons and pointer events and hides it by its CanvasGroup.
             var info = ui.pnHeroInfo.GetComponent<PnHeroInfo>();
@@ -45,7 +49,7 @@ namespace Example
             Player.KeepNull(info, "cur_hero", "debug_hero", "uiElement");
 
             // The hero list: its rows come from the BarHeroManager prefab; the top bar's button opens and closes it.
-            var list = Object.FindObjectOfType<PnHeroManager>(true);
+            var list = sceneUI.Find("pnHeroManager").GetComponent<PnHeroManager>();
             list.pn_heroManager = list.gameObject;
             list.item = Resources.Load<GameObject>("Prefabs/UI/BarHeroManager");
             list.main_bg = Ui("main_bg", list.transform).transform;

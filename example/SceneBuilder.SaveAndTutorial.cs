@@ -1,6 +1,6 @@
-// The save, tutorial and UI hub part of the scene: the save-slot cards and the confirm popup, the altar's speech
-// bubble that the tutorial and the hints talk through, the top bar and the resource panel texts, the activity-event
-// button, the debug panel's inputs and buttons. Buttons get the persistent listeners that the inspector sets.
+// The save, tutorial and UI hub part of the scene: the save-slot cards, the altar's speech bubble that the tutorial
+// and the hints talk through, the activity-event button, the debug panel's command buttons and tutorial tester.
+// Buttons get the persistent listeners that the inspector sets.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,10 +11,23 @@ namespace Example
     {
         static partial void BuildSaveAndTutorial()
         {
-            // The save-slot cards: the card loads or starts its slot, its delete button asks first.
+            // The save-slot cards: the card loads or starts its slot, its delete button asks first; the summary texts
+            // sit in existObj, shown instead of newGameObj when the slot has a save.
             foreach (var card in ui.pnSetting.GetComponentsInChildren<BtnSave>(true))
             {
                 card.gameObject.AddComponent<Button>().onClick.AddListener(card.OnClick);
+                card.newGameObj = Ui("newGameObj", card.transform);
+                card.existObj = Ui("existObj", card.transform);
+                TextMeshProUGUI Text(string name) => Ui(name, card.existObj.transform).AddComponent<TextMeshProUGUI>();
+                card.saveTime = Text("saveTime");
+                card.hot_level_name = Text("hot_level_name");
+                card.hot_level = Text("hot_level");
+                card.honor = Text("honor");
+                card.coin = Text("coin");
+                card.gem = Text("gem");
+                card.gameTime = Text("gameTime");
+                card.buildingCount = Text("buildingCount");
+                card.heroCount = Text("heroCount");
                 card.btn_delete = Ui("btn_delete", card.transform);
                 card.btn_delete.AddComponent<Button>().onClick.AddListener(card.OnClickDelete);
             }
@@ -34,11 +47,13 @@ namespace Example
             activity.btn_debug = Ui("btn_debug", activity.transform);
             activity.btn_debug.AddComponent<Button>();
 
-            // The debug panel: its input fields, a button per command (the sane copy of each), and the tutorial tester.
+            // The debug panel (its input fields are placeholders): a button per command, the sane copy of each (the hero
+            // summons all carry corrupted offsets and are left out), and the tutorial tester with its step list.
             var debug = ui.pnDebug.transform;
-            DebugButton("btn_hot_level", debug, () => TownMng.Instance.TownHotLevelDebug());
-            DebugButton("btn_build", debug, () => TownMng.Instance.BuildDebug());
-            DebugButton("btn_monster", debug, () => TownMng.Instance.MonsterJoinDebug());
+            var townMng = main.GetComponent<TownMng>();
+            DebugButton("btn_hot_level", debug, townMng.TownHotLevelDebug);
+            DebugButton("btn_build", debug, townMng.BuildDebug);
+            DebugButton("btn_monster", debug, townMng.MonsterJoinDebug);
             DebugButton("btn_decor", debug, () => MenuDataManager.Instance.DebugUnlockDecorateAlt());
             DebugButton("btn_item", debug, () => MenuDataManager.Instance.DebugAddItemHighRange());
             Ui("TutorialTester", debug).AddComponent<TutorialTester>();

@@ -150,6 +150,10 @@ namespace Example
             altar.boss_summon_progress.AddComponent<SpriteRenderer>();
             Player.KeepNull(altar, "hero1", "hero2");
 
+            // The DLC check starts before MainController, which asks it while resolving the save slot (the project's
+            // script execution order).
+            var dlcChecker = Add<DLCChecker>("DLCChecker");
+
             // MainController's object, with the managers that its Start fetches and never adds.
             var mainGo = Obj("MainController");
             ui = mainGo.AddComponent<UIController>();
@@ -192,7 +196,7 @@ namespace Example
             sun.btn_coin.AddComponent<Button>();
             sun.btn_coin.AddComponent<InfoMouseEvent>();
             main.btnSun = sun;
-            main.dLC_Checker = Add<DLCChecker>("DLCChecker");
+            main.dLC_Checker = dlcChecker;
 
             // The UI panels that UIController hands out.
             ui.SceneUI = sceneUI.gameObject;

@@ -45,7 +45,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
                 UnityEngine.Debug.LogError("[BUG-HUNT] BugHunt Boss auto-summon cur_monster_level parse failed: " + ex.Message);
             }
         }
-        if (game_mode == WaveType.Defense && !isDefenseAutoGenerate)
+        if (game_mode == WaveType.Defense && !isDefenseAutoGenerate && boss_time_remain > 1.5F)
         {
             TortaVio.StartKeyedCoroutine(this, "OnDefenseAutoGenerate()", OnDefenseAutoGenerate());
         }

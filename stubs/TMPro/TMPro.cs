@@ -65,8 +65,8 @@ namespace TMPro
         }
     }
 
-    // A click opens the option list as TMP does: a "Dropdown List" child with a Toggle "Item i: text" per option;
-    // clicking an item selects that option and closes the list.
+    // A click opens the option list as TMP does: a "Dropdown List" child with a Toggle "Item i: text" per option
+    // (its "Item Label" shows the text); clicking an item selects that option and closes the list.
     public class TMP_Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
@@ -108,6 +108,9 @@ namespace TMPro
                 var item = new GameObject("Item " + i + ": " + m_Options[i].text);
                 item.AddComponent<RectTransform>();
                 item.transform.SetParent(list.transform, false);
+                var label = new GameObject("Item Label");
+                label.AddComponent<TextMeshProUGUI>().text = m_Options[i].text;
+                label.transform.SetParent(item.transform, false);
                 var toggle = item.AddComponent<Toggle>();
                 toggle.isOn = i == m_Value;
                 toggle.onValueChanged.AddListener(_ => { Destroy(list); value = index; });

@@ -15,6 +15,7 @@ namespace UnityEngine.Events
     {
         public Object target;      // a component, or a GameObject whose component has the method
         public string methodName;  // public, with no parameter or with the event's argument
+        public string stringArgument;  // when set, the method takes this string instead (the inspector's String mode)
     }
 
     [Serializable]
@@ -30,12 +31,13 @@ namespace UnityEngine.Events
             foreach (var p in m_PersistentCalls)
             {
                 if (p.target == null) continue;
+                var callArgs = p.stringArgument != null ? new object[] { p.stringArgument } : args;
                 var targets = p.target is GameObject go ? (Object[])go.GetComponents<Component>() : new[] { p.target };
                 foreach (var t in targets)
                 {
-                    var method = t.GetType().GetMethod(p.methodName, Array.ConvertAll(args, a => a?.GetType() ?? typeof(object))) ?? t.GetType().GetMethod(p.methodName, Type.EmptyTypes);
+                    var method = t.GetType().GetMethod(p.methodName, Array.ConvertAll(callArgs, a => a?.GetType() ?? typeof(object))) ?? t.GetType().GetMethod(p.methodName, Type.EmptyTypes);
                     if (method == null) continue;
-                    try { method.Invoke(t, method.GetParameters().Length == 0 ? null : args); }
+                    try { method.Invoke(t, method.GetParameters().Length == 0 ? null : callArgs); }
                     catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
                     break;
                 }

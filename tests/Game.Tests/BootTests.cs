@@ -17,7 +17,8 @@ namespace Game.Tests
             Assert.Single(town.heros);
             Assert.Single(town.buildings);
             Assert.Equal(0, MainController.Instance.saveManager.currentSlot);
-            Assert.True(UIController.Instance.uISceneTop.activeSelf);
+            // Start ran to its end: its last lines start the top bar's coin-per-minute counter.
+            Assert.Equal("0", UIController.Instance.uISceneTop.GetComponent<UISceneTop>().text_day_coin.text);
         }
     }
 }

@@ -21,6 +21,49 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Probe3()
+        {
+            using var game = new Game();
+            Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception || t == LogType.Error) errs.Add(m + "\n" + st); };
+            game.Start();
+            game.Frames(5);
+            TutorialManager.Instance.GoToStep(TutorialStep.Completed);
+            game.Frames(30);
+            Dump(game, "start");
+            var town = TownMng.Instance;
+            town.CoinCount = 100000; town.GoldAmount = 1000;
+            game.Input.Click("decorateTab");
+            game.Frames(3);
+            var pnd = UIController.Instance.pnDecorate.GetComponent<PnDecorate>();
+            var inv = MenuDataManager.Instance.inventoryDataDict;
+            int plot = 2;
+            foreach (var data in MenuDataManager.Instance.decorateDataList.ToList())
+            {
+                inv["tablet"] = 20; inv["3001"] = 20; inv["3002"] = 20;
+                MenuDataManager.Instance.pnDecorateData.lv = 6;
+                data.is_unlock = true; data.is_created = true;
+                pnd.RefreshBars();
+                var bar = pnd.content.GetComponentsInChildren<BarDecorate>().First(b => b.data == data);
+                bar.name = "bar_" + data.id;
+                game.Frames(1);
+                game.Input.Click("bar_" + data.id + "/btn_build");
+                game.Frames(1);
+                game.Input.Click("plot_" + plot); plot += 2;
+                game.Frames(30);
+                var deco = town.FindDecorate(data.id.ToString());
+                o.WriteLine(data.id + " placed " + (deco != null) + " built " + data.is_build + " " + deco?.GetComponent<DecorateController>()?.GetType().Name);
+                Dump(game, "" + data.id);
+                if (deco != null)
+                {
+                    game.Input.Click(deco.name);
+                    game.Frames(3);
+                    o.WriteLine(" menu " + UIController.Instance.pnDecorateDefault.activeSelf);
+                    Dump(game, "click " + data.id);
+                }
+            }
+        }
+
+        [Fact]
         public void Probe2()
         {
             using var game = new Game();
@@ -59,6 +102,13 @@ namespace Game.Tests
             var deco = town.FindDecorate("20002");
             o.WriteLine("placed " + deco + " " + (deco == null ? "" : deco.transform.position.ToString()) + " built " + data.is_build + " decorates " + town.decorates.Count + " editing " + BuildController.Instance.isEditing);
             Dump(game, "place");
+            var field = deco.GetComponent<DecorateField>();
+            o.WriteLine("field cd " + data.cd_current + " harvest active " + field.btn_harvest.activeSelf + " items " + town.items.Count);
+            data.cd_current = 0; game.Frames(2);
+            game.Input.Click("20002(Clone)/btn_harvest");
+            game.Frames(2);
+            o.WriteLine("field cd " + data.cd_current + " harvest active " + field.btn_harvest.activeSelf + " items " + town.items.Count + " pnDecorateDefault " + UIController.Instance.pnDecorateDefault.activeSelf);
+            Dump(game, "harvest");
         }
 
         [Fact]
@@ -106,6 +156,7 @@ namespace Game.Tests
             game.Frames(5);
             o.WriteLine("editing " + BuildController.Instance.isEditing + " buildings " + town.buildings.Count + " " + string.Join(",", town.buildings.Select(x => x.name + x.transform.position)) + " heroes " + town.heros.Count);
             Dump(game, "place");
+
             var bc = town.buildings[0].GetComponent<BuildingController>();
             bc.buildingUnit.tax = 50;
             long c0 = town.CoinCount;

@@ -163,6 +163,8 @@ namespace Game.Tests
             var magic = UIController.Instance.UIMagic.GetComponent<UIMagic>();
             Assert.True(magic.is_cast_ready);
             Assert.Equal("stone", magic.current_magic);
+            UnityEngine.Host.Player.SetMouse(Camera.main.WorldToScreenPoint(monster.transform.position));
+            game.Frames(1);
             game.Input.Click(monster.name);
             Assert.False(magic.is_cast_ready);
             Assert.Equal(1, TownMng.Instance.townData.AccumulatedMagicUse);
@@ -215,6 +217,18 @@ namespace Game.Tests
             monster.monsterUnit.buff_chance = 0f;
             Assert.True(game.Until(() => !hero.heroUnit.IsBuffActive("slow"), 200));
             Assert.Equal(0f, hero.heroUnit.SumModifiers("speedMove"));
+        }
+
+        [Fact]
+        public void AHeroAbilityPutsItsBuffOnTheMonsterItHits()
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            var monster = Fight.Monster("Slime", 800f, 100000f);
+            game.Frames(1);
+            hero.AddSpecialAbilityC(new SpecialAbility("burn", 100f, 1));
+            hero.AttackMonster(monster.gameObject);
+            Assert.True(monster.monsterUnit.IsBuffActive("burn"));
         }
 
         [Theory]

@@ -57,13 +57,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SellingAnItemPaysItsPriceAndTheLastOneLeavesThePanel()
+        public void HoveringAnItemShowsItsPriceAndSellingPaysItUntilTheLastOneLeaves()
         {
             using var game = AfterTutorial();
             TownMng.Instance.SpawnItem("3001", 2, TownMng.Instance.altar.transform.position, "Slime", "");
             game.Frames(120);
             game.Input.Click("inventoryTab");
             long coin = TownMng.Instance.CoinCount;
+            Hover(Example.Commands.Find("BarInventoryItem(Clone)"));
+            string tooltip = Shown("pnItemInfo");
+            Assert.Contains("t_name: Wood", tooltip);
+            Assert.Contains("t_price: 5", tooltip);
             game.Input.Click("BarInventoryItem(Clone)");
             Hover(Example.Commands.Find("BtnSell"));
             game.Input.Click("BtnSell");

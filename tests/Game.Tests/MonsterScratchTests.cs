@@ -14,7 +14,8 @@ namespace Game.Tests
         Game Town()
         {
             var game = new Game();
-            Application.logMessageReceived += (m, st, t) => { if ((t == LogType.Exception || t == LogType.Error) && !m.Contains("32.dll")) o.WriteLine("EXC " + m + "\n" + string.Join("\n", st.Split('\n').Take(5))); };
+            var seen = new System.Collections.Generic.HashSet<string>();
+            Application.logMessageReceived += (m, st, t) => { if ((t == LogType.Exception || t == LogType.Error) && !m.Contains("32.dll") && !m.Contains("BarHeroManager") && seen.Add(m + st.Split('\n')[0])) o.WriteLine("EXC " + m + "\n" + string.Join("\n", st.Split('\n').Take(3))); };
             game.Start();
             game.Frames(5);
             TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
@@ -77,6 +78,84 @@ namespace Game.Tests
             bars = UnityEngine.Object.FindObjectsOfType<BarBossHp>();
             o.WriteLine("bars " + bars.Length + " " + string.Join(",", bars.Select(b => b.name + " act " + b.gameObject.activeInHierarchy + " mon " + b.monster + " v " + b.slider.value + " pos " + b.transform.position)));
             for (int k = 0; k < 10; k++) { game.Frames(30); if (m != null) Show("m", m); }
+        }
+
+        [Fact]
+        public void BT()
+        {
+            using var game = Town();
+            var hero = TownMng.Instance.heros[0].GetComponent<HeroManager>();
+            var m = TownMng.Instance.SpawnMonster("GreenSlime", "0");
+            m.transform.position = hero.transform.position + new Vector3(150, 10, 0);
+            var mm = m.GetComponent<MonsterManager>();
+            game.Frames(10);
+            mm.afw.enabled = false;
+            mm.target = hero.gameObject;
+            var tree = m.AddComponent<BehaviorDesigner.Runtime.BehaviorTree>();
+            tree.SetTasks(new BTMonsterMoveAndAttack(), new BTMonsterMeleeAttack(), new BTMonsterWait());
+            for (int k = 0; k < 30; k++) { game.Frames(5); Show("m", m); o.WriteLine($"   hero {hero.transform.position} hp {hero.heroUnit.hp} w {mm.weapon_col.enabled}"); }
+        }
+
+        [Fact]
+        public void Grab()
+        {
+            using var game = Town();
+            var m = TownMng.Instance.SpawnMonster("GreenSlime", "0");
+            m.transform.position = new Vector3(300, 10, 0);
+            game.Frames(30);
+            Show("before", m);
+            game.Input.Drag(m.name, "Altar");
+            Show("released", m);
+            o.WriteLine("  v " + m.GetComponent<Rigidbody>().velocity + " grab " + MainController.Instance.playerController.GrabGobj);
+            for (int k = 0; k < 8; k++) { game.Frames(10); Show("k", m); }
+        }
+
+        [Fact]
+        public void AllBT()
+        {
+            using var game = Town();
+            var hero = TownMng.Instance.heros[0].GetComponent<HeroManager>();
+            var b = TownMng.Instance.buildings[0].GetComponent<BuildingController>();
+            b.buildingUnit.tax = 10;
+            var cases = new (string id, Func<BehaviorDesigner.Runtime.Tasks.Task> t)[] {
+                ("GreenSlime", () => new BTMonsterPatrol()), ("GreenSlime", () => new BTMonsterEscape()), ("GreenSlime", () => new BTMonsterFear()),
+                ("GreenSlime", () => new BTMonsterGrab()), ("GreenSlime", () => new BTMonsterMagicAttack()), ("GreenSlime", () => new BTMonsterRangeAttack()),
+                ("GreenSlime", () => new BTMonsterAdvance()), ("GoblinThief", () => new BTMonsterPatrol_theif()), ("GoblinThief", () => new BTMonsterStealFight()),
+                ("BossFlower", () => new BTBossflowerPatrol()), ("BossFlower", () => new BTBossFlowerAttack()), ("BossVampire", () => new BTBossVampirePatrol()),
+                ("BossVampire", () => new BTBossVampireAttack()), ("BossDragon", () => new BTBossDragonAttack()), ("GreenSlime", () => new BTMonsterWait()) };
+            foreach (var (id, mk) in cases)
+            {
+                var m = TownMng.Instance.SpawnMonster(id, "0");
+                m.transform.position = hero.transform.position + new Vector3(40, 10, 0);
+                game.Frames(5);
+                var mm = m.GetComponent<MonsterManager>();
+                mm.afw.enabled = false;
+                mm.target = id == "GoblinThief" && mk().GetType() == typeof(BTMonsterStealFight) ? b.gameObject : hero.gameObject;
+                var task = mk();
+                o.WriteLine("=== " + task.GetType().Name + " on " + id);
+                var tree = m.AddComponent<BehaviorDesigner.Runtime.BehaviorTree>();
+                tree.SetTasks(task);
+                var p0 = m.transform.position; float hp0 = hero.heroUnit.hp;
+                game.Frames(90);
+                if (m != null) Show("after", m);
+                o.WriteLine($"   moved {(m == null ? 0 : (m.transform.position - p0).x):F1} herohp {hp0}->{hero.heroUnit.hp} tax {b.buildingUnit.tax}");
+                if (m != null) UnityEngine.Object.Destroy(m);
+                game.Frames(1);
+            }
+        }
+
+        [Fact]
+        public void Melee()
+        {
+            using var game = Town();
+            var hero = TownMng.Instance.heros[0].GetComponent<HeroManager>();
+            var monster = TownMng.Instance.SpawnMonster("GreenSlime", "0").GetComponent<MonsterManager>();
+            monster.transform.position = hero.transform.position + new Vector3(20, 0, 0);
+            game.Frames(2);
+            monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
+            monster.target = hero.gameObject;
+            monster.afw.SetState(MonsterState.fight);
+            for (int f = 0; f < 100; f++) { game.Frames(3); var st = monster.afw.currentState; var ai = st as MonsterCombatAi; string s2 = ai == null ? "" : typeof(MonsterCombatAi).GetField("state", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(ai).ToString(); o.WriteLine($"   {st} {s2} x {monster.transform.position.x:F1} hx {hero.transform.position.x:F1} {hero.fsm.currentState} house {hero.heroUnit.isInHouse} gr {hero.isGround} w {monster.weapon_col.enabled} anim {monster.AnimatorHelp.drc()} hhp {hero.heroUnit.hp} tgt {monster.target?.name} stay {((System.Collections.Generic.HashSet<GameObject>)typeof(MonsterWeaponCol).GetField("HaveStayColliderTarget", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(monster.weapon_col.GetComponent<MonsterWeaponCol>())).Count} dodge {hero.heroUnit.ComputeScaledStatC(Strings.StringTable.CachedString3350())} wpos {monster.weapon_col.transform.position.x:F1}"); }
         }
 
         [Fact]

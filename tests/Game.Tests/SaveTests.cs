@@ -21,7 +21,8 @@ namespace Game.Tests
             return next.Start();
         }
 
-        public static string SlotFile(int slot) => Path.Combine(Application.persistentDataPath, "76561190000000001", "SaveFile" + slot + ".dat");
+        public static string SlotFile(int slot) =>
+            Path.Combine(Application.persistentDataPath, Steamworks.SteamUser.GetSteamID().ToString(), "SaveFile" + slot + ".dat");
     }
 
     public class SaveTests
@@ -87,6 +88,21 @@ namespace Game.Tests
             Assert.Equal(500, TownMng.Instance.CoinCount);
             Assert.True(File.Exists(Relaunch.SlotFile(1)));
             Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void ARelaunchContinuesTheLastSavedSlot()
+        {
+            using var first = new Game().Start();
+            first.Frames(10);
+            first.Input.Click("settingTab");
+            first.Input.Click("BtnSave1");
+            first.Frames(10);
+            TownMng.Instance.AddCoin(5);
+            using var game = Relaunch.Again(first);
+            game.Frames(10);
+            Assert.Equal(1, MainController.Instance.saveManager.currentSlot);
+            Assert.Equal(305, TownMng.Instance.CoinCount);
         }
 
         [Fact]

@@ -121,7 +121,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DebugPanelCommandsSetTheHotLevelAndAddAnItem()
+        public void DebugPanelCommandsSetTheHotLevelAndAddItemsBuildingsAndMonsters()
         {
             using var game = new Game().Start();
             game.Frames(10);
@@ -137,6 +137,14 @@ namespace Game.Tests
             debug.item_ID_input.text = "1001";
             game.Input.Click("btn_item");
             Assert.False(MenuDataManager.Instance.inventoryDataDict.ContainsKey("1001"));
+            debug.building_ID_input.text = "1";
+            game.Input.Click("btn_build");
+            Assert.Equal(2, TownMng.Instance.buildings.Count);
+            debug.monster_ID_input.text = "13";
+            debug.monster_hp_input.text = "77";
+            debug.monster_atk_input.text = "none";
+            game.Input.Click("btn_monster");
+            Assert.Equal(77, TownMng.Instance.monsters.Single().GetComponent<MonsterManager>().monsterUnit.hp);
             Assert.Empty(game.GameErrors);
         }
 
@@ -177,7 +185,7 @@ namespace Game.Tests
             game.Input.Click("monsterTab");
             game.Frames(20);
             Assert.Equal(0, dots.GetCategoryCount("monster"));
-            TownMng.Instance.town_level = 1;
+            UnlockConditionMng.Instance.FindMonsterData("Goblin").conditions.Clear();
             game.Frames(20);
             Assert.Equal(1, dots.GetCategoryCount("monster"));
             Assert.True(dots.IsRedDotActive("MonsterRedDot_Goblin"));

@@ -55,7 +55,7 @@ public class PnMonster : MonoBehaviour
     {
         if (int.Parse(LevelTable2.GetRows()[MenuDataManager.Instance.genMonsterData.level].GetCost()) <= TownMng.Instance.CoinCount)
         {
-            TownMng.Instance.TrySpendCurrency("1", int.Parse(LevelTable2.GetRows()[MenuDataManager.Instance.genMonsterData.level].GetCost()), StringTable.GetString114());
+            TownMng.Instance.TrySpendCurrency(StringTable.GetString490(), int.Parse(LevelTable2.GetRows()[MenuDataManager.Instance.genMonsterData.level].GetCost()), StringTable.GetString114());
             MenuDataManager.Instance.genMonsterData.IncrementLevel();
             UpdateGenInfo();
             CloseLevelUpInfoPanels();

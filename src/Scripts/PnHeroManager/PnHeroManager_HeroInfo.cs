@@ -456,19 +456,19 @@ public class PnHeroInfo : MonoBehaviour
         }
         #endregion
         #region HP
-        heroHp.GetComponent<Slider>().value = cur_hero.heroUnit.hp / cur_hero.heroUnit.bpb("ln");
+        heroHp.GetComponent<Slider>().value = cur_hero.heroUnit.hp / cur_hero.heroUnit.bpb(StringTable.StringAt761());
         float buffChange = ShieldBuffExtensions.GetShieldAmount(cur_hero.heroUnit);
         bool isHpUp = buffChange > 0; // 是否有护盾加成
         string currentHPText;
         if (isHpUp)
         {
             int hp_cur = Mathf.FloorToInt(cur_hero.heroUnit.hp + buffChange); // 当前生命值
-            int hp_max = Mathf.FloorToInt(cur_hero.heroUnit.bpb("ln")); // 生命上限
+            int hp_max = Mathf.FloorToInt(cur_hero.heroUnit.bpb(StringTable.StringAt761())); // 生命上限
             currentHPText = $"<color=#00FF33>{hp_cur.ToString()}</color>/{hp_max.ToString()}";
         }
         else
         {
-            currentHPText = Mathf.FloorToInt(cur_hero.heroUnit.hp).ToString() + "/" + Mathf.FloorToInt(cur_hero.heroUnit.bpb("ln")).ToString();
+            currentHPText = Mathf.FloorToInt(cur_hero.heroUnit.hp).ToString() + "/" + Mathf.FloorToInt(cur_hero.heroUnit.bpb(StringTable.StringAt761())).ToString();
         }
 
         if (currentHPText != any6 || isHpUp != any7)

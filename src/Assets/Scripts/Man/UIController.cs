@@ -92,6 +92,7 @@ public class UIController : MonoBehaviour
     {
         Instance = this;
         foreach (PnHeroManager pn in FindObjectsOfType<PnHeroManager>(true)) pn.InitializeSingleton();
+        pnHeroInfo.GetComponent<PnHeroInfo>().init();
         closeAllPanel();
     }
 
@@ -133,6 +134,7 @@ public class UIController : MonoBehaviour
     public void OpenHeroInfo()
     {
         closeAllPanel();
+        pnHeroInfo.SetActive(true);
     }
 
     /// <summary>

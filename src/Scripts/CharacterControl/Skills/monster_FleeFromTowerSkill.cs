@@ -16,7 +16,7 @@ public class MonsterFleeState : HeroStateBase
         brain.isWorking = true;
         if (monster == null || monster.monsterUnit == null || monster.monsterUnit.isDead)
             return;
-        Buff b = monster.monsterUnit.GetBuffOrNull("Buff_MobBT");
+        Buff b = monster.monsterUnit.GetBuffOrNull(Strings.StringTable.GetString201());
         if (b == null)
         {
             Debug.LogError("<color=#ffff00>找不到对应buff，默认已到：</color>" + monster.monsterUnit.id + Strings.StringTable.CachedString3175());

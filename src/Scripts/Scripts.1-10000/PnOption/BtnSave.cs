@@ -38,7 +38,7 @@ public class BtnSave : MonoBehaviour
         existObj.SetActive(true);
         saveTime.text = saveHeadInfo.LastWriteTime.ToString(@"yyyy-MM-dd HH:mm:ss");
 
-        if (TownMng.Instance.hot_cycle > 0)
+        if (saveHeadInfo.HotCycle > 0)
         {
             hot_level_name.text = MainController.Instance.i18N_Controller.GetValue("hlt", null);
         }

@@ -142,7 +142,7 @@ public class BarDecorate : MonoBehaviour
             UIController.Instance.ShowSimplePanel(MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.building_upgrate_fail_has_max, null), UIController.tiptexttype.WARNING, null, 0f);
             return;
         }
-        if (TownMng.Instance.CanMeetLimit("tablet", int.Parse(MenuDataManager.Instance.FindDecorateByIdThird(data.id).GetEntryTitle(data.lv)), "升级") && TownMng.Instance.ValidateRequirements(MenuDataManager.Instance.FindDecorateByIdThird(data.id).ReadPipeCounts(data.lv)))
+        if (TownMng.Instance.CanMeetLimit("tablet", int.Parse(MenuDataManager.Instance.FindDecorateByIdThird(data.id).GetEntryTitle(data.lv)), "tablet") && TownMng.Instance.ValidateRequirements(MenuDataManager.Instance.FindDecorateByIdThird(data.id).ReadPipeCounts(data.lv)))
         {
 
             if (data.is_build)
@@ -150,7 +150,7 @@ public class BarDecorate : MonoBehaviour
                 TownMng.Instance.FindDecorate(data.id.ToString()).GetComponent<DecorateController>().OnTierLocked();
             }
 
-            TownMng.Instance.TrySpendCurrency("tablet", int.Parse(MenuDataManager.Instance.FindDecorateByIdThird(data.id).GetEntryTitle(data.lv)), "升级");
+            TownMng.Instance.TrySpendCurrency("tablet", int.Parse(MenuDataManager.Instance.FindDecorateByIdThird(data.id).GetEntryTitle(data.lv)), "tablet");
 
             TownMng.Instance.CanAffordAllOnce(MenuDataManager.Instance.FindDecorateByIdThird(data.id).ReadPipeCounts(data.lv));
 
@@ -269,7 +269,7 @@ public class BarDecorate : MonoBehaviour
 
             BuildDefinition dto = BuildDataTable.Find(data.id.ToString());
             bool itemsEnough = CheckItemsEnough(dto);
-            bool tabletEnough = TownMng.Instance.CanMeetLimit("tablet", int.Parse(dto.GetTabletCost()), "解锁");
+            bool tabletEnough = TownMng.Instance.CanMeetLimit("tablet", int.Parse(dto.GetTabletCost()), "tablet");
             btn_create.GetComponent<Button>().interactable =
                 itemsEnough && tabletEnough;
             btn_create.GetComponent<Image>().sprite =
@@ -511,13 +511,13 @@ public class BarDecorate : MonoBehaviour
         bool itemsEnough = CheckItemsEnough(dto);
 
         // 继续执行资源数量校验
-        bool tabletEnough = TownMng.Instance.CanMeetLimit("tablet", int.Parse(dto.GetTabletCost()), "解锁");
+        bool tabletEnough = TownMng.Instance.CanMeetLimit("tablet", int.Parse(dto.GetTabletCost()), "tablet");
 
         if (itemsEnough && tabletEnough)
         {
             DeductMaterials(dto);
             // 扣除资源数量
-            TownMng.Instance.TrySpendCurrency("tablet", int.Parse(dto.GetTabletCost()), "解锁");
+            TownMng.Instance.TrySpendCurrency("tablet", int.Parse(dto.GetTabletCost()), "tablet");
             data.is_created = true;
 
             RefreshDisplayCore();
@@ -565,7 +565,7 @@ public class BarDecorate : MonoBehaviour
         if (data.is_unlock && !data.is_created)
         {
             bool itemsEnough = CheckItemsEnough(BuildDataTable.Find(data.id.ToString()));
-            bool tabletEnough = TownMng.Instance.CanMeetLimit("tablet", int.Parse(BuildDataTable.Find(data.id.ToString()).GetTabletCost()), "解锁");
+            bool tabletEnough = TownMng.Instance.CanMeetLimit("tablet", int.Parse(BuildDataTable.Find(data.id.ToString()).GetTabletCost()), "tablet");
             btn_create.GetComponent<Button>().interactable =
                 itemsEnough && tabletEnough;
             btn_create.GetComponent<Image>().sprite =

@@ -315,7 +315,7 @@ public partial class TownMng : MonoBehaviour
         GameObject monster;
         if (MonsterDataLookup.Get(monsterId) != null)
         {
-            monster = SpawnMonster2((monsterId).ToString(), StringTable.MonsterSpawnArg());
+            monster = SpawnMonster(monsterId, true, StringTable.MonsterSpawnArg());
         }
         else
         {
