@@ -55,7 +55,8 @@ namespace Example
 
         static Vector3 ScreenPoint(GameObject go)
         {
-            if (go.transform is RectTransform || Camera.main == null) return go.transform.position;
+            // screen-space UI sits under the canvas in screen coordinates; the town and world-space UI go through the camera
+            if (go.GetComponentInParent<Canvas>() != null || Camera.main == null) return go.transform.position;
             return Camera.main.WorldToScreenPoint(go.transform.position);
         }
 

@@ -57,6 +57,31 @@ namespace Example
             shop.bg_dif.AddComponent<InfoMouseEvent>();
             shop.debug_gen_add_btn = Ui("debug_gen_add_btn", t);
             shop.debug_gen_add_btn.AddComponent<Button>();
+            CardInfoPanels();
+        }
+
+        // The panels that a card opens while the mouse is on it: its unlock condition, or its drops.
+        static void CardInfoPanels()
+        {
+            var lockInfo = ui.pnLockInfo.GetComponent<PnLockInfo>();
+            lockInfo.t_desc = Ui("t_desc", lockInfo.transform);
+            lockInfo.t_desc.AddComponent<TextMeshProUGUI>();
+            lockInfo.slider = Ui("slider", lockInfo.transform);
+            lockInfo.slider.AddComponent<Slider>();
+            var dropInfo = ui.pnDropInfo.GetComponent<PnDropInfo>();
+            dropInfo.t_monster_name = Ui("t_monster_name", dropInfo.transform);
+            dropInfo.t_monster_name.AddComponent<TextMeshProUGUI>();
+            dropInfo.t_drop_coin = Ui("t_drop_coin", dropInfo.transform);
+            dropInfo.t_drop_coin.AddComponent<TextMeshProUGUI>();
+            dropInfo.maincontent = dropInfo.transform;
+            dropInfo.content = Ui("content", dropInfo.transform).transform;
+            // the row template (a prefab asset in Unity): kept under an inactive holder, its copies go into content
+            var templates = Ui("templates", dropInfo.transform);
+            templates.SetActive(false);
+            dropInfo.iteminfo_prefab = Ui("iteminfo", templates.transform);
+            Ui("Item_title", dropInfo.iteminfo_prefab.transform).AddComponent<TextMeshProUGUI>();
+            Ui("Item_icon", dropInfo.iteminfo_prefab.transform).AddComponent<Image>();
+            Ui("item_drop", dropInfo.iteminfo_prefab.transform).AddComponent<TextMeshProUGUI>();
         }
 
         // A monster card: clicking it (the Button's persistent listener) unlocks, buys or slots the monster.

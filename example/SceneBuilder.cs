@@ -150,9 +150,10 @@ namespace Example
             altar.boss_summon_progress.AddComponent<SpriteRenderer>();
             Player.KeepNull(altar, "hero1", "hero2");
 
-            // The DLC check starts before MainController, which asks it while resolving the save slot (the project's
-            // script execution order).
+            // The DLC check and the game clock start before MainController, which asks the one and restores the saved
+            // play time into the other while resolving the save slot (the project's script execution order).
             var dlcChecker = Add<DLCChecker>("DLCChecker");
+            Add<GameTime>("GameTime");
 
             // MainController's object, with the managers that its Start fetches and never adds.
             var mainGo = Obj("MainController");
@@ -285,7 +286,6 @@ namespace Example
             steam.AddComponent<SteamAchievementTracker>();
             steam.AddComponent<SteamAchievementMng>();
             Add<UpdateManager>("UpdateManager");
-            Add<GameTime>("GameTime");
             Add<ObjectPoolManager>("ObjectPoolManager");
             Add<DPSManager>("DPSManager");
             Add<DamageTextManager>("DamageTextManager");
@@ -307,7 +307,7 @@ namespace Example
 
             // Panels start hidden, as in the scene file; the game opens them.
             foreach (Transform panel in sceneUI)
-                if ((panel.name.StartsWith("pn") && panel.name != "pnResource") || panel.name.StartsWith("bar") || panel.name == "UIMagic") panel.gameObject.SetActive(false);
+                if ((panel.name.StartsWith("pn") && panel.name != "pnResource") || panel.name.StartsWith("bar")) panel.gameObject.SetActive(false);
         }
     }
 }

@@ -159,13 +159,11 @@ namespace Game.Tests
             var tower = Fight.Tower(300f);
             var monster = Fight.Monster("Slime", 330f, 1000f);
             game.Frames(2);
-            game.Input.Click("magic_gobj");
+            game.Input.Click("magic_gobj");                                                                   // the tower's ready crystal
             var magic = UIController.Instance.UIMagic.GetComponent<UIMagic>();
             Assert.True(magic.is_cast_ready);
             Assert.Equal("stone", magic.current_magic);
-            UnityEngine.Host.Player.SetMouse(Camera.main.WorldToScreenPoint(monster.transform.position));
-            game.Frames(1);
-            game.Input.Click(monster.name);
+            game.Input.Click(monster.name);                                                                   // the spell lands there
             Assert.False(magic.is_cast_ready);
             Assert.Equal(1, TownMng.Instance.townData.AccumulatedMagicUse);
             Assert.Equal(50f, tower.data.cd_current, 0);

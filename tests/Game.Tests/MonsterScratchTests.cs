@@ -15,7 +15,7 @@ namespace Game.Tests
         {
             var game = new Game();
             var seen = new System.Collections.Generic.HashSet<string>();
-            Application.logMessageReceived += (m, st, t) => { if ((t == LogType.Exception || t == LogType.Error) && !m.Contains("32.dll") && !m.Contains("BarHeroManager") && seen.Add(m + st.Split('\n')[0])) o.WriteLine("EXC " + m + "\n" + string.Join("\n", st.Split('\n').Take(3))); };
+            Application.logMessageReceived += (m, st, t) => { if ((t == LogType.Exception || t == LogType.Error) && !m.Contains("32.dll") && !m.Contains("BarHeroManager") && seen.Add(m + st.Split('\n')[0])) o.WriteLine("EXC " + m + "\n" + string.Join("\n", st.Split('\n').Take(8))); };
             game.Start();
             game.Frames(5);
             TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
@@ -156,6 +156,36 @@ namespace Game.Tests
             monster.target = hero.gameObject;
             monster.afw.SetState(MonsterState.fight);
             for (int f = 0; f < 100; f++) { game.Frames(3); var st = monster.afw.currentState; var ai = st as MonsterCombatAi; string s2 = ai == null ? "" : typeof(MonsterCombatAi).GetField("state", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(ai).ToString(); o.WriteLine($"   {st} {s2} x {monster.transform.position.x:F1} hx {hero.transform.position.x:F1} {hero.fsm.currentState} house {hero.heroUnit.isInHouse} gr {hero.isGround} w {monster.weapon_col.enabled} anim {monster.AnimatorHelp.drc()} hhp {hero.heroUnit.hp} tgt {monster.target?.name} stay {((System.Collections.Generic.HashSet<GameObject>)typeof(MonsterWeaponCol).GetField("HaveStayColliderTarget", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(monster.weapon_col.GetComponent<MonsterWeaponCol>())).Count} dodge {hero.heroUnit.ComputeScaledStatC(Strings.StringTable.CachedString3350())} wpos {monster.weapon_col.transform.position.x:F1}"); }
+        }
+
+        [Fact]
+        public void Thief2()
+        {
+            using var game = Town();
+            var building = TownMng.Instance.buildings[0].GetComponent<BuildingController>();
+            building.buildingUnit.tax = 100;
+            var thief = TownMng.Instance.SpawnMonster("GoblinThief", "0").GetComponent<MonsterTheif>();
+            thief.transform.position = building.transform.position + new Vector3(30, 5, 0);
+            game.Frames(2);
+            thief.patrolTimer = thief.patrol_time;
+            game.Frames(10);
+            thief.transform.position = new Vector3(300, 5, 0);
+            thief.TakeDamage(1000f);
+            game.Frames(40);
+            Show("dead", thief.gameObject);
+            game.Input.Drag(thief.name, "Altar");
+            for (int f = 0; f < 20; f++) { game.Frames(3); Show("t", thief.gameObject); o.WriteLine($"    items {string.Join(",", TownMng.Instance.items.Select(i => i.GetComponent<ItemManager>().itemUnit.itemID))} capsule {thief.GetComponent<CapsuleCollider>().enabled} v {thief.GetComponent<Rigidbody>().velocity}"); }
+        }
+
+        [Fact]
+        public void Main()
+        {
+            using var game = Town();
+            game.Input.Click("monsterTab");
+            game.Input.Click("bar_GreenSlime");
+            var bought = MainController.Instance.playerController.GrabGobj.GetComponent<MonsterManager>();
+            game.Input.Click("Altar");
+            game.Frames(150);
         }
 
         [Fact]

@@ -41,7 +41,7 @@ public class PlayerController : MonoBehaviour
             return;
         }
         MonsterManager monster = Under<MonsterManager>(null);
-        if (monster != null && !monster.monsterUnit.isDead)
+        if (monster != null && (!monster.monsterUnit.isDead || monster.monsterType == MonsterKind.theif))
         {
             monster.EnterGrabState();
             GrabGobj = heldAtPress = monster.gameObject;

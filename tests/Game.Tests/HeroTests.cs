@@ -1,0 +1,429 @@
+// The heroes' jobs as the player sees them from the start: patrol, moving into a house, sleep, fight, knock-out and
+// healing, level-up, growing up; the mouse's grab and drop; the info panel and the hero list; teams, formation and
+// eggs from two parents; and the heroes' Behavior Designer tasks. Then the rules these rest on.
+using System;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HeroTests
+    {
+        static TownMng Town => TownMng.Instance;
+
+        static HeroManager FirstHero() => Town.heros[0].GetComponent<HeroManager>();
+
+        static BuildingController House() => Town.buildings[0].GetComponent<BuildingController>();
+
+        // A hero summoned as the altar summons one: it waits for a house (or not) where it is put.
+        static HeroManager Summon(float x, bool waitsForAHouse, string id = "1")
+        {
+            var hero = Town.SpawnHero(id, new Vector3(x, 0f, 0f), FirstHero().heroUnit.quality, false, waitsForAHouse).GetComponent<HeroManager>();
+            Town.RegisterObject(hero.gameObject);
+            return hero;
+        }
+
+        static MonsterManager SlimeBeside(HeroManager hero, float dx)
+        {
+            var slime = Town.SpawnMonster("Slime", "0");
+            slime.transform.position = hero.transform.position + new Vector3(dx, 20f, 0f);
+            return slime.GetComponent<MonsterManager>();
+        }
+
+        static bool Until(Game game, Func<bool> done, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++) game.Frames(1);
+            return done();
+        }
+
+        static string State(HeroManager hero) => hero.fsm.currentState.GetType().Name;
+
+        // The debug panel's tutorial tester (the developer picks the last step): the top bar and the panels' buttons
+        // that the tutorial hides come back.
+        static void EndTutorial(Game game)
+        {
+            UIController.Instance.pnDebug.SetActive(true);
+            game.Frames(1);
+            Example.Commands.Find("stepSelector").GetComponent<UnityEngine.UI.Dropdown>().value = (int)TutorialStep.Completed;
+            game.Frames(1);
+        }
+
+        // ---- the heroes' own life ----
+
+        [Fact]
+        public void TheStartingHeroPatrolsTheTown()
+        {
+            using var game = new Game().Start();
+            game.Frames(10);
+            var hero = FirstHero();
+            float x = hero.transform.position.x;
+            Assert.True(Until(game, () => Mathf.Abs(hero.transform.position.x - x) > 40f, 600));
+            Assert.Equal("PatrolState2", State(hero));
+            Assert.Equal(2f, hero.transform.position.y, 0);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void ASummonedHeroFindsAFreeHouseAndMovesIn()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var house = House();
+            var hero = Summon(house.transform.position.x + 150f, true);
+            game.Frames(1);
+            Assert.Equal("PatrolState", State(hero));
+            Assert.True(Until(game, () => !hero.heroUnit.isWaitToRegister, 900));
+            Assert.Equal(house.buildingUnit.guid, hero.heroUnit.buildingGuid);
+            Assert.Contains(hero.heroUnit.guid, house.buildingUnit.residents);
+            Assert.Equal("PatrolState2", State(hero));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void ATiredHeroSleepsAtHomeAndComesOutRested()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            hero.heroUnit.stamina = 1f;
+            Assert.True(Until(game, () => hero.heroUnit.isInHouse, 900));
+            Assert.Equal("WalkToTargetState", State(hero));
+            Assert.Equal(House().transform.position.x, hero.transform.position.x);
+            Assert.True(Until(game, () => !hero.heroUnit.isInHouse, 900));
+            Assert.Equal(hero.heroUnit.nlh, hero.heroUnit.stamina);
+            Assert.Equal("PatrolState2", State(hero));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void AHeroFightsAMonsterThatComesNearAndTakesItsDrop()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            var slime = SlimeBeside(hero, 80f);
+            Assert.True(Until(game, () => State(hero) == "HeroAttackState", 30));
+            Assert.Same(slime.gameObject, hero.target);
+            Assert.True(Until(game, () => State(hero) == "HeroCombatState", 60));
+            Assert.True(Until(game, () => slime == null, 900));
+            Assert.Equal(5, hero.heroUnit.exp);
+            Assert.Equal(3, hero.heroUnit.coin);
+            Assert.True(Until(game, () => State(hero) == "PatrolState2", 60));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void AKillThatFillsTheExperienceBarLevelsTheHeroUp()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            hero.heroUnit.exp = hero.heroUnit.MaxStack - 1;
+            float attack = hero.heroUnit.nlk;
+            SlimeBeside(hero, 80f);
+            Assert.True(Until(game, () => hero.heroUnit.level == 2, 900));
+            Assert.Equal("LevelUpState", State(hero));
+            Assert.Equal(0, hero.heroUnit.exp);
+            Assert.True(hero.heroUnit.nlk > attack);
+            Assert.Equal(hero.heroUnit.GetStat(Strings.StringTable.StringAt761()), hero.heroUnit.hp);
+            Assert.True(Until(game, () => State(hero) == "PatrolState2", 90));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void AKnockedOutHeroLiesStillUntilTheMouseHealsItBackOnItsFeet()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            hero.heroUnit.hp = 1f;
+            var slime = SlimeBeside(hero, 60f);
+            slime.monsterUnit.hp = 10000f;
+            Assert.True(Until(game, () => hero.heroUnit.isDead, 900));
+            Assert.Equal("KnockedOutState", State(hero));
+            UnityEngine.Object.Destroy(slime.gameObject);
+            game.Frames(30);
+            Assert.Equal("KnockedOutState", State(hero));
+            for (int click = 0; click < 4; click++)
+            {
+                game.Input.Click(hero.name);
+                game.Frames(3);
+            }
+            Assert.Equal(hero.heroUnit.GetStat(Strings.StringTable.StringAt761()), hero.heroUnit.hp);
+            Assert.True(Until(game, () => !hero.heroUnit.isDead, 90));
+            Assert.Equal("PatrolState2", State(hero));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void AChildGrowsUpOnItsFifthBirthday()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            hero.heroUnit.isChild = true;
+            hero.heroUnit.age = 4;
+            hero.fsm.ChangeState(NpcBehavior.child);
+            hero.heroUnit.born_time = GameTime.CurrentTime - 86400 + 240;
+            game.Frames(15);
+            Assert.Equal("HeroFollowBehaviour", State(hero));
+            Assert.True(Until(game, () => !hero.heroUnit.isChild, 60));
+            Assert.Equal(5, hero.heroUnit.age);
+            Assert.Equal("PatrolState2", State(hero));
+            Assert.Empty(game.GameErrors);
+        }
+
+        // ---- the mouse: grab and drop ----
+
+        [Fact]
+        public void DroppingAWaitingHeroOnAHouseMovesItIn()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var house = House();
+            var hero = Summon(house.transform.position.x + 300f, true);
+            game.Frames(2);
+            game.Input.Drag(hero.name, house.name);
+            Assert.False(hero.heroUnit.isWaitToRegister);
+            Assert.Equal(house.buildingUnit.guid, hero.heroUnit.buildingGuid);
+            Assert.True(Until(game, () => State(hero) == "PatrolState2", 60));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void DroppingAHeroOnTheAltarSetsItInTheRite()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var altar = Town.altar.GetComponent<AltarController>();
+            altar.altarUnit.level = 1;
+            altar.altarUnit.current_rite_count = 1;
+            var hero = FirstHero();
+            game.Input.Drag(hero.name, "Altar");
+            Assert.True(hero.heroUnit.isInAltar);
+            Assert.Same(hero.gameObject, altar.hero1);
+            Assert.Equal("IdleState2", State(hero));
+            game.Frames(30);
+            Assert.Equal(altar.h1_anchor.transform.position.x, hero.transform.position.x);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void DroppingAHeroOnAnotherMakesATeamThatFollowsItsLeader()
+        {
+            using var game = new Game().Start();
+            game.Frames(2);
+            var leader = Summon(-500f, false);
+            var member = FirstHero();
+            game.Frames(2);
+            game.Input.Drag(member.name, leader.name);
+            Assert.NotEqual(-1, leader.heroUnit.teamId);
+            Assert.Equal(leader.heroUnit.teamId, member.heroUnit.teamId);
+            Assert.True(leader.heroUnit.isTeamLeader);
+            Assert.Equal("HeroFollowState", State(member));
+            game.Frames(300);
+            Assert.Equal("HeroFollowState", State(member));
+            Assert.True(Mathf.Abs(member.transform.position.x - leader.transform.position.x) < 60f);
+            Assert.Empty(game.GameErrors);
+        }
+
+        // ---- the info panel and the hero list ----
+
+        static PnHeroInfo Info => UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>();
+
+        static string Text(GameObject go) => go.GetComponent<TMPro.TextMeshProUGUI>().text;
+
+        static Game StartWithoutTutorial()
+        {
+            var game = new Game().Start();
+            game.Frames(5);
+            EndTutorial(game);
+            return game;
+        }
+
+        [Fact]
+        public void ClickingAHeroShowsItsInfoPanelWhereItCanBeRenamed()
+        {
+            using var game = StartWithoutTutorial();
+            var hero = FirstHero();
+            game.Input.Click(hero.name);
+            game.Frames(3);
+            Assert.Same(hero, Info.cur_hero);
+            Assert.Equal(1f, Info.GetComponent<CanvasGroup>().alpha);
+            Assert.Equal("Arthur", Text(Info.heroName));
+            Assert.Equal("1", Text(Info.heroLevel));
+            Assert.Equal("100/100", Text(Info.t_heroHp));
+            game.Input.Click("pnHeroInfo/btn_rename");
+            var field = Info.rename_input.GetComponent<RenameController>().nameInputField;
+            Assert.True(field.gameObject.activeInHierarchy);
+            field.text = "Bob";
+            field.DeactivateInputField();
+            game.Frames(3);
+            Assert.Equal("Bob", hero.heroUnit.custom_name);
+            Assert.Equal("Bob", Text(Info.heroName));
+            Assert.False(Info.rename_input.activeSelf);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TheInfoPanelKicksAHeroOutOfItsHouseAndBuriesIt()
+        {
+            using var game = StartWithoutTutorial();
+            var hero = FirstHero();
+            var house = House();
+            game.Input.Click(hero.name);
+            game.Input.Click("pnHeroInfo/btn_kickout");
+            Assert.Null(hero.AssignedBuilding);
+            Assert.DoesNotContain(hero.heroUnit.guid, house.buildingUnit.residents);
+            hero.heroUnit.coin = 7;
+            game.Input.Click("pnHeroInfo/btn_bury");
+            Assert.True(UIController.Instance.pnPopupComfirm.activeSelf);
+            game.Input.Click("pnPopupComfirm/b_confirm");
+            game.Frames(2);
+            Assert.True(hero == null);
+            Assert.Empty(Town.heros);
+            Assert.Single(Town.tombs);
+            Assert.Equal(1, Town.townData.bury_hero_count);
+            Assert.Equal(0f, Info.GetComponent<CanvasGroup>().alpha);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TheTopBarOpensTheHeroListSortedByTheChosenKey()
+        {
+            using var game = StartWithoutTutorial();
+            var first = FirstHero();
+            var second = Summon(300f, false, "2");
+            second.LevelUpE();
+            game.Input.Click("btn_heroList");
+            game.Frames(3);
+            var list = UIController.Instance.SceneUI.transform.Find("pnHeroManager");
+            Assert.True(list.gameObject.activeSelf);
+            string[] Names()
+            {
+                var content = list.GetComponent<UnityEngine.UI.LoopScrollRect>().content;
+                var names = new string[content.childCount];
+                for (int i = 0; i < names.Length; i++) names[i] = content.GetChild(i).GetComponent<BarHeroManager>().t_name.text;
+                return names;
+            }
+            Assert.Equal(2, Names().Length);
+            list.Find("dropdown_sort").GetComponent<TMPro.TMP_Dropdown>().value = 3;
+            game.Frames(3);
+            Assert.Equal(new[] { Text(second), Text(first) }, Names());
+            game.Input.Click("pnHeroManager/btn_sort");
+            game.Frames(3);
+            Assert.Equal(new[] { Text(first), Text(second) }, Names());
+            game.Input.Click("btn_heroList");
+            Assert.False(list.gameObject.activeSelf);
+            Assert.Empty(game.GameErrors);
+        }
+
+        static string Text(HeroManager hero) => MainController.Instance.i18N_Controller.GetString(hero.heroUnit.heroName, null);
+
+        // ---- formation and eggs ----
+
+        [Fact]
+        public void SummoningTheBossSendsTheHeroesToTheirPlacesBesideTheAltar()
+        {
+            using var game = StartWithoutTutorial();
+            var first = FirstHero();
+            var second = Summon(-400f, false, "2");
+            Town.AddHot(100000f);
+            game.Frames(2);
+            game.Input.Click("btn_boss_summon");
+            Assert.Equal(WaveType.Boss, Town.game_mode);
+            Assert.Equal("HeroFormationState", State(first));
+            Assert.Equal("HeroFormationState", State(second));
+            float altarX = Town.altar.transform.position.x;
+            bool firstInPlace = false, secondInPlace = false;
+            Assert.True(Until(game, () =>
+            {
+                firstInPlace |= Mathf.Abs(first.transform.position.x - (altarX - 200f)) < 1f;
+                secondInPlace |= Mathf.Abs(second.transform.position.x - (altarX - 218f)) < 1f;
+                return firstInPlace && secondInPlace;
+            }, 600));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TwoHeroesOnTheAltarBecomeAnEggThatCarriesBothParentsGenes()
+        {
+            using var game = new Game().Start();
+            game.Frames(2);
+            var altar = Town.altar.GetComponent<AltarController>();
+            altar.altarUnit.level = 1;
+            altar.altarUnit.current_rite_count = 1;
+            var mother = FirstHero();
+            var father = Summon(300f, false, "2");
+            string genes = mother.heroUnit.RaceLabel + father.heroUnit.RaceLabel;
+            game.Frames(2);
+            game.Input.Drag(mother.name, "Altar");
+            game.Input.Drag(father.name, "Altar");
+            Assert.True(Until(game, () => UIController.Instance.BtnCreateEgg.activeSelf, 900));
+            game.Input.Click("BtnCreateEgg");
+            game.Frames(5);
+            Assert.Empty(Town.heros);
+            var egg = Assert.Single(Town.eggs).GetComponent<EggManager>().eggUnit;
+            Assert.All(genes, gene => Assert.Contains(gene, egg.egg_gene));
+            Assert.Empty(game.GameErrors);
+        }
+
+        // ---- the heroes' Behavior Designer tasks ----
+
+        [Fact]
+        public void AHeroRunByItsBehaviorTreePatrolsAndTurnsOnAMonsterInView()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            hero.fsm.enabled = false;
+            var patrol = new BTPatrol();
+            hero.gameObject.AddComponent<BehaviorDesigner.Runtime.BehaviorTree>().SetTasks(patrol);
+            game.Frames(1);
+            var point = patrol.CurrentPatrolPoint;
+            Assert.True(Until(game, () => patrol.SwapPoint == point, 600));
+            Assert.Equal(point.x, hero.transform.position.x, 5f);
+            var slime = SlimeBeside(hero, 100f);
+            game.Frames(1);
+            Assert.Same(slime.gameObject, hero.target);
+            Assert.Equal("HeroAttackState", State(hero));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TheFightReadyTasksFaceTheTargetAndWaitASecondBeforeTheFight()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            hero.fsm.enabled = false;
+            var slime = SlimeBeside(hero, -100f);
+            hero.target = slime.gameObject;
+            hero.gameObject.AddComponent<BehaviorDesigner.Runtime.BehaviorTree>().SetTasks(new BTFightReady(), new BTwaitTimeToFight());
+            game.Frames(20);
+            Assert.Equal(-1f, hero.transform.Find("Body/Sprite").localScale.x);
+            Assert.Equal("PatrolState2", State(hero));
+            Assert.True(Until(game, () => State(hero) == "HeroCombatState", 20));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TheHealTaskGetsAKnockedOutHeroUpOnceItsHealthIsFull()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            hero.fsm.enabled = false;
+            hero.heroUnit.isDead = true;
+            hero.heroUnit.hp = 50f;
+            hero.gameObject.AddComponent<BehaviorDesigner.Runtime.BehaviorTree>().SetTasks(new BTHeal());
+            game.Frames(60);
+            Assert.True(hero.heroUnit.isDead);
+            hero.heroUnit.hp = hero.heroUnit.GetStat(Strings.StringTable.StringAt761());
+            Assert.True(Until(game, () => !hero.heroUnit.isDead, 60));
+            Assert.Equal("PatrolState2", State(hero));
+            Assert.Empty(game.GameErrors);
+        }
+    }
+}

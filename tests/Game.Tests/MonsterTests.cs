@@ -1,0 +1,310 @@
+using System.Linq;
+using BehaviorDesigner.Runtime;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MonsterTests
+    {
+        // The town after the tutorial (picked in the debug panel's tutorial tester), where the monster shop is open.
+        static Game Town()
+        {
+            var game = new Game().Start();
+            game.Frames(5);
+            TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
+            game.Frames(5);
+            return game;
+        }
+
+        static PlayerController Hand => MainController.Instance.playerController;
+        static GenMonsterData Gen => MenuDataManager.Instance.genMonsterData;
+        static HeroManager FirstHero => TownMng.Instance.heros[0].GetComponent<HeroManager>();
+
+        // What the town's spawners do: a monster of the table at a place.
+        static MonsterManager Spawn(string id, Vector3 at)
+        {
+            var monster = TownMng.Instance.SpawnMonster(id, "0").GetComponent<MonsterManager>();
+            monster.transform.position = at;
+            return monster;
+        }
+
+        // Opens the main menu's monster tab and clicks a monster card.
+        static void Buy(Game game, string monsterId)
+        {
+            game.Input.Click("monsterTab");
+            game.Input.Click("bar_" + monsterId);
+        }
+
+        static bool RunUntil(Game game, System.Func<bool> done, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++) game.Frames(1);
+            return done();
+        }
+
+        [Fact]
+        public void ShopSellsAMonsterThatThePlayerPlacesInTheTownWhereItPatrols()
+        {
+            using var game = Town();
+            Buy(game, "GreenSlime");
+            var bought = Hand.GrabGobj.GetComponent<MonsterManager>();
+            Assert.True(bought.isPurchase && bought.isGrab);
+            Assert.False(UIController.Instance.pnMonster.activeSelf);
+
+            game.Input.Click("Altar");
+            Assert.False(bought.isPurchase || bought.isGrab || bought.monsterUnit.isGeneral);
+            Assert.NotSame(bought.gameObject, Hand.GrabGobj);
+            Assert.True(Hand.GrabGobj.GetComponent<MonsterManager>().isPurchase);
+            Assert.True(RunUntil(game, () => bought.isGround && bought.afw.currentState is MonsterBehaviour2, 30));
+            float x = bought.transform.position.x;
+            Assert.True(RunUntil(game, () => Mathf.Abs(bought.transform.position.x - x) > 20f, 150));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void MonsterPlacedBesideAHeroFightsItDiesAndDropsItsRewards()
+        {
+            using var game = Town();
+            var hero = FirstHero;
+            Buy(game, "GreenSlime");
+            var monster = Hand.GrabGobj.GetComponent<MonsterManager>();
+            game.Input.Click(hero.name);
+            bool fought = false;
+            Assert.True(RunUntil(game, () => { fought |= monster != null && monster.afw.currentState is MonsterCombatAi && monster.target == hero.gameObject; return monster == null; }, 1500));
+            Assert.True(fought);
+            Assert.Equal(1, TownMng.Instance.townData.AccumulatedMonsterIdKilled["GreenSlime"]);
+            Assert.Equal(3 + 10, hero.heroUnit.coin);    // the drop and, for a bought monster, its price
+            Assert.True(TownMng.Instance.HotPoints > 0);
+        }
+
+        [Fact]
+        public void MeleeMonsterHitsItsTargetForItsAttack()
+        {
+            using var game = Town();
+            var hero = FirstHero;
+            var monster = Spawn("GreenSlime", hero.transform.position + new Vector3(20, 0, 0));
+            game.Frames(2);
+            monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
+            monster.target = hero.gameObject;
+            monster.afw.SetState(MonsterState.fight);
+            Assert.True(RunUntil(game, () => hero.heroUnit.hp < 100f, 900));
+            Assert.Equal(100f - monster.monsterUnit.attack, hero.heroUnit.hp);
+        }
+
+        [Fact]
+        public void TicketsRefillAsTheBarFillsAndThePlayerCannotPlaceWithoutOne()
+        {
+            using var game = Town();
+            Gen.gen_count_remain = 0;
+            Gen.current_progress_time = 119.5f;
+            Buy(game, "GreenSlime");
+            Assert.Null(Hand.GrabGobj);
+            Assert.True(RunUntil(game, () => Gen.gen_count_remain == 1, 30));
+            Assert.Equal(0f, Gen.current_progress_time);
+
+            Buy(game, "GreenSlime");
+            var first = Hand.GrabGobj;
+            game.Input.Click("Altar");
+            Assert.Equal(0, Gen.gen_count_remain);
+            var second = Hand.GrabGobj;
+            game.Input.Click("Altar");    // no ticket left: the monster in the hand goes back
+            game.Frames(1);
+            Assert.True(second == null);
+            Assert.False(UIController.Instance.pnMonster.GetComponent<PnMonster>().isHold);
+            Assert.Equal(new[] { first }, TownMng.Instance.monsters.Where(m => m.GetComponent<MonsterManager>().monsterID == "GreenSlime"));
+        }
+
+        [Fact]
+        public void GeneratorLevelsUpForCoinsUpToItsLastLevel()
+        {
+            using var game = Town();
+            game.Input.Click("monsterTab");
+            game.Input.Click("btnLevelUp");
+            Assert.Equal(1, Gen.level);
+            Assert.Equal(250L, TownMng.Instance.CoinCount);
+            Assert.Equal("4", UIController.Instance.pnMonster.GetComponent<PnMonster>().GenCountTotal.GetComponent<TMPro.TextMeshProUGUI>().text);
+
+            TownMng.Instance.AddCoin(-200);
+            game.Input.Click("btnLevelUp");    // 100 needed, 50 left
+            Assert.Equal(1, Gen.level);
+            Assert.Equal(50L, TownMng.Instance.CoinCount);
+
+            Gen.level = LevelTable2.GetRows().Count - 1;
+            game.Frames(1);
+            Assert.False(UIController.Instance.pnMonster.GetComponent<PnMonster>().btnLevelUp.interactable);
+        }
+
+        [Fact]
+        public void AutoModeSpawnsTheSlottedMonstersAtTheChosenDifficulty()
+        {
+            using var game = Town();
+            var shop = UIController.Instance.pnMonster.GetComponent<PnMonster>();
+            var auto = MenuDataManager.Instance.autoGenMonsterData;
+            game.Input.Click("monsterTab");
+            game.Input.Click("toggle_auto");    // the altar must be level 1 first
+            Assert.False(auto.is_auto_gen_mode);
+            TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level = 1;
+            game.Frames(1);
+            game.Input.Click("toggle_auto");
+            Assert.True(auto.is_auto_gen_mode && shop.slots.activeSelf && !shop.btnLevelUp.gameObject.activeSelf);
+
+            game.Input.Click("bar_GreenSlime");
+            game.Input.Click("bar_GreenSlime");
+            Assert.Equal(new[] { "GreenSlime", "", "", "" }, auto.slot_monster_id.Values.ToArray());
+            Assert.True(shop.GenSlots[0].transform.Find("Img_Bg_OutRing").gameObject.activeSelf);
+
+            game.Input.Click("btn_dif_up");
+            game.Input.Click("btn_dif_up");    // level 1 altar: difficulty 2 at most
+            Assert.Equal(2, auto.dif_level);
+            Assert.Equal("II", shop.txt_dif_level.text);
+            game.Input.Click("btn_dif_down");
+            game.Input.Click("btn_dif_down");
+            Assert.Equal(1, auto.dif_level);
+
+            int before = TownMng.Instance.monsters.Count;
+            Assert.True(RunUntil(game, () => TownMng.Instance.monsters.Count > before, 400));
+            var spawned = TownMng.Instance.monsters.Last().GetComponent<MonsterManager>();
+            Assert.Equal("GreenSlime", spawned.monsterID);
+            Assert.Equal("1", spawned.monsterUnit.level);
+        }
+
+        [Fact]
+        public void LockedCardUnlocksWhenItsConditionIsMetAndTheClickClaimsIt()
+        {
+            using var game = Town();
+            var goblin = UIController.Instance.pnMonster.GetComponent<PnMonster>().Content.Find("bar_Goblin");
+            Gen.gen_count_remain = 2;
+            Gen.current_progress_time = 0f;
+            Buy(game, "Goblin");
+            Assert.Null(Hand.GrabGobj);
+            Assert.Equal(new[] { false, true }, TownMng.Instance.SlotStates["Goblin"]);
+
+            Buy(game, "GreenSlime");
+            game.Input.Click("Altar");
+            game.Input.Click("Altar");
+            game.Input.Click("Altar");    // out of tickets: the third goes back; two stay in town
+            game.Input.Click("monsterTab");
+            Assert.True(RunUntil(game, () => TownMng.Instance.SlotStates["Goblin"][0], 30));
+            Assert.True(goblin.Find("red_point").gameObject.activeSelf);
+            Assert.True(goblin.Find("img_monster/img_mark").gameObject.activeSelf);
+
+            game.Input.Click("bar_Goblin");
+            Assert.Equal(new[] { false, false }, TownMng.Instance.SlotStates["Goblin"]);
+            Assert.False(goblin.Find("red_point").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void GrabbedMonsterFollowsTheMouseAndLandsWhereItIsLetGo()
+        {
+            using var game = Town();
+            var monster = Spawn("GreenSlime", new Vector3(300, 10, 0));
+            game.Frames(30);
+            game.Input.Drag(monster.name, "Altar");
+            Assert.False(monster.isGrab);
+            Assert.Equal(0f, monster.transform.position.x, 1);
+            Assert.True(RunUntil(game, () => monster.isGround && monster.afw.currentState is MonsterBehaviour2, 30));
+        }
+
+        [Fact]
+        public void ThiefStealsFromTheRichestBuildingAndItsCorpseDropsHonorWhenThrown()
+        {
+            using var game = Town();
+            var building = TownMng.Instance.buildings[0].GetComponent<BuildingController>();
+            building.buildingUnit.tax = 100;
+            var thief = (MonsterTheif)Spawn("GoblinThief", building.transform.position + new Vector3(30, 5, 0));
+            game.Frames(2);
+            thief.patrolTimer = thief.patrol_time;
+            Assert.True(RunUntil(game, () => building.buildingUnit.tax < 100, 60));
+            Assert.Equal(98, building.buildingUnit.tax);
+
+            thief.transform.position = new Vector3(300, 5, 0);
+            thief.TakeDamage(1000f);
+            game.Frames(40);
+            Assert.True(thief != null && thief.monsterUnit.isDead);
+            int honor = TownMng.Instance.items.Count(i => i.GetComponent<ItemManager>().itemUnit.itemID == "1002");
+            game.Input.Drag(thief.name, "Altar");
+            Assert.True(RunUntil(game, () => TownMng.Instance.items.Count(i => i.GetComponent<ItemManager>().itemUnit.itemID == "1002") > honor, 60));
+            Assert.True(thief != null);    // a thief's corpse stays
+        }
+
+        [Fact]
+        public void FoxMerchantRunsOffWhenHitAndDropsFruitForEveryTwentiethOfItsHealth()
+        {
+            using var game = Town();
+            var fox = Spawn("FoxMerchant", new Vector3(300, 5, 0));
+            game.Frames(2);
+            int items = TownMng.Instance.items.Count;
+            fox.TakeDamage(fox.monsterUnit.maxHp / 6f, FirstHero.gameObject);
+            Assert.IsType<ChaseState>(fox.afw.currentState);
+            var fruit = TownMng.Instance.items.Skip(items).Select(i => i.GetComponent<ItemManager>().itemUnit.itemID).ToArray();
+            Assert.Equal(3, fruit.Length);
+            Assert.All(fruit, id => Assert.Contains(id, new[] { "20020", "20030", "20031" }));
+        }
+
+        [Fact]
+        public void MinionFightsItsHerosTargetAndVanishesAfterItsLifetime()
+        {
+            using var game = Town();
+            var hero = FirstHero;
+            hero.GetComponent<HeroAction>().SummonMinionAction();    // the summon clip's event
+            var minion = hero.minions.Single().GetComponent<MinionManager>();
+            Assert.Equal("BulletContainer", minion.transform.parent.name);
+            var monster = Spawn("GreenSlime", hero.transform.position + new Vector3(90, 5, 0));
+            game.Frames(2);
+            monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
+            Assert.True(RunUntil(game, () => monster.target == minion.gameObject, 150));
+            Assert.True(RunUntil(game, () => minion == null, 300));
+            Assert.Empty(hero.minions);
+        }
+
+        [Fact]
+        public void BossComesWithAnHpBarThatFollowsItsHealthAndDropsItsLoot()
+        {
+            using var game = Town();
+            var boss = Spawn("BossFlower", new Vector3(300, 5, 0));
+            game.Frames(1);
+            var bar = Object.FindObjectsOfType<BarBossHp>().Single(b => b.monster == boss.gameObject);
+            Assert.Same(UIController.Instance.SceneUI.transform, bar.transform.parent);
+            Assert.Equal(1f, bar.slider.value);
+            boss.TakeDamage(boss.monsterUnit.maxHp / 4f);
+            game.Frames(1);
+            Assert.Equal(0.75f, bar.slider.value, 3);
+            int items = TownMng.Instance.items.Count;
+            boss.TakeDamage(boss.monsterUnit.maxHp);
+            game.Frames(1);
+            Assert.True(bar == null);
+            Assert.True(RunUntil(game, () => boss == null, 60));
+            var loot = TownMng.Instance.items.Skip(items).Select(i => i.GetComponent<ItemManager>().itemUnit.itemID).ToArray();
+            Assert.All(MonsterDataLookup.Get("BossFlower").GetDropItemId().Split('|'), id => Assert.Contains(id, loot));    // their rates are 1000 per mille
+        }
+
+        [Fact]
+        public void MonsterTasksChaseAndHitOnABehaviorTree()
+        {
+            using var game = Town();
+            var hero = FirstHero;
+            var monster = Spawn("GreenSlime", hero.transform.position + new Vector3(150, 5, 0));
+            game.Frames(2);
+            monster.afw.enabled = false;
+            monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
+            monster.target = hero.gameObject;
+            monster.gameObject.AddComponent<BehaviorTree>().SetTasks(new BTMonsterMoveAndAttack(), new BTMonsterMeleeAttack(), new BTMonsterWait());
+            Assert.True(RunUntil(game, () => hero.heroUnit.hp < 100f, 900));
+        }
+
+        [Fact]
+        public void ThiefTaskStealsFromItsTargetBuildingOnABehaviorTree()
+        {
+            using var game = Town();
+            var building = TownMng.Instance.buildings[0].GetComponent<BuildingController>();
+            building.buildingUnit.tax = 100;
+            var thief = Spawn("GoblinThief", building.transform.position + new Vector3(120, 5, 0));
+            game.Frames(2);
+            thief.afw.enabled = false;
+            thief.target = building.gameObject;
+            thief.gameObject.AddComponent<BehaviorTree>().SetTasks(new BTMonsterStealFight());
+            Assert.True(RunUntil(game, () => building.buildingUnit.tax < 100, 120));
+        }
+    }
+}
