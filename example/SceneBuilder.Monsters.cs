@@ -1,5 +1,6 @@
-// The monsters' part of the scene: the monster shop panel (generator, auto slots, difficulty, the purchase bars) and
-// the HP-bar templates that the code instantiates for a boss and for the crystal.
+// The monsters' part of the scene: the monster shop panel (generator, auto slots, difficulty, the purchase cards and
+// the panels a card opens on hover), the main menu's ticket counter, and the HP-bar templates that the code
+// instantiates for a boss and for the crystal.
 using TMPro;
 using UnityEngine;
 using UnityEngine.Host;
@@ -45,6 +46,8 @@ namespace Example
                 var slot = Ui("GenSlot" + i, shop.slots.transform);
                 Ui("monster", Ui("Mask", slot.transform).transform).AddComponent<Image>();
                 Ui("Img_Bg_OutRing", slot.transform).AddComponent<Image>();
+                int index = i;    // a click on a filled slot empties it (the slot button's persistent listener)
+                slot.AddComponent<Button>().onClick.AddListener(() => shop.RemoveMonsterFromSlot(index));
                 shop.GenSlots[i] = slot;
             }
             shop.gen_manual = Ui("gen_manual", t);

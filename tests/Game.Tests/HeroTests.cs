@@ -4,6 +4,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Host;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests
@@ -142,7 +143,7 @@ namespace Game.Tests
             slime.monsterUnit.hp = 10000f;
             Assert.True(Until(game, () => hero.heroUnit.isDead, 900));
             Assert.Equal("KnockedOutState", State(hero));
-            UnityEngine.Object.Destroy(slime.gameObject);
+            Object.Destroy(slime.gameObject);
             game.Frames(30);
             Assert.Equal("KnockedOutState", State(hero));
             for (int click = 0; click < 4; click++)
@@ -263,6 +264,11 @@ namespace Game.Tests
             Assert.Equal("Bob", hero.heroUnit.custom_name);
             Assert.Equal("Bob", Text(Info.heroName));
             Assert.False(Info.rename_input.activeSelf);
+            game.Input.Click("pnHeroInfo/btn_rename");
+            field.text = "";
+            field.DeactivateInputField();
+            game.Frames(3);
+            Assert.Equal("Arthur", Text(Info.heroName));
             Assert.Empty(game.GameErrors);
         }
 
@@ -276,7 +282,9 @@ namespace Game.Tests
             game.Input.Click("pnHeroInfo/btn_kickout");
             Assert.Null(hero.AssignedBuilding);
             Assert.DoesNotContain(hero.heroUnit.guid, house.buildingUnit.residents);
-            hero.heroUnit.coin = 7;
+            int toasts = Object.FindObjectsOfType<UISceneMsg>().Length;
+            game.Input.Click("pnHeroInfo/btn_kickout");
+            Assert.Equal(toasts + 1, Object.FindObjectsOfType<UISceneMsg>().Length);
             game.Input.Click("pnHeroInfo/btn_bury");
             Assert.True(UIController.Instance.pnPopupComfirm.activeSelf);
             game.Input.Click("pnPopupComfirm/b_confirm");
@@ -286,6 +294,33 @@ namespace Game.Tests
             Assert.Single(Town.tombs);
             Assert.Equal(1, Town.townData.bury_hero_count);
             Assert.Equal(0f, Info.GetComponent<CanvasGroup>().alpha);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TheInfoPanelSendsAHeroToTheBarAndItsRowInTheListBringsItBack()
+        {
+            using var game = StartWithoutTutorial();
+            var data = MenuDataManager.Instance.FindDecorateByIdThird(20038);   // a bar, brought back built by a save
+            data.is_unlock = data.is_created = data.is_build = true;
+            data.build_pos = new Vector3(300f, 0f, 0f);
+            MainController.Instance.buildController.BuildDecorate(data);
+            var hero = FirstHero();
+            game.Input.Click(hero.name);
+            game.Frames(3);
+            game.Input.Click("pnHeroInfo/btn_bar");
+            Assert.True(hero.heroUnit.isInBar);
+            Assert.Contains(hero.heroUnit.guid, MenuDataManager.Instance.bar_data.residents);
+            Assert.Null(hero.AssignedBuilding);
+            game.Frames(10);
+            Assert.Equal(Town.altar.transform.position.y - 70f, hero.transform.position.y, 1f);
+            game.Input.Click("btn_heroList");
+            game.Frames(2);
+            game.Input.Click("BarHeroManager(Clone)/btn_bar");
+            Assert.False(hero.heroUnit.isInBar);
+            Assert.DoesNotContain(hero.heroUnit.guid, MenuDataManager.Instance.bar_data.residents);
+            Assert.False(hero.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(Until(game, () => State(hero) == "PatrolState", 120));     // out of the bar it looks for a house again
             Assert.Empty(game.GameErrors);
         }
 
@@ -424,6 +459,109 @@ namespace Game.Tests
             Assert.True(Until(game, () => !hero.heroUnit.isDead, 60));
             Assert.Equal("PatrolState2", State(hero));
             Assert.Empty(game.GameErrors);
+        }
+
+        // ---- the rules underneath ----
+
+        [Fact]
+        public void AnExhaustedHeroWithoutAHouseStaysOutSleepily()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            House().EvictHeroResident(hero.heroUnit);
+            hero.heroUnit.stamina = 1f;
+            game.Frames(60);
+            Assert.Equal(0f, hero.heroUnit.stamina);
+            Assert.Equal("PatrolState2", State(hero));
+            Assert.NotNull(hero.emoji);
+        }
+
+        [Fact]
+        public void ExperienceStopsAtTheBarWithoutAHouseOrAtTheHousesLevelCap()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var capped = FirstHero();
+            while (capped.heroUnit.level < House().buildingUnit.maxLevel) capped.LevelUpE();
+            capped.GainExperience(capped.heroUnit.MaxStack * 2);
+            Assert.Equal(House().buildingUnit.maxLevel, capped.heroUnit.level);
+            Assert.Equal(capped.heroUnit.MaxStack, capped.heroUnit.exp);
+            var homeless = Summon(300f, false, "2");
+            homeless.GainExperience(homeless.heroUnit.MaxStack * 2);
+            Assert.Equal(1, homeless.heroUnit.level);
+            Assert.Equal(homeless.heroUnit.MaxStack, homeless.heroUnit.exp);
+        }
+
+        [Fact]
+        public void AFullHouseAndAnAltarWithoutARiteTurnADroppedHeroAway()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var house = House();
+            Town.AssignResidentChecked(Summon(-500f, false, "2").gameObject, house.gameObject);
+            var hero = Summon(-300f, true);
+            game.Frames(2);
+            game.Input.Drag(hero.name, house.name);
+            Assert.True(hero.heroUnit.isWaitToRegister);
+            Assert.DoesNotContain(hero.heroUnit.guid, house.buildingUnit.residents);
+            game.Frames(30);
+            game.Input.Drag(hero.name, "Altar");
+            Assert.False(hero.heroUnit.isInAltar);
+            Assert.Null(Town.altar.GetComponent<AltarController>().hero1);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void AKnockedOutHeroOrOneAsleepInItsHouseCannotBeGrabbed()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            while (!hero.heroUnit.isDead) hero.ReceiveDamage(1000f);
+            game.Frames(5);
+            Vector3 lying = hero.transform.position;
+            game.Input.Drag(hero.name, "Altar");
+            Assert.False(hero.isGrab);
+            Assert.Equal(lying.x, hero.transform.position.x, 1f);
+            Assert.Equal("KnockedOutState", State(hero));
+            hero.heroUnit.isDead = false;
+            hero.heroUnit.stamina = 0f;
+            hero.fsm.ChangeState(NpcBehavior.sleep);
+            hero.EnterHouse();
+            game.Input.Drag(hero.name, "Altar");
+            Assert.Null(MainController.Instance.playerController.GrabGobj);
+            Assert.True(hero.heroUnit.isInHouse);
+        }
+
+        [Fact]
+        public void AHeroicSpiritFadesAwayWithoutATombWhenItsTimeRunsOut()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            hero.heroUnit.isHeroicSpirit = true;
+            hero.heroUnit.heroicSpirit_time = 0.5f;
+            game.Frames(10);
+            Assert.False(hero == null);
+            game.Frames(15);
+            Assert.True(hero == null);
+            Assert.Empty(Town.heros);
+            Assert.Empty(Town.tombs);
+        }
+
+        [Fact]
+        public void AnEggIsOfTheKindThatItsParentsGenesMake()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            string Kind(string genes1, string genes2) =>
+                FriendshipMng.Instance.SpawnEggWithParents(genes1, genes2, "brave", "brave", Vector3.zero, 10f, 10f, false, false).GetComponent<EggManager>().eggUnit.id;
+            Assert.Equal("BaseMonsterEggIcs", Kind("a", "a"));
+            Assert.Equal("BaseMonsterEggDark", Kind("a", "bc"));
+            Assert.Equal("BaseMonsterEggLegend", Kind("ab", "ce"));
+            Assert.Equal("BaseMonsterEggNikEgg", Kind("abc", "d"));
+            Assert.Equal(4, Town.eggs.Count);
         }
     }
 }

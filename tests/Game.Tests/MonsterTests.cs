@@ -153,6 +153,9 @@ namespace Game.Tests
             game.Input.Click("bar_GreenSlime");
             Assert.Equal(new[] { "GreenSlime", "", "", "" }, auto.slot_monster_id.Values.ToArray());
             Assert.True(shop.GenSlots[0].transform.Find("Img_Bg_OutRing").gameObject.activeSelf);
+            game.Input.Click("GenSlot0");
+            Assert.Equal("", auto.slot_monster_id[0]);
+            game.Input.Click("bar_GreenSlime");
 
             game.Input.Click("btn_dif_up");
             game.Input.Click("btn_dif_up");    // level 1 altar: difficulty 2 at most
@@ -167,6 +170,21 @@ namespace Game.Tests
             var spawned = TownMng.Instance.monsters.Last().GetComponent<MonsterManager>();
             Assert.Equal("GreenSlime", spawned.monsterID);
             Assert.Equal("1", spawned.monsterUnit.level);
+        }
+
+        [Fact]
+        public void ClearButtonRemovesTheTownsMonstersExceptDuringABossStage()
+        {
+            using var game = Town();
+            var monster = Spawn("GreenSlime", new Vector3(300, 5, 0));
+            game.Input.Click("monsterTab");
+            TownMng.Instance.game_mode = WaveType.Boss;
+            game.Input.Click("btn_clear");
+            Assert.Contains(monster.gameObject, TownMng.Instance.monsters);
+            TownMng.Instance.game_mode = WaveType.Normal;
+            game.Input.Click("btn_clear");
+            Assert.DoesNotContain(monster.gameObject, TownMng.Instance.monsters);
+            Assert.True(monster == null || monster.monsterUnit.isDead);
         }
 
         [Fact]
@@ -207,7 +225,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ThiefStealsFromTheRichestBuildingAndItsCorpseDropsHonorWhenThrown()
+        public void ThiefStealsABuildingsTaxAndItsCorpseDropsHonorWhenThrown()
         {
             using var game = Town();
             var building = TownMng.Instance.buildings[0].GetComponent<BuildingController>();

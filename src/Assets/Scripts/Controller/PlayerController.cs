@@ -92,7 +92,7 @@ public class PlayerController : MonoBehaviour
             }
             else
             {
-                monster.ThrowGrabbedMonster();
+                monster.ThrowGrabbedMonster(); Under<DecorateController>(held)?.OnChildRemoved(held);
             }
         }
         if (mouseDownTomb != null)

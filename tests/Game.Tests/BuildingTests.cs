@@ -1,0 +1,529 @@
+// Buildings, decorations, the altar and eggs from the start, as the player runs them, and the rules they rest on.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BuildingTests
+    {
+        // A new game whose tutorial is over, with coins and honor to spend.
+        internal static Game NewTown()
+        {
+            var game = new Game().Start();
+            game.Frames(1);
+            TutorialManager.Instance.GoToStep(TutorialStep.Completed);
+            game.Frames(2);
+            Town.CoinCount = 10000;
+            Town.GoldAmount = 1000;
+            return game;
+        }
+
+        internal static TownMng Town => TownMng.Instance;
+        internal static AltarController Altar => Town.altar.GetComponent<AltarController>();
+        internal static BuildingController House => Town.buildings[0].GetComponent<BuildingController>();
+
+        internal static bool Until(Game game, Func<bool> done, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++) game.Frames(1);
+            return done();
+        }
+
+        // A hero of the given table id standing in the town, named so the mouse can find it.
+        internal static HeroManager Hero(string id, float x, string name)
+        {
+            var hero = Town.SpawnHero(id, new Vector3(x, 0f, 0f), "hero1", false, false).GetComponent<HeroManager>();
+            Town.RegisterObject(hero.gameObject);
+            hero.name = name;
+            hero.heroUnit.age = 20;
+            return hero;
+        }
+
+        [Fact]
+        public void ABuildingIsBuiltFromTheAltarMenuWithItsFirstResidentOnItsPortrait()
+        {
+            using var game = NewTown();
+            game.Input.Click("Altar");
+            game.Input.Click("BuildNewBuilding_Button");
+            Assert.True(BuildController.Instance.isEditing);
+            game.Input.Click("plot_20");
+            Assert.False(BuildController.Instance.isEditing);
+            Assert.Equal(2, Town.buildings.Count);
+            var house = Town.buildings[1].GetComponent<BuildingController>();
+            Assert.Equal(GameObject.Find("plot_20").transform.position.x, house.transform.position.x);
+            Assert.Equal(1000 - 10, Town.GoldAmount);                      // the second building's price in honor
+            var resident = Town.GetHeroById(Assert.Single(house.buildingUnit.residents));
+            Assert.Equal(house.guid, resident.heroUnit.buildingGuid);
+            game.Frames(3);
+            var portrait = UIController.Instance.getPnBuildingPortraitApi(house);
+            Assert.Equal(house.buildingUnit.CurrentCapacity, portrait.residents_frame.Count);
+            Assert.Contains(portrait.residents_frame, f => f.GetComponent<BtnPortrait>().target == resident.gameObject);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void ABuildingPaysItsTaxOnAClickAndIsUpgradedAndMovedFromItsMenu()
+        {
+            using var game = NewTown();
+            var house = House;
+            house.buildingUnit.tax = 50;
+            game.Input.Click(house.name);
+            Assert.Equal(10050, Town.CoinCount);
+            Assert.Equal(0, house.buildingUnit.tax);
+            Assert.False(UIController.Instance.pnBuilding.activeSelf);
+            game.Input.Click(house.name);
+            Assert.True(UIController.Instance.pnBuilding.activeSelf);
+            game.Input.Click("btn_upgrade");
+            Assert.Equal(2, house.buildingUnit.level);
+            Assert.Equal(10050 - 100, Town.CoinCount);
+            Assert.Equal(1000 - 5, Town.GoldAmount);
+            Assert.True(house.buildingUnit.isBuild);
+            Assert.True(UIController.Instance.pnBuild.activeSelf);
+            Assert.True(Until(game, () => !house.buildingUnit.isBuild, 60));
+            Assert.False(UIController.Instance.pnBuild.activeSelf);
+            Assert.True(house.transform.Find("1").gameObject.activeSelf);
+            Assert.NotEmpty(UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().talk_msg_text.GetComponent<TMPro.TextMeshProUGUI>().text);
+            game.Input.Click(house.name);
+            game.Input.Click("btn_replace");
+            game.Input.Click("plot_25");
+            Assert.Equal(GameObject.Find("plot_25").transform.position.x, house.transform.position.x);
+            Assert.Equal(house.transform.position, house.buildingUnit.build_pos);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void AnUpgradeNeedsItsCostAndAFreeBuilderAndStopsAtTheTopLevel()
+        {
+            using var game = NewTown();
+            var unit = House.buildingUnit;
+            Town.CoinCount = 99;
+            game.Input.Click(House.name);
+            game.Input.Click("btn_upgrade");
+            Assert.Equal(1, unit.level);
+            Assert.Equal(99, Town.CoinCount);
+            Town.CoinCount = 10000;
+            unit.isBuild = true;
+            unit.build_time = 100f;
+            game.Input.Click("btn_upgrade");
+            Assert.Equal(1, unit.level);
+            unit.isBuild = false;
+            unit.level = unit.levels.Count;
+            game.Input.Click("btn_upgrade");
+            Assert.Equal(unit.levels.Count, unit.level);
+            Assert.Equal(10000, Town.CoinCount);
+            // The build time shrinks with the residents who help: level 1 reads the first stamina.
+            unit.level = 1;
+            Assert.Equal(unit.UpgradeStaminas[0] * (1f - 1f / unit.CurrentCapacity), House.ComputeBuildTime(), 4);
+        }
+
+        [Fact]
+        public void AHouseTakesOnlyHeroesOfItsLevelWhileItHasRoomAndAClickSendsOutOnlyTheOverflow()
+        {
+            using var game = NewTown();
+            var house = House;
+            var strong = Hero("1", 200f, "strong");
+            strong.heroUnit.level = house.buildingUnit.CurrentCost + 1;
+            house.TryAssignHero(strong.gameObject);
+            Assert.DoesNotContain(strong.heroUnit.guid, house.buildingUnit.residents);
+            var second = Hero("1", 250f, "second");
+            house.TryAssignHero(second.gameObject);
+            Assert.Contains(second.heroUnit.guid, house.buildingUnit.residents);
+            Assert.False(house.HasFreeSlot());
+            var third = Hero("1", 300f, "third");
+            house.TryAssignHero(third.gameObject);
+            Assert.DoesNotContain(third.heroUnit.guid, house.buildingUnit.residents);
+            // A house that lost a level keeps more residents than it has beds: a click sends out the overflow only.
+            house.buildingUnit.residents.Add(third.heroUnit.guid);
+            var first = Town.GetHeroById(house.buildingUnit.residents[0]);
+            game.Input.Click(house.name);
+            Assert.Equal(house.buildingUnit.CurrentCapacity, house.buildingUnit.residents.Count);
+            Assert.True(first.heroUnit.isWaitToRegister);
+            Assert.False(second.heroUnit.isWaitToRegister);
+            Assert.Empty(game.GameErrors);
+        }
+
+        // ---- decorations ----
+
+        static BarDecorate Bar(int id) => UIController.Instance.pnDecorate.GetComponent<PnDecorate>().content.GetComponentsInChildren<BarDecorate>().First(b => b.data.id == id);
+
+        // A decoration brought back built, as a save brings it back.
+        internal static DecorateController Built(int id, float x)
+        {
+            var data = MenuDataManager.Instance.FindDecorateByIdThird(id);
+            data.is_unlock = data.is_created = data.is_build = true;
+            data.build_pos = new Vector3(x, 0f, 0f);
+            return MainController.Instance.buildController.BuildDecorate(data).GetComponent<DecorateController>();
+        }
+
+        [Fact]
+        public void ADecorationIsMadeFromItsBlueprintPlacedLevelledAndItsFieldHarvested()
+        {
+            using var game = NewTown();
+            var inventory = MenuDataManager.Instance.inventoryDataDict;
+            inventory["tablet"] = 10; inventory["3001"] = 10; inventory["3002"] = 10;
+            var data = MenuDataManager.Instance.FindDecorateByIdThird(20002);
+            data.is_unlock = true;                                          // its blueprint was picked up
+            game.Input.Click("decorateTab");
+            Bar(20002).name = "bar_20002";
+            game.Input.Click("bar_20002/btn_create");
+            Assert.True(data.is_created);
+            Assert.Equal(new[] { 8, 6, 8 }, new[] { inventory["tablet"], inventory["3001"], inventory["3002"] });
+            game.Input.Click("bar_20002/btn_build");
+            game.Input.Click("plot_12");
+            var field = Town.FindDecorate("20002").GetComponent<DecorateField>();
+            Assert.True(data.is_build);
+            Assert.Equal(GameObject.Find("plot_12").transform.position.x, field.transform.position.x);
+            game.Input.Click("20002(Clone)/Sprite");
+            Assert.True(UIController.Instance.pnDecorateDefault.activeSelf);
+            game.Input.Click("LevelUp_Button");
+            Assert.Equal(2, data.lv);
+            Assert.Equal(6, inventory["tablet"]);
+            Assert.False(field.btn_harvest.activeSelf);                     // the crop is growing
+            data.cd_current = 0.05f;
+            game.Frames(3);
+            game.Input.Click("20002(Clone)/btn_harvest");
+            Assert.Equal(2, Town.items.Count);
+            Assert.Equal(40f, data.cd_current, 0);                         // level 2 grows in 40 s
+            game.Input.Click("20002(Clone)/Sprite");
+            game.Input.Click("Recycle_Button");
+            Assert.False(data.is_build);
+            Assert.Null(Town.FindDecorate("20002"));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Theory]
+        [InlineData(20005, "coin_bonus", 5)]       // every hero
+        [InlineData(20036, "fight", 5)]            // heroes of the human race
+        [InlineData(20009, "fight", 5)]            // the heroes it names (id 0)
+        [InlineData(20007, "fight", 5)]            // the big backpack, as the special one
+        [InlineData(20037, "relate", 5)]           // residents of the houses in its reach
+        public void AnAbilityDecorationGivesItsAbilityUntilItIsRecycled(int id, string ability, float percent)
+        {
+            using var game = NewTown();
+            var hero = Town.heros[0].GetComponent<HeroManager>();          // the starting hero: id 0, human, housed
+            var deco = Built(id, House.transform.position.x + 100f);
+            game.Frames(2);
+            Assert.Equal(percent / 100f, hero.SumAbilityBonus(ability, 0f), 4);
+            game.Input.Click(deco.name + "/Sprite");
+            game.Input.Click("Recycle_Button");
+            Assert.Equal(0f, hero.SumAbilityBonus(ability, 0f));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Theory]
+        [InlineData(20003, "Metadata_windmill", "fight")]
+        [InlineData(20004, "Metadata_brewery", "house")]
+        public void AProducerWorksWhileItHasItsGoodsAndGivesItsAbilityMeanwhile(int id, string goods, string ability)
+        {
+            using var game = NewTown();
+            var hero = Town.heros[0].GetComponent<HeroManager>();
+            Built(id, 300f);
+            game.Frames(2);
+            Assert.Equal(0f, hero.SumAbilityBonus(ability, 0f));
+            MenuDataManager.Instance.inventoryDataDict[goods] = 1;
+            game.Frames(2);
+            Assert.False(MenuDataManager.Instance.inventoryDataDict.TryGetValue(goods, out int left) && left > 0);
+            Assert.Equal(0.05f, hero.SumAbilityBonus(ability, 0f), 4);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void FlagDecorationsSwitchTheirTownRuleOnWhileBuilt()
+        {
+            using var game = NewTown();
+            var tree = Built(20006, 200f);
+            var king = Built(20014, 300f);
+            var nursery = Built(20010, 400f);
+            game.Frames(2);
+            Assert.True(Town.treeHeal_is_active && Town.isThirdTierUnlock && Town.isTrainningChild);
+            foreach (var deco in new[] { tree, king, nursery })
+            {
+                game.Input.Click(deco.name + "/Sprite");
+                game.Input.Click("Recycle_Button");
+            }
+            Assert.False(Town.treeHeal_is_active || Town.isThirdTierUnlock || Town.isTrainningChild);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void ADefeatedGoblinDroppedOnTheTaxStationIsHeldThereAndAddsItsShareToTheTax()
+        {
+            using var game = NewTown();
+            var station = (DecorateTaxStation)Built(20012, 300f);
+            var goblin = Town.SpawnMonster("GoblinThief", "0").GetComponent<MonsterManager>();
+            goblin.transform.position = new Vector3(450f, 0f, 0f);
+            goblin.name = "goblin";
+            game.Frames(2);
+            goblin.monsterUnit.isDead = true;                               // beaten by the heroes
+            game.Input.Drag("goblin/Visual", "20012(Clone)/Sprite");
+            Assert.Same(goblin, station.theif);
+            Assert.True(goblin.monsterUnit.isSlave);
+            Assert.Equal(goblin.monsterUnit.guid, station.data.monster_bind_guid);
+            House.buildingUnit.tax = 100;
+            game.Input.Click(House.name);
+            Assert.Equal(10000 + 110, Town.CoinCount);                      // +10 % at level 1
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void ASlimeDroppedOnTheSlimeTurretLoadsItAndItShootsTheMonstersInReach()
+        {
+            using var game = NewTown();
+            var turret = (DecorateSlimePaotai)Built(20011, 300f);
+            var target = Town.SpawnMonster("Goblin", "0").GetComponent<MonsterManager>();
+            target.transform.position = new Vector3(450f, 0f, 0f);
+            target.monsterUnit.hp = target.monsterUnit.maxHp = 100000f;
+            var slime = Town.SpawnMonster("GreenSlime", "0").GetComponent<MonsterManager>();
+            slime.transform.position = new Vector3(150f, 0f, 0f);
+            slime.name = "slime";
+            game.Frames(2);
+            game.Input.Drag("slime/Visual", "20011(Clone)/Sprite");
+            Assert.Equal("green", turret.data.slime_paotai_data.current_type);
+            Assert.True(turret.data.slime_paotai_data.is_attack_time);
+            Assert.True(Until(game, () => slime == null, 5));               // the turret took it in
+            Assert.True(Until(game, () => target.monsterUnit.hp < 100000f, 300));
+            Assert.True(Until(game, () => turret.data.slime_paotai_data.current_type == "", 300));   // spent
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void AHeroDroppedOnTheBarSitsThereTillItIsFull()
+        {
+            using var game = NewTown();
+            Built(20038, 300f);
+            var guest = Hero("1", 100f, "guest");
+            game.Input.Drag("guest/MidPoint", "20038(Clone)/Sprite");
+            Assert.True(guest.heroUnit.isInBar);
+            Assert.Contains(guest.heroUnit.guid, MenuDataManager.Instance.bar_data.residents);
+            for (int i = 0; i < 3; i++) MenuDataManager.Instance.bar_data.residents.Add("seat" + i);     // 3 seats at level 1
+            var late = Hero("2", 120f, "late");
+            game.Input.Drag("late/MidPoint", "20038(Clone)/Sprite");
+            Assert.False(late.heroUnit.isInBar);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TheStoneSwordBindsTheTombsBesideIt()
+        {
+            using var game = NewTown();
+            var sword = (DecorateStoneSword)Built(20008, 300f);
+            var near = Town.SpawnTomb(10, new Vector3(330f, 0f, 0f), Town.heros[0].GetComponent<HeroManager>().heroUnit).GetComponent<Tomb>();
+            var far = Town.SpawnTomb(10, new Vector3(500f, 0f, 0f), Town.heros[0].GetComponent<HeroManager>().heroUnit).GetComponent<Tomb>();
+            game.Frames(20);
+            Assert.Same(sword, near.decorateStoneSword);
+            Assert.Null(far.decorateStoneSword);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void HoveringATownBuffCardShowsItsTwoBuffs()
+        {
+            using var game = NewTown();
+            var data = MenuDataManager.Instance.FindDecorateByIdThird(20013);
+            data.cd_current = 0.05f;
+            var deco = (DecorateTownBuff)Built(20013, 300f);
+            game.Frames(3);
+            var card = deco.choose_cards.transform.Find("btn_card2").gameObject;
+            foreach (var h in card.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData(EventSystem.current));
+            var panel = UIController.Instance.pnTownBuffCard.GetComponent<PnTownBuffCard>();
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.Equal(MainController.Instance.i18N_Controller.Translate(deco.card2_townBuffs[0].Name, null), panel.t_name1.text);
+            game.Frames(6);                                                 // the mouse left
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.Empty(game.GameErrors);
+        }
+
+        // ---- the altar ----
+
+        [Fact]
+        public void TheAltarMenuRecruitsAHeroLevelsTheAltarUpAndShowsItsState()
+        {
+            using var game = NewTown();
+            game.Input.Click("Altar");
+            Assert.True(UIController.Instance.pnAltar.activeSelf);
+            int cost = Town.ResolveMaxPopulation();
+            game.Input.Click("HeroJoin_Button");
+            Assert.Equal(2, Town.heros.Count);
+            Assert.Equal(10000 - cost, Town.CoinCount);
+            game.Input.Click("LevelUp_Button");
+            Assert.Equal(1, Altar.altarUnit.level);
+            Assert.Equal(1000 - 50, Town.GoldAmount);
+            game.Input.Click("HeroSettle_Button");
+            var panel = UIController.Instance.pnAltar.GetComponent<PnAltarDefault>();
+            Assert.True(panel.pn_result.activeSelf);
+            Assert.Contains("1/1", panel.t_result.text);
+            Assert.Equal("Lv.1", panel.t_level.text);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Theory]
+        [InlineData(1, "brave3")]
+        [InlineData(3, "warrior3")]
+        public void TheSecondAndFourthRecruitsAreGuaranteedAHighQuality(int recruitedBefore, string quality)
+        {
+            using var game = NewTown();
+            Town.townData.AccumulatedRecruitHeroCount = recruitedBefore;
+            game.Input.Click("Altar");
+            game.Input.Click("HeroJoin_Button");
+            Assert.Equal(quality, Town.heros.Last().GetComponent<HeroManager>().heroUnit.quality);
+            Town.townData.AccumulatedRecruitHeroCount = recruitedBefore;        // the guarantee is used once
+            game.Input.Click("HeroJoin_Button");
+            Assert.Equal(3, Town.heros.Count);
+            Assert.True(recruitedBefore == 1 ? Town.townData.isSSRGuaranteeUsed : Town.townData.isSSSRGuaranteeUsed);
+        }
+
+        [Fact]
+        public void RecruitingAndLevellingUpTheAltarNeedTheirCostAndTheAltarStopsAtItsTopLevel()
+        {
+            using var game = NewTown();
+            Town.CoinCount = 0;
+            Town.GoldAmount = 0;
+            game.Input.Click("Altar");
+            game.Input.Click("HeroJoin_Button");
+            game.Input.Click("LevelUp_Button");
+            Assert.Single(Town.heros);
+            Assert.Equal(0, Altar.altarUnit.level);
+            Town.GoldAmount = 100000;
+            int top = LevelFormatter.GetAllConfigs().Count - 1;
+            Altar.altarUnit.level = top;
+            game.Input.Click("LevelUp_Button");
+            Assert.Equal(top, Altar.altarUnit.level);
+            Assert.Equal(100000, Town.GoldAmount);
+        }
+
+        [Fact]
+        public void TheAltarTakesOnlyGrownHeroesWhileItHasRitesAndRoom()
+        {
+            using var game = NewTown();
+            var a = Hero("1", 100f, "a");
+            Assert.False(Altar.CheckHeroAndSetToAltar(a.gameObject));      // level 0: no rites yet
+            Altar.altarUnit.level = 1;
+            Altar.altarUnit.current_rite_count = 1;
+            var child = Hero("1", 150f, "child");
+            child.heroUnit.age = 5;
+            Assert.False(Altar.CheckHeroAndSetToAltar(child.gameObject));
+            Assert.True(Altar.CheckHeroAndSetToAltar(a.gameObject));
+            var b = Hero("2", 200f, "b");
+            var c = Hero("3", 250f, "c");
+            b.heroUnit.isBlessed = a.heroUnit.isBlessed = true;
+            Assert.False(Altar.CheckHeroAndSetToAltar(b.gameObject));      // two blessed heroes never meet
+            b.heroUnit.isBlessed = false;
+            Assert.True(Altar.CheckHeroAndSetToAltar(b.gameObject));
+            Assert.False(Altar.CheckHeroAndSetToAltar(c.gameObject));      // full
+            Altar.InvokeAltarHeroInteract_Interface(a.gameObject);
+            Assert.Null(Altar.hero1);
+            Assert.False(a.heroUnit.isInAltar);
+        }
+
+        [Fact]
+        public void ABlessedHeroOnTheAltarIsBlessedAgainAndTheOtherIsSacrificed()
+        {
+            using var game = NewTown();
+            Altar.altarUnit.level = 1;
+            Altar.altarUnit.current_rite_count = 1;
+            var blessed = Hero("1", 100f, "blessed");
+            blessed.heroUnit.isBlessed = true;
+            var other = Hero("2", 200f, "other");
+            game.Input.Drag("blessed/MidPoint", "Altar/summon_anchor");
+            game.Input.Drag("other/MidPoint", "Altar/summon_anchor");
+            Assert.True(Until(game, () => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+            int sacrificed = Town.townData.sacrifice_hero_count;
+            game.Input.Click("BtnCreateEgg");
+            Assert.Null(Town.GetHeroById(other.heroUnit.guid));
+            Assert.Same(blessed.gameObject, Altar.hero1);
+            Assert.Equal(sacrificed + 1, Town.townData.sacrifice_hero_count);
+            Assert.Empty(Town.eggs);
+            Assert.False(UIController.Instance.BtnCreateEgg.activeSelf);
+            // With auto-bless on, the join button blesses the hero on the altar with a random gene instead of recruiting.
+            UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.isAutoBless = true;
+            int heroes = Town.heros.Count, cost = Town.ResolveMaxPopulation();
+            game.Input.Click("Altar");
+            game.Input.Click("HeroJoin_Button");
+            Assert.Equal(heroes, Town.heros.Count);
+            Assert.Equal(1, blessed.heroUnit.geneBlessCount.Values.Sum());
+            Assert.Equal(1000 - cost, Town.GoldAmount);                     // paid in honor
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void AUsedRiteComesBackAfterItsCooldown()
+        {
+            using var game = NewTown();
+            Altar.altarUnit.level = 1;
+            Altar.altarUnit.current_rite_count = 1;
+            Altar.CheckRiteCompletionAndStartNewCycle();
+            Assert.Equal(0, Altar.altarUnit.current_rite_count);
+            game.Frames(Mathf.CeilToInt(Altar.altarUnit.RiteTimeBase * 30f) - 15);
+            Assert.Equal(0, Altar.altarUnit.current_rite_count);
+            game.Frames(30);
+            Assert.Equal(1, Altar.altarUnit.current_rite_count);
+        }
+
+        // ---- eggs ----
+
+        [Fact]
+        public void TwoHeroesOnTheAltarMakeAnEggThatHatchesInAHouse()
+        {
+            using var game = NewTown();
+            Altar.altarUnit.level = 1;
+            Altar.altarUnit.current_rite_count = 1;
+            Hero("1", 100f, "mother");
+            Hero("2", 200f, "father");
+            game.Input.Drag("mother/MidPoint", "Altar/summon_anchor");
+            game.Input.Drag("father/MidPoint", "Altar/summon_anchor");
+            Assert.True(Until(game, () => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+            game.Input.Click("BtnCreateEgg");
+            var egg = Assert.Single(Town.eggs).GetComponent<EggManager>();
+            egg.name = "egg";
+            Assert.Equal(0, Altar.altarUnit.current_rite_count);
+            game.Input.Drag("egg", House.name);
+            Assert.Equal(House.buildingUnit.guid, egg.eggUnit.building_guid);
+            Assert.Contains(egg.eggUnit.guid, House.buildingUnit.residents);
+            Assert.True(Until(game, () => egg.eggUnit.isHatchFinished, 1900));
+            game.Input.Click("egg");
+            Assert.True(UIController.Instance.pnEggInfo.activeSelf);
+            game.Input.Click("btn_hatch");
+            Assert.Empty(Town.eggs);
+            var child = Town.heros.Last().GetComponent<HeroManager>();
+            Assert.Equal(House.guid, child.heroUnit.buildingGuid);
+            Assert.DoesNotContain(egg.eggUnit.guid, House.buildingUnit.residents);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void AnEggHatchesOnlyAfterItsTimeInAHouseWithRoom()
+        {
+            using var game = NewTown();
+            var egg = MainController.Instance.friendshipMng.SpawnEggWithParents("human", "elf", "hero1", "hero1", new Vector3(300f, 0f, 0f), 20f, 20f, false, false).GetComponent<EggManager>();
+            game.Frames(60);
+            Assert.Equal(0f, egg.eggUnit.hatch_time);                       // outside a house it waits
+            egg.bfm();
+            Assert.Contains(egg.gameObject, Town.eggs);
+            House.buildingUnit.residents.Add("someone");                    // the house is full
+            House.TryRegisterEgg(egg.gameObject);
+            Assert.Null(egg.eggUnit.building_guid);
+            House.buildingUnit.residents.Remove("someone");
+            House.TryRegisterEgg(egg.gameObject);
+            game.Frames(30);
+            Assert.False(egg.eggUnit.isHatchFinished);
+            egg.bfm();
+            Assert.Contains(egg.gameObject, Town.eggs);
+        }
+
+        [Fact]
+        public void AnEggHatchesIntoAHeroWhoseRaceLettersAreAllInItsGenesTheLongestFirst()
+        {
+            using var game = NewTown();
+            var egg = new GameObject("egg").AddComponent<EggManager>();
+            egg.SetEgg("BaseMonsterEgg");
+            egg.eggUnit.egg_gene = "ELFORC";
+            string id = egg.ChooseHeroId();
+            string race = BuildingDataTable2.Get(id).GetRaceLabel().ToUpperInvariant();
+            Assert.True(race == "ELF" || race == "ORC");
+            egg.eggUnit.hero_id = "7";                                      // an egg of a set kind
+            Assert.Equal("7", egg.ChooseHeroId());
+        }
+    }
+}
