@@ -133,6 +133,7 @@ namespace Example
                     from.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
                 });
             }
+            Frame();    // the hand comes to rest over the target before it lets go
             Player.SetMouseButton(0, false);
             Frame(() =>
             {

@@ -1,5 +1,5 @@
 // The heroes' part of the scene: the hero info panel that follows a selected hero, the hero list with its sort
-// dropdown and the top-bar button that opens it, and the altar's collider, which heroes and monsters walk past.
+// dropdown and the top-bar button that opens it.
 using TMPro;
 using UnityEngine;
 using UnityEngine.Host;
@@ -13,12 +13,6 @@ namespace Example
 
         static partial void BuildHeroes()
         {
-            // Heroes and monsters walk past the altar: its collider only catches the mouse and what is dropped on it.
-            town.Find("Altar").GetComponent<BoxCollider>().isTrigger = true;
-            // The ground's position is its surface, where units stand: a hero held by the mouse is kept above it.
-            var ground = town.Find("Ground");
-            ground.localPosition = Vector3.zero;
-            ground.GetComponent<BoxCollider>().center = new Vector3(0f, -20f, 0f);
 
             // The hero info panel: PnHeroInfo.init wires its buttons and pointer events and hides it by its CanvasGroup.
             var info = ui.pnHeroInfo.GetComponent<PnHeroInfo>();

@@ -106,9 +106,12 @@ namespace Example
             // The town.
             var gameScene = Obj("GameScene");
             town = gameScene.transform;
-            var ground = Obj("Ground", town, 0f, -20f);
+            // The ground's position is its surface, where units stand (a unit held by the mouse is kept above it).
+            var ground = Obj("Ground", town);
             ground.tag = "Ground";
-            ground.AddComponent<BoxCollider>().size = new Vector3(4000f, 40f, 200f);
+            var groundBox = ground.AddComponent<BoxCollider>();
+            groundBox.size = new Vector3(4000f, 40f, 200f);
+            groundBox.center = new Vector3(0f, -20f, 0f);
             var plots = Obj("Buildings", town).transform;
             for (int i = 2; i <= 29; i++) Obj("plot_" + i, plots, -900f + i * 60f, 0f);
             foreach (var name in new[] { "Arch", "Heros", "character", "monsters", "decorate", "EggContainer", "EggSpawnZone", "BulletPool", "BulletContainer", "Canvas" })
@@ -127,7 +130,10 @@ namespace Example
 
             // The altar, in the middle of the town.
             var altarGo = Obj("Altar", town, 0f, 0f);
-            altarGo.AddComponent<BoxCollider>().size = new Vector3(120f, 160f, 50f);
+            // Heroes and monsters walk past the altar: its collider only catches the mouse and what is dropped on it.
+            var altarBox = altarGo.AddComponent<BoxCollider>();
+            altarBox.size = new Vector3(120f, 160f, 50f);
+            altarBox.isTrigger = true;
             var altar = altarGo.AddComponent<AltarController>();
             var altarTrans = Obj("altarTrans", altarGo.transform);
             altarTrans.AddComponent<Animator>();

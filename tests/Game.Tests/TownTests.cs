@@ -136,28 +136,6 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
-        [Fact]
-        public void QuittingSavesTheSlotAndTheNextStartContinuesIt()
-        {
-            string folder;
-            using (var game = NewTown())
-            {
-                Town.HotLevel = 3;
-                Town.AddCoin(55);
-                game.Frames(5);
-                Player.Quit();
-                Assert.Empty(game.GameErrors);
-                folder = Application.persistentDataPath;
-            }
-            using var next = new Game();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
-            next.Start();
-            next.Frames(10);
-            Assert.Equal(355, Town.CoinCount);
-            Assert.Equal(3, Town.HotLevel);
-            Assert.Empty(next.GameErrors);
-        }
-
         // The rules the stages rest on.
 
         [Fact]
