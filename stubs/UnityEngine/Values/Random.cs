@@ -1,10 +1,13 @@
 // Stand-in for Unity's UnityEngine.Random: Range (int: max exclusive; float: both ends inclusive) and value,
-// drawn from one System.Random.
+// drawn from one System.Random. The host's Player.Reset starts it again from a fixed seed, so that a test's run
+// repeats.
 namespace UnityEngine
 {
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        static System.Random rng = new System.Random();
+
+        internal static void Reseed() => rng = new System.Random(0);
 
         public static int Range(int minInclusive, int maxExclusive)
         {

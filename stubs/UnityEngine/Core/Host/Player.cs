@@ -143,6 +143,7 @@ namespace UnityEngine.Host
             Invokes.Reset();
             Time.Reset();
             Input.Reset();
+            Random.Reseed();
             Application.Reset();
             Debug.unityLogger.logHandler = Debug.defaultHandler;
             scenes.Clear();

@@ -1,0 +1,306 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // What the combat tests share: a new game past the tutorial, its first hero, monsters placed in the town, the magic
+    // tower built as the decoration placement builds it.
+    static class Fight
+    {
+        public static Game NewGame()
+        {
+            var game = new Game().Start();
+            game.Frames(5);
+            TutorialManager.Instance.GoToStep(TutorialStep.Completed);
+            game.Frames(5);
+            return game;
+        }
+
+        public static HeroManager Hero => TownMng.Instance.heros[0].GetComponent<HeroManager>();
+
+        public static MonsterManager Monster(string id, float x, float hp = 0f)
+        {
+            var m = TownMng.Instance.SpawnMonster(id, "0").GetComponent<MonsterManager>();
+            m.transform.position = new Vector3(x, 5f, 0f);
+            if (hp > 0f) m.monsterUnit.hp = m.monsterUnit.maxHp = hp;
+            return m;
+        }
+
+        public static DecorateMagicTower Tower(float x)
+        {
+            var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Decorate/20040"), MainController.Instance.GameScene.transform.Find("decorate"));
+            var data = new DecorateData();
+            data.InitializeDefault(20040);
+            data.is_build = true;
+            var tower = go.GetComponent<DecorateMagicTower>();
+            tower.LoadData(data, true);
+            tower.PlaceBuilding(new Vector3(x, 0f, 0f));
+            tower.data.cd_current = 0f;
+            return tower;
+        }
+
+        // Runs frames until the condition holds, at most max; true if it did.
+        public static bool Until(this Game game, Func<bool> done, int max)
+        {
+            for (int i = 0; i < max && !done(); i++) game.Frames(1);
+            return done();
+        }
+
+        public static DamageWord[] Numbers() => UnityEngine.Object.FindObjectsOfType<DamageWord>();
+    }
+
+    public class CombatTests
+    {
+        [Fact]
+        public void AHeroHittingAMonsterShowsTheDamageAndTheDpsPanelCountsIt()
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            var monster = Fight.Monster("Slime", hero.transform.position.x + 60f);
+            float hp = monster.monsterUnit.hp;
+            Assert.True(game.Until(() => monster.monsterUnit.hp < hp, 300));
+            int damage = Mathf.FloorToInt(hp - monster.monsterUnit.hp);
+            Assert.Contains(Fight.Numbers(), w => w.textMeshPro.text == damage.ToString());
+            Assert.True(DPSManager.Instance.GetTotalDamage() >= damage);
+            game.Frames(35);
+            var panel = UnityEngine.Object.FindObjectOfType<DPSDisplay>();
+            Assert.Equal(string.Format(Strings.StringTable.iis(), DPSManager.Instance.GetTotalDamage()), panel.text_total_damage.text);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void ACriticalHitDoublesTheDamageAndShowsTheCriticalNumber()
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            var monster = Fight.Monster("Slime", 700f, 1000f);
+            hero.heroUnit.AddCappedModifier("EVA", 100f, BuffSource.SpecialAbility, "test");
+            float attack = hero.heroUnit.ComputeScaledStatC("attack");
+            hero.AttackMonster(monster.gameObject);
+            Assert.Equal(1000f - 2f * attack, monster.monsterUnit.hp, 3);
+            var number = Assert.Single(Fight.Numbers(), w => w.textMeshPro.text == Mathf.FloorToInt(2f * attack).ToString());
+            Assert.True(number.bgObject.activeSelf);
+        }
+
+        [Fact]
+        public void AHeroDodgesOnlyWhenItsEvasionWins()
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            var monster = Fight.Monster("Slime", 700f);
+            float hp = hero.heroUnit.hp;
+            hero.heroUnit.AddCappedModifier("EVA", 100f, BuffSource.SpecialAbility, "test");
+            monster.ApplyBlowbackAlt(hero.gameObject, 1f);
+            Assert.Equal(hp, hero.heroUnit.hp);
+            hero.heroUnit.RemoveModifiersBySource("EVA", BuffSource.SpecialAbility, "test");
+            hero.heroUnit.AddCappedModifier("EVA", -1f, BuffSource.SpecialAbility, "test");
+            monster.ApplyBlowbackAlt(hero.gameObject, 1f);
+            Assert.Equal(hp - monster.monsterUnit.ComputeScaledStatC("attack"), hero.heroUnit.hp, 3);
+        }
+
+        [Fact]
+        public void AShieldTakesTheDamageUntilItBreaks()
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            hero.heroUnit.AddCappedModifier("EVA", -1f, BuffSource.SpecialAbility, "test");
+            hero.buffManager.AddBuff(Buff.CreateBuff("shield", "magic", null, null, 1, null));
+            float hp = hero.heroUnit.hp;
+            hero.ReceiveDamage(30f);
+            Assert.Equal(hp, hero.heroUnit.hp);
+            hero.ReceiveDamage(30f);
+            Assert.Equal(hp - 10f, hero.heroUnit.hp, 3);
+            Assert.False(hero.heroUnit.IsBuffActive("shield"));
+
+            var monster = Fight.Monster("Slime", 700f, 1000f);
+            monster.buffManager.AddBuff(Buff.CreateBuff("shield", "magic", null, null, 1, null));
+            monster.TakeDamage(30f);
+            Assert.Equal(1000f, monster.monsterUnit.hp);
+            Assert.Contains(Fight.Numbers(), w => w.textMeshPro.text == "30");
+        }
+
+        [Fact]
+        public void DamageNumbersFollowTheSetting()
+        {
+            using var game = Fight.NewGame();
+            var monster = Fight.Monster("Slime", 700f, 1000f);
+            UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.damageWords = false;
+            monster.TakeDamage(7f);
+            Assert.Equal(993f, monster.monsterUnit.hp);
+            Assert.Empty(Fight.Numbers());
+        }
+
+        [Fact]
+        public void TheDpsIsSampledEachIntervalAndTheResetButtonClearsIt()
+        {
+            using var game = Fight.NewGame();
+            var dps = DPSManager.Instance;
+            game.Frames(35);
+            dps.AddDamage(60f);
+            game.Frames(31);
+            Assert.Equal(60f, dps.FetchLastDps());
+            Assert.Equal(60f, dps.GetTotalDamage());
+            game.Frames(31);
+            Assert.Equal(0f, dps.FetchLastDps());
+            game.Input.Click("btn_reset_stats");
+            Assert.Equal(0f, dps.GetTotalDamage());
+            Assert.Empty(dps.GetRecordHistory());
+        }
+    }
+
+    public class MagicTests
+    {
+        [Fact]
+        public void TheMagicTowerCastsItsSpellWhereThePlayerClicks()
+        {
+            using var game = Fight.NewGame();
+            var tower = Fight.Tower(300f);
+            var monster = Fight.Monster("Slime", 330f, 1000f);
+            game.Frames(2);
+            game.Input.Click("magic_gobj");                                                                   // the tower's ready crystal
+            var magic = UIController.Instance.UIMagic.GetComponent<UIMagic>();
+            Assert.True(magic.is_cast_ready);
+            Assert.Equal("stone", magic.current_magic);
+            game.Input.Click(monster.name);                                                                   // the spell lands there
+            Assert.False(magic.is_cast_ready);
+            Assert.Equal(1, TownMng.Instance.townData.AccumulatedMagicUse);
+            Assert.Equal(50f, tower.data.cd_current, 0);
+            Assert.True(game.Until(() => monster.monsterUnit.hp < 1000f, 90));
+            game.Frames(2);
+            Assert.False(tower.magic_gobj.activeSelf);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Theory]
+        [InlineData("ice_storm")]
+        [InlineData("stone")]
+        [InlineData("fire_wall")]
+        [InlineData("wind")]
+        public void EachAttackSpellHurtsTheMonstersWhereItLands(string spell)
+        {
+            using var game = Fight.NewGame();
+            var monster = Fight.Monster("Slime", 600f, 1000f);
+            game.Frames(2);
+            MagicManager.instance.CastMagicAt(spell, "1", monster.transform.position);
+            Assert.True(game.Until(() => monster.monsterUnit.hp < 1000f, 120));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Theory]
+        [InlineData("shield")]
+        [InlineData("rage")]
+        public void EachBlessingSpellGivesItsBuffToTheHeroesInReach(string spell)
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            MagicManager.instance.CastMagicAt(spell, "1", hero.transform.position);
+            Assert.True(game.Until(() => hero.heroUnit.IsBuffActive(spell), 30));
+            Assert.Empty(game.GameErrors);
+        }
+    }
+
+    public class BuffTests
+    {
+        [Fact]
+        public void AMonsterAttackSlowsTheHeroUntilTheSlowRunsOut()
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            var monster = Fight.Monster("Slime", hero.transform.position.x + 60f, 1000f);
+            monster.monsterUnit.buff_chance = 1f;
+            Assert.True(game.Until(() => hero.heroUnit.IsBuffActive("slow"), 300));
+            Assert.True(hero.heroUnit.SumModifiers("speedMove") < 0f);
+            monster.monsterUnit.buff_chance = 0f;
+            Assert.True(game.Until(() => !hero.heroUnit.IsBuffActive("slow"), 200));
+            Assert.Equal(0f, hero.heroUnit.SumModifiers("speedMove"));
+        }
+
+        [Fact]
+        public void AHeroAbilityPutsItsBuffOnTheMonsterItHits()
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            var monster = Fight.Monster("Slime", 800f, 100000f);
+            game.Frames(1);
+            hero.AddSpecialAbilityC(new SpecialAbility("burn", 100f, 1));
+            hero.AttackMonster(monster.gameObject);
+            Assert.True(monster.monsterUnit.IsBuffActive("burn"));
+        }
+
+        [Theory]
+        [InlineData("slow", "monster", true)]
+        [InlineData("stun", "monster", true)]
+        [InlineData("burn", "hero", false)]
+        [InlineData("poison", "hero", false)]
+        [InlineData("fear", "hero", false)]
+        [InlineData("love", "hero", false)]
+        [InlineData("frozen", "hero", false)]
+        [InlineData("shield", "magic", true)]
+        [InlineData("rage", "magic", true)]
+        public void EachBuffTakesEffectThenExpires(string type, string context, bool onHero)
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            var monster = Fight.Monster("Slime", 800f, 100000f);
+            MemberUnit unit = onHero ? hero.heroUnit : monster.monsterUnit;
+            CreatureManager target = onHero ? hero : monster;
+            float hp = monster.monsterUnit.hp;
+            game.Frames(1);
+            target.buffManager.AddBuff(Buff.CreateBuff(type, context, null, target.gameObject, 1, hero.gameObject));
+            game.Frames(35);
+            Assert.True(unit.IsBuffActive(type));
+            Assert.True(Works(type, unit, monster, hp));
+            Assert.True(game.Until(() => !unit.IsBuffActive(type), 900));
+            hp = monster.monsterUnit.hp;
+            game.Frames(35);
+            Assert.False(Works(type, unit, monster, hp));
+            Assert.Empty(game.GameErrors);
+        }
+
+        static bool Works(string type, MemberUnit unit, MonsterManager monster, float hp) => type switch
+        {
+            "slow" => unit.SumModifiers("speedMove") < 0f,
+            "stun" or "frozen" => unit.SumModifiers("speedMove") <= -1f,
+            "burn" or "poison" => monster.monsterUnit.hp < hp,
+            "fear" => monster.afw.currentState == monster.afw.states[MonsterState.fear],
+            "love" => monster.monsterUnit.isCharm,
+            "shield" => unit.AbsorbDamage(10f) == 0f,
+            "rage" => unit.SumModifiers("attack") > 0f,
+            _ => false,
+        };
+
+        [Fact]
+        public void ACoinMarkStaysUntilTheMonsterDiesAndThenDropsCoins()
+        {
+            using var game = Fight.NewGame();
+            var monster = Fight.Monster("Slime", 800f);
+            monster.buffManager.AddBuff(Buff.CreateBuff("coin_mark", "hero", null, monster.gameObject, 1, Fight.Hero.gameObject));
+            game.Frames(300);
+            Assert.True(monster.monsterUnit.IsBuffActive("coin_mark"));
+            int items = TownMng.Instance.items.Count;
+            monster.TakeDamage(1000f);
+            Assert.False(monster.monsterUnit.IsBuffActive("coin_mark"));
+            Assert.True(TownMng.Instance.items.Count > items);
+        }
+
+        [Fact]
+        public void BuffsSurviveASaveAndLoad()
+        {
+            var first = Fight.NewGame();
+            var hero = Fight.Hero;
+            hero.buffManager.AddBuff(Buff.CreateBuff("shield", "magic", null, null, 1, null));
+            hero.buffManager.AddBuff(Buff.CreateBuff("slow", "monster", null, hero.gameObject, 1, null));
+            string guid = hero.heroUnit.guid;
+            using var game = Relaunch.Again(first);
+            game.Frames(5);
+            var unit = TownMng.Instance.heros.Select(h => h.GetComponent<HeroManager>().heroUnit).Single(u => u.guid == guid);
+            Assert.True(unit.IsBuffActive("shield"));
+            Assert.True(unit.IsBuffActive("slow"));
+            Assert.True(unit.SumModifiers("speedMove") < 0f);
+            Assert.Equal(0f, unit.AbsorbDamage(10f));
+            Assert.Empty(game.GameErrors);
+        }
+    }
+}
