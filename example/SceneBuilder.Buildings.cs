@@ -16,6 +16,18 @@ namespace Example
             build.Text = Ui("Text", build.transform);
             build.Text.AddComponent<TMPro.TextMeshProUGUI>();
 
+            // The tomb's info panel: its two tinted backgrounds, the hero's texts and the gene icons.
+            var tombInfo = ui.pnTombInfo.GetComponent<PnTombInfo>();
+            tombInfo.child_bg = Ui("child_bg", tombInfo.transform);
+            Ui("Bg上", tombInfo.child_bg.transform).AddComponent<Image>();
+            Ui("Bg下", tombInfo.child_bg.transform).AddComponent<Image>();
+            tombInfo.heroName = Ui("heroName", tombInfo.transform);
+            tombInfo.heroAge = Ui("heroAge", tombInfo.transform);
+            tombInfo.heroLevel = Ui("heroLevel", tombInfo.transform);
+            tombInfo.heroAtk = Ui("heroAtk", tombInfo.transform);
+            foreach (var text in new[] { tombInfo.heroName, tombInfo.heroAge, tombInfo.heroLevel, tombInfo.heroAtk }) text.AddComponent<TMPro.TextMeshProUGUI>();
+            tombInfo.gene_icon_prefab = Resources.Load<GameObject>("Prefabs/UI/HeroGeneIcon");
+
             // The portrait panel is a template: each building gets its own copy, bound to it at run time.
             Player.KeepNull(ui.pnBuildingPortrait.GetComponent<PnBuildingPortrait>(), "building");
 

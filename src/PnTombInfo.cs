@@ -249,7 +249,7 @@ public class PnTombInfo : MonoBehaviour
         foreach (char item in curGeneLine)
         {
             Sprite _geneSprite = null;
-            switch (item)
+            switch (char.ToLowerInvariant(item))
             {
                 case 'a':
                     _geneSprite = gene_a;

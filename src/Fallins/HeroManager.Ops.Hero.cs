@@ -75,6 +75,7 @@ public class WalkToTargetState : HeroStateBase
         }
         if (Vector3.Distance(hero.transform.position, vector) >= hero.heroUnit.interactRange)
         {
+            speed = hero.heroUnit.GetStat(Strings.StringTable.GetString293()) * 0.8f;
             hero.transform.position = Vector3.MoveTowards(hero.transform.position, new Vector3(vector.x, hero.transform.position.y, hero.transform.position.z), speed * 5.5f * (1f + TownMng.Instance.GetParamRate(Strings.StringTable.MoveSpeedParam())) * Time.deltaTime);
             hero.AnimatorHelp.Play(Strings.StringTable.WalkAnimName());
             if (hero.emoji == null)

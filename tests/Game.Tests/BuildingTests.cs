@@ -434,6 +434,7 @@ namespace Game.Tests
             Assert.Null(Town.GetHeroById(other.heroUnit.guid));
             Assert.Same(blessed.gameObject, Altar.hero1);
             Assert.Equal(sacrificed + 1, Town.townData.sacrifice_hero_count);
+            Assert.Equal(1, blessed.heroUnit.geneBlessCount["C"]);           // blessed by the gene of the sacrificed hero's race
             Assert.Empty(Town.eggs);
             Assert.False(UIController.Instance.BtnCreateEgg.activeSelf);
             // With auto-bless on, the join button blesses the hero on the altar with a random gene instead of recruiting.
@@ -442,7 +443,7 @@ namespace Game.Tests
             game.Input.Click("Altar");
             game.Input.Click("HeroJoin_Button");
             Assert.Equal(heroes, Town.heros.Count);
-            Assert.Equal(1, blessed.heroUnit.geneBlessCount.Values.Sum());
+            Assert.Equal(2, blessed.heroUnit.geneBlessCount.Values.Sum());
             Assert.Equal(1000 - cost, Town.GoldAmount);                     // paid in honor
             Assert.Empty(game.GameErrors);
         }
@@ -477,6 +478,7 @@ namespace Game.Tests
             game.Input.Click("BtnCreateEgg");
             var egg = Assert.Single(Town.eggs).GetComponent<EggManager>();
             egg.name = "egg";
+            Assert.Equal("BaseMonsterEggDark", egg.eggUnit.id);            // two races (B, C): a dark egg
             Assert.Equal(0, Altar.altarUnit.current_rite_count);
             game.Input.Drag("egg", House.name);
             Assert.Equal(House.buildingUnit.guid, egg.eggUnit.building_guid);
@@ -488,6 +490,7 @@ namespace Game.Tests
             Assert.Empty(Town.eggs);
             var child = Town.heros.Last().GetComponent<HeroManager>();
             Assert.Equal(House.guid, child.heroUnit.buildingGuid);
+            Assert.Contains(child.heroUnit.RaceLabel, new[] { "B", "C" });   // of a parent's race
             Assert.DoesNotContain(egg.eggUnit.guid, House.buildingUnit.residents);
             Assert.Empty(game.GameErrors);
         }
@@ -496,7 +499,7 @@ namespace Game.Tests
         public void AnEggHatchesOnlyAfterItsTimeInAHouseWithRoom()
         {
             using var game = NewTown();
-            var egg = MainController.Instance.friendshipMng.SpawnEggWithParents("human", "elf", "hero1", "hero1", new Vector3(300f, 0f, 0f), 20f, 20f, false, false).GetComponent<EggManager>();
+            var egg = MainController.Instance.friendshipMng.SpawnEggWithParents("A", "B", "hero1", "hero1", new Vector3(300f, 0f, 0f), 20f, 20f, false, false).GetComponent<EggManager>();
             game.Frames(60);
             Assert.Equal(0f, egg.eggUnit.hatch_time);                       // outside a house it waits
             egg.bfm();
@@ -518,10 +521,10 @@ namespace Game.Tests
             using var game = NewTown();
             var egg = new GameObject("egg").AddComponent<EggManager>();
             egg.SetEgg("BaseMonsterEgg");
-            egg.eggUnit.egg_gene = "ELFORC";
+            egg.eggUnit.egg_gene = "BC";
             string id = egg.ChooseHeroId();
             string race = BuildingDataTable2.Get(id).GetRaceLabel().ToUpperInvariant();
-            Assert.True(race == "ELF" || race == "ORC");
+            Assert.True(race == "B" || race == "C");
             egg.eggUnit.hero_id = "7";                                      // an egg of a set kind
             Assert.Equal("7", egg.ChooseHeroId());
         }

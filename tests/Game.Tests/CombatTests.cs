@@ -152,6 +152,15 @@ namespace Game.Tests
 
     public class MagicTests
     {
+        // A spell that UIMagic holds for a tower, cast where the player clicks.
+        static void Cast(Game game, string spell, GameObject where)
+        {
+            var tower = Fight.Tower(where.transform.position.x - 30f);
+            game.Frames(2);
+            UIController.Instance.UIMagic.GetComponent<UIMagic>().BeginCast(spell, tower);
+            game.Input.Click(where.name);
+        }
+
         [Fact]
         public void TheMagicTowerCastsItsSpellWhereThePlayerClicks()
         {
@@ -181,9 +190,8 @@ namespace Game.Tests
         public void EachAttackSpellHurtsTheMonstersWhereItLands(string spell)
         {
             using var game = Fight.NewGame();
-            var monster = Fight.Monster("Slime", 600f, 1000f);
-            game.Frames(2);
-            MagicManager.instance.CastMagicAt(spell, "1", monster.transform.position);
+            var monster = Fight.Monster("Slime", 330f, 1000f);
+            Cast(game, spell, monster.gameObject);
             Assert.True(game.Until(() => monster.monsterUnit.hp < 1000f, 120));
             Assert.Empty(game.GameErrors);
         }
@@ -195,7 +203,7 @@ namespace Game.Tests
         {
             using var game = Fight.NewGame();
             var hero = Fight.Hero;
-            MagicManager.instance.CastMagicAt(spell, "1", hero.transform.position);
+            Cast(game, spell, hero.gameObject);
             Assert.True(game.Until(() => hero.heroUnit.IsBuffActive(spell), 30));
             Assert.Empty(game.GameErrors);
         }

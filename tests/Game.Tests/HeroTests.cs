@@ -98,6 +98,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHeroStunnedAsItHeadsHomeWalksOnOnceTheStunWearsOff()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            hero.transform.position += new Vector3(150f, 0f, 0f);
+            hero.buffManager.ApplyBuffDirect(Buff.CreateBuff("stun", "monster", null, hero.gameObject));    // a monster's stun: 2 s
+            hero.heroUnit.stamina = 1f;
+            Assert.True(Until(game, () => State(hero) == "WalkToTargetState", 45));
+            Assert.True(Until(game, () => hero.heroUnit.isInHouse, 600));
+        }
+
+        [Fact]
         public void AHeroFightsAMonsterThatComesNearAndTakesItsDrop()
         {
             using var game = new Game().Start();

@@ -228,6 +228,7 @@ namespace Game.Tests
         public void ThiefStealsABuildingsTaxAndItsCorpseDropsHonorWhenThrown()
         {
             using var game = Town();
+            TownMng.Instance.tutorial_ban_auto_spawn = true;    // no other monster comes under the hand
             var building = TownMng.Instance.buildings[0].GetComponent<BuildingController>();
             building.buildingUnit.tax = 100;
             var thief = (MonsterTheif)Spawn("GoblinThief", building.transform.position + new Vector3(30, 5, 0));
@@ -258,6 +259,21 @@ namespace Game.Tests
             var fruit = TownMng.Instance.items.Skip(items).Select(i => i.GetComponent<ItemManager>().itemUnit.itemID).ToArray();
             Assert.Equal(3, fruit.Length);
             Assert.All(fruit, id => Assert.Contains(id, new[] { "20020", "20030", "20031" }));
+        }
+
+        [Fact]
+        public void FoxMerchantComesToATownOfHotLevel120WithALevel2AltarWithinItsTime()
+        {
+            using var game = Town();
+            TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level = 2;
+            TownMng.Instance.HotLevel = 120;
+            game.Input.Click("monsterTab");
+            game.Input.Click("toggle_auto");    // auto mode with no monster slotted: the town stays quiet
+            MonsterManager Fox() => TownMng.Instance.monsters.Select(m => m?.GetComponent<MonsterManager>()).FirstOrDefault(m => m != null && m.monsterID == "FoxMerchant");
+            Assert.False(RunUntil(game, () => Fox() != null, (int)(299 / UnityEngine.Host.Player.DeltaTime)));
+            Assert.True(RunUntil(game, () => Fox() != null, (int)(1201 / UnityEngine.Host.Player.DeltaTime)));
+            Assert.Equal(1250f / 5f, Fox().monsterUnit.maxHp);    // the level's merchant value
+            Assert.Same(Fox().gameObject, TownMng.Instance.foxMerchant);
         }
 
         [Fact]

@@ -153,13 +153,13 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(0, 7)]      // first cycle: the level stays
-        [InlineData(1, 6)]      // a later cycle: the level drops back
+        [InlineData(0, 108)]    // first cycle: the level stays
+        [InlineData(1, 107)]    // a later cycle: the level drops back (past the table's last 14 levels)
         public void BossTimeoutTakesTheBossAwayAndEndsTheStage(int cycle, int levelAfter)
         {
             using var game = NewTown();
             Town.hot_cycle = cycle;
-            OpenStage(game, 7);
+            OpenStage(game, 108);
             game.Frames(120);
             Assert.NotNull(Boss());
             Town.boss_time_remain = 2f;

@@ -1174,7 +1174,7 @@ public class PnHeroInfo : MonoBehaviour
         for (int n = 0; n < genes.Length; n++)
         {
             Sprite geneSprite = null;
-            switch (genes[n])
+            switch (char.ToLowerInvariant(genes[n]))
             {
                 case 'a':
                     geneSprite = gene_a;

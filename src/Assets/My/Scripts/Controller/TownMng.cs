@@ -626,6 +626,8 @@ public partial class TownMng : MonoBehaviour
 
         townStateTracker.TickFieldSpawn(monsters, altar, genMonsterPos, HotLevel);
         goblinThief = townStateTracker.GetTrackedMonster();
+        townStateTracker.TickAltarSpawn(monsters, altar, genMonsterPos, HotLevel);
+        foxMerchant = townStateTracker.GetSpawnedMonster();
 
         // 몬스터 갯수 제한 알고리즘
         if (RemoveDeadMonsters() < int.Parse(ConfigTable.GetRow(HotLevel.ToString()).GetMonsterLimit()))
