@@ -12,9 +12,7 @@ namespace Game.Tests
         // A new game whose tutorial is over, with coins and honor to spend.
         internal static Game NewTown()
         {
-            var game = new Game().Start();
-            game.Frames(1);
-            TutorialManager.Instance.GoToStep(TutorialStep.Completed);
+            var game = new Game().StartPastTutorial();
             game.Frames(2);
             Town.CoinCount = 10000;
             Town.GoldAmount = 1000;
@@ -24,12 +22,6 @@ namespace Game.Tests
         internal static TownMng Town => TownMng.Instance;
         internal static AltarController Altar => Town.altar.GetComponent<AltarController>();
         internal static BuildingController House => Town.buildings[0].GetComponent<BuildingController>();
-
-        internal static bool Until(Game game, Func<bool> done, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++) game.Frames(1);
-            return done();
-        }
 
         // A hero of the given table id standing in the town, named so the mouse can find it.
         internal static HeroManager Hero(string id, float x, string name)
@@ -81,7 +73,7 @@ namespace Game.Tests
             Assert.Equal(1000 - 5, Town.GoldAmount);
             Assert.True(house.buildingUnit.isBuild);
             Assert.True(UIController.Instance.pnBuild.activeSelf);
-            Assert.True(Until(game, () => !house.buildingUnit.isBuild, 60));
+            Assert.True(game.Until(() => !house.buildingUnit.isBuild, 60));
             Assert.False(UIController.Instance.pnBuild.activeSelf);
             Assert.True(house.transform.Find("1").gameObject.activeSelf);
             Assert.NotEmpty(UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().talk_msg_text.GetComponent<TMPro.TextMeshProUGUI>().text);
@@ -282,9 +274,9 @@ namespace Game.Tests
             game.Input.Drag("slime/Visual", "20011(Clone)/Sprite");
             Assert.Equal("green", turret.data.slime_paotai_data.current_type);
             Assert.True(turret.data.slime_paotai_data.is_attack_time);
-            Assert.True(Until(game, () => slime == null, 5));               // the turret took it in
-            Assert.True(Until(game, () => target.monsterUnit.hp < 100000f, 300));
-            Assert.True(Until(game, () => turret.data.slime_paotai_data.current_type == "", 300));   // spent
+            Assert.True(game.Until(() => slime == null, 5));               // the turret took it in
+            Assert.True(game.Until(() => target.monsterUnit.hp < 100000f, 300));
+            Assert.True(game.Until(() => turret.data.slime_paotai_data.current_type == "", 300));   // spent
             Assert.Empty(game.GameErrors);
         }
 
@@ -428,7 +420,7 @@ namespace Game.Tests
             var other = Hero("2", 200f, "other");
             game.Input.Drag("blessed/MidPoint", "Altar/summon_anchor");
             game.Input.Drag("other/MidPoint", "Altar/summon_anchor");
-            Assert.True(Until(game, () => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+            Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
             int sacrificed = Town.townData.sacrifice_hero_count;
             game.Input.Click("BtnCreateEgg");
             Assert.Null(Town.GetHeroById(other.heroUnit.guid));
@@ -474,7 +466,7 @@ namespace Game.Tests
             Hero("2", 200f, "father");
             game.Input.Drag("mother/MidPoint", "Altar/summon_anchor");
             game.Input.Drag("father/MidPoint", "Altar/summon_anchor");
-            Assert.True(Until(game, () => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+            Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
             game.Input.Click("BtnCreateEgg");
             var egg = Assert.Single(Town.eggs).GetComponent<EggManager>();
             egg.name = "egg";
@@ -483,7 +475,7 @@ namespace Game.Tests
             game.Input.Drag("egg", House.name);
             Assert.Equal(House.buildingUnit.guid, egg.eggUnit.building_guid);
             Assert.Contains(egg.eggUnit.guid, House.buildingUnit.residents);
-            Assert.True(Until(game, () => egg.eggUnit.isHatchFinished, 1900));
+            Assert.True(game.Until(() => egg.eggUnit.isHatchFinished, 1900));
             game.Input.Click("egg");
             Assert.True(UIController.Instance.pnEggInfo.activeSelf);
             game.Input.Click("btn_hatch");

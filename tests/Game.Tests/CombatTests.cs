@@ -11,9 +11,7 @@ namespace Game.Tests
     {
         public static Game NewGame()
         {
-            var game = new Game().Start();
-            game.Frames(5);
-            TutorialManager.Instance.GoToStep(TutorialStep.Completed);
+            var game = new Game().StartPastTutorial();
             game.Frames(5);
             return game;
         }
@@ -39,13 +37,6 @@ namespace Game.Tests
             tower.PlaceBuilding(new Vector3(x, 0f, 0f));
             tower.data.cd_current = 0f;
             return tower;
-        }
-
-        // Runs frames until the condition holds, at most max; true if it did.
-        public static bool Until(this Game game, Func<bool> done, int max)
-        {
-            for (int i = 0; i < max && !done(); i++) game.Frames(1);
-            return done();
         }
 
         public static DamageWord[] Numbers() => UnityEngine.Object.FindObjectsOfType<DamageWord>();

@@ -39,11 +39,27 @@ namespace Game.Tests
             return this;
         }
 
+        // A new game whose tutorial is over, as a developer ends it through the debug panel's tutorial tester.
+        public Game StartPastTutorial()
+        {
+            Start();
+            Frames(1);
+            TutorialManager.Instance.GoToStep(TutorialStep.Completed);
+            return this;
+        }
+
         // The player's clicks, drags and keys, as the start reads them.
         public Example.Commands Input => input ??= new Example.Commands(Console.Out);
         Example.Commands input;
 
         public void Frames(int n) { for (int i = 0; i < n; i++) Player.Frame(); }
+
+        // Runs frames until the condition holds, at most maxFrames; true if it did.
+        public bool Until(Func<bool> done, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++) Player.Frame();
+            return done();
+        }
 
         // Errors and exceptions other than the Windows-only calls (user32/kernel32), which fail on this machine.
         public List<string> GameErrors => Errors.FindAll(e => !e.Contains("user32") && !e.Contains("kernel32"));

@@ -32,12 +32,6 @@ namespace Game.Tests
             return slime.GetComponent<MonsterManager>();
         }
 
-        static bool Until(Game game, Func<bool> done, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++) game.Frames(1);
-            return done();
-        }
-
         static string State(HeroManager hero) => hero.fsm.currentState.GetType().Name;
 
         // The debug panel's tutorial tester (the developer picks the last step): the top bar and the panels' buttons
@@ -59,7 +53,7 @@ namespace Game.Tests
             game.Frames(10);
             var hero = FirstHero();
             float x = hero.transform.position.x;
-            Assert.True(Until(game, () => Mathf.Abs(hero.transform.position.x - x) > 40f, 600));
+            Assert.True(game.Until(() => Mathf.Abs(hero.transform.position.x - x) > 40f, 600));
             Assert.Equal("PatrolState2", State(hero));
             Assert.Equal(2f, hero.transform.position.y, 0);
             Assert.Empty(game.GameErrors);
@@ -74,7 +68,7 @@ namespace Game.Tests
             var hero = Summon(house.transform.position.x + 150f, true);
             game.Frames(1);
             Assert.Equal("PatrolState", State(hero));
-            Assert.True(Until(game, () => !hero.heroUnit.isWaitToRegister, 900));
+            Assert.True(game.Until(() => !hero.heroUnit.isWaitToRegister, 900));
             Assert.Equal(house.buildingUnit.guid, hero.heroUnit.buildingGuid);
             Assert.Contains(hero.heroUnit.guid, house.buildingUnit.residents);
             Assert.Equal("PatrolState2", State(hero));
@@ -88,10 +82,10 @@ namespace Game.Tests
             game.Frames(5);
             var hero = FirstHero();
             hero.heroUnit.stamina = 1f;
-            Assert.True(Until(game, () => hero.heroUnit.isInHouse, 900));
+            Assert.True(game.Until(() => hero.heroUnit.isInHouse, 900));
             Assert.Equal("WalkToTargetState", State(hero));
             Assert.Equal(House().transform.position.x, hero.transform.position.x);
-            Assert.True(Until(game, () => !hero.heroUnit.isInHouse, 900));
+            Assert.True(game.Until(() => !hero.heroUnit.isInHouse, 900));
             Assert.Equal(hero.heroUnit.nlh, hero.heroUnit.stamina);
             Assert.Equal("PatrolState2", State(hero));
             Assert.Empty(game.GameErrors);
@@ -106,8 +100,8 @@ namespace Game.Tests
             hero.transform.position += new Vector3(150f, 0f, 0f);
             hero.buffManager.ApplyBuffDirect(Buff.CreateBuff("stun", "monster", null, hero.gameObject));    // a monster's stun: 2 s
             hero.heroUnit.stamina = 1f;
-            Assert.True(Until(game, () => State(hero) == "WalkToTargetState", 45));
-            Assert.True(Until(game, () => hero.heroUnit.isInHouse, 600));
+            Assert.True(game.Until(() => State(hero) == "WalkToTargetState", 45));
+            Assert.True(game.Until(() => hero.heroUnit.isInHouse, 600));
         }
 
         [Fact]
@@ -117,13 +111,13 @@ namespace Game.Tests
             game.Frames(5);
             var hero = FirstHero();
             var slime = SlimeBeside(hero, 80f);
-            Assert.True(Until(game, () => State(hero) == "HeroAttackState", 30));
+            Assert.True(game.Until(() => State(hero) == "HeroAttackState", 30));
             Assert.Same(slime.gameObject, hero.target);
-            Assert.True(Until(game, () => State(hero) == "HeroCombatState", 60));
-            Assert.True(Until(game, () => slime == null, 900));
+            Assert.True(game.Until(() => State(hero) == "HeroCombatState", 60));
+            Assert.True(game.Until(() => slime == null, 900));
             Assert.Equal(5, hero.heroUnit.exp);
             Assert.Equal(3, hero.heroUnit.coin);
-            Assert.True(Until(game, () => State(hero) == "PatrolState2", 60));
+            Assert.True(game.Until(() => State(hero) == "PatrolState2", 60));
             Assert.Empty(game.GameErrors);
         }
 
@@ -136,12 +130,12 @@ namespace Game.Tests
             hero.heroUnit.exp = hero.heroUnit.MaxStack - 1;
             float attack = hero.heroUnit.nlk;
             SlimeBeside(hero, 80f);
-            Assert.True(Until(game, () => hero.heroUnit.level == 2, 900));
+            Assert.True(game.Until(() => hero.heroUnit.level == 2, 900));
             Assert.Equal("LevelUpState", State(hero));
             Assert.Equal(0, hero.heroUnit.exp);
             Assert.True(hero.heroUnit.nlk > attack);
             Assert.Equal(hero.heroUnit.GetStat(Strings.StringTable.StringAt761()), hero.heroUnit.hp);
-            Assert.True(Until(game, () => State(hero) == "PatrolState2", 90));
+            Assert.True(game.Until(() => State(hero) == "PatrolState2", 90));
             Assert.Empty(game.GameErrors);
         }
 
@@ -154,7 +148,7 @@ namespace Game.Tests
             hero.heroUnit.hp = 1f;
             var slime = SlimeBeside(hero, 60f);
             slime.monsterUnit.hp = 10000f;
-            Assert.True(Until(game, () => hero.heroUnit.isDead, 900));
+            Assert.True(game.Until(() => hero.heroUnit.isDead, 900));
             Assert.Equal("KnockedOutState", State(hero));
             Object.Destroy(slime.gameObject);
             game.Frames(30);
@@ -165,7 +159,7 @@ namespace Game.Tests
                 game.Frames(3);
             }
             Assert.Equal(hero.heroUnit.GetStat(Strings.StringTable.StringAt761()), hero.heroUnit.hp);
-            Assert.True(Until(game, () => !hero.heroUnit.isDead, 90));
+            Assert.True(game.Until(() => !hero.heroUnit.isDead, 90));
             Assert.Equal("PatrolState2", State(hero));
             Assert.Empty(game.GameErrors);
         }
@@ -182,7 +176,7 @@ namespace Game.Tests
             hero.heroUnit.born_time = GameTime.CurrentTime - 86400 + 240;
             game.Frames(15);
             Assert.Equal("HeroFollowBehaviour", State(hero));
-            Assert.True(Until(game, () => !hero.heroUnit.isChild, 60));
+            Assert.True(game.Until(() => !hero.heroUnit.isChild, 60));
             Assert.Equal(5, hero.heroUnit.age);
             Assert.Equal("PatrolState2", State(hero));
             Assert.Empty(game.GameErrors);
@@ -201,7 +195,7 @@ namespace Game.Tests
             game.Input.Drag(hero.name, house.name);
             Assert.False(hero.heroUnit.isWaitToRegister);
             Assert.Equal(house.buildingUnit.guid, hero.heroUnit.buildingGuid);
-            Assert.True(Until(game, () => State(hero) == "PatrolState2", 60));
+            Assert.True(game.Until(() => State(hero) == "PatrolState2", 60));
             Assert.Empty(game.GameErrors);
         }
 
@@ -333,7 +327,7 @@ namespace Game.Tests
             Assert.False(hero.heroUnit.isInBar);
             Assert.DoesNotContain(hero.heroUnit.guid, MenuDataManager.Instance.bar_data.residents);
             Assert.False(hero.GetComponent<Rigidbody>().isKinematic);
-            Assert.True(Until(game, () => State(hero) == "PatrolState", 120));     // out of the bar it looks for a house again
+            Assert.True(game.Until(() => State(hero) == "PatrolState", 120));     // out of the bar it looks for a house again
             Assert.Empty(game.GameErrors);
         }
 
@@ -385,7 +379,7 @@ namespace Game.Tests
             Assert.Equal("HeroFormationState", State(second));
             float altarX = Town.altar.transform.position.x;
             bool firstInPlace = false, secondInPlace = false;
-            Assert.True(Until(game, () =>
+            Assert.True(game.Until(() =>
             {
                 firstInPlace |= Mathf.Abs(first.transform.position.x - (altarX - 200f)) < 1f;
                 secondInPlace |= Mathf.Abs(second.transform.position.x - (altarX - 218f)) < 1f;
@@ -408,7 +402,7 @@ namespace Game.Tests
             game.Frames(2);
             game.Input.Drag(mother.name, "Altar");
             game.Input.Drag(father.name, "Altar");
-            Assert.True(Until(game, () => UIController.Instance.BtnCreateEgg.activeSelf, 900));
+            Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 900));
             game.Input.Click("BtnCreateEgg");
             game.Frames(5);
             Assert.Empty(Town.heros);
@@ -430,7 +424,7 @@ namespace Game.Tests
             hero.gameObject.AddComponent<BehaviorDesigner.Runtime.BehaviorTree>().SetTasks(patrol);
             game.Frames(1);
             var point = patrol.CurrentPatrolPoint;
-            Assert.True(Until(game, () => patrol.SwapPoint == point, 600));
+            Assert.True(game.Until(() => patrol.SwapPoint == point, 600));
             Assert.Equal(point.x, hero.transform.position.x, 5f);
             var slime = SlimeBeside(hero, 100f);
             game.Frames(1);
@@ -452,7 +446,7 @@ namespace Game.Tests
             game.Frames(20);
             Assert.Equal(-1f, hero.transform.Find("Body/Sprite").localScale.x);
             Assert.Equal("PatrolState2", State(hero));
-            Assert.True(Until(game, () => State(hero) == "HeroCombatState", 20));
+            Assert.True(game.Until(() => State(hero) == "HeroCombatState", 20));
             Assert.Empty(game.GameErrors);
         }
 
@@ -469,7 +463,7 @@ namespace Game.Tests
             game.Frames(60);
             Assert.True(hero.heroUnit.isDead);
             hero.heroUnit.hp = hero.heroUnit.GetStat(Strings.StringTable.StringAt761());
-            Assert.True(Until(game, () => !hero.heroUnit.isDead, 60));
+            Assert.True(game.Until(() => !hero.heroUnit.isDead, 60));
             Assert.Equal("PatrolState2", State(hero));
             Assert.Empty(game.GameErrors);
         }

@@ -37,12 +37,6 @@ namespace Game.Tests
             game.Input.Click("bar_" + monsterId);
         }
 
-        static bool RunUntil(Game game, System.Func<bool> done, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++) game.Frames(1);
-            return done();
-        }
-
         [Fact]
         public void ShopSellsAMonsterThatThePlayerPlacesInTheTownWhereItPatrols()
         {
@@ -56,9 +50,9 @@ namespace Game.Tests
             Assert.False(bought.isPurchase || bought.isGrab || bought.monsterUnit.isGeneral);
             Assert.NotSame(bought.gameObject, Hand.GrabGobj);
             Assert.True(Hand.GrabGobj.GetComponent<MonsterManager>().isPurchase);
-            Assert.True(RunUntil(game, () => bought.isGround && bought.afw.currentState is MonsterBehaviour2, 30));
+            Assert.True(game.Until(() => bought.isGround && bought.afw.currentState is MonsterBehaviour2, 30));
             float x = bought.transform.position.x;
-            Assert.True(RunUntil(game, () => Mathf.Abs(bought.transform.position.x - x) > 20f, 150));
+            Assert.True(game.Until(() => Mathf.Abs(bought.transform.position.x - x) > 20f, 150));
             Assert.Empty(game.GameErrors);
         }
 
@@ -71,7 +65,7 @@ namespace Game.Tests
             var monster = Hand.GrabGobj.GetComponent<MonsterManager>();
             game.Input.Click(hero.name);
             bool fought = false;
-            Assert.True(RunUntil(game, () => { fought |= monster != null && monster.afw.currentState is MonsterCombatAi && monster.target == hero.gameObject; return monster == null; }, 1500));
+            Assert.True(game.Until(() => { fought |= monster != null && monster.afw.currentState is MonsterCombatAi && monster.target == hero.gameObject; return monster == null; }, 1500));
             Assert.True(fought);
             Assert.Equal(1, TownMng.Instance.townData.AccumulatedMonsterIdKilled["GreenSlime"]);
             Assert.Equal(3 + 10, hero.heroUnit.coin);    // the drop and, for a bought monster, its price
@@ -88,7 +82,7 @@ namespace Game.Tests
             monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
             monster.target = hero.gameObject;
             monster.afw.SetState(MonsterState.fight);
-            Assert.True(RunUntil(game, () => hero.heroUnit.hp < 100f, 900));
+            Assert.True(game.Until(() => hero.heroUnit.hp < 100f, 900));
             Assert.Equal(100f - monster.monsterUnit.attack, hero.heroUnit.hp);
         }
 
@@ -100,7 +94,7 @@ namespace Game.Tests
             Gen.current_progress_time = 119.5f;
             Buy(game, "GreenSlime");
             Assert.Null(Hand.GrabGobj);
-            Assert.True(RunUntil(game, () => Gen.gen_count_remain == 1, 30));
+            Assert.True(game.Until(() => Gen.gen_count_remain == 1, 30));
             Assert.Equal(0f, Gen.current_progress_time);
 
             Buy(game, "GreenSlime");
@@ -166,7 +160,7 @@ namespace Game.Tests
             Assert.Equal(1, auto.dif_level);
 
             int before = TownMng.Instance.monsters.Count;
-            Assert.True(RunUntil(game, () => TownMng.Instance.monsters.Count > before, 400));
+            Assert.True(game.Until(() => TownMng.Instance.monsters.Count > before, 400));
             var spawned = TownMng.Instance.monsters.Last().GetComponent<MonsterManager>();
             Assert.Equal("GreenSlime", spawned.monsterID);
             Assert.Equal("1", spawned.monsterUnit.level);
@@ -203,7 +197,7 @@ namespace Game.Tests
             game.Input.Click("Altar");
             game.Input.Click("Altar");    // out of tickets: the third goes back; two stay in town
             game.Input.Click("monsterTab");
-            Assert.True(RunUntil(game, () => TownMng.Instance.SlotStates["Goblin"][0], 30));
+            Assert.True(game.Until(() => TownMng.Instance.SlotStates["Goblin"][0], 30));
             Assert.True(goblin.Find("red_point").gameObject.activeSelf);
             Assert.True(goblin.Find("img_monster/img_mark").gameObject.activeSelf);
 
@@ -221,7 +215,7 @@ namespace Game.Tests
             game.Input.Drag(monster.name, "Altar");
             Assert.False(monster.isGrab);
             Assert.Equal(0f, monster.transform.position.x, 1);
-            Assert.True(RunUntil(game, () => monster.isGround && monster.afw.currentState is MonsterBehaviour2, 30));
+            Assert.True(game.Until(() => monster.isGround && monster.afw.currentState is MonsterBehaviour2, 30));
         }
 
         [Fact]
@@ -234,7 +228,7 @@ namespace Game.Tests
             var thief = (MonsterTheif)Spawn("GoblinThief", building.transform.position + new Vector3(30, 5, 0));
             game.Frames(2);
             thief.patrolTimer = thief.patrol_time;
-            Assert.True(RunUntil(game, () => building.buildingUnit.tax < 100, 60));
+            Assert.True(game.Until(() => building.buildingUnit.tax < 100, 60));
             Assert.Equal(98, building.buildingUnit.tax);
 
             thief.transform.position = new Vector3(300, 5, 0);
@@ -243,7 +237,7 @@ namespace Game.Tests
             Assert.True(thief != null && thief.monsterUnit.isDead);
             int honor = TownMng.Instance.items.Count(i => i.GetComponent<ItemManager>().itemUnit.itemID == "1002");
             game.Input.Drag(thief.name, "Altar");
-            Assert.True(RunUntil(game, () => TownMng.Instance.items.Count(i => i.GetComponent<ItemManager>().itemUnit.itemID == "1002") > honor, 60));
+            Assert.True(game.Until(() => TownMng.Instance.items.Count(i => i.GetComponent<ItemManager>().itemUnit.itemID == "1002") > honor, 60));
             Assert.True(thief != null);    // a thief's corpse stays
         }
 
@@ -270,8 +264,8 @@ namespace Game.Tests
             game.Input.Click("monsterTab");
             game.Input.Click("toggle_auto");    // auto mode with no monster slotted: the town stays quiet
             MonsterManager Fox() => TownMng.Instance.monsters.Select(m => m?.GetComponent<MonsterManager>()).FirstOrDefault(m => m != null && m.monsterID == "FoxMerchant");
-            Assert.False(RunUntil(game, () => Fox() != null, (int)(299 / UnityEngine.Host.Player.DeltaTime)));
-            Assert.True(RunUntil(game, () => Fox() != null, (int)(1201 / UnityEngine.Host.Player.DeltaTime)));
+            Assert.False(game.Until(() => Fox() != null, (int)(299 / UnityEngine.Host.Player.DeltaTime)));
+            Assert.True(game.Until(() => Fox() != null, (int)(1201 / UnityEngine.Host.Player.DeltaTime)));
             Assert.Equal(1250f / 5f, Fox().monsterUnit.maxHp);    // the level's merchant value
             Assert.Same(Fox().gameObject, TownMng.Instance.foxMerchant);
         }
@@ -287,8 +281,8 @@ namespace Game.Tests
             var monster = Spawn("GreenSlime", hero.transform.position + new Vector3(90, 5, 0));
             game.Frames(2);
             monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
-            Assert.True(RunUntil(game, () => monster.target == minion.gameObject, 150));
-            Assert.True(RunUntil(game, () => minion == null, 300));
+            Assert.True(game.Until(() => monster.target == minion.gameObject, 150));
+            Assert.True(game.Until(() => minion == null, 300));
             Assert.Empty(hero.minions);
         }
 
@@ -308,7 +302,7 @@ namespace Game.Tests
             boss.TakeDamage(boss.monsterUnit.maxHp);
             game.Frames(1);
             Assert.True(bar == null);
-            Assert.True(RunUntil(game, () => boss == null, 60));
+            Assert.True(game.Until(() => boss == null, 60));
             var loot = TownMng.Instance.items.Skip(items).Select(i => i.GetComponent<ItemManager>().itemUnit.itemID).ToArray();
             Assert.All(MonsterDataLookup.Get("BossFlower").GetDropItemId().Split('|'), id => Assert.Contains(id, loot));    // their rates are 1000 per mille
         }
@@ -324,7 +318,7 @@ namespace Game.Tests
             monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
             monster.target = hero.gameObject;
             monster.gameObject.AddComponent<BehaviorTree>().SetTasks(new BTMonsterMoveAndAttack(), new BTMonsterMeleeAttack(), new BTMonsterWait());
-            Assert.True(RunUntil(game, () => hero.heroUnit.hp < 100f, 900));
+            Assert.True(game.Until(() => hero.heroUnit.hp < 100f, 900));
         }
 
         [Fact]
@@ -338,7 +332,7 @@ namespace Game.Tests
             thief.afw.enabled = false;
             thief.target = building.gameObject;
             thief.gameObject.AddComponent<BehaviorTree>().SetTasks(new BTMonsterStealFight());
-            Assert.True(RunUntil(game, () => building.buildingUnit.tax < 100, 120));
+            Assert.True(game.Until(() => building.buildingUnit.tax < 100, 120));
         }
     }
 }

@@ -14,10 +14,7 @@ namespace Game.Tests
         // A new game whose tutorial is over: until then the tutorial bans auto-spawn and hides the top bar.
         static Game NewTown()
         {
-            var game = new Game().Start();
-            game.Frames(1);
-            TutorialManager.Instance.GoToStep(TutorialStep.Completed);
-            return game;
+            return new Game().StartPastTutorial();
         }
 
         static TownMng Town => TownMng.Instance;
@@ -25,8 +22,7 @@ namespace Game.Tests
 
         static void FramesUntil(Game game, Func<bool> done, int cap = 3000)
         {
-            for (int i = 0; i < cap && !done(); i++) game.Frames(1);
-            Assert.True(done(), "not reached in " + cap + " frames");
+            Assert.True(game.Until(done, cap), "not reached in " + cap + " frames");
         }
 
         // The kills fill the hot bar (as MonsterManager adds a kill's hot) and unlock the stage; the player clicks it.
