@@ -3,6 +3,6 @@
 /// </summary>
 public static class IconService_Arena
 {
-    // 建造完成和升级房屋时奖励的金币掉落物
-    public const string MONSTER_ID_MASTEROFARTS = "1001";
+    // 建造完成和升级房屋时奖励的荣誉掉落物：建房和升级房屋要花荣誉
+    public const string MONSTER_ID_MASTEROFARTS = "1002";
 }
