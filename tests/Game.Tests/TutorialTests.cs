@@ -32,18 +32,58 @@ namespace Game.Tests
             Assert.False(UIController.Instance.uISceneTop.activeSelf);
         }
 
+        static TutorialStep Step => TutorialManager.Instance.currentStep;
+        static bool Shown(string name) => Example.Commands.Find(name) != null;
+
+        // The tutorial as a new player plays it, by clicks from the start to its end.
         [Fact]
-        public void ThreeClicksOnTheAltarEndTheWelcomeStep()
+        public void TheTutorialPlayedByClicksReachesItsEnd()
         {
             using var game = new Game().Start();
+            var town = TownMng.Instance;
             game.Frames(30);
             game.Input.Click("Altar");
             game.Input.Click("Altar");
-            Assert.Equal(TutorialStep.WelcomeIntro, TutorialManager.Instance.currentStep);
+            Assert.Equal(TutorialStep.WelcomeIntro, Step);
             game.Input.Click("Altar");
             game.Frames(60);
-            Assert.Equal(TutorialStep.OnBuildingCompleted, TutorialManager.Instance.currentStep);
+            Assert.Equal(TutorialStep.OnBuildingCompleted, Step);
             Assert.StartsWith("The house is ready!", Talk());
+            game.Frames(240);                                           // its last line: the altar hands out honor
+            Assert.Equal(20, town.GoldAmount);
+            game.Input.Click("Altar");
+            game.Input.Click("BuildNewBuilding_Button");
+            game.Input.Click("plot_20");                                // a new house costs 10 honor
+            Assert.Equal(10, town.GoldAmount);
+            Assert.True(game.Until(() => Step == TutorialStep.CollectTax && Shown("btn_coin"), 20000));    // a hero brings its coins home
+            game.Input.Click("btn_coin");
+            Assert.Equal(TutorialStep.SummonMonster, Step);
+            game.Input.Click("monsterTab");
+            game.Frames(5);
+            game.Input.Click("bar_GreenSlime");                         // the slime follows the mouse to the altar
+            game.Frames(5);
+            game.Input.Click("Altar");
+            Assert.True(game.Until(() => Step == TutorialStep.SummonAndKillBoss, 30));
+            Assert.True(game.Until(() => Shown("btn_boss_summon"), 1000));
+            game.Input.Click("btn_boss_summon");
+            Assert.Equal(TutorialStep.BossFightTip, Step);
+            Assert.True(game.Until(() => Step == TutorialStep.UpgradeHouse, 3000));
+            Assert.Equal(1, town.townData.AccumulatedBossKilled);       // the tutorial's two heroes beat its boss
+            Assert.True(game.Until(() => town.GoldAmount == 40, 300));  // its honor, and the altar's for the upgrade
+            string house = town.buildings[1].name;
+            game.Input.Click(house);
+            if (!UIController.Instance.pnBuilding.activeSelf) game.Input.Click(house);    // the first click took its tax
+            game.Input.Click("btn_upgrade");
+            Assert.Equal(35, town.GoldAmount);
+            Assert.Equal(TutorialStep.RecruitHero, Step);
+            game.Input.Click("Altar");
+            game.Input.Click("HeroJoin_Button");
+            Assert.True(game.Until(() => TutorialManager.Instance.isTutorialCompleted, 1000));
+            Assert.Equal(TutorialStep.Completed, Step);
+            Assert.True(UIController.Instance.uISceneTop.activeSelf);
+            var hints = MainController.Instance.hintController.msgList.Select(k => MainController.Instance.i18N_Controller.Translate(k)).ToList();
+            Assert.True(game.Until(() => hints.Contains(Talk().Trim()), 9000));     // the altar's idle hints, every 2 to 5 minutes
+            Assert.Empty(game.GameErrors);
         }
 
         [Fact]
