@@ -35,7 +35,9 @@ namespace TMPro
 
     public class TextMeshPro : TMP_Text { }
 
-    public class TMP_InputField : Selectable
+    // A click gives the field the focus; the host's typing replaces its text a character at a time (onValueChanged
+    // for each change) and Enter ends the edit.
+    public class TMP_InputField : Selectable, IPointerClickHandler
     {
         [SerializeField] private string m_Text = "";
         public UnityEvent<string> onValueChanged = new UnityEvent<string>();
@@ -56,6 +58,11 @@ namespace TMPro
 
         public void ActivateInputField() => focused = true;
 
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) ActivateInputField();
+        }
+
         // Leaving the field ends the edit, as in TMP: onEndEdit runs when the field had the focus.
         public void DeactivateInputField(bool clearSelection = false)
         {
@@ -65,8 +72,7 @@ namespace TMPro
         }
     }
 
-    // A click opens the option list as TMP does: a "Dropdown List" child with a Toggle "Item i: text" per option
-    // (its "Item Label" shows the text); clicking an item selects that option and closes the list.
+    // A click opens the option list as TMP does (see DropdownList); clicking an item selects that option.
     public class TMP_Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
@@ -97,24 +103,9 @@ namespace TMPro
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
-            if (transform.Find("Dropdown List") != null) return;
-            var list = new GameObject("Dropdown List");
-            list.AddComponent<RectTransform>();
-            list.transform.SetParent(transform, false);
-            for (int i = 0; i < m_Options.Count; i++)
-            {
-                int index = i;
-                var item = new GameObject("Item " + i + ": " + m_Options[i].text);
-                item.AddComponent<RectTransform>();
-                item.transform.SetParent(list.transform, false);
-                var label = new GameObject("Item Label");
-                label.AddComponent<TextMeshProUGUI>().text = m_Options[i].text;
-                label.transform.SetParent(item.transform, false);
-                var toggle = item.AddComponent<Toggle>();
-                toggle.isOn = i == m_Value;
-                toggle.onValueChanged.AddListener(_ => { Destroy(list); value = index; });
-            }
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable())
+                DropdownList.Open(this, m_Options.ConvertAll(o => o.text), m_Value, index => value = index,
+                    (label, text) => label.AddComponent<TextMeshProUGUI>().text = text);
         }
     }
 }

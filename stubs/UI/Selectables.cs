@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.UI selectables: Selectable, Button, Toggle, Slider, Scrollbar, ScrollRect,
-// Dropdown and InputField. They hold their state; Button and Toggle answer the host's pointer click as Unity's do
-// (only when active and interactable, a parent CanvasGroup counting); value changes fire onValueChanged.
+// Dropdown and InputField. They hold their state; Button, Toggle and Dropdown answer the host's pointer click, and a
+// Slider the pointer pressed and dragged along it, as Unity's do (only when active and interactable, a parent
+// CanvasGroup counting); value changes fire onValueChanged.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -61,16 +62,37 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    // Left to right, as Unity's default direction: the pointer's place along the slider's rect sets the value.
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private float m_Value;
+        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 
         public float value
         {
             get => m_Value;
-            set => m_Value = value < m_MinValue ? m_MinValue : value > m_MaxValue ? m_MaxValue : value;
+            set
+            {
+                value = value < m_MinValue ? m_MinValue : value > m_MaxValue ? m_MaxValue : value;
+                if (m_Value == value) return;
+                m_Value = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public float normalizedValue => m_MaxValue == m_MinValue ? 0f : (m_Value - m_MinValue) / (m_MaxValue - m_MinValue);
+
+        public void OnPointerDown(PointerEventData eventData) => OnDrag(eventData);
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            var corners = new Vector3[4];
+            ((RectTransform)transform).GetWorldCorners(corners);
+            float t = Mathf.Clamp01((eventData.position.x - corners[0].x) / (corners[3].x - corners[0].x));
+            value = m_MinValue + (m_MaxValue - m_MinValue) * t;
         }
     }
 
@@ -88,7 +110,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -121,6 +143,40 @@ namespace UnityEngine.UI
         {
             m_Options.Clear();
             m_Value = 0;
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable())
+                DropdownList.Open(this, m_Options.ConvertAll(o => o.text), m_Value, index => value = index,
+                    (label, text) => label.AddComponent<Text>().text = text);
+        }
+    }
+
+    // The option list that a click on a dropdown opens, as Unity's and TMP's do: a "Dropdown List" child with a Toggle
+    // "Item i: text" per option (its "Item Label" shows the text); clicking an item picks that option and closes the list.
+    internal static class DropdownList
+    {
+        public static void Open(Selectable owner, List<string> texts, int current, Action<int> pick, Action<GameObject, string> label)
+        {
+            if (owner.transform.Find("Dropdown List") != null) return;
+            var list = new GameObject("Dropdown List");
+            list.AddComponent<RectTransform>();
+            list.transform.SetParent(owner.transform, false);
+            for (int i = 0; i < texts.Count; i++)
+            {
+                int index = i;
+                var item = new GameObject("Item " + i + ": " + texts[i]);
+                item.AddComponent<RectTransform>();
+                item.transform.SetParent(list.transform, false);
+                var itemLabel = new GameObject("Item Label");
+                itemLabel.AddComponent<RectTransform>();
+                label(itemLabel, texts[i]);
+                itemLabel.transform.SetParent(item.transform, false);
+                var toggle = item.AddComponent<Toggle>();
+                toggle.isOn = i == current;
+                toggle.onValueChanged.AddListener(_ => { Object.Destroy(list); pick(index); });
+            }
         }
     }
 

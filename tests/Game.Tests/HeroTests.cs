@@ -236,6 +236,20 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
+        [Fact]
+        public void AGrabbedHeroLetGoWhileTheHandMovesIsThrownWithItsSpeed()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            Vector3 from = hero.transform.position;
+            game.Input.Throw(hero.name, 300f, 150f);
+            var velocity = hero.GetComponent<Rigidbody>().velocity;
+            Assert.True(velocity.x > 0f && velocity.y > 0f && Mathf.Abs(velocity.y * 2f - velocity.x) < 1f);
+            Assert.True(game.Until(() => hero.transform.position.x > from.x + 400f, 60));
+            Assert.Empty(game.GameErrors);
+        }
+
         // ---- the info panel and the hero list ----
 
         static PnHeroInfo Info => UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>();
@@ -265,8 +279,7 @@ namespace Game.Tests
             game.Input.Click("pnHeroInfo/btn_rename");
             var field = Info.rename_input.GetComponent<RenameController>().nameInputField;
             Assert.True(field.gameObject.activeInHierarchy);
-            field.text = "Bob";
-            field.DeactivateInputField();
+            game.Input.Type("nameInputField", "Bob");
             game.Frames(3);
             Assert.Equal("Bob", hero.heroUnit.custom_name);
             Assert.Equal("Bob", Text(Info.heroName));
