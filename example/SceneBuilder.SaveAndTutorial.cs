@@ -48,15 +48,36 @@ namespace Example
             activity.btn_debug.AddComponent<Button>();
 
             // The debug panel (its input fields are placeholders): a button per command, the sane copy of each (the hero
-            // summons all carry corrupted offsets and are left out), and the tutorial tester with its step list.
+            // summon whose spawn offset and id range are not corrupted), and the tutorial tester with its step list, event
+            // list and buttons. A debug-only button of the scene opens it and its close button hides it.
             var debug = ui.pnDebug.transform;
             var townMng = main.GetComponent<TownMng>();
             DebugButton("btn_hot_level", debug, townMng.TownHotLevelDebug);
+            DebugButton("btn_hero", debug, townMng.HeroJoinDebug);
             DebugButton("btn_build", debug, townMng.BuildDebug);
             DebugButton("btn_monster", debug, townMng.MonsterJoinDebug);
             DebugButton("btn_decor", debug, () => MenuDataManager.Instance.DebugUnlockDecorateAlt());
             DebugButton("btn_item", debug, () => MenuDataManager.Instance.DebugAddItemHighRange());
-            Ui("TutorialTester", debug).AddComponent<TutorialTester>();
+            DebugButton("btn_close", debug, () => ui.pnDebug.SetActive(false));
+            var tester = Ui("TutorialTester", debug).AddComponent<TutorialTester>();
+            tester.stepSelector = Ui("stepSelector", tester.transform).AddComponent<Dropdown>();
+            tester.eventSelector = Ui("eventSelector", tester.transform).AddComponent<Dropdown>();
+            Button TesterButton(string name) => Ui(name, tester.transform).AddComponent<Button>();
+            tester.triggerEventButton = TesterButton("triggerEventButton");
+            tester.startTutorialButton = TesterButton("startTutorialButton");
+            tester.nextStepButton = TesterButton("nextStepButton");
+            tester.resetTutorialButton = TesterButton("resetTutorialButton");
+            DebugButton("btn_debug_panel", sceneUI, () => ui.pnDebug.SetActive(true));
+            sceneUI.Find("btn_debug_panel").gameObject.SetActive(main.isDebugMode && main.isOpenDebugMode);
+
+            // The developer's log file and memory figures: the log filter writes the game's lines into the save folder;
+            // the memory monitor's three texts show in debug mode.
+            Obj("LogFileFilter").AddComponent<LogFileFilter>();
+            var monitor = Ui("MemoryMonitor", sceneUI).AddComponent<MemoryMonitor>();
+            monitor.memoryText = Ui("memoryText", monitor.transform).AddComponent<TextMeshProUGUI>();
+            monitor.cacheText = Ui("cacheText", monitor.transform).AddComponent<TextMeshProUGUI>();
+            monitor.objectCountText = Ui("objectCountText", monitor.transform).AddComponent<TextMeshProUGUI>();
+            monitor.gameObject.SetActive(main.isDebugMode && main.isOpenDebugMode);
         }
 
         static void DebugButton(string name, Transform parent, UnityEngine.Events.UnityAction command) =>

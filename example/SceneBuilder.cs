@@ -178,6 +178,8 @@ namespace Example
             var fx = mainGo.AddComponent<FXController>();
             fx.FXTransform = Obj("FX", town);
             main = mainGo.AddComponent<MainController>();
+            // The inspector's debug checkboxes, ticked in a developer's build: the setting GAME_DEBUG_MODE=1 (README).
+            main.isDebugMode = main.isOpenDebugMode = System.Environment.GetEnvironmentVariable("GAME_DEBUG_MODE") == "1";
             main.UICamera = uiCamera.gameObject;
             main.ObjectsCamera = objectsCamera;
             main.RenderTexture = renderTexture;
@@ -297,6 +299,7 @@ namespace Example
             Add<DamageTextManager>("DamageTextManager");
             Add<UnlockConditionMng>("UnlockConditionMng");
             Add<RedDotManager>("RedDotManager");
+            Add<ResourceCacheManager>("ResourceCacheManager");
             Add<HeroFormationManager>("HeroFormationManager");
             Panel<PnHeroManager>("pnHeroManager", sceneUI);
             var tutorial = Add<TutorialInitializer>("Tutorial");

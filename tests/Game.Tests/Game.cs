@@ -32,9 +32,11 @@ namespace Game.Tests
             if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) Errors.Add(message);
         }
 
-        // Builds the scene as the start does (MainController's Awake runs; its Start comes with the first frame).
-        public Game Start()
+        // Builds the scene as the start does (MainController's Awake runs; its Start comes with the first frame); in
+        // debug mode as the start's setting GAME_DEBUG_MODE gives it.
+        public Game Start(bool debugMode = false)
         {
+            Environment.SetEnvironmentVariable("GAME_DEBUG_MODE", debugMode ? "1" : null);
             Example.SceneBuilder.Start();
             return this;
         }
@@ -42,10 +44,19 @@ namespace Game.Tests
         // A new game whose tutorial is over, as a developer ends it through the debug panel's tutorial tester.
         public Game StartPastTutorial()
         {
-            Start();
+            Start(true);
             Frames(1);
-            TutorialManager.Instance.GoToStep(TutorialStep.Completed);
+            PickTutorialStep(TutorialStep.Completed);
             return this;
+        }
+
+        // The debug panel's tutorial tester: the developer opens the panel, picks the step in its list and closes it.
+        public void PickTutorialStep(TutorialStep step)
+        {
+            Input.Click("btn_debug_panel");
+            Input.Click("stepSelector");
+            Input.Click("Item " + (int)step + ": " + step);
+            Input.Click("pnDebug/btn_close");
         }
 
         // The player's clicks, drags and keys, as the start reads them.

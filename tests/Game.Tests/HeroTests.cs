@@ -34,16 +34,6 @@ namespace Game.Tests
 
         static string State(HeroManager hero) => hero.fsm.currentState.GetType().Name;
 
-        // The debug panel's tutorial tester (the developer picks the last step): the top bar and the panels' buttons
-        // that the tutorial hides come back.
-        static void EndTutorial(Game game)
-        {
-            UIController.Instance.pnDebug.SetActive(true);
-            game.Frames(1);
-            Example.Commands.Find("stepSelector").GetComponent<UnityEngine.UI.Dropdown>().value = (int)TutorialStep.Completed;
-            game.Frames(1);
-        }
-
         // ---- the heroes' own life ----
 
         [Fact]
@@ -256,13 +246,7 @@ namespace Game.Tests
 
         static string Text(GameObject go) => go.GetComponent<TMPro.TextMeshProUGUI>().text;
 
-        static Game StartWithoutTutorial()
-        {
-            var game = new Game().Start();
-            game.Frames(5);
-            EndTutorial(game);
-            return game;
-        }
+        static Game StartWithoutTutorial() => new Game().StartPastTutorial();
 
         [Fact]
         public void ClickingAHeroShowsItsInfoPanelWhereItCanBeRenamed()

@@ -27,9 +27,7 @@ namespace Game.Tests
 
         static Game AfterTutorial()
         {
-            var game = new Game().Start();
-            game.Frames(10);
-            TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
+            var game = new Game().StartPastTutorial();
             game.Frames(10);
             return game;
         }

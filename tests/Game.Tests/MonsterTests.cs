@@ -11,9 +11,7 @@ namespace Game.Tests
         // The town after the tutorial (picked in the debug panel's tutorial tester), where the monster shop is open.
         static Game Town()
         {
-            var game = new Game().Start();
-            game.Frames(5);
-            TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
+            var game = new Game().StartPastTutorial();
             game.Frames(5);
             return game;
         }

@@ -11,15 +11,6 @@ namespace Game.Tests
     {
         static string Talk() => UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().talk_msg_text.GetComponent<TextMeshProUGUI>().text;
 
-        // The debug panel's tutorial tester: the developer opens the panel and picks a step in its list.
-        internal static void PickTutorialStep(Game game, TutorialStep step)
-        {
-            UIController.Instance.pnDebug.SetActive(true);
-            game.Frames(1);
-            Example.Commands.Find("stepSelector").GetComponent<Dropdown>().value = (int)step;
-            game.Frames(1);
-        }
-
         [Fact]
         public void NewGameBeginsTheTutorialWithTheAltarsFirstLine()
         {
@@ -49,9 +40,9 @@ namespace Game.Tests
         [Fact]
         public void FinishedTutorialStaysFinishedAndTheAltarTalksIdleHints()
         {
-            using var first = new Game().Start();
+            using var first = new Game().Start(true);
             first.Frames(10);
-            PickTutorialStep(first, TutorialStep.Completed);
+            first.PickTutorialStep(TutorialStep.Completed);
             Assert.False(TutorialManager.Instance.isTutorialActive);
             Assert.True(UIController.Instance.uISceneTop.activeSelf);
             using var game = Relaunch.Again(first);
@@ -68,9 +59,9 @@ namespace Game.Tests
         [Fact]
         public void AnUnfinishedTutorialResumesAtItsStepAfterARelaunch()
         {
-            using var first = new Game().Start();
+            using var first = new Game().Start(true);
             first.Frames(10);
-            PickTutorialStep(first, TutorialStep.MonsterIntro);
+            first.PickTutorialStep(TutorialStep.MonsterIntro);
             using var game = Relaunch.Again(first);
             game.Frames(10);
             Assert.True(TutorialManager.Instance.isTutorialActive);
@@ -91,10 +82,10 @@ namespace Game.Tests
         [Fact]
         public void AToastRaisedByTheGameIsShownAndThenFades()
         {
-            using var game = new Game().Start();
+            using var game = new Game().Start(true);
             game.Frames(10);
-            UIController.Instance.pnDebug.SetActive(true);
-            UIController.Instance.pnDebug.GetComponent<DebugController>().hot_level_input.text = "high";
+            game.Input.Click("btn_debug_panel");
+            game.Input.Type("hot_level_input", "high");
             game.Input.Click("btn_hot_level");
             Assert.Contains("t_msg: 请输入正确的热度等级!", Shown("SceneUI"));
             game.Frames(70);
@@ -104,9 +95,8 @@ namespace Game.Tests
         [Fact]
         public void TopBarAndResourcePanelFollowTheTown()
         {
-            using var game = new Game().Start();
-            game.Frames(10);
-            TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
+            using var game = new Game().StartPastTutorial();
+            game.Frames(9);
             var town = TownMng.Instance;
             town.AddCoin(1700);
             town.AddHonor(5);
@@ -121,31 +111,49 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DebugPanelCommandsSetTheHotLevelAndAddItemsBuildingsAndMonsters()
+        public void TheDebugPanelOpensInDebugModeAndItsCommandsSetTheHotLevelAndAddHeroesItemsBuildingsAndMonsters()
+        {
+            using var game = new Game().StartPastTutorial();
+            game.Frames(10);
+            game.Input.Click("btn_debug_panel");
+            game.Input.Type("hot_level_input", "2");
+            game.Input.Click("btn_hot_level");
+            Assert.Contains("text_hot_level: 2", Shown("uISceneTop"));
+            game.Input.Type("hero_ID_input", "2");
+            game.Input.Type("hero_quality_input", "brave");
+            game.Input.Type("hero_level_input", "3");
+            game.Input.Click("btn_hero");
+            game.Frames(60);
+            Assert.Contains(TownMng.Instance.heros, h => h.GetComponent<HeroManager>().heroUnit.level == 3);
+            game.Input.Type("item_ID_input", "20020");
+            game.Input.Type("item_quantity_input", "3");
+            game.Input.Click("btn_item");
+            Assert.Equal(3, MenuDataManager.Instance.inventoryDataDict["20020"]);
+            game.Input.Type("item_ID_input", "1001");
+            game.Input.Click("btn_item");
+            Assert.False(MenuDataManager.Instance.inventoryDataDict.ContainsKey("1001"));
+            game.Input.Type("building_ID_input", "1");
+            game.Input.Click("btn_build");
+            Assert.Equal(2, TownMng.Instance.buildings.Count);
+            int monsters = TownMng.Instance.monsters.Count;
+            game.Input.Type("monster_ID_input", "13");
+            game.Input.Type("monster_hp_input", "77");
+            game.Input.Type("monster_atk_input", "none");
+            game.Input.Click("btn_monster");
+            Assert.Equal(77, TownMng.Instance.monsters[monsters].GetComponent<MonsterManager>().monsterUnit.hp);
+            game.Input.Click("pnDebug/btn_close");
+            Assert.Null(Example.Commands.Find("pnDebug"));
+            Assert.Contains("怪物:", Shown("MemoryMonitor"));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void WithoutDebugModeNoDebugControlShows()
         {
             using var game = new Game().Start();
             game.Frames(10);
-            UIController.Instance.pnDebug.SetActive(true);
-            var debug = UIController.Instance.pnDebug.GetComponent<DebugController>();
-            debug.hot_level_input.text = "2";
-            game.Input.Click("btn_hot_level");
-            Assert.Equal(2, TownMng.Instance.HotLevel);
-            debug.item_ID_input.text = "20020";
-            debug.item_quantity_input.text = "3";
-            game.Input.Click("btn_item");
-            Assert.Equal(3, MenuDataManager.Instance.inventoryDataDict["20020"]);
-            debug.item_ID_input.text = "1001";
-            game.Input.Click("btn_item");
-            Assert.False(MenuDataManager.Instance.inventoryDataDict.ContainsKey("1001"));
-            debug.building_ID_input.text = "1";
-            game.Input.Click("btn_build");
-            Assert.Equal(2, TownMng.Instance.buildings.Count);
-            debug.monster_ID_input.text = "13";
-            debug.monster_hp_input.text = "77";
-            debug.monster_atk_input.text = "none";
-            game.Input.Click("btn_monster");
-            Assert.Equal(77, TownMng.Instance.monsters.Single().GetComponent<MonsterManager>().monsterUnit.hp);
-            Assert.Empty(game.GameErrors);
+            foreach (var control in new[] { "btn_debug_panel", "MemoryMonitor", "BtnActivityEvent/btn_debug" })
+                Assert.Null(Example.Commands.Find(control));
         }
 
         [Fact]
@@ -177,9 +185,8 @@ namespace Game.Tests
         [Fact]
         public void ARedDotRaisedByAnUnlockIsCountedAndClearsWhenSeen()
         {
-            using var game = new Game().Start();
-            game.Frames(10);
-            TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
+            using var game = new Game().StartPastTutorial();
+            game.Frames(9);
             var dots = RedDotManager.Instance;
             var menu = UIController.Instance.uIMainMenu.GetComponent<UIMainMenu>();
             game.Input.Click("monsterTab");
