@@ -148,18 +148,27 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
+        // The event's goblins in the town and the ones the hero has killed.
+        static int Goblins() => TownMng.Instance.monsters.Count(m => m != null && m.GetComponent<MonsterManager>().monsterUnit.id == "Goblin")
+            + TownMng.Instance.townData.AccumulatedMonsterIdKilled["Goblin"];
+
         [Fact]
-        public void AnActivityEventStartedFromItsButtonRunsItsTimer()
+        public void AnActivityEventStartedFromItsButtonSummonsEveryIntervalUpToItsCountAcrossARelaunch()
         {
-            using var game = new Game().Start();
-            game.Frames(10);
-            game.Input.Click("BtnActivityEvent");
-            var unit = MainController.Instance.activityEventManager.eventDict["event_1"];
-            Assert.True(unit.summoning);
-            game.Frames(300);
-            Assert.Equal(50f, unit.current_summon_duration, 0);
-            game.Frames(1500);
-            Assert.False(unit.summoning);
+            using var first = new Game().Start();
+            first.Frames(10);
+            first.Input.Click("BtnActivityEvent");
+            Assert.True(MainController.Instance.activityEventManager.eventDict["event_1"].summoning);
+            first.Frames(295);
+            Assert.Equal(0, Goblins());
+            first.Frames(10);
+            Assert.Equal(1, Goblins());
+            first.Frames(450);    // 25 s: two summoned, then the town is saved and the program started again
+            Assert.Equal(2, Goblins());
+            using var game = Relaunch.Again(first);
+            game.Frames(1200);
+            Assert.False(MainController.Instance.activityEventManager.eventDict["event_1"].summoning);
+            Assert.Equal(5, Goblins());
             Assert.Empty(game.GameErrors);
         }
 

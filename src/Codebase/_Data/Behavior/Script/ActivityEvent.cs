@@ -29,6 +29,8 @@ public class ActivityEventUnit
     public float max_count;
     //召唤间隔
     public float spawn_interval;
+    //已召唤人数
+    public int summon_count;
     //事件开始埋下的那名英雄
     public int bury_hero_count;
 

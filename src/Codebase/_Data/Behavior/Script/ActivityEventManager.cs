@@ -58,6 +58,7 @@ public class ActivityEventManager : MonoBehaviour
         unit.isNew = false;
         unit.isReadyToSummon = false;
         unit.summoning = true;
+        unit.summon_count = 0;
         unit.current_summon_duration = unit.max_summon_duration;
         Debug.Log("[ActivityEvent] " + eventId + " 开始，持续 " + unit.max_summon_duration + " 秒");
     }
@@ -69,6 +70,11 @@ public class ActivityEventManager : MonoBehaviour
             if (unit.summoning)
             {
                 unit.current_summon_duration -= Time.deltaTime;
+                // 每隔 spawn_interval 召唤一名，至多 max_count 名
+                if (unit.summon_count < unit.max_count && unit.max_summon_duration - unit.current_summon_duration >= (unit.summon_count + 1) * unit.spawn_interval)
+                {
+                    Summon(unit);
+                }
                 if (unit.current_summon_duration <= 0f)
                 {
                     EndEvent(unit);
@@ -84,6 +90,18 @@ public class ActivityEventManager : MonoBehaviour
                 }
             }
         }
+    }
+
+    // 召唤表中该事件的一名怪物，同城镇自动生成的怪物一样
+    private void Summon(ActivityEventUnit unit)
+    {
+        string[] ids = ActivityEvent.ActivityEventExcelDataDict(unit.eventId)._Activity_Event_MonsterId.Split('|');
+        string id = ids[Random.Range(0, ids.Length)];
+        GameObject monster = TownMng.Instance.SpawnMonster(id, Strings.StringTable.DefaultMonsterLevel());
+        monster.transform.position = TownMng.Instance.GetRandomMonsterPosition();
+        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, monster.transform, 15f);
+        unit.summon_count++;
+        Debug.Log("[ActivityEvent] " + unit.eventId + " 召唤 " + id + " " + unit.summon_count + "/" + unit.max_count + "，第 " + (unit.max_summon_duration - unit.current_summon_duration).ToString("0.0") + " 秒");
     }
 
     // 事件结束：重新等待下一次
