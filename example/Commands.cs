@@ -55,9 +55,11 @@ namespace Example
 
         static Vector3 ScreenPoint(GameObject go)
         {
-            // screen-space UI sits under the canvas in screen coordinates; the town and world-space UI go through the camera
-            if (go.GetComponentInParent<Canvas>() != null || Camera.main == null) return go.transform.position;
-            return Camera.main.WorldToScreenPoint(go.transform.position);
+            // screen-space UI sits under the canvas in screen coordinates; the town is seen through the game view: the
+            // objects camera's picture on the RawImage (where the player moved it), shown by the UI camera, as the game maps it
+            var main = MainController.Instance;
+            if (go.GetComponentInParent<Canvas>() != null || main == null) return go.transform.position;
+            return main.UICamera.GetComponent<Camera>().WorldToScreenPoint(TortaVio.ComputeOffsetPosition(go.transform, go.transform, main.ObjectsCamera.transform, main.RenderTexture.transform));
         }
 
         // One frame; the mouse events run inside it, after input is read and before Update, as in Unity.

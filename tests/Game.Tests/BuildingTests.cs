@@ -10,9 +10,11 @@ namespace Game.Tests
     public class BuildingTests
     {
         // A new game whose tutorial is over, with coins and honor to spend.
-        internal static Game NewTown()
+        internal static Game NewTown(Action beforeStart = null)
         {
-            var game = new Game().StartPastTutorial();
+            var game = new Game();
+            beforeStart?.Invoke();
+            game.StartPastTutorial();
             game.Frames(2);
             Town.CoinCount = 10000;
             Town.GoldAmount = 1000;
@@ -22,6 +24,8 @@ namespace Game.Tests
         internal static TownMng Town => TownMng.Instance;
         internal static AltarController Altar => Town.altar.GetComponent<AltarController>();
         internal static BuildingController House => Town.buildings[0].GetComponent<BuildingController>();
+        // Where a player clicks a house: its body, above the heads of the heroes standing before it.
+        internal static string Body(BuildingController house) => house.name + "/" + (house.buildingUnit.level - 1) + "/coin_particle_pos";
 
         // A hero of the given table id standing in the town, named so the mouse can find it.
         internal static HeroManager Hero(string id, float x, string name)
@@ -33,10 +37,13 @@ namespace Game.Tests
             return hero;
         }
 
+        // The game view where the player once dragged it (saved as the start saves it): the town is clicked through it.
+        static void MovedView() { PlayerPrefs.SetFloat("GameViewPosX", 300f); PlayerPrefs.SetFloat("GameViewPosY", 1f); }
+
         [Fact]
         public void ABuildingIsBuiltFromTheAltarMenuWithItsFirstResidentOnItsPortrait()
         {
-            using var game = NewTown();
+            using var game = NewTown(MovedView);
             game.Input.Click("Altar");
             game.Input.Click("BuildNewBuilding_Button");
             Assert.True(BuildController.Instance.isEditing);
@@ -58,14 +65,14 @@ namespace Game.Tests
         [Fact]
         public void ABuildingPaysItsTaxOnAClickAndIsUpgradedAndMovedFromItsMenu()
         {
-            using var game = NewTown();
+            using var game = NewTown(MovedView);
             var house = House;
             house.buildingUnit.tax = 50;
-            game.Input.Click(house.name);
+            game.Input.Click(Body(house));
             Assert.Equal(10050, Town.CoinCount);
             Assert.Equal(0, house.buildingUnit.tax);
             Assert.False(UIController.Instance.pnBuilding.activeSelf);
-            game.Input.Click(house.name);
+            game.Input.Click(Body(house));
             Assert.True(UIController.Instance.pnBuilding.activeSelf);
             game.Input.Click("btn_upgrade");
             Assert.Equal(2, house.buildingUnit.level);
@@ -77,7 +84,7 @@ namespace Game.Tests
             Assert.False(UIController.Instance.pnBuild.activeSelf);
             Assert.True(house.transform.Find("1").gameObject.activeSelf);
             Assert.NotEmpty(UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().talk_msg_text.GetComponent<TMPro.TextMeshProUGUI>().text);
-            game.Input.Click(house.name);
+            game.Input.Click(Body(house));
             game.Input.Click("btn_replace");
             game.Input.Click("plot_25");
             Assert.Equal(GameObject.Find("plot_25").transform.position.x, house.transform.position.x);
@@ -91,7 +98,7 @@ namespace Game.Tests
             using var game = NewTown();
             var unit = House.buildingUnit;
             Town.CoinCount = 99;
-            game.Input.Click(House.name);
+            game.Input.Click(Body(House));
             game.Input.Click("btn_upgrade");
             Assert.Equal(1, unit.level);
             Assert.Equal(99, Town.CoinCount);
@@ -129,7 +136,7 @@ namespace Game.Tests
             // A house that lost a level keeps more residents than it has beds: a click sends out the overflow only.
             house.buildingUnit.residents.Add(third.heroUnit.guid);
             var first = Town.GetHeroById(house.buildingUnit.residents[0]);
-            game.Input.Click(house.name);
+            game.Input.Click(Body(house));
             Assert.Equal(house.buildingUnit.CurrentCapacity, house.buildingUnit.residents.Count);
             Assert.True(first.heroUnit.isWaitToRegister);
             Assert.False(second.heroUnit.isWaitToRegister);
@@ -254,7 +261,7 @@ namespace Game.Tests
             Assert.True(goblin.monsterUnit.isSlave);
             Assert.Equal(goblin.monsterUnit.guid, station.data.monster_bind_guid);
             House.buildingUnit.tax = 100;
-            game.Input.Click(House.name);
+            game.Input.Click(Body(House));
             Assert.Equal(10000 + 110, Town.CoinCount);                      // +10 % at level 1
             Assert.Empty(game.GameErrors);
         }
