@@ -54,6 +54,8 @@ namespace Game.Tests
             Assert.Equal(heroes, Ids(town.heros, h => h.GetComponent<HeroManager>().heroUnit.guid));
             Assert.Equal(eggs, Ids(town.eggs, e => e.GetComponent<EggManager>().eggUnit.guid));
             Assert.Single(eggs);
+            var resident = town.heros[0].GetComponent<HeroManager>();                   // back in its house
+            Assert.Contains(resident.heroUnit.guid, resident.AssignedBuilding.buildingUnit.residents);
             Assert.Empty(game.GameErrors);
         }
 
