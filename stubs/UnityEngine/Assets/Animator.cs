@@ -1,7 +1,10 @@
 // Stand-in for Unity's Animator: there are no controllers, so it only knows the state it was last told to play
 // (Play / CrossFade) and stores parameters (a trigger or bool does not change the state). The state's normalizedTime
 // advances by one per second of game time (times speed) since the state began, so code waiting for a clip's end goes on.
+// The clips' animation events come from the prefab description (events per state name, see Resources.cs): each is
+// sent to the object's scripts when the state's normalizedTime passes its time, once, or once per loop for a looping state.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -13,6 +16,9 @@ namespace UnityEngine
         string stateName = "";
         float stateTime0, stateStart;   // normalizedTime when the state (or the last speed change) began, and the Time.time then
         Dictionary<int, object> parameters = new Dictionary<int, object>();
+        Dictionary<string, AnimationEvent[]> events;   // a state's clip events, from the prefab description
+        string[] loops;                                // the states whose clips loop
+        float passed;                                  // the normalizedTime up to which the current state's events are sent
         static readonly Dictionary<int, string> names = new Dictionary<int, string>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get => _controller; set => _controller = value; }
@@ -47,7 +53,44 @@ namespace UnityEngine
                 normalizedTime = 0f;
             }
             this.stateName = stateName ?? "";
-            stateTime0 = normalizedTime; stateStart = Time.time;
+            stateTime0 = passed = normalizedTime; stateStart = Time.time;
+        }
+
+        void OnEnable() => passed = NormalizedTime;
+
+        // Unity's animation update: the events whose time the state has passed since the last frame, in their order.
+        void Update()
+        {
+            string state = stateName;
+            float now = NormalizedTime, from = passed;
+            passed = now;
+            if (events == null || !events.TryGetValue(state, out var list)) return;
+            bool loop = loops != null && loops.Contains(state);
+            foreach (var e in list)
+            {
+                float at = e.time;
+                if (loop && at < from) at += Mathf.Ceil(from - at);
+                for (; at >= from && at < now && state == stateName; at += loop ? 1f : float.PositiveInfinity) Send(e);
+            }
+        }
+
+        // As Unity calls an event: the method of that name on the object's scripts, with the parameter its signature asks for.
+        void Send(AnimationEvent e)
+        {
+            bool received = false;
+            foreach (var c in gameObject.components.ToArray())
+            {
+                if (c.destroyed || c is not MonoBehaviour) continue;
+                foreach (var arg in new object[] { e.floatParameter, e.intParameter, e.stringParameter ?? "" })
+                {
+                    var m = Messages.Find(c.GetType(), e.functionName, arg);
+                    if (m is null) continue;
+                    received = true;
+                    Engine.Call(c, m, arg);
+                    break;
+                }
+            }
+            if (!received) Debug.LogError("'" + gameObject.name + "' AnimationEvent '" + e.functionName + "' on animation '" + stateName + "' has no receiver! Are you missing a component?");
         }
 
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
@@ -70,6 +113,15 @@ namespace UnityEngine
         public int GetInteger(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is int i ? i : 0;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(stateName, NormalizedTime);
+    }
+
+    public class AnimationEvent
+    {
+        public string functionName;
+        public float time;
+        public float floatParameter;
+        public int intParameter;
+        public string stringParameter;
     }
 
     public struct AnimatorStateInfo
