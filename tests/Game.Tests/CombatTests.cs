@@ -62,6 +62,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARangedHeroShootsItsBulletsAtAMonsterFromAfarAndTheDamageShows()
+        {
+            using var game = Fight.NewGame();
+            var hero = TownMng.Instance.SpawnHero("1", Fight.Hero.transform.position + new Vector3(400f, 0f, 0f), "0", false, false).GetComponent<HeroManager>();
+            game.Frames(2);
+            var monster = Fight.Monster("Slime", hero.transform.position.x + 100f, 1000f);
+            var bullets = MainController.Instance.GameScene.transform.Find("BulletContainer");
+            Assert.True(game.Until(() => bullets.GetComponentsInChildren<WeaponCol>().Any(b => b.heroObj == hero.gameObject && b.isBulletStart), 150));    // its attack clip's event
+            Assert.True(game.Until(() => monster.monsterUnit.hp < 1000f, 60));
+            int damage = Mathf.FloorToInt(1000f - monster.monsterUnit.hp);
+            Assert.InRange(Fight.Numbers().Sum(w => int.Parse(w.textMeshPro.text)), damage - 1, damage + 1);    // a number per hit
+            Assert.True(Mathf.Abs(monster.transform.position.x - hero.transform.position.x) > 50f);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
         public void ACriticalHitDoublesTheDamageAndShowsTheCriticalNumber()
         {
             using var game = Fight.NewGame();

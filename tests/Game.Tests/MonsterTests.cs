@@ -271,19 +271,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MinionFightsItsHerosTargetAndVanishesAfterItsLifetime()
+        public void ASummonersAttackBringsAMinionThatFightsItsTargetAndVanishesAfterItsLifetime()
         {
             using var game = Town();
-            var hero = FirstHero;
-            hero.GetComponent<HeroAction>().SummonMinionAction();    // the summon clip's event
-            var minion = hero.minions.Single().GetComponent<MinionManager>();
-            Assert.Equal("BulletContainer", minion.transform.parent.name);
+            var hero = TownMng.Instance.SpawnHero("6", FirstHero.transform.position, "0", false, false).GetComponent<HeroManager>();    // a summoner, as an egg hatches one
             var monster = Spawn("GreenSlime", hero.transform.position + new Vector3(90, 5, 0));
             game.Frames(2);
             monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
+            Assert.True(game.Until(() => hero.minions.Count > 0, 150));    // the summon event of its attack clip
+            var minion = hero.minions[0].GetComponent<MinionManager>();
+            Assert.Equal("BulletContainer", minion.transform.parent.name);
             Assert.True(game.Until(() => monster.target == minion.gameObject, 150));
             Assert.True(game.Until(() => minion == null, 300));
-            Assert.Empty(hero.minions);
+            Assert.DoesNotContain(hero.minions, m => m == null);
         }
 
         [Fact]
