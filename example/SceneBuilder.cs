@@ -61,6 +61,19 @@ namespace Example
             return go;
         }
 
+        // A DOTweenAnimation that the code plays by id on this object: a short bounce of its scale.
+        static void Tween(GameObject go, string id)
+        {
+            var t = go.AddComponent<DG.Tweening.DOTweenAnimation>();
+            t.id = id;
+            t.animationType = DG.Tweening.Core.DOTweenAnimationType.Scale;
+            t.endValueV3 = new Vector3(1.1f, 1.1f, 1f);
+            t.duration = 0.1f;
+            t.loops = 2;
+            t.loopType = DG.Tweening.LoopType.Yoyo;
+            t.autoPlay = t.autoKill = false;
+        }
+
         static T Button<T>(string name, Transform parent) where T : Component
         {
             var go = Ui(name, parent);
@@ -137,7 +150,10 @@ namespace Example
             var altar = altarGo.AddComponent<AltarController>();
             var altarTrans = Obj("altarTrans", altarGo.transform);
             altarTrans.AddComponent<Animator>();
-            Obj("AltarImg", altarTrans.transform).AddComponent<SpriteRenderer>();
+            var altarImg = Obj("AltarImg", altarTrans.transform);
+            altarImg.AddComponent<SpriteRenderer>();
+            Tween(altarImg, "fx_smoke");
+            Tween(altarImg, "fx_gout_blackdragondemon_gather");
             Obj("faction_3_lv2_skin_img", altarTrans.transform).AddComponent<SpriteRenderer>();
             Obj("faction_3_lv2_img", altarGo.transform).AddComponent<SpriteRenderer>();
             altar.altarTrans = altarTrans.transform;
@@ -212,6 +228,7 @@ namespace Example
             ui.pnResource = Panel<PnResource>("pnResource", sceneUI);
             ui.uIMainMenu = Panel<UIMainMenu>("uIMainMenu", sceneUI);
             var menu = ui.uIMainMenu.GetComponent<UIMainMenu>();
+            Tween(ui.uIMainMenu, "menu_open");
             menu.t_title = Ui("t_title", menu.transform);
             menu.t_title.AddComponent<TMPro.TextMeshProUGUI>();
             ui.pnAltarTalk = Panel<PnAltarTalk>("pnAltarTalk", sceneUI);

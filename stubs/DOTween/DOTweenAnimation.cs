@@ -1,10 +1,13 @@
 // Stand-in for DOTween Pro's DOTweenAnimation component (DG.Tweening): a tween of its own GameObject described by
 // fields (type, end value, duration, delay, ease, loops, autoPlay, autoKill), addressed by id. The tween is made
 // once the object is live, on Start or when first asked for (so fields set right after AddComponent count), with the
-// GameObject as target; autoPlay starts it, and once killed `tween` is null, as in DOTween Pro.
+// GameObject as target; autoPlay starts it, and once killed `tween` is null, as in DOTween Pro. Its onComplete event
+// (persistent calls from the prefab description, e.g. { "m_PersistentCalls": [ { "target": ".", "methodName": "DestroySelf" } ] })
+// runs when the tween completes, unless code has set the tween's own OnComplete since.
 using System;
 using DG.Tweening.Core;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace DG.Tweening.Core
@@ -29,6 +32,7 @@ namespace DG.Tweening
         public Vector3 endValueV3;
         public float endValueFloat;
         public Color endValueColor = new Color(1f, 1f, 1f, 1f);
+        public UnityEvent onComplete = new UnityEvent();
 
         [NonSerialized] private Tween made;
         [NonSerialized] private bool live, created;
@@ -85,6 +89,7 @@ namespace DG.Tweening
             t.autoKill = autoKill;
             t.playing = autoPlay;
             t.onKill = () => made = null;
+            t.onComplete = onComplete.Invoke;
             made = t;
         }
 

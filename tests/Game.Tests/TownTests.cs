@@ -158,10 +158,13 @@ namespace Game.Tests
             OpenStage(game, 108);
             game.Frames(120);
             Assert.NotNull(Boss());
+            var boss = Town.monsters.Single(m => m != null);
             Town.boss_time_remain = 2f;
             game.Frames(70);
             Assert.Equal(WaveType.Normal, Town.game_mode);
             Assert.Null(Boss());
+            Assert.True(boss == null);                                      // its death tween took it off the scene
+            Assert.Null(Example.Commands.Find("BarBossHp(Clone)"));
             Assert.Equal(levelAfter, Town.HotLevel);
             Assert.Empty(game.GameErrors);
         }
@@ -201,7 +204,7 @@ namespace Game.Tests
             Assert.Equal(2, Town.HotLevel);
             Assert.Equal(0f, Town.boss_time_remain);
             game.Frames(150);
-            Assert.Empty(Town.monsters.Where(m => m != null && m.GetComponent<MonsterManager>().monsterUnit.isDenfenseGeneral));
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<MonsterManager>().Where(m => m.monsterUnit.isDenfenseGeneral));   // their death tweens took them off
             Assert.Empty(game.GameErrors);
         }
 
