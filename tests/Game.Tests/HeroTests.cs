@@ -34,16 +34,6 @@ namespace Game.Tests
 
         static string State(HeroManager hero) => hero.fsm.currentState.GetType().Name;
 
-        // The debug panel's tutorial tester (the developer picks the last step): the top bar and the panels' buttons
-        // that the tutorial hides come back.
-        static void EndTutorial(Game game)
-        {
-            UIController.Instance.pnDebug.SetActive(true);
-            game.Frames(1);
-            Example.Commands.Find("stepSelector").GetComponent<UnityEngine.UI.Dropdown>().value = (int)TutorialStep.Completed;
-            game.Frames(1);
-        }
-
         // ---- the heroes' own life ----
 
         [Fact]
@@ -236,19 +226,27 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
+        [Fact]
+        public void AGrabbedHeroLetGoWhileTheHandMovesIsThrownWithItsSpeed()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            Vector3 from = hero.transform.position;
+            game.Input.Throw(hero.name, 300f, 150f);
+            var velocity = hero.GetComponent<Rigidbody>().velocity;
+            Assert.True(velocity.x > 0f && velocity.y > 0f && Mathf.Abs(velocity.y * 2f - velocity.x) < 1f);
+            Assert.True(game.Until(() => hero.transform.position.x > from.x + 400f, 60));
+            Assert.Empty(game.GameErrors);
+        }
+
         // ---- the info panel and the hero list ----
 
         static PnHeroInfo Info => UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>();
 
         static string Text(GameObject go) => go.GetComponent<TMPro.TextMeshProUGUI>().text;
 
-        static Game StartWithoutTutorial()
-        {
-            var game = new Game().Start();
-            game.Frames(5);
-            EndTutorial(game);
-            return game;
-        }
+        static Game StartWithoutTutorial() => new Game().StartPastTutorial();
 
         [Fact]
         public void ClickingAHeroShowsItsInfoPanelWhereItCanBeRenamed()
@@ -265,8 +263,7 @@ namespace Game.Tests
             game.Input.Click("pnHeroInfo/btn_rename");
             var field = Info.rename_input.GetComponent<RenameController>().nameInputField;
             Assert.True(field.gameObject.activeInHierarchy);
-            field.text = "Bob";
-            field.DeactivateInputField();
+            game.Input.Type("nameInputField", "Bob");
             game.Frames(3);
             Assert.Equal("Bob", hero.heroUnit.custom_name);
             Assert.Equal("Bob", Text(Info.heroName));
