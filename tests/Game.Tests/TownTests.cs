@@ -203,6 +203,7 @@ namespace Game.Tests
             FramesUntil(game, () => Town.game_mode == WaveType.Normal);
             Assert.Equal(2, Town.HotLevel);
             Assert.Equal(0f, Town.boss_time_remain);
+            Assert.False(Top.text_boss_time.gameObject.activeSelf);
             game.Frames(150);
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<MonsterManager>().Where(m => m.monsterUnit.isDenfenseGeneral));   // their death tweens took them off
             Assert.Empty(game.GameErrors);

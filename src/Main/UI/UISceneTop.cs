@@ -113,10 +113,11 @@ public class UISceneTop : MonoBehaviour
     }
 
     /// <summary>
-    /// 停止城镇背景音乐
+    /// 关卡结束（同 fcw / OnLevelEndUI：隐藏剩余时间），并停止城镇背景音乐
     /// </summary>
     public void StopBgm()
     {
+        ShowTimeRemainAnim();
         AudioManager.Instance.musicSource.volume = 0f;
     }
 
