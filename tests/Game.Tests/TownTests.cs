@@ -206,6 +206,7 @@ namespace Game.Tests
             Assert.False(Top.text_boss_time.gameObject.activeSelf);
             game.Frames(150);
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<MonsterManager>().Where(m => m.monsterUnit.isDenfenseGeneral));   // their death tweens took them off
+            Assert.True(Town.crystal == null);    // its death clip's end removed it
             Assert.Empty(game.GameErrors);
         }
 
