@@ -175,7 +175,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARedDotRaisedByAnUnlockIsCountedAndClearsWhenSeen()
+        public void ARedDotRaisedByAnUnlockIsCountedAndClearsWhenItsTabIsOpenedTillANewUnlock()
         {
             using var game = new Game().Start();
             game.Frames(10);
@@ -190,10 +190,14 @@ namespace Game.Tests
             Assert.Equal(1, dots.GetCategoryCount("monster"));
             Assert.True(dots.IsRedDotActive("MonsterRedDot_Goblin"));
             Assert.True(menu.monster_red_point.activeSelf);
-            game.Input.Click("bar_Goblin");
+            game.Input.Click("monsterTab");
             game.Frames(20);
             Assert.Equal(0, dots.GetCategoryCount("monster"));
             Assert.False(menu.monster_red_point.activeSelf);
+            UnlockConditionMng.Instance.FindMonsterData("Skeleton").conditions.Clear();
+            game.Frames(20);
+            Assert.True(dots.IsRedDotActive("MonsterRedDot_Skeleton"));
+            Assert.False(dots.IsRedDotActive("MonsterRedDot_Goblin"));
         }
     }
 }

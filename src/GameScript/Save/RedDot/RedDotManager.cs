@@ -54,7 +54,7 @@ public class RedDotManager : MonoBehaviour
     }
 
     /// <summary>
-    /// 触发红点（未登记的红点先登记）
+    /// 触发红点（未登记的红点先登记；已触发过的红点不再触发，已读的保持已读）
     /// </summary>
     public void TriggerRedDot(string id)
     {
@@ -64,6 +64,7 @@ public class RedDotManager : MonoBehaviour
             data = new RedDotData(id, "");
             redDotDataList.Add(data);
         }
+        if (data.hasTriggered) return;
         data.Trigger();
         Changed(id);
     }
