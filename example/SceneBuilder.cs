@@ -274,8 +274,12 @@ namespace Example
             ui.pnCostInfo = Panel<PnCostInfo>("pnCostInfo", sceneUI);
             ui.pnCodexInfo = Panel<PnCodexInfo>("pnCodexInfo", sceneUI);
 
-            // The settings panel's save slots, language list and altar-skin row.
+            // The settings panel's volume sliders, save slots, language list and altar-skin row.
             var setting = ui.pnSetting.GetComponent<PnSetting>();
+            setting.sliderMusic = Ui("sliderMusic", ui.pnSetting.transform).AddComponent<Slider>();
+            Ui("t_music", setting.sliderMusic.transform).AddComponent<TMPro.TextMeshProUGUI>().gameObject.AddComponent<I18N_Text>().id = "setting_music";
+            setting.sliderSFX = Ui("sliderSFX", ui.pnSetting.transform).AddComponent<Slider>();
+            Ui("t_sfx", setting.sliderSFX.transform).AddComponent<TMPro.TextMeshProUGUI>().gameObject.AddComponent<I18N_Text>().id = "setting_sfx";
             setting.PnSaveData = Panel<PnSaveData>("PnSaveData", ui.pnSetting.transform);
             for (int slot = 0; slot < 3; slot++) Panel<BtnSave>("BtnSave" + slot, setting.PnSaveData.transform);
             setting.languageDropdown = Panel<DropDown_I18N>("languageDropdown", ui.pnSetting.transform);

@@ -175,11 +175,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMuteTogglesSilenceTheMusicAndTheClicks()
+        public void TheVolumeSlidersAndMuteTogglesSetTheMusicAndTheClicks()
         {
             using var game = new Game().Start();
             game.Frames(10);
             game.Input.Click("settingTab");
+            game.Input.Slide("sliderMusic", 0.25f);
+            Assert.Equal(0.25f, AudioManager.Instance.musicSource.volume, 3);
+            game.Input.Slide("sliderSFX", 0.5f);
+            game.Input.Click("settingTab");
+            Assert.Contains(AudioSourcePool.Instance.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && Mathf.Abs(a.volume - 0.5f) < 0.001f);
             game.Input.Click("toggleMuteMusic");
             Assert.Equal(0f, AudioManager.Instance.musicSource.volume);
             game.Input.Click("toggleMuteSFX");
@@ -188,7 +193,7 @@ namespace Game.Tests
             Assert.All(AudioSourcePool.Instance.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying), a => Assert.Equal(0f, a.volume));
 
             game.Input.Click("toggleMuteMusic");
-            Assert.Equal(UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.musicVolume, AudioManager.Instance.musicSource.volume);
+            Assert.Equal(0.25f, AudioManager.Instance.musicSource.volume, 3);
         }
 
         [Fact]

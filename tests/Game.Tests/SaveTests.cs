@@ -183,6 +183,7 @@ namespace Game.Tests
             using var first = new Game().Start();
             first.Frames(10);
             first.Input.Click("settingTab");
+            first.Input.Slide("sliderMusic", 0.25f);
             first.Input.Click("toggleMuteMusic");
             Assert.Equal(0f, AudioManager.Instance.musicSource.volume);
             using var game = Relaunch.Again(first);
@@ -190,7 +191,11 @@ namespace Game.Tests
             var setting = UIController.Instance.pnSetting.GetComponent<PnSetting>();
             Assert.True(setting.settingData.isMuteMusic);
             Assert.True(setting.toggleMuteMusic.isOn);
+            Assert.Equal(0.25f, setting.sliderMusic.value, 3);
             Assert.Equal(0f, AudioManager.Instance.musicSource.volume);
+            game.Input.Click("settingTab");
+            game.Input.Click("toggleMuteMusic");
+            Assert.Equal(0.25f, AudioManager.Instance.musicSource.volume, 3);
         }
 
         [Fact]

@@ -1,5 +1,5 @@
-// Stand-in for Unity's AudioSource: nothing is heard; Play and PlayOneShot log what is played, and isPlaying holds
-// until the clip's length has passed (game time). A blank clip is 0 s long, so it
+// Stand-in for Unity's AudioSource: nothing is heard; Play and PlayOneShot log what is played, a volume change logs
+// the new volume, and isPlaying holds until the clip's length has passed (game time). A blank clip is 0 s long, so it
 // stops being "playing" on the next frame.
 using System;
 
@@ -16,7 +16,16 @@ namespace UnityEngine
         public AudioClip clip { get => _clip; set => _clip = value; }
         public bool loop { get => _loop; set => _loop = value; }
         public bool playOnAwake { get => _playOnAwake; set => _playOnAwake = value; }
-        public float volume { get => _volume; set => _volume = Math.Clamp(value, 0f, 1f); }
+        public float volume
+        {
+            get => _volume;
+            set
+            {
+                float v = Math.Clamp(value, 0f, 1f);
+                if (v != _volume) Debug.Log("[Audio] " + gameObject.name + " volume " + v.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                _volume = v;
+            }
+        }
         public float pitch { get => _pitch; set => _pitch = value; }
         public float spatialBlend { get => _spatialBlend; set => _spatialBlend = value; }
         public float spread { get => _spread; set => _spread = value; }

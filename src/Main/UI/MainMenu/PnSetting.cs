@@ -18,6 +18,8 @@ public class PnSetting : MonoBehaviour
     public GameObject PnSaveData;
     public GameObject languageDropdown;
 
+    public Slider sliderMusic;
+    public Slider sliderSFX;
     public Toggle toggleMuteMusic;
     public Toggle toggleMuteSFX;
     public Toggle toggleMuteBackground;
@@ -39,6 +41,8 @@ public class PnSetting : MonoBehaviour
 
     private void Awake()
     {
+        sliderMusic.onValueChanged.AddListener(volume => Apply(() => { settingData.musicVolume = volume; AudioManager.Instance.SetMusicVolumeDirect(volume); }));
+        sliderSFX.onValueChanged.AddListener(volume => Apply(() => { settingData.sfxVolume = volume; AudioManager.Instance.SetSfxVolumeGuarded(volume); }));
         toggleMuteMusic.onValueChanged.AddListener(isOn => Apply(() => { settingData.isMuteMusic = isOn; AudioManager.Instance.ApplyMusicMuteFlag(isOn); }));
         toggleMuteSFX.onValueChanged.AddListener(isOn => Apply(() => { settingData.isMuteSFX = isOn; AudioManager.Instance.SetSfxMutedOrDefault(isOn); }));
         toggleMuteBackground.onValueChanged.AddListener(isOn => Apply(() => settingData.isMuteBackground = isOn));
@@ -75,6 +79,8 @@ public class PnSetting : MonoBehaviour
     public void LoadSettingDataUI()
     {
         isLoadingUI = true;
+        sliderMusic.value = settingData.musicVolume;
+        sliderSFX.value = settingData.sfxVolume;
         toggleMuteMusic.isOn = settingData.isMuteMusic;
         toggleMuteSFX.isOn = settingData.isMuteSFX;
         toggleMuteBackground.isOn = settingData.isMuteBackground;
