@@ -135,15 +135,21 @@ namespace Game.Tests
             MainController.Instance.i18N_Controller.Translate(BuildingDataTable2.GetMyRecord(heroId.ToString()).Name);
 
         [Fact]
-        public void TheLanguageDropdownSwitchesTheOpenPanelsTextsAndBack()
+        public void TheLanguageDropdownSwitchesTheOpenPanelsTextsKeptAcrossARelaunchAndBack()
         {
-            using var game = new Game().Start();
+            using var first = new Game().Start();
+            first.Frames(30);
+            first.Input.Click("settingTab");
+            Assert.Contains("t_language: Language", Shown("pnSetting"));
+            first.Input.Click("languageDropdown");
+            first.Input.Click("Item 1: Chinese_simplified");
+            Assert.Contains("t_language: 语言", Shown("pnSetting"));
+
+            using var game = Relaunch.Again(first);
             game.Frames(30);
             game.Input.Click("settingTab");
-            Assert.Contains("t_language: Language", Shown("pnSetting"));
-            game.Input.Click("languageDropdown");
-            game.Input.Click("Item 1: Chinese_simplified");
             Assert.Contains("t_language: 语言", Shown("pnSetting"));
+            Assert.Contains("t_music: 音乐", Shown("pnSetting"));
             game.Input.Click("languageDropdown");
             game.Input.Click("Item 0: English");
             Assert.Contains("t_language: Language", Shown("pnSetting"));
