@@ -199,6 +199,7 @@ namespace Example
             resolution.rawImage = renderTexture;
             main.resolutionChange = resolution;
             var sun = Ui("BtnSun", canvasGo.transform).AddComponent<BtnSun>();
+            sun.gameObject.AddComponent<Image>();
             sun.RawImage = renderTexture;
             sun.SceneHandle = sceneHandle;
             sun.btn_coin = Ui("btn_coin", sun.transform);

@@ -259,6 +259,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSunButtonHidesTheGameViewAndTheNextClickShowsIt()
+        {
+            using var game = new Game().Start();
+            game.Frames(10);
+            var view = MainController.Instance.resolutionChange.rawImage;
+            game.Input.Click("BtnSun");
+            game.Frames(2);
+            Assert.False(view.activeSelf);
+            game.Input.Click("BtnSun");
+            game.Frames(2);
+            Assert.True(view.activeSelf);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
         public void ACustomQuickHideKeyIsShownAndKeptForTheNextLaunch()
         {
             using var first = new Game().Start();
