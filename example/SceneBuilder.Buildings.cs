@@ -106,6 +106,16 @@ namespace Example
             // The rite button over the altar, shown while two heroes stand on it.
             ui.BtnCreateEgg = Button<BtnCreateEgg>("BtnCreateEgg", sceneUI).gameObject;
             ui.BtnCreateEgg.SetActive(false);
+
+            // The rite board over the altar (it shows and hides its parts itself): the rites left inside ritecount, the
+            // cooldown's time inside timecount, and the debug button that ends the cooldown.
+            var rite = ui.pnAltarRite.GetComponent<PnAltarRite>();
+            rite.ritecount = Ui("ritecount", rite.transform);
+            rite.ritecount_text = BText("ritecount_text", rite.ritecount.transform).GetComponent<TMPro.TextMeshProUGUI>();
+            rite.timecount = Ui("timecount", rite.transform);
+            rite.time_text = BText("time_text", rite.timecount.transform);
+            rite.btn_debug_cd_finish = Ui("btn_debug_cd_finish", rite.transform);
+            rite.btn_debug_cd_finish.AddComponent<Button>().onClick.AddListener(rite.CDFinish);
         }
 
         static GameObject BText(string name, Transform parent)

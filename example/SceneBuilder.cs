@@ -336,9 +336,10 @@ namespace Example
             BuildSaveAndTutorial();
             BuildItemsAndAudio();
 
-            // Panels start hidden, as in the scene file; the game opens them.
+            // Panels start hidden, as in the scene file; the game opens them. The resource bar and the rite board over the
+            // altar (which shows its parts itself) stay.
             foreach (Transform panel in sceneUI)
-                if ((panel.name.StartsWith("pn") && panel.name != "pnResource") || panel.name.StartsWith("bar")) panel.gameObject.SetActive(false);
+                if ((panel.name.StartsWith("pn") && panel.name != "pnResource" && panel.name != "pnAltarRite") || panel.name.StartsWith("bar")) panel.gameObject.SetActive(false);
         }
     }
 }

@@ -109,7 +109,7 @@ public class UIController : MonoBehaviour
     // 点选类的信息面板
     private GameObject[] InfoPanels()
     {
-        return new[] { pnHeroInfo, pnAltar, pnAltarRite, pnAltarVisitInfo, pnAltarLvupInfo, pnAltarJoinInfo, pnCreateEggInfo, pnEggInfo,
+        return new[] { pnHeroInfo, pnAltar, pnAltarVisitInfo, pnAltarLvupInfo, pnAltarJoinInfo, pnCreateEggInfo, pnEggInfo,
             pnEggHatchInfo, pnBuilding, pnBuild, pnBuildingInfo, pnDecorateDefault, pnDecorateInfo, pnDecorateLvupInfo, pnTownBuffCard,
             pnTombInfo, pnItemInfo, pnLockInfo, pnDropInfo, pnMonsterInfo, pnCostInfo, pnCodexInfo, pnGeneralInfo };
     }
