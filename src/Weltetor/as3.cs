@@ -1661,7 +1661,7 @@ public class HeroManager : CreatureManager, IGauge
             fsm.ChangeState(NpcBehavior.heal);
             return;
         }
-        if (heroUnit.isWaitToRegister)
+        if (heroUnit.isWaitToRegister && !heroUnit.isInAltar)
         {
             Debug.Log(gameObject.name + StringTable.CachedString3538());
             fsm.ChangeState(NpcBehavior.WaitToRegister);
