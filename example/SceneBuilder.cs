@@ -62,7 +62,7 @@ namespace Example
         }
 
         // A DOTweenAnimation that the code plays by id on this object: a short bounce of its scale.
-        static void Tween(GameObject go, string id)
+        static DG.Tweening.DOTweenAnimation Tween(GameObject go, string id)
         {
             var t = go.AddComponent<DG.Tweening.DOTweenAnimation>();
             t.id = id;
@@ -72,6 +72,7 @@ namespace Example
             t.loops = 2;
             t.loopType = DG.Tweening.LoopType.Yoyo;
             t.autoPlay = t.autoKill = false;
+            return t;
         }
 
         static T Button<T>(string name, Transform parent) where T : Component
@@ -152,7 +153,8 @@ namespace Example
             altarTrans.AddComponent<Animator>();
             var altarImg = Obj("AltarImg", altarTrans.transform);
             altarImg.AddComponent<SpriteRenderer>();
-            Tween(altarImg, "fx_smoke");
+            // The click's smoke bounce (wired in the inspector): when it ends, the altar panel shows the altar's state anew.
+            Tween(altarImg, "fx_smoke").onComplete.AddListener(altar.OnClickAltar_Animation_Complete);
             Tween(altarImg, "fx_gout_blackdragondemon_gather");
             Obj("faction_3_lv2_skin_img", altarTrans.transform).AddComponent<SpriteRenderer>();
             Obj("faction_3_lv2_img", altarGo.transform).AddComponent<SpriteRenderer>();
