@@ -342,6 +342,10 @@ namespace Game.Tests
             using var game = NewTown();
             game.Input.Click("Altar");
             Assert.True(UIController.Instance.pnAltar.activeSelf);
+            var panel = UIController.Instance.pnAltar.GetComponent<PnAltarDefault>();
+            panel.t_level.text = "";                                        // once the click's smoke bounce ends, the panel is refreshed
+            game.Frames(10);
+            Assert.Equal("Lv.0", panel.t_level.text);
             int cost = Town.ResolveMaxPopulation();
             game.Input.Click("HeroJoin_Button");
             Assert.Equal(2, Town.heros.Count);
@@ -350,7 +354,6 @@ namespace Game.Tests
             Assert.Equal(1, Altar.altarUnit.level);
             Assert.Equal(1000 - 50, Town.GoldAmount);
             game.Input.Click("HeroSettle_Button");
-            var panel = UIController.Instance.pnAltar.GetComponent<PnAltarDefault>();
             Assert.True(panel.pn_result.activeSelf);
             Assert.Contains("1/1", panel.t_result.text);
             Assert.Equal("Lv.1", panel.t_level.text);
@@ -420,31 +423,63 @@ namespace Game.Tests
         public void ABlessedHeroOnTheAltarIsBlessedAgainAndTheOtherIsSacrificed()
         {
             using var game = NewTown();
-            Altar.altarUnit.level = 1;
-            Altar.altarUnit.current_rite_count = 1;
+            Town.GoldAmount = 50000;
+            game.Input.Click("Altar");
+            for (int i = 0; i < 8; i++) game.Input.Click("LevelUp_Button");   // a hero can be blessed from altar level 8 on
+            Assert.Equal(8, Altar.altarUnit.level);
             var blessed = Hero("1", 100f, "blessed");
-            blessed.heroUnit.isBlessed = true;
-            var other = Hero("2", 200f, "other");
-            game.Input.Drag("blessed/MidPoint", "Altar/summon_anchor");
-            game.Input.Drag("other/MidPoint", "Altar/summon_anchor");
-            Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+            blessed.heroUnit.quality = "goldEmpire";                        // of the top quality
+            game.Input.Click("blessed/MidPoint");
+            game.Input.Click("btn_bless");
+            game.Input.Click("b_confirm");
+            Assert.True(blessed.heroUnit.isBlessed);
+            game.Input.Drag("blessed/MidPoint", "AltarImg");
+            float speed = blessed.heroUnit.ComputeScaledStatC("speedAttack");
             int sacrificed = Town.townData.sacrifice_hero_count;
-            game.Input.Click("BtnCreateEgg");
-            Assert.Null(Town.GetHeroById(other.heroUnit.guid));
-            Assert.Same(blessed.gameObject, Altar.hero1);
-            Assert.Equal(sacrificed + 1, Town.townData.sacrifice_hero_count);
-            Assert.Equal(1, blessed.heroUnit.geneBlessCount["C"]);           // blessed by the gene of the sacrificed hero's race
+            foreach (var (name, rise) in new[] { ("other", 1.10f), ("next", 1.19f) })  // the gene's blessing decays the next time
+            {
+                var other = Hero("2", 200f, name);
+                game.Input.Drag(name + "/MidPoint", "AltarImg");
+                Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+                game.Input.Click("BtnCreateEgg");
+                Assert.Null(Town.GetHeroById(other.heroUnit.guid));
+                Assert.Same(blessed.gameObject, Altar.hero1);
+                Assert.Equal(rise, blessed.heroUnit.ComputeScaledStatC("speedAttack") / speed, 3);  // blessed by the sacrificed hero's race C
+            }
+            Assert.Equal(2, blessed.heroUnit.geneBlessCount["C"]);
+            Assert.Equal(sacrificed + 2, Town.townData.sacrifice_hero_count);
             Assert.Empty(Town.eggs);
             Assert.False(UIController.Instance.BtnCreateEgg.activeSelf);
             // With auto-bless on, the join button blesses the hero on the altar with a random gene instead of recruiting.
-            UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.isAutoBless = true;
+            game.Input.Click("settingTab");
+            game.Input.Click("toggleAutoBless");
             int heroes = Town.heros.Count, cost = Town.ResolveMaxPopulation();
-            game.Input.Click("Altar");
+            long honor = Town.GoldAmount;
+            game.Input.Click("AltarImg");
             game.Input.Click("HeroJoin_Button");
             Assert.Equal(heroes, Town.heros.Count);
-            Assert.Equal(2, blessed.heroUnit.geneBlessCount.Values.Sum());
-            Assert.Equal(1000 - cost, Town.GoldAmount);                     // paid in honor
+            Assert.Equal(3, blessed.heroUnit.geneBlessCount.Values.Sum());
+            Assert.Equal(honor - cost, Town.GoldAmount);                    // paid in honor
             Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TwoHeroesLeftOnTheAltarAreOnItAgainAfterARelaunch()
+        {
+            var first = NewTown();
+            first.Input.Click("Altar");
+            first.Input.Click("LevelUp_Button");
+            var hero = Town.heros[0].GetComponent<HeroManager>();
+            hero.heroUnit.age = 10;
+            var recruit = Hero("1", 200f, "recruit");
+            recruit.heroUnit.isWaitToRegister = true;                       // a recruit still waiting for a house
+            first.Input.Drag(hero.name + "/MidPoint", "Altar/summon_anchor");
+            first.Input.Drag("recruit/MidPoint", "Altar/summon_anchor");
+            Assert.NotNull(Altar.hero2);
+            using var game = Relaunch.Again(first);
+            Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+            Assert.NotNull(Altar.hero1);
+            Assert.NotNull(Altar.hero2);
         }
 
         [Fact]
@@ -467,13 +502,16 @@ namespace Game.Tests
         public void TwoHeroesOnTheAltarMakeAnEggThatHatchesInAHouse()
         {
             using var game = NewTown();
-            Altar.altarUnit.level = 1;
-            Altar.altarUnit.current_rite_count = 1;
+            game.Input.Click("Altar");
+            game.Input.Click("LevelUp_Button");                             // level 1: one rite
             Hero("1", 100f, "mother");
             Hero("2", 200f, "father");
             game.Input.Drag("mother/MidPoint", "Altar/summon_anchor");
             game.Input.Drag("father/MidPoint", "Altar/summon_anchor");
             Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+            var board = UIController.Instance.pnAltarRite.GetComponent<PnAltarRite>().ritecount_text;
+            Assert.True(board.gameObject.activeInHierarchy);                // the rite board over the altar
+            Assert.Equal("1/1", board.text);
             game.Input.Click("BtnCreateEgg");
             var egg = Assert.Single(Town.eggs).GetComponent<EggManager>();
             egg.name = "egg";
@@ -489,7 +527,8 @@ namespace Game.Tests
             Assert.Empty(Town.eggs);
             var child = Town.heros.Last().GetComponent<HeroManager>();
             Assert.Equal(House.guid, child.heroUnit.buildingGuid);
-            Assert.Contains(child.heroUnit.RaceLabel, new[] { "B", "C" });   // of a parent's race
+            Assert.Equal("BC", child.heroUnit.RaceLabel);                  // of both parents' races
+            Assert.Equal(1, Altar.altarUnit.current_rite_count);            // the used rite came back after its cooldown
             Assert.DoesNotContain(egg.eggUnit.guid, House.buildingUnit.residents);
             Assert.Empty(game.GameErrors);
         }
@@ -522,8 +561,7 @@ namespace Game.Tests
             egg.SetEgg("BaseMonsterEgg");
             egg.eggUnit.egg_gene = "BC";
             string id = egg.ChooseHeroId();
-            string race = BuildingDataTable2.Get(id).GetRaceLabel().ToUpperInvariant();
-            Assert.True(race == "B" || race == "C");
+            Assert.Equal("BC", BuildingDataTable2.Get(id).GetRaceLabel());
             egg.eggUnit.hero_id = "7";                                      // an egg of a set kind
             Assert.Equal("7", egg.ChooseHeroId());
         }
