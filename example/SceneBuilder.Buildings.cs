@@ -85,6 +85,8 @@ namespace Example
             seat.quality_frame.AddComponent<Image>();
             seat.levelLabelObject = BText("lv", seat.transform);
             menu.Resident_prefab.SetActive(false);
+            menu.btn_debug_cd_finish = BButton("btn_debug_cd_finish", mt);
+            menu.btn_debug_cd_finish.GetComponent<Button>().onClick.AddListener(menu.OnBtnDebugCDFinish);
             Player.KeepNull(menu, "building");
 
             // The tooltips: a decoration's info and its level-up cost, each with its required items.

@@ -145,8 +145,6 @@ namespace Game.Tests
 
         // ---- decorations ----
 
-        static BarDecorate Bar(int id) => UIController.Instance.pnDecorate.GetComponent<PnDecorate>().content.GetComponentsInChildren<BarDecorate>().First(b => b.data.id == id);
-
         // A decoration brought back built, as a save brings it back.
         internal static DecorateController Built(int id, float x)
         {
@@ -156,38 +154,60 @@ namespace Game.Tests
             return MainController.Instance.buildController.BuildDecorate(data).GetComponent<DecorateController>();
         }
 
+        // The debug panel's commands: a decoration's blueprint (its id), an item and its quantity.
+        internal static void DebugGives(Game game, int[] blueprints, params (string id, int count)[] items)
+        {
+            game.Input.Click("btn_debug_panel");
+            foreach (int id in blueprints) { game.Input.Type("btn_decor_input", id.ToString()); game.Input.Click("btn_decor"); }
+            foreach (var (id, count) in items) { game.Input.Type("item_ID_input", id); game.Input.Type("item_quantity_input", count.ToString()); game.Input.Click("btn_item"); }
+            game.Input.Click("pnDebug/btn_close");
+        }
+
         [Fact]
-        public void ADecorationIsMadeFromItsBlueprintPlacedLevelledAndItsFieldHarvested()
+        public void TwoDecorationsAreMadeFromTheirBlueprintsPlacedAndLevelledByClicksAndTheFieldHarvested()
         {
             using var game = NewTown();
             var inventory = MenuDataManager.Instance.inventoryDataDict;
-            inventory["tablet"] = 10; inventory["3001"] = 10; inventory["3002"] = 10;
-            var data = MenuDataManager.Instance.FindDecorateByIdThird(20002);
-            data.is_unlock = true;                                          // its blueprint was picked up
+            Town.Tier = 10;                                                 // tablets
+            DebugGives(game, new[] { 20002, 20005 }, ("9101", 20), ("9102", 20));
+            var field = MenuDataManager.Instance.FindDecorateByIdThird(20002);
+            var cat = MenuDataManager.Instance.FindDecorateByIdThird(20005);
             game.Input.Click("decorateTab");
-            Bar(20002).name = "bar_20002";
-            game.Input.Click("bar_20002/btn_create");
-            Assert.True(data.is_created);
-            Assert.Equal(new[] { 8, 6, 8 }, new[] { inventory["tablet"], inventory["3001"], inventory["3002"] });
-            game.Input.Click("bar_20002/btn_build");
+            game.Input.Click("btn_create");                                 // the rows are sorted: the lucky cat comes first
+            Assert.True(cat.is_created);
+            Assert.False(field.is_created);
+            game.Input.Click("btn_create");                                 // the first row whose button still shows
+            Assert.True(field.is_created);
+            Assert.Equal(new[] { 10 - 2 - 2, 20 - 3 - 4, 20 - 2 - 2 }, new[] { Town.Tier, inventory["9101"], inventory["9102"] });
+            game.Input.Click("btn_build");
+            game.Input.Click("plot_10");
+            game.Input.Click("decorateTab");
+            game.Input.Click("btn_build#2");
             game.Input.Click("plot_12");
-            var field = Town.FindDecorate("20002").GetComponent<DecorateField>();
-            Assert.True(data.is_build);
-            Assert.Equal(GameObject.Find("plot_12").transform.position.x, field.transform.position.x);
+            Assert.True(cat.is_build && field.is_build);
+            Assert.Equal(GameObject.Find("plot_12").transform.position.x, Town.FindDecorate("20002").transform.position.x);
+            var hero = Town.heros[0].GetComponent<HeroManager>();
+            game.Frames(2);
+            Assert.Equal(0.05f, hero.SumAbilityBonus("coin_bonus", 0f), 4);
+            game.Input.Click("20005(Clone)/Sprite");
+            game.Input.Click("LevelUp_Button");
+            Assert.Equal(2, cat.lv);
+            Assert.Equal(0.1f, hero.SumAbilityBonus("coin_bonus", 0f), 4);
             game.Input.Click("20002(Clone)/Sprite");
             Assert.True(UIController.Instance.pnDecorateDefault.activeSelf);
             game.Input.Click("LevelUp_Button");
-            Assert.Equal(2, data.lv);
-            Assert.Equal(6, inventory["tablet"]);
-            Assert.False(field.btn_harvest.activeSelf);                     // the crop is growing
-            data.cd_current = 0.05f;
+            Assert.Equal(2, field.lv);
+            Assert.Equal(2, Town.Tier);
+            var crop = Town.FindDecorate("20002").GetComponent<DecorateField>();
+            Assert.False(crop.btn_harvest.activeSelf);                      // the crop is growing
+            game.Input.Click("pnDecorateDefault/btn_debug_cd_finish");
             game.Frames(3);
             game.Input.Click("20002(Clone)/btn_harvest");
             Assert.Equal(2, Town.items.Count);
-            Assert.Equal(40f, data.cd_current, 0);                         // level 2 grows in 40 s
+            Assert.Equal(40f, field.cd_current, 0);                         // level 2 grows in 40 s
             game.Input.Click("20002(Clone)/Sprite");
             game.Input.Click("Recycle_Button");
-            Assert.False(data.is_build);
+            Assert.False(field.is_build);
             Assert.Null(Town.FindDecorate("20002"));
             Assert.Empty(game.GameErrors);
         }

@@ -26,11 +26,11 @@ namespace Game.Tests
             return m;
         }
 
-        public static DecorateMagicTower Tower(float x)
+        public static DecorateMagicTower Tower(float x, int id = 20040)
         {
-            var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Decorate/20040"), MainController.Instance.GameScene.transform.Find("decorate"));
+            var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Decorate/" + id), MainController.Instance.GameScene.transform.Find("decorate"));
             var data = new DecorateData();
-            data.InitializeDefault(20040);
+            data.InitializeDefault(id);
             data.is_build = true;
             var tower = go.GetComponent<DecorateMagicTower>();
             tower.LoadData(data, true);
@@ -159,59 +159,34 @@ namespace Game.Tests
 
     public class MagicTests
     {
-        // A spell that UIMagic holds for a tower, cast where the player clicks.
-        static void Cast(Game game, string spell, GameObject where)
-        {
-            var tower = Fight.Tower(where.transform.position.x - 30f);
-            game.Frames(2);
-            UIController.Instance.UIMagic.GetComponent<UIMagic>().BeginCast(spell, tower);
-            game.Input.Click(where.name);
-        }
-
-        [Fact]
-        public void TheMagicTowerCastsItsSpellWhereThePlayerClicks()
-        {
-            using var game = Fight.NewGame();
-            var tower = Fight.Tower(300f);
-            var monster = Fight.Monster("Slime", 330f, 1000f);
-            game.Frames(2);
-            game.Input.Click("magic_gobj");                                                                   // the tower's ready crystal
-            var magic = UIController.Instance.UIMagic.GetComponent<UIMagic>();
-            Assert.True(magic.is_cast_ready);
-            Assert.Equal("stone", magic.current_magic);
-            game.Input.Click(monster.name);                                                                   // the spell lands there
-            Assert.False(magic.is_cast_ready);
-            Assert.Equal(1, TownMng.Instance.townData.AccumulatedMagicUse);
-            Assert.Equal(50f, tower.data.cd_current, 0);
-            Assert.True(game.Until(() => monster.monsterUnit.hp < 1000f, 90));
-            game.Frames(2);
-            Assert.False(tower.magic_gobj.activeSelf);
-            Assert.Empty(game.GameErrors);
-        }
-
+        // Each tower of the data casts its own spell from its ready crystal where the player clicks next: the attack
+        // spells hurt the monster where they land, the blessings give their buff to the hero they are cast on.
         [Theory]
-        [InlineData("ice_storm")]
-        [InlineData("stone")]
-        [InlineData("fire_wall")]
-        [InlineData("wind")]
-        public void EachAttackSpellHurtsTheMonstersWhereItLands(string spell)
-        {
-            using var game = Fight.NewGame();
-            var monster = Fight.Monster("Slime", 330f, 1000f);
-            Cast(game, spell, monster.gameObject);
-            Assert.True(game.Until(() => monster.monsterUnit.hp < 1000f, 120));
-            Assert.Empty(game.GameErrors);
-        }
-
-        [Theory]
-        [InlineData("shield")]
-        [InlineData("rage")]
-        public void EachBlessingSpellGivesItsBuffToTheHeroesInReach(string spell)
+        [InlineData(20040, "stone")]
+        [InlineData(20041, "ice_storm")]
+        [InlineData(20042, "fire_wall")]
+        [InlineData(20043, "wind")]
+        [InlineData(20044, "shield")]
+        [InlineData(20045, "rage")]
+        public void EachTowerCastsItsSpellAndItTakesEffect(int id, string spell)
         {
             using var game = Fight.NewGame();
             var hero = Fight.Hero;
-            Cast(game, spell, hero.gameObject);
-            Assert.True(game.Until(() => hero.heroUnit.IsBuffActive(spell), 30));
+            var monster = Fight.Monster("Slime", 330f, 1000f);
+            bool blessing = spell == "shield" || spell == "rage";
+            var target = blessing ? hero.gameObject : monster.gameObject;
+            var tower = Fight.Tower(target.transform.position.x - 30f, id);
+            game.Frames(2);
+            game.Input.Click(id + "(Clone)/magic_gobj");
+            var magic = UIController.Instance.UIMagic.GetComponent<UIMagic>();
+            Assert.True(magic.is_cast_ready);
+            Assert.Equal(spell, magic.current_magic);
+            game.Input.Click(target.name);
+            Assert.False(magic.is_cast_ready);
+            Assert.Equal(1, TownMng.Instance.townData.AccumulatedMagicUse);
+            Assert.Equal(50f, tower.data.cd_current, 0);
+            Assert.True(blessing ? game.Until(() => hero.heroUnit.IsBuffActive(spell), 30) : game.Until(() => monster.monsterUnit.hp < 1000f, 120));
+            Assert.False(tower.magic_gobj.activeSelf);
             Assert.Empty(game.GameErrors);
         }
     }

@@ -43,12 +43,12 @@ namespace Game.Tests
             monster.transform.position = hero.transform.position + new Vector3(60f, 0f, 0f);
             var unit = monster.GetComponent<MonsterManager>().monsterUnit;
             // The monster's own extra drop, made certain so that the outcome does not depend on the roll.
-            unit.extraDropItemId = "3002";
+            unit.extraDropItemId = "9102";
             unit.extraDropItemRate = "1000";
             unit.extraDropItemQuantity = 2;
-            for (int i = 0; i < 200 && Stock("3002") == 0; i++) game.Frames(10);
+            for (int i = 0; i < 200 && Stock("9102") == 0; i++) game.Frames(10);
 
-            Assert.Equal(2, Stock("3002"));
+            Assert.Equal(2, Stock("9102"));
             game.Input.Click("inventoryTab");
             Assert.Contains("Quantity: 2", Shown("pnInventory"));
             Assert.Empty(game.GameErrors);
@@ -58,7 +58,7 @@ namespace Game.Tests
         public void HoveringAnItemShowsItsPriceAndSellingPaysItUntilTheLastOneLeaves()
         {
             using var game = AfterTutorial();
-            TownMng.Instance.SpawnItem("3001", 2, TownMng.Instance.altar.transform.position, "Slime", "");
+            TownMng.Instance.SpawnItem("9101", 2, TownMng.Instance.altar.transform.position, "Slime", "");
             game.Frames(120);
             game.Input.Click("inventoryTab");
             long coin = TownMng.Instance.CoinCount;
@@ -70,14 +70,14 @@ namespace Game.Tests
             Hover(Example.Commands.Find("BtnSell"));
             game.Input.Click("BtnSell");
             Assert.Equal(coin + 5, TownMng.Instance.CoinCount);
-            Assert.Equal(1, Stock("3001"));
+            Assert.Equal(1, Stock("9101"));
             Assert.Contains("Quantity: 1", Shown("pnInventory"));
 
             Hover(Example.Commands.Find("BtnSell"));
             game.Input.Click("BtnSell");
             game.Frames(1);
             Assert.Equal(coin + 10, TownMng.Instance.CoinCount);
-            Assert.False(MenuDataManager.Instance.inventoryDataDict.ContainsKey("3001"));
+            Assert.False(MenuDataManager.Instance.inventoryDataDict.ContainsKey("9101"));
             Assert.DoesNotContain("Quantity", Shown("pnInventory"));
             Assert.Empty(game.GameErrors);
         }
