@@ -89,6 +89,16 @@ namespace Example
             menu.btn_debug_cd_finish.GetComponent<Button>().onClick.AddListener(menu.OnBtnDebugCDFinish);
             Player.KeepNull(menu, "building");
 
+            // The town-buff card panel (a card hovered): each buff's name and description, the duration in its frame.
+            var card = ui.pnTownBuffCard.GetComponent<PnTownBuffCard>();
+            TMPro.TextMeshProUGUI CardText(string name, Transform parent) => BText(name, parent).GetComponent<TMPro.TextMeshProUGUI>();
+            card.t_name1 = CardText("t_name1", card.transform);
+            card.t_desc1 = CardText("t_desc1", card.transform);
+            card.t_name2 = CardText("t_name2", card.transform);
+            card.t_desc2 = CardText("t_desc2", card.transform);
+            card.duration_obj = Ui("duration_obj", card.transform);
+            card.t_duration = CardText("t_duration", card.duration_obj.transform);
+
             // The tooltips: a decoration's info and its level-up cost, each with its required items.
             var info = ui.pnDecorateInfo.GetComponent<PnDecorateInfo>();
             foreach (var name in new[] { "t_desc", "t_lock_desc", "t_name", "t_titlename", "LevelLabel", "t_coin_require", "t_coin_current" })

@@ -337,20 +337,37 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HoveringATownBuffCardShowsItsTwoBuffs()
+        public void TheTownBuffCardsComeInPacksThatDifferReadAndTheChosenPacksBuffsLastTillTheyExpire()
         {
             using var game = NewTown();
-            var data = MenuDataManager.Instance.FindDecorateByIdThird(20013);
-            data.cd_current = 0.05f;
             var deco = (DecorateTownBuff)Built(20013, 300f);
-            game.Frames(3);
-            var card = deco.choose_cards.transform.Find("btn_card2").gameObject;
-            foreach (var h in card.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData(EventSystem.current));
             var panel = UIController.Instance.pnTownBuffCard.GetComponent<PnTownBuffCard>();
-            Assert.True(panel.gameObject.activeSelf);
-            Assert.Equal(MainController.Instance.i18N_Controller.Translate(deco.card2_townBuffs[0].Name, null), panel.t_name1.text);
-            game.Frames(6);                                                 // the mouse left
-            Assert.False(panel.gameObject.activeSelf);
+            var i18n = MainController.Instance.i18N_Controller;
+            var packs = new System.Collections.Generic.HashSet<string>();
+            for (int round = 0; round < 2; round++)
+            {
+                game.Input.Click("20013(Clone)/Sprite");
+                game.Input.Click("pnDecorateDefault/btn_debug_cd_finish");      // the card cooldown is over: new packs
+                game.Frames(2);
+                foreach (var pack in new[] { deco.card1_townBuffs, deco.card2_townBuffs, deco.card3_townBuffs })
+                    packs.Add(pack[0].TBuffId + "+" + pack[1].TBuffId);
+                var card = deco.choose_cards.transform.Find("btn_card2").gameObject;
+                foreach (var h in card.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData(EventSystem.current));
+                var chosen = deco.card2_townBuffs.ToArray();
+                Assert.True(panel.gameObject.activeSelf);
+                Assert.Equal(i18n.Translate(chosen[1].Name, null), panel.t_name2.text);
+                Assert.Equal(i18n.Translate(chosen[0].Description, null), panel.t_desc1.text);
+                Assert.DoesNotContain("town_buff", panel.t_name1.text + panel.t_desc1.text + panel.t_name2.text + panel.t_desc2.text);
+                game.Input.Click("btn_card2");
+                Assert.False(deco.choose_cards.activeSelf);
+                Assert.Equal(300f, deco.data.cd_current, 0);                    // five minutes to the next cards
+                foreach (var buff in chosen)
+                    Assert.Equal(buff.param / 100f, Town.GetParamRate(buff.TBuffId));
+                foreach (var buff in Town.townBuffs) buff.current_duration = 0.5f;    // their minutes pass
+                game.Frames(20);
+                Assert.All(chosen, buff => Assert.Equal(0f, Town.GetParamRate(buff.TBuffId)));
+            }
+            Assert.True(packs.Count > 1);
             Assert.Empty(game.GameErrors);
         }
 

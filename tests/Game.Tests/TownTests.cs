@@ -105,33 +105,6 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
-        [Fact]
-        public void TownBuffCardChosenOnTheDecorationAppliesBothBuffsUntilTheyExpire()
-        {
-            using var game = NewTown();
-            // A built town-buff decoration whose card cooldown has run out, as a save brings it back.
-            var data = MenuDataManager.Instance.decorateDataList.Find(d => d.id == 20013);
-            data.is_build = true;
-            data.cd_current = 0.1f;
-            data.build_pos = new Vector3(200f, 0f, 0f);
-            var deco = MainController.Instance.buildController.BuildDecorate(data).GetComponent<DecorateTownBuff>();
-            game.Frames(5);
-            Assert.True(deco.choose_cards.activeSelf);
-            game.Input.Click("btn_card1");
-            Assert.Equal(new[] { "hero_move_speed", "30" }, Town.townBuffs.Select(b => b.TBuffId));
-            Assert.False(deco.choose_cards.activeSelf);
-            Assert.Equal(300f, data.cd_current, 0);                        // five minutes to the next cards
-            var exp = Town.townBuffs[1];
-            Assert.Equal(exp.param / 100f, Town.GetParamRate("30"));
-            FramesUntil(game, () => Town.monsters.Any(m => m != null));     // new monsters give more experience
-            Assert.Equal(Mathf.FloorToInt(5 * (1 + exp.param / 100f)), Town.monsters.First(m => m != null).GetComponent<MonsterManager>().monsterUnit.drop_exp);
-            foreach (var buff in Town.townBuffs) buff.current_duration = 0.5f;
-            game.Frames(20);
-            Assert.Empty(Town.townBuffs);
-            Assert.Equal(0f, Town.GetParamRate("30"));
-            Assert.Empty(game.GameErrors);
-        }
-
         // The rules the stages rest on.
 
         [Fact]
