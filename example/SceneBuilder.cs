@@ -61,6 +61,19 @@ namespace Example
             return go;
         }
 
+        // A DOTweenAnimation that the code plays by id on this object: a short bounce of its scale.
+        static void Tween(GameObject go, string id)
+        {
+            var t = go.AddComponent<DG.Tweening.DOTweenAnimation>();
+            t.id = id;
+            t.animationType = DG.Tweening.Core.DOTweenAnimationType.Scale;
+            t.endValueV3 = new Vector3(1.1f, 1.1f, 1f);
+            t.duration = 0.1f;
+            t.loops = 2;
+            t.loopType = DG.Tweening.LoopType.Yoyo;
+            t.autoPlay = t.autoKill = false;
+        }
+
         static T Button<T>(string name, Transform parent) where T : Component
         {
             var go = Ui(name, parent);
@@ -137,7 +150,10 @@ namespace Example
             var altar = altarGo.AddComponent<AltarController>();
             var altarTrans = Obj("altarTrans", altarGo.transform);
             altarTrans.AddComponent<Animator>();
-            Obj("AltarImg", altarTrans.transform).AddComponent<SpriteRenderer>();
+            var altarImg = Obj("AltarImg", altarTrans.transform);
+            altarImg.AddComponent<SpriteRenderer>();
+            Tween(altarImg, "fx_smoke");
+            Tween(altarImg, "fx_gout_blackdragondemon_gather");
             Obj("faction_3_lv2_skin_img", altarTrans.transform).AddComponent<SpriteRenderer>();
             Obj("faction_3_lv2_img", altarGo.transform).AddComponent<SpriteRenderer>();
             altar.altarTrans = altarTrans.transform;
@@ -199,6 +215,7 @@ namespace Example
             resolution.rawImage = renderTexture;
             main.resolutionChange = resolution;
             var sun = Ui("BtnSun", canvasGo.transform).AddComponent<BtnSun>();
+            sun.gameObject.AddComponent<Image>();
             sun.RawImage = renderTexture;
             sun.SceneHandle = sceneHandle;
             sun.btn_coin = Ui("btn_coin", sun.transform);
@@ -214,6 +231,7 @@ namespace Example
             ui.pnResource = Panel<PnResource>("pnResource", sceneUI);
             ui.uIMainMenu = Panel<UIMainMenu>("uIMainMenu", sceneUI);
             var menu = ui.uIMainMenu.GetComponent<UIMainMenu>();
+            Tween(ui.uIMainMenu, "menu_open");
             menu.t_title = Ui("t_title", menu.transform);
             menu.t_title.AddComponent<TMPro.TextMeshProUGUI>();
             ui.pnAltarTalk = Panel<PnAltarTalk>("pnAltarTalk", sceneUI);
@@ -274,8 +292,12 @@ namespace Example
             ui.pnCostInfo = Panel<PnCostInfo>("pnCostInfo", sceneUI);
             ui.pnCodexInfo = Panel<PnCodexInfo>("pnCodexInfo", sceneUI);
 
-            // The settings panel's save slots, language list and altar-skin row.
+            // The settings panel's volume sliders, save slots, language list and altar-skin row.
             var setting = ui.pnSetting.GetComponent<PnSetting>();
+            setting.sliderMusic = Ui("sliderMusic", ui.pnSetting.transform).AddComponent<Slider>();
+            Ui("t_music", setting.sliderMusic.transform).AddComponent<TMPro.TextMeshProUGUI>().gameObject.AddComponent<I18N_Text>().id = "setting_music";
+            setting.sliderSFX = Ui("sliderSFX", ui.pnSetting.transform).AddComponent<Slider>();
+            Ui("t_sfx", setting.sliderSFX.transform).AddComponent<TMPro.TextMeshProUGUI>().gameObject.AddComponent<I18N_Text>().id = "setting_sfx";
             setting.PnSaveData = Panel<PnSaveData>("PnSaveData", ui.pnSetting.transform);
             for (int slot = 0; slot < 3; slot++) Panel<BtnSave>("BtnSave" + slot, setting.PnSaveData.transform);
             setting.languageDropdown = Panel<DropDown_I18N>("languageDropdown", ui.pnSetting.transform);

@@ -135,15 +135,21 @@ namespace Game.Tests
             MainController.Instance.i18N_Controller.Translate(BuildingDataTable2.GetMyRecord(heroId.ToString()).Name);
 
         [Fact]
-        public void TheLanguageDropdownSwitchesTheOpenPanelsTextsAndBack()
+        public void TheLanguageDropdownSwitchesTheOpenPanelsTextsKeptAcrossARelaunchAndBack()
         {
-            using var game = new Game().Start();
+            using var first = new Game().Start();
+            first.Frames(30);
+            first.Input.Click("settingTab");
+            Assert.Contains("t_language: Language", Shown("pnSetting"));
+            first.Input.Click("languageDropdown");
+            first.Input.Click("Item 1: Chinese_simplified");
+            Assert.Contains("t_language: 语言", Shown("pnSetting"));
+
+            using var game = Relaunch.Again(first);
             game.Frames(30);
             game.Input.Click("settingTab");
-            Assert.Contains("t_language: Language", Shown("pnSetting"));
-            game.Input.Click("languageDropdown");
-            game.Input.Click("Item 1: Chinese_simplified");
             Assert.Contains("t_language: 语言", Shown("pnSetting"));
+            Assert.Contains("t_music: 音乐", Shown("pnSetting"));
             game.Input.Click("languageDropdown");
             game.Input.Click("Item 0: English");
             Assert.Contains("t_language: Language", Shown("pnSetting"));
@@ -175,11 +181,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMuteTogglesSilenceTheMusicAndTheClicks()
+        public void TheVolumeSlidersAndMuteTogglesSetTheMusicAndTheClicks()
         {
             using var game = new Game().Start();
             game.Frames(10);
             game.Input.Click("settingTab");
+            game.Input.Slide("sliderMusic", 0.25f);
+            Assert.Equal(0.25f, AudioManager.Instance.musicSource.volume, 3);
+            game.Input.Slide("sliderSFX", 0.5f);
+            game.Input.Click("settingTab");
+            Assert.Contains(AudioSourcePool.Instance.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && Mathf.Abs(a.volume - 0.5f) < 0.001f);
             game.Input.Click("toggleMuteMusic");
             Assert.Equal(0f, AudioManager.Instance.musicSource.volume);
             game.Input.Click("toggleMuteSFX");
@@ -188,7 +199,7 @@ namespace Game.Tests
             Assert.All(AudioSourcePool.Instance.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying), a => Assert.Equal(0f, a.volume));
 
             game.Input.Click("toggleMuteMusic");
-            Assert.Equal(UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.musicVolume, AudioManager.Instance.musicSource.volume);
+            Assert.Equal(0.25f, AudioManager.Instance.musicSource.volume, 3);
         }
 
         [Fact]
@@ -244,6 +255,21 @@ namespace Game.Tests
             double t = GameTime.CurrentTime;
             game.Frames(30);
             Assert.True(GameTime.CurrentTime > t);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TheSunButtonHidesTheGameViewAndTheNextClickShowsIt()
+        {
+            using var game = new Game().Start();
+            game.Frames(10);
+            var view = MainController.Instance.resolutionChange.rawImage;
+            game.Input.Click("BtnSun");
+            game.Frames(2);
+            Assert.False(view.activeSelf);
+            game.Input.Click("BtnSun");
+            game.Frames(2);
+            Assert.True(view.activeSelf);
             Assert.Empty(game.GameErrors);
         }
 
