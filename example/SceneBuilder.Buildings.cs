@@ -85,7 +85,19 @@ namespace Example
             seat.quality_frame.AddComponent<Image>();
             seat.levelLabelObject = BText("lv", seat.transform);
             menu.Resident_prefab.SetActive(false);
+            menu.btn_debug_cd_finish = BButton("btn_debug_cd_finish", mt);
+            menu.btn_debug_cd_finish.GetComponent<Button>().onClick.AddListener(menu.OnBtnDebugCDFinish);
             Player.KeepNull(menu, "building");
+
+            // The town-buff card panel (a card hovered): each buff's name and description, the duration in its frame.
+            var card = ui.pnTownBuffCard.GetComponent<PnTownBuffCard>();
+            TMPro.TextMeshProUGUI CardText(string name, Transform parent) => BText(name, parent).GetComponent<TMPro.TextMeshProUGUI>();
+            card.t_name1 = CardText("t_name1", card.transform);
+            card.t_desc1 = CardText("t_desc1", card.transform);
+            card.t_name2 = CardText("t_name2", card.transform);
+            card.t_desc2 = CardText("t_desc2", card.transform);
+            card.duration_obj = Ui("duration_obj", card.transform);
+            card.t_duration = CardText("t_duration", card.duration_obj.transform);
 
             // The tooltips: a decoration's info and its level-up cost, each with its required items.
             var info = ui.pnDecorateInfo.GetComponent<PnDecorateInfo>();
@@ -106,6 +118,16 @@ namespace Example
             // The rite button over the altar, shown while two heroes stand on it.
             ui.BtnCreateEgg = Button<BtnCreateEgg>("BtnCreateEgg", sceneUI).gameObject;
             ui.BtnCreateEgg.SetActive(false);
+
+            // The rite board over the altar (it shows and hides its parts itself): the rites left inside ritecount, the
+            // cooldown's time inside timecount, and the debug button that ends the cooldown.
+            var rite = ui.pnAltarRite.GetComponent<PnAltarRite>();
+            rite.ritecount = Ui("ritecount", rite.transform);
+            rite.ritecount_text = BText("ritecount_text", rite.ritecount.transform).GetComponent<TMPro.TextMeshProUGUI>();
+            rite.timecount = Ui("timecount", rite.transform);
+            rite.time_text = BText("time_text", rite.timecount.transform);
+            rite.btn_debug_cd_finish = Ui("btn_debug_cd_finish", rite.transform);
+            rite.btn_debug_cd_finish.AddComponent<Button>().onClick.AddListener(rite.CDFinish);
         }
 
         static GameObject BText(string name, Transform parent)

@@ -10,9 +10,11 @@ namespace Game.Tests
     public class BuildingTests
     {
         // A new game whose tutorial is over, with coins and honor to spend.
-        internal static Game NewTown()
+        internal static Game NewTown(Action beforeStart = null)
         {
-            var game = new Game().StartPastTutorial();
+            var game = new Game();
+            beforeStart?.Invoke();
+            game.StartPastTutorial();
             game.Frames(2);
             Town.CoinCount = 10000;
             Town.GoldAmount = 1000;
@@ -22,6 +24,8 @@ namespace Game.Tests
         internal static TownMng Town => TownMng.Instance;
         internal static AltarController Altar => Town.altar.GetComponent<AltarController>();
         internal static BuildingController House => Town.buildings[0].GetComponent<BuildingController>();
+        // Where a player clicks a house: its body, above the heads of the heroes standing before it.
+        internal static string Body(BuildingController house) => house.name + "/" + (house.buildingUnit.level - 1) + "/coin_particle_pos";
 
         // A hero of the given table id standing in the town, named so the mouse can find it.
         internal static HeroManager Hero(string id, float x, string name)
@@ -33,10 +37,13 @@ namespace Game.Tests
             return hero;
         }
 
+        // The game view where the player once dragged it (saved as the start saves it): the town is clicked through it.
+        static void MovedView() { PlayerPrefs.SetFloat("GameViewPosX", 300f); PlayerPrefs.SetFloat("GameViewPosY", 1f); }
+
         [Fact]
         public void ABuildingIsBuiltFromTheAltarMenuWithItsFirstResidentOnItsPortrait()
         {
-            using var game = NewTown();
+            using var game = NewTown(MovedView);
             game.Input.Click("Altar");
             game.Input.Click("BuildNewBuilding_Button");
             Assert.True(BuildController.Instance.isEditing);
@@ -58,14 +65,14 @@ namespace Game.Tests
         [Fact]
         public void ABuildingPaysItsTaxOnAClickAndIsUpgradedAndMovedFromItsMenu()
         {
-            using var game = NewTown();
+            using var game = NewTown(MovedView);
             var house = House;
             house.buildingUnit.tax = 50;
-            game.Input.Click(house.name);
+            game.Input.Click(Body(house));
             Assert.Equal(10050, Town.CoinCount);
             Assert.Equal(0, house.buildingUnit.tax);
             Assert.False(UIController.Instance.pnBuilding.activeSelf);
-            game.Input.Click(house.name);
+            game.Input.Click(Body(house));
             Assert.True(UIController.Instance.pnBuilding.activeSelf);
             game.Input.Click("btn_upgrade");
             Assert.Equal(2, house.buildingUnit.level);
@@ -77,7 +84,7 @@ namespace Game.Tests
             Assert.False(UIController.Instance.pnBuild.activeSelf);
             Assert.True(house.transform.Find("1").gameObject.activeSelf);
             Assert.NotEmpty(UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().talk_msg_text.GetComponent<TMPro.TextMeshProUGUI>().text);
-            game.Input.Click(house.name);
+            game.Input.Click(Body(house));
             game.Input.Click("btn_replace");
             game.Input.Click("plot_25");
             Assert.Equal(GameObject.Find("plot_25").transform.position.x, house.transform.position.x);
@@ -91,7 +98,7 @@ namespace Game.Tests
             using var game = NewTown();
             var unit = House.buildingUnit;
             Town.CoinCount = 99;
-            game.Input.Click(House.name);
+            game.Input.Click(Body(House));
             game.Input.Click("btn_upgrade");
             Assert.Equal(1, unit.level);
             Assert.Equal(99, Town.CoinCount);
@@ -129,7 +136,7 @@ namespace Game.Tests
             // A house that lost a level keeps more residents than it has beds: a click sends out the overflow only.
             house.buildingUnit.residents.Add(third.heroUnit.guid);
             var first = Town.GetHeroById(house.buildingUnit.residents[0]);
-            game.Input.Click(house.name);
+            game.Input.Click(Body(house));
             Assert.Equal(house.buildingUnit.CurrentCapacity, house.buildingUnit.residents.Count);
             Assert.True(first.heroUnit.isWaitToRegister);
             Assert.False(second.heroUnit.isWaitToRegister);
@@ -137,8 +144,6 @@ namespace Game.Tests
         }
 
         // ---- decorations ----
-
-        static BarDecorate Bar(int id) => UIController.Instance.pnDecorate.GetComponent<PnDecorate>().content.GetComponentsInChildren<BarDecorate>().First(b => b.data.id == id);
 
         // A decoration brought back built, as a save brings it back.
         internal static DecorateController Built(int id, float x)
@@ -149,38 +154,60 @@ namespace Game.Tests
             return MainController.Instance.buildController.BuildDecorate(data).GetComponent<DecorateController>();
         }
 
+        // The debug panel's commands: a decoration's blueprint (its id), an item and its quantity.
+        internal static void DebugGives(Game game, int[] blueprints, params (string id, int count)[] items)
+        {
+            game.Input.Click("btn_debug_panel");
+            foreach (int id in blueprints) { game.Input.Type("btn_decor_input", id.ToString()); game.Input.Click("btn_decor"); }
+            foreach (var (id, count) in items) { game.Input.Type("item_ID_input", id); game.Input.Type("item_quantity_input", count.ToString()); game.Input.Click("btn_item"); }
+            game.Input.Click("pnDebug/btn_close");
+        }
+
         [Fact]
-        public void ADecorationIsMadeFromItsBlueprintPlacedLevelledAndItsFieldHarvested()
+        public void TwoDecorationsAreMadeFromTheirBlueprintsPlacedAndLevelledByClicksAndTheFieldHarvested()
         {
             using var game = NewTown();
             var inventory = MenuDataManager.Instance.inventoryDataDict;
-            inventory["tablet"] = 10; inventory["3001"] = 10; inventory["3002"] = 10;
-            var data = MenuDataManager.Instance.FindDecorateByIdThird(20002);
-            data.is_unlock = true;                                          // its blueprint was picked up
+            Town.Tier = 10;                                                 // tablets
+            DebugGives(game, new[] { 20002, 20005 }, ("9101", 20), ("9102", 20));
+            var field = MenuDataManager.Instance.FindDecorateByIdThird(20002);
+            var cat = MenuDataManager.Instance.FindDecorateByIdThird(20005);
             game.Input.Click("decorateTab");
-            Bar(20002).name = "bar_20002";
-            game.Input.Click("bar_20002/btn_create");
-            Assert.True(data.is_created);
-            Assert.Equal(new[] { 8, 6, 8 }, new[] { inventory["tablet"], inventory["3001"], inventory["3002"] });
-            game.Input.Click("bar_20002/btn_build");
+            game.Input.Click("btn_create");                                 // the rows are sorted: the lucky cat comes first
+            Assert.True(cat.is_created);
+            Assert.False(field.is_created);
+            game.Input.Click("btn_create");                                 // the first row whose button still shows
+            Assert.True(field.is_created);
+            Assert.Equal(new[] { 10 - 2 - 2, 20 - 3 - 4, 20 - 2 - 2 }, new[] { Town.Tier, inventory["9101"], inventory["9102"] });
+            game.Input.Click("btn_build");
+            game.Input.Click("plot_10");
+            game.Input.Click("decorateTab");
+            game.Input.Click("btn_build#2");
             game.Input.Click("plot_12");
-            var field = Town.FindDecorate("20002").GetComponent<DecorateField>();
-            Assert.True(data.is_build);
-            Assert.Equal(GameObject.Find("plot_12").transform.position.x, field.transform.position.x);
+            Assert.True(cat.is_build && field.is_build);
+            Assert.Equal(GameObject.Find("plot_12").transform.position.x, Town.FindDecorate("20002").transform.position.x);
+            var hero = Town.heros[0].GetComponent<HeroManager>();
+            game.Frames(2);
+            Assert.Equal(0.05f, hero.SumAbilityBonus("coin_bonus", 0f), 4);
+            game.Input.Click("20005(Clone)/Sprite");
+            game.Input.Click("LevelUp_Button");
+            Assert.Equal(2, cat.lv);
+            Assert.Equal(0.1f, hero.SumAbilityBonus("coin_bonus", 0f), 4);
             game.Input.Click("20002(Clone)/Sprite");
             Assert.True(UIController.Instance.pnDecorateDefault.activeSelf);
             game.Input.Click("LevelUp_Button");
-            Assert.Equal(2, data.lv);
-            Assert.Equal(6, inventory["tablet"]);
-            Assert.False(field.btn_harvest.activeSelf);                     // the crop is growing
-            data.cd_current = 0.05f;
+            Assert.Equal(2, field.lv);
+            Assert.Equal(2, Town.Tier);
+            var crop = Town.FindDecorate("20002").GetComponent<DecorateField>();
+            Assert.False(crop.btn_harvest.activeSelf);                      // the crop is growing
+            game.Input.Click("pnDecorateDefault/btn_debug_cd_finish");
             game.Frames(3);
             game.Input.Click("20002(Clone)/btn_harvest");
             Assert.Equal(2, Town.items.Count);
-            Assert.Equal(40f, data.cd_current, 0);                         // level 2 grows in 40 s
+            Assert.Equal(40f, field.cd_current, 0);                         // level 2 grows in 40 s
             game.Input.Click("20002(Clone)/Sprite");
             game.Input.Click("Recycle_Button");
-            Assert.False(data.is_build);
+            Assert.False(field.is_build);
             Assert.Null(Town.FindDecorate("20002"));
             Assert.Empty(game.GameErrors);
         }
@@ -254,7 +281,7 @@ namespace Game.Tests
             Assert.True(goblin.monsterUnit.isSlave);
             Assert.Equal(goblin.monsterUnit.guid, station.data.monster_bind_guid);
             House.buildingUnit.tax = 100;
-            game.Input.Click(House.name);
+            game.Input.Click(Body(House));
             Assert.Equal(10000 + 110, Town.CoinCount);                      // +10 % at level 1
             Assert.Empty(game.GameErrors);
         }
@@ -310,20 +337,37 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HoveringATownBuffCardShowsItsTwoBuffs()
+        public void TheTownBuffCardsComeInPacksThatDifferReadAndTheChosenPacksBuffsLastTillTheyExpire()
         {
             using var game = NewTown();
-            var data = MenuDataManager.Instance.FindDecorateByIdThird(20013);
-            data.cd_current = 0.05f;
             var deco = (DecorateTownBuff)Built(20013, 300f);
-            game.Frames(3);
-            var card = deco.choose_cards.transform.Find("btn_card2").gameObject;
-            foreach (var h in card.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData(EventSystem.current));
             var panel = UIController.Instance.pnTownBuffCard.GetComponent<PnTownBuffCard>();
-            Assert.True(panel.gameObject.activeSelf);
-            Assert.Equal(MainController.Instance.i18N_Controller.Translate(deco.card2_townBuffs[0].Name, null), panel.t_name1.text);
-            game.Frames(6);                                                 // the mouse left
-            Assert.False(panel.gameObject.activeSelf);
+            var i18n = MainController.Instance.i18N_Controller;
+            var packs = new System.Collections.Generic.HashSet<string>();
+            for (int round = 0; round < 2; round++)
+            {
+                game.Input.Click("20013(Clone)/Sprite");
+                game.Input.Click("pnDecorateDefault/btn_debug_cd_finish");      // the card cooldown is over: new packs
+                game.Frames(2);
+                foreach (var pack in new[] { deco.card1_townBuffs, deco.card2_townBuffs, deco.card3_townBuffs })
+                    packs.Add(pack[0].TBuffId + "+" + pack[1].TBuffId);
+                var card = deco.choose_cards.transform.Find("btn_card2").gameObject;
+                foreach (var h in card.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData(EventSystem.current));
+                var chosen = deco.card2_townBuffs.ToArray();
+                Assert.True(panel.gameObject.activeSelf);
+                Assert.Equal(i18n.Translate(chosen[1].Name, null), panel.t_name2.text);
+                Assert.Equal(i18n.Translate(chosen[0].Description, null), panel.t_desc1.text);
+                Assert.DoesNotContain("town_buff", panel.t_name1.text + panel.t_desc1.text + panel.t_name2.text + panel.t_desc2.text);
+                game.Input.Click("btn_card2");
+                Assert.False(deco.choose_cards.activeSelf);
+                Assert.Equal(300f, deco.data.cd_current, 0);                    // five minutes to the next cards
+                foreach (var buff in chosen)
+                    Assert.Equal(buff.param / 100f, Town.GetParamRate(buff.TBuffId));
+                foreach (var buff in Town.townBuffs) buff.current_duration = 0.5f;    // their minutes pass
+                game.Frames(20);
+                Assert.All(chosen, buff => Assert.Equal(0f, Town.GetParamRate(buff.TBuffId)));
+            }
+            Assert.True(packs.Count > 1);
             Assert.Empty(game.GameErrors);
         }
 
@@ -335,6 +379,10 @@ namespace Game.Tests
             using var game = NewTown();
             game.Input.Click("Altar");
             Assert.True(UIController.Instance.pnAltar.activeSelf);
+            var panel = UIController.Instance.pnAltar.GetComponent<PnAltarDefault>();
+            panel.t_level.text = "";                                        // once the click's smoke bounce ends, the panel is refreshed
+            game.Frames(10);
+            Assert.Equal("Lv.0", panel.t_level.text);
             int cost = Town.ResolveMaxPopulation();
             game.Input.Click("HeroJoin_Button");
             Assert.Equal(2, Town.heros.Count);
@@ -343,7 +391,6 @@ namespace Game.Tests
             Assert.Equal(1, Altar.altarUnit.level);
             Assert.Equal(1000 - 50, Town.GoldAmount);
             game.Input.Click("HeroSettle_Button");
-            var panel = UIController.Instance.pnAltar.GetComponent<PnAltarDefault>();
             Assert.True(panel.pn_result.activeSelf);
             Assert.Contains("1/1", panel.t_result.text);
             Assert.Equal("Lv.1", panel.t_level.text);
@@ -413,31 +460,63 @@ namespace Game.Tests
         public void ABlessedHeroOnTheAltarIsBlessedAgainAndTheOtherIsSacrificed()
         {
             using var game = NewTown();
-            Altar.altarUnit.level = 1;
-            Altar.altarUnit.current_rite_count = 1;
+            Town.GoldAmount = 50000;
+            game.Input.Click("Altar");
+            for (int i = 0; i < 8; i++) game.Input.Click("LevelUp_Button");   // a hero can be blessed from altar level 8 on
+            Assert.Equal(8, Altar.altarUnit.level);
             var blessed = Hero("1", 100f, "blessed");
-            blessed.heroUnit.isBlessed = true;
-            var other = Hero("2", 200f, "other");
-            game.Input.Drag("blessed/MidPoint", "Altar/summon_anchor");
-            game.Input.Drag("other/MidPoint", "Altar/summon_anchor");
-            Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+            blessed.heroUnit.quality = "goldEmpire";                        // of the top quality
+            game.Input.Click("blessed/MidPoint");
+            game.Input.Click("btn_bless");
+            game.Input.Click("b_confirm");
+            Assert.True(blessed.heroUnit.isBlessed);
+            game.Input.Drag("blessed/MidPoint", "AltarImg");
+            float speed = blessed.heroUnit.ComputeScaledStatC("speedAttack");
             int sacrificed = Town.townData.sacrifice_hero_count;
-            game.Input.Click("BtnCreateEgg");
-            Assert.Null(Town.GetHeroById(other.heroUnit.guid));
-            Assert.Same(blessed.gameObject, Altar.hero1);
-            Assert.Equal(sacrificed + 1, Town.townData.sacrifice_hero_count);
-            Assert.Equal(1, blessed.heroUnit.geneBlessCount["C"]);           // blessed by the gene of the sacrificed hero's race
+            foreach (var (name, rise) in new[] { ("other", 1.10f), ("next", 1.19f) })  // the gene's blessing decays the next time
+            {
+                var other = Hero("2", 200f, name);
+                game.Input.Drag(name + "/MidPoint", "AltarImg");
+                Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+                game.Input.Click("BtnCreateEgg");
+                Assert.Null(Town.GetHeroById(other.heroUnit.guid));
+                Assert.Same(blessed.gameObject, Altar.hero1);
+                Assert.Equal(rise, blessed.heroUnit.ComputeScaledStatC("speedAttack") / speed, 3);  // blessed by the sacrificed hero's race C
+            }
+            Assert.Equal(2, blessed.heroUnit.geneBlessCount["C"]);
+            Assert.Equal(sacrificed + 2, Town.townData.sacrifice_hero_count);
             Assert.Empty(Town.eggs);
             Assert.False(UIController.Instance.BtnCreateEgg.activeSelf);
             // With auto-bless on, the join button blesses the hero on the altar with a random gene instead of recruiting.
-            UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.isAutoBless = true;
+            game.Input.Click("settingTab");
+            game.Input.Click("toggleAutoBless");
             int heroes = Town.heros.Count, cost = Town.ResolveMaxPopulation();
-            game.Input.Click("Altar");
+            long honor = Town.GoldAmount;
+            game.Input.Click("AltarImg");
             game.Input.Click("HeroJoin_Button");
             Assert.Equal(heroes, Town.heros.Count);
-            Assert.Equal(2, blessed.heroUnit.geneBlessCount.Values.Sum());
-            Assert.Equal(1000 - cost, Town.GoldAmount);                     // paid in honor
+            Assert.Equal(3, blessed.heroUnit.geneBlessCount.Values.Sum());
+            Assert.Equal(honor - cost, Town.GoldAmount);                    // paid in honor
             Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TwoHeroesLeftOnTheAltarAreOnItAgainAfterARelaunch()
+        {
+            var first = NewTown();
+            first.Input.Click("Altar");
+            first.Input.Click("LevelUp_Button");
+            var hero = Town.heros[0].GetComponent<HeroManager>();
+            hero.heroUnit.age = 10;
+            var recruit = Hero("1", 200f, "recruit");
+            recruit.heroUnit.isWaitToRegister = true;                       // a recruit still waiting for a house
+            first.Input.Drag(hero.name + "/MidPoint", "Altar/summon_anchor");
+            first.Input.Drag("recruit/MidPoint", "Altar/summon_anchor");
+            Assert.NotNull(Altar.hero2);
+            using var game = Relaunch.Again(first);
+            Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+            Assert.NotNull(Altar.hero1);
+            Assert.NotNull(Altar.hero2);
         }
 
         [Fact]
@@ -460,13 +539,16 @@ namespace Game.Tests
         public void TwoHeroesOnTheAltarMakeAnEggThatHatchesInAHouse()
         {
             using var game = NewTown();
-            Altar.altarUnit.level = 1;
-            Altar.altarUnit.current_rite_count = 1;
+            game.Input.Click("Altar");
+            game.Input.Click("LevelUp_Button");                             // level 1: one rite
             Hero("1", 100f, "mother");
             Hero("2", 200f, "father");
             game.Input.Drag("mother/MidPoint", "Altar/summon_anchor");
             game.Input.Drag("father/MidPoint", "Altar/summon_anchor");
             Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
+            var board = UIController.Instance.pnAltarRite.GetComponent<PnAltarRite>().ritecount_text;
+            Assert.True(board.gameObject.activeInHierarchy);                // the rite board over the altar
+            Assert.Equal("1/1", board.text);
             game.Input.Click("BtnCreateEgg");
             var egg = Assert.Single(Town.eggs).GetComponent<EggManager>();
             egg.name = "egg";
@@ -482,7 +564,8 @@ namespace Game.Tests
             Assert.Empty(Town.eggs);
             var child = Town.heros.Last().GetComponent<HeroManager>();
             Assert.Equal(House.guid, child.heroUnit.buildingGuid);
-            Assert.Contains(child.heroUnit.RaceLabel, new[] { "B", "C" });   // of a parent's race
+            Assert.Equal("BC", child.heroUnit.RaceLabel);                  // of both parents' races
+            Assert.Equal(1, Altar.altarUnit.current_rite_count);            // the used rite came back after its cooldown
             Assert.DoesNotContain(egg.eggUnit.guid, House.buildingUnit.residents);
             Assert.Empty(game.GameErrors);
         }
@@ -515,8 +598,7 @@ namespace Game.Tests
             egg.SetEgg("BaseMonsterEgg");
             egg.eggUnit.egg_gene = "BC";
             string id = egg.ChooseHeroId();
-            string race = BuildingDataTable2.Get(id).GetRaceLabel().ToUpperInvariant();
-            Assert.True(race == "B" || race == "C");
+            Assert.Equal("BC", BuildingDataTable2.Get(id).GetRaceLabel());
             egg.eggUnit.hero_id = "7";                                      // an egg of a set kind
             Assert.Equal("7", egg.ChooseHeroId());
         }

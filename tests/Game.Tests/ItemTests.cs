@@ -27,9 +27,7 @@ namespace Game.Tests
 
         static Game AfterTutorial()
         {
-            var game = new Game().Start();
-            game.Frames(10);
-            TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
+            var game = new Game().StartPastTutorial();
             game.Frames(10);
             return game;
         }
@@ -45,12 +43,12 @@ namespace Game.Tests
             monster.transform.position = hero.transform.position + new Vector3(60f, 0f, 0f);
             var unit = monster.GetComponent<MonsterManager>().monsterUnit;
             // The monster's own extra drop, made certain so that the outcome does not depend on the roll.
-            unit.extraDropItemId = "3002";
+            unit.extraDropItemId = "9102";
             unit.extraDropItemRate = "1000";
             unit.extraDropItemQuantity = 2;
-            for (int i = 0; i < 200 && Stock("3002") == 0; i++) game.Frames(10);
+            for (int i = 0; i < 200 && Stock("9102") == 0; i++) game.Frames(10);
 
-            Assert.Equal(2, Stock("3002"));
+            Assert.Equal(2, Stock("9102"));
             game.Input.Click("inventoryTab");
             Assert.Contains("Quantity: 2", Shown("pnInventory"));
             Assert.Empty(game.GameErrors);
@@ -60,7 +58,7 @@ namespace Game.Tests
         public void HoveringAnItemShowsItsPriceAndSellingPaysItUntilTheLastOneLeaves()
         {
             using var game = AfterTutorial();
-            TownMng.Instance.SpawnItem("3001", 2, TownMng.Instance.altar.transform.position, "Slime", "");
+            TownMng.Instance.SpawnItem("9101", 2, TownMng.Instance.altar.transform.position, "Slime", "");
             game.Frames(120);
             game.Input.Click("inventoryTab");
             long coin = TownMng.Instance.CoinCount;
@@ -72,14 +70,14 @@ namespace Game.Tests
             Hover(Example.Commands.Find("BtnSell"));
             game.Input.Click("BtnSell");
             Assert.Equal(coin + 5, TownMng.Instance.CoinCount);
-            Assert.Equal(1, Stock("3001"));
+            Assert.Equal(1, Stock("9101"));
             Assert.Contains("Quantity: 1", Shown("pnInventory"));
 
             Hover(Example.Commands.Find("BtnSell"));
             game.Input.Click("BtnSell");
             game.Frames(1);
             Assert.Equal(coin + 10, TownMng.Instance.CoinCount);
-            Assert.False(MenuDataManager.Instance.inventoryDataDict.ContainsKey("3001"));
+            Assert.False(MenuDataManager.Instance.inventoryDataDict.ContainsKey("9101"));
             Assert.DoesNotContain("Quantity", Shown("pnInventory"));
             Assert.Empty(game.GameErrors);
         }
@@ -137,15 +135,21 @@ namespace Game.Tests
             MainController.Instance.i18N_Controller.Translate(BuildingDataTable2.GetMyRecord(heroId.ToString()).Name);
 
         [Fact]
-        public void TheLanguageDropdownSwitchesTheOpenPanelsTextsAndBack()
+        public void TheLanguageDropdownSwitchesTheOpenPanelsTextsKeptAcrossARelaunchAndBack()
         {
-            using var game = new Game().Start();
+            using var first = new Game().Start();
+            first.Frames(30);
+            first.Input.Click("settingTab");
+            Assert.Contains("t_language: Language", Shown("pnSetting"));
+            first.Input.Click("languageDropdown");
+            first.Input.Click("Item 1: Chinese_simplified");
+            Assert.Contains("t_language: 语言", Shown("pnSetting"));
+
+            using var game = Relaunch.Again(first);
             game.Frames(30);
             game.Input.Click("settingTab");
-            Assert.Contains("t_language: Language", Shown("pnSetting"));
-            game.Input.Click("languageDropdown");
-            game.Input.Click("Item 1: Chinese_simplified");
             Assert.Contains("t_language: 语言", Shown("pnSetting"));
+            Assert.Contains("t_music: 音乐", Shown("pnSetting"));
             game.Input.Click("languageDropdown");
             game.Input.Click("Item 0: English");
             Assert.Contains("t_language: Language", Shown("pnSetting"));
@@ -177,11 +181,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMuteTogglesSilenceTheMusicAndTheClicks()
+        public void TheVolumeSlidersAndMuteTogglesSetTheMusicAndTheClicks()
         {
             using var game = new Game().Start();
             game.Frames(10);
             game.Input.Click("settingTab");
+            game.Input.Slide("sliderMusic", 0.25f);
+            Assert.Equal(0.25f, AudioManager.Instance.musicSource.volume, 3);
+            game.Input.Slide("sliderSFX", 0.5f);
+            game.Input.Click("settingTab");
+            Assert.Contains(AudioSourcePool.Instance.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && Mathf.Abs(a.volume - 0.5f) < 0.001f);
             game.Input.Click("toggleMuteMusic");
             Assert.Equal(0f, AudioManager.Instance.musicSource.volume);
             game.Input.Click("toggleMuteSFX");
@@ -190,7 +199,7 @@ namespace Game.Tests
             Assert.All(AudioSourcePool.Instance.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying), a => Assert.Equal(0f, a.volume));
 
             game.Input.Click("toggleMuteMusic");
-            Assert.Equal(UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.musicVolume, AudioManager.Instance.musicSource.volume);
+            Assert.Equal(0.25f, AudioManager.Instance.musicSource.volume, 3);
         }
 
         [Fact]
@@ -246,6 +255,21 @@ namespace Game.Tests
             double t = GameTime.CurrentTime;
             game.Frames(30);
             Assert.True(GameTime.CurrentTime > t);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
+        public void TheSunButtonHidesTheGameViewAndTheNextClickShowsIt()
+        {
+            using var game = new Game().Start();
+            game.Frames(10);
+            var view = MainController.Instance.resolutionChange.rawImage;
+            game.Input.Click("BtnSun");
+            game.Frames(2);
+            Assert.False(view.activeSelf);
+            game.Input.Click("BtnSun");
+            game.Frames(2);
+            Assert.True(view.activeSelf);
             Assert.Empty(game.GameErrors);
         }
 

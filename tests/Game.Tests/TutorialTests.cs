@@ -11,15 +11,6 @@ namespace Game.Tests
     {
         static string Talk() => UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().talk_msg_text.GetComponent<TextMeshProUGUI>().text;
 
-        // The debug panel's tutorial tester: the developer opens the panel and picks a step in its list.
-        internal static void PickTutorialStep(Game game, TutorialStep step)
-        {
-            UIController.Instance.pnDebug.SetActive(true);
-            game.Frames(1);
-            Example.Commands.Find("stepSelector").GetComponent<Dropdown>().value = (int)step;
-            game.Frames(1);
-        }
-
         [Fact]
         public void NewGameBeginsTheTutorialWithTheAltarsFirstLine()
         {
@@ -89,9 +80,9 @@ namespace Game.Tests
         [Fact]
         public void FinishedTutorialStaysFinishedAndTheAltarTalksIdleHints()
         {
-            using var first = new Game().Start();
+            using var first = new Game().Start(true);
             first.Frames(10);
-            PickTutorialStep(first, TutorialStep.Completed);
+            first.PickTutorialStep(TutorialStep.Completed);
             Assert.False(TutorialManager.Instance.isTutorialActive);
             Assert.True(UIController.Instance.uISceneTop.activeSelf);
             using var game = Relaunch.Again(first);
@@ -108,9 +99,9 @@ namespace Game.Tests
         [Fact]
         public void AnUnfinishedTutorialResumesAtItsStepAfterARelaunch()
         {
-            using var first = new Game().Start();
+            using var first = new Game().Start(true);
             first.Frames(10);
-            PickTutorialStep(first, TutorialStep.MonsterIntro);
+            first.PickTutorialStep(TutorialStep.MonsterIntro);
             using var game = Relaunch.Again(first);
             game.Frames(10);
             Assert.True(TutorialManager.Instance.isTutorialActive);
@@ -131,10 +122,10 @@ namespace Game.Tests
         [Fact]
         public void AToastRaisedByTheGameIsShownAndThenFades()
         {
-            using var game = new Game().Start();
+            using var game = new Game().Start(true);
             game.Frames(10);
-            UIController.Instance.pnDebug.SetActive(true);
-            UIController.Instance.pnDebug.GetComponent<DebugController>().hot_level_input.text = "high";
+            game.Input.Click("btn_debug_panel");
+            game.Input.Type("hot_level_input", "high");
             game.Input.Click("btn_hot_level");
             Assert.Contains("t_msg: 请输入正确的热度等级!", Shown("SceneUI"));
             game.Frames(70);
@@ -144,9 +135,8 @@ namespace Game.Tests
         [Fact]
         public void TopBarAndResourcePanelFollowTheTown()
         {
-            using var game = new Game().Start();
-            game.Frames(10);
-            TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
+            using var game = new Game().StartPastTutorial();
+            game.Frames(9);
             var town = TownMng.Instance;
             town.AddCoin(1700);
             town.AddHonor(5);
@@ -161,45 +151,72 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DebugPanelCommandsSetTheHotLevelAndAddItemsBuildingsAndMonsters()
+        public void TheDebugPanelOpensInDebugModeAndItsCommandsSetTheHotLevelAndAddHeroesItemsBuildingsAndMonsters()
         {
-            using var game = new Game().Start();
+            using var game = new Game().StartPastTutorial();
             game.Frames(10);
-            UIController.Instance.pnDebug.SetActive(true);
-            var debug = UIController.Instance.pnDebug.GetComponent<DebugController>();
-            debug.hot_level_input.text = "2";
+            game.Input.Click("btn_debug_panel");
+            game.Input.Type("hot_level_input", "2");
             game.Input.Click("btn_hot_level");
-            Assert.Equal(2, TownMng.Instance.HotLevel);
-            debug.item_ID_input.text = "20020";
-            debug.item_quantity_input.text = "3";
+            Assert.Contains("text_hot_level: 2", Shown("uISceneTop"));
+            game.Input.Type("hero_ID_input", "2");
+            game.Input.Type("hero_quality_input", "brave");
+            game.Input.Type("hero_level_input", "3");
+            game.Input.Click("btn_hero");
+            game.Frames(60);
+            Assert.Contains(TownMng.Instance.heros, h => h.GetComponent<HeroManager>().heroUnit.level == 3);
+            game.Input.Type("item_ID_input", "20020");
+            game.Input.Type("item_quantity_input", "3");
             game.Input.Click("btn_item");
             Assert.Equal(3, MenuDataManager.Instance.inventoryDataDict["20020"]);
-            debug.item_ID_input.text = "1001";
+            game.Input.Type("item_ID_input", "1001");
             game.Input.Click("btn_item");
             Assert.False(MenuDataManager.Instance.inventoryDataDict.ContainsKey("1001"));
-            debug.building_ID_input.text = "1";
+            game.Input.Type("building_ID_input", "1");
             game.Input.Click("btn_build");
             Assert.Equal(2, TownMng.Instance.buildings.Count);
-            debug.monster_ID_input.text = "13";
-            debug.monster_hp_input.text = "77";
-            debug.monster_atk_input.text = "none";
+            int monsters = TownMng.Instance.monsters.Count;
+            game.Input.Type("monster_ID_input", "13");
+            game.Input.Type("monster_hp_input", "77");
+            game.Input.Type("monster_atk_input", "none");
             game.Input.Click("btn_monster");
-            Assert.Equal(77, TownMng.Instance.monsters.Single().GetComponent<MonsterManager>().monsterUnit.hp);
+            Assert.Equal(77, TownMng.Instance.monsters[monsters].GetComponent<MonsterManager>().monsterUnit.hp);
+            game.Input.Click("pnDebug/btn_close");
+            Assert.Null(Example.Commands.Find("pnDebug"));
+            Assert.Contains("怪物:", Shown("MemoryMonitor"));
             Assert.Empty(game.GameErrors);
         }
 
         [Fact]
-        public void AnActivityEventStartedFromItsButtonRunsItsTimer()
+        public void WithoutDebugModeNoDebugControlShows()
         {
             using var game = new Game().Start();
             game.Frames(10);
-            game.Input.Click("BtnActivityEvent");
-            var unit = MainController.Instance.activityEventManager.eventDict["event_1"];
-            Assert.True(unit.summoning);
-            game.Frames(300);
-            Assert.Equal(50f, unit.current_summon_duration, 0);
-            game.Frames(1500);
-            Assert.False(unit.summoning);
+            foreach (var control in new[] { "btn_debug_panel", "MemoryMonitor", "BtnActivityEvent/btn_debug" })
+                Assert.Null(Example.Commands.Find(control));
+        }
+
+        // The event's goblins in the town and the ones the hero has killed.
+        static int Goblins() => TownMng.Instance.monsters.Count(m => m != null && m.GetComponent<MonsterManager>().monsterUnit.id == "Goblin")
+            + TownMng.Instance.townData.AccumulatedMonsterIdKilled["Goblin"];
+
+        [Fact]
+        public void AnActivityEventStartedFromItsButtonSummonsEveryIntervalUpToItsCountAcrossARelaunch()
+        {
+            using var first = new Game().Start();
+            first.Frames(10);
+            first.Input.Click("BtnActivityEvent");
+            Assert.True(MainController.Instance.activityEventManager.eventDict["event_1"].summoning);
+            first.Frames(295);
+            Assert.Equal(0, Goblins());
+            first.Frames(10);
+            Assert.Equal(1, Goblins());
+            first.Frames(450);    // 25 s: two summoned, then the town is saved and the program started again
+            Assert.Equal(2, Goblins());
+            using var game = Relaunch.Again(first);
+            game.Frames(1200);
+            Assert.False(MainController.Instance.activityEventManager.eventDict["event_1"].summoning);
+            Assert.Equal(5, Goblins());
             Assert.Empty(game.GameErrors);
         }
 
@@ -215,11 +232,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARedDotRaisedByAnUnlockIsCountedAndClearsWhenSeen()
+        public void ARedDotRaisedByAnUnlockIsCountedAndClearsWhenItsTabIsOpenedTillANewUnlock()
         {
-            using var game = new Game().Start();
-            game.Frames(10);
-            TutorialTests.PickTutorialStep(game, TutorialStep.Completed);
+            using var game = new Game().StartPastTutorial();
+            game.Frames(9);
             var dots = RedDotManager.Instance;
             var menu = UIController.Instance.uIMainMenu.GetComponent<UIMainMenu>();
             game.Input.Click("monsterTab");
@@ -230,10 +246,14 @@ namespace Game.Tests
             Assert.Equal(1, dots.GetCategoryCount("monster"));
             Assert.True(dots.IsRedDotActive("MonsterRedDot_Goblin"));
             Assert.True(menu.monster_red_point.activeSelf);
-            game.Input.Click("bar_Goblin");
+            game.Input.Click("monsterTab");
             game.Frames(20);
             Assert.Equal(0, dots.GetCategoryCount("monster"));
             Assert.False(menu.monster_red_point.activeSelf);
+            UnlockConditionMng.Instance.FindMonsterData("Skeleton").conditions.Clear();
+            game.Frames(20);
+            Assert.True(dots.IsRedDotActive("MonsterRedDot_Skeleton"));
+            Assert.False(dots.IsRedDotActive("MonsterRedDot_Goblin"));
         }
     }
 }

@@ -18,6 +18,8 @@ public class PnSetting : MonoBehaviour
     public GameObject PnSaveData;
     public GameObject languageDropdown;
 
+    public Slider sliderMusic;
+    public Slider sliderSFX;
     public Toggle toggleMuteMusic;
     public Toggle toggleMuteSFX;
     public Toggle toggleMuteBackground;
@@ -39,6 +41,8 @@ public class PnSetting : MonoBehaviour
 
     private void Awake()
     {
+        sliderMusic.onValueChanged.AddListener(volume => Apply(() => { settingData.musicVolume = volume; AudioManager.Instance.SetMusicVolumeDirect(volume); }));
+        sliderSFX.onValueChanged.AddListener(volume => Apply(() => { settingData.sfxVolume = volume; AudioManager.Instance.SetSfxVolumeGuarded(volume); }));
         toggleMuteMusic.onValueChanged.AddListener(isOn => Apply(() => { settingData.isMuteMusic = isOn; AudioManager.Instance.ApplyMusicMuteFlag(isOn); }));
         toggleMuteSFX.onValueChanged.AddListener(isOn => Apply(() => { settingData.isMuteSFX = isOn; AudioManager.Instance.SetSfxMutedOrDefault(isOn); }));
         toggleMuteBackground.onValueChanged.AddListener(isOn => Apply(() => settingData.isMuteBackground = isOn));
@@ -70,11 +74,13 @@ public class PnSetting : MonoBehaviour
     }
 
     /// <summary>
-    /// 开关显示当前设置，并把声音设置交给 AudioManager
+    /// 开关显示当前设置，并把声音设置交给 AudioManager，语言设置交给 I18N_Controller
     /// </summary>
     public void LoadSettingDataUI()
     {
         isLoadingUI = true;
+        sliderMusic.value = settingData.musicVolume;
+        sliderSFX.value = settingData.sfxVolume;
         toggleMuteMusic.isOn = settingData.isMuteMusic;
         toggleMuteSFX.isOn = settingData.isMuteSFX;
         toggleMuteBackground.isOn = settingData.isMuteBackground;
@@ -89,6 +95,13 @@ public class PnSetting : MonoBehaviour
         isLoadingUI = false;
         AudioManager.Instance.ApplyMusicMuteFlag(settingData.isMuteMusic);
         AudioManager.Instance.SetSfxMutedOrDefault(settingData.isMuteSFX);
+        // 读档后换成存档的语言（换语言会重新打开设置面板，再回到这里时语言已一致）
+        DropDown_I18N languages = languageDropdown.GetComponent<DropDown_I18N>();
+        if (languages.dropdown.value != settingData.language)
+        {
+            languages.dropdown.value = settingData.language;
+            languages.OnChangeLanguage(settingData.language);
+        }
     }
 
     /// <summary>
