@@ -55,19 +55,21 @@ namespace Game.Tests
             game.Frames(5);
             game.Input.Click("Altar");
             Assert.True(game.Until(() => Step == TutorialStep.SummonAndKillBoss, 30));
+            for (int i = 0; i < 3; i++) game.Input.Click("Altar");      // each slime set down brings the next to the hand, till the summons run out
+            Assert.Equal(0, MenuDataManager.Instance.genMonsterData.gen_count_remain);
             Assert.True(game.Until(() => Shown("btn_boss_summon"), 1000));
             game.Input.Click("btn_boss_summon");
             Assert.Equal(TutorialStep.BossFightTip, Step);
             Assert.True(game.Until(() => Step == TutorialStep.UpgradeHouse, 3000));
             Assert.Equal(1, town.townData.AccumulatedBossKilled);       // the tutorial's two heroes beat its boss
             Assert.True(game.Until(() => town.GoldAmount == 40, 300));  // its honor, and the altar's for the upgrade
-            string house = town.buildings[1].name;
+            string house = BuildingTests.Body(town.buildings[1].GetComponent<BuildingController>());
             game.Input.Click(house);
             if (!UIController.Instance.pnBuilding.activeSelf) game.Input.Click(house);    // the first click took its tax
             game.Input.Click("btn_upgrade");
             Assert.Equal(35, town.GoldAmount);
             Assert.Equal(TutorialStep.RecruitHero, Step);
-            game.Input.Click("Altar");
+            game.Input.Click("Altar/h1_anchor");                        // the altar's body, above the heads of those before it
             game.Input.Click("HeroJoin_Button");
             Assert.True(game.Until(() => TutorialManager.Instance.isTutorialCompleted, 1000));
             Assert.Equal(TutorialStep.Completed, Step);
