@@ -51,6 +51,11 @@ namespace Game.Tests
             Assert.True(game.Until(() => bought.isGround && bought.afw.currentState is MonsterBehaviour2, 30));
             float x = bought.transform.position.x;
             Assert.True(game.Until(() => Mathf.Abs(bought.transform.position.x - x) > 20f, 150));
+            var next = Hand.GrabGobj;
+            TownMng.Instance.boss_time_remain = 30f;                        // a stage runs: the next one is refused and stays in the hand
+            game.Input.Click("Altar");
+            Assert.Same(next, Hand.GrabGobj);
+            Assert.True(next.GetComponent<MonsterManager>().isPurchase);
             Assert.Empty(game.GameErrors);
         }
 

@@ -84,14 +84,14 @@ public class PlayerController : MonoBehaviour
         }
         else if (held != null && held == heldAtPress && held.GetComponent<MonsterManager>() != null)
         {
-            GrabGobj = null;
             MonsterManager monster = held.GetComponent<MonsterManager>();
             if (monster.isPurchase)
             {
-                monster.PurchaseMonster();
+                monster.PurchaseMonster();     // a refused purchase keeps it in the hand; a made one hands over the next
             }
             else
             {
+                GrabGobj = null;
                 monster.ThrowGrabbedMonster(); Under<DecorateController>(held)?.OnChildRemoved(held);
             }
         }
