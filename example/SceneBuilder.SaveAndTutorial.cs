@@ -67,8 +67,7 @@ namespace Example
             tester.startTutorialButton = TesterButton("startTutorialButton");
             tester.nextStepButton = TesterButton("nextStepButton");
             tester.resetTutorialButton = TesterButton("resetTutorialButton");
-            DebugButton("btn_debug_panel", sceneUI, () => ui.pnDebug.SetActive(true));
-            sceneUI.Find("btn_debug_panel").gameObject.SetActive(main.isDebugMode && main.isOpenDebugMode);
+            DebugButton("btn_debug_panel", sceneUI, () => ui.pnDebug.SetActive(true)).gameObject.SetActive(main.isDebugMode && main.isOpenDebugMode);
 
             // The developer's log file and memory figures: the log filter writes the game's lines into the save folder;
             // the memory monitor's three texts show in debug mode.
@@ -80,7 +79,11 @@ namespace Example
             monitor.gameObject.SetActive(main.isDebugMode && main.isOpenDebugMode);
         }
 
-        static void DebugButton(string name, Transform parent, UnityEngine.Events.UnityAction command) =>
-            Ui(name, parent).AddComponent<Button>().onClick.AddListener(command);
+        static Button DebugButton(string name, Transform parent, UnityEngine.Events.UnityAction command)
+        {
+            var button = Ui(name, parent).AddComponent<Button>();
+            button.onClick.AddListener(command);
+            return button;
+        }
     }
 }
