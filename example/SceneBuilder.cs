@@ -88,9 +88,10 @@ namespace Example
             // The project's physics setting: the world is measured in pixels.
             Physics.gravity = new Vector3(0f, -1000f, 0f);
 
-            // The window position the game saves when the player moves its view: a first run without it places the
-            // view at the Windows taskbar through user32, which this machine lacks.
-            if (!PlayerPrefs.HasKey("GameViewPosX")) { PlayerPrefs.SetFloat("GameViewPosX", 0f); PlayerPrefs.SetFloat("GameViewPosY", 1f); }
+            // The window position the game saves when the player moves its view or changes the resolution: a run
+            // without it, or with the view saved at (0,0), places the view at the Windows taskbar through user32,
+            // which this machine lacks.
+            if (PlayerPrefs.GetFloat("GameViewPosX") == 0f && PlayerPrefs.GetFloat("GameViewPosY") == 0f) { PlayerPrefs.SetFloat("GameViewPosX", 0f); PlayerPrefs.SetFloat("GameViewPosY", 1f); }
 
             // Cameras: the UI camera and the camera that renders the town into the render texture.
             var uiCamera = Add<Camera>("UICamera");

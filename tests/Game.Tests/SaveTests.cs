@@ -180,7 +180,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASettingIsSavedWithTheSlot()
+        public void ASettingIsSavedWithTheSlotAlsoAfterAResolutionChange()
         {
             using var first = new Game().Start();
             first.Frames(10);
@@ -188,9 +188,12 @@ namespace Game.Tests
             first.Input.Slide("sliderMusic", 0.25f);
             first.Input.Click("toggleMuteMusic");
             Assert.Equal(0f, AudioManager.Instance.musicSource.volume);
+            first.Input.Click("btn_resolution_plus");                                   // the view is clamped to (0,0)
             using var game = Relaunch.Again(first);
             game.Frames(10);
             var setting = UIController.Instance.pnSetting.GetComponent<PnSetting>();
+            Assert.Equal(0, MainController.Instance.saveManager.currentSlot);
+            Assert.Equal("1/2", setting.text_resolution.text);
             Assert.True(setting.settingData.isMuteMusic);
             Assert.True(setting.toggleMuteMusic.isOn);
             Assert.Equal(0.25f, setting.sliderMusic.value, 3);
