@@ -76,6 +76,11 @@ namespace Game.Tests
             Assert.Null(Boss());
             Assert.Equal("0/150", Top.text_hot.text);
             Assert.Contains(Town.items, i => i != null && i.GetComponent<ItemManager>().itemUnit.itemID == "1002");
+            Assert.True(Top.text_boss_time.gameObject.activeSelf);           // the won stage's time runs on to its end
+            Town.boss_time_remain = 1f;
+            FramesUntil(game, () => !Top.text_boss_time.gameObject.activeSelf, 60);
+            OpenStage(game, 1);                                             // the next stage shows its own time
+            Assert.True(Top.text_boss_time.gameObject.activeSelf);
             Assert.Empty(game.GameErrors);
         }
 

@@ -31,6 +31,11 @@ public class UISceneTop : MonoBehaviour
         {
             text_boss_time.text = TortaVio.FormatMinutesSeconds(TownMng.Instance.boss_time_remain);
         }
+        else
+        {
+            // 关卡时间用完（胜利后计时到0，或读档时已无剩余时间）：关卡结束，隐藏剩余时间
+            text_boss_time.gameObject.SetActive(false);
+        }
     }
 
     /// <summary>
