@@ -9,7 +9,9 @@ namespace Example
 {
     public static partial class SceneBuilder
     {
-        static readonly string[] HeroSortOptions = { "BARHERO-15", "BARHERO-25", "Quality", "BARHERO-17", "Bar", "BARHERO-27", "BARHERO-29", "Crit" };
+        // The sort options in the order of PnHeroManager's sort cases (mood, attack, quality, level, race, health, speed,
+        // crit), in the texts the scene's designer typed: the table's Chinese, which the panel translates back by it.
+        static readonly string[] HeroSortOptions = { "心情", "攻击", "品质", "等级", "种族", "生命", "速度", "暴击" };
 
         static partial void BuildHeroes()
         {

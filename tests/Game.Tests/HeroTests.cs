@@ -347,8 +347,10 @@ namespace Game.Tests
                 return names;
             }
             Assert.Equal(2, Names().Length);
-            list.Find("dropdown_sort").GetComponent<TMPro.TMP_Dropdown>().value = 3;
+            game.Input.Click("dropdown_sort");
+            game.Input.Click("Item 3: Level");                                      // the options read as words
             game.Frames(3);
+            Assert.Equal("Level", list.Find("dropdown_sort/Label").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.Equal(new[] { Text(second), Text(first) }, Names());
             game.Input.Click("pnHeroManager/btn_sort");
             game.Frames(3);
