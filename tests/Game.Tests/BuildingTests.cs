@@ -59,6 +59,15 @@ namespace Game.Tests
             var portrait = UIController.Instance.getPnBuildingPortraitApi(house);
             Assert.Equal(house.buildingUnit.CurrentCapacity, portrait.residents_frame.Count);
             Assert.Contains(portrait.residents_frame, f => f.GetComponent<BtnPortrait>().target == resident.gameObject);
+            foreach (int plot in new[] { 24, 28, 16, 12, 8, 5, 9, 13, 21, 25 })  // the build order goes on past ten houses
+            {
+                int count = Town.buildings.Count;
+                game.Input.Click("Altar");
+                game.Input.Click("BuildNewBuilding_Button");
+                game.Input.Click("plot_" + plot);
+                Assert.False(BuildController.Instance.isEditing);
+                Assert.Equal(count + 1, Town.buildings.Count);
+            }
             Assert.Empty(game.GameErrors);
         }
 
