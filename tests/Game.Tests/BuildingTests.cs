@@ -515,6 +515,7 @@ namespace Game.Tests
             var first = NewTown();
             first.Input.Click("Altar");
             first.Input.Click("LevelUp_Button");
+            float wall = MainController.Instance.wallAutoAdapter.Wall_R.transform.position.x;  // the town widens with the altar
             var hero = Town.heros[0].GetComponent<HeroManager>();
             hero.heroUnit.age = 10;
             var recruit = Hero("1", 200f, "recruit");
@@ -526,6 +527,7 @@ namespace Game.Tests
             Assert.True(game.Until(() => UIController.Instance.BtnCreateEgg.activeSelf, 60));
             Assert.NotNull(Altar.hero1);
             Assert.NotNull(Altar.hero2);
+            Assert.Equal(wall, MainController.Instance.wallAutoAdapter.Wall_R.transform.position.x);
         }
 
         [Fact]

@@ -195,7 +195,6 @@ public class MainController : MonoBehaviour
 
         gameDataMng = this.gameObject.GetComponent<GameDataMng>() ?? this.gameObject.AddComponent<GameDataMng>();
         uIController.pnSetting.GetComponent<PnSetting>().PnSaveData.GetComponent<PnSaveData>().LoadDataIndex();
-        wallAutoAdapter.RefreshWallLayout();
         btnSun.InitializeSun();
         uIController.SceneUI.SetActive(true);
         uIController.SceneHandle.SetActive(true);
@@ -204,6 +203,7 @@ public class MainController : MonoBehaviour
         uIController.uISceneTop.SetActive(true);
         
         saveManager.ResolveStartupSlot();
+        wallAutoAdapter.RefreshWallLayout();
         StartCoroutine(uIController.uISceneTop.GetComponent<UISceneTop>().RefreshDayCoin());
         if (TutorialManager.Instance.isTutorialActive)
         { 
