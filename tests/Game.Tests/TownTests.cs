@@ -56,6 +56,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMonsterTideTownBuffBringsTheMonstersMoreOften()
+        {
+            using var game = NewTown();
+            Town.AddTownBuff(new TownBuff("monster_gen_speed", 600f) { param = 30f });  // a town-buff card's +30 %
+            game.Frames(310);                                               // level 0's 10 s interval is now 7.7 s
+            Assert.Equal(2, Town.monsters.Count(m => m != null));
+        }
+
+        [Fact]
         public void BossStageOpensWhenTheHotBarFillsAndItsWinLevelsTheTownUp()
         {
             using var game = NewTown();

@@ -672,7 +672,7 @@ public partial class TownMng : MonoBehaviour
             }
             else
             {
-                if (genTime > (60 / float.Parse(ConfigTable.GetRow(HotLevel.ToString()).GetMonsterGenerateSpeed())) * (1 + GetParamRate(StringTable.MonsterGenRateParam())))
+                if (genTime > 60 / (float.Parse(ConfigTable.GetRow(HotLevel.ToString()).GetMonsterGenerateSpeed()) * (1 + GetParamRate(StringTable.MonsterGenRateParam()))))
                 {
                     genTime = 0;
 
