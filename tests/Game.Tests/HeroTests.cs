@@ -253,11 +253,13 @@ namespace Game.Tests
         {
             using var game = StartWithoutTutorial();
             var hero = FirstHero();
+            hero.heroUnit.quality = "hero3";                                // the fourth of seven qualities: purple
             game.Input.Click(hero.name);
             game.Frames(3);
             Assert.Same(hero, Info.cur_hero);
             Assert.Equal(1f, Info.GetComponent<CanvasGroup>().alpha);
             Assert.Equal("Arthur", Text(Info.heroName));
+            Assert.Equal(ColorPalette.Orchid, Info.heroName.GetComponent<TMPro.TextMeshProUGUI>().color);
             Assert.Equal("1", Text(Info.heroLevel));
             Assert.Equal("100/100", Text(Info.t_heroHp));
             game.Input.Click("pnHeroInfo/btn_rename");

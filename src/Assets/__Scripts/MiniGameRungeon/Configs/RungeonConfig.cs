@@ -61,13 +61,13 @@ public static class ColorPalette
     {
         switch (phase)
         {
-            case "战斗奖励" : return ColorPalette.DefaultGray;
-            case "精英战奖励" : return ColorPalette.GrassGreen;
-            case "商店" : return ColorPalette.CobaltBlue;
-            case "事件" : return ColorPalette.Orchid;
-            case "房间" : return ColorPalette.LemonYellow;
-            case "角色神器" : return ColorPalette.Tangerine;
-            case "祭坛" : return ColorPalette.Coral;
+            case "brave" : return ColorPalette.DefaultGray;
+            case "hero" : return ColorPalette.GrassGreen;
+            case "brave3" : return ColorPalette.CobaltBlue;
+            case "hero3" : return ColorPalette.Orchid;
+            case "warrior3" : return ColorPalette.LemonYellow;
+            case "warrior2" : return ColorPalette.Tangerine;
+            case "goldEmpire" : return ColorPalette.Coral;
         }
         return ColorPalette.DefaultGray;
     }
