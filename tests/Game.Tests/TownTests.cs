@@ -65,6 +65,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARightDragPansTheTownViewNoFurtherThanItsEdge()
+        {
+            using var game = NewTown();
+            var view = MainController.Instance.ObjectsCamera.transform;
+            Player.SetMouse(new Vector3(800f, 300f, 0f));
+            Player.SetMouseButton(1, true);
+            game.Frames(1);
+            Player.SetMouse(new Vector3(-4200f, 300f, 0f));                 // far to the left: the view follows to the right
+            game.Frames(1);
+            Player.SetMouseButton(1, false);
+            game.Frames(1);
+            Assert.Equal(MainController.Instance.sceneCamera.moveArea.y, view.position.x);
+        }
+
+        [Fact]
         public void BossStageOpensWhenTheHotBarFillsAndItsWinLevelsTheTownUp()
         {
             using var game = NewTown();

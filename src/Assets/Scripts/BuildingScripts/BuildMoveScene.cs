@@ -19,7 +19,7 @@ public class BuildMoveScene : MonoBehaviour
     }
 
     /// <summary>
-    /// 场景模式：右键拖动时横向移动镜头
+    /// 场景模式：右键拖动时横向移动镜头（不出 SceneCamera.moveArea）
     /// </summary>
     public void CheckInBuildMoveScene()
     {
@@ -39,7 +39,9 @@ public class BuildMoveScene : MonoBehaviour
         float unitsPerPixel = 2f * sceneCamera.orthographicSize / Screen.height;
         float dx = (Input.mousePosition.x - lastMousePosition.x) * unitsPerPixel;
         lastMousePosition = Input.mousePosition;
-        sceneCamera.transform.position -= new Vector3(dx, 0f, 0f);
+        Vector2 moveArea = MainController.Instance.sceneCamera.moveArea;
+        Vector3 position = sceneCamera.transform.position;
+        sceneCamera.transform.position = new Vector3(Mathf.Clamp(position.x - dx, moveArea.x, moveArea.y), position.y, position.z);
     }
 
     /// <summary>
