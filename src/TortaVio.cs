@@ -280,10 +280,12 @@ public class TortaVio : MonoBehaviour
     /// <summary>
     /// 启动协程，并在启动前检查状态，防止重复启动
     /// </summary>
-    /// <param name="coroutineName">协程名称（唯一标识）</param>
+    /// <param name="coroutineName">协程名称（同一持有者内的唯一标识）</param>
     /// <param name="coroutine">要执行的协程</param>
     public static bool StartKeyedCoroutine(MonoBehaviour owner, string coroutineName, IEnumerator coroutine)
     {
+        // 按持有者区分：持有者被销毁（如读档重载场景）时协程中止、标记不再清除，新的持有者不应被它挡住
+        coroutineName = owner.GetInstanceID() + ":" + coroutineName;
         // 如果协程已经存在且正在运行，直接返回
         if (runningCoroutines.ContainsKey(coroutineName))
         {

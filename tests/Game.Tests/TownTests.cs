@@ -134,6 +134,20 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
+        [Fact]
+        public void ADefenseStageLeftForAnotherSlotInItsFirstSecondsSendsItsWavesTheNextTime()
+        {
+            using var game = NewTown();
+            OpenStage(game, 2);                                             // its waves set off after 3 s
+            game.Frames(10);
+            game.Input.Click("settingTab");
+            game.Input.Click("BtnSave1");                                   // a new game in slot 1: the scene loads again
+            game.Frames(2);
+            game.PickTutorialStep(TutorialStep.Completed);
+            OpenStage(game, 2);
+            FramesUntil(game, () => Town.monsters.Any(m => m != null && m.GetComponent<MonsterManager>().monsterUnit.isDenfenseGeneral), 300);
+        }
+
         // The rules the stages rest on.
 
         [Fact]
