@@ -194,7 +194,7 @@ public class EggManager : MonoBehaviour
     }
 
     /// <summary>
-    /// 由蛋的基因选英雄：种族字母都在蛋基因里的英雄，优先已解锁的蛋英雄、字母最多的
+    /// 由蛋的基因选英雄：种族字母都在蛋基因里的战士或蛋英雄，优先已解锁的蛋英雄、字母最多的
     /// </summary>
     public string ChooseHeroId()
     {
@@ -204,6 +204,7 @@ public class EggManager : MonoBehaviour
         }
         string gene = (eggUnit.egg_gene ?? Strings.StringTable.GetString114()).ToUpperInvariant();
         List<HeroCodex> fits = BuildingDataTable2.GetAll().Values
+            .Where(h => h.GetCategory() == "warrior" || h.GetCategory() == "egg")   // 英灵与平民不从蛋里孵出
             .Where(h => !string.IsNullOrEmpty(h.GetRaceLabel()) && h.GetRaceLabel().ToUpperInvariant().All(c => gene.Contains(c)))
             .ToList();
         if (fits.Count == 0)
