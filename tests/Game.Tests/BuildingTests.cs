@@ -278,7 +278,7 @@ namespace Game.Tests
         [Fact]
         public void ADefeatedGoblinDroppedOnTheTaxStationIsHeldThereAndAddsItsShareToTheTax()
         {
-            using var game = NewTown();
+            var game = NewTown();
             var station = (DecorateTaxStation)Built(20012, 300f);
             var goblin = Town.SpawnMonster("GoblinThief", "0").GetComponent<MonsterManager>();
             goblin.transform.position = new Vector3(450f, 0f, 0f);
@@ -293,6 +293,10 @@ namespace Game.Tests
             game.Input.Click(Body(House));
             Assert.Equal(10000 + 110, Town.CoinCount);                      // +10 % at level 1
             Assert.Empty(game.GameErrors);
+            using var again = Relaunch.Again(game);                         // still held there after a relaunch
+            again.Frames(10);
+            var thief = Town.monsters.Select(m => m.GetComponent<MonsterTheif>()).Single(t => t != null && t.monsterUnit.isSlave);
+            Assert.NotNull(thief.taxStation);
         }
 
         [Fact]

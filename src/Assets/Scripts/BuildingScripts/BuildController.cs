@@ -187,9 +187,9 @@ public class BuildController : MonoBehaviour
     {
         GameObject go = Instantiate(Resources.Load<GameObject>(BuildDataTable.Find(data.id.ToString()).GetBlueprintPrefabPath()), MainController.Instance.GameScene.transform.Find("decorate"));
         go.transform.position = data.build_pos;
+        go.GetComponent<DecorateController>().LoadData(data, true);
         TownMng.Instance.decorates.Add(go);
         TownMng.Instance.RegisterObject(go);
-        go.GetComponent<DecorateController>().LoadData(data, true);
         return go;
     }
 
