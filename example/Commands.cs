@@ -108,7 +108,7 @@ namespace Example
             // objects camera's picture on the RawImage (where the player moved it), shown by the UI camera, as the game maps it
             var main = MainController.Instance;
             if (go.GetComponentInParent<Canvas>() != null || main == null) return go.transform.position;
-            return main.UICamera.GetComponent<Camera>().WorldToScreenPoint(TortaVio.ComputeOffsetPosition(go.transform, go.transform, main.ObjectsCamera.transform, main.RenderTexture.transform));
+            return main.UICamera.GetComponent<Camera>().WorldToScreenPoint(CommonUtility.ComputeOffsetPosition(go.transform, go.transform, main.ObjectsCamera.transform, main.RenderTexture.transform));
         }
 
         // One frame; the mouse events run inside it, after input is read and before Update, as in Unity.

@@ -20,7 +20,7 @@ public class BtnCreateEgg : MonoBehaviour
 
     public void RefreshRiteButtonPosition()
     {
-        transform.position = TortaVio.ComputeOffsetPosition(transform, TownMng.Instance.altar.GetComponent<AltarController>().riteBtn_anchor, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+        transform.position = CommonUtility.ComputeOffsetPosition(transform, TownMng.Instance.altar.GetComponent<AltarController>().riteBtn_anchor, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
     }
 
     [OPS.Obfuscator.Attribute.NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : Is MonoBehaviour Method.")]

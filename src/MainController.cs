@@ -16,7 +16,7 @@ public class ObjectRaycaster
     public static List<GameObject> GetObjectsWithTag(Camera camera, string tag)
     {
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform);
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform);
         Ray ray = new Ray(vector3, vector3 + new Vector3(0f, 0f, 1000f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
         List<GameObject> toReturn = new List<GameObject>();
@@ -44,7 +44,7 @@ public class ObjectRaycaster
         cachedFrame = Time.frameCount;
         
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-1274f, -7628f, 8341f);
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-1274f, -7628f, 8341f);
         Ray ray = new Ray(vector3, vector3 + new Vector3(3859f, -2613f, 1084f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
         if (hits.Length > 0)
@@ -80,7 +80,7 @@ public class ObjectRaycaster
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
 
         // 移动摄像头前的位置
-        Vector3 origin = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(0, 0, -15);
+        Vector3 origin = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(0, 0, -15);
 
         Ray ray = new Ray(origin, origin + new Vector3(0f, 0f, 99999f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
@@ -136,7 +136,7 @@ public class ObjectRaycaster
         cachedFrame = Time.frameCount;
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
         
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(0, 0, -15); ;
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(0, 0, -15); ;
         Ray ray = new Ray(vector3, vector3 + new Vector3(0f, 0f, 99999f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
 
@@ -175,7 +175,7 @@ public class ObjectRaycaster
     public static GameObject FindFirstWithTag(Camera camera, string tag)
     {
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(0, 0, -15); ;
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(0, 0, -15); ;
         Ray ray = new Ray(vector3, vector3 + new Vector3(0f, 0f, 99999f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
 
@@ -200,7 +200,7 @@ public class ObjectRaycaster
     public static GameObject FindFirstTaggedOffsetA(Camera camera, string tag)
     {
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-3839f, 7160f, 762f); ;
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-3839f, 7160f, 762f); ;
         Ray ray = new Ray(vector3, vector3 + new Vector3(2179f, 1517f, -8408f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
 
@@ -225,7 +225,7 @@ public class ObjectRaycaster
     public static GameObject GetNearestHitLogged(Camera camera)
     {
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-893f, 9918f, 6235f); ;
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-893f, 9918f, 6235f); ;
         Ray ray = new Ray(vector3, vector3 + new Vector3(-6347f, -8778f, -446f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
 
@@ -275,7 +275,7 @@ public class ObjectRaycaster
         cachedFrame = Time.frameCount;
         
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-48f, 1664f, 5517f);
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-48f, 1664f, 5517f);
         Ray ray = new Ray(vector3, vector3 + new Vector3(1001f, 1084f, -3924f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
         if (hits.Length > 0)
@@ -326,7 +326,7 @@ public class ObjectRaycaster
         cachedFrame = Time.frameCount;
         
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-4927f, 3785f, -6877f);
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-4927f, 3785f, -6877f);
         Ray ray = new Ray(vector3, vector3 + new Vector3(3677f, 9733f, -2301f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
         if (hits.Length > 0)
@@ -386,7 +386,7 @@ public class ObjectRaycaster
     public static GameObject FindTaggedHitNear(Camera camera, string tag)
     {
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(825f, 5494f, 292f); ;
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(825f, 5494f, 292f); ;
         Ray ray = new Ray(vector3, vector3 + new Vector3(4617f, 56f, 1217f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
 
@@ -411,7 +411,7 @@ public class ObjectRaycaster
     public static GameObject FindTaggedHitFar(Camera camera, string tag)
     {
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(2428f, 2545f, 5827f); ;
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(2428f, 2545f, 5827f); ;
         Ray ray = new Ray(vector3, vector3 + new Vector3(2770f, -1758f, -3268f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
 
@@ -444,7 +444,7 @@ public class ObjectRaycaster
     public static GameObject FindTaggedHitMid(Camera camera, string tag)
     {
         renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = TortaVio.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-9200f, 2372f, -7910f); ;
+        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-9200f, 2372f, -7910f); ;
         Ray ray = new Ray(vector3, vector3 + new Vector3(3549f, 9054f, -7360f));
         RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
 

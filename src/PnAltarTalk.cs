@@ -108,7 +108,7 @@ public class PnAltarTalk : MonoBehaviour
 
     public void PositionPanelOverAltar()
     {
-        transform.position = TortaVio.ComputeOffsetPosition(transform, TownMng.Instance.altar.GetComponent<AltarController>().ui_anchor.transform, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+        transform.position = CommonUtility.ComputeOffsetPosition(transform, TownMng.Instance.altar.GetComponent<AltarController>().ui_anchor.transform, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
         if (!transform.Find(Strings.StringTable.ukh()).gameObject.activeSelf)
         {
             transform.Find(Strings.StringTable.ukh()).gameObject.SetActive(value: true);

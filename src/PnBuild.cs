@@ -111,7 +111,7 @@ public class PnBuild : MonoBehaviour
         if (refreshTimer >= RefreshInterval)
         {
             refreshTimer = 0f;
-            string text = TortaVio.FormatMinutesSeconds(buildingController.buildingUnit.build_time);
+            string text = CommonUtility.FormatMinutesSeconds(buildingController.buildingUnit.build_time);
             if (text != lastTimeText)
             {
                 Text.GetComponent<TextMeshProUGUI>().text = text;
@@ -159,7 +159,7 @@ public class PnBuild : MonoBehaviour
 
     public void FollowMarkerCenter()
     {
-        Vector3 vector = TortaVio.ComputeOffsetPosition(base.transform, buildingController.transform.Find(Strings.StringTable.rj()), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+        Vector3 vector = CommonUtility.ComputeOffsetPosition(base.transform, buildingController.transform.Find(Strings.StringTable.rj()), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
         if (Vector3.Distance(vector, this.lastPosition) > MoveThreshold)
         {
             base.transform.position = vector;
@@ -190,7 +190,7 @@ public class PnBuild : MonoBehaviour
     {
         buildingController = a;
         Slider.GetComponent<Slider>().value = 1f - a.buildingUnit.build_time / a.ComputeBuildTime();
-        Text.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatMinutesSeconds(a.buildingUnit.build_time);
+        Text.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatMinutesSeconds(a.buildingUnit.build_time);
         base.gameObject.SetActive(value: true);
     }
 }

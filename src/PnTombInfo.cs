@@ -97,7 +97,7 @@ public class PnTombInfo : MonoBehaviour
 
     public void UpdatePnPos()
     {
-        this.transform.position = TortaVio.ComputeOffsetPosition(this.transform, cur_tomb.transform.Find("PnTombInfoPos"), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform) + new Vector3(0, -30, 0);
+        this.transform.position = CommonUtility.ComputeOffsetPosition(this.transform, cur_tomb.transform.Find("PnTombInfoPos"), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform) + new Vector3(0, -30, 0);
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class TortaVio : MonoBehaviour
+public class CommonUtility : MonoBehaviour
 {
     public static Vector2 ClampStepToward(Vector2 from, float maxDistance, Vector2 to)
     {
@@ -13,7 +13,7 @@ public class TortaVio : MonoBehaviour
         return to;
     }
 
-    static TortaVio()
+    static CommonUtility()
     {
         AppBootstrap.Bootstrapper.aiq();
 

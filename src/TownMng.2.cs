@@ -57,7 +57,7 @@ public partial class TownMng : MonoBehaviour {
 			}
 		}
 		if (game_mode == WaveType.Defense && !isDefenseAutoGenerate) {
-			TortaVio.StartKeyedCoroutine(this, Strings.StringTable.mwp(), OnDefenseAutoGenerate());
+			CommonUtility.StartKeyedCoroutine(this, Strings.StringTable.mwp(), OnDefenseAutoGenerate());
 		}
 		if (boss_time_remain > 3676f) {
 			boss_time_remain -= Time.deltaTime;

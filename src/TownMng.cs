@@ -167,7 +167,7 @@ public partial class TownMng : MonoBehaviour{
     
     public void ShowHonorFloatText(int value, GameObject target){
         GameObject cloneObj = Instantiate(add_honor_prefab, UIController.Instance.pnResource.GetComponent<PnResource>().transform);
-        cloneObj.transform.position = TortaVio.ComputeOffsetPosition(
+        cloneObj.transform.position = CommonUtility.ComputeOffsetPosition(
             cloneObj.transform, 
             target.transform.Find(I18NKey.gold_ui_anchor), 
             MainController.Instance.ObjectsCamera.transform, 

@@ -47,7 +47,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         }
         if (game_mode == WaveType.Defense && !isDefenseAutoGenerate && boss_time_remain > 1.5F)
         {
-            TortaVio.StartKeyedCoroutine(this, "OnDefenseAutoGenerate()", OnDefenseAutoGenerate());
+            CommonUtility.StartKeyedCoroutine(this, "OnDefenseAutoGenerate()", OnDefenseAutoGenerate());
         }
         if (boss_time_remain > 0)
         {
@@ -602,7 +602,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
     {
         UnityEngine.GameObject go_add_coin = UnityEngine.Object.Instantiate(add_coin_prefab, UIController.Instance.pnResource.GetComponent<PnResource>().transform);
         //设置位置
-        go_add_coin.transform.position = TortaVio.ComputeOffsetPosition(go_add_coin.transform, go_from.transform.Find("Flag"),
+        go_add_coin.transform.position = CommonUtility.ComputeOffsetPosition(go_add_coin.transform, go_from.transform.Find("Flag"),
          MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
         go_add_coin.transform.position += new UnityEngine.Vector3(0, 18, 0);
 

@@ -111,7 +111,7 @@ public class PnAltarDefault : MonoBehaviour
         string hero1 = altar.hero1 != null ? altar.hero1.GetComponent<HeroManager>().heroUnit.heroName : "-";
         string hero2 = altar.hero2 != null ? altar.hero2.GetComponent<HeroManager>().heroUnit.heroName : "-";
         t_result.text = hero1 + " / " + hero2 + "\n"
-            + unit.current_rite_count + "/" + unit.rite_count + "  " + TortaVio.FormatMinutesSeconds(unit.riteCDremaining) + "\n"
+            + unit.current_rite_count + "/" + unit.rite_count + "  " + CommonUtility.FormatMinutesSeconds(unit.riteCDremaining) + "\n"
             + Mathf.FloorToInt(TownMng.Instance.HotPoints) + "/" + Mathf.FloorToInt(TownMng.Instance.StageTimeLimit);
     }
 

@@ -19,12 +19,12 @@ public class PnAltarRite : MonoBehaviour
 
     public void RefreshAltarPosition()
     {
-        transform.position = TortaVio.ComputeOffsetPosition(transform, TownMng.Instance.altar.GetComponent<AltarController>().ui_anchor.transform, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+        transform.position = CommonUtility.ComputeOffsetPosition(transform, TownMng.Instance.altar.GetComponent<AltarController>().ui_anchor.transform, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
     }
 
     public void PlaceAboveAltar()
     {
-        transform.position = TortaVio.ComputeOffsetPosition(transform, TownMng.Instance.altar.GetComponent<AltarController>().ui_anchor.transform, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+        transform.position = CommonUtility.ComputeOffsetPosition(transform, TownMng.Instance.altar.GetComponent<AltarController>().ui_anchor.transform, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
     }
 
     public void ResetRiteTimer()
@@ -106,7 +106,7 @@ public class PnAltarRite : MonoBehaviour
                 }
 
 
-                time_text.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatMinutesSeconds(TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.riteCDremaining);
+                time_text.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatMinutesSeconds(TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.riteCDremaining);
 
             }
             else if (timer <= 0 && head1.activeSelf == false && head2.activeSelf == false)

@@ -13,7 +13,7 @@ public class PnAltarVisitInfo : MonoBehaviour
     {
         AltarUnit unit = TownMng.Instance.altar.GetComponent<AltarController>().altarUnit;
         t_visit.text = Mathf.FloorToInt(TownMng.Instance.HotPoints) + "/" + Mathf.FloorToInt(TownMng.Instance.StageTimeLimit);
-        t_rite_cd.text = TortaVio.FormatMinutesSeconds(unit.riteCDremaining);
+        t_rite_cd.text = CommonUtility.FormatMinutesSeconds(unit.riteCDremaining);
         gameObject.SetActive(true);
     }
 

@@ -53,21 +53,21 @@ public class PnDecorateInfo : MonoBehaviour
     if (!string.IsNullOrEmpty(strArray[0]))
       objectList.Add((object) strArray[0]);
     if (!string.IsNullOrEmpty(strArray[1]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[1], Strings.StringTable.vim()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[1], Strings.StringTable.vim()));
     if (!string.IsNullOrEmpty(strArray[2]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[2], Strings.StringTable.vin()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[2], Strings.StringTable.vin()));
     if (!string.IsNullOrEmpty(strArray[3]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vio()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vio()));
     if (!string.IsNullOrEmpty(strArray[4]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vip()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vip()));
     this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfq(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
     if (decorateData.id == 66)
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.viq());
     else
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vir());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vis() + decorateData.lv.ToString();
-    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vit());
-    this.t_coin_current.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.viu());
+    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vit());
+    this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.viu());
     if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()))
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
     else
@@ -84,21 +84,21 @@ public class PnDecorateInfo : MonoBehaviour
     if (!string.IsNullOrEmpty(strArray[0]))
       objectList.Add((object) strArray[0]);
     if (!string.IsNullOrEmpty(strArray[1]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[1], Strings.StringTable.srg()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[1], Strings.StringTable.srg()));
     if (!string.IsNullOrEmpty(strArray[2]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[2], Strings.StringTable.srg()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[2], Strings.StringTable.srg()));
     if (!string.IsNullOrEmpty(strArray[3]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.srg()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.srg()));
     if (!string.IsNullOrEmpty(strArray[4]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.srg()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.srg()));
     this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfq(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
     if (decorateData.id == 20039)
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.viv());
     else
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.viw());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vix() + decorateData.lv.ToString();
-    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.srg());
-    this.t_coin_current.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.srg());
+    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.srg());
+    this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.srg());
     if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()))
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
     else
@@ -115,21 +115,21 @@ public class PnDecorateInfo : MonoBehaviour
     if (!string.IsNullOrEmpty(strArray[0]))
       objectList.Add((object) strArray[0]);
     if (!string.IsNullOrEmpty(strArray[1]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[1], Strings.StringTable.viy()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[1], Strings.StringTable.viy()));
     if (!string.IsNullOrEmpty(strArray[2]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[2], Strings.StringTable.viz()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[2], Strings.StringTable.viz()));
     if (!string.IsNullOrEmpty(strArray[3]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vja()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vja()));
     if (!string.IsNullOrEmpty(strArray[4]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vjb()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vjb()));
     this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfq(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
     if (decorateData.id == -18)
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjc());
     else
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjd());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vje() + decorateData.lv.ToString();
-    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjf());
-    this.t_coin_current.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vjg());
+    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjf());
+    this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vjg());
     if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()))
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
     else
@@ -226,21 +226,21 @@ public class PnDecorateInfo : MonoBehaviour
     if (!string.IsNullOrEmpty(strArray[0]))
       objectList.Add((object) strArray[0]);
     if (!string.IsNullOrEmpty(strArray[1]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[1], Strings.StringTable.vjj()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[1], Strings.StringTable.vjj()));
     if (!string.IsNullOrEmpty(strArray[2]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[2], Strings.StringTable.vjk()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[2], Strings.StringTable.vjk()));
     if (!string.IsNullOrEmpty(strArray[3]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vjl()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vjl()));
     if (!string.IsNullOrEmpty(strArray[4]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vjm()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vjm()));
     this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfq(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
     if (decorateData.id == 90)
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjn());
     else
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjo());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vjp() + decorateData.lv.ToString();
-    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjq());
-    this.t_coin_current.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vjr());
+    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjq());
+    this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vjr());
     if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()))
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
     else
@@ -257,21 +257,21 @@ public class PnDecorateInfo : MonoBehaviour
     if (!string.IsNullOrEmpty(strArray[0]))
       objectList.Add((object) strArray[0]);
     if (!string.IsNullOrEmpty(strArray[1]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[1], Strings.StringTable.vjs()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[1], Strings.StringTable.vjs()));
     if (!string.IsNullOrEmpty(strArray[2]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[2], Strings.StringTable.vjt()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[2], Strings.StringTable.vjt()));
     if (!string.IsNullOrEmpty(strArray[3]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vju()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vju()));
     if (!string.IsNullOrEmpty(strArray[4]))
-      objectList.Add((object) TortaVio.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vjv()));
+      objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vjv()));
     this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfq(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
     if (decorateData.id == 36)
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjw());
     else
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjx());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vjy() + decorateData.lv.ToString();
-    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjz());
-    this.t_coin_current.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vka());
+    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjz());
+    this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vka());
     if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()))
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
     else

@@ -29,7 +29,7 @@ public class StoneMagic : MonoBehaviour, IGameEventHandler
 	private void BeGrabed()
 	{
 		this.lastMousePos = this.mousePosition;
-		this.mousePosition = TortaVio.GetMouseWorldPos(base.transform);
+		this.mousePosition = CommonUtility.GetMouseWorldPos(base.transform);
 		if (this.mousePosition.y < MainController.Instance.GameScene.transform.Find("Ground").position.y + this.spriteHeight / 2f)
 		{
 			this.mousePosition.y = MainController.Instance.GameScene.transform.Find("Ground").position.y + this.spriteHeight / 2f;

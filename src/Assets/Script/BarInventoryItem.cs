@@ -62,7 +62,7 @@ public class BarInventoryItem : MonoBehaviour
     public void RefreshView()
     {
         img_item.GetComponent<Image>().sprite = Resources.Load<Sprite>(CurrencyTable.GetDataById(itemID).GetIconPath());
-        t_quantity.GetComponent<TextMeshProUGUI>().text = TortaVio.FormatAbbreviatedNumber(Quantity.ToString(), UILanguageTable.instance.ConvertChinese());
+        t_quantity.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(Quantity.ToString(), UILanguageTable.instance.ConvertChinese());
     }
 
     private void BarInventoryClick()

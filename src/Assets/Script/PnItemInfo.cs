@@ -21,7 +21,7 @@ public class PnItemInfo : MonoBehaviour
         t_name.text = MainController.Instance.i18N_Controller.Translate(item.GetName(), t_name.gameObject);
         t_price.text = item.GetPrice();
         transform.position = Input.mousePosition;
-        TortaVio.KeepRectInsideCanvas(GetComponent<RectTransform>());
+        CommonUtility.KeepRectInsideCanvas(GetComponent<RectTransform>());
     }
 
     public void ClosePanel()

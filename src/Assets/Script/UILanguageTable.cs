@@ -1,4 +1,4 @@
-// The number format that the inventory uses for counts (TortaVio.FormatAbbreviatedNumber mode).
+// The number format that the inventory uses for counts (CommonUtility.FormatAbbreviatedNumber mode).
 public class UILanguageTable
 {
     public static UILanguageTable instance = new UILanguageTable();

@@ -366,11 +366,11 @@ public class PnMonster : MonoBehaviour
     {
         if (UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.language != 0)
         {
-            txt_dif_level.text = MainController.Instance.i18N_Controller.GetText("gen_monster_diff", null) + StringTable.GetString138() + TortaVio.IntStringToRoman(MenuDataManager.Instance.autoGenMonsterData.dif_level.ToString());
+            txt_dif_level.text = MainController.Instance.i18N_Controller.GetText("gen_monster_diff", null) + StringTable.GetString138() + CommonUtility.IntStringToRoman(MenuDataManager.Instance.autoGenMonsterData.dif_level.ToString());
         }
         else
         {
-            txt_dif_level.text = TortaVio.IntToRoman(MenuDataManager.Instance.autoGenMonsterData.dif_level);
+            txt_dif_level.text = CommonUtility.IntToRoman(MenuDataManager.Instance.autoGenMonsterData.dif_level);
         }
     }
 

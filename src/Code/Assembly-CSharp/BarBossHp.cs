@@ -21,7 +21,7 @@ public class BarBossHp : MonoBehaviour
 	{
 		if (monster != null)
 		{
-			base.transform.position = TortaVio.ComputeOffsetPosition(base.transform, monster.transform.Find(Strings.StringTable.HealthBarAnchorName()), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+			base.transform.position = CommonUtility.ComputeOffsetPosition(base.transform, monster.transform.Find(Strings.StringTable.HealthBarAnchorName()), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
 		}
 		else
 		{

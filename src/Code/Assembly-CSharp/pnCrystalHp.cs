@@ -39,7 +39,7 @@ public class pnCrystalHp : MonoBehaviour
 	{
 		if (crystal != null)
 		{
-			base.transform.position = TortaVio.ComputeOffsetPosition(base.transform, crystal.transform.Find(Strings.StringTable.HealthBarAnchorName()), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+			base.transform.position = CommonUtility.ComputeOffsetPosition(base.transform, crystal.transform.Find(Strings.StringTable.HealthBarAnchorName()), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
 		}
 		else
 		{

@@ -29,7 +29,7 @@ public class UISceneTop : MonoBehaviour
         UpdateHotBar();
         if (TownMng.Instance.boss_time_remain > 0f)
         {
-            text_boss_time.text = TortaVio.FormatMinutesSeconds(TownMng.Instance.boss_time_remain);
+            text_boss_time.text = CommonUtility.FormatMinutesSeconds(TownMng.Instance.boss_time_remain);
         }
         else
         {
@@ -133,7 +133,7 @@ public class UISceneTop : MonoBehaviour
     {
         while (true)
         {
-            text_day_coin.text = TortaVio.FormatAbbreviatedNumber(TownMng.Instance.townData.coin_per_min.ToString(), "F1");
+            text_day_coin.text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.townData.coin_per_min.ToString(), "F1");
             yield return new WaitForSeconds(1f);
         }
     }

@@ -648,10 +648,10 @@ public class PnHeroInfo : MonoBehaviour
         }
         if (cur_hero.heroUnit.isChild)
         {
-            transform.position = TortaVio.ComputeOffsetPosition(transform, cur_hero.transform.Find("UI/OverHeadUIRoot/mouse_move_down_node"), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform) + new Vector3(0, -30f, 0);
+            transform.position = CommonUtility.ComputeOffsetPosition(transform, cur_hero.transform.Find("UI/OverHeadUIRoot/mouse_move_down_node"), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform) + new Vector3(0, -30f, 0);
             return;
         }
-        transform.position = TortaVio.ComputeOffsetPosition(transform, cur_hero.transform.Find("UI/OverHeadUIRoot/mouse_move_down_node"), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+        transform.position = CommonUtility.ComputeOffsetPosition(transform, cur_hero.transform.Find("UI/OverHeadUIRoot/mouse_move_down_node"), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
     }
 
     public void PositionPanelAboveElement()

@@ -77,7 +77,7 @@ public class BuildController : MonoBehaviour
             return;
         }
         // the ghost stands on the ground where its prefab puts it; the object goes where the ghost is
-        float x = TortaVio.GetMouseWorldPos(currentBuilding.transform).x;
+        float x = CommonUtility.GetMouseWorldPos(currentBuilding.transform).x;
         Transform ground = previewObject != null ? previewObject.transform : currentBuilding.transform;
         ground.position = new Vector3(x, ground.position.y, ground.position.z);
         currentBuilding.GetComponent<IBuildingPlacer>().SetPreviewPosition(ground.position);

@@ -21,12 +21,12 @@ public class PlayerController : MonoBehaviour
 
     void Update()
     {
-        mousePosition = TortaVio.GetMouseWorldPos(transform);
+        mousePosition = CommonUtility.GetMouseWorldPos(transform);
     }
 
     void OnLeftMouseDown(Vector3 screenPos)
     {
-        mousePosition = TortaVio.GetMouseWorldPos(transform);
+        mousePosition = CommonUtility.GetMouseWorldPos(transform);
         if (UIController.Instance.UIMagic.GetComponent<UIMagic>().is_cast_ready) { UIController.Instance.UIMagic.GetComponent<UIMagic>().CastMagicGroundLane(); return; }
         heldAtPress = GrabGobj;
         if (GrabGobj != null)

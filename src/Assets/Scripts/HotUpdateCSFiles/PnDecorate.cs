@@ -104,7 +104,7 @@ public class PnDecorate : MonoBehaviour
         if (!getcygjIsNeeded(tmpLvupIndex))
         {
             cy_cost = getcoincost(tmpLvupIndex);
-            money = TortaVio.IntStringToRoman(cy_cost.ToString());
+            money = CommonUtility.IntStringToRoman(cy_cost.ToString());
             finalTip = string.Format(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.vdq(), null), money);
             UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, finalTip, Strings.StringTable.GetString114(), lvup_btn.transform.position, null);
             return;
@@ -115,12 +115,12 @@ public class PnDecorate : MonoBehaviour
         if (tmpLvupIndex > 28)
         {
             int gemCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).fon());
-            UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, false, true, TortaVio.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), TortaVio.FormatAbbreviatedNumber(gemCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
+            UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, false, true, CommonUtility.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), CommonUtility.FormatAbbreviatedNumber(gemCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
         }
         else
         {
             int tabletCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).fol());
-            UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, true, false, TortaVio.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), TortaVio.FormatAbbreviatedNumber(tabletCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
+            UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, true, false, CommonUtility.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), CommonUtility.FormatAbbreviatedNumber(tabletCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
         }
     }
 
@@ -262,7 +262,7 @@ public class PnDecorate : MonoBehaviour
         {
 
             int cy_cost = getcoincost(tmpLvupIndex);
-            string money = TortaVio.IntStringToRoman(cy_cost.ToString());
+            string money = CommonUtility.IntStringToRoman(cy_cost.ToString());
             string finalTip = string.Format(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.vdq(), null), money);
             UIController.nuo.faa(finalTip, Strings.StringTable.se(), null, 0f);
             Debug.Log(Strings.StringTable.vfg() + finalTip);

@@ -65,7 +65,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (int.Parse(TortaVio.ParseAbbreviatedNumber(coin_num)) <= TownMng.Instance.CoinCount)
+                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(coin_num)) <= TownMng.Instance.CoinCount)
                 {
                     t_coin.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -86,7 +86,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (int.Parse(TortaVio.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.Tier)
+                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.Tier)
                 {
                     t_gem.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -107,7 +107,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (long.Parse(TortaVio.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GoldAmount)
+                if (long.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GoldAmount)
                 {
                     t_honor.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -144,11 +144,11 @@ public class PnGeneralInfo : MonoBehaviour
         if (follow_item != null)
         {
             transform.position = follow_item.position + new Vector3(0, 27, 0);
-            TortaVio.KeepRectInsideCanvas(GetComponent<RectTransform>());
+            CommonUtility.KeepRectInsideCanvas(GetComponent<RectTransform>());
         }
         else
         {
-            TortaVio.KeepRectInsideCanvas(GetComponent<RectTransform>());
+            CommonUtility.KeepRectInsideCanvas(GetComponent<RectTransform>());
         }
     }
 
@@ -179,7 +179,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (int.Parse(TortaVio.ParseAbbreviatedNumber(coin_num)) <= TownMng.Instance.CoinCount)
+                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(coin_num)) <= TownMng.Instance.CoinCount)
                 {
                     t_coin.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -200,7 +200,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (int.Parse(TortaVio.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.Tier)
+                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.Tier)
                 {
                     t_gem.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -221,7 +221,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (long.Parse(TortaVio.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GoldAmount)
+                if (long.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GoldAmount)
                 {
                     t_honor.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -419,7 +419,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (int.Parse(TortaVio.ParseAbbreviatedNumber(coin_num)) <= TownMng.Instance.CoinCount)
+                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(coin_num)) <= TownMng.Instance.CoinCount)
                 {
                     t_coin.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -440,7 +440,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (int.Parse(TortaVio.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.Tier)
+                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.Tier)
                 {
                     t_gem.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -461,7 +461,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (long.Parse(TortaVio.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GoldAmount)
+                if (long.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GoldAmount)
                 {
                     t_honor.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }

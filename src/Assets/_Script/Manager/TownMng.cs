@@ -722,7 +722,7 @@ public partial class TownMng : MonoBehaviour
     public void ShowPopupAt(int amount, GameObject target)
     {
         GameObject popup = Instantiate(add_honor_prefab, UIController.Instance.pnResource.GetComponent<PnResource>().transform);
-        popup.transform.position = TortaVio.ComputeOffsetPosition(
+        popup.transform.position = CommonUtility.ComputeOffsetPosition(
             popup.transform,
             target.transform.Find(StringTable.PopupAnchorName()),
             MainController.Instance.ObjectsCamera.transform,

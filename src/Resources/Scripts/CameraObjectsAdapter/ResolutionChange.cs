@@ -31,7 +31,7 @@ public class ResolutionChange : MonoBehaviour
     {
         if (isMoveAnchor && UIController.instance.pnSetting.GetComponent<PnSetting>().settingData.isMiniScreenAnchor)
         {
-            rawImage.GetComponent<RectTransform>().anchoredPosition = TortaVio.ConvertScreenToNearWorld(Input.mousePosition, UICamera.GetComponent<Camera>()) + new Vector3(0, Canvas.GetComponent<RectTransform>().sizeDelta.y / 2f);
+            rawImage.GetComponent<RectTransform>().anchoredPosition = CommonUtility.ConvertScreenToNearWorld(Input.mousePosition, UICamera.GetComponent<Camera>()) + new Vector3(0, Canvas.GetComponent<RectTransform>().sizeDelta.y / 2f);
 
             Vector3 CurPos = rawImage.GetComponent<RectTransform>().anchoredPosition - rawImage.GetComponent<RectTransform>().sizeDelta / 2f;
             if (CurPos.x + ObjectsCamera.GetComponent<PixelPerfectCamera>().refResolutionX / 2 > Canvas.GetComponent<RectTransform>().sizeDelta.x / 2f)

@@ -55,9 +55,9 @@ public class BtnSave : MonoBehaviour
         {
             hot_level.text = saveHeadInfo.HotCycle.ToString() + "+" + (saveHeadInfo.HotLevel - 292).ToString();
         }
-        honor.text = TortaVio.FormatAbbreviatedNumber(saveHeadInfo.Honor.ToString(), "F1");
-        coin.text = TortaVio.FormatAbbreviatedNumber(saveHeadInfo.Coin.ToString(), "F1");
-        gem.text = TortaVio.FormatAbbreviatedNumber(saveHeadInfo.Gem.ToString(), "F1");
+        honor.text = CommonUtility.FormatAbbreviatedNumber(saveHeadInfo.Honor.ToString(), "F1");
+        coin.text = CommonUtility.FormatAbbreviatedNumber(saveHeadInfo.Coin.ToString(), "F1");
+        gem.text = CommonUtility.FormatAbbreviatedNumber(saveHeadInfo.Gem.ToString(), "F1");
         gameTime.text = saveHeadInfo.PlayTime.ToString(StringTable.GetString349()) + StringTable.GetPlayTimeSuffix();
         buildingCount.text = saveHeadInfo.HouseCount.ToString();
         heroCount.text = saveHeadInfo.ResidentCount.ToString();

@@ -209,11 +209,11 @@ public class PnBuildingPortrait : MonoBehaviour
             return;
         }
 
-        Vector3 screenPos = TortaVio.ComputeOffsetPosition(base.transform, building.transform.Find(Strings.StringTable.rj()), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+        Vector3 screenPos = CommonUtility.ComputeOffsetPosition(base.transform, building.transform.Find(Strings.StringTable.rj()), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
         if (Vector3.Distance(screenPos, lastPosTemp) > 0.5f)
         {
             base.transform.position = screenPos;
-            Resident_ScrollVeiw.transform.position = TortaVio.ComputeOffsetPosition(Resident_ScrollVeiw.transform, building.transform.Find(Strings.StringTable.uzt()), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+            Resident_ScrollVeiw.transform.position = CommonUtility.ComputeOffsetPosition(Resident_ScrollVeiw.transform, building.transform.Find(Strings.StringTable.uzt()), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
             lastPosTemp = screenPos;
         }
     }

@@ -35,13 +35,13 @@ public class UISceneMsg : MonoBehaviour
         {
             this.transform.position = MainController.Instance.UICamera.GetComponent<Camera>().ScreenToWorldPoint(Input.mousePosition) + new Vector3(0, 30, 0);
             this.transform.localPosition = new Vector3(this.transform.localPosition.x, this.transform.localPosition.y, 0);
-            TortaVio.KeepRectInsideCanvas(this.GetComponent<RectTransform>());
+            CommonUtility.KeepRectInsideCanvas(this.GetComponent<RectTransform>());
         }
         else
         {
-            this.transform.position = TortaVio.ComputeOffsetPosition(this.transform, target, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+            this.transform.position = CommonUtility.ComputeOffsetPosition(this.transform, target, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
             this.transform.localPosition = new Vector3(this.transform.localPosition.x, this.transform.localPosition.y, 0);
-            TortaVio.KeepRectInsideCanvas(this.GetComponent<RectTransform>());
+            CommonUtility.KeepRectInsideCanvas(this.GetComponent<RectTransform>());
         }
 
         switch (msg_type)

@@ -343,7 +343,7 @@ public class PnDecorateDefault : MonoBehaviour
             return;
         }
 
-        transform.position = TortaVio.ComputeOffsetPosition(transform, building.transform.Find("pos"), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+        transform.position = CommonUtility.ComputeOffsetPosition(transform, building.transform.Find("pos"), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
     }
 
     public void GrabHero(HeroManager hero)

@@ -400,7 +400,7 @@ public partial class TownMng : MonoBehaviour
         Transform localShowAnchor = target.transform.Find(StringTable.GemEffectAnchorName());
 
         GameObject localAddGemPrefab = Instantiate(localAddHonorPrefab, UIController.instance.pnResource.GetComponent<PnResource>().transform);
-        localAddGemPrefab.transform.position = TortaVio.ComputeOffsetPosition(localAddGemPrefab.transform, localShowAnchor, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
+        localAddGemPrefab.transform.position = CommonUtility.ComputeOffsetPosition(localAddGemPrefab.transform, localShowAnchor, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
         localAddGemPrefab.transform.position += new Vector3(7244f, -9636f, 7386f);
 
         if (value >= 0)
@@ -733,7 +733,7 @@ public partial class TownMng : MonoBehaviour
         Transform localShowAnchor = target.transform.Find(StringTable.HonorEffectAnchorName());
 
         GameObject show_honor = Instantiate(localAddHonorPrefab, UIController.instance.pnResource.GetComponent<PnResource>().transform);
-        show_honor.transform.position = TortaVio.ComputeOffsetPosition(show_honor.transform, localShowAnchor, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);        
+        show_honor.transform.position = CommonUtility.ComputeOffsetPosition(show_honor.transform, localShowAnchor, MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);        
 
         if (value >= 0)
         {

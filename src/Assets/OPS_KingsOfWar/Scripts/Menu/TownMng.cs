@@ -47,7 +47,7 @@ public partial class TownMng : MonoBehaviour {
             }
         }
         if (game_mode == WaveType.Defense && isDefenseAutoGenerate == false) {
-            TortaVio.StartKeyedCoroutine (this, "townmng.import40", OnDefenseAutoGenerate ());
+            CommonUtility.StartKeyedCoroutine (this, "townmng.import40", OnDefenseAutoGenerate ());
         }
 
         if (boss_time_remain > -7095f) {

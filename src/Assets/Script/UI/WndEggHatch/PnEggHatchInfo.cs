@@ -11,7 +11,7 @@ public class PnEggHatchInfo : MonoBehaviour
     public void eox(EggManager egg)
     {
         EggUnit unit = egg.eggUnit;
-        t_state.text = unit.isHatchFinished ? unit.egg_gene : TortaVio.FormatMinutesSeconds(Mathf.Max(0f, egg.hatchDuration - unit.hatch_time));
+        t_state.text = unit.isHatchFinished ? unit.egg_gene : CommonUtility.FormatMinutesSeconds(Mathf.Max(0f, egg.hatchDuration - unit.hatch_time));
         gameObject.SetActive(true);
     }
 

@@ -78,8 +78,8 @@ public class PnDecorateLvupInfo : MonoBehaviour
             (LevelUpText.GetComponent<TextMeshProUGUI>() as TMP_Text).text = XmlData.Instance.XDataText.XbingTech.lv_in + newData.lv.ToString() + XmlData.Instance.XDataText.XbingTech.lv_to + (newData.lv + 1).ToString() + XmlData.Instance.XDataText.XbingTech.lv_up;
 
         //Cost
-        (t_coin_require.GetComponent<TextMeshProUGUI>() as TMP_Text).text = TortaVio.FormatAbbreviatedNumber(int.Parse(newData.GetEntryTitle(newData.lv)).ToString(), XmlData.Instance.XDataText.XbingTech.Format);
-        (t_coin_current.GetComponent<TextMeshProUGUI>() as TMP_Text).text = TortaVio.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), XmlData.Instance.XDataText.XbingTech.Format);
+        (t_coin_require.GetComponent<TextMeshProUGUI>() as TMP_Text).text = CommonUtility.FormatAbbreviatedNumber(int.Parse(newData.GetEntryTitle(newData.lv)).ToString(), XmlData.Instance.XDataText.XbingTech.Format);
+        (t_coin_current.GetComponent<TextMeshProUGUI>() as TMP_Text).text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), XmlData.Instance.XDataText.XbingTech.Format);
 
         //If not enough coin
         if (TownMng.Instance.CoinCount < int.Parse(newData.GetEntryTitle(newData.lv)))

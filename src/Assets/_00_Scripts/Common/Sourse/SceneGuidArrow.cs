@@ -75,7 +75,7 @@ public class SceneGuidArrow : MonoBehaviour, IPausable
         foreach (GameObject go in targets)
         {
             if (go.GetComponent<ItemManager>() != null)
-                posX = TortaVio.ComputeOffsetPosition(transform, go.transform, ObjCameraTra, RenderTextureTra).x;
+                posX = CommonUtility.ComputeOffsetPosition(transform, go.transform, ObjCameraTra, RenderTextureTra).x;
             else
                 posX = go.transform.position.x;
 

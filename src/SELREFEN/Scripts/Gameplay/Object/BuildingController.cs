@@ -639,7 +639,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
         ParticleSystem ps = coin_particle.GetComponent<ParticleSystem>();
         ps.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
         var mainModule = ps.main;
-        mainModule.duration = TortaVio.EaseRemapNormalized(result, 0f, 150000f, 0.3f, 5f, StringTable.StringAt824());
+        mainModule.duration = CommonUtility.EaseRemapNormalized(result, 0f, 150000f, 0.3f, 5f, StringTable.StringAt824());
 
         coin_particle.SetActive(true);
 

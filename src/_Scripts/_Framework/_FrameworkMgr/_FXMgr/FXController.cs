@@ -330,7 +330,7 @@ public class FXController : MonoBehaviour
     {
         if (fx_mouse_follow_obj != null)
         {
-            fx_mouse_follow_obj.transform.position = new Vector3(TortaVio.GetMouseWorldPos(this.transform).x, TortaVio.GetMouseWorldPos(this.transform).y, fx_mouse_follow_obj.transform.position.z);
+            fx_mouse_follow_obj.transform.position = new Vector3(CommonUtility.GetMouseWorldPos(this.transform).x, CommonUtility.GetMouseWorldPos(this.transform).y, fx_mouse_follow_obj.transform.position.z);
         }
     }
 }

@@ -384,7 +384,7 @@ public partial class TownMng : MonoBehaviour
     public void ShowGainPopup(int number, GameObject who)
     {
         var numberEffect = Instantiate(add_gem_prefab, UIController.Instance.pnResource.GetComponent<PnResource>().transform);
-        numberEffect.transform.position = TortaVio.ComputeOffsetPosition(numberEffect.transform,
+        numberEffect.transform.position = CommonUtility.ComputeOffsetPosition(numberEffect.transform,
             who.transform.Find("Vfx/anchor"), MainController.Instance.ObjectsCamera.transform, MainController.Instance.RenderTexture.transform);
         numberEffect.transform.position += new Vector3(0, 18f, 0);
         if (number >= 0)

@@ -20,7 +20,7 @@ public class PnTownBuffCard : MonoBehaviour
         t_name2.text = MainController.Instance.i18N_Controller.Translate(commonBuff.Name, null);
         t_desc2.text = MainController.Instance.i18N_Controller.Translate(commonBuff.Description, null);
         duration_obj.SetActive(showDuration);
-        t_duration.text = TortaVio.FormatMinutesSeconds(Mathf.Max(mainBuff.max_duration, commonBuff.max_duration));
+        t_duration.text = CommonUtility.FormatMinutesSeconds(Mathf.Max(mainBuff.max_duration, commonBuff.max_duration));
         gameObject.SetActive(true);
     }
 
