@@ -308,7 +308,7 @@ public class PnInventory : MonoBehaviour
     // 用金币兑换银币
     private void OnCoin(int amount)
     {
-        int gold = (int)TownMng.Instance.GoldAmount;
+        int gold = (int)TownMng.Instance.HonorCount;
         int cost = CoinExchangeCost * amount;
         if (gold < cost)
         {
@@ -344,7 +344,7 @@ public class PnInventory : MonoBehaviour
         }
         int missing = altarUnit.RiteCount - altarUnit.current_rite_count;
         int count = Mathf.Min(amount, missing);
-        int gold = (int)TownMng.Instance.GoldAmount;
+        int gold = (int)TownMng.Instance.HonorCount;
         int cost = RiteExchangeCost * count;
         if (gold < cost)
         {

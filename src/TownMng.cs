@@ -110,7 +110,7 @@ public partial class TownMng : MonoBehaviour{
         
         switch (CurrencyTable.GetById(seeking_type).GetId()){
             case (I18NKey.type_honor):
-                if (GoldAmount >= spent_num){
+                if (HonorCount >= spent_num){
                     AddHonor(-spent_num, attackTarget);
                     return true;
                 }else{
@@ -128,7 +128,7 @@ public partial class TownMng : MonoBehaviour{
                 }
                 break;
             case (I18NKey.type_gem):
-                if (Tier >= spent_num){
+                if (GemCount >= spent_num){
                     AddGem(-spent_num, attackTarget);
                     return true;
                 }else{
@@ -183,7 +183,7 @@ public partial class TownMng : MonoBehaviour{
     }
 
     public int GetTownLevel(){
-        return lastTownLevel;
+        return gemCount;
     }
 
     private void PruneDeadEntries(){
@@ -291,8 +291,8 @@ public partial class TownMng : MonoBehaviour{
     }
 
     public void SetTownLevel(int level){
-        if (lastTownLevel != level){
-            lastTownLevel = level;
+        if (gemCount != level){
+            gemCount = level;
             buildingPlacedHandlers?.Invoke();
         }
     }
@@ -308,8 +308,8 @@ public partial class TownMng : MonoBehaviour{
     }
 
     public void ApplyTownLevel(int level){
-        if (lastTownLevel != level){
-            lastTownLevel = level;
+        if (gemCount != level){
+            gemCount = level;
             buildingPlacedHandlers?.Invoke();
         }
     }

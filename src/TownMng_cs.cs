@@ -147,7 +147,7 @@ public partial class TownMng : MonoBehaviour
 
     public int GetTier()
     {
-        return lastTownLevel;
+        return gemCount;
     }
 
     public void StopDefenseAutoGenerate()
@@ -506,17 +506,17 @@ public partial class TownMng : MonoBehaviour
     {
         hotChangedHandlers += value;
     }
-    public int Tier
+    public int GemCount
     {
         get
         {
-            return lastTownLevel;
+            return gemCount;
         }
         set
         {
-            if (lastTownLevel != value)
+            if (gemCount != value)
             {
-                lastTownLevel = value;
+                gemCount = value;
                 buildingPlacedHandlers?.Invoke();
             }
         }
@@ -822,12 +822,12 @@ public partial class TownMng : MonoBehaviour
 
     public long GetGemCount()
     {
-        return previousCoinCount;
+        return honorCount;
     }
 
     public long GetGemTotal()
     {
-        return previousCoinCount;
+        return honorCount;
     }
 
     public GameObject SpawnBuilding2(string buildingId, Vector3 position, bool refresh = true)
@@ -842,9 +842,9 @@ public partial class TownMng : MonoBehaviour
 
     public void SetGemCount(long value)
     {
-        if (previousCoinCount != value)
+        if (honorCount != value)
         {
-            previousCoinCount = value;
+            honorCount = value;
             townLoadedHandlers?.Invoke();
         }
     }
@@ -879,9 +879,9 @@ public partial class TownMng : MonoBehaviour
         TimeOfDay = GameTime.GameTimeDay;
         HotPoints = 0f;
         HotLevel = 0;
-        GoldAmount = 0L;
+        HonorCount = 0L;
         CoinCount = 0L;
-        Tier = 0;
+        GemCount = 0;
         game_mode = WaveType.Normal;
         altarController = altar.GetComponent<AltarController>();
         altarController.init_default();
@@ -892,7 +892,7 @@ public partial class TownMng : MonoBehaviour
         string type = CurrencyTable.ggq(itemId.ToString()).ggc();
         if (type == StringTable.lyt())
         {
-            if (GoldAmount >= value)
+            if (HonorCount >= value)
             {
                 AddHonor(-value);
                 return true;
@@ -912,7 +912,7 @@ public partial class TownMng : MonoBehaviour
         }
         else if (type == StringTable.lyv())
         {
-            if (Tier >= value)
+            if (GemCount >= value)
             {
                 AddGem(-value);
                 return true;

@@ -201,10 +201,10 @@ public partial class TownMng : UnityEngine.MonoBehaviour
 
     public void AddCurrency(int value)
     {
-        GoldAmount += value;
-        if (GoldAmount < 0)
+        HonorCount += value;
+        if (HonorCount < 0)
         {
-            GoldAmount = 0;
+            HonorCount = 0;
         }
 
         ShowHonorPopup(value);
@@ -274,7 +274,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
 
     public int GetRecruitCount()
     {
-        return lastTownLevel;
+        return gemCount;
     }
 
     public void AddHero2(UnityEngine.GameObject go, string arg = null)
@@ -505,7 +505,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         {
             case "gold":
                 {
-                    if (GoldAmount >= count)
+                    if (HonorCount >= count)
                     {
                         return true;
                     }
@@ -521,7 +521,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
                 }
             case "gem2":
                 {
-                    if (Tier >= count)
+                    if (GemCount >= count)
                     {
                         return true;
                     }
@@ -619,7 +619,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
 
     public long GetAccumulatedTime()
     {
-        return previousCoinCount;
+        return honorCount;
     }
 
     public void AssignResidentChecked(UnityEngine.GameObject go, UnityEngine.GameObject go_from)
@@ -709,7 +709,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         {
             case "gold":
                 {
-                    if (GoldAmount >= count)
+                    if (HonorCount >= count)
                     {
                         return true;
                     }
@@ -725,7 +725,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
                 }
             case "gem2":
                 {
-                    if (Tier >= count)
+                    if (GemCount >= count)
                     {
                         return true;
                     }

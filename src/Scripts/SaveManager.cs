@@ -79,9 +79,9 @@ public class SaveManager : MonoBehaviour
         }
 
         GameSaveData saveData = new GameSaveData();
-        saveData.townSaveData.honor = TownMng.Instance.GoldAmount;
+        saveData.townSaveData.honor = TownMng.Instance.HonorCount;
         saveData.townSaveData.coin = TownMng.Instance.CoinCount;
-        saveData.townSaveData.gem = TownMng.Instance.Tier;
+        saveData.townSaveData.gem = TownMng.Instance.GemCount;
         saveData.townSaveData.hot = TownMng.Instance.HotPoints;
         saveData.townSaveData.hot_level = TownMng.Instance.HotLevel;
         saveData.townSaveData.hot_cycle = TownMng.Instance.hot_cycle;
@@ -1498,9 +1498,9 @@ public class SaveManager : MonoBehaviour
         TownMng.Instance.tombs.RemoveAll(t => t == null);
 
         // 恢复数据
-        TownMng.Instance.GoldAmount = saveData.townSaveData.honor;
+        TownMng.Instance.HonorCount = saveData.townSaveData.honor;
         TownMng.Instance.CoinCount = saveData.townSaveData.coin;
-        TownMng.Instance.Tier = saveData.townSaveData.gem;
+        TownMng.Instance.GemCount = saveData.townSaveData.gem;
         TownMng.Instance.HotPoints = saveData.townSaveData.hot;
         TownMng.Instance.HotLevel = saveData.townSaveData.hot_level;
         TownMng.Instance.hot_cycle = saveData.townSaveData.hot_cycle;

@@ -13,7 +13,7 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
             var town = TownMng.Instance;
             Assert.Equal(300, town.CoinCount);
-            Assert.Equal(10, town.GoldAmount);
+            Assert.Equal(10, town.HonorCount);
             Assert.Single(town.heros);
             Assert.Single(town.buildings);
             Assert.Equal(0, MainController.Instance.saveManager.currentSlot);

@@ -17,7 +17,7 @@ namespace Game.Tests
             game.StartPastTutorial();
             game.Frames(2);
             Town.CoinCount = 10000;
-            Town.GoldAmount = 1000;
+            Town.HonorCount = 1000;
             return game;
         }
 
@@ -52,7 +52,7 @@ namespace Game.Tests
             Assert.Equal(2, Town.buildings.Count);
             var house = Town.buildings[1].GetComponent<BuildingController>();
             Assert.Equal(GameObject.Find("plot_20").transform.position.x, house.transform.position.x);
-            Assert.Equal(1000 - 10, Town.GoldAmount);                      // the second building's price in honor
+            Assert.Equal(1000 - 10, Town.HonorCount);                      // the second building's price in honor
             var resident = Town.GetHeroById(Assert.Single(house.buildingUnit.residents));
             Assert.Equal(house.guid, resident.heroUnit.buildingGuid);
             game.Frames(3);
@@ -86,7 +86,7 @@ namespace Game.Tests
             game.Input.Click("btn_upgrade");
             Assert.Equal(2, house.buildingUnit.level);
             Assert.Equal(10050 - 100, Town.CoinCount);
-            Assert.Equal(1000 - 5, Town.GoldAmount);
+            Assert.Equal(1000 - 5, Town.HonorCount);
             Assert.True(house.buildingUnit.isBuild);
             Assert.True(UIController.Instance.pnBuild.activeSelf);
             Assert.True(game.Until(() => !house.buildingUnit.isBuild, 60));
@@ -177,7 +177,7 @@ namespace Game.Tests
         {
             using var game = NewTown();
             var inventory = MenuDataManager.Instance.inventoryDataDict;
-            Town.Tier = 10;                                                 // tablets
+            Town.GemCount = 10;                                                 // tablets
             DebugGives(game, new[] { 20002, 20005 }, ("9101", 20), ("9102", 20));
             var field = MenuDataManager.Instance.FindDecorateByIdThird(20002);
             var cat = MenuDataManager.Instance.FindDecorateByIdThird(20005);
@@ -187,7 +187,7 @@ namespace Game.Tests
             Assert.False(field.is_created);
             game.Input.Click("btn_create");                                 // the first row whose button still shows
             Assert.True(field.is_created);
-            Assert.Equal(new[] { 10 - 2 - 2, 20 - 3 - 4, 20 - 2 - 2 }, new[] { Town.Tier, inventory["9101"], inventory["9102"] });
+            Assert.Equal(new[] { 10 - 2 - 2, 20 - 3 - 4, 20 - 2 - 2 }, new[] { Town.GemCount, inventory["9101"], inventory["9102"] });
             game.Input.Click("btn_build");
             game.Input.Click("plot_10");
             game.Input.Click("decorateTab");
@@ -206,7 +206,7 @@ namespace Game.Tests
             Assert.True(UIController.Instance.pnDecorateDefault.activeSelf);
             game.Input.Click("LevelUp_Button");
             Assert.Equal(2, field.lv);
-            Assert.Equal(2, Town.Tier);
+            Assert.Equal(2, Town.GemCount);
             var crop = Town.FindDecorate("20002").GetComponent<DecorateField>();
             Assert.False(crop.btn_harvest.activeSelf);                      // the crop is growing
             game.Input.Click("pnDecorateDefault/btn_debug_cd_finish");
@@ -402,7 +402,7 @@ namespace Game.Tests
             Assert.Equal(10000 - cost, Town.CoinCount);
             game.Input.Click("LevelUp_Button");
             Assert.Equal(1, Altar.altarUnit.level);
-            Assert.Equal(1000 - 50, Town.GoldAmount);
+            Assert.Equal(1000 - 50, Town.HonorCount);
             game.Input.Click("HeroSettle_Button");
             Assert.True(panel.pn_result.activeSelf);
             Assert.Contains("1/1", panel.t_result.text);
@@ -431,18 +431,18 @@ namespace Game.Tests
         {
             using var game = NewTown();
             Town.CoinCount = 0;
-            Town.GoldAmount = 0;
+            Town.HonorCount = 0;
             game.Input.Click("Altar");
             game.Input.Click("HeroJoin_Button");
             game.Input.Click("LevelUp_Button");
             Assert.Single(Town.heros);
             Assert.Equal(0, Altar.altarUnit.level);
-            Town.GoldAmount = 100000;
+            Town.HonorCount = 100000;
             int top = LevelFormatter.GetAllConfigs().Count - 1;
             Altar.altarUnit.level = top;
             game.Input.Click("LevelUp_Button");
             Assert.Equal(top, Altar.altarUnit.level);
-            Assert.Equal(100000, Town.GoldAmount);
+            Assert.Equal(100000, Town.HonorCount);
         }
 
         [Fact]
@@ -473,7 +473,7 @@ namespace Game.Tests
         public void ABlessedHeroOnTheAltarIsBlessedAgainAndTheOtherIsSacrificed()
         {
             using var game = NewTown();
-            Town.GoldAmount = 50000;
+            Town.HonorCount = 50000;
             game.Input.Click("Altar");
             for (int i = 0; i < 8; i++) game.Input.Click("LevelUp_Button");   // a hero can be blessed from altar level 8 on
             Assert.Equal(8, Altar.altarUnit.level);
@@ -504,12 +504,12 @@ namespace Game.Tests
             game.Input.Click("settingTab");
             game.Input.Click("toggleAutoBless");
             int heroes = Town.heros.Count, cost = Town.ResolveMaxPopulation();
-            long honor = Town.GoldAmount;
+            long honor = Town.HonorCount;
             game.Input.Click("AltarImg");
             game.Input.Click("HeroJoin_Button");
             Assert.Equal(heroes, Town.heros.Count);
             Assert.Equal(3, blessed.heroUnit.geneBlessCount.Values.Sum());
-            Assert.Equal(honor - cost, Town.GoldAmount);                    // paid in honor
+            Assert.Equal(honor - cost, Town.HonorCount);                    // paid in honor
             Assert.Empty(game.GameErrors);
         }
 

@@ -39,7 +39,7 @@ namespace Game.Tests
             town.AddCoin(123);
             FriendshipMng.Instance.SpawnEggWithParents("1", "1", "a", "b", town.altar.transform.position, 1f, 1f, false, false);
             first.Frames(5);
-            long coin = town.CoinCount, honor = town.GoldAmount;
+            long coin = town.CoinCount, honor = town.HonorCount;
             var buildings = Ids(town.buildings, b => b.GetComponent<BuildingController>().buildingUnit.guid);
             var heroes = Ids(town.heros, h => h.GetComponent<HeroManager>().heroUnit.guid);
             var eggs = Ids(town.eggs, e => e.GetComponent<EggManager>().eggUnit.guid);
@@ -49,7 +49,7 @@ namespace Game.Tests
             town = TownMng.Instance;
             Assert.Equal(0, MainController.Instance.saveManager.currentSlot);
             Assert.Equal(coin, town.CoinCount);
-            Assert.Equal(honor, town.GoldAmount);
+            Assert.Equal(honor, town.HonorCount);
             Assert.Equal(buildings, Ids(town.buildings, b => b.GetComponent<BuildingController>().buildingUnit.guid));
             Assert.Equal(heroes, Ids(town.heros, h => h.GetComponent<HeroManager>().heroUnit.guid));
             Assert.Equal(eggs, Ids(town.eggs, e => e.GetComponent<EggManager>().eggUnit.guid));

@@ -41,11 +41,11 @@ namespace Game.Tests
             Assert.Equal(TutorialStep.OnBuildingCompleted, Step);
             Assert.StartsWith("The house is ready!", Talk());
             game.Frames(240);                                           // its last line: the altar hands out honor
-            Assert.Equal(20, town.GoldAmount);
+            Assert.Equal(20, town.HonorCount);
             game.Input.Click("Altar");
             game.Input.Click("BuildNewBuilding_Button");
             game.Input.Click("plot_20");                                // a new house costs 10 honor
-            Assert.Equal(10, town.GoldAmount);
+            Assert.Equal(10, town.HonorCount);
             Assert.True(game.Until(() => Step == TutorialStep.CollectTax && Shown("btn_coin"), 20000));    // a hero brings its coins home
             game.Input.Click("btn_coin");
             Assert.Equal(TutorialStep.SummonMonster, Step);
@@ -62,12 +62,12 @@ namespace Game.Tests
             Assert.Equal(TutorialStep.BossFightTip, Step);
             Assert.True(game.Until(() => Step == TutorialStep.UpgradeHouse, 3000));
             Assert.Equal(1, town.townData.AccumulatedBossKilled);       // the tutorial's two heroes beat its boss
-            Assert.True(game.Until(() => town.GoldAmount == 40, 300));  // its honor, and the altar's for the upgrade
+            Assert.True(game.Until(() => town.HonorCount == 40, 300));  // its honor, and the altar's for the upgrade
             string house = BuildingTests.Body(town.buildings[1].GetComponent<BuildingController>());
             game.Input.Click(house);
             if (!UIController.Instance.pnBuilding.activeSelf) game.Input.Click(house);    // the first click took its tax
             game.Input.Click("btn_upgrade");
-            Assert.Equal(35, town.GoldAmount);
+            Assert.Equal(35, town.HonorCount);
             Assert.Equal(TutorialStep.RecruitHero, Step);
             game.Input.Click("Altar/h1_anchor");                        // the altar's body, above the heads of those before it
             game.Input.Click("HeroJoin_Button");

@@ -17,8 +17,8 @@ public class PnResource : MonoBehaviour
 
     public void RefreshDisplay()
     {
-        text_honor.text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.GoldAmount.ToString(), "F1");
+        text_honor.text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.HonorCount.ToString(), "F1");
         text_coin.text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), "F1");
-        text_gem.text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.Tier.ToString(), "F1");
+        text_gem.text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.GemCount.ToString(), "F1");
     }
 }

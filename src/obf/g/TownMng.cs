@@ -73,10 +73,10 @@ public partial class TownMng : MonoBehaviour
 
     public void AddHonorWithTarget(int value, GameObject target)
     {
-        this.GoldAmount += (long)value;
-        if (this.GoldAmount < 0L)
+        this.HonorCount += (long)value;
+        if (this.HonorCount < 0L)
         {
-            this.GoldAmount = 0L;
+            this.HonorCount = 0L;
         }
         this.ShowHonorEffect(value, target);
         this.townData.AddHonorGain(value);
@@ -253,10 +253,10 @@ public partial class TownMng : MonoBehaviour
 
     public void AddHonor2(int value)
     {
-        this.GoldAmount += (long)value;
-        if (this.GoldAmount < 0L)
+        this.HonorCount += (long)value;
+        if (this.HonorCount < 0L)
         {
-            this.GoldAmount = 0L;
+            this.HonorCount = 0L;
         }
         this.ShowHonorPopup(value);
         this.townData.AddHonorGain(value);
@@ -304,10 +304,10 @@ public partial class TownMng : MonoBehaviour
 
     public void AddGem2(int value, GameObject target)
     {
-        this.Tier += value;
-        if (this.Tier < 0)
+        this.GemCount += value;
+        if (this.GemCount < 0)
         {
-            this.Tier = 0;
+            this.GemCount = 0;
         }
         this.ShowGainPopup(value, target);
         this.townData.AddGemGet(value);
@@ -604,9 +604,9 @@ public partial class TownMng : MonoBehaviour
 
     public void SetTownScore(long value)
     {
-        if (this.previousCoinCount != value)
+        if (this.honorCount != value)
         {
-            this.previousCoinCount = value;
+            this.honorCount = value;
             Action handlers = this.townLoadedHandlers;
             if (handlers != null)
             {
@@ -636,9 +636,9 @@ public partial class TownMng : MonoBehaviour
         this.TimeOfDay = GameTime.GameTimeDay;
         this.HotPoints = 401f;
         this.HotLevel = 0;
-        this.GoldAmount = 0L;
+        this.HonorCount = 0L;
         this.CoinCount = 0L;
-        this.Tier = 0;
+        this.GemCount = 0;
         this.game_mode = WaveType.Normal;
         this.altarController = this.altar.GetComponent<AltarController>();
         this.altarController.init_default();
@@ -736,7 +736,7 @@ public partial class TownMng : MonoBehaviour
         string gUID = CurrencyTable.Get(id.ToString()).GetKey();
         if (gUID == StringTable.StringAt8545())
         {
-            if (this.GoldAmount < (long)count)
+            if (this.HonorCount < (long)count)
             {
                 return false;
             }
@@ -754,7 +754,7 @@ public partial class TownMng : MonoBehaviour
         {
             if (gUID == StringTable.StringAt8547())
             {
-                if (this.Tier < count)
+                if (this.GemCount < count)
                 {
                     return false;
                 }
@@ -813,8 +813,8 @@ public partial class TownMng : MonoBehaviour
         string gUID = CurrencyTable.Get(aUID).GetKey();
         if (gUID == StringTable.StringAt8553())
         {
-            Debug.Log(StringTable.StringAt8557() + this.GoldAmount.ToString() + StringTable.StringAt8558() + count.ToString());
-            if (this.GoldAmount >= (long)count)
+            Debug.Log(StringTable.StringAt8557() + this.HonorCount.ToString() + StringTable.StringAt8558() + count.ToString());
+            if (this.HonorCount >= (long)count)
             {
                 this.AddHonor(-count);
                 return true;
@@ -836,7 +836,7 @@ public partial class TownMng : MonoBehaviour
         {
             if (gUID == StringTable.StringAt8555())
             {
-                if (this.Tier >= count)
+                if (this.GemCount >= count)
                 {
                     this.AddGem(-count);
                     return true;

@@ -172,10 +172,10 @@ public partial class TownMng : MonoBehaviour
 	[NotObfuscatedCause("Because the method might be a gui method.")]
 	public void AddHonor(int value, GameObject target)
 	{
-		this.GoldAmount += (long)value;
-		if (this.GoldAmount < 0L)
+		this.HonorCount += (long)value;
+		if (this.HonorCount < 0L)
 		{
-			this.GoldAmount = 0L;
+			this.HonorCount = 0L;
 		}
 		this.ShowHonorEffect(value, target);
 		this.townData.AddHonorGet(value);
@@ -265,7 +265,7 @@ public partial class TownMng : MonoBehaviour
 		string currencyKind = CurrencyTable.Find(currency_type).GetName();
 		if (currencyKind == StringTable.ConsumeKindHonor())
 		{
-			if (this.GoldAmount >= cost)
+			if (this.HonorCount >= cost)
 			{
 				this.AddHonor(-cost, lockInTarget);
 				return true;
@@ -285,7 +285,7 @@ public partial class TownMng : MonoBehaviour
 		}
 		else if (currencyKind == StringTable.ConsumeKindGem())
 		{
-			if (this.Tier >= cost)
+			if (this.GemCount >= cost)
 			{
 				this.AddGem(-cost, lockInTarget);
 				return true;
@@ -347,7 +347,7 @@ public partial class TownMng : MonoBehaviour
 		string currencyKind = CurrencyTable.Find(currency_type.ToString()).GetName();
 		if (currencyKind == StringTable.PayKindHonor())
 		{
-			if (this.GoldAmount >= cost)
+			if (this.HonorCount >= cost)
 			{
 				this.AddHonor(-cost);
 				return true;
@@ -367,7 +367,7 @@ public partial class TownMng : MonoBehaviour
 		}
 		else if (currencyKind == StringTable.PayKindGem())
 		{
-			if (this.Tier >= cost)
+			if (this.GemCount >= cost)
 			{
 				this.AddGem(-cost);
 				return true;
@@ -448,8 +448,8 @@ public partial class TownMng : MonoBehaviour
 		string currencyKind = CurrencyTable.Find(currency_type).GetName();
 		if (currencyKind == StringTable.PayLogKindHonor())
 		{
-			Debug.Log(StringTable.PayLogHonorPrefix() + this.GoldAmount.ToString() + StringTable.PayLogHonorCost() + cost.ToString());
-			if (this.GoldAmount >= cost)
+			Debug.Log(StringTable.PayLogHonorPrefix() + this.HonorCount.ToString() + StringTable.PayLogHonorCost() + cost.ToString());
+			if (this.HonorCount >= cost)
 			{
 				this.AddHonor(-cost);
 				return true;
@@ -469,7 +469,7 @@ public partial class TownMng : MonoBehaviour
 		}
 		else if (currencyKind == StringTable.PayLogKindGem())
 		{
-			if (this.Tier >= cost)
+			if (this.GemCount >= cost)
 			{
 				this.AddGem(-cost);
 				return true;

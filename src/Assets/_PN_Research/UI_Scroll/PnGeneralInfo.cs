@@ -86,7 +86,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.Tier)
+                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GemCount)
                 {
                     t_gem.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -107,7 +107,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (long.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GoldAmount)
+                if (long.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.HonorCount)
                 {
                     t_honor.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -200,7 +200,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.Tier)
+                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GemCount)
                 {
                     t_gem.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -221,7 +221,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (long.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GoldAmount)
+                if (long.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.HonorCount)
                 {
                     t_honor.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -440,7 +440,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.Tier)
+                if (int.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GemCount)
                 {
                     t_gem.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }
@@ -461,7 +461,7 @@ public class PnGeneralInfo : MonoBehaviour
             }
             else
             {
-                if (long.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.GoldAmount)
+                if (long.Parse(CommonUtility.ParseAbbreviatedNumber(gem_num)) <= TownMng.Instance.HonorCount)
                 {
                     t_honor.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
                 }

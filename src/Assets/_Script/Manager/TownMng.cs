@@ -35,7 +35,7 @@ public partial class TownMng : MonoBehaviour
         switch (temp.GetIndex())
         {
             case "224":
-                if (GoldAmount < count)
+                if (HonorCount < count)
                     return false;
                 else
                     return true;
@@ -47,7 +47,7 @@ public partial class TownMng : MonoBehaviour
                     return true;
             case "225":
 
-                if (Tier < count)
+                if (GemCount < count)
                     return false;
                 else
                     return true;
@@ -280,11 +280,11 @@ public partial class TownMng : MonoBehaviour
         }
         var index = CurrencyTable.GetData(dataType).GetIndex();
         if (index == StringTable.ConditionFirstType())
-            return GoldAmount >= count;
+            return HonorCount >= count;
         if (index == StringTable.ConditionSecondType())
             return CoinCount >= count;
         if (index == StringTable.ConditionThirdType())
-            return Tier >= count;
+            return GemCount >= count;
         if (index == StringTable.ConditionItemType())
             return MenuDataManager.Instance.inventoryDataDict.ContainsKey(dataType) && MenuDataManager.Instance.inventoryDataDict[dataType] >= count;
         return false;
@@ -396,11 +396,11 @@ public partial class TownMng : MonoBehaviour
         }
         var index = CurrencyTable.GetData(dataType).GetIndex();
         if (index == StringTable.StringAt1017())
-            return GoldAmount >= count;
+            return HonorCount >= count;
         if (index == StringTable.CoinTypeId())
             return CoinCount >= count;
         if (index == StringTable.GemTypeId())
-            return Tier >= count;
+            return GemCount >= count;
         if (index == StringTable.ItemTypeId())
             return MenuDataManager.Instance.inventoryDataDict.ContainsKey(dataType) && MenuDataManager.Instance.inventoryDataDict[dataType] >= count;
         return false;
@@ -811,17 +811,17 @@ public partial class TownMng : MonoBehaviour
         return duration > 0f ? new TownBuff(fallbackId, duration) : new TownBuff(fallbackId);
     }
 
-    public long GoldAmount
+    public long HonorCount
     {
         get
         {
-            return previousCoinCount;
+            return honorCount;
         }
         set
         {
-            if (previousCoinCount != value)
+            if (honorCount != value)
             {
-                previousCoinCount = value;
+                honorCount = value;
                 townLoadedHandlers?.Invoke();
             }
         }

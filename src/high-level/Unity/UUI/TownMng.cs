@@ -27,10 +27,10 @@ public partial class TownMng : MonoBehaviour
 
 	public void AddGem(int value)
 	{
-		Tier += value;
-		if (Tier < 0)
+		GemCount += value;
+		if (GemCount < 0)
 		{
-			this.Tier = 0;
+			this.GemCount = 0;
 		}
 
 		this.ShowGemFloatText(value);
@@ -244,9 +244,9 @@ public partial class TownMng : MonoBehaviour
 
 	public void SetDefenseStage(int a)
 	{
-		if (lastTownLevel != a)
+		if (gemCount != a)
 		{
-			lastTownLevel = a;
+			gemCount = a;
 			buildingPlacedHandlers?.Invoke();
 		}
 	}
@@ -398,7 +398,7 @@ public partial class TownMng : MonoBehaviour
 		string currencyType = CurrencyTable.ggq(d).ggc();
 		if (currencyType == StringTable.mim())
 		{
-			if (GoldAmount >= b)
+			if (HonorCount >= b)
 			{
 				return true;
 			}
@@ -412,7 +412,7 @@ public partial class TownMng : MonoBehaviour
 		}
 		else if (currencyType == StringTable.mio())
 		{
-			if (Tier >= b)
+			if (GemCount >= b)
 			{
 				return true;
 			}
@@ -466,9 +466,9 @@ public partial class TownMng : MonoBehaviour
 		TimeOfDay = GameTime.GameTimeDay;
 		HotPoints = 9930f;
 		HotLevel = 0;
-		GoldAmount = 0;
+		HonorCount = 0;
 		CoinCount = 0;
-		Tier = 0;
+		GemCount = 0;
 		game_mode = WaveType.Normal;
 		altarController = altar.GetComponent<AltarController>();
 		altarController.init_default();
@@ -476,9 +476,9 @@ public partial class TownMng : MonoBehaviour
 
 	public void SetGameTime(long a)
 	{
-		if (previousCoinCount != a)
+		if (honorCount != a)
 		{
-			previousCoinCount = a;
+			honorCount = a;
 			townLoadedHandlers?.Invoke();
 		}
 	}
@@ -510,7 +510,7 @@ public partial class TownMng : MonoBehaviour
 		string currencyType = CurrencyTable.ggq(a.ToString()).ggc();
 		if (currencyType == StringTable.miq())
 		{
-			if (GoldAmount >= b)
+			if (HonorCount >= b)
 			{
 				return true;
 			}
@@ -524,7 +524,7 @@ public partial class TownMng : MonoBehaviour
 		}
 		else if (currencyType == StringTable.mis())
 		{
-			if (Tier >= b)
+			if (GemCount >= b)
 			{
 				return true;
 			}

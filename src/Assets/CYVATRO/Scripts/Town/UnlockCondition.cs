@@ -42,8 +42,8 @@ public class UnlockCondition: MonoBehaviour
                         }
                         break;
                     case UnlockConditionType.Honor:
-                        condition.current_value = TownMng.Instance.GoldAmount;
-                        if (TownMng.Instance.GoldAmount < condition.Threshold)
+                        condition.current_value = TownMng.Instance.HonorCount;
+                        if (TownMng.Instance.HonorCount < condition.Threshold)
                         {
                             return false;
                         }
@@ -279,8 +279,8 @@ public class UnlockCondition: MonoBehaviour
                         }
                         break;
                     case UnlockConditionType.Honor:
-                        condition.current_value = TownMng.Instance.GoldAmount;
-                        if (TownMng.Instance.GoldAmount < condition.Threshold)
+                        condition.current_value = TownMng.Instance.HonorCount;
+                        if (TownMng.Instance.HonorCount < condition.Threshold)
                         {
                             return false;
                         }
@@ -516,8 +516,8 @@ public class UnlockCondition: MonoBehaviour
                         }
                         break;
                     case UnlockConditionType.Honor:
-                        condition.current_value = TownMng.Instance.GoldAmount;
-                        if (TownMng.Instance.GoldAmount < condition.Threshold)
+                        condition.current_value = TownMng.Instance.HonorCount;
+                        if (TownMng.Instance.HonorCount < condition.Threshold)
                         {
                             return false;
                         }

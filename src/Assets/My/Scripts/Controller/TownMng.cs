@@ -548,10 +548,10 @@ public partial class TownMng : MonoBehaviour
 
     public void AddGem(int value, GameObject target)
     {
-        Tier += value;
-        if (Tier < 0)
+        GemCount += value;
+        if (GemCount < 0)
         {
-            Tier = 0;
+            GemCount = 0;
         }
         ShowGainPopup(value, target);
 
@@ -858,7 +858,7 @@ public partial class TownMng : MonoBehaviour
 
         if (value_method == StringTable.StringAt1017())
         {
-            if (GoldAmount >= value)
+            if (HonorCount >= value)
             {
                 AddHonor(-value);
                 return true;
@@ -887,7 +887,7 @@ public partial class TownMng : MonoBehaviour
         }
         else if (value_method == StringTable.ValueMethodGem())
         {
-            if (Tier >= value)
+            if (GemCount >= value)
             {
                 AddGem(-value);
                 return true;
@@ -976,9 +976,9 @@ public partial class TownMng : MonoBehaviour
 
     public void UpdatePreviousCoinCount(long value)
     {
-        if (previousCoinCount != value)
+        if (honorCount != value)
         {
-            previousCoinCount = value;
+            honorCount = value;
             townLoadedHandlers?.Invoke();
         }
     }

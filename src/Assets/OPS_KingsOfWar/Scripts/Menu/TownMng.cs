@@ -626,9 +626,9 @@ public partial class TownMng : MonoBehaviour {
     [SerializeField]
     private int _hot_level = -1;
     public int town_level = -1;
-    private long previousCoinCount = -1L;
+    private long honorCount = -1L;
     private long coinCount = -1L;
-    private int lastTownLevel = -1;
+    private int gemCount = -1;
     /// <summary>
     /// 是否启用自动刷新
     /// </summary>
@@ -701,9 +701,9 @@ public partial class TownMng : MonoBehaviour {
     /// 增加荣誉值
     ///</summary>
     public void AddHonor (int value) {
-        GoldAmount += value;
-        if (GoldAmount < 0)
-            GoldAmount = 0; // 确保荣誉值不为负数
+        HonorCount += value;
+        if (HonorCount < 0)
+            HonorCount = 0; // 确保荣誉值不为负数
         ShowHonorPopup (value);
         townData.AddHonorGet (value);
     }
@@ -712,7 +712,7 @@ public partial class TownMng : MonoBehaviour {
     /// 获取上一次的小镇等级
     ///</summary>
     public int GetLastTownLevel () {
-        return lastTownLevel;
+        return gemCount;
     }
 
     ///<summary>

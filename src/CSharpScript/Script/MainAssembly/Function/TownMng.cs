@@ -267,7 +267,7 @@ public partial class TownMng : MonoBehaviour
             case "honor":
                 {
                     //honor；查看荣耀
-                    if (GoldAmount >= itemCount)
+                    if (HonorCount >= itemCount)
                     {
                         AddHonor(-itemCount, slider);
                         return true;
@@ -297,7 +297,7 @@ public partial class TownMng : MonoBehaviour
             case "gem":
                 {
                     //gem;查看宝石
-                    if (Tier >= itemCount)
+                    if (GemCount >= itemCount)
                     {
                         AddGem(-itemCount, slider);
                         return true;
@@ -487,8 +487,8 @@ public partial class TownMng : MonoBehaviour
         {
             case "honor":
                 {
-                    Debug.Log("当前荣耀:" + GoldAmount.ToString() + " 需要:" + itemCount.ToString());
-                    if (GoldAmount >= itemCount)
+                    Debug.Log("当前荣耀:" + HonorCount.ToString() + " 需要:" + itemCount.ToString());
+                    if (HonorCount >= itemCount)
                     {
                         AddHonor(-itemCount);
                         return true;
@@ -510,7 +510,7 @@ public partial class TownMng : MonoBehaviour
                 }
             case "gem":
                 {
-                    if (Tier >= itemCount)
+                    if (GemCount >= itemCount)
                     {
                         AddGem(-itemCount);
                         return true;

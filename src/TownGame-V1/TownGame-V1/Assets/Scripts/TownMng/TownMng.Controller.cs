@@ -34,8 +34,8 @@ public partial class TownMng : MonoBehaviour
         switch (item.GetCategory())
         {
             case "demon_power":
-                Debug.Log("saleTarget : refuge_power，costAmount : " + GoldAmount + " " + costAmount);
-                if (GoldAmount >= costAmount) { AddHonor(-costAmount); return true; }
+                Debug.Log("saleTarget : refuge_power，costAmount : " + HonorCount + " " + costAmount);
+                if (HonorCount >= costAmount) { AddHonor(-costAmount); return true; }
                 else
                 {
                     UIController.Instance.ShowToast(MainController.Instance.i18N_Controller.GetText("money_unit"), "class_damage");
@@ -51,7 +51,7 @@ public partial class TownMng : MonoBehaviour
                 }
 
             case "diamond":
-                if (Tier >= costAmount) { AddGem(-costAmount); return true; }
+                if (GemCount >= costAmount) { AddGem(-costAmount); return true; }
                 else
                 {
                     UIController.Instance.ShowToast(MainController.Instance.i18N_Controller.GetText("unit_gem"), "class_damage");
@@ -253,7 +253,7 @@ public partial class TownMng : MonoBehaviour
         {
             case "demon_power":
                 {
-                    if (GoldAmount >= 费用) { AddHonor(-费用, anchor); return true; }
+                    if (HonorCount >= 费用) { AddHonor(-费用, anchor); return true; }
                     else
                     {
                         UIController.Instance.ShowToast(MainController.Instance.i18N_Controller.GetText("money_unit"), "class_damage");
@@ -271,7 +271,7 @@ public partial class TownMng : MonoBehaviour
                 }
             case "diamond":
                 {
-                    if (Tier >= 费用) { AddGem(-费用, anchor); return true; }
+                    if (GemCount >= 费用) { AddGem(-费用, anchor); return true; }
                     else
                     {
                         UIController.Instance.ShowToast(MainController.Instance.i18N_Controller.GetText("unit_gem"), "class_damage");
@@ -701,9 +701,9 @@ public partial class TownMng : MonoBehaviour
         switch (Item.GetCategory())
         {
             case "demon_power":
-                Debug.Log("saleTarget : refuge_power，costAmount : " + GoldAmount + " " + costAmount);
+                Debug.Log("saleTarget : refuge_power，costAmount : " + HonorCount + " " + costAmount);
 
-                if (GoldAmount >= costAmount)
+                if (HonorCount >= costAmount)
                 {
                     AddHonor(-costAmount);
                     return true;
@@ -729,7 +729,7 @@ public partial class TownMng : MonoBehaviour
                 }
 
             case "diamond":
-                if (Tier >= costAmount)
+                if (GemCount >= costAmount)
                 {
                     AddGem(-costAmount);
                     return true;
@@ -845,10 +845,10 @@ public partial class TownMng : MonoBehaviour
 
     public void GainGem(int value)
     {
-        Tier += value;
-        if (Tier < 0)
+        GemCount += value;
+        if (GemCount < 0)
         {
-            Tier = 0;
+            GemCount = 0;
         }
 
         ShowGemFloatText(value);
