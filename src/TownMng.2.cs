@@ -113,8 +113,8 @@ public partial class TownMng : MonoBehaviour {
 		set {
 			if (coinCount != value) {
 				coinCount = value;
-				if (heroSpawnedHandlers != null) {
-					heroSpawnedHandlers();
+				if (coinChangedHandlers != null) {
+					coinChangedHandlers();
 				}
 			}
 		}

@@ -82,13 +82,13 @@ public partial class TownMng : MonoBehaviour{
     }
 
     public void RemoveStateChanged(Action value){
-        Action tempEvent = bossStartedHandlers;
+        Action tempEvent = monsterUnlockChangedHandlers;
         Action a, b;
 		
         do {
             a = tempEvent;
             b = (Action)System.Delegate.Remove(a, value);
-            tempEvent = System.Threading.Interlocked.CompareExchange(ref bossStartedHandlers, b, a);
+            tempEvent = System.Threading.Interlocked.CompareExchange(ref monsterUnlockChangedHandlers, b, a);
         }
         while (tempEvent != a);
     }
@@ -293,7 +293,7 @@ public partial class TownMng : MonoBehaviour{
     public void SetTownLevel(int level){
         if (gemCount != level){
             gemCount = level;
-            buildingPlacedHandlers?.Invoke();
+            gemChangedHandlers?.Invoke();
         }
     }
 
@@ -310,7 +310,7 @@ public partial class TownMng : MonoBehaviour{
     public void ApplyTownLevel(int level){
         if (gemCount != level){
             gemCount = level;
-            buildingPlacedHandlers?.Invoke();
+            gemChangedHandlers?.Invoke();
         }
     }
 
@@ -448,13 +448,13 @@ public partial class TownMng : MonoBehaviour{
     }
 
     public void AddStateChanged(Action value){
-        Action tempEvent = bossStartedHandlers;
+        Action tempEvent = monsterUnlockChangedHandlers;
         Action a, b;
 
         do {
             a = tempEvent;
             b = (Action)System.Delegate.Combine(a, value);
-            tempEvent = System.Threading.Interlocked.CompareExchange(ref bossStartedHandlers, b, a);
+            tempEvent = System.Threading.Interlocked.CompareExchange(ref monsterUnlockChangedHandlers, b, a);
         }
         while (tempEvent != a);
     }
@@ -529,13 +529,13 @@ public partial class TownMng : MonoBehaviour{
     }
 
     public void AddLevelChanged(Action value){
-        Action tempEvent = buildingPlacedHandlers;
+        Action tempEvent = gemChangedHandlers;
         Action a, b;
 
         do {
             a = tempEvent;
             b = (Action)System.Delegate.Combine(a, value);
-            tempEvent = System.Threading.Interlocked.CompareExchange(ref buildingPlacedHandlers, b, a);
+            tempEvent = System.Threading.Interlocked.CompareExchange(ref gemChangedHandlers, b, a);
         }
         while (tempEvent != a);
     }

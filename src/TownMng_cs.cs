@@ -10,11 +10,11 @@ public partial class TownMng : MonoBehaviour
     {
         add
         {
-            bossStartedHandlers += value;
+            monsterUnlockChangedHandlers += value;
         }
         remove
         {
-            bossStartedHandlers -= value;
+            monsterUnlockChangedHandlers -= value;
         }
     }
 
@@ -517,13 +517,13 @@ public partial class TownMng : MonoBehaviour
             if (gemCount != value)
             {
                 gemCount = value;
-                buildingPlacedHandlers?.Invoke();
+                gemChangedHandlers?.Invoke();
             }
         }
     }
     public void RemoveResourceListener(System.Action value)
     {
-        townLoadedHandlers -= value;
+        honorChangedHandlers -= value;
     }
     public void HeroJoinDebug()
     {
@@ -723,7 +723,7 @@ public partial class TownMng : MonoBehaviour
     }
     public void RemoveResourceHandler(System.Action value)
     {
-        townLoadedHandlers -= value;
+        honorChangedHandlers -= value;
     }
     public void AddSummonedHero(GameObject go, string useID = null)
     {
@@ -845,7 +845,7 @@ public partial class TownMng : MonoBehaviour
         if (honorCount != value)
         {
             honorCount = value;
-            townLoadedHandlers?.Invoke();
+            honorChangedHandlers?.Invoke();
         }
     }
 

@@ -400,7 +400,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
                 this.lastLevelTime = value;
                 UnityEngine.Debug.Log("[BUG-HUNT] BugHunt genMonsterPosX->" + lastLevelTime + " set to " + value);
 
-                defenseEndedHandlers?.Invoke();
+                dayChangedHandlers?.Invoke();
             }
         }
     }
@@ -414,7 +414,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
 
     public void RemoveDayChangedHandler(Action listener)
     {
-        heroSpawnedHandlers -= listener;
+        coinChangedHandlers -= listener;
     }
 
     public UnityEngine.GameObject FindDecorateByIdInScene(string name)
@@ -545,7 +545,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
 
     public void RemoveStateChangedHandler(Action listener)
     {
-        heroSpawnedHandlers -= listener;
+        coinChangedHandlers -= listener;
     }
 
     public void AssignResident(UnityEngine.GameObject go, UnityEngine.GameObject go_from)
@@ -681,7 +681,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
             {
                 this.arrowFlagsByKey = value;
 
-                bossStartedHandlers?.Invoke();
+                monsterUnlockChangedHandlers?.Invoke();
             }
         }
     }

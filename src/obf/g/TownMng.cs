@@ -473,13 +473,13 @@ public partial class TownMng : MonoBehaviour
 
     public void add_BuildingsChanged(Action value)
     {
-        Action action = this.bossStartedHandlers;
+        Action action = this.monsterUnlockChangedHandlers;
         Action action2;
         do
         {
             action2 = action;
             Action value2 = (Action)Delegate.Combine(action2, value);
-            action = Interlocked.CompareExchange<Action>(ref this.bossStartedHandlers, value2, action2);
+            action = Interlocked.CompareExchange<Action>(ref this.monsterUnlockChangedHandlers, value2, action2);
         }
         while (action != action2);
     }
@@ -607,7 +607,7 @@ public partial class TownMng : MonoBehaviour
         if (this.honorCount != value)
         {
             this.honorCount = value;
-            Action handlers = this.townLoadedHandlers;
+            Action handlers = this.honorChangedHandlers;
             if (handlers != null)
             {
                 handlers();
@@ -695,13 +695,13 @@ public partial class TownMng : MonoBehaviour
 
     public void add_HeroSpawned(Action value)
     {
-        Action action = this.heroSpawnedHandlers;
+        Action action = this.coinChangedHandlers;
         Action action2;
         do
         {
             action2 = action;
             Action value2 = (Action)Delegate.Combine(action2, value);
-            action = Interlocked.CompareExchange<Action>(ref this.heroSpawnedHandlers, value2, action2);
+            action = Interlocked.CompareExchange<Action>(ref this.coinChangedHandlers, value2, action2);
         }
         while (action != action2);
     }

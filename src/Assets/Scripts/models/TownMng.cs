@@ -604,7 +604,7 @@ public partial class TownMng : MonoBehaviour
 
 	public void RemoveOnBuildingChanged(Action value)
 	{
-		this.defenseEndedHandlers -= value;
+		this.dayChangedHandlers -= value;
 	}
 
 	public void AddTownBuff2(TownBuff townBuff)
@@ -672,6 +672,6 @@ public partial class TownMng : MonoBehaviour
 
 	public void RemoveOnStageEnded(Action value)
 	{
-		this.heroSpawnedHandlers -= value;
+		this.coinChangedHandlers -= value;
 	}
 }

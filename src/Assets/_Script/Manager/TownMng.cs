@@ -474,23 +474,23 @@ public partial class TownMng : MonoBehaviour
         add
         {
             System.Action _OnGemChanged2;
-            System.Action _OnGemChanged1 = buildingPlacedHandlers;
+            System.Action _OnGemChanged1 = gemChangedHandlers;
             do
             {
                 _OnGemChanged2 = _OnGemChanged1;
                 System.Action _OnGemChanged3 = (System.Action)System.Delegate.Combine(_OnGemChanged2, value);
-                _OnGemChanged1 = System.Threading.Interlocked.CompareExchange(ref buildingPlacedHandlers, _OnGemChanged3, _OnGemChanged2);
+                _OnGemChanged1 = System.Threading.Interlocked.CompareExchange(ref gemChangedHandlers, _OnGemChanged3, _OnGemChanged2);
             } while (_OnGemChanged1 != _OnGemChanged2);
         }
         remove
         {
             System.Action _OnGemChanged2;
-            System.Action _OnGemChanged1 = buildingPlacedHandlers;
+            System.Action _OnGemChanged1 = gemChangedHandlers;
             do
             {
                 _OnGemChanged2 = _OnGemChanged1;
                 System.Action _OnGemChanged3 = (System.Action)System.Delegate.Remove(_OnGemChanged2, value);
-                _OnGemChanged1 = System.Threading.Interlocked.CompareExchange(ref buildingPlacedHandlers, _OnGemChanged3, _OnGemChanged2);
+                _OnGemChanged1 = System.Threading.Interlocked.CompareExchange(ref gemChangedHandlers, _OnGemChanged3, _OnGemChanged2);
             } while (_OnGemChanged1 != _OnGemChanged2);
         }
     }
@@ -501,7 +501,7 @@ public partial class TownMng : MonoBehaviour
 
     public void AddBuildingChangeHandler(Action value)
     {
-        bossStartedHandlers += value;
+        monsterUnlockChangedHandlers += value;
     }
 
     public bool HasTaxToCollect()
@@ -597,7 +597,7 @@ public partial class TownMng : MonoBehaviour
 
     public void RemoveRefreshListener(Action value)
     {
-        townLoadedHandlers -= value;
+        honorChangedHandlers -= value;
     }
 
     public void DebugSpawnBuilding()
@@ -822,7 +822,7 @@ public partial class TownMng : MonoBehaviour
             if (honorCount != value)
             {
                 honorCount = value;
-                townLoadedHandlers?.Invoke();
+                honorChangedHandlers?.Invoke();
             }
         }
     }

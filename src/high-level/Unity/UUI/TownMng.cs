@@ -247,7 +247,7 @@ public partial class TownMng : MonoBehaviour
 		if (gemCount != a)
 		{
 			gemCount = a;
-			buildingPlacedHandlers?.Invoke();
+			gemChangedHandlers?.Invoke();
 		}
 	}
 
@@ -479,7 +479,7 @@ public partial class TownMng : MonoBehaviour
 		if (honorCount != a)
 		{
 			honorCount = a;
-			townLoadedHandlers?.Invoke();
+			honorChangedHandlers?.Invoke();
 		}
 	}
 
@@ -542,7 +542,7 @@ public partial class TownMng : MonoBehaviour
 
 	public void RemoveTownChangedHandler(Action value)
 	{
-		bossStartedHandlers -= value;
+		monsterUnlockChangedHandlers -= value;
 	}
 
 	public void UnregisterUnit2(GameObject a)

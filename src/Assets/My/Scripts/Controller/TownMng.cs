@@ -455,10 +455,10 @@ public partial class TownMng : MonoBehaviour
         Action previousHandler, newHandler;
         do
         {
-            previousHandler = heroSpawnedHandlers;
+            previousHandler = coinChangedHandlers;
             newHandler = (Action)System.Delegate.Combine(previousHandler, value);
         } while (System.Threading.Interlocked.CompareExchange(
-        ref heroSpawnedHandlers, newHandler, previousHandler) != previousHandler);
+        ref coinChangedHandlers, newHandler, previousHandler) != previousHandler);
     }
 
     public bool HasIncome()
@@ -504,10 +504,10 @@ public partial class TownMng : MonoBehaviour
         Action previousHandler, newHandler;
         do
         {
-            previousHandler = bossStartedHandlers;
+            previousHandler = monsterUnlockChangedHandlers;
             newHandler = (Action)System.Delegate.Remove(previousHandler, value);
         } while (System.Threading.Interlocked.CompareExchange(
-        ref bossStartedHandlers, newHandler, previousHandler) != previousHandler);
+        ref monsterUnlockChangedHandlers, newHandler, previousHandler) != previousHandler);
     }
    
     public int GetVacantBuildingSlotCount()
@@ -845,10 +845,10 @@ public partial class TownMng : MonoBehaviour
         Action previousHandler, newHandler;
         do
         {
-            previousHandler = townLoadedHandlers;
+            previousHandler = honorChangedHandlers;
             newHandler = (Action)System.Delegate.Remove(previousHandler, value);
         } while (System.Threading.Interlocked.CompareExchange(
-        ref townLoadedHandlers, newHandler, previousHandler) != previousHandler);
+        ref honorChangedHandlers, newHandler, previousHandler) != previousHandler);
     }
 
 
@@ -979,7 +979,7 @@ public partial class TownMng : MonoBehaviour
         if (honorCount != value)
         {
             honorCount = value;
-            townLoadedHandlers?.Invoke();
+            honorChangedHandlers?.Invoke();
         }
     }
 }

@@ -105,7 +105,7 @@ public partial class TownMng : MonoBehaviour {
         set {
             if (coinCount != value) {
                 coinCount = value;
-                heroSpawnedHandlers?.Invoke ();
+                coinChangedHandlers?.Invoke ();
             }
         }
     }
@@ -156,21 +156,21 @@ public partial class TownMng : MonoBehaviour {
     ///</summary>
     public event Action OnTimeDayChanged {
         add {
-            Action tmpValue = defenseEndedHandlers;
+            Action tmpValue = dayChangedHandlers;
             Action newValue;
             do {
                 newValue = tmpValue;
                 Action _value = (Action)Delegate.Combine (newValue, value);
-                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref defenseEndedHandlers, _value, newValue);
+                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref dayChangedHandlers, _value, newValue);
             } while ((tmpValue != newValue));
         }
         remove {
-            Action tmpValue = defenseEndedHandlers;
+            Action tmpValue = dayChangedHandlers;
             Action newValue;
             do {
                 newValue = tmpValue;
                 Action _value = (Action)Delegate.Remove (newValue, value);
-                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref defenseEndedHandlers, _value, newValue);
+                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref dayChangedHandlers, _value, newValue);
             } while ((tmpValue != newValue));
         }
     }
@@ -242,12 +242,12 @@ public partial class TownMng : MonoBehaviour {
     /// 订阅标记表变更
     ///</summary>
     public void SubscribeFlagsChanged (Action value) {
-        Action tmpValue = bossStartedHandlers;
+        Action tmpValue = monsterUnlockChangedHandlers;
         Action newValue;
         do {
             newValue = tmpValue;
             Action _value = (Action)Delegate.Combine (newValue, value);
-            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref bossStartedHandlers, _value, newValue);
+            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref monsterUnlockChangedHandlers, _value, newValue);
         } while ((tmpValue != newValue));
     }
 
@@ -329,7 +329,7 @@ public partial class TownMng : MonoBehaviour {
     public void SetFlagTable (Dictionary<string, List<bool>> value) {
         if (arrowFlagsByKey != value) {
             arrowFlagsByKey = value;
-            bossStartedHandlers?.Invoke ();
+            monsterUnlockChangedHandlers?.Invoke ();
         }
     }
 
@@ -369,12 +369,12 @@ public partial class TownMng : MonoBehaviour {
     /// 订阅小镇状态变更
     ///</summary>
     public void SubscribeTownStateChanged (Action value) {
-        Action tmpValue = buildingPlacedHandlers;
+        Action tmpValue = gemChangedHandlers;
         Action newValue;
         do {
             newValue = tmpValue;
             Action _value = (Action)Delegate.Combine (newValue, value);
-            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref buildingPlacedHandlers, _value, newValue);
+            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref gemChangedHandlers, _value, newValue);
         } while ((tmpValue != newValue));
     }
 
@@ -528,21 +528,21 @@ public partial class TownMng : MonoBehaviour {
     ///</summary>
     public event Action OnHonorChanged {
         add {
-            Action tmpValue = townLoadedHandlers;
+            Action tmpValue = honorChangedHandlers;
             Action newValue;
             do {
                 newValue = tmpValue;
                 Action _value = (Action)Delegate.Combine (newValue, value);
-                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref townLoadedHandlers, _value, newValue);
+                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref honorChangedHandlers, _value, newValue);
             } while ((tmpValue != newValue));
         }
         remove {
-            Action tmpValue = townLoadedHandlers;
+            Action tmpValue = honorChangedHandlers;
             Action newValue;
             do {
                 newValue = tmpValue;
                 Action _value = (Action)Delegate.Remove (newValue, value);
-                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref townLoadedHandlers, _value, newValue);
+                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref honorChangedHandlers, _value, newValue);
             } while ((tmpValue != newValue));
         }
     }
@@ -719,12 +719,12 @@ public partial class TownMng : MonoBehaviour {
     /// 取消订阅标记表变更
     ///</summary>
     public void UnsubscribeFlagsChanged (Action value) {
-        Action tmpValue = bossStartedHandlers;
+        Action tmpValue = monsterUnlockChangedHandlers;
         Action newValue;
         do {
             newValue = tmpValue;
             Action _value = (Action)Delegate.Remove (newValue, value);
-            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref bossStartedHandlers, _value, newValue);
+            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref monsterUnlockChangedHandlers, _value, newValue);
         } while ((tmpValue != newValue));
     }
 }

@@ -19,7 +19,7 @@ public partial class TownMng : MonoBehaviour
     [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public TownData townData;
     [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
-    private Action defenseEndedHandlers;
+    private Action dayChangedHandlers;
 
     [NotObfuscatedCause("Because of your defined Event obfuscation settings.")]
     public event Action OnHotChanged
@@ -115,11 +115,11 @@ public partial class TownMng : MonoBehaviour
     }
 
     [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
-    private Action townLoadedHandlers;
+    private Action honorChangedHandlers;
     [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
-    private Action heroSpawnedHandlers;
+    private Action coinChangedHandlers;
     [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
-    private Action buildingPlacedHandlers;
+    private Action gemChangedHandlers;
     [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
     private Action inventoryChangedHandlers;
     [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
@@ -130,7 +130,7 @@ public partial class TownMng : MonoBehaviour
     public float boss_time_max;
     private float bossCooldown;
     [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
-    private Action bossStartedHandlers;
+    private Action monsterUnlockChangedHandlers;
     private Coroutine defenseCoroutine;
 
     [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
@@ -452,13 +452,13 @@ public partial class TownMng : MonoBehaviour
 
     public void SubscribeDefenseEnded(Action value)
     {
-        Action action = defenseEndedHandlers;
+        Action action = dayChangedHandlers;
         Action comparand;
         do
         {
             comparand = action;
             var value2 = (Action)Delegate.Combine(comparand, value);
-            action = Interlocked.CompareExchange(ref defenseEndedHandlers, value2, comparand);
+            action = Interlocked.CompareExchange(ref dayChangedHandlers, value2, comparand);
         }
         while (action != comparand);
     }
@@ -556,13 +556,13 @@ public partial class TownMng : MonoBehaviour
 
     public void UnsubscribeDefenseEnded(Action value)
     {
-        Action action = defenseEndedHandlers;
+        Action action = dayChangedHandlers;
         Action comparand;
         do
         {
             comparand = action;
             var value2 = (Action)Delegate.Remove(comparand, value);
-            action = Interlocked.CompareExchange(ref defenseEndedHandlers, value2, comparand);
+            action = Interlocked.CompareExchange(ref dayChangedHandlers, value2, comparand);
         }
         while (action != comparand);
     }

@@ -519,8 +519,8 @@ public partial class TownMng : MonoBehaviour
 
     public event System.Action OnCoinChanged
     {
-        add { heroSpawnedHandlers += value; }
-        remove { heroSpawnedHandlers -= value; }
+        add { coinChangedHandlers += value; }
+        remove { coinChangedHandlers -= value; }
     }
 
     public void AddOnStateChanged(System.Action value)
@@ -656,7 +656,7 @@ public partial class TownMng : MonoBehaviour
 
     public void AddOnHeroChanged(System.Action value)
     {
-        buildingPlacedHandlers += value;
+        gemChangedHandlers += value;
     }
 
     public bool CanAffordParsedCosts(Dictionary<string, int> costDict)
