@@ -490,9 +490,9 @@ public class SteamAchievementMng : MonoBehaviour
         int count = 0;
         foreach (var record in MonsterDataLookup.GetAllRecords())
         {
-            if (TownMng.Instance.SlotStates.ContainsKey(record.GetSlotKey()))
+            if (TownMng.Instance.MonsterUnlockStates.ContainsKey(record.GetSlotKey()))
             {
-                var states = TownMng.Instance.SlotStates[record.GetSlotKey()];
+                var states = TownMng.Instance.MonsterUnlockStates[record.GetSlotKey()];
                 if (!states[0] && !states[1])
                 {
                     count += 1;

@@ -32,7 +32,7 @@ public partial class TownMng : MonoBehaviour {
 		} else {
 			SetAutoSpawnActive(true);
 		}
-		TimeOfDay = GameTime.GameTimeDay;
+		GameDay = GameTime.GameTimeDay;
 		if (IsAutoSpawnActive && !tutorial_ban_auto_spawn) {
 			GenerateMonster();
 		}

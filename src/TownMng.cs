@@ -202,11 +202,11 @@ public partial class TownMng : MonoBehaviour{
 
     public float HotPoints{
         get{
-            return progressRatio;
+            return hotPoints;
         }
         set{
-            if (progressRatio != value){
-                progressRatio = value;
+            if (hotPoints != value){
+                hotPoints = value;
                 hotChangedHandlers?.Invoke();
             }                       
         }

@@ -486,7 +486,7 @@ public partial class TownMng : MonoBehaviour
     }
     public float GetSpawnInterval()
     {
-        return lastLevelTime;
+        return gameDay;
     }
     public void UpdateDecorates()
     {
@@ -686,7 +686,7 @@ public partial class TownMng : MonoBehaviour
 
     public float GetSpawnTime()
     {
-        return lastLevelTime;
+        return gameDay;
     }
 
     #region tools
@@ -876,7 +876,7 @@ public partial class TownMng : MonoBehaviour
         defenseData = new DefenseData();
         defenseData.LoadItems();
         BuildPlots();
-        TimeOfDay = GameTime.GameTimeDay;
+        GameDay = GameTime.GameTimeDay;
         HotPoints = 0f;
         HotLevel = 0;
         HonorCount = 0L;

@@ -16,7 +16,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         {
             SetAutoSpawnActive(true);
         }
-        TimeOfDay = GameTime.GameTimeDay;
+        GameDay = GameTime.GameTimeDay;
         if (IsAutoSpawnActive && !tutorial_ban_auto_spawn)
         {
             GenerateMonster();
@@ -390,15 +390,15 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         }
     }
 
-    public float TimeOfDay
+    public float GameDay
     {
-        get { return this.lastLevelTime; }
+        get { return this.gameDay; }
         set
         {
-            if (this.lastLevelTime != value)
+            if (this.gameDay != value)
             {
-                this.lastLevelTime = value;
-                UnityEngine.Debug.Log("[BUG-HUNT] BugHunt genMonsterPosX->" + lastLevelTime + " set to " + value);
+                this.gameDay = value;
+                UnityEngine.Debug.Log("[BUG-HUNT] BugHunt genMonsterPosX->" + gameDay + " set to " + value);
 
                 dayChangedHandlers?.Invoke();
             }
@@ -672,14 +672,14 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         decorateController.AssignHeroResidentC(heroManager.heroUnit);
     }
 
-    public Dictionary<string, System.Collections.Generic.List<bool>> SlotStates
+    public Dictionary<string, System.Collections.Generic.List<bool>> MonsterUnlockStates
     {
-        get { return this.arrowFlagsByKey; }
+        get { return this.monsterUnlockStates; }
         set
         {
-            if (this.arrowFlagsByKey != value)
+            if (this.monsterUnlockStates != value)
             {
-                this.arrowFlagsByKey = value;
+                this.monsterUnlockStates = value;
 
                 monsterUnlockChangedHandlers?.Invoke();
             }
@@ -812,9 +812,9 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         }
     }
 
-    public Dictionary<string, System.Collections.Generic.List<bool>> ReadSlotStates()
+    public Dictionary<string, System.Collections.Generic.List<bool>> ReadMonsterUnlockStates()
     {
-        return this.arrowFlagsByKey;
+        return this.monsterUnlockStates;
     }
 
     private void ScaleGenMonsterPos()

@@ -175,7 +175,7 @@ public class SaveManager : MonoBehaviour
             save.position = new SerializableVector3(monster__.transform.position);
             saveData.monsters.Add(save);
         }
-        saveData.monsterCanBeUnlockDict = TownMng.Instance.SlotStates;
+        saveData.monsterCanBeUnlockDict = TownMng.Instance.MonsterUnlockStates;
         saveData.items = new List<ItemUnit>();
         foreach (var item in TownMng.Instance.items)
         {
@@ -1783,7 +1783,7 @@ public class SaveManager : MonoBehaviour
         {
             TownMng.Instance.SpawnItem(item.itemID, item.Quantity, item.position, item.monster_id, item.decorateId);
         }
-        TownMng.Instance.SlotStates = saveData.monsterCanBeUnlockDict;
+        TownMng.Instance.MonsterUnlockStates = saveData.monsterCanBeUnlockDict;
         UnlockConditionMng.Instance.unlockCondition.monsterUnlockDataList = saveData.monsterUnlockConditions;
         ProcessDecorateDataLoad(saveData.decorateDataList);
         UIController.Instance.pnDecorate.GetComponent<PnDecorate>().ResetBars();

@@ -193,19 +193,19 @@ namespace Game.Tests
             Gen.current_progress_time = 0f;
             Buy(game, "Goblin");
             Assert.Null(Hand.GrabGobj);
-            Assert.Equal(new[] { false, true }, TownMng.Instance.SlotStates["Goblin"]);
+            Assert.Equal(new[] { false, true }, TownMng.Instance.MonsterUnlockStates["Goblin"]);
 
             Buy(game, "GreenSlime");
             game.Input.Click("Altar");
             game.Input.Click("Altar");
             game.Input.Click("Altar");    // out of tickets: the third goes back; two stay in town
             game.Input.Click("monsterTab");
-            Assert.True(game.Until(() => TownMng.Instance.SlotStates["Goblin"][0], 30));
+            Assert.True(game.Until(() => TownMng.Instance.MonsterUnlockStates["Goblin"][0], 30));
             Assert.True(goblin.Find("red_point").gameObject.activeSelf);
             Assert.True(goblin.Find("img_monster/img_mark").gameObject.activeSelf);
 
             game.Input.Click("bar_Goblin");
-            Assert.Equal(new[] { false, false }, TownMng.Instance.SlotStates["Goblin"]);
+            Assert.Equal(new[] { false, false }, TownMng.Instance.MonsterUnlockStates["Goblin"]);
             Assert.False(goblin.Find("red_point").gameObject.activeSelf);
         }
 

@@ -68,7 +68,7 @@ public partial class TownMng : MonoBehaviour
 
     public MonsterSpawner GetMonsterManager()
     {
-        return this.townStateTracker;
+        return this.monsterSpawner;
     }
 
     public void AddHonorWithTarget(int value, GameObject target)
@@ -633,7 +633,7 @@ public partial class TownMng : MonoBehaviour
         this.defenseData = new DefenseData();
         this.defenseData.LoadItems();
         this.BuildPlots();
-        this.TimeOfDay = GameTime.GameTimeDay;
+        this.GameDay = GameTime.GameTimeDay;
         this.HotPoints = 401f;
         this.HotLevel = 0;
         this.HonorCount = 0L;
@@ -650,8 +650,8 @@ public partial class TownMng : MonoBehaviour
         {
             this.HotLevel = ConfigTable.GetAllLevels().Count - 1;
         }
-        this.townStateTracker.TickFieldSpawn(this.monsters, this.altar, this.genMonsterPos, this.HotLevel);
-        this.goblinThief = this.townStateTracker.GetTrackedMonster();
+        this.monsterSpawner.TickFieldSpawn(this.monsters, this.altar, this.genMonsterPos, this.HotLevel);
+        this.goblinThief = this.monsterSpawner.GetTrackedMonster();
         if (this.RemoveDeadMonsters() < int.Parse(ConfigTable.GetLevel(this.HotLevel.ToString()).GetMaxMonsters()))
         {
             this.genTime += Time.deltaTime;

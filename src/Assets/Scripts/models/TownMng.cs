@@ -105,7 +105,7 @@ public partial class TownMng : MonoBehaviour
 	public int CountAvailableSlots()
 	{
 		int num = 0;
-		foreach (KeyValuePair<string, List<bool>> keyValuePair in this.SlotStates)
+		foreach (KeyValuePair<string, List<bool>> keyValuePair in this.MonsterUnlockStates)
 		{
 			if (!keyValuePair.Value[0] && !keyValuePair.Value[1])
 			{
@@ -638,7 +638,7 @@ public partial class TownMng : MonoBehaviour
 				}
 			}
 		}
-		this.townStateTracker.ProcessTrackedThiefLoot();
+		this.monsterSpawner.ProcessTrackedThiefLoot();
 	}
 
 	public float GetBuffParam(string value)
@@ -657,7 +657,7 @@ public partial class TownMng : MonoBehaviour
 
 	public MonsterSpawner GetIncomeManager()
 	{
-		return this.townStateTracker;
+		return this.monsterSpawner;
 	}
 
 	public GameObject SpawnBuilding3(string building_id, Vector3 vector3, bool isEnable = true)

@@ -183,7 +183,7 @@ public partial class TownMng : MonoBehaviour
     public int CountIdleSlots()
     {
         int count = 0;
-        foreach (var slot in SlotStates)
+        foreach (var slot in MonsterUnlockStates)
         {
             if (!slot.Value[0] && !slot.Value[1])
             {

@@ -49,17 +49,17 @@ public class BarMonsterPurchase : MonoBehaviour
 
     public void OnClick()
     {
-        if (!TownMng.Instance.SlotStates.ContainsKey(monster_id))
+        if (!TownMng.Instance.MonsterUnlockStates.ContainsKey(monster_id))
         {
             Debug.LogError("怪物" + monster_id + "在月度怪物数据中没有记录");
             return;
         }
-        if (pnMonster.isHold || (!TownMng.Instance.SlotStates[monster_id][0] && TownMng.Instance.SlotStates[monster_id][1]))
+        if (pnMonster.isHold || (!TownMng.Instance.MonsterUnlockStates[monster_id][0] && TownMng.Instance.MonsterUnlockStates[monster_id][1]))
         {
-            Debug.Log("抓取状态：" + pnMonster.isHold.ToString() + "解锁状态：" + TownMng.Instance.SlotStates[monster_id][0].ToString() + "解锁条件状态：" + TownMng.Instance.SlotStates[monster_id][1].ToString());
+            Debug.Log("抓取状态：" + pnMonster.isHold.ToString() + "解锁状态：" + TownMng.Instance.MonsterUnlockStates[monster_id][0].ToString() + "解锁条件状态：" + TownMng.Instance.MonsterUnlockStates[monster_id][1].ToString());
             return;
         }
-        if (TownMng.Instance.SlotStates[monster_id][0])
+        if (TownMng.Instance.MonsterUnlockStates[monster_id][0])
         {
             Debug.Log("月度怪物限时解锁，不需要购买直接调用解锁接口。");
             CanBeUnlockToUnLock();
@@ -155,13 +155,13 @@ public class BarMonsterPurchase : MonoBehaviour
             return;
         }
 
-        if (!TownMng.Instance.SlotStates.ContainsKey(monster_id))
+        if (!TownMng.Instance.MonsterUnlockStates.ContainsKey(monster_id))
         {
             Debug.LogWarning(Strings.StringTable.txn() + monster_id + Strings.StringTable.tyu());
             return;
         }
 
-        TownMng.Instance.SlotStates[monster_id] = new List<bool> { true, true };
+        TownMng.Instance.MonsterUnlockStates[monster_id] = new List<bool> { true, true };
 
         if (RedDotManager.Instance != null && !string.IsNullOrEmpty(monster_id))
         {
@@ -180,14 +180,14 @@ public class BarMonsterPurchase : MonoBehaviour
         }
 
         // 检查必要的数据存在性
-        if (!TownMng.Instance.SlotStates.ContainsKey(monster_id))
+        if (!TownMng.Instance.MonsterUnlockStates.ContainsKey(monster_id))
         {
             Debug.LogWarning(Strings.StringTable.txn() + monster_id + Strings.StringTable.tyw());
             return;
         }
 
         // 根据解锁状态设置标记显示
-        if (TownMng.Instance.SlotStates[monster_id][0])
+        if (TownMng.Instance.MonsterUnlockStates[monster_id][0])
         {
             GameObject mark = transform.Find("img_monster/img_mark").gameObject;
             mark.SetActive(true);
@@ -198,7 +198,7 @@ public class BarMonsterPurchase : MonoBehaviour
         }
 
         // 根据解锁条件状态，设置条件标志和怪物标记的状态
-        if (TownMng.Instance.SlotStates[monster_id][1])
+        if (TownMng.Instance.MonsterUnlockStates[monster_id][1])
         {
             IsAvailable = true;
             transform.Find("img_monster/tps_lock_icon").gameObject.SetActive(false);
@@ -271,7 +271,7 @@ public class BarMonsterPurchase : MonoBehaviour
         this.GetComponent<InfoMouseEvent>().OnEnterChanged += OnMouseEnter;
         this.GetComponent<InfoMouseEvent>().OnExitChanged += OnMouseExit;
 
-        TownMng.Instance.SlotStates.TryAdd(monster_id, new List<bool> { false, true });
+        TownMng.Instance.MonsterUnlockStates.TryAdd(monster_id, new List<bool> { false, true });
         isInited = true;
 
         RegisterRedDotListener();
@@ -355,17 +355,17 @@ public class BarMonsterPurchase : MonoBehaviour
     /// </summary>
     public void CanBeUnlockToUnLock()
     {
-        if (!TownMng.Instance.SlotStates.ContainsKey(monster_id))
+        if (!TownMng.Instance.MonsterUnlockStates.ContainsKey(monster_id))
         {
             Debug.LogWarning("月度怪物数据中没有怪物" + monster_id + "请检查是否在Resources/Staticdata/OtherData/CrystalMonsterStaticData中配置该怪物，并配置工具保存该配置文件。");
             return;
         }
-        if (!TownMng.Instance.SlotStates[monster_id][0])
+        if (!TownMng.Instance.MonsterUnlockStates[monster_id][0])
         {
             return;
         }
 
-        TownMng.Instance.SlotStates[monster_id] = new List<bool> { false, false };
+        TownMng.Instance.MonsterUnlockStates[monster_id] = new List<bool> { false, false };
 
         // 红点检测
         if (RedDotManager.Instance != null && !string.IsNullOrEmpty(monster_id))

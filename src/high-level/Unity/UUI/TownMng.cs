@@ -128,7 +128,7 @@ public partial class TownMng : MonoBehaviour
 				}
 			}
 		}
-		townStateTracker.ProcessTrackedThiefLoot();
+		monsterSpawner.ProcessTrackedThiefLoot();
 	}
 
 	public void RemoveSpawnHandler(Action value)
@@ -431,7 +431,7 @@ public partial class TownMng : MonoBehaviour
 	public int CountFreeLanes()
 	{
 		int num = 0;
-		foreach (var i in this.SlotStates)
+		foreach (var i in this.MonsterUnlockStates)
 		{
 			if (!i.Value[0] && !i.Value[1])
 			{
@@ -463,7 +463,7 @@ public partial class TownMng : MonoBehaviour
 		defenseData = new DefenseData();
 		defenseData.LoadItems();
 		BuildPlots();
-		TimeOfDay = GameTime.GameTimeDay;
+		GameDay = GameTime.GameTimeDay;
 		HotPoints = 9930f;
 		HotLevel = 0;
 		HonorCount = 0;
@@ -485,7 +485,7 @@ public partial class TownMng : MonoBehaviour
 
 	public float GetCurrentProgress()
 	{
-		return lastLevelTime;
+		return gameDay;
 	}
 
 	public void AddTownChangedHandler(Action value)

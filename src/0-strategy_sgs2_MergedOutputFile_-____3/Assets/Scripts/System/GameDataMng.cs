@@ -20,9 +20,9 @@ public class GameDataMng: MonoBehaviour
 			TownMng.Instance.AddHonor(10);
 
 			TownMng.Instance.PlaceBuildingWithHero(Strings.StringTable.ww(), Strings.StringTable.ww(), Strings.StringTable.StringAt1019());
-			TownMng.Instance.SlotStates[Strings.StringTable.goa()] = new();
-			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);
-			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);
+			TownMng.Instance.MonsterUnlockStates[Strings.StringTable.goa()] = new();
+			TownMng.Instance.MonsterUnlockStates[Strings.StringTable.goa()].Add(false);
+			TownMng.Instance.MonsterUnlockStates[Strings.StringTable.goa()].Add(false);
 
 
 
@@ -32,9 +32,9 @@ public class GameDataMng: MonoBehaviour
 		{
             Debug.Log(Strings.StringTable.irg());
 			TownMng.Instance.SetAutoSpawnActive(false);
-			TownMng.Instance.SlotStates[Strings.StringTable.goa()] = new();
-			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);
-			TownMng.Instance.SlotStates[Strings.StringTable.goa()].Add(false);
+			TownMng.Instance.MonsterUnlockStates[Strings.StringTable.goa()] = new();
+			TownMng.Instance.MonsterUnlockStates[Strings.StringTable.goa()].Add(false);
+			TownMng.Instance.MonsterUnlockStates[Strings.StringTable.goa()].Add(false);
 
 		}
 		UIController.Instance.pnDecorate.GetComponent<PnDecorate>().ResetBars();

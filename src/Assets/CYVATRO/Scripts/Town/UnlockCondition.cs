@@ -78,8 +78,8 @@ public class UnlockCondition: MonoBehaviour
                         }
                         break;
                     case UnlockConditionType.Time:
-                        condition.current_value = TownMng.Instance.TimeOfDay;
-                        if (TownMng.Instance.TimeOfDay < condition.Threshold)
+                        condition.current_value = TownMng.Instance.GameDay;
+                        if (TownMng.Instance.GameDay < condition.Threshold)
                         {
                             return false;
                         }
@@ -315,8 +315,8 @@ public class UnlockCondition: MonoBehaviour
                         }
                         break;
                     case UnlockConditionType.Time:
-                        condition.current_value = TownMng.Instance.TimeOfDay;
-                        if (TownMng.Instance.TimeOfDay < condition.Threshold)
+                        condition.current_value = TownMng.Instance.GameDay;
+                        if (TownMng.Instance.GameDay < condition.Threshold)
                         {
                             return false;
                         }
@@ -552,8 +552,8 @@ public class UnlockCondition: MonoBehaviour
                         }
                         break;
                     case UnlockConditionType.Time:
-                        condition.current_value = TownMng.Instance.TimeOfDay;
-                        if (TownMng.Instance.TimeOfDay < condition.Threshold)
+                        condition.current_value = TownMng.Instance.GameDay;
+                        if (TownMng.Instance.GameDay < condition.Threshold)
                         {
                             return false;
                         }

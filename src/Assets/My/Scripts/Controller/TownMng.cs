@@ -624,10 +624,10 @@ public partial class TownMng : MonoBehaviour
             HotLevel = ConfigTable.GetAllRows().Count - 1;
         }
 
-        townStateTracker.TickFieldSpawn(monsters, altar, genMonsterPos, HotLevel);
-        goblinThief = townStateTracker.GetTrackedMonster();
-        townStateTracker.TickAltarSpawn(monsters, altar, genMonsterPos, HotLevel);
-        foxMerchant = townStateTracker.GetSpawnedMonster();
+        monsterSpawner.TickFieldSpawn(monsters, altar, genMonsterPos, HotLevel);
+        goblinThief = monsterSpawner.GetTrackedMonster();
+        monsterSpawner.TickAltarSpawn(monsters, altar, genMonsterPos, HotLevel);
+        foxMerchant = monsterSpawner.GetSpawnedMonster();
 
         // 몬스터 갯수 제한 알고리즘
         if (RemoveDeadMonsters() < int.Parse(ConfigTable.GetRow(HotLevel.ToString()).GetMonsterLimit()))
@@ -963,7 +963,7 @@ public partial class TownMng : MonoBehaviour
     public int GetLockedMemberCount()
     {
         int result = 0;
-        foreach (KeyValuePair<string, List<bool>> guidList in SlotStates)
+        foreach (KeyValuePair<string, List<bool>> guidList in MonsterUnlockStates)
         {
             if (!guidList.Value[0] && !guidList.Value[1])
             {

@@ -20,7 +20,7 @@ public partial class TownMng : MonoBehaviour {
         else
             SetAutoSpawnActive (true);
 
-        TimeOfDay = GameTime.GameTimeDay;
+        GameDay = GameTime.GameTimeDay;
 
         if (IsAutoSpawnActive && !tutorial_ban_auto_spawn) {
             GenerateMonster ();
@@ -215,8 +215,8 @@ public partial class TownMng : MonoBehaviour {
     /// 设置进度比例
     ///</summary>
     public void SetProgressRatio (float hotValue) {
-        if (progressRatio != hotValue) {
-            progressRatio = hotValue;
+        if (hotPoints != hotValue) {
+            hotPoints = hotValue;
             hotChangedHandlers?.Invoke ();
         }
     }
@@ -327,8 +327,8 @@ public partial class TownMng : MonoBehaviour {
     /// 设置标记表
     ///</summary>
     public void SetFlagTable (Dictionary<string, List<bool>> value) {
-        if (arrowFlagsByKey != value) {
-            arrowFlagsByKey = value;
+        if (monsterUnlockStates != value) {
+            monsterUnlockStates = value;
             monsterUnlockChangedHandlers?.Invoke ();
         }
     }
@@ -621,8 +621,8 @@ public partial class TownMng : MonoBehaviour {
     private Dictionary<string, DecorateController> decoratesByKey = new Dictionary<string, DecorateController> ();
     [SerializeField]
     private float building_distance = 100f;
-    private float lastLevelTime = -1f;
-    private float progressRatio = 0.99f;
+    private float gameDay = -1f;
+    private float hotPoints = 0.99f;
     [SerializeField]
     private int _hot_level = -1;
     public int town_level = -1;
@@ -633,9 +633,9 @@ public partial class TownMng : MonoBehaviour {
     /// 是否启用自动刷新
     /// </summary>
     public bool IsAutoSpawnActive = true;
-    private Dictionary<string, List<bool>> arrowFlagsByKey = new Dictionary<string, List<bool>> ();
+    private Dictionary<string, List<bool>> monsterUnlockStates = new Dictionary<string, List<bool>> ();
     public float genTime = 9f;
-    private MonsterSpawner townStateTracker = new MonsterSpawner ();
+    private MonsterSpawner monsterSpawner = new MonsterSpawner ();
     /// <summary>
     /// 建筑箭头集合
     /// </summary>

@@ -344,7 +344,7 @@ public partial class TownMng : MonoBehaviour
 
     public Dictionary<string, List<bool>> GetArrowFlagMap()
     {
-        return arrowFlagsByKey;
+        return monsterUnlockStates;
     }
 
     public void RegisterSpawnedUnit(GameObject gameObject)
