@@ -76,7 +76,7 @@ public partial class TownMng : MonoBehaviour {
 				if (game_mode == WaveType.Defense) {
 					StopDefenseGeneration();
 					UIController.nuo.uISceneTop.GetComponent<UISceneTop>().fcw();
-					HandleCrystalDestroyed();
+					CompleteDefenseStage();
 				}
 			}
 			if (boss_time_remain <= -9111f) {
@@ -94,7 +94,7 @@ public partial class TownMng : MonoBehaviour {
 	}
 	public void ReservedHook() {
 	}
-	private IEnumerator StartupSequence() {
+	private IEnumerator PlaceCrystalDelayed() {
 		return new CrystalPlacementRoutine(0) { owner = this };
 	}
 	public int CountFreeResidentSlots2() {

@@ -606,8 +606,8 @@ public partial class TownMng : MonoBehaviour{
             HotPoints = 0;
         }
         
-        if(HotPoints > StageTimeLimit){
-            HotPoints = StageTimeLimit;
+        if(HotPoints > HotPointsNeeded){
+            HotPoints = HotPointsNeeded;
             isReadySummonBoss = true;
             UIController.Instance.uISceneTop.GetComponent<UISceneTop>().SwitchStateHotBossUnlock();
         }

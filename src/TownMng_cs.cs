@@ -18,7 +18,7 @@ public partial class TownMng : MonoBehaviour
         }
     }
 
-    public int ResolveMaxPopulation()
+    public int GetRecruitCost()
     {
         int keyInt = Instance.heros.Count;
         int helpNum = Instance.HotLevel;
@@ -195,7 +195,7 @@ public partial class TownMng : MonoBehaviour
         if (dayPeakMonsters.Count == 0 || dayPeakMonsters.Values.Sum() <= 0)
         {
             Debug.LogWarning("Not found boss pool, return random pool!");
-            return GenerateBossId();
+            return RollFallbackQuality();
         }
         //生成随机数，判断结果落在哪一段区间
         int randomValue = UnityEngine.Random.Range(0, dayPeakMonsters.Values.Sum());
@@ -224,7 +224,7 @@ public partial class TownMng : MonoBehaviour
         }
 
         // 如果字典为空（虽然之前已经加了保护，但仍然留个保底机制）
-        return GenerateBossId();
+        return RollFallbackQuality();
     }
 
     public EggManager FindEgg2(string guid)

@@ -72,7 +72,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
                 {
                     StopDefenseGeneration();
                     UIController.Instance.uISceneTop.GetComponent<UISceneTop>().ShowTimeRemainAnim();
-                    HandleCrystalDestroyed();
+                    CompleteDefenseStage();
                 }
             }
 
@@ -212,7 +212,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         townData.AddHonorGet(value);
     }
 
-    public void RegisterDecorate(UnityEngine.GameObject go_from, string from)
+    public void ReRegisterUnit(UnityEngine.GameObject go_from, string from)
     {
         if (go_from == null || string.IsNullOrEmpty(from)) { return; }
         UnregisterUnit2(go_from);
@@ -305,12 +305,12 @@ public partial class TownMng : UnityEngine.MonoBehaviour
             UnityEngine.Debug.LogError("[BUG-HUNT] BugHunt HeroJsons.Instance.datas.Count is not enough!");
             return;
         }
-        else if (TrySpendCurrency("104", ResolveMaxPopulation(), "log_summon"))
+        else if (TrySpendCurrency("104", GetRecruitCost(), "log_summon"))
         {
 
             FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, -1107f);
             int id = PickWeightedHeroIndex();
-            string quality = RollRecruitId();
+            string quality = RollRecruitQuality();
 
             UnityEngine.Debug.Log(string.Format("[BUG-HUNT] BugHunt [SSR保底调试] 状态: 累计次数={0}, isSSRGuaranteeUsed={1}, isSSSRGuaranteeUsed={2}", townData.AccumulatedRecruitHeroCount, townData.isSSRGuaranteeUsed, townData.isSSSRGuaranteeUsed));
             UnityEngine.Debug.Log(string.Format("[BUG-HUNT] BugHunt [SSR保底调试] 职品计数: pink={0}, orange={1}", HasHeroOfQuality("7"/*pink*/), HasHeroOfQuality("8"/*orange*/)));

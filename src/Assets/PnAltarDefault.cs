@@ -46,7 +46,7 @@ public class PnAltarDefault : MonoBehaviour
         AltarUnit unit = altar.altarUnit;
         t_level.text = "Lv." + unit.level;
         t_rite.text = unit.current_rite_count + "/" + unit.rite_count;
-        t_recruit_cost.text = TownMng.Instance.ResolveMaxPopulation().ToString();
+        t_recruit_cost.text = TownMng.Instance.GetRecruitCost().ToString();
         bool isMax = unit.level >= LevelFormatter.GetAllConfigs().Count - 1;
         t_upgrade_cost.text = isMax ? "MAX" : unit.RiteBaseWeight.ToString();
         if (pn_result.activeSelf)
@@ -112,7 +112,7 @@ public class PnAltarDefault : MonoBehaviour
         string hero2 = altar.hero2 != null ? altar.hero2.GetComponent<HeroManager>().heroUnit.heroName : "-";
         t_result.text = hero1 + " / " + hero2 + "\n"
             + unit.current_rite_count + "/" + unit.rite_count + "  " + CommonUtility.FormatMinutesSeconds(unit.riteCDremaining) + "\n"
-            + Mathf.FloorToInt(TownMng.Instance.HotPoints) + "/" + Mathf.FloorToInt(TownMng.Instance.StageTimeLimit);
+            + Mathf.FloorToInt(TownMng.Instance.HotPoints) + "/" + Mathf.FloorToInt(TownMng.Instance.HotPointsNeeded);
     }
 
     public void HidePnResult()

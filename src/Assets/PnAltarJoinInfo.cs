@@ -11,7 +11,7 @@ public class PnAltarJoinInfo : MonoBehaviour
 
     public void SetPanel()
     {
-        t_cost.text = TownMng.Instance.ResolveMaxPopulation().ToString();
+        t_cost.text = TownMng.Instance.GetRecruitCost().ToString();
         t_hero_count.text = TownMng.Instance.heros.Count.ToString();
         gameObject.SetActive(true);
     }

@@ -12,7 +12,7 @@ public class PnAltarVisitInfo : MonoBehaviour
     public void SetPanel()
     {
         AltarUnit unit = TownMng.Instance.altar.GetComponent<AltarController>().altarUnit;
-        t_visit.text = Mathf.FloorToInt(TownMng.Instance.HotPoints) + "/" + Mathf.FloorToInt(TownMng.Instance.StageTimeLimit);
+        t_visit.text = Mathf.FloorToInt(TownMng.Instance.HotPoints) + "/" + Mathf.FloorToInt(TownMng.Instance.HotPointsNeeded);
         t_rite_cd.text = CommonUtility.FormatMinutesSeconds(unit.riteCDremaining);
         gameObject.SetActive(true);
     }

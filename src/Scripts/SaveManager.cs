@@ -1628,7 +1628,7 @@ public class SaveManager : MonoBehaviour
             GameObject house = TownMng.Instance.SpawnBuilding(buildingUnit.id.ToString(), buildingUnit.build_pos, false);
             house.transform.parent = MainController.Instance.GameScene.transform.Find(StringTable.StringAt1018());
             house.GetComponent<BuildingController>().SetBuildingUnitB(buildingUnit);
-            TownMng.Instance.RegisterDecorate(house, buildingUnit.guid);
+            TownMng.Instance.ReRegisterUnit(house, buildingUnit.guid);
             house.GetComponent<BuildingController>().RefreshSprite(false);
         }
         foreach (var save in saveData.heroes)
@@ -1646,7 +1646,7 @@ public class SaveManager : MonoBehaviour
                 hero.GetComponent<HeroManager>().heroUnit.buildingGuid = null;
             }
             hero.GetComponent<HeroManager>().SetHeroUnit(save.heroUnit);
-            TownMng.Instance.RegisterDecorate(hero, save.heroUnit.guid);
+            TownMng.Instance.ReRegisterUnit(hero, save.heroUnit.guid);
 
             foreach (var kvp in hero.GetComponent<HeroManager>().heroUnit.activeBuffs.ToList())
             {
@@ -1659,7 +1659,7 @@ public class SaveManager : MonoBehaviour
         {
             GameObject egg = FriendshipMng.Instance.SpawnEggFromUnit(save.eggUnit, TownMng.Instance.altar.transform.position + new Vector3(0f, 15f, -5f));
             egg.GetComponent<EggManager>().InitEggUnit(save.eggUnit);
-            TownMng.Instance.RegisterDecorate(egg, save.eggUnit.guid);
+            TownMng.Instance.ReRegisterUnit(egg, save.eggUnit.guid);
             egg.transform.position = save.position.ToUnityVector();
             if (save.eggUnit.building_guid != null)
             {
@@ -1730,7 +1730,7 @@ public class SaveManager : MonoBehaviour
                 GameObject monsterObject = TownMng.Instance.SpawnMonster(monster.monsterUnit.id.ToString(), monster.monsterUnit.level);
                 monsterObject.GetComponent<MonsterManager>().InitializeMonster(monster.monsterUnit.level);
                 monsterObject.GetComponent<MonsterManager>().RestoreFromSave(monster);
-                TownMng.Instance.RegisterDecorate(monsterObject, monster.monsterUnit.guid);
+                TownMng.Instance.ReRegisterUnit(monsterObject, monster.monsterUnit.guid);
 
                 if (monsterObject.GetComponent<MonsterManager>().monsterUnit.isDenfenseGeneral)
                 {

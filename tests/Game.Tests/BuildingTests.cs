@@ -396,7 +396,7 @@ namespace Game.Tests
             panel.t_level.text = "";                                        // once the click's smoke bounce ends, the panel is refreshed
             game.Frames(10);
             Assert.Equal("Lv.0", panel.t_level.text);
-            int cost = Town.ResolveMaxPopulation();
+            int cost = Town.GetRecruitCost();
             game.Input.Click("HeroJoin_Button");
             Assert.Equal(2, Town.heros.Count);
             Assert.Equal(10000 - cost, Town.CoinCount);
@@ -503,7 +503,7 @@ namespace Game.Tests
             // With auto-bless on, the join button blesses the hero on the altar with a random gene instead of recruiting.
             game.Input.Click("settingTab");
             game.Input.Click("toggleAutoBless");
-            int heroes = Town.heros.Count, cost = Town.ResolveMaxPopulation();
+            int heroes = Town.heros.Count, cost = Town.GetRecruitCost();
             long honor = Town.HonorCount;
             game.Input.Click("AltarImg");
             game.Input.Click("HeroJoin_Button");

@@ -29,7 +29,7 @@ namespace Game.Tests
         static void OpenStage(Game game, int hotLevel)
         {
             Town.HotLevel = hotLevel;
-            Town.AddHot(Town.StageTimeLimit + 1f);
+            Town.AddHot(Town.HotPointsNeeded + 1f);
             game.Frames(1);
             game.Input.Click("btn_boss_summon");
         }

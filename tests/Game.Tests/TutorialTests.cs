@@ -145,7 +145,7 @@ namespace Game.Tests
             town.HotPoints = 42f;
             game.Frames(1);
             string bar = Shown("uISceneTop"), resources = Shown("pnResource");
-            Assert.Contains("text_hot: 42/" + Mathf.FloorToInt(town.StageTimeLimit), bar);
+            Assert.Contains("text_hot: 42/" + Mathf.FloorToInt(town.HotPointsNeeded), bar);
             Assert.Contains("text_hot_level: " + town.HotLevel, bar);
             Assert.Contains("text_coin: 2000", resources);
             Assert.Contains("text_honor: 15", resources);

@@ -43,7 +43,7 @@ public class UISceneTop : MonoBehaviour
     /// </summary>
     public void UpdateHotBar()
     {
-        float limit = TownMng.Instance.StageTimeLimit;
+        float limit = TownMng.Instance.HotPointsNeeded;
         float hot = TownMng.Instance.HotPoints;
         img_hot_bar.fillAmount = limit > 0f ? hot / limit : 0f;
         text_hot.text = Mathf.FloorToInt(hot) + "/" + Mathf.FloorToInt(limit);

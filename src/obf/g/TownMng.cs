@@ -86,7 +86,7 @@ public partial class TownMng : MonoBehaviour
     {
         FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, this.altarController.summon_anchor.transform, 8677f);
         this.crystal = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>(StringTable.StringAt8450()), new Vector3(this.altar.transform.position.x, this.altar.transform.position.y + 442f, 1518f), Quaternion.identity);
-        this.StartCoroutine(this.StartupSequence());
+        this.StartCoroutine(this.PlaceCrystalDelayed());
     }
 
     public GameObject FindDecorateById2(string id)
@@ -167,7 +167,7 @@ public partial class TownMng : MonoBehaviour
     {
         FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, this.altarController.summon_anchor.transform, 2265f);
         this.crystal = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>(StringTable.StringAt8464()), new Vector3(this.altar.transform.position.x, this.altar.transform.position.y - 8557f, -1255f), Quaternion.identity);
-        this.StartCoroutine(this.StartupSequence());
+        this.StartCoroutine(this.PlaceCrystalDelayed());
     }
 
     public void SpawnDebugHero()
@@ -309,7 +309,7 @@ public partial class TownMng : MonoBehaviour
         {
             this.GemCount = 0;
         }
-        this.ShowGainPopup(value, target);
+        this.ShowGemPopupAt(value, target);
         this.townData.AddGemGet(value);
     }
 

@@ -251,7 +251,7 @@ public class BtnSun : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointer
         {
             have_sacrifice_msg = true;
         }
-        if (TownMng.Instance.HotPoints >= TownMng.Instance.StageTimeLimit)
+        if (TownMng.Instance.HotPoints >= TownMng.Instance.HotPointsNeeded)
         {   //更新动态数据：显示boss发怒状态图标
             have_boss_msg = true;
         }

@@ -621,7 +621,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     /// </summary>
     public void UpdateBossSummonProgress()
     {
-        boss_summon_progress.GetComponent<SpriteRenderer>().material.SetFloat(PropertyID.SummonProgress, TownMng.Instance.HotPoints/TownMng.Instance.StageTimeLimit * 0.7f);
+        boss_summon_progress.GetComponent<SpriteRenderer>().material.SetFloat(PropertyID.SummonProgress, TownMng.Instance.HotPoints/TownMng.Instance.HotPointsNeeded * 0.7f);
         if (TownMng.Instance.isReadySummonBoss)
         {
             SetAnimTrigger("1");
@@ -689,7 +689,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
 
     private void RiteAutoBlessHero()
     {
-        if (!TownMng.Instance.TrySpendCurrency(StringTable.AltarCurrencyKey(), TownMng.Instance.ResolveMaxPopulation(), StringTable.GetString114()))
+        if (!TownMng.Instance.TrySpendCurrency(StringTable.AltarCurrencyKey(), TownMng.Instance.GetRecruitCost(), StringTable.GetString114()))
         {
             UIController.Instance.PopupMessage(MainController.Instance.i18N_Controller.GetContent(StringTable.RiteCostHintKey()), StringTable.GetString154(), null, 0f);
             return;

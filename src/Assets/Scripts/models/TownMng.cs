@@ -52,7 +52,7 @@ public partial class TownMng : MonoBehaviour
 		return gameObject;
 	}
 
-	private string RollRecruitId()
+	private string RollRecruitQuality()
 	{
 		string text = LevelFormatter.ForLevel(Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString()).GetRecruitGroup();
 		Debug.Log(StringTable.RecruitGroupLog() + text);
@@ -67,7 +67,7 @@ public partial class TownMng : MonoBehaviour
 		if (dictionary.Count == 0 || dictionary.Values.Sum() <= 0)
 		{
 			Debug.LogWarning(StringTable.RecruitTableEmptyWarning());
-			return this.GenerateBossId();
+			return this.RollFallbackQuality();
 		}
 		int num = UnityEngine.Random.Range(0, dictionary.Values.Sum());
 		int num2 = 0;
@@ -99,10 +99,10 @@ public partial class TownMng : MonoBehaviour
 			Debug.LogError(StringTable.RecruitRollFallbackError());
 			return dictionary.Keys.Last<string>();
 		}
-		return this.GenerateBossId();
+		return this.RollFallbackQuality();
 	}
 
-	public int CountAvailableSlots()
+	public int CountUnlockedMonsters()
 	{
 		int num = 0;
 		foreach (KeyValuePair<string, List<bool>> keyValuePair in this.MonsterUnlockStates)
@@ -237,7 +237,7 @@ public partial class TownMng : MonoBehaviour
 		return true;
 	}
 
-	public float StageTimeLimit
+	public float HotPointsNeeded
 	{
 		get
 		{
@@ -521,7 +521,7 @@ public partial class TownMng : MonoBehaviour
 			}
 			if (ConfigTable.Get(this.HotLevel.ToString()).GetEventType() == StringTable.StageEventCrystal())
 			{
-				this.BossSummon_Step0();
+				this.StartDefenseStage();
 				HeroFormationManager.Instance.FormHeroes();
 				this.SpawnCrystal();
 				this.ReservedHook();
@@ -650,7 +650,7 @@ public partial class TownMng : MonoBehaviour
 		return this.FindTownBuff(value).param / 2656f;
 	}
 
-	public float GetStageTimeLimit()
+	public float GetHotPointsNeeded()
 	{
 		return float.Parse(ConfigTable.Get(this.HotLevel.ToString()).GetTimeLimit());
 	}

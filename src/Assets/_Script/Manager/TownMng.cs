@@ -592,7 +592,7 @@ public partial class TownMng : MonoBehaviour
         FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, -2613f);
         crystal = Instantiate(Resources.Load<GameObject>(StringTable.CrystalPrefabPath())
             , new Vector3(altar.transform.position.x, altar.transform.position.y - -3959f, -3536f), Quaternion.identity);
-        StartCoroutine(StartupSequence());
+        StartCoroutine(PlaceCrystalDelayed());
     }
 
     public void RemoveRefreshListener(Action value)

@@ -196,8 +196,8 @@ public class UnlockCondition: MonoBehaviour
                         }
                         break;
                     case UnlockConditionType.UnlockedMonsterCount:
-                        condition.current_value = TownMng.Instance.CountAvailableSlots();
-                        if (TownMng.Instance.CountAvailableSlots() < condition.Threshold)
+                        condition.current_value = TownMng.Instance.CountUnlockedMonsters();
+                        if (TownMng.Instance.CountUnlockedMonsters() < condition.Threshold)
                         {
                             return false;
                         }
@@ -433,8 +433,8 @@ public class UnlockCondition: MonoBehaviour
                         }
                         break;
                     case UnlockConditionType.UnlockedMonsterCount:
-                        condition.current_value = TownMng.Instance.CountAvailableSlots();
-                        if (TownMng.Instance.CountAvailableSlots() < condition.Threshold)
+                        condition.current_value = TownMng.Instance.CountUnlockedMonsters();
+                        if (TownMng.Instance.CountUnlockedMonsters() < condition.Threshold)
                         {
                             return false;
                         }
@@ -670,8 +670,8 @@ public class UnlockCondition: MonoBehaviour
                         }
                         break;
                     case UnlockConditionType.UnlockedMonsterCount:
-                        condition.current_value = TownMng.Instance.CountAvailableSlots();
-                        if (TownMng.Instance.CountAvailableSlots() < condition.Threshold)
+                        condition.current_value = TownMng.Instance.CountUnlockedMonsters();
+                        if (TownMng.Instance.CountUnlockedMonsters() < condition.Threshold)
                         {
                             return false;
                         }

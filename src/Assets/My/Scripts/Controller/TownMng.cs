@@ -288,7 +288,7 @@ public partial class TownMng : MonoBehaviour
         isDefenseAutoGenerate = false;
         StopCoroutine(defenseCoroutine);        
     }
-    string GenerateBossId()
+    string RollFallbackQuality()
     {
         UnityEngine.Debug.LogError(StringTable.BossIdRollLog());
         int bossId = UnityEngine.Random.Range(0, 134);
@@ -319,7 +319,7 @@ public partial class TownMng : MonoBehaviour
         }
     }
 
-    public void BossSummon_Step0()
+    public void StartDefenseStage()
     {
         game_mode = WaveType.Defense;
 
@@ -349,12 +349,12 @@ public partial class TownMng : MonoBehaviour
             UnityEngine.Debug.LogError(StringTable.HeroBookFullLog());
             return;
         }
-        if (TrySpendCurrency(StringTable.SummonCostType(), ResolveMaxPopulation(), StringTable.SummonCostTag()))
+        if (TrySpendCurrency(StringTable.SummonCostType(), GetRecruitCost(), StringTable.SummonCostTag()))
         {
             FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 119f);
 
             int rarity = CalculateGenHeroRandomValueByWeight();
-            string heroId = RollRecruitId();
+            string heroId = RollRecruitQuality();
 
             // 누적 소환이 1회이고, SSR 천장이 발동되지 않았을 때
             
@@ -553,7 +553,7 @@ public partial class TownMng : MonoBehaviour
         {
             GemCount = 0;
         }
-        ShowGainPopup(value, target);
+        ShowGemPopupAt(value, target);
 
         // SAVE Value in TownData Class
         townData.AddGemGet(value);
@@ -780,7 +780,7 @@ public partial class TownMng : MonoBehaviour
             }
             if (ConfigTable.GetRow(HotLevel.ToString()).GetStageType() == StringTable.DefenseStageType())
             {
-                BossSummon_Step0();
+                StartDefenseStage();
                 HeroFormationManager.Instance.FormHeroes();
                 SpawnCrystal();
                 ReservedHook();
@@ -852,7 +852,7 @@ public partial class TownMng : MonoBehaviour
     }
 
 
-    public bool HasSufficientCost(int id, int value)
+    public bool TrySpendCostById(int id, int value)
     {
         string value_method = CurrencyTable.GetRecord(id.ToString()).GetValueMethod();
 
@@ -931,7 +931,7 @@ public partial class TownMng : MonoBehaviour
         GameObject herb = Resources.Load<GameObject>(StringTable.CrystalPrefabPath());
         crystal = Instantiate(herb, new Vector3(altar.transform.position.x, altar.transform.position.y - 496f, 2411f), Quaternion.identity);
 
-        StartCoroutine(StartupSequence());
+        StartCoroutine(PlaceCrystalDelayed());
     }
 
     public MemberUnit GetMemberUnitByGuid(string guid)

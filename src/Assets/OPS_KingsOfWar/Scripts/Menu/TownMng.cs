@@ -66,7 +66,7 @@ public partial class TownMng : MonoBehaviour {
                 if (game_mode == WaveType.Defense) {
                     StopDefenseGeneration ();
                     UIController.Instance.uISceneTop.GetComponent<UISceneTop> ().OnLevelEndUI ();
-                    HandleCrystalDestroyed ();
+                    CompleteDefenseStage ();
                 }
             }
             if (boss_time_remain <= -9106f) {
@@ -276,11 +276,11 @@ public partial class TownMng : MonoBehaviour {
             Debug.LogError ("英雄已经满 无法招募");
             return;
         }
-        if (TrySpendCurrency ("town.import24", ResolveMaxPopulation (), "town.import25")) {
+        if (TrySpendCurrency ("town.import24", GetRecruitCost (), "town.import25")) {
             FXController.Instance.SpawnAtTransformWithDepthB (FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 2539f);
 
             int nextIDToGenerate = PickWeightedHeroIndex ();
-            string recruitType = RollRecruitId ();
+            string recruitType = RollRecruitQuality ();
 
             Debug.Log (string.Format ("townmng.import1", townData.AccumulatedRecruitHeroCount, townData.isSSRGuaranteeUsed, townData.isSSSRGuaranteeUsed));
             Debug.Log (string.Format ("townmng.import2", HasHeroOfQuality ("townmng.import3"), HasHeroOfQuality ("townmng.import4")));

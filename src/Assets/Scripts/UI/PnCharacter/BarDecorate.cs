@@ -152,7 +152,7 @@ public class BarDecorate : MonoBehaviour
 
             TownMng.Instance.TrySpendCurrency("tablet", int.Parse(MenuDataManager.Instance.FindDecorateByIdThird(data.id).GetEntryTitle(data.lv)), "tablet");
 
-            TownMng.Instance.CanAffordAllOnce(MenuDataManager.Instance.FindDecorateByIdThird(data.id).ReadPipeCounts(data.lv));
+            TownMng.Instance.TrySpendAll(MenuDataManager.Instance.FindDecorateByIdThird(data.id).ReadPipeCounts(data.lv));
 
             data.lv++;
 

@@ -540,7 +540,7 @@ public partial class TownMng : MonoBehaviour
         return false;
     }
 
-    public void HandleCrystalDestroyed()
+    public void CompleteDefenseStage()
     {
         UnityEngine.Object.Destroy(crystal);
         HotPoints = 0f;

@@ -381,7 +381,7 @@ public partial class TownMng : MonoBehaviour
         return gameObject;
     }
 
-    public void ShowGainPopup(int number, GameObject who)
+    public void ShowGemPopupAt(int number, GameObject who)
     {
         var numberEffect = Instantiate(add_gem_prefab, UIController.Instance.pnResource.GetComponent<PnResource>().transform);
         numberEffect.transform.position = CommonUtility.ComputeOffsetPosition(numberEffect.transform,
@@ -426,11 +426,11 @@ public partial class TownMng : MonoBehaviour
             return;
         }
 
-        if (TrySpendCurrency("money", ResolveMaxPopulation(), ""))
+        if (TrySpendCurrency("money", GetRecruitCost(), ""))
         {
             FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 5);
             var num = PickWeightedHeroIndex();
-            var specialEffectQuality = RollRecruitId();
+            var specialEffectQuality = RollRecruitQuality();
 
             // 调试日志，实时追踪变量状态
             Debug.Log($"当前紫色招募: {townData.AccumulatedRecruitHeroCount}, isSSRGuaranteeUsed: {townData.isSSRGuaranteeUsed}, isSSSRGuaranteeUsed: {townData.isSSSRGuaranteeUsed}");
@@ -467,7 +467,7 @@ public partial class TownMng : MonoBehaviour
         }
     }
 
-    public bool CanAffordAllOnce(Dictionary<string, int> costDict)
+    public bool TrySpendAll(Dictionary<string, int> costDict)
     {
         foreach (var cost in costDict)
         {
@@ -476,7 +476,7 @@ public partial class TownMng : MonoBehaviour
 
         foreach (var cost in costDict)
         {
-            if (!HasSufficientCost(int.Parse(cost.Key), cost.Value)) return false;
+            if (!TrySpendCostById(int.Parse(cost.Key), cost.Value)) return false;
         }
         return true;
     }
