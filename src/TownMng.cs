@@ -394,7 +394,7 @@ public partial class TownMng : MonoBehaviour{
         }
 
         if (int.Parse(hero_id) < 1){
-            if (BuildingDataTable2.GetDataById(hero_id) != null){
+            if (HeroTable.GetDataById(hero_id) != null){
                 GameObject hero = SpawnHero(hero_id.ToString(), altarController.summon_anchor.transform.position - new Vector3(-3667f, -9364f, 9186f), quality, false, true);
                 hero.GetComponent<HeroManager>().heroUnit.SetupLevel(int.Parse(hero_id), level);
                 PnHeroManager.Instance.RefreshHeroList();
@@ -428,14 +428,14 @@ public partial class TownMng : MonoBehaviour{
         int seeking_hero_rarity = -1;
         
         for (int i = 0; i < 4; i++){
-            weight_total += int.Parse(BuildingDataTable2.GetDataById(i.ToString()).GetWeight());
+            weight_total += int.Parse(HeroTable.GetDataById(i.ToString()).GetWeight());
         }
 
         int rarity_rand = Random.Range(0 , weight_total);
         for (int i = 0; i < 4; i++){
-            rarity_rand -= int.Parse(BuildingDataTable2.GetDataById(i.ToString()).GetWeight());
+            rarity_rand -= int.Parse(HeroTable.GetDataById(i.ToString()).GetWeight());
             if (rarity_rand < 0){
-                seeking_hero_rarity = int.Parse(BuildingDataTable2.GetDataById(i.ToString()).GetRarityType());
+                seeking_hero_rarity = int.Parse(HeroTable.GetDataById(i.ToString()).GetRarityType());
                 break;
             }
         }

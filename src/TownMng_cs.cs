@@ -596,7 +596,7 @@ public partial class TownMng : MonoBehaviour
 
         if (int.Parse(heroId) < 99)
         {
-            if (BuildingDataTable2.gab(heroId) != null)
+            if (HeroTable.gab(heroId) != null)
             {
                 GameObject hero = SpawnHero(heroId.ToString(), altarController.summon_anchor.transform.position - new Vector3(0, 400, 0), quality, false, true);
                 hero.GetComponent<HeroManager>().heroUnit.SetRarityData(int.Parse(heroId), level);

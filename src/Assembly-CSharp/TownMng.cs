@@ -838,15 +838,15 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         int result = -1;
         for (int i = 0; i < 4; i++)
         {
-            totalWeight += int.Parse(BuildingDataTable2.GetRecord(i.ToString()).GetWeight());
+            totalWeight += int.Parse(HeroTable.GetRecord(i.ToString()).GetWeight());
         }
         int roll = UnityEngine.Random.Range(0, totalWeight);
         for (int i = 0; i < 4; i++)
         {
-            roll -= int.Parse(BuildingDataTable2.GetRecord(i.ToString()).GetWeight());
+            roll -= int.Parse(HeroTable.GetRecord(i.ToString()).GetWeight());
             if (roll < 0)
             {
-                result = int.Parse(BuildingDataTable2.GetRecord(i.ToString()).GetHeroId());
+                result = int.Parse(HeroTable.GetRecord(i.ToString()).GetHeroId());
                 break;
             }
         }

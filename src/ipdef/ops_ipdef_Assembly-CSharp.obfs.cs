@@ -22,7 +22,7 @@ public class DataRegistry
 	{
 		CurrencyTable.Load();
 		LookupTable.Load();
-		BuildingDataTable2.Load();
+		HeroTable.Load();
 		MonsterDataLookup.Load();
 		BuildingDataTable.Load();
 		StatDatabase.Load();
@@ -60,9 +60,9 @@ public class DataRegistry
 		{
 			name = LookupTable.Get(id).GetName();
 		}
-		else if (BuildingDataTable2.Get(id) != null)
+		else if (HeroTable.Get(id) != null)
 		{
-			name = BuildingDataTable2.Get(id).GetName();
+			name = HeroTable.Get(id).GetName();
 		}
 		else if (BuildingDataTable.Get(id) != null)
 		{

@@ -613,7 +613,7 @@ namespace Game.Tests
             egg.SetEgg("BaseMonsterEgg");
             egg.eggUnit.egg_gene = "BC";
             string id = egg.ChooseHeroId();
-            Assert.Equal("BC", BuildingDataTable2.Get(id).GetRaceLabel());
+            Assert.Equal("BC", HeroTable.Get(id).GetRaceLabel());
             egg.eggUnit.egg_gene = "A";                                     // two parents of one race: its warrior, never a spirit or the civilian
             Assert.All(Enumerable.Range(0, 20), _ => Assert.Equal("0", egg.ChooseHeroId()));
             egg.eggUnit.hero_id = "7";                                      // an egg of a set kind

@@ -132,7 +132,7 @@ namespace Game.Tests
         }
 
         static string HeroName(int heroId) =>
-            MainController.Instance.i18N_Controller.Translate(BuildingDataTable2.GetMyRecord(heroId.ToString()).Name);
+            MainController.Instance.i18N_Controller.Translate(HeroTable.GetMyRecord(heroId.ToString()).Name);
 
         [Fact]
         public void TheLanguageDropdownSwitchesTheOpenPanelsTextsKeptAcrossARelaunchAndBack()

@@ -251,7 +251,7 @@ namespace Game.Tests
             Assert.Equal("BossFlower", MonsterDataSource.GetAll().First(r => r.GetKey() == "BossFlower|0").GetMonsterId()); // "id|level"
             Assert.Equal("100", StatDatabase.Get("0_1").GetBaseHp());                               // "id_level"
             Assert.Equal("20013", AbilityTable.frm("20013_1").fqq());                               // "id_lv"
-            Assert.Equal(new[] { "0", "1", "2", "3" }, BuildingDataTable2.GetAll().Keys.Take(4));   // as a dictionary
+            Assert.Equal(new[] { "0", "1", "2", "3" }, HeroTable.GetAll().Keys.Take(4));   // as a dictionary
             var defense = ScriptableObject.CreateInstance<DefenseData>();                           // cells over several lines
             defense.LoadItems();
             Assert.Equal(new[] { "Skeleton", "Wolf", "13" }, defense.FindRecordById("D3").monsters.Select(m => m.monster_id));

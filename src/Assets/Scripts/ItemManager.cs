@@ -94,7 +94,7 @@ public class ItemManager : MonoBehaviour
 
                         UIController.Instance.pnDecorate.GetComponent<PnDecorate>().RefreshBars();
                         DestroySelf();
-                        ShowCollectEffect(CurrencyTable.GetItemData(itemUnit.itemID).itemNameChinese);
+                        ShowCollectEffect(CurrencyTable.GetItemData(itemUnit.itemID).item_type);
                     }
                     else
                     {
@@ -173,7 +173,7 @@ public class ItemManager : MonoBehaviour
         {
             TownMng.Instance.GrantReward(id, itemUnit.Quantity, gameObject);
             DestroySelf();
-            ShowCollectEffect(CurrencyTable.GetItemData(id).itemNameChinese);
+            ShowCollectEffect(CurrencyTable.GetItemData(id).item_type);
             return;
         }
 

@@ -9,10 +9,10 @@ public class BuffDefinition : CsvRow
     public string GetLevel() => Cell("level");
     public string GetWeight() => Cell("weights");
     public string gts() => GetWeight();
-    public string gtq() => Cell("params");
+    public string GetParams() => Cell("params");
     public string GetName() => Cell("name");
     public string gtm() => GetName();
-    public string gti() => Cell("desc");
-    public string gtk() => Cell("tooltip");
-    public string gtu() => Cell("icon");
+    public string GetDescription() => Cell("desc");
+    public string GetTooltip() => Cell("tooltip");
+    public string GetIcon() => Cell("icon");
 }

@@ -8,6 +8,6 @@ public static class BuffRepository
 
     public static void Load() => table.Load();
 
-    public static BuffDefinition gty(string id) => table.Get(id);
+    public static BuffDefinition Get(string id) => table.Get(id);
     public static List<BuffDefinition> GetAllTemData() => table.Rows;
 }

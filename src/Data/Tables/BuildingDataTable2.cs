@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using CSVTool;
 
-// The hero table (despite its name), keyed by hero id: "0".."3" are the summoned heroes, 4..23 the heroic spirits,
+// The hero table, keyed by hero id: "0".."3" are the summoned heroes, 4..23 the heroic spirits,
 // 24 a civilian, 25..30 the egg heroes (one of each pair of races, hatched from eggs).
-public static class BuildingDataTable2
+public static class HeroTable
 {
-    private static readonly CsvTable<HeroCodex> table = new CsvTable<HeroCodex>("Data/BuildingDataTable2");
+    private static readonly CsvTable<HeroCodex> table = new CsvTable<HeroCodex>("Data/HeroTable");
 
     public static void Load() => table.Load();
 

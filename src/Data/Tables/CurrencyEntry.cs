@@ -24,7 +24,7 @@ public class CurrencyEntry : CsvRow
 
     public string GetName() => Cell("name");
     public string item_name => GetName();
-    public string itemNameChinese => GetResType();
+    public string item_type => GetResType();
 
     public string GetIconPath() => Cell("icon");
     public string item_icon => GetIconPath();

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using CSVTool;
 
-// A hero of BuildingDataTable2: id, name and description keys, summon weight, race, category, art and codex fields.
+// A hero of HeroTable: id, name and description keys, summon weight, race, category, art and codex fields.
 public class HeroCodex : CsvRow
 {
     public string GetHeroId() => Cell("id");

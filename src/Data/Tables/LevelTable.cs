@@ -8,14 +8,14 @@ public static class LevelTable
 
     public static void Load() => table.Load();
 
-    public static Row fot(string index) => table.Get(index);
-    public static List<Row> fov() => table.Rows;
+    public static Row Get(string index) => table.Get(index);
+    public static List<Row> GetAll() => table.Rows;
 
     public class Row : CsvRow
     {
-        public string fop() => Cell("capacity");
-        public string foj() => Cell("coin");
-        public string fol() => Cell("tablet");
-        public string fon() => Cell("gem");
+        public string GetCapacity() => Cell("capacity");
+        public string GetCoinCost() => Cell("coin");
+        public string GetTabletCost() => Cell("tablet");
+        public string GetGemCost() => Cell("gem");
     }
 }

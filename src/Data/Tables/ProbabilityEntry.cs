@@ -5,8 +5,8 @@ public class ProbabilityEntry : CsvRow
 {
     public string GetGroup() => Cell("group");
     public string ghc() => GetGroup();
-    public string GetHeroId() => Cell("quality");
-    public string gha() => GetHeroId();
+    public string GetQuality() => Cell("quality");
+    public string gha() => GetQuality();
     public string GetWeight() => Cell("weight");
     public string ghe() => GetWeight();
 }

@@ -10,18 +10,18 @@ public static class TownFormulas
     public static void Load() => table.Load();
 
     public static Row Get(string id) => table.Get(id);
-    public static List<Row> fsp() => table.Rows;
+    public static List<Row> GetAll() => table.Rows;
 
     public class Row : CsvRow
     {
-        public string fru() => Cell("id");
-        public string frw() => Cell("monsters");
-        public string fry() => Cell("rate");
-        public string fsa() => Cell("amount");
-        public string fsc() => Cell("duration");
-        public string fse() => Cell("crystal_hp");
-        public string fsg() => Cell("drop_id");
-        public string fsi() => Cell("drop_count");
+        public string GetId() => Cell("id");
+        public string GetMonsters() => Cell("monsters");
+        public string GetRate() => Cell("rate");
+        public string GetAmount() => Cell("amount");
+        public string GetDuration() => Cell("duration");
+        public string GetCrystalHp() => Cell("crystal_hp");
+        public string GetDropId() => Cell("drop_id");
+        public string GetDropCount() => Cell("drop_count");
         public string GetValue() => Cell("bonus");
     }
 }

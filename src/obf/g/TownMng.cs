@@ -15,7 +15,7 @@ public partial class TownMng : MonoBehaviour
         if (hero.id != StringTable.StringAt2082())
         {
             string text = hero.RaceLabel;
-            Dictionary<string, HeroCodex> hero_dic = BuildingDataTable2.GetAll();
+            Dictionary<string, HeroCodex> hero_dic = HeroTable.GetAll();
             List<string> list = new List<string>();
             foreach (KeyValuePair<string, HeroCodex> keyValuePair in hero_dic)
             {
@@ -237,7 +237,7 @@ public partial class TownMng : MonoBehaviour
         }
         if (int.Parse(text2) < 18)
         {
-            if (BuildingDataTable2.Find(text2) != null)
+            if (HeroTable.Find(text2) != null)
             {
                 GameObject gameObject = this.SpawnHero(text2, this.altarController.summon_anchor.transform.position - new Vector3(-8416f, -555f, -260f), text, false, true);
                 gameObject.GetComponent<HeroManager>().heroUnit.ReloadLevelStats(int.Parse(text2), num);
@@ -551,7 +551,7 @@ public partial class TownMng : MonoBehaviour
         }
         if (int.Parse(text2) < 15)
         {
-            if (BuildingDataTable2.Find(text2) != null)
+            if (HeroTable.Find(text2) != null)
             {
                 GameObject gameObject = this.SpawnHero(text2, this.altarController.summon_anchor.transform.position - new Vector3(-5752f, -1927f, -1898f), text, false, true);
                 gameObject.GetComponent<HeroManager>().heroUnit.ReloadLevelStats(int.Parse(text2), num);

@@ -90,7 +90,7 @@ public class HeroUnit : MemberUnit
     {
         get
         {
-            return BuildingDataTable2.Get(id).GetRaceLabel();
+            return HeroTable.Get(id).GetRaceLabel();
         }
     }
     [JsonIgnore] public string nlo => RaceLabel;
@@ -355,7 +355,7 @@ public class HeroUnit : MemberUnit
         quality = v2;
         level = 1;
         ResetAllCaches();
-        var memberData = BuildingDataTable2.Get(x);
+        var memberData = HeroTable.Get(x);
         var key = x + StringTable.BaseLevelKeySuffix();
         var speData = StatDatabase.Get(key);
         heroName = memberData.GetName();
@@ -700,7 +700,7 @@ public class HeroUnit : MemberUnit
     {
         get
         {
-            return BuildingDataTable2.Get(id).GetCategory() == StringTable.CivilianCategory();
+            return HeroTable.Get(id).GetCategory() == StringTable.CivilianCategory();
         }
     }
     [JsonIgnore] public bool nlq => IsCivilian;

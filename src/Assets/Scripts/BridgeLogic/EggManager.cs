@@ -203,7 +203,7 @@ public class EggManager : MonoBehaviour
             return eggUnit.hero_id;
         }
         string gene = (eggUnit.egg_gene ?? Strings.StringTable.GetString114()).ToUpperInvariant();
-        List<HeroCodex> fits = BuildingDataTable2.GetAll().Values
+        List<HeroCodex> fits = HeroTable.GetAll().Values
             .Where(h => h.GetCategory() == "warrior" || h.GetCategory() == "egg")   // 英灵与平民不从蛋里孵出
             .Where(h => !string.IsNullOrEmpty(h.GetRaceLabel()) && h.GetRaceLabel().ToUpperInvariant().All(c => gene.Contains(c)))
             .ToList();

@@ -84,10 +84,10 @@ public class MenuDataManager : MonoBehaviour
         genMonsterData.ResetGenerationDefaults();
 
         codexDataDict = new Dictionary<int, CodexData>();
-        for (int i = 0; i < BuildingDataTable2.GetAll().Count; i++)
+        for (int i = 0; i < HeroTable.GetAll().Count; i++)
         {
             CodexData codexData = new CodexData();
-            codexData.hero_id = int.Parse(BuildingDataTable2.GetAll().Values.ElementAt(i).GetHeroId());
+            codexData.hero_id = int.Parse(HeroTable.GetAll().Values.ElementAt(i).GetHeroId());
             codexData.quality = 0;
             codexData.is_unlock = false;
             codexDataDict[codexData.hero_id] = codexData;
@@ -169,7 +169,7 @@ public class MenuDataManager : MonoBehaviour
             codexData.ApplyUnlockResult(int.Parse(hero.CanonicalQuality(hero.quality)), heroId);
             if (!wasUnlocked && codexData.is_unlock)
             {
-                HeroCodex heroCodex = BuildingDataTable2.GetById(heroId.ToString());
+                HeroCodex heroCodex = HeroTable.GetById(heroId.ToString());
                 if (heroCodex != null && heroCodex.GetCategory() == Strings.StringTable.EggHeroCategory())
                 {
                     EggManager.UnlockEgg(heroId.ToString());

@@ -111,15 +111,15 @@ public class PnDecorate : MonoBehaviour
         }
 
 
-        int coinCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).foj());
+        int coinCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).GetCoinCost());
         if (tmpLvupIndex > 28)
         {
-            int gemCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).fon());
+            int gemCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).GetGemCost());
             UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, false, true, CommonUtility.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), CommonUtility.FormatAbbreviatedNumber(gemCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
         }
         else
         {
-            int tabletCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).fol());
+            int tabletCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).GetTabletCost());
             UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, true, false, CommonUtility.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), CommonUtility.FormatAbbreviatedNumber(tabletCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
         }
     }
@@ -269,30 +269,30 @@ public class PnDecorate : MonoBehaviour
             return;
         }
 
-        bool isTcomeep = TownMng.Instance.CanMeetLimit(Strings.StringTable.sw(), int.Parse(jg.fot(tmpLvupIndex.ToString()).foj()), Strings.StringTable.GetString114());
+        bool isTcomeep = TownMng.Instance.CanMeetLimit(Strings.StringTable.sw(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetCoinCost()), Strings.StringTable.GetString114());
         bool isPropenough;
         if (tmpLvupIndex > 28)
         {
-            isPropenough = TownMng.Instance.CanMeetLimit(Strings.StringTable.StringAt1017(), int.Parse(jg.fot(tmpLvupIndex.ToString()).fon()), Strings.StringTable.GetString114());
+            isPropenough = TownMng.Instance.CanMeetLimit(Strings.StringTable.StringAt1017(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetGemCost()), Strings.StringTable.GetString114());
         }
         else
         {
-            isPropenough = TownMng.Instance.CanMeetLimit(Strings.StringTable.hkq(), int.Parse(jg.fot(tmpLvupIndex.ToString()).fol()), Strings.StringTable.GetString114());
+            isPropenough = TownMng.Instance.CanMeetLimit(Strings.StringTable.hkq(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetTabletCost()), Strings.StringTable.GetString114());
         }
 
 
         if (isTcomeep && isPropenough)
         {
             //钱砖
-            TownMng.Instance.TrySpendCurrency(Strings.StringTable.sw(), int.Parse(jg.fot(tmpLvupIndex.ToString()).foj()), Strings.StringTable.GetString114());
+            TownMng.Instance.TrySpendCurrency(Strings.StringTable.sw(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetCoinCost()), Strings.StringTable.GetString114());
             //宝石砖
             if (tmpLvupIndex > 28)
             {
-                TownMng.Instance.TrySpendCurrency(Strings.StringTable.StringAt1017(), int.Parse(jg.fot(tmpLvupIndex.ToString()).fon()), Strings.StringTable.GetString114());
+                TownMng.Instance.TrySpendCurrency(Strings.StringTable.StringAt1017(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetGemCost()), Strings.StringTable.GetString114());
             }
             else
             {
-                TownMng.Instance.TrySpendCurrency(Strings.StringTable.hkq(), int.Parse(jg.fot(tmpLvupIndex.ToString()).fol()), Strings.StringTable.GetString114());
+                TownMng.Instance.TrySpendCurrency(Strings.StringTable.hkq(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetTabletCost()), Strings.StringTable.GetString114());
             }
             MenuDataManager.Instance.pnDecorateData.lv += 1;
 

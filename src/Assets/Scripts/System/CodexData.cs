@@ -10,7 +10,7 @@ public class CodexData
     {
         get
         {
-            return BuildingDataTable2.GetSceneData(hero_id.ToString()).name;
+            return HeroTable.GetSceneData(hero_id.ToString()).name;
         }
     }
     // 根据品质获取段位名称
@@ -72,7 +72,7 @@ public class CodexData
     
     public int GetLengthOfTextById(int id)
     {
-        return BuildingDataTable2.GetSceneData(id.ToString()).quality.Length;
+        return HeroTable.GetSceneData(id.ToString()).quality.Length;
     }
 
     

@@ -61,7 +61,7 @@ public partial class TownMng : MonoBehaviour
 		{
 			if (entry.GetGroup() == text)
 			{
-				dictionary[entry.GetHeroId()] = int.Parse(entry.GetWeight());
+				dictionary[entry.GetQuality()] = int.Parse(entry.GetWeight());
 			}
 		}
 		if (dictionary.Count == 0 || dictionary.Values.Sum() <= 0)

@@ -66,16 +66,16 @@ public class BuildingUnit{
                 _upgrade_capacities = BuildingDataTable.GetById(id.ToString()).GetUpgradeCapacity().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
             } return _upgrade_capacities; }  }
     public List<int> UpgradeTimes { get { if (_upgrade_times == null || cached_id != id) {
-                _upgrade_times = BuildingDataTable.GetById(id.ToString()).GetUpgradeTime().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
+                _upgrade_times = BuildingDataTable.GetById(id.ToString()).GetHonorCosts().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
             } return _upgrade_times; }  }
     public List<int> UpgradeCosts { get { if (_upgrade_costs == null || cached_id != id) {
-                _upgrade_costs = BuildingDataTable.GetById(id.ToString()).GetUpgradeCost().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList(); cached_id = id;
+                _upgrade_costs = BuildingDataTable.GetById(id.ToString()).GetMaxHeroLevels().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList(); cached_id = id;
             } return _upgrade_costs; }  }
     public List<int> UpgradeIncomes { get { if (_upgrade_incomes == null || cached_id != id) {
-                _upgrade_incomes = BuildingDataTable.GetById(id.ToString()).GetUpgradeIncome().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
+                _upgrade_incomes = BuildingDataTable.GetById(id.ToString()).GetTaxCaps().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
             } return _upgrade_incomes; }  }
     public List<int> UpgradeOutputs { get { if (_upgrade_outputs == null || cached_id != id) {
-                _upgrade_outputs = BuildingDataTable.GetById(id.ToString()).GetUpgradeOutput().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
+                _upgrade_outputs = BuildingDataTable.GetById(id.ToString()).GetCoinCosts().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
             } return _upgrade_outputs; }  }
     public List<float> UpgradeStaminas { get { if (_upgrade_staminas == null || cached_id != id) {
                 _upgrade_staminas = BuildingDataTable.GetById(id.ToString()).GetUpgradeStamina().Split(new char[] { '|' }).ToList().Select(float.Parse).ToList();

@@ -221,7 +221,7 @@ public partial class TownMng : MonoBehaviour
 
             for (int i = 0; i < 4; i++)
             {
-                weightSum += int.Parse(BuildingDataTable2.GetRecord(i.ToString()).GetWeight());
+                weightSum += int.Parse(HeroTable.GetRecord(i.ToString()).GetWeight());
             }
 
 
@@ -229,10 +229,10 @@ public partial class TownMng : MonoBehaviour
 
             for (int i = 0; i < 4; i++)
             {
-                randomValue -= int.Parse(BuildingDataTable2.GetRecord(i.ToString()).GetWeight());
+                randomValue -= int.Parse(HeroTable.GetRecord(i.ToString()).GetWeight());
                 if (randomValue < 0)
                 {
-                    selectedId = int.Parse(BuildingDataTable2.GetRecord(i.ToString()).GetId());
+                    selectedId = int.Parse(HeroTable.GetRecord(i.ToString()).GetId());
                     break;
                 }
             }
@@ -259,7 +259,7 @@ public partial class TownMng : MonoBehaviour
 
             for (int i = 0; i < 4; i++)
             {
-                weightSum += int.Parse(BuildingDataTable2.GetRecord(i.ToString()).GetWeight());
+                weightSum += int.Parse(HeroTable.GetRecord(i.ToString()).GetWeight());
             }
 
 
@@ -267,10 +267,10 @@ public partial class TownMng : MonoBehaviour
 
             for (int i = 0; i < 4; i++)
             {
-                randomValue -= int.Parse(BuildingDataTable2.GetRecord(i.ToString()).GetWeight());
+                randomValue -= int.Parse(HeroTable.GetRecord(i.ToString()).GetWeight());
                 if (randomValue < 0)
                 {
-                    selectedId = int.Parse(BuildingDataTable2.GetRecord(i.ToString()).GetId());
+                    selectedId = int.Parse(HeroTable.GetRecord(i.ToString()).GetId());
                     break;
                 }
             }

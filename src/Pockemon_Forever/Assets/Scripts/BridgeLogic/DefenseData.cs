@@ -52,12 +52,12 @@ public class DefenseData : ScriptableObject
     public void LoadItems()
     {
         defenceDataItems = new List<DefenseDataItem>();
-        for (int i = 0; i < TownFormulas.fsp().Count; i++)
+        for (int i = 0; i < TownFormulas.GetAll().Count; i++)
         {
             DefenseDataItem item = new DefenseDataItem();
-            item.id = TownFormulas.fsp()[i].fru();
+            item.id = TownFormulas.GetAll()[i].GetId();
             item.monsters = new List<DefenseMonsterData>();
-            string[] monstersInfo = TownFormulas.fsp()[i].frw().Split(new string[] { "\n" }, StringSplitOptions.None);
+            string[] monstersInfo = TownFormulas.GetAll()[i].GetMonsters().Split(new string[] { "\n" }, StringSplitOptions.None);
             for (int k = 0; k < monstersInfo.Length; k++)
             {
                 string[] dataStr = monstersInfo[k].Split(new string[] { "," }, StringSplitOptions.None);
@@ -68,12 +68,12 @@ public class DefenseData : ScriptableObject
                 }
                 item.monsters.Add(new DefenseMonsterData(dataStr[0], dataStr[1], dataStr[2]));
             }
-            item.rate = float.Parse(TownFormulas.fsp()[i].fry());
-            item.gen_amount = int.Parse(TownFormulas.fsp()[i].fsa());
-            item.duration = float.Parse(TownFormulas.fsp()[i].fsc());
-            item.crystal_hp = int.Parse(TownFormulas.fsp()[i].fse());
-            item.drop_id = TownFormulas.fsp()[i].fsg();
-            item.drop_count = int.Parse(TownFormulas.fsp()[i].fsi());
+            item.rate = float.Parse(TownFormulas.GetAll()[i].GetRate());
+            item.gen_amount = int.Parse(TownFormulas.GetAll()[i].GetAmount());
+            item.duration = float.Parse(TownFormulas.GetAll()[i].GetDuration());
+            item.crystal_hp = int.Parse(TownFormulas.GetAll()[i].GetCrystalHp());
+            item.drop_id = TownFormulas.GetAll()[i].GetDropId();
+            item.drop_count = int.Parse(TownFormulas.GetAll()[i].GetDropCount());
             defenceDataItems.Add(item);
         }
     }

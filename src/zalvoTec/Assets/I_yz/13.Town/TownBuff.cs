@@ -49,13 +49,13 @@ public class TownBuff
     /// </summary>
     public float[] ParseParamValues()
     {
-        BuffDefinition entry = BuffRepository.gty(TBuffId);
-        if (entry == null || string.IsNullOrEmpty(entry.gtq()))
+        BuffDefinition entry = BuffRepository.Get(TBuffId);
+        if (entry == null || string.IsNullOrEmpty(entry.GetParams()))
         {
             return new float[0];
         }
         
-        string[] paramStrings = entry.gtq().Split('|');
+        string[] paramStrings = entry.GetParams().Split('|');
         float[] paramsArray = new float[paramStrings.Length];
         
         for (int i = 0; i < paramStrings.Length; i++)
@@ -73,22 +73,22 @@ public class TownBuff
     /// <summary>
     /// 获取buff名称
     /// </summary>
-    public string Name => BuffRepository.gty(TBuffId).gtm();
+    public string Name => BuffRepository.Get(TBuffId).gtm();
     
     /// <summary>
     /// 获取buff描述
     /// </summary>
-    public string Description => BuffRepository.gty(TBuffId).gti();
+    public string Description => BuffRepository.Get(TBuffId).GetDescription();
     
     /// <summary>
     /// 获取buff提示
     /// </summary>
-    public string Tooltip => BuffRepository.gty(TBuffId).gtk();
+    public string Tooltip => BuffRepository.Get(TBuffId).GetTooltip();
     
     /// <summary>
     /// 获取buff图标
     /// </summary>
-    public string Icon => BuffRepository.gty(TBuffId).gtu();
+    public string Icon => BuffRepository.Get(TBuffId).GetIcon();
     
     /// <summary>
     /// 默认构造函数
@@ -116,7 +116,7 @@ public class TownBuff
     /// </summary>
     public float[] ParseWeightValues()
     {
-        BuffDefinition entry = BuffRepository.gty(TBuffId);
+        BuffDefinition entry = BuffRepository.Get(TBuffId);
         if (entry == null || string.IsNullOrEmpty(entry.gts()))
         {
             return new float[0];

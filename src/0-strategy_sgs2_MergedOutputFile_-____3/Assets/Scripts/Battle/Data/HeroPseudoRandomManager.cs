@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The altar's pseudo-random draw (on MainController, saved with the town): rows 0-3 of BuildingDataTable2 each start
+// The altar's pseudo-random draw (on MainController, saved with the town): rows 0-3 of HeroTable each start
 // at their table weight; a row drawn falls back to its base weight while every other row gains its base weight, so
 // long droughts grow less likely. Returns the drawn row's id, as TownMng's plain weighted draw does.
 public class HeroPseudoRandomManager : MonoBehaviour
@@ -57,8 +57,8 @@ public class HeroPseudoRandomManager : MonoBehaviour
         dataList = new List<HeroPseudoRandomData>();
         for (int i = 0; i < 4; i++)
         {
-            int weight = int.Parse(BuildingDataTable2.GetRecord(i.ToString()).GetWeight());
-            dataList.Add(new HeroPseudoRandomData { heroId = BuildingDataTable2.GetRecord(i.ToString()).GetId(), baseWeight = weight, currentWeight = weight });
+            int weight = int.Parse(HeroTable.GetRecord(i.ToString()).GetWeight());
+            dataList.Add(new HeroPseudoRandomData { heroId = HeroTable.GetRecord(i.ToString()).GetId(), baseWeight = weight, currentWeight = weight });
         }
     }
 }

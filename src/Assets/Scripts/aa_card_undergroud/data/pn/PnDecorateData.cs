@@ -9,7 +9,7 @@ public class PnDecorateData
     {
         get
         {
-            return int.Parse(LevelTable.fot((lv - 1).ToString()).fop());
+            return int.Parse(LevelTable.Get((lv - 1).ToString()).GetCapacity());
         }
     }
     public int now => PreviousLevelValue;

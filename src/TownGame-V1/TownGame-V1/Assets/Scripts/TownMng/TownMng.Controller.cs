@@ -202,7 +202,7 @@ public partial class TownMng : MonoBehaviour
         {
             return;
         }
-        if (BuildingDataTable2.Get(heroArg) == null)
+        if (HeroTable.Get(heroArg) == null)
         {
             UIController.Instance.ShowToast("不存在该类型的英雄", "class_damage", null, 6041f);
             return;

@@ -20,7 +20,7 @@ public class PnCodexInfo : MonoBehaviour
                     return;
 
                 data = a;
-                HeroCodex b = BuildingDataTable2.GetById(a.hero_id.ToString());
+                HeroCodex b = HeroTable.GetById(a.hero_id.ToString());
                 if ((object)b == null)
                     return;
                 

@@ -29,7 +29,7 @@ public class BarCodexUnit : MonoBehaviour
     {
         codexData = data;
         cacheHeroId = data.hero_id.ToString();
-        csvHeroInfo = BuildingDataTable2.GetMyRecord(cacheHeroId);
+        csvHeroInfo = HeroTable.GetMyRecord(cacheHeroId);
         cacheLang = MainController.Instance.i18N_Controller.language;
         cacheName = MainController.Instance.i18N_Controller.GetValueByKey(csvHeroInfo.Name);
 
@@ -71,7 +71,7 @@ public class BarCodexUnit : MonoBehaviour
         if (cacheHeroId != heroIdTxt)
         {
             cacheHeroId = heroIdTxt;
-            csvHeroInfo = BuildingDataTable2.GetMyRecord(cacheHeroId);
+            csvHeroInfo = HeroTable.GetMyRecord(cacheHeroId);
             dirty = true;
         }
         if (dirty)
