@@ -24,8 +24,8 @@ public static class I18NKey
     public const string quality_back_R = "hero3";
     public const string quality_back_SR = "warrior3";
     public const string quality_back_SSR = "warrior2";
-    public const string eadoo = "Please input right building id!";
-    public const string eadoq = "Building id not found";
+    public const string BuildingIdInvalidTip = "Please input right building id!";
+    public const string BuildingIdNotFoundTip = "Building id not found";
     public const string TipHot29 = "TipHot29";
     public const string TipHot30 = "TipHot30";
     public const string TipFastChallenge = "TipFastChallenge";

@@ -181,8 +181,8 @@ public class PnTombInfo : MonoBehaviour
 
         UpdatePnPos();
 
-        child_bg.transform.Find("Bg上").gameObject.GetComponent<Image>().color = ColorPalette.ColorForPhase(cur_tomb.heroUnit.quality);
-        child_bg.transform.Find("Bg下").gameObject.GetComponent<Image>().color = ColorPalette.ColorForPhase(cur_tomb.heroUnit.quality);
+        child_bg.transform.Find("Bg上").gameObject.GetComponent<Image>().color = ColorPalette.ColorForQuality(cur_tomb.heroUnit.quality);
+        child_bg.transform.Find("Bg下").gameObject.GetComponent<Image>().color = ColorPalette.ColorForQuality(cur_tomb.heroUnit.quality);
 
         //2.姓名
         if (cur_tomb.heroUnit.custom_name == "Unknown")
@@ -194,7 +194,7 @@ public class PnTombInfo : MonoBehaviour
             heroName.GetComponent<TextMeshProUGUI>().text = cur_tomb.heroUnit.custom_name;
         }
 
-        heroName.GetComponent<TextMeshProUGUI>().color = ColorPalette.ColorForPhase(cur_tomb.heroUnit.quality);
+        heroName.GetComponent<TextMeshProUGUI>().color = ColorPalette.ColorForQuality(cur_tomb.heroUnit.quality);
 
         #region 年龄
         //3.定义了当前存储样式

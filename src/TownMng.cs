@@ -464,7 +464,7 @@ public partial class TownMng : MonoBehaviour{
         var id = UIController.Instance.pnDebug.GetComponent<DebugController>().building_ID_input.GetComponent<TMP_InputField>().text;
         if (id == StringTable.GetString114() || !int.TryParse(id, out int num))
         {
-            UIController.Instance.AddTip(I18NKey.eadoo, StringTable.GetString154(), null, 0f);
+            UIController.Instance.AddTip(I18NKey.BuildingIdInvalidTip, StringTable.GetString154(), null, 0f);
             return;
         }
 
@@ -474,7 +474,7 @@ public partial class TownMng : MonoBehaviour{
         }
         else
         {
-            UIController.Instance.AddTip(I18NKey.eadoq, StringTable.GetString154(), null, 0f);
+            UIController.Instance.AddTip(I18NKey.BuildingIdNotFoundTip, StringTable.GetString154(), null, 0f);
         }
     }
 

@@ -135,7 +135,7 @@ public class PnDropInfo : MonoBehaviour
     }
 
     // 获取当前怪物指定物品的掉落率文本
-    public string ResolveItemAmount(string itemId)
+    public string ResolveItemRate(string itemId)
     {
         if (monster_drops.ContainsKey(current_monster_id))
         {
@@ -344,7 +344,7 @@ public class PnDropInfo : MonoBehaviour
         foreach (var decorateItem in dropData.dropDecorates)
         { 
             GameObject iteminfo = GetItemFromPool();
-            Item_display_treausre(iteminfo, decorateItem.decorateName, decorateItem.iconPath, decorateItem.dropRate / 100f / (1 + decorateItem.killCount * decorateItem.dropRate / 100f), decorateItem.decorateId);
+            Item_display_treasure(iteminfo, decorateItem.decorateName, decorateItem.iconPath, decorateItem.dropRate / 100f / (1 + decorateItem.killCount * decorateItem.dropRate / 100f), decorateItem.decorateId);
             string lastFourChars = GetLast4Chars(decorateItem.decorateId);
             tempItems.Add((iteminfo, lastFourChars));
         }
@@ -362,7 +362,7 @@ public class PnDropInfo : MonoBehaviour
 
     }
 
-    private void Item_display_treausre(GameObject obj, string name, string iconPath, float drop_rate, string decorateId)
+    private void Item_display_treasure(GameObject obj, string name, string iconPath, float drop_rate, string decorateId)
     {
         Transform itemTitle = obj.transform.Find("Item_title");
         if (itemTitle != null)

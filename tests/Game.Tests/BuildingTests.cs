@@ -592,7 +592,7 @@ namespace Game.Tests
             var egg = MainController.Instance.friendshipMng.SpawnEggWithParents("A", "B", "hero1", "hero1", new Vector3(300f, 0f, 0f), 20f, 20f, false, false).GetComponent<EggManager>();
             game.Frames(60);
             Assert.Equal(0f, egg.eggUnit.hatch_time);                       // outside a house it waits
-            egg.bfm();
+            egg.Hatch();
             Assert.Contains(egg.gameObject, Town.eggs);
             House.buildingUnit.residents.Add("someone");                    // the house is full
             House.TryRegisterEgg(egg.gameObject);
@@ -601,7 +601,7 @@ namespace Game.Tests
             House.TryRegisterEgg(egg.gameObject);
             game.Frames(30);
             Assert.False(egg.eggUnit.isHatchFinished);
-            egg.bfm();
+            egg.Hatch();
             Assert.Contains(egg.gameObject, Town.eggs);
         }
 

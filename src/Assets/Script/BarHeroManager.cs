@@ -763,7 +763,7 @@ public class BarHeroManager : MonoBehaviour
             // 设置名称颜色
             if (t_name != null && _hero.heroUnit != null)
             {
-                t_name.color = ColorPalette.ColorForPhase(_hero.heroUnit.quality);
+                t_name.color = ColorPalette.ColorForQuality(_hero.heroUnit.quality);
             }
 
             // 更新图片显示
@@ -808,7 +808,7 @@ public class BarHeroManager : MonoBehaviour
         // 设置名称颜色
         if (t_name != null && heroManager.heroUnit != null)
         {
-            t_name.color = ColorPalette.ColorForPhase(heroManager.heroUnit.quality);
+            t_name.color = ColorPalette.ColorForQuality(heroManager.heroUnit.quality);
         }
 
 

@@ -298,16 +298,16 @@ public class PnHeroInfo : MonoBehaviour
             adult_bg.SetActive(false);
             child_bg.SetActive(true);
             adult_content.SetActive(false);
-            child_bg.transform.Find("Image_NodeBG").gameObject.GetComponent<Image>().color = ColorPalette.ColorForPhase(cur_hero.heroUnit.quality);
-            child_bg.transform.Find("Image_bg").gameObject.GetComponent<Image>().color = ColorPalette.ColorForPhase(cur_hero.heroUnit.quality);
+            child_bg.transform.Find("Image_NodeBG").gameObject.GetComponent<Image>().color = ColorPalette.ColorForQuality(cur_hero.heroUnit.quality);
+            child_bg.transform.Find("Image_bg").gameObject.GetComponent<Image>().color = ColorPalette.ColorForQuality(cur_hero.heroUnit.quality);
         }
         else
         {
             adult_bg.SetActive(true);
             child_bg.SetActive(false);
             adult_content.SetActive(true);
-            adult_bg.transform.Find("Image_NodeBG").gameObject.GetComponent<Image>().color = ColorPalette.ColorForPhase(cur_hero.heroUnit.quality);
-            adult_bg.transform.Find("Image_bg").gameObject.GetComponent<Image>().color = ColorPalette.ColorForPhase(cur_hero.heroUnit.quality);
+            adult_bg.transform.Find("Image_NodeBG").gameObject.GetComponent<Image>().color = ColorPalette.ColorForQuality(cur_hero.heroUnit.quality);
+            adult_bg.transform.Find("Image_bg").gameObject.GetComponent<Image>().color = ColorPalette.ColorForQuality(cur_hero.heroUnit.quality);
         }
         #endregion 成人或小孩的底图替换
 
@@ -318,7 +318,7 @@ public class PnHeroInfo : MonoBehaviour
         {
             heroName.GetComponent<TextMeshProUGUI>().text = l18N_customName;
             any1 = l18N_customName;
-            heroName.GetComponent<TextMeshProUGUI>().color = ColorPalette.ColorForPhase(quality);
+            heroName.GetComponent<TextMeshProUGUI>().color = ColorPalette.ColorForQuality(quality);
             any5 = quality;
         }
         #endregion

@@ -161,7 +161,7 @@ public class EggManager : MonoBehaviour
     /// <summary>
     /// 孵化：变成英雄（住在蛋所在的建筑里）
     /// </summary>
-    public void bfm()
+    public void Hatch()
     {
         if (!eggUnit.isHatchFinished)
         {

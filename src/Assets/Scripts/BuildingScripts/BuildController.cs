@@ -196,7 +196,7 @@ public class BuildController : MonoBehaviour
     /// <summary>
     /// 拆除装饰（装饰列表的回收按钮）
     /// </summary>
-    public void OnNewBuildBtn(string decorateId)
+    public void RecycleDecorate(string decorateId)
     {
         GameObject go = TownMng.Instance.FindDecorate(decorateId);
         if (go == null)

@@ -87,7 +87,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
                 Image q_frame_img = quality_frame.GetComponent<Image>();
                 if (q_frame_img != null)
                 {
-                    q_frame_img.color = ColorPalette.ColorForPhase(heroManager.heroUnit.quality);
+                    q_frame_img.color = ColorPalette.ColorForQuality(heroManager.heroUnit.quality);
                 }
             }
 

@@ -63,7 +63,7 @@ public class MainController : MonoBehaviour
     bool _suppressDebugErrors;
     
     private float _lastSaveTime = 0f; // 记录上一次保存时间
-    private void spring_voice_fix()
+    private void UseEnglishNumberFormat()
     {
         System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
         System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
@@ -125,7 +125,7 @@ public class MainController : MonoBehaviour
     }
     private void Start()
     {
-        spring_voice_fix();
+        UseEnglishNumberFormat();
         saveManager = this.gameObject.GetComponent<SaveManager>()
                       ?? this.gameObject.AddComponent<SaveManager>();
         

@@ -24,7 +24,7 @@ public class BTMoveToBuild : Action
     {
         if (GetComponent<HeroManager>().heroUnit.teamId != -1)
         {
-            MainController.Instance.teamManager.AddToTeam(gameObject, GetComponent<HeroManager>().heroUnit.teamId, true);
+            MainController.Instance.teamManager.LeaveTeam(gameObject, GetComponent<HeroManager>().heroUnit.teamId, true);
         }
         heroGameObject = GetComponent<HeroManager>().AssignedBuilding.gameObject;
         BuildSpeed = GetComponent<HeroManager>().heroUnit.GetFinalValue(StringTable.GetString293()) * 0.8f;

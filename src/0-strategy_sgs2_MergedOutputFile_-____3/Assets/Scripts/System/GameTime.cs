@@ -34,7 +34,7 @@ public class GameTime : MonoBehaviour
     public static int GameTimeMinute = 0;
     public static int GameTimeHour = 0;
     public static int GameTimeDay = 0;
-    public static int GameDeltaDayFrame = 86400;
+    public static int SecondsPerGameDay = 86400;
 
 
     static List<Countdown> activeTimers;
@@ -71,9 +71,9 @@ public class GameTime : MonoBehaviour
 
     public void UpdateClock()
     {
-        GameTimeMinute = (int)(CurrentTime / GameDeltaDayFrame * 24 * 60) % 60;
-        GameTimeHour = (int)(CurrentTime / GameDeltaDayFrame * 24) % 24;
-        GameTimeDay = (int)(CurrentTime / GameDeltaDayFrame) + 1;
+        GameTimeMinute = (int)(CurrentTime / SecondsPerGameDay * 24 * 60) % 60;
+        GameTimeHour = (int)(CurrentTime / SecondsPerGameDay * 24) % 24;
+        GameTimeDay = (int)(CurrentTime / SecondsPerGameDay) + 1;
     }
 
     // Update is called once per frame
@@ -115,12 +115,12 @@ public class GameTime : MonoBehaviour
         private set { activeTimers = value; }
     }
 
-    public static float ToGameHours(float a)
+    public static float GameHoursToSeconds(float a)
     {
         return a * 60 * 60 / GameTimeScale;
     }
 
-    public static float ToGameDays(float a)
+    public static float GameDaysToSeconds(float a)
     {
         return a * 60 * 60 * 24 / GameTimeScale;
     }
@@ -140,7 +140,7 @@ public class GameTime : MonoBehaviour
         return a / (86400 / GameTimeScale);
     }
 
-    public static float ToRealMinutes(float a)
+    public static float GameMinutesToSeconds(float a)
     {
         return a * 60 / GameTimeScale;
     }

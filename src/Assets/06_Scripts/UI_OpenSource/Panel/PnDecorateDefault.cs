@@ -415,7 +415,7 @@ public class PnDecorateDefault : MonoBehaviour
                 btn_portrait.img.GetComponent<Image>().sprite = Resources.Load<Sprite>(target_hero.heroUnit.portrait_img_path);
                 if (btn_portrait.quality_frame != null)
                 {
-                    btn_portrait.quality_frame.GetComponent<Image>().color = ColorPalette.ColorForPhase(target_hero.heroUnit.quality);
+                    btn_portrait.quality_frame.GetComponent<Image>().color = ColorPalette.ColorForQuality(target_hero.heroUnit.quality);
                 }
                 btn_portrait.target = target_hero.gameObject;
                 if (btn_portrait.levelLabelObject != null)

@@ -49,7 +49,7 @@ public class BtnEggHatch : MonoBehaviour
             return;
         }
 
-        egg.bfm();
+        egg.Hatch();
 
     }
 

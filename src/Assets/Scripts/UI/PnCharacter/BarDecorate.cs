@@ -633,7 +633,7 @@ public class BarDecorate : MonoBehaviour
         }
         UIController.Instance.pnDecorateDefault.GetComponent<PnDecorateDefault>().ClosePanel();
         RefreshDisplayCore();
-        MainController.Instance.buildController.OnNewBuildBtn(data.id.ToString());
+        MainController.Instance.buildController.RecycleDecorate(data.id.ToString());
         UIController.Instance.ShowSimplePanel(MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.building_start_build, null), UIController.tiptexttype.NORMAL, null, 0f);
     }
 

@@ -57,9 +57,9 @@ public static class ColorPalette
         return ColorPalette.DefaultGray;
     }
 
-    public static Color ColorForPhase(string phase)
+    public static Color ColorForQuality(string quality)
     {
-        switch (phase)
+        switch (quality)
         {
             case "brave" : return ColorPalette.DefaultGray;
             case "hero" : return ColorPalette.GrassGreen;

@@ -37,7 +37,7 @@ public class ActivityEventUnit
     //是否已装入新index
     public bool isNew;
 
-    void UniqueAction()
+    void RollGenDuration()
     {
         ActivityEvent.ActivityEventExcelData excelData = ActivityEvent.ActivityEventExcelDataDict(eventId);
         if (excelData == null || string.IsNullOrEmpty(excelData._Activity_Event_Duration))
@@ -111,7 +111,7 @@ public class ActivityEventUnit
             else
             {
                 //没有召唤，采取正常随机数赋值
-                UniqueAction();
+                RollGenDuration();
                 this.max_summon_duration = new_Activity_Event_SummonDuration;
                 this.max_count = new_Activity_Event_Count;
                 this.spawn_interval = new_Activity_Event_SpawnInterval;
@@ -140,7 +140,7 @@ public class ActivityEventUnit
     public ActivityEventUnit(string eventId)
     {
         this.eventId = eventId;
-        UniqueAction();
+        RollGenDuration();
         this.current_gen_duration = this.max_gen_duration;
         ActivityEvent.ActivityEventExcelData excelData = ActivityEvent.ActivityEventExcelDataDict(eventId);
 

@@ -74,8 +74,6 @@ public class TeamManager : MonoBehaviour
     }
 
     public void UnRegisterHero(GameObject member, int teamId, bool refresh) => LeaveTeam(member, teamId, refresh);
-    public void AddToTeam(GameObject member, int teamId, bool refresh) => LeaveTeam(member, teamId, refresh);
-    public void crq(GameObject member, int teamId, bool refresh) => LeaveTeam(member, teamId, refresh);
 
     public void RefreshTeamView(int teamId)
     {

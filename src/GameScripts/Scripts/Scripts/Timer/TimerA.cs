@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
 
-public class TimerA : MonoBehaviour
+public class CountdownLabel : MonoBehaviour
 {
     Countdown countdowntimer;
 
@@ -10,12 +10,12 @@ public class TimerA : MonoBehaviour
     /// </summary>
     public void StartTimer(float gamehour)
     {      
-        countdowntimer = GameTime.CreateTimer(GameTime.ToGameHours(gamehour));
-        Debug.Log("计时:"+ GameTime.ToGameHours(gamehour).ToString()+"s");
+        countdowntimer = GameTime.CreateTimer(GameTime.GameHoursToSeconds(gamehour));
+        Debug.Log("计时:"+ GameTime.GameHoursToSeconds(gamehour).ToString()+"s");
         GetComponent<TextMeshProUGUI>().text = "剩余时间:" + countdowntimer.LeftoverHours + "小时";
         countdowntimer.ClearCountdownFinished();
 
-        countdowntimer.OnCountdownFinished += Clearir;
+        countdowntimer.OnCountdownFinished += ShowTimeUp;
     }
 
     private void FixedUpdate()
@@ -31,7 +31,7 @@ public class TimerA : MonoBehaviour
         GetComponent<TextMeshProUGUI>().text = "剩余时间:";
     }
 
-    private void Clearir()
+    private void ShowTimeUp()
     {
         GetComponent<TextMeshProUGUI>().text = "游戏内时间已到";
     }

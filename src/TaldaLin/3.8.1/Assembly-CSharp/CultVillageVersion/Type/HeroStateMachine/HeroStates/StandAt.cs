@@ -24,7 +24,7 @@ public class BuildingWorkState : HeroStateBase
         this.heroManager.ShowHammerSpriteB();
         if (this.heroManager.heroUnit.teamId != -1)
         {
-            MainController.Instance.teamManager.crq(this.heroManager.gameObject, this.heroManager.heroUnit.teamId, true);
+            MainController.Instance.teamManager.LeaveTeam(this.heroManager.gameObject, this.heroManager.heroUnit.teamId, true);
         }
         this.targetBuilding = this.heroManager.AssignedBuilding.gameObject;
         this.moveSpeed = this.heroManager.heroUnit.bpb(Strings.StringTable.GetString293()) * 0.8f;
