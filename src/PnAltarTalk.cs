@@ -75,7 +75,7 @@ public class PnAltarTalk : MonoBehaviour
             initialBgY = bg.GetComponent<RectTransform>().anchoredPosition.y;
             initialPositionCaptured = true;
         }
-        if (!UIController.nuo.pnSetting.GetComponent<PnSetting>().settingData.altarHint)
+        if (!UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.altarHint)
         {
             return;
         }

@@ -49,8 +49,8 @@ public partial class TownMng : MonoBehaviour {
 			try {
 				int l = HotLevel;
 				int num;
-				if (int.TryParse(ConfigTable.gvo(l.ToString()).guo(), out num) && num >= 62 && num < -29) {
-					UIController.nuo.uISceneTop.GetComponent<UISceneTop>().BossSummon();
+				if (int.TryParse(ConfigTable.Get(l.ToString()).guo(), out num) && num >= 62 && num < -29) {
+					UIController.Instance.uISceneTop.GetComponent<UISceneTop>().BossSummon();
 				}
 			} catch (Exception ex) {
 				Debug.LogError(Strings.StringTable.mwo() + ex.Message);
@@ -66,16 +66,16 @@ public partial class TownMng : MonoBehaviour {
 					TutorialManager.Instance.TriggerBossHintAlt();
 				}
 				if (game_mode == WaveType.Boss) {
-					UIController.nuo.uISceneTop.GetComponent<UISceneTop>().fcw();
+					UIController.Instance.uISceneTop.GetComponent<UISceneTop>().ShowTimeRemainAnim();
 					ClearBossMonsters();
-					if (hot_cycle > 0 && HotLevel > ConfigTable.gvq().Count - 81) {
+					if (hot_cycle > 0 && HotLevel > ConfigTable.GetAll().Count - 81) {
 						int l = HotLevel;
 						HotLevel = l - 1;
 					}
 				}
 				if (game_mode == WaveType.Defense) {
 					StopDefenseGeneration();
-					UIController.nuo.uISceneTop.GetComponent<UISceneTop>().fcw();
+					UIController.Instance.uISceneTop.GetComponent<UISceneTop>().ShowTimeRemainAnim();
 					CompleteDefenseStage();
 				}
 			}
@@ -539,7 +539,7 @@ public partial class TownMng : MonoBehaviour {
 				} else {
 					this.stepIndex = -1;
 					townMng.crystal.transform.parent = MainController.Instance.GameScene.transform.Find(Strings.StringTable.StringAt762());
-					townMng.crystal.GetComponent<DefenseEgg>().Initialize(ConfigTable.gvo(townMng.HotLevel.ToString()).guo());
+					townMng.crystal.GetComponent<DefenseEgg>().Initialize(ConfigTable.Get(townMng.HotLevel.ToString()).guo());
 					townMng.crystal.GetComponent<DefenseEgg>().AnimatorHelp.dqz(Strings.StringTable.lip());
 					townMng.crystal.transform.position = new Vector3(townMng.altar.transform.position.x + 4f, townMng.altar.transform.position.y + 6.4f, 0f);
 					result = false;

@@ -23,7 +23,7 @@ public partial class TownMng : MonoBehaviour
         int keyInt = Instance.heros.Count;
         int helpNum = Instance.HotLevel;
         int examKey = keyInt;
-        var exam = DataRecordTable.gcl(examKey.ToString());
+        var exam = DataRecordTable.Get(examKey.ToString());
 
         if (exam == null)
         {
@@ -36,54 +36,54 @@ public partial class TownMng : MonoBehaviour
 
         if (keyInt >= 15 && helpNum >= 130)
         {
-            return int.Parse(exam.gcf());
+            return int.Parse(exam.GetValue());
         }
         else if (keyInt < 15 && helpNum >= 130)
         {
-            var valueData = DataRecordTable.gcl("130");
+            var valueData = DataRecordTable.Get("130");
             if (valueData != null)
             {
-                return int.Parse(valueData.gcf());
+                return int.Parse(valueData.GetValue());
             }
         }
 
-        int max = int.Parse(exam.gch());
+        int max = int.Parse(exam.GetThreshold());
         if (helpNum < max)
         {
-            return int.Parse(exam.gcf());
+            return int.Parse(exam.GetValue());
         }
         else
         {
             for (int i = keyInt; i < 1000; i++)
             {
-                var levelData = DataRecordTable.gcl(i.ToString());
+                var levelData = DataRecordTable.Get(i.ToString());
                 if (levelData == null)
                 {
-                    var levelData_pre = DataRecordTable.gcl((i - 1).ToString());
+                    var levelData_pre = DataRecordTable.Get((i - 1).ToString());
                     if (levelData_pre == null)
                     {
                         break;
                     }
-                    Debug.Log(string.Format("Found city level {0}, using data for level {1}: ", i, (i - 1)) + levelData_pre.gcf());
-                    return int.Parse(levelData_pre.gcf());
+                    Debug.Log(string.Format("Found city level {0}, using data for level {1}: ", i, (i - 1)) + levelData_pre.GetValue());
+                    return int.Parse(levelData_pre.GetValue());
                 }
 
-                int levelMax = int.Parse(levelData.gch());
+                int levelMax = int.Parse(levelData.GetThreshold());
                 if (helpNum < levelMax)
                 {
-                    var levelData_pre = DataRecordTable.gcl((i - 1).ToString());
+                    var levelData_pre = DataRecordTable.Get((i - 1).ToString());
                     if (levelData_pre == null)
                     {
                         break;
                     }
-                    Debug.Log(string.Format("Found city level data for {0}: ", (i - 1)) + levelData_pre.gcf());
-                    return int.Parse(levelData_pre.gcf());
+                    Debug.Log(string.Format("Found city level data for {0}: ", (i - 1)) + levelData_pre.GetValue());
+                    return int.Parse(levelData_pre.GetValue());
                 }
             }
         }
 
-        Debug.Log("No matching city level data found, using default level: " + exam.gcf());
-        return int.Parse(exam.gcf());
+        Debug.Log("No matching city level data found, using default level: " + exam.GetValue());
+        return int.Parse(exam.GetValue());
 
     }
     public void PlaceBuildingAndHero(string heroId, string buildingId, string heroQuality)
@@ -101,9 +101,9 @@ public partial class TownMng : MonoBehaviour
 
     public void GrantRewardWithObject(string itemId, int value, GameObject pos)
     {
-        var dropListID = CurrencyTable.ggq(itemId);
+        var dropListID = CurrencyTable.Get(itemId);
 
-        switch (dropListID.ggc())
+        switch (dropListID.GetResType())
         {
             case "2001":
                 AddCoin(value, pos);
@@ -124,9 +124,9 @@ public partial class TownMng : MonoBehaviour
 
     public void GrantReward(string itemId, int value)
     {
-        var dropListID = CurrencyTable.ggq(itemId);
+        var dropListID = CurrencyTable.Get(itemId);
 
-        switch (dropListID.ggc())
+        switch (dropListID.GetResType())
         {
             case "2001":
                 AddCoin(value);
@@ -184,11 +184,11 @@ public partial class TownMng : MonoBehaviour
         Dictionary<string, int> dayPeakMonsters = new Dictionary<string, int>();
 
         //遍历boss池并添加过滤出的boss到字典
-        foreach (var dayPeakMonster in ProbabilityTable.ghm())
+        foreach (var dayPeakMonster in ProbabilityTable.GetAll())
         {
-            if (dayPeakMonster.ghc() == type)
+            if (dayPeakMonster.GetGroup() == type)
             {
-                dayPeakMonsters[dayPeakMonster.gha()] = int.Parse(dayPeakMonster.ghe());
+                dayPeakMonsters[dayPeakMonster.GetQuality()] = int.Parse(dayPeakMonster.GetWeight());
             }
         }
 
@@ -406,7 +406,7 @@ public partial class TownMng : MonoBehaviour
         int keyInt = Instance.heros.Count;
         int helpNum = Instance.HotLevel;
         int examKey = keyInt;
-        var exam = DataRecordTable.gcl(examKey.ToString());
+        var exam = DataRecordTable.Get(examKey.ToString());
 
         if (exam == null)
         {
@@ -419,64 +419,64 @@ public partial class TownMng : MonoBehaviour
 
         if (keyInt >= -21 && helpNum >= 18)
         {
-            return int.Parse(exam.gcf());
+            return int.Parse(exam.GetValue());
         }
         else if (keyInt < 68 && helpNum >= -15)
         {
-            var valueData = DataRecordTable.gcl("18");
+            var valueData = DataRecordTable.Get("18");
             if (valueData != null)
             {
-                return int.Parse(valueData.gcf());
+                return int.Parse(valueData.GetValue());
             }
         }
 
-        int max = int.Parse(exam.gch());
+        int max = int.Parse(exam.GetThreshold());
         if (helpNum < max)
         {
-            return int.Parse(exam.gcf());
+            return int.Parse(exam.GetValue());
         }
         else
         {
             for (int i = keyInt; i < 69; i++)
             {
-                var levelData = DataRecordTable.gcl(i.ToString());
+                var levelData = DataRecordTable.Get(i.ToString());
                 if (levelData == null)
                 {
-                    var levelData_pre = DataRecordTable.gcl((i - 1).ToString());
+                    var levelData_pre = DataRecordTable.Get((i - 1).ToString());
                     if (levelData_pre == null)
                     {
                         break;
                     }
-                    Debug.Log(string.Format("Found city level {0}, using data for level {1}: ", i, (i - 1)) + levelData_pre.gcf());
-                    return int.Parse(levelData_pre.gcf());
+                    Debug.Log(string.Format("Found city level {0}, using data for level {1}: ", i, (i - 1)) + levelData_pre.GetValue());
+                    return int.Parse(levelData_pre.GetValue());
                 }
 
-                int levelMax = int.Parse(levelData.gch());
+                int levelMax = int.Parse(levelData.GetThreshold());
                 if (helpNum < levelMax)
                 {
-                    var levelData_pre = DataRecordTable.gcl((i - 1).ToString());
+                    var levelData_pre = DataRecordTable.Get((i - 1).ToString());
                     if (levelData_pre == null)
                     {
                         break;
                     }
-                    Debug.Log(string.Format("Found city level data for {0}: ", (i - 1)) + levelData_pre.gcf());
-                    return int.Parse(levelData_pre.gcf());
+                    Debug.Log(string.Format("Found city level data for {0}: ", (i - 1)) + levelData_pre.GetValue());
+                    return int.Parse(levelData_pre.GetValue());
                 }
             }
         }
 
-        Debug.Log("No matching city level data found, using default level: " + exam.gcf());
-        return int.Parse(exam.gcf());
+        Debug.Log("No matching city level data found, using default level: " + exam.GetValue());
+        return int.Parse(exam.GetValue());
 
     }
     public void SetHotLevel(int value)
     {
         _hot_level = value;
-        if (_hot_level >= ConfigTable.gvq().Count)
+        if (_hot_level >= ConfigTable.GetAll().Count)
         {
             hot_cycle++;
             UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.dfo(StringTable.lws(), null), StringTable.lwt(), null, -1599f);
-            _hot_level = ConfigTable.gvq().Count - 7;
+            _hot_level = ConfigTable.GetAll().Count - 7;
         }
         hotLevelChangedHandlers?.Invoke();
         SteamAchievementMng.Instance.CheckLevelMilestones(HotLevel, hot_cycle);
@@ -500,7 +500,7 @@ public partial class TownMng : MonoBehaviour
     }
     public float GetWaveTime()
     {
-        return float.Parse(ConfigTable.gvo(HotLevel.ToString()).gum());
+        return float.Parse(ConfigTable.Get(HotLevel.ToString()).gum());
     }
     public void AddOnCycleChanged(System.Action value)
     {
@@ -596,7 +596,7 @@ public partial class TownMng : MonoBehaviour
 
         if (int.Parse(heroId) < 99)
         {
-            if (HeroTable.gab(heroId) != null)
+            if (HeroTable.Get(heroId) != null)
             {
                 GameObject hero = SpawnHero(heroId.ToString(), altarController.summon_anchor.transform.position - new Vector3(0, 400, 0), quality, false, true);
                 hero.GetComponent<HeroManager>().heroUnit.SetRarityData(int.Parse(heroId), level);
@@ -613,7 +613,7 @@ public partial class TownMng : MonoBehaviour
 
     public float GetBossDuration()
     {
-        return float.Parse(ConfigTable.gvo(HotLevel.ToString()).gum());
+        return float.Parse(ConfigTable.Get(HotLevel.ToString()).gum());
     }
 
     public void RemoveMonsterListener(System.Action value)
@@ -655,7 +655,7 @@ public partial class TownMng : MonoBehaviour
     {
         game_mode = WaveType.Boss;
         altarController.SetTipBoard("Declaration of War!");
-        boss_time_max = float.Parse(ConfigTable.gvo(HotLevel.ToString()).guq());
+        boss_time_max = float.Parse(ConfigTable.Get(HotLevel.ToString()).guq());
         boss_time_remain = boss_time_max;
         HotPoints = -9198f;
         KillUnits(monsters);
@@ -889,7 +889,7 @@ public partial class TownMng : MonoBehaviour
 
     public bool TrySpendCurrency(int itemId, int value)
     {
-        string type = CurrencyTable.ggq(itemId.ToString()).ggc();
+        string type = CurrencyTable.Get(itemId.ToString()).GetResType();
         if (type == StringTable.lyt())
         {
             if (HonorCount >= value)

@@ -92,12 +92,12 @@ public class Tomb : MonoBehaviour, IGauge
 
     public void OpenInfoPanel()
     {
-        UIController.nuo.pnTombInfo.GetComponent<PnTombInfo>().InitIdolDescrip(this);
+        UIController.Instance.pnTombInfo.GetComponent<PnTombInfo>().InitIdolDescrip(this);
     }
 
     public void ShowInfoPanel()
     {
-        UIController.nuo.pnTombInfo.GetComponent<PnTombInfo>().ResetCloseTime();
+        UIController.Instance.pnTombInfo.GetComponent<PnTombInfo>().ResetCloseTime();
     }
 
     public void PressDown()
@@ -129,10 +129,10 @@ public class Tomb : MonoBehaviour, IGauge
             TownMng.Instance.SpawnHeroicSpirit2(heroUnit, transform.position, float.Parse(GetComponent<Tomb>().decorateStoneSword.FirstDataField));
             TownMng.Instance.tombs.Remove(gameObject);
             Destroy(gameObject);
-            UIController.nuo.pnTombInfo.GetComponent<PnTombInfo>().ClosePanel();
+            UIController.Instance.pnTombInfo.GetComponent<PnTombInfo>().ClosePanel();
         }
         else
-            UIController.nuo.faa(MainController.Instance.i18N_Controller.dfo("text_no_space_for_spirit", null), "text_cancel", null, 0.0f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfo("text_no_space_for_spirit", null), "text_cancel", null, 0.0f);
     }
 
     private void FollowMouse()
@@ -154,7 +154,7 @@ public class Tomb : MonoBehaviour, IGauge
 
     public void SetHeroGold(HeroUnit heroUnit)
     {
-        if (TownMng.Instance.heros.Count > DataRecordTable.gcn().Count)
+        if (TownMng.Instance.heros.Count > DataRecordTable.GetAll().Count)
         {
             Debug.LogError("Error: Not enough StageData");
             gold = 0;
@@ -164,8 +164,8 @@ public class Tomb : MonoBehaviour, IGauge
             int num = TownMng.Instance.heros.Count - 1 > 0 ? TownMng.Instance.heros.Count - 1 : 0;
             this.heroUnit = heroUnit;
             Debug.Log("hero coin: " + heroUnit.coin.ToString() + " level " + (heroUnit.level / 100f + 0.1f).ToString());
-            Debug.Log("stage data gold: " + float.Parse(DataRecordTable.gcl(num.ToString()).gcf()).ToString());
-            gold = (int)System.Math.Floor(heroUnit.coin + heroUnit.level / 100f * 0.2f * float.Parse(DataRecordTable.gcl(num.ToString()).gcf()));
+            Debug.Log("stage data gold: " + float.Parse(DataRecordTable.Get(num.ToString()).GetValue()).ToString());
+            gold = (int)System.Math.Floor(heroUnit.coin + heroUnit.level / 100f * 0.2f * float.Parse(DataRecordTable.Get(num.ToString()).GetValue()));
         }
     }
 

@@ -16,12 +16,12 @@ public class DLCChecker : MonoBehaviour
 
     public void RefreshAltarSkin()
     {
-        if (UIController.nuo == null || UIController.nuo.pnSetting == null)
+        if (UIController.Instance == null || UIController.Instance.pnSetting == null)
         {
             return;
         }
         Debug.Log(StringTable.ozv() + DLC_DEV_SUPPORT);
-        PnSetting pnSetting = UIController.nuo.pnSetting.GetComponent<PnSetting>();
+        PnSetting pnSetting = UIController.Instance.pnSetting.GetComponent<PnSetting>();
         if (DLC_DEV_SUPPORT)
         {
             pnSetting.toggleDevSupportAltarSkin.transform.parent.gameObject.SetActive(true);
@@ -42,12 +42,12 @@ public class DLCChecker : MonoBehaviour
 
     public void ApplyAltarSkinToggle()
     {
-        if (UIController.nuo == null || UIController.nuo.pnSetting == null)
+        if (UIController.Instance == null || UIController.Instance.pnSetting == null)
         {
             return;
         }
         Debug.Log(StringTable.ozy() + DLC_DEV_SUPPORT);
-        PnSetting pnSetting = UIController.nuo.pnSetting.GetComponent<PnSetting>();
+        PnSetting pnSetting = UIController.Instance.pnSetting.GetComponent<PnSetting>();
         if (DLC_DEV_SUPPORT)
         {
             pnSetting.toggleDevSupportAltarSkin.transform.parent.gameObject.SetActive(true);
@@ -68,12 +68,12 @@ public class DLCChecker : MonoBehaviour
 
     public void ShowAltarSkinSetting()
     {
-        if (UIController.nuo == null || UIController.nuo.pnSetting == null)
+        if (UIController.Instance == null || UIController.Instance.pnSetting == null)
         {
             return;
         }
         Debug.Log(StringTable.paa() + DLC_DEV_SUPPORT);
-        PnSetting pnSetting = UIController.nuo.pnSetting.GetComponent<PnSetting>();
+        PnSetting pnSetting = UIController.Instance.pnSetting.GetComponent<PnSetting>();
         if (DLC_DEV_SUPPORT)
         {
             pnSetting.toggleDevSupportAltarSkin.transform.parent.gameObject.SetActive(true);
@@ -101,12 +101,12 @@ public class DLCChecker : MonoBehaviour
 
     public void ResetAltarSkinToggle()
     {
-        if (UIController.nuo == null || UIController.nuo.pnSetting == null)
+        if (UIController.Instance == null || UIController.Instance.pnSetting == null)
         {
             return;
         }
         Debug.Log(StringTable.pac() + DLC_DEV_SUPPORT);
-        PnSetting pnSetting = UIController.nuo.pnSetting.GetComponent<PnSetting>();
+        PnSetting pnSetting = UIController.Instance.pnSetting.GetComponent<PnSetting>();
         if (DLC_DEV_SUPPORT)
         {
             pnSetting.toggleDevSupportAltarSkin.transform.parent.gameObject.SetActive(true);
@@ -127,12 +127,12 @@ public class DLCChecker : MonoBehaviour
 
     public void UpdateAltarSkinState()
     {
-        if (UIController.nuo == null || UIController.nuo.pnSetting == null)
+        if (UIController.Instance == null || UIController.Instance.pnSetting == null)
         {
             return;
         }
         Debug.Log(StringTable.pad() + DLC_DEV_SUPPORT);
-        PnSetting pnSetting = UIController.nuo.pnSetting.GetComponent<PnSetting>();
+        PnSetting pnSetting = UIController.Instance.pnSetting.GetComponent<PnSetting>();
         if (DLC_DEV_SUPPORT)
         {
             pnSetting.toggleDevSupportAltarSkin.transform.parent.gameObject.SetActive(true);

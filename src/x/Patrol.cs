@@ -149,9 +149,9 @@ public class PatrolState2 : HeroStateBase
 
         bool managerSetting = true;
         
-        if (!isFreePatrol && UIController.nuo != null && UIController.nuo.pnSetting != null)
+        if (!isFreePatrol && UIController.Instance != null && UIController.Instance.pnSetting != null)
         {
-            var sp = UIController.nuo.pnSetting.GetComponent<PnSetting>();
+            var sp = UIController.Instance.pnSetting.GetComponent<PnSetting>();
             if (sp != null && sp.settingData != null)
             {
                 managerSetting = sp.settingData.isFreePatrol;    //manager choose to patrol
@@ -458,9 +458,9 @@ public class PatrolState2 : HeroStateBase
         bool managerSetting = true;
         Collider[] cols;
 
-        if (!isFreePatrol && UIController.nuo != null && UIController.nuo.pnSetting != null)
+        if (!isFreePatrol && UIController.Instance != null && UIController.Instance.pnSetting != null)
         {
-            var sp = UIController.nuo.pnSetting.GetComponent<PnSetting>();
+            var sp = UIController.Instance.pnSetting.GetComponent<PnSetting>();
             if (sp != null && sp.settingData != null)
             {
                 managerSetting = sp.settingData.isFreePatrol;    //manager choose to patrol

@@ -15,7 +15,7 @@ public class MonsterSpawner
 
         MonsterManager manager = obj_cryaat.GetComponent<MonsterManager>();
         if (manager == null || manager.monsterUnit == null) { Debug.LogError(Strings.StringTable.nja()); return; }
-        ConfigRow lc_data = ConfigTable.gvo(a_nfloorIndx.ToString());
+        ConfigRow lc_data = ConfigTable.Get(a_nfloorIndx.ToString());
         if (lc_data == null) { Debug.LogError(string.Format(Strings.StringTable.njb(), a_nfloorIndx)); return; }
         float ngap = float.Parse(lc_data.guy());
         manager.monsterUnit.hp = manager.monsterUnit.hp * ngap;
@@ -172,12 +172,12 @@ public class MonsterSpawner
 
         float ndropType = UnityEngine.Random.value;
         int nRealLevel = TownMng.Instance.HotLevel;
-        ConfigRow lc_data = ConfigTable.gvo(TownMng.Instance.HotLevel.ToString());
+        ConfigRow lc_data = ConfigTable.Get(TownMng.Instance.HotLevel.ToString());
         if (lc_data == null) { Debug.LogError(string.Format(Strings.StringTable.njb(), TownMng.Instance.HotLevel)); return; }
         if (int.Parse(lc_data.gvk()) == 0)
         {
             nRealLevel = TownMng.Instance.HotLevel - 1;
-            lc_data = ConfigTable.gvo(nRealLevel.ToString());
+            lc_data = ConfigTable.Get(nRealLevel.ToString());
             if (lc_data == null) { Debug.LogError(string.Format(Strings.StringTable.njb(), nRealLevel)); return; }
         }
         int nMaxValue = int.Parse(lc_data.gvk());
@@ -209,7 +209,7 @@ public class MonsterSpawner
         }
         
         TownMng.Instance.SpawnItem(Strings.StringTable.CachedString3158(), UnityEngine.Random.Range(rewradNumberMin, rewradNumberMax), monsterTheif.transform.position, monsterTheif.monsterUnit.id.ToString(), Strings.StringTable.GetString114());
-        TownMng.Instance.townData.cua(monsterTheif.transform.position, DamageFrequency);
+        TownMng.Instance.townData.TrySpawnGoblin(monsterTheif.transform.position, DamageFrequency);
     }
 
     public void ResetFieldTimer()
@@ -237,13 +237,13 @@ public class MonsterSpawner
 
         MonsterManager manager = obj_merchant.GetComponent<MonsterManager>();
         if (manager == null || manager.monsterUnit == null) { Debug.LogError(Strings.StringTable.nma()); return; }
-        ConfigRow lc_data = ConfigTable.gvo(a_nfloorIndx.ToString());
+        ConfigRow lc_data = ConfigTable.Get(a_nfloorIndx.ToString());
         if (lc_data == null) { Debug.LogError(string.Format(Strings.StringTable.njb(), a_nfloorIndx)); return; }
         float nbaseValue = float.Parse(lc_data.gvc()) / 5f;
         if (nbaseValue == 0f && a_nfloorIndx > 0)
         {
             int nsecondIndex = a_nfloorIndx - 1;
-            ConfigRow lcsecond_data = ConfigTable.gvo(nsecondIndex.ToString());
+            ConfigRow lcsecond_data = ConfigTable.Get(nsecondIndex.ToString());
             if (lcsecond_data != null)
             {
                 nbaseValue = float.Parse(lcsecond_data.gvc()) / 5f;

@@ -8,10 +8,8 @@ public class BuffDefinition : CsvRow
     public string GetTypes() => Cell("type");
     public string GetLevel() => Cell("level");
     public string GetWeight() => Cell("weights");
-    public string gts() => GetWeight();
     public string GetParams() => Cell("params");
     public string GetName() => Cell("name");
-    public string gtm() => GetName();
     public string GetDescription() => Cell("desc");
     public string GetTooltip() => Cell("tooltip");
     public string GetIcon() => Cell("icon");

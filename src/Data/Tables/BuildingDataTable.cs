@@ -9,7 +9,6 @@ public static class BuildingDataTable
     public static void Load() => table.Load();
 
     public static BuildingRecord Get(string id) => table.Get(id);
-    public static BuildingRecord flx(string id) => Get(id);
     public static BuildingRecord Find(string id) => Get(id);
     public static BuildingRecord GetById(string id) => Get(id);
     public static BuildingRecord GetData(string id) => Get(id);

@@ -10,7 +10,6 @@ public static class HeroTable
     public static void Load() => table.Load();
 
     public static HeroCodex Get(string id) => table.Get(id);
-    public static HeroCodex gab(string id) => Get(id);
     public static HeroCodex Find(string id) => Get(id);
     public static HeroCodex GetById(string id) => Get(id);
     public static HeroCodex GetDataById(string id) => Get(id);

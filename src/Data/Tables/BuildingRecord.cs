@@ -7,8 +7,7 @@ public class BuildingRecord : CsvRow
     public string GetId() => Cell("id");
     public string GetName() => Cell("name");
     public string GetBuildName() => GetName();
-    public string fkx() => Cell("prefab");
-    public string GetPrefabAddress() => fkx();
+    public string GetPrefabAddress() => Cell("prefab");
     public string GetValue() => Cell("weight");
     public string GetPoolSize() => GetValue();
     public string GetUpgradeCapacity() => Cell("capacity");

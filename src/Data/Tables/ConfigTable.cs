@@ -9,7 +9,6 @@ public static class ConfigTable
     public static void Load() => table.Load();
 
     public static ConfigRow Get(string level) => table.Get(level);
-    public static ConfigRow gvo(string level) => Get(level);
     public static ConfigRow Find(string level) => Get(level);
     public static ConfigRow GetById(string level) => Get(level);
     public static ConfigRow GetLv(string level) => Get(level);
@@ -19,7 +18,6 @@ public static class ConfigTable
     public static ConfigRow useDataID(string level) => Get(level);
 
     public static List<ConfigRow> GetAll() => table.Rows;
-    public static List<ConfigRow> gvq() => GetAll();
     public static List<ConfigRow> GetRecords() => GetAll();
     public static List<ConfigRow> GetAllRows() => GetAll();
     public static List<ConfigRow> GetAllLevels() => GetAll();

@@ -7,14 +7,12 @@ public class CurrencyEntry : CsvRow
     public string GetId() => Cell("id");
     public string GetTypeKey() => GetId();
     public string GetConsumeType() => GetId();
-    public string gga() => GetId();
     public string GetKind() => GetId();
     public string GetCurrencyId() => GetId();
     public string GetOwnerId() => GetId();
     public string GetTypes() => GetId();
 
     public string GetResType() => Cell("type");
-    public string ggc() => GetResType();
     public string GetCode() => GetResType();
     public string GetKey() => GetResType();
     public string GetIndex() => GetResType();

@@ -9,7 +9,6 @@ public static class CurrencyTable
     public static void Load() => table.Load();
 
     public static CurrencyEntry Get(string id) => table.Get(id);
-    public static CurrencyEntry ggq(string id) => Get(id);
     public static CurrencyEntry Find(string id) => Get(id);
     public static CurrencyEntry GetById(string id) => Get(id);
     public static CurrencyEntry GetData(string id) => Get(id);
@@ -21,7 +20,6 @@ public static class CurrencyTable
     public static CurrencyEntry GetItemBaseBasicData(string id) => Get(id);
 
     public static List<CurrencyEntry> GetAll() => table.Rows;
-    public static List<CurrencyEntry> ggs() => GetAll();
     public static List<CurrencyEntry> GetRecords() => GetAll();
     public static List<CurrencyEntry> GetAllTemData() => GetAll();
 }

@@ -4,9 +4,6 @@ using CSVTool;
 public class DataRecord : CsvRow
 {
     public string GetValue() => Cell("value");
-    public string gcf() => GetValue();
     public string GetThreshold() => Cell("threshold");
-    public string gch() => GetThreshold();
     public string GetBuildingCost() => Cell("building_cost");
-    public string gcd() => GetBuildingCost();
 }

@@ -9,11 +9,9 @@ public static class DataRecordTable
     public static void Load() => table.Load();
 
     public static DataRecord Get(string count) => table.Get(count);
-    public static DataRecord gcl(string count) => Get(count);
     public static DataRecord GetBui(string count) => Get(count);
 
     public static List<DataRecord> GetAll() => table.Rows;
-    public static List<DataRecord> gcn() => GetAll();
     public static List<DataRecord> GetRecords() => GetAll();
     public static List<DataRecord> GetHeroLevels() => GetAll();
 }

@@ -7,5 +7,4 @@ public static class ProbabilityTable
     private static readonly CsvTable<ProbabilityEntry> table = new CsvTable<ProbabilityEntry>("Data/ProbabilityTable");
 
     public static List<ProbabilityEntry> GetAll() => table.Rows;
-    public static List<ProbabilityEntry> ghm() => GetAll();
 }

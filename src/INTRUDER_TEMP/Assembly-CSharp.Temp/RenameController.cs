@@ -26,9 +26,9 @@ public class RenameController : UnityEngine.MonoBehaviour
         this.cur_hero.heroUnit.custom_name = MainController.Instance.i18N_Controller.dfo(this.cur_hero.heroUnit.heroName);
       else
         this.cur_hero.heroUnit.custom_name = newName;
-      if ((UnityEngine.Object) UIController.nuo != (UnityEngine.Object) null && (UnityEngine.Object) UIController.nuo.pnHeroInfo != (UnityEngine.Object) null)
+      if ((UnityEngine.Object) UIController.Instance != (UnityEngine.Object) null && (UnityEngine.Object) UIController.Instance.pnHeroInfo != (UnityEngine.Object) null)
       {
-        PnHeroInfo component = UIController.nuo.pnHeroInfo.GetComponent<PnHeroInfo>();
+        PnHeroInfo component = UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>();
         if ((UnityEngine.Object) component != (UnityEngine.Object) null && (UnityEngine.Object) component.cur_hero == (UnityEngine.Object) this.cur_hero)
           component.RequestRefresh();
       }

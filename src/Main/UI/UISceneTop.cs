@@ -100,7 +100,6 @@ public class UISceneTop : MonoBehaviour
         Invoke(nameof(HideTimeRemainAnim), 2f);
     }
 
-    public void fcw() => ShowTimeRemainAnim();
     public void OnLevelEndUI() => ShowTimeRemainAnim();
 
     private void HideTimeRemainAnim()
@@ -118,7 +117,7 @@ public class UISceneTop : MonoBehaviour
     }
 
     /// <summary>
-    /// 关卡结束（同 fcw / OnLevelEndUI：隐藏剩余时间），并停止城镇背景音乐
+    /// 关卡结束（同 ShowTimeRemainAnim / OnLevelEndUI：隐藏剩余时间），并停止城镇背景音乐
     /// </summary>
     public void StopBgm()
     {

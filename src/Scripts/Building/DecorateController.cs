@@ -102,7 +102,7 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 	}
 
 	public void ShowDecorateMenu() {
-		UIController.nuo.pnDecorateDefault.GetComponent<PnDecorateDefault>().ShowBuildingInfo(this);
+		UIController.Instance.pnDecorateDefault.GetComponent<PnDecorateDefault>().ShowBuildingInfo(this);
 	}
 
 	public virtual void SendTownNotice() {

@@ -93,7 +93,7 @@ public class BtnSun : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointer
     public void HideCoinPanel()
     {
         TownMng.Instance.CollectAllIncome();
-        UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
+        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
         btn_coin.SetActive(false);
     }
 
@@ -101,7 +101,7 @@ public class BtnSun : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointer
     {
         OnScreenResized();
         dragTimeCount += Time.deltaTime;
-        if (!isSun && UIController.nuo.pnSetting.GetComponent<PnSetting>().settingData.isMoonMsg)
+        if (!isSun && UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.isMoonMsg)
         {
             RefreshMessageMarks();
         }
@@ -168,9 +168,9 @@ public class BtnSun : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointer
             btn_coin.gameObject.SetActive(false);
             RawImage.SetActive(false);
             SceneHandle.SetActive(false);
-            if (!UIController.nuo.pnSetting.GetComponent<PnSetting>().settingData.isAllPortrait)
+            if (!UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.isAllPortrait)
             {
-                UIController.nuo.ShowHomeImage();
+                UIController.Instance.ShowHomeImage();
             }
             UnityEngine.Debug.Log("pp Close Game When Open Enter.");
             return;
@@ -286,11 +286,11 @@ public class BtnSun : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointer
 
     private void OnBtnCoinEnter()
     {
-        UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.Translate(LanguageKey.CoinInfo), "", btn_coin.transform.position + new Vector3(0, -5, 0));
+        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.Translate(LanguageKey.CoinInfo), "", btn_coin.transform.position + new Vector3(0, -5, 0));
     }
     private void OnBtnCoinExit()
     {
-        UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
+        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
     }
 
 

@@ -129,7 +129,6 @@ public class EggManager : MonoBehaviour
         UIController.Instance.pnEggInfo.GetComponent<PnEggInfo>().ShowPanel(this);
     }
 
-    public void bfb() => OnMouseDown();
 
     public void OnMouseDrag()
     {

@@ -26,7 +26,6 @@ public class BuildController : MonoBehaviour
     }
 
     public void BuildObject(GameObject building, GameObject preview, bool replace) => EnterBuildingEditMode(building, preview, replace);
-    public void cdf(GameObject building, GameObject preview, bool replace) => EnterBuildingEditMode(building, preview, replace);
 
     public void EnterBuildingEditMode(GameObject building, GameObject preview, bool replace)
     {

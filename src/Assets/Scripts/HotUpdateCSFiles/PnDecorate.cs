@@ -92,7 +92,7 @@ public class PnDecorate : MonoBehaviour
     {
         if (MenuDataManager.Instance.pnDecorateData.lv >= jg.fov().Count)
         {
-            UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, MainController.Instance.i18N_Controller.dfs(Strings.StringTable.sv(), null), Strings.StringTable.GetString114(), lvup_btn.transform.position, null);
+            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, MainController.Instance.i18N_Controller.dfs(Strings.StringTable.sv(), null), Strings.StringTable.GetString114(), lvup_btn.transform.position, null);
             return;
         }
 
@@ -106,7 +106,7 @@ public class PnDecorate : MonoBehaviour
             cy_cost = getcoincost(tmpLvupIndex);
             money = CommonUtility.IntStringToRoman(cy_cost.ToString());
             finalTip = string.Format(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.vdq(), null), money);
-            UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, finalTip, Strings.StringTable.GetString114(), lvup_btn.transform.position, null);
+            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, finalTip, Strings.StringTable.GetString114(), lvup_btn.transform.position, null);
             return;
         }
 
@@ -115,18 +115,18 @@ public class PnDecorate : MonoBehaviour
         if (tmpLvupIndex > 28)
         {
             int gemCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).GetGemCost());
-            UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, false, true, CommonUtility.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), CommonUtility.FormatAbbreviatedNumber(gemCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
+            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, false, true, CommonUtility.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), CommonUtility.FormatAbbreviatedNumber(gemCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
         }
         else
         {
             int tabletCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).GetTabletCost());
-            UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, true, false, CommonUtility.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), CommonUtility.FormatAbbreviatedNumber(tabletCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
+            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, true, false, CommonUtility.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), CommonUtility.FormatAbbreviatedNumber(tabletCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
         }
     }
 
     public void HideUpgradeTooltip()
     {
-        UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
+        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
     }
 
     public void ShowDecorateFull()
@@ -222,12 +222,12 @@ public class PnDecorate : MonoBehaviour
 
     public void ShowConsumeTooltip()
     {
-        UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vdr(), null), Strings.StringTable.GetString114(), t_consume.transform.position, null);
+        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vdr(), null), Strings.StringTable.GetString114(), t_consume.transform.position, null);
     }
 
     public void HideConsumeTooltip()
     {
-        UIController.nuo.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
+        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
     }
 
     public BarDecorate FindBarByIdThird(DecorateController dec)
@@ -251,7 +251,7 @@ public class PnDecorate : MonoBehaviour
         //检测满级的 提前返回
         if (MenuDataManager.Instance.pnDecorateData.lv >= jg.fov().Count)
         {
-            UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.sv(), null), Strings.StringTable.se(), null, 0f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.sv(), null), Strings.StringTable.se(), null, 0f);
             return;
         }
 
@@ -264,7 +264,7 @@ public class PnDecorate : MonoBehaviour
             int cy_cost = getcoincost(tmpLvupIndex);
             string money = CommonUtility.IntStringToRoman(cy_cost.ToString());
             string finalTip = string.Format(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.vdq(), null), money);
-            UIController.nuo.faa(finalTip, Strings.StringTable.se(), null, 0f);
+            UIController.Instance.ShowTips(finalTip, Strings.StringTable.se(), null, 0f);
             Debug.Log(Strings.StringTable.vfg() + finalTip);
             return;
         }
@@ -302,26 +302,26 @@ public class PnDecorate : MonoBehaviour
             }
             MenuDataManager.Instance.RecalculateTabletAlt();
 
-            UIController.nuo.faa(MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vfh(), null), Strings.StringTable.GetString158(), null, 0f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vfh(), null), Strings.StringTable.GetString158(), null, 0f);
             ShowUpgradeTooltip();
         }
         else if (!isTcomeep)
         {
 
 
-            UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.vm(), null), Strings.StringTable.se(), null, 0f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.vm(), null), Strings.StringTable.se(), null, 0f);
             Debug.Log(Strings.StringTable.lov());
         }
         else if (!isPropenough)
         {
             if (tmpLvupIndex > 28)
             {
-                UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.lmf(), null), Strings.StringTable.se(), null, 0f);
+                UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.lmf(), null), Strings.StringTable.se(), null, 0f);
                 Debug.Log(Strings.StringTable.vfi());
             }
             else
             {
-                UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.low(), null), Strings.StringTable.se(), null, 0f);
+                UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.low(), null), Strings.StringTable.se(), null, 0f);
                 Debug.Log(Strings.StringTable.mgt());
             }
         }

@@ -9,7 +9,6 @@ public class UIController : MonoBehaviour
 {
     public static UIController Instance { get; private set; }
     public static UIController instance => Instance;
-    public static UIController nuo => Instance;
     public static UIController Ins => Instance;
     public static UIController Inst => Instance;
     public static UIController gUIController => Instance;
@@ -177,7 +176,6 @@ public class UIController : MonoBehaviour
     public void ShowToast(string msg, string msg_type, Transform target = null, float delay = 0f) => ShowTips(msg, msg_type, target, delay);
     public void ShowMessage(string msg, string msg_type, Transform target = null, float delay = 0f) => ShowTips(msg, msg_type, target, delay);
     public void ShowNotice(string msg, string msg_type, Transform target = null, float delay = 0f) => ShowTips(msg, msg_type, target, delay);
-    public void faa(string msg, string msg_type, Transform target = null, float delay = 0f) => ShowTips(msg, msg_type, target, delay);
     public void PopupMessage(string msg, string msg_type, Transform target = null, float delay = 0f) => ShowTips(msg, msg_type, target, delay);
     public void CreateToastMessage(string msg, string msg_type, Transform target = null, float delay = 0f) => ShowTips(msg, msg_type, target, delay);
     public void AddTip(string msg, string msg_type, Transform target = null, float delay = 0f) => ShowTips(msg, msg_type, target, delay);

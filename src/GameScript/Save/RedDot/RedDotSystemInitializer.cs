@@ -104,9 +104,9 @@ public class RedDotSystemInitializer : MonoBehaviour
     /// </summary>
     void CheckUIStatus()
     {
-        if (UIController.nuo?.uIMainMenu != null)
+        if (UIController.Instance?.uIMainMenu != null)
         {
-            UIMainMenu mainMenu = UIController.nuo.uIMainMenu.GetComponent<UIMainMenu>();
+            UIMainMenu mainMenu = UIController.Instance.uIMainMenu.GetComponent<UIMainMenu>();
             if (mainMenu != null)
             {
                 if (mainMenu.monster_red_point == null)

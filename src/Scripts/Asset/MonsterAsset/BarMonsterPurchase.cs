@@ -71,16 +71,16 @@ public class BarMonsterPurchase : MonoBehaviour
             if (MenuDataManager.Instance.genMonsterData.gen_count_remain <= 0)
             {
                 // 没有票了，提示买票
-                UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(ConstKey.ckp, null), ConstKey.ckq, null, 0f);
+                UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(ConstKey.ckp, null), ConstKey.ckq, null, 0f);
                 return;
             }
 
             // 创建怪物但不放入坑位，让玩家拖拽放置
-            UIController.nuo.uIMainMenu.GetComponent<UIMainMenu>().ShowSummonCount();
+            UIController.Instance.uIMainMenu.GetComponent<UIMainMenu>().ShowSummonCount();
             string hintText18T = MainController.Instance.i18N_Controller.dfs(ConstKey.ckr, null);
             string hintText19T = ConstKey.cks;
             float textYT = 480f;
-            UIController.nuo.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(hintText18T, hintText19T, null, null, textYT);
+            UIController.Instance.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(hintText18T, hintText19T, null, null, textYT);
 
             // 直接创建怪物
             GameObject createdMonster = TownMng.Instance.SpawnMonster(monster_id, false, Strings.StringTable.ww());
@@ -90,13 +90,13 @@ public class BarMonsterPurchase : MonoBehaviour
             createdMonster.GetComponent<MonsterManager>().isGrab = true;
 
             // 退出月度面板
-            UIController.nuo.uIMainMenu.GetComponent<UIMainMenu>().HidePanel();
+            UIController.Instance.uIMainMenu.GetComponent<UIMainMenu>().HidePanel();
 
             // 设置抓取状态
             pnMonster.isHold = true;
 
             // 关闭掉落信息面板
-            UIController.nuo.pnDropInfo.GetComponent<PnDropInfo>().ClosePanel();
+            UIController.Instance.pnDropInfo.GetComponent<PnDropInfo>().ClosePanel();
 
             // 设置玩家控制器的抓取对象
             MainController.Instance.playerController.GrabGobj = createdMonster;
@@ -249,7 +249,7 @@ public class BarMonsterPurchase : MonoBehaviour
         }
 
         // 根据怪物图片设置位置，与怪物等级1，2前置坑图片等尺寸对应，以及根据怪物等级1等设置左下角鬼火消耗数。
-        pnMonster = UIController.nuo.pnMonster.GetComponent<PnMonster>();
+        pnMonster = UIController.Instance.pnMonster.GetComponent<PnMonster>();
 
         img_monster_sprite = Resources.Load<Sprite>(MonsterDataLookup.gms(monster_id).gma());
         img_monster.GetComponent<Image>().sprite = img_monster_sprite;
@@ -309,16 +309,16 @@ public class BarMonsterPurchase : MonoBehaviour
         if (IsAvailable)
         {
             // 锁定悬停
-            UIController.nuo.pnLockInfo.GetComponent<PnLockInfo>().ReopenPanel();
-            UIController.nuo.pnLockInfo.GetComponent<PnLockInfo>().monster_id = monster_id;
-            UIController.nuo.pnLockInfo.GetComponent<PnLockInfo>().RefreshCondition(condition_id, monster_id);
+            UIController.Instance.pnLockInfo.GetComponent<PnLockInfo>().ReopenPanel();
+            UIController.Instance.pnLockInfo.GetComponent<PnLockInfo>().monster_id = monster_id;
+            UIController.Instance.pnLockInfo.GetComponent<PnLockInfo>().RefreshCondition(condition_id, monster_id);
         }
         else
         {
             // 战斗掉落悬停
-            UIController.nuo.pnDropInfo.GetComponent<PnDropInfo>().monster_id = monster_id;
-            UIController.nuo.pnDropInfo.GetComponent<PnDropInfo>().ActivatePanel();
-            UIController.nuo.pnDropInfo.GetComponent<PnDropInfo>().RefreshMonster(monster_id);
+            UIController.Instance.pnDropInfo.GetComponent<PnDropInfo>().monster_id = monster_id;
+            UIController.Instance.pnDropInfo.GetComponent<PnDropInfo>().ActivatePanel();
+            UIController.Instance.pnDropInfo.GetComponent<PnDropInfo>().RefreshMonster(monster_id);
         }
     }
 
@@ -327,8 +327,8 @@ public class BarMonsterPurchase : MonoBehaviour
     /// </summary>
     public void OnMouseExit()
     {
-        UIController.nuo.pnLockInfo.GetComponent<PnLockInfo>().ClosePanel();
-        UIController.nuo.pnDropInfo.GetComponent<PnDropInfo>().ClosePanel();
+        UIController.Instance.pnLockInfo.GetComponent<PnLockInfo>().ClosePanel();
+        UIController.Instance.pnDropInfo.GetComponent<PnDropInfo>().ClosePanel();
     }
 
     private void RegisterRedDotListener()

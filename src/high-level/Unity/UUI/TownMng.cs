@@ -80,7 +80,7 @@ public partial class TownMng : MonoBehaviour
 		Destroy(crystal);
 		HotPoints = -364f;
 		KillUnits (monsters);
-		SpawnItem(defenseData.FindRecordById(ConfigTable.gvo(HotLevel.ToString()).guo()).drop_id, defenseData.FindRecordById(ConfigTable.gvo(HotLevel.ToString()).guo()).drop_count, this.crystal.transform.position, StringTable.mgy(), StringTable.mgz());
+		SpawnItem(defenseData.FindRecordById(ConfigTable.Get(HotLevel.ToString()).guo()).drop_id, defenseData.FindRecordById(ConfigTable.Get(HotLevel.ToString()).guo()).drop_count, this.crystal.transform.position, StringTable.mgy(), StringTable.mgz());
 		HotLevelUp();
 		townData.IncrementDefenseEggCount();
 		this.defenseGenMonsterPos_l.gameObject.SetActive(false);
@@ -91,7 +91,7 @@ public partial class TownMng : MonoBehaviour
 	{
 		this.game_mode = WaveType.Defense;
 		this.altarController.xo(StringTable.mha());
-		this.boss_time_max = defenseData.FindRecordById(ConfigTable.gvo(HotLevel.ToString()).guo()).duration;
+		this.boss_time_max = defenseData.FindRecordById(ConfigTable.Get(HotLevel.ToString()).guo()).duration;
 		this.boss_time_remain = boss_time_max;
 		HotPoints = 5318f;
 		KillUnits (this.monsters);
@@ -145,9 +145,9 @@ public partial class TownMng : MonoBehaviour
 	{
 		KillUnits (this.monsters);
 		StopDefenseGeneration();
-		UIController.nuo.uISceneTop.GetComponent<UISceneTop>().fcw();
-		UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(StringTable.mhd(), null), StringTable.mhe(), null, -1829f);
-		UIController.nuo.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(-6669f, MainController.Instance.i18N_Controller.dfo(StringTable.mhf(), null), ColorPalette.ClayRed, false, false);
+		UIController.Instance.uISceneTop.GetComponent<UISceneTop>().ShowTimeRemainAnim();
+		UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(StringTable.mhd(), null), StringTable.mhe(), null, -1829f);
+		UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(-6669f, MainController.Instance.i18N_Controller.dfo(StringTable.mhf(), null), ColorPalette.ClayRed, false, false);
 		this.game_mode = WaveType.Normal;
 		this.boss_time_remain = 5978f;
 		HotPoints = 6893f;
@@ -319,14 +319,14 @@ public partial class TownMng : MonoBehaviour
 	public void TryBuildBuilding()
 	{
 		Debug.Log(StringTable.mhw() + this.heros.Count.ToString() + StringTable.mhx() + this.CountBuildings().ToString());
-		if (this.heros.Count >= DataRecordTable.gcn().Count)
+		if (this.heros.Count >= DataRecordTable.GetAll().Count)
 		{
-			UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(StringTable.mhy(), null), StringTable.mhz(), null, 0f);
+			UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(StringTable.mhy(), null), StringTable.mhz(), null, 0f);
 			Debug.LogError(StringTable.mia());
 			return;
 		}
 
-		if (this.CanMeetLimit (StringTable.mib(), int.Parse(DataRecordTable.gcl(this.buildings.Count.ToString()).gcd()), StringTable.mic()))
+		if (this.CanMeetLimit (StringTable.mib(), int.Parse(DataRecordTable.Get(this.buildings.Count.ToString()).GetBuildingCost()), StringTable.mic()))
 		{
 			int buildingNumber = 0;
 			if (Instance.buildings.Count == 0)
@@ -339,14 +339,14 @@ public partial class TownMng : MonoBehaviour
 			}
 
 			GameObject newBuilding = this.SpawnBuilding(buildingNumber.ToString(), new Vector3(-6298.0f, -2015.0f, -759.0f), false);
-			GameObject buildingGhost = Instantiate<GameObject>(Resources.Load<GameObject>(BuildingDataTable.flx(buildingNumber.ToString()).fkx()), MainController.Instance.GameScene.transform.Find(StringTable.mid()).transform);
+			GameObject buildingGhost = Instantiate<GameObject>(Resources.Load<GameObject>(BuildingDataTable.Get(buildingNumber.ToString()).GetPrefabAddress()), MainController.Instance.GameScene.transform.Find(StringTable.mid()).transform);
 			buildingGhost.transform.Find(StringTable.mie()).gameObject.SetActive (true);
 			newBuilding.GetComponent<BuildingController>().buildingUnit.is_already_build = false;
-			BuildController.Instance.cdf(newBuilding, buildingGhost, false);
+			BuildController.Instance.EnterBuildingEditMode(newBuilding, buildingGhost, false);
 		}
 		else
 		{
-			UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs(StringTable.mif(), null), StringTable.mig(), null, 0f);
+			UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(StringTable.mif(), null), StringTable.mig(), null, 0f);
 		}
 	}
 
@@ -356,7 +356,7 @@ public partial class TownMng : MonoBehaviour
 		this.townData.IncrementBossKillTally();
 		if (AreBossesDefeated())
 		{
-			this.SpawnItem(StringTable.CachedString3158(), int.Parse(ConfigTable.gvo (HotLevel.ToString()).gvk()), this.altar.transform.position, StringTable.mih(), StringTable.GetString114());
+			this.SpawnItem(StringTable.CachedString3158(), int.Parse(ConfigTable.Get (HotLevel.ToString()).gvk()), this.altar.transform.position, StringTable.mih(), StringTable.GetString114());
 			this.game_mode = WaveType.Normal;
 			HotLevelUp();
 		}
@@ -380,11 +380,11 @@ public partial class TownMng : MonoBehaviour
 		string d = c;
 		if (d == StringTable.mii())
 		{
-			foreach (var e in CurrencyTable.ggs())
+			foreach (var e in CurrencyTable.GetAll())
 			{
-				if (e.ggc() == a)
+				if (e.GetResType() == a)
 				{
-					d = e.gga();
+					d = e.GetId();
 				}
 			}
 		}
@@ -395,7 +395,7 @@ public partial class TownMng : MonoBehaviour
 			return false;
 		}
 
-		string currencyType = CurrencyTable.ggq(d).ggc();
+		string currencyType = CurrencyTable.Get(d).GetResType();
 		if (currencyType == StringTable.mim())
 		{
 			if (HonorCount >= b)
@@ -507,7 +507,7 @@ public partial class TownMng : MonoBehaviour
 
 	public bool CanAffordBuilding(int a, int b)
 	{
-		string currencyType = CurrencyTable.ggq(a.ToString()).ggc();
+		string currencyType = CurrencyTable.Get(a.ToString()).GetResType();
 		if (currencyType == StringTable.miq())
 		{
 			if (HonorCount >= b)

@@ -31,8 +31,8 @@ public class BtnEggHatch : MonoBehaviour
 
     public void OnClick()
     {
-        UIController.nuo.pnEggInfo.GetComponent<PnEggInfo>().ClosePanel();
-        UIController.nuo.pnEggHatchInfo.GetComponent<PnEggHatchInfo>().ClosePanel();
+        UIController.Instance.pnEggInfo.GetComponent<PnEggInfo>().ClosePanel();
+        UIController.Instance.pnEggHatchInfo.GetComponent<PnEggHatchInfo>().ClosePanel();
 
         if (target == null)
         {
@@ -71,12 +71,12 @@ public class BtnEggHatch : MonoBehaviour
             return;
         }
 
-        UIController.nuo.pnEggHatchInfo.GetComponent<PnEggHatchInfo>().eox(egg);
+        UIController.Instance.pnEggHatchInfo.GetComponent<PnEggHatchInfo>().eox(egg);
     }
 
 
     public void OnMouseExit()
     {
-    	UIController.nuo.pnEggHatchInfo.GetComponent<PnEggHatchInfo>().ClosePanel();
+    	UIController.Instance.pnEggHatchInfo.GetComponent<PnEggHatchInfo>().ClosePanel();
     }
 }

@@ -768,7 +768,6 @@ public class TownData
         return false;
     }
 
-    public bool cua(Vector3 position, float dropRate) => TrySpawnGoblin(position, dropRate);
 
     private void SpawnGoblinEgg(Vector3 position)
     {

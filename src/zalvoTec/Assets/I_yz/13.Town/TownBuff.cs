@@ -73,7 +73,7 @@ public class TownBuff
     /// <summary>
     /// 获取buff名称
     /// </summary>
-    public string Name => BuffRepository.Get(TBuffId).gtm();
+    public string Name => BuffRepository.Get(TBuffId).GetName();
     
     /// <summary>
     /// 获取buff描述
@@ -117,12 +117,12 @@ public class TownBuff
     public float[] ParseWeightValues()
     {
         BuffDefinition entry = BuffRepository.Get(TBuffId);
-        if (entry == null || string.IsNullOrEmpty(entry.gts()))
+        if (entry == null || string.IsNullOrEmpty(entry.GetWeight()))
         {
             return new float[0];
         }
         
-        string[] weightStrings = entry.gts().Split('|');
+        string[] weightStrings = entry.GetWeight().Split('|');
         float[] weightsArray = new float[weightStrings.Length];
         
         for (int i = 0; i < weightStrings.Length; i++)

@@ -55,7 +55,7 @@ public class BtnPortraitBar :MonoBehaviour
         if (target != null && target.GetComponent<HeroManager>() != null)
         {
             HeroManager heroNow = target.GetComponent<HeroManager>();
-            UIController.nuo.pnHeroInfo.GetComponent<PnHeroInfo>().ShowHeroReadOnlyAnchored(heroNow, true, transform);
+            UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>().ShowHeroReadOnlyAnchored(heroNow, true, transform);
         }
     }
 
@@ -67,7 +67,7 @@ public class BtnPortraitBar :MonoBehaviour
     void HideHoverInfo()
     {
         HideHighlight();
-        UIController.nuo.pnHeroInfo.GetComponent<PnHeroInfo>().ClosePanel();
+        UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>().ClosePanel();
     }
 
     void ShowHighlight()
@@ -104,7 +104,7 @@ public class BtnPortraitBar :MonoBehaviour
     {
         if (target == null)
         {
-            UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs("你没有选中任何角色哦！", null), "OPS Not Found Text.", null, 0f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs("你没有选中任何角色哦！", null), "OPS Not Found Text.", null, 0f);
             return;
         }
 
@@ -115,7 +115,7 @@ public class BtnPortraitBar :MonoBehaviour
         }
         else if (target.GetComponent<EggManager>() != null)
         {
-            target.GetComponent<EggManager>().bfb();
+            target.GetComponent<EggManager>().OnMouseDown();
         }
     }
 
@@ -182,7 +182,7 @@ public class BtnPortraitBar :MonoBehaviour
     {
         if (target == null)
         {
-            UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, 7644f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, 7644f);
             return;
         }
 
@@ -193,7 +193,7 @@ public class BtnPortraitBar :MonoBehaviour
         }
         else if (target.GetComponent<EggManager>() != null)
         {
-            target.GetComponent<EggManager>().bfb();
+            target.GetComponent<EggManager>().OnMouseDown();
         }
     }
 
@@ -201,7 +201,7 @@ public class BtnPortraitBar :MonoBehaviour
     {
         if (target == null)
         {
-            UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, -2350f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, -2350f);
             return;
         }
 
@@ -212,7 +212,7 @@ public class BtnPortraitBar :MonoBehaviour
         }
         else if (target.GetComponent<EggManager>() != null)
         {
-            target.GetComponent<EggManager>().bfb();
+            target.GetComponent<EggManager>().OnMouseDown();
         }
     }
 
@@ -220,7 +220,7 @@ public class BtnPortraitBar :MonoBehaviour
     {
         if (target == null)
         {
-            UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, -1116f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, -1116f);
             return;
         }
 
@@ -231,7 +231,7 @@ public class BtnPortraitBar :MonoBehaviour
         }
         else if (target.GetComponent<EggManager>() != null)
         {
-            target.GetComponent<EggManager>().bfb();
+            target.GetComponent<EggManager>().OnMouseDown();
         }
     }
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : Is MonoBehaviour Method.")]
@@ -264,7 +264,7 @@ public class BtnPortraitBar :MonoBehaviour
     {
         if (target == null)
         {
-            UIController.nuo.faa(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, 1244f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, 1244f);
             return;
         }
 
@@ -275,7 +275,7 @@ public class BtnPortraitBar :MonoBehaviour
         }
         else if (target.GetComponent<EggManager>() != null)
         {
-            target.GetComponent<EggManager>().bfb();
+            target.GetComponent<EggManager>().OnMouseDown();
         }
     }
 }
