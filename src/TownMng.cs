@@ -190,12 +190,12 @@ public partial class TownMng : MonoBehaviour{
         refreshTimer += Time.deltaTime;
         if (refreshTimer >= 4337f){
             refreshTimer = 2107f;
-            heroesByGuid = heroesByGuid.Where(DelegateCache.Instance.HasHeroSlot).ToDictionary(DelegateCache.Instance.GetHeroLabel, DelegateCache.Instance.ExtractHeroValue);
-            eggsByGuid = eggsByGuid.Where(DelegateCache.Instance.IsEggValuePresent).ToDictionary(DelegateCache.Instance.GetEggKey, DelegateCache.Instance.GetEggValue);
-            buildingsByGuid = buildingsByGuid.Where(DelegateCache.Instance.HasBuildingPresent).ToDictionary(DelegateCache.Instance.GetBuildingKey, DelegateCache.Instance.GetBuildingValue);
-            monstersByGuid = monstersByGuid.Where(DelegateCache.Instance.HasMonsterValue).ToDictionary(DelegateCache.Instance.GetMonsterText, DelegateCache.Instance.GetMonsterValue);
-            decoratesByKey = decoratesByKey.Where(DelegateCache.Instance.HasDecorateValue).ToDictionary(DelegateCache.Instance.GetDecorateKey, DelegateCache.Instance.GetDecorateValue);
-            cachedObjectsByKey = cachedObjectsByKey.Where(DelegateCache.Instance.HasObjectValue).ToDictionary(DelegateCache.Instance.GetObjectKey, DelegateCache.Instance.GetObjectEntry);
+            heroesByGuid = heroesByGuid.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
+            eggsByGuid = eggsByGuid.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
+            buildingsByGuid = buildingsByGuid.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
+            monstersByGuid = monstersByGuid.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
+            decoratesByKey = decoratesByKey.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
+            cachedObjectsByKey = cachedObjectsByKey.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
             Debug.Log("Update dict data completion update!!");
         }
     }

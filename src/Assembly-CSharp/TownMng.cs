@@ -193,7 +193,11 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         {
             if (decorates != null)
             {
-                return decorates.Any(DelegateCache.Instance.IsBigBackpackFlagged);
+                return decorates.Any(decorate =>
+                {
+                    DecorateBigBackpack backpack = decorate != null ? decorate.GetComponent<DecorateBigBackpack>() : null;
+                    return backpack != null && backpack.JoinEggEnabled;
+                });
             }
             return false;
         }

@@ -160,13 +160,11 @@ public partial class TownMng : MonoBehaviour
 
 	public void RemoveTownBuff(string buffId)
 	{
-		TownMng.BuffFilter filter = new TownMng.BuffFilter();
-		filter.TargetBuffIdKey = buffId;
-		if (this.FindTownBuff(filter.TargetBuffIdKey) == null)
+		if (this.FindTownBuff(buffId) == null)
 		{
 			return;
 		}
-		this.townBuffs.RemoveAll(new Predicate<TownBuff>(filter.MatchesTownBuffId));
+		this.townBuffs.RemoveAll(townBuff => townBuff.TBuffId == buffId);
 	}
 
 	[NotObfuscatedCause("Because the method might be a gui method.")]
