@@ -2,9 +2,7 @@ using OPS.Obfuscator.Attribute;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using UnityEngine;
-using Debug = UnityEngine.Debug;
 
 public partial class TownMng : MonoBehaviour {
 	public TownBuff[] FindTownBuffPair(int level = 1) {
@@ -95,7 +93,11 @@ public partial class TownMng : MonoBehaviour {
 	public void ReservedHook() {
 	}
 	private IEnumerator PlaceCrystalDelayed() {
-		return new CrystalPlacementRoutine(0) { owner = this };
+		yield return new WaitForSeconds(3.5f);
+		crystal.transform.parent = MainController.Instance.GameScene.transform.Find(Strings.StringTable.StringAt762());
+		crystal.GetComponent<DefenseEgg>().Initialize(ConfigTable.Get(HotLevel.ToString()).guo());
+		crystal.GetComponent<DefenseEgg>().AnimatorHelp.dqz(Strings.StringTable.lip());
+		crystal.transform.position = new Vector3(altar.transform.position.x + 4f, altar.transform.position.y + 6.4f, 0f);
 	}
 	public int CountFreeResidentSlots2() {
 		int num = 0;
@@ -117,116 +119,6 @@ public partial class TownMng : MonoBehaviour {
 					coinChangedHandlers();
 				}
 			}
-		}
-	}
-	[NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
-	[NotObfuscatedCauseAttribute("Namespace: Is a nested class and has no namespace.")]
-	private sealed class CrystalDefenseStateMachine : IEnumerator, IEnumerator<object>, IDisposable {
-		private int stepIndex;
-		private object current;
-		public float delaySeconds;
-		public TownMng owner;
-		public GameObject effectObject;
-		object IEnumerator.Current {
-			[DebuggerHidden]
-			get {
-				return this.current;
-			}
-		}
-		object IEnumerator<object>.Current {
-			[DebuggerHidden]
-			get {
-				return this.current;
-			}
-		}
-		[DebuggerHidden]
-		void IDisposable.Dispose() {
-		}
-		[DebuggerHidden]
-		void IEnumerator.Reset() {
-			throw new NotSupportedException();
-		}
-		[DebuggerHidden]
-		public CrystalDefenseStateMachine(int state) {
-			this.stepIndex = state;
-		}
-		[NotObfuscatedCauseAttribute("Because of compatibility component: .Net Framework - Compatibility : Is Special.")]
-		bool IEnumerator.MoveNext() {
-			int num = this.stepIndex;
-			TownMng townMng = this.owner;
-			bool result;
-			if (num != 0) {
-				if (num != 1) {
-					result = false;
-				} else {
-					this.stepIndex = -1;
-					UnityEngine.Object.Instantiate<GameObject>(FXController.Instance.fx_monster_born, townMng.altarController.summon_anchor.transform);
-					this.effectObject.transform.position = new Vector3(townMng.altarController.summon_anchor.transform.position.x, townMng.altarController.summon_anchor.transform.position.y - 16f, this.effectObject.transform.position.z);
-					TweenHelper.RewindAndPlayTween(this.effectObject.transform.Find(Strings.StringTable.hfp()).gameObject, Strings.StringTable.lio());
-					townMng.bossCooldown = Time.time;
-					result = false;
-				}
-			} else {
-				this.stepIndex = -1;
-				this.current = new WaitForSeconds(this.delaySeconds);
-				this.stepIndex = 1;
-				result = true;
-			}
-			return result;
-		}
-	}
-	[NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
-	[NotObfuscatedCauseAttribute("Namespace: Is a nested class and has no namespace.")]
-	private sealed partial class CrystalPlacementRoutine : IEnumerator, IEnumerator<object>, IDisposable {
-		private int stepIndex;
-		private object current;
-		public TownMng owner;
-		[DebuggerHidden]
-		void IEnumerator.Reset() {
-			throw new NotSupportedException();
-		}
-		object IEnumerator.Current {
-			[DebuggerHidden]
-			get {
-				return this.current;
-			}
-		}
-		object IEnumerator<object>.Current {
-			[DebuggerHidden]
-			get {
-				return this.current;
-			}
-		}
-		[NotObfuscatedCauseAttribute("Because of compatibility component: .Net Framework - Compatibility : Is Special.")]
-		bool IEnumerator.MoveNext() {
-			int num = this.stepIndex;
-			TownMng townMng = this.owner;
-			bool result;
-			if (num != 0) {
-				if (num != 1) {
-					result = false;
-				} else {
-					this.stepIndex = -1;
-					townMng.crystal.transform.parent = MainController.Instance.GameScene.transform.Find(Strings.StringTable.StringAt762());
-					townMng.crystal.GetComponent<DefenseEgg>().Initialize(ConfigTable.Get(townMng.HotLevel.ToString()).guo());
-					townMng.crystal.GetComponent<DefenseEgg>().AnimatorHelp.dqz(Strings.StringTable.lip());
-					townMng.crystal.transform.position = new Vector3(townMng.altar.transform.position.x + 4f, townMng.altar.transform.position.y + 6.4f, 0f);
-					result = false;
-				}
-			} else {
-				this.stepIndex = -1;
-				this.current = new WaitForSeconds(3.5f);
-				this.stepIndex = 1;
-				result = true;
-			}
-			return result;
-		}
-		[DebuggerHidden]
-		public CrystalPlacementRoutine(int state) {
-			this.stepIndex = state;
-		}
-		[DebuggerHidden]
-		void IDisposable.Dispose() {
 		}
 	}
 }

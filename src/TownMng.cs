@@ -616,7 +616,7 @@ public partial class TownMng : MonoBehaviour{
 
     private IEnumerator RunSummonSequence(float delay, GameObject summoned)
     {
-        return new CrystalDefenseStateMachine(0) { owner = this, delaySeconds = delay, effectObject = summoned };
+        return SpawnDelayed(delay, summoned);
     }
 
     public void AddResourceReward(string resourceId, int amount, GameObject source){

@@ -332,11 +332,11 @@ public partial class TownMng : MonoBehaviour
 
     private IEnumerator SpawnDelayed(float _time, GameObject _monster)
     {
-        TownMng.CrystalDefenseStateMachine stateMachine = new TownMng.CrystalDefenseStateMachine(0);
-        stateMachine.owner = this;
-        stateMachine.delaySeconds = _time;
-        stateMachine.effectObject = _monster;
-        return stateMachine;
+        yield return new WaitForSeconds(_time);
+        UnityEngine.Object.Instantiate<GameObject>(FXController.Instance.fx_monster_born, this.altarController.summon_anchor.transform);
+        _monster.transform.position = new Vector3(this.altarController.summon_anchor.transform.position.x, this.altarController.summon_anchor.transform.position.y - 16f, _monster.transform.position.z);
+        TweenHelper.RewindAndPlayTween(_monster.transform.Find(StringTable.hfp()).gameObject, StringTable.lio());
+        this.bossCooldown = Time.time;
     }
 
     private string PickRandomMessage()
