@@ -82,15 +82,7 @@ public partial class TownMng : MonoBehaviour{
     }
 
     public void RemoveStateChanged(Action value){
-        Action tempEvent = monsterUnlockChangedHandlers;
-        Action a, b;
-		
-        do {
-            a = tempEvent;
-            b = (Action)System.Delegate.Remove(a, value);
-            tempEvent = System.Threading.Interlocked.CompareExchange(ref monsterUnlockChangedHandlers, b, a);
-        }
-        while (tempEvent != a);
+        monsterUnlockChangedHandlers -= value;
     }
     
     public bool TrySpend(string reward_type, int spent_num, GameObject attackTarget, string monsterType = ""){
@@ -448,15 +440,7 @@ public partial class TownMng : MonoBehaviour{
     }
 
     public void AddStateChanged(Action value){
-        Action tempEvent = monsterUnlockChangedHandlers;
-        Action a, b;
-
-        do {
-            a = tempEvent;
-            b = (Action)System.Delegate.Combine(a, value);
-            tempEvent = System.Threading.Interlocked.CompareExchange(ref monsterUnlockChangedHandlers, b, a);
-        }
-        while (tempEvent != a);
+        monsterUnlockChangedHandlers += value;
     }
     
     public void BuildDebug()
@@ -529,15 +513,7 @@ public partial class TownMng : MonoBehaviour{
     }
 
     public void AddLevelChanged(Action value){
-        Action tempEvent = gemChangedHandlers;
-        Action a, b;
-
-        do {
-            a = tempEvent;
-            b = (Action)System.Delegate.Combine(a, value);
-            tempEvent = System.Threading.Interlocked.CompareExchange(ref gemChangedHandlers, b, a);
-        }
-        while (tempEvent != a);
+        gemChangedHandlers += value;
     }
 
     public void ShowGemFloatText(int value){

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Threading;
 using OPS.Obfuscator.Attribute;
 using Strings;
 using TMPro;
@@ -264,15 +263,7 @@ public partial class TownMng : MonoBehaviour
 
     public void add_GameStarted(Action value)
     {
-        Action action = this.hotChangedHandlers;
-        Action action2;
-        do
-        {
-            action2 = action;
-            Action value2 = (Action)Delegate.Combine(action2, value);
-            action = Interlocked.CompareExchange<Action>(ref this.hotChangedHandlers, value2, action2);
-        }
-        while (action != action2);
+        hotChangedHandlers += value;
     }
 
     private int GetBuildingCount()
@@ -319,15 +310,7 @@ public partial class TownMng : MonoBehaviour
 
     public void add_GameEnded(Action value)
     {
-        Action action = this.inventoryChangedHandlers;
-        Action action2;
-        do
-        {
-            action2 = action;
-            Action value2 = (Action)Delegate.Combine(action2, value);
-            action = Interlocked.CompareExchange<Action>(ref this.inventoryChangedHandlers, value2, action2);
-        }
-        while (action != action2);
+        inventoryChangedHandlers += value;
     }
 
     private IEnumerator SpawnDelayed(float _time, GameObject _monster)
@@ -473,15 +456,7 @@ public partial class TownMng : MonoBehaviour
 
     public void add_BuildingsChanged(Action value)
     {
-        Action action = this.monsterUnlockChangedHandlers;
-        Action action2;
-        do
-        {
-            action2 = action;
-            Action value2 = (Action)Delegate.Combine(action2, value);
-            action = Interlocked.CompareExchange<Action>(ref this.monsterUnlockChangedHandlers, value2, action2);
-        }
-        while (action != action2);
+        monsterUnlockChangedHandlers += value;
     }
 
     public void SpawnDebugMonster()
@@ -695,15 +670,7 @@ public partial class TownMng : MonoBehaviour
 
     public void add_HeroSpawned(Action value)
     {
-        Action action = this.coinChangedHandlers;
-        Action action2;
-        do
-        {
-            action2 = action;
-            Action value2 = (Action)Delegate.Combine(action2, value);
-            action = Interlocked.CompareExchange<Action>(ref this.coinChangedHandlers, value2, action2);
-        }
-        while (action != action2);
+        coinChangedHandlers += value;
     }
 
     public GameObject SpawnHeroFromUnit(HeroUnit hero, Vector3 new_pos, float time)

@@ -473,25 +473,11 @@ public partial class TownMng : MonoBehaviour
     {
         add
         {
-            System.Action _OnGemChanged2;
-            System.Action _OnGemChanged1 = gemChangedHandlers;
-            do
-            {
-                _OnGemChanged2 = _OnGemChanged1;
-                System.Action _OnGemChanged3 = (System.Action)System.Delegate.Combine(_OnGemChanged2, value);
-                _OnGemChanged1 = System.Threading.Interlocked.CompareExchange(ref gemChangedHandlers, _OnGemChanged3, _OnGemChanged2);
-            } while (_OnGemChanged1 != _OnGemChanged2);
+            gemChangedHandlers += value;
         }
         remove
         {
-            System.Action _OnGemChanged2;
-            System.Action _OnGemChanged1 = gemChangedHandlers;
-            do
-            {
-                _OnGemChanged2 = _OnGemChanged1;
-                System.Action _OnGemChanged3 = (System.Action)System.Delegate.Remove(_OnGemChanged2, value);
-                _OnGemChanged1 = System.Threading.Interlocked.CompareExchange(ref gemChangedHandlers, _OnGemChanged3, _OnGemChanged2);
-            } while (_OnGemChanged1 != _OnGemChanged2);
+            gemChangedHandlers -= value;
         }
     }
     public bool HasActiveDecorate()

@@ -60,23 +60,11 @@ public partial class TownMng : MonoBehaviour
     {
         add
         {
-            Action previousHandler, newHandler;
-            do
-            {
-                previousHandler = inventoryChangedHandlers;
-                newHandler = (Action)System.Delegate.Combine(previousHandler, value);
-            } while (System.Threading.Interlocked.CompareExchange(
-            ref inventoryChangedHandlers, newHandler, previousHandler) != previousHandler);
+            inventoryChangedHandlers += value;
         }
         remove
         {
-            Action previousHandler, newHandler;
-            do
-            {
-                previousHandler = inventoryChangedHandlers;
-                newHandler = (Action)System.Delegate.Remove(previousHandler, value);
-            } while (System.Threading.Interlocked.CompareExchange(
-            ref inventoryChangedHandlers, newHandler, previousHandler) != previousHandler);
+            inventoryChangedHandlers -= value;
         }
     }
 
@@ -452,13 +440,7 @@ public partial class TownMng : MonoBehaviour
 
     public void AddHeroSpawnedHandler(Action value)
     {
-        Action previousHandler, newHandler;
-        do
-        {
-            previousHandler = coinChangedHandlers;
-            newHandler = (Action)System.Delegate.Combine(previousHandler, value);
-        } while (System.Threading.Interlocked.CompareExchange(
-        ref coinChangedHandlers, newHandler, previousHandler) != previousHandler);
+        coinChangedHandlers += value;
     }
 
     public bool HasIncome()
@@ -501,13 +483,7 @@ public partial class TownMng : MonoBehaviour
 
     public void RemoveEvent(Action value)
     {
-        Action previousHandler, newHandler;
-        do
-        {
-            previousHandler = monsterUnlockChangedHandlers;
-            newHandler = (Action)System.Delegate.Remove(previousHandler, value);
-        } while (System.Threading.Interlocked.CompareExchange(
-        ref monsterUnlockChangedHandlers, newHandler, previousHandler) != previousHandler);
+        monsterUnlockChangedHandlers -= value;
     }
    
     public int GetVacantBuildingSlotCount()
@@ -842,13 +818,7 @@ public partial class TownMng : MonoBehaviour
     }
     public void RemoveTownLoadedHandler(Action value)
     {
-        Action previousHandler, newHandler;
-        do
-        {
-            previousHandler = honorChangedHandlers;
-            newHandler = (Action)System.Delegate.Remove(previousHandler, value);
-        } while (System.Threading.Interlocked.CompareExchange(
-        ref honorChangedHandlers, newHandler, previousHandler) != previousHandler);
+        honorChangedHandlers -= value;
     }
 
 

@@ -114,13 +114,7 @@ public partial class TownMng : MonoBehaviour {
     /// 订阅背包变更
     ///</summary>
     public void SubscribeInventoryChanged (Action value) {
-        Action tmpValue = inventoryChangedHandlers;
-        Action newValue;
-        do {
-            newValue = tmpValue;
-            Action _value = (Action)Delegate.Combine (newValue, value);
-            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref inventoryChangedHandlers, _value, newValue);
-        } while ((tmpValue != newValue));
+        inventoryChangedHandlers += value;
     }
 
     ///<summary>
@@ -142,13 +136,7 @@ public partial class TownMng : MonoBehaviour {
     /// 取消订阅背包变更
     ///</summary>
     public void UnsubscribeInventoryChanged (Action value) {
-        Action tmpValue = inventoryChangedHandlers;
-        Action newValue;
-        do {
-            newValue = tmpValue;
-            Action _value = (Action)Delegate.Remove (newValue, value);
-            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref inventoryChangedHandlers, _value, newValue);
-        } while ((tmpValue != newValue));
+        inventoryChangedHandlers -= value;
     }
 
     ///<summary>
@@ -156,22 +144,10 @@ public partial class TownMng : MonoBehaviour {
     ///</summary>
     public event Action OnTimeDayChanged {
         add {
-            Action tmpValue = dayChangedHandlers;
-            Action newValue;
-            do {
-                newValue = tmpValue;
-                Action _value = (Action)Delegate.Combine (newValue, value);
-                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref dayChangedHandlers, _value, newValue);
-            } while ((tmpValue != newValue));
+            dayChangedHandlers += value;
         }
         remove {
-            Action tmpValue = dayChangedHandlers;
-            Action newValue;
-            do {
-                newValue = tmpValue;
-                Action _value = (Action)Delegate.Remove (newValue, value);
-                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref dayChangedHandlers, _value, newValue);
-            } while ((tmpValue != newValue));
+            dayChangedHandlers -= value;
         }
     }
 
@@ -242,13 +218,7 @@ public partial class TownMng : MonoBehaviour {
     /// 订阅标记表变更
     ///</summary>
     public void SubscribeFlagsChanged (Action value) {
-        Action tmpValue = monsterUnlockChangedHandlers;
-        Action newValue;
-        do {
-            newValue = tmpValue;
-            Action _value = (Action)Delegate.Combine (newValue, value);
-            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref monsterUnlockChangedHandlers, _value, newValue);
-        } while ((tmpValue != newValue));
+        monsterUnlockChangedHandlers += value;
     }
 
     ///<summary>
@@ -314,13 +284,7 @@ public partial class TownMng : MonoBehaviour {
     /// 取消订阅热力等级变更
     ///</summary>
     public void UnsubscribeHotLevelChanged (Action value) {
-        Action tmpValue = hotLevelChangedHandlers;
-        Action newValue;
-        do {
-            newValue = tmpValue;
-            Action _value = (Action)Delegate.Remove (newValue, value);
-            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref hotLevelChangedHandlers, _value, newValue);
-        } while ((tmpValue != newValue));
+        hotLevelChangedHandlers -= value;
     }
 
     ///<summary>
@@ -369,13 +333,7 @@ public partial class TownMng : MonoBehaviour {
     /// 订阅小镇状态变更
     ///</summary>
     public void SubscribeTownStateChanged (Action value) {
-        Action tmpValue = gemChangedHandlers;
-        Action newValue;
-        do {
-            newValue = tmpValue;
-            Action _value = (Action)Delegate.Combine (newValue, value);
-            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref gemChangedHandlers, _value, newValue);
-        } while ((tmpValue != newValue));
+        gemChangedHandlers += value;
     }
 
     ///<summary>
@@ -528,22 +486,10 @@ public partial class TownMng : MonoBehaviour {
     ///</summary>
     public event Action OnHonorChanged {
         add {
-            Action tmpValue = honorChangedHandlers;
-            Action newValue;
-            do {
-                newValue = tmpValue;
-                Action _value = (Action)Delegate.Combine (newValue, value);
-                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref honorChangedHandlers, _value, newValue);
-            } while ((tmpValue != newValue));
+            honorChangedHandlers += value;
         }
         remove {
-            Action tmpValue = honorChangedHandlers;
-            Action newValue;
-            do {
-                newValue = tmpValue;
-                Action _value = (Action)Delegate.Remove (newValue, value);
-                tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref honorChangedHandlers, _value, newValue);
-            } while ((tmpValue != newValue));
+            honorChangedHandlers -= value;
         }
     }
 
@@ -719,12 +665,6 @@ public partial class TownMng : MonoBehaviour {
     /// 取消订阅标记表变更
     ///</summary>
     public void UnsubscribeFlagsChanged (Action value) {
-        Action tmpValue = monsterUnlockChangedHandlers;
-        Action newValue;
-        do {
-            newValue = tmpValue;
-            Action _value = (Action)Delegate.Remove (newValue, value);
-            tmpValue = System.Threading.Interlocked.CompareExchange<Action> (ref monsterUnlockChangedHandlers, _value, newValue);
-        } while ((tmpValue != newValue));
+        monsterUnlockChangedHandlers -= value;
     }
 }

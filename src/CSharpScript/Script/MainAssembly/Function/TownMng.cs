@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using OPS.Obfuscator.Attribute;
 using UnityEngine;
 
@@ -27,28 +26,12 @@ public partial class TownMng : MonoBehaviour
         [NotObfuscatedCause("Belonging property gets skipped: Because of your defined Event obfuscation settings.")]
         add
         {
-            Action action = hotChangedHandlers;
-            Action comparand;
-            do
-            {
-                comparand = action;
-                var value2 = (Action)Delegate.Combine(comparand, value);
-                action = Interlocked.CompareExchange(ref hotChangedHandlers, value2, comparand);
-            }
-            while (action != comparand);
+            hotChangedHandlers += value;
         }
         [NotObfuscatedCause("Belonging property gets skipped: Because of your defined Event obfuscation settings.")]
         remove
         {
-            Action action = hotChangedHandlers;
-            Action comparand;
-            do
-            {
-                comparand = action;
-                var value2 = (Action)Delegate.Remove(comparand, value);
-                action = Interlocked.CompareExchange(ref hotChangedHandlers, value2, comparand);
-            }
-            while (action != comparand);
+            hotChangedHandlers -= value;
         }
     }
 
@@ -89,28 +72,12 @@ public partial class TownMng : MonoBehaviour
         [NotObfuscatedCause("Belonging property gets skipped: Because of your defined Event obfuscation settings.")]
         add
         {
-            Action action = hotLevelChangedHandlers;
-            Action comparand;
-            do
-            {
-                comparand = action;
-                var value2 = (Action)Delegate.Combine(comparand, value);
-                action = Interlocked.CompareExchange(ref hotLevelChangedHandlers, value2, comparand);
-            }
-            while (action != comparand);
+            hotLevelChangedHandlers += value;
         }
         [NotObfuscatedCause("Belonging property gets skipped: Because of your defined Event obfuscation settings.")]
         remove
         {
-            Action action = hotLevelChangedHandlers;
-            Action comparand;
-            do
-            {
-                comparand = action;
-                var value2 = (Action)Delegate.Remove(comparand, value);
-                action = Interlocked.CompareExchange(ref hotLevelChangedHandlers, value2, comparand);
-            }
-            while (action != comparand);
+            hotLevelChangedHandlers -= value;
         }
     }
 
@@ -452,15 +419,7 @@ public partial class TownMng : MonoBehaviour
 
     public void SubscribeDefenseEnded(Action value)
     {
-        Action action = dayChangedHandlers;
-        Action comparand;
-        do
-        {
-            comparand = action;
-            var value2 = (Action)Delegate.Combine(comparand, value);
-            action = Interlocked.CompareExchange(ref dayChangedHandlers, value2, comparand);
-        }
-        while (action != comparand);
+        dayChangedHandlers += value;
     }
 
     //支付消耗
@@ -556,15 +515,7 @@ public partial class TownMng : MonoBehaviour
 
     public void UnsubscribeDefenseEnded(Action value)
     {
-        Action action = dayChangedHandlers;
-        Action comparand;
-        do
-        {
-            comparand = action;
-            var value2 = (Action)Delegate.Remove(comparand, value);
-            action = Interlocked.CompareExchange(ref dayChangedHandlers, value2, comparand);
-        }
-        while (action != comparand);
+        dayChangedHandlers -= value;
     }
 
     public void ShowEmptyRoomArrows2()
