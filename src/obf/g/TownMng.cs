@@ -134,13 +134,12 @@ public partial class TownMng : MonoBehaviour
             Debug.LogError(StringTable.StringAt8459());
             return null;
         }
-        foreach (object obj in transform)
+        foreach (Transform transform2 in transform)
         {
-            Transform transform2 = (Transform)obj;
-            if (!(transform2 == null))
+            if (transform2 != null)
             {
                 DecorateController component2 = transform2.GetComponent<DecorateController>();
-                if (!(component2 == null))
+                if (component2 != null)
                 {
                     if (component2.data == null)
                     {
@@ -375,7 +374,7 @@ public partial class TownMng : MonoBehaviour
 
     public Vector3 GetRandomMonsterPosition()
     {
-        return this.genMonsterPos.GetChild(UnityEngine.Random.Range(0, int.Parse(this.genMonsterPos.childCount.ToString()))).transform.position + new Vector3((float)UnityEngine.Random.Range(-300, 300), (float)UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-0.5f, 0.5f));
+        return this.genMonsterPos.GetChild(UnityEngine.Random.Range(0, this.genMonsterPos.childCount)).transform.position + new Vector3((float)UnityEngine.Random.Range(-300, 300), (float)UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-0.5f, 0.5f));
     }
 
     public void AddTownBuff(TownBuff townBuff)
@@ -407,9 +406,9 @@ public partial class TownMng : MonoBehaviour
         Transform transform = MainController.Instance.GameScene.transform.Find(StringTable.StringAt1018());
         if (transform != null)
         {
-            foreach (object obj in transform)
+            foreach (Transform plot in transform)
             {
-                UnityEngine.Object.Destroy(((Transform)obj).gameObject);
+                UnityEngine.Object.Destroy(plot.gameObject);
             }
         }
         for (int i = 1; i < 30; i++)

@@ -66,7 +66,6 @@ public class MainController : MonoBehaviour
     private void UseEnglishNumberFormat()
     {
         System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
         System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator = ".";
 
 

@@ -71,33 +71,19 @@ public partial class TownMng : MonoBehaviour
 		}
 		int num = UnityEngine.Random.Range(0, dictionary.Values.Sum());
 		int num2 = 0;
-		using (Dictionary<string, int>.Enumerator enumerator2 = dictionary.GetEnumerator())
+		foreach (KeyValuePair<string, int> keyValuePair in dictionary)
 		{
-			while (enumerator2.MoveNext())
+			num2 += keyValuePair.Value;
+			if (num < num2)
 			{
-				KeyValuePair<string, int> keyValuePair = enumerator2.Current;
-				int num3;
-				if (int.TryParse(keyValuePair.Value.ToString(), out num3))
-				{
-					num2 += num3;
-					if (num < num2)
-					{
-						Debug.Log(string.Format(StringTable.RecruitRollFormat(), new object[]
-						{
-							keyValuePair.Key,
-							num2,
-							dictionary.Values.Sum(),
-							num
-						}));
-						return keyValuePair.Key;
-					}
-				}
+				Debug.Log(string.Format(StringTable.RecruitRollFormat(), keyValuePair.Key, num2, dictionary.Values.Sum(), num));
+				return keyValuePair.Key;
 			}
 		}
 		if (dictionary.Count > 0)
 		{
 			Debug.LogError(StringTable.RecruitRollFallbackError());
-			return dictionary.Keys.Last<string>();
+			return dictionary.Keys.Last();
 		}
 		return this.RollFallbackQuality();
 	}
