@@ -1,469 +1,306 @@
-using UnityEngine;
+using System;
+using System.Collections;
+using DG.Tweening;
 using System.Collections.Generic;
-using UnityEngine.UI;
+using System.Globalization;
+using UnityEngine;
 
-public class ObjectRaycaster
+public class MainController : MonoBehaviour
 {
-    static ObjectRaycaster()
+    public static MainController Instance { get; private set; }
+    public bool isDebugMode;
+    public bool isOpenDebugMode;
+    public bool isDeepDebugMode;
+    public bool isLogActive;
+    public bool isDemo;
+    public GameObject DebugConsole;
+    public DataRegistry cfgManager;
+    
+    TownMng townMng;
+    public GameObject UICamera;
+    public GameObject ObjectsCamera;
+    public GameObject RenderTexture;
+
+    public UIController uIController;
+    public HintController hintController;
+
+    public Canvas canvas; 
+    public FXController fxController;
+    public GameObject GameScene;
+    public PlayerInputHandler playerInputHandler;
+    public PlayerController playerController;
+    public BuildMoveScene buildMoveScene;
+    public BuildController buildController;
+    public GameDataMng gameDataMng;
+    public SaveManager saveManager;
+    
+    public TeamManager teamManager;
+    public FriendshipMng friendshipMng;
+    public ResolutionChange resolutionChange;
+    public BtnSun btnSun;
+    public WallAutoAdapter wallAutoAdapter;
+    public I18N_Controller i18N_Controller;
+    public MenuDataManager menuDataManager;
+    public GoldTracker goldTracker;
+    public SceneCamera sceneCamera;
+    public HeroPseudoRandomManager heroPseudoRandomManager;
+    public ActivityEventManager activityEventManager;
+    public GameObject activityEventGobj;
+    public GameObject tutorialGobj;
+    public GameObject sceneCameraGobj;
+    public AudioManager audioManager;
+    public GameObject patrolMark;
+    public GameObject titleGobj;
+    public GameObject pn_event;
+    public GameObject weaponPoolGobj;
+    public DLCChecker dLC_Checker;
+    float _lastLogTime;
+    const float MinLogInterval = 1f;
+
+    string _pendingCondition;
+    string _pendingStackTrace;
+    LogType _pendingType;
+    bool _suppressDebugErrors;
+    
+    private float _lastSaveTime = 0f; // 记录上一次保存时间
+    private void UseEnglishNumberFormat()
     {
-        nearestByTag = new Dictionary<string, GameObject>();
-        cachedFrame = -1;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+        System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator = ".";
+
+
     }
 
-    private static RectTransform renderTextureRect;
-    private static Dictionary<string, GameObject> nearestByTag;
-    private static int cachedFrame;
-    public static List<GameObject> GetObjectsWithTag(Camera camera, string tag)
+    private void OnApplicationFocus(bool hasFocus)
     {
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform);
-        Ray ray = new Ray(vector3, vector3 + new Vector3(0f, 0f, 1000f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
-        List<GameObject> toReturn = new List<GameObject>();
-        if (hits.Length > 0)
+        if (!hasFocus)
         {
-            foreach (RaycastHit hit in hits)
-            {
-                if (hit.collider.tag == tag)
-                {
-                    toReturn.Add(hit.collider.gameObject);
-                }
-            }
-        }
-        return toReturn;
-    }
-
-    public static Dictionary<string, GameObject> GetNearestPerTagOffset(Camera camera)
-    {
-        if (cachedFrame == Time.frameCount && nearestByTag.Count > 0)
-        {
-            return nearestByTag;
-        }
-
-        nearestByTag.Clear();
-        cachedFrame = Time.frameCount;
-        
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-1274f, -7628f, 8341f);
-        Ray ray = new Ray(vector3, vector3 + new Vector3(3859f, -2613f, 1084f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
-        if (hits.Length > 0)
-        {
-            Dictionary<string, RaycastHit> tempHits = new Dictionary<string, RaycastHit>();
-            foreach (RaycastHit hit in hits)
-            {
-                string tag = hit.collider.tag;
-                if (tempHits.ContainsKey(tag))
-                {
-                    if (hit.distance < tempHits[tag].distance)
-                    {
-                        tempHits[tag] = hit;
-                    }
-                }
-                else
-                {
-                    tempHits[tag] = hit;
-                }
-            }
-            
-            foreach (var kvp in tempHits)
-            {
-                nearestByTag[kvp.Key] = kvp.Value.collider.gameObject;
-            }
-        }
-        
-        return nearestByTag;
-    }
-
-    public static GameObject GetNearestHitObject(Camera camera)
-    {
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-
-        // 移动摄像头前的位置
-        Vector3 origin = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(0, 0, -15);
-
-        Ray ray = new Ray(origin, origin + new Vector3(0f, 0f, 99999f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
-
-        if (hits.Length>0)
-        {
-
-            RaycastHit closestHit = new RaycastHit();
-            foreach (RaycastHit item in hits)
-            {
-                if (closestHit.collider==null)
-                {
-                    closestHit = item;
-                    continue;
-                }
-
-
-                if (item.distance<closestHit.distance)
-                {
-                    closestHit = item;
-                }
-
-            }
-            if (closestHit.collider!=null)
-            {
-                Debug.Log("Hit the gameObject " + closestHit.collider.gameObject.name);
-                return closestHit.collider.gameObject;
-            }
-            else
-            {
-                return null;
-            }
-        }
-        else
-        {
-            Debug.Log("No hit :(");
-            return null;
+            // 失去焦点时关闭面板 
+            uIController.closeAllPanel();
         }
     }
 
-
-    /// <summary>
-    /// 从摄像头位置发射射线 Tag
-    /// </summary>
-    public static Dictionary<string, GameObject> GetNearestPerTag(Camera camera)
+    private void Update()
     {
-        if (cachedFrame == Time.frameCount && nearestByTag.Count > 0)
+        if(Time.time - _lastSaveTime >= 600f) // 检查是否超过600秒.自动保存游戏
         {
-            return nearestByTag;
+            saveManager.SaveCurrentSlot();
+            _lastSaveTime = Time.time; // 更新上一次保存时间
         }
+    }
 
-        nearestByTag.Clear();
-        cachedFrame = Time.frameCount;
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(0, 0, -15); ;
-        Ray ray = new Ray(vector3, vector3 + new Vector3(0f, 0f, 99999f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
-
-        if (hits.Length > 0)
-        {
-            Dictionary<string, RaycastHit> tempHits = new Dictionary<string, RaycastHit>();
-            foreach (RaycastHit hit in hits)
-            {
-                string tag = hit.collider.tag;
-                if (tempHits.ContainsKey(tag))
-                {
-                    if (hit.distance < tempHits[tag].distance)
-                    {
-                        tempHits[tag] = hit;
-                    }
-                }
-                else
-                {
-                    tempHits[tag] = hit;
-                }
-            }
-            
-
-            foreach (var kvp in tempHits)
-            {
-                nearestByTag[kvp.Key] = kvp.Value.collider.gameObject;
-            }
-        }
-        
-        return nearestByTag;
+    // Auto Save
+    private void OnApplicationQuit()
+    {
+        saveManager.SaveCurrentSlot();
+        saveManager.BackupSlotsOnStart();
+        Debug.Log("auto save!");
     }
     
-    /// <summary>
-    /// 从摄像头位置发射射线 Tag
-    /// </summary>
-    public static GameObject FindFirstWithTag(Camera camera, string tag)
+    private void Awake()
     {
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(0, 0, -15); ;
-        Ray ray = new Ray(vector3, vector3 + new Vector3(0f, 0f, 99999f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
-
-        if (hits.Length > 0)
+        if (Instance == null)
         {
-            foreach (RaycastHit hit in hits)
-            {
-                if (hit.collider.tag == tag)
-                {
-                    return hit.collider.gameObject;
-                    
-                }
-            }
+            Instance = this;
         }
         else
         {
-            return null;
+            Debug.Log("Destroy New!");
+            Destroy(this.gameObject);
         }
-
-        return null;
-    }
-    public static GameObject FindFirstTaggedOffsetA(Camera camera, string tag)
-    {
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-3839f, 7160f, 762f); ;
-        Ray ray = new Ray(vector3, vector3 + new Vector3(2179f, 1517f, -8408f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
-
-        if (hits.Length > 0)
+        Application.targetFrameRate = 60;
+        QualitySettings.vSyncCount = 0; // turn VSync off so targetFrameRate takes effect
+        cfgManager = DataRegistry.Instance;
+        cfgManager.PreloadAll();
+        i18N_Controller = this.gameObject.GetComponent<I18N_Controller>()
+                          ?? this.gameObject.AddComponent<I18N_Controller>();
+        if (this.gameObject.GetComponent<GlobalHotkey>() == null)
         {
-            foreach (RaycastHit hit in hits)
-            {
-                if (hit.collider.tag == tag)
-                {
-                    return hit.collider.gameObject;
-                    
-                }
-            }
-        }
-        else
-        {
-            return null;
-        }
-
-        return null;
-    }
-    public static GameObject GetNearestHitLogged(Camera camera)
-    {
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-893f, 9918f, 6235f); ;
-        Ray ray = new Ray(vector3, vector3 + new Vector3(-6347f, -8778f, -446f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
-
-        if (hits.Length>0)
-        {
-
-            RaycastHit closestHit = new RaycastHit();
-            foreach (RaycastHit item in hits)
-            {
-                if (closestHit.collider==null)
-                {
-                    closestHit = item;
-                    continue;
-                }
-
-
-                if (item.distance<closestHit.distance)
-                {
-                    closestHit = item;
-                }
-
-            }
-            if (closestHit.collider!=null)
-            {
-                Debug.Log("Hit the gameObject " + closestHit.collider.gameObject.name);
-                return closestHit.collider.gameObject;
-            }
-            else
-            {
-                return null;
-            }
-        }
-        else
-        {
-            Debug.Log("No hit :(");
-            return null;
-        }
-    }
-    public static Dictionary<string, GameObject> GetNearestPerTagSecondary(Camera camera)
-    {
-        if (cachedFrame == Time.frameCount && nearestByTag.Count > 0)
-        {
-            return nearestByTag;
-        }
-
-        nearestByTag.Clear();
-        cachedFrame = Time.frameCount;
-        
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-48f, 1664f, 5517f);
-        Ray ray = new Ray(vector3, vector3 + new Vector3(1001f, 1084f, -3924f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
-        if (hits.Length > 0)
-        {
-            Dictionary<string, RaycastHit> tempHits = new Dictionary<string, RaycastHit>();
-            foreach (RaycastHit hit in hits)
-            {
-                string tag = hit.collider.tag;
-                if (tempHits.ContainsKey(tag))
-                {
-                    if (hit.distance < tempHits[tag].distance)
-                    {
-                        tempHits[tag] = hit;
-                    }
-                }
-                else
-                {
-                    tempHits[tag] = hit;
-                }
-            }
-            
-            foreach (var kvp in tempHits)
-            {
-                nearestByTag[kvp.Key] = kvp.Value.collider.gameObject;
-            }
+            this.gameObject.AddComponent<GlobalHotkey>();
         }
         
-        return nearestByTag;
-    }
-    
-    public static GameObject GetCachedObject(string tag)
-    {
-        if (nearestByTag.TryGetValue(tag, out GameObject result))
-        {
-            return result;
-        }
-        return null;
-    }
-    
-    public static Dictionary<string, GameObject> CacheNearestPerTag(Camera camera)
-    {
-        if (cachedFrame == Time.frameCount && nearestByTag.Count > 0)
-        {
-            return nearestByTag;
-        }
-
-        nearestByTag.Clear();
-        cachedFrame = Time.frameCount;
+        Application.logMessageReceived += HandleLog;
         
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-4927f, 3785f, -6877f);
-        Ray ray = new Ray(vector3, vector3 + new Vector3(3677f, 9733f, -2301f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
-        if (hits.Length > 0)
-        {
-            Dictionary<string, RaycastHit> tempHits = new Dictionary<string, RaycastHit>();
-            foreach (RaycastHit hit in hits)
-            {
-                string tag = hit.collider.tag;
-                if (tempHits.ContainsKey(tag))
-                {
-                    if (hit.distance < tempHits[tag].distance)
-                    {
-                        tempHits[tag] = hit;
-                    }
-                }
-                else
-                {
-                    tempHits[tag] = hit;
-                }
-            }
-            
-            foreach (var kvp in tempHits)
-            {
-                nearestByTag[kvp.Key] = kvp.Value.collider.gameObject;
-            }
-        }
+    }
+    private void Start()
+    {
+        UseEnglishNumberFormat();
+        saveManager = this.gameObject.GetComponent<SaveManager>()
+                      ?? this.gameObject.AddComponent<SaveManager>();
         
-        return nearestByTag;
-    }
-    
-    public static GameObject GetCachedObjectOrNull(string tag)
-    {
-        if (nearestByTag.TryGetValue(tag, out GameObject result))
-        {
-            return result;
-        }
-        return null;
-    }
-    
-    public static GameObject FindCachedObject(string tag)
-    {
-        if (nearestByTag.TryGetValue(tag, out GameObject result))
-        {
-            return result;
-        }
-        return null;
-    }
-    
-    public static GameObject LookupCachedObject(string tag)
-    {
-        if (nearestByTag.TryGetValue(tag, out GameObject result))
-        {
-            return result;
-        }
-        return null;
-    }
-    public static GameObject FindTaggedHitNear(Camera camera, string tag)
-    {
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(825f, 5494f, 292f); ;
-        Ray ray = new Ray(vector3, vector3 + new Vector3(4617f, 56f, 1217f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
+        townMng = this.gameObject.GetComponent<TownMng>()
+            ?? this.gameObject.AddComponent<TownMng>();
+        townMng.InitializeTown();
+        sceneCamera = sceneCameraGobj.GetComponent<SceneCamera>() ?? sceneCameraGobj.AddComponent<SceneCamera>();
+        
+        menuDataManager = this.gameObject.GetComponent<MenuDataManager>()
+                          ?? this.gameObject.AddComponent<MenuDataManager>();
+        menuDataManager.InitializeDataFourth();
 
-        if (hits.Length > 0)
+        uIController = this.gameObject.GetComponent<UIController>();
+        uIController.Init();
+        hintController = this.gameObject.GetComponent<HintController>()
+                         ?? this.gameObject.AddComponent<HintController>();
+        fxController = this.gameObject.GetComponent<FXController>()
+                       ?? this.gameObject.AddComponent<FXController>();
+        fxController.LoadEffectPrefabsA();
+        if (weaponPoolGobj.GetComponent<WeaponPool>() == null)
         {
-            foreach (RaycastHit hit in hits)
-            {
-                if (hit.collider.tag == tag)
-                {
-                    return hit.collider.gameObject;
-                    
-                }
-            }
+            weaponPoolGobj.AddComponent<WeaponPool>();
+        }
+        if (this.gameObject.GetComponent<SteamAch>() == null)
+        {
+            this.gameObject.AddComponent<SteamAch>();
+        }
+
+        playerInputHandler = this.gameObject.GetComponent<PlayerInputHandler>()
+                             ?? this.gameObject.AddComponent<PlayerInputHandler>();
+        playerController = this.gameObject.GetComponent<PlayerController>()
+                           ?? this.gameObject.AddComponent<PlayerController>();
+        buildMoveScene = this.gameObject.GetComponent<BuildMoveScene>()
+                         ?? this.gameObject.AddComponent<BuildMoveScene>();
+        buildMoveScene.Init();
+        buildController = this.gameObject.GetComponent<BuildController>()
+                          ?? this.gameObject.AddComponent<BuildController>();
+
+        activityEventManager = activityEventGobj.GetComponent<ActivityEventManager>()
+                               ?? this.gameObject.AddComponent<ActivityEventManager>();
+        activityEventManager.Init();
+
+        GameScene.SetActive(true);
+        uIController.InitTownUIStatus();
+        
+
+        teamManager = this.gameObject.GetComponent<TeamManager>() ?? this.gameObject.AddComponent<TeamManager>();
+        friendshipMng = this.gameObject.GetComponent<FriendshipMng>() ?? this.gameObject.AddComponent<FriendshipMng>();
+        
+        float resScale = uIController.pnSetting.GetComponent<PnSetting>().GetResScaleFromTxt();
+        
+        resolutionChange.ApplyResolutionSetting(resScale);
+        if (uIController.pnSetting.GetComponent<PnSetting>().GetCamPos() != Vector3.zero)
+        {
+            uIController.pnSetting.GetComponent<PnSetting>().SetCamFre();
         }
         else
         {
-            return null;
+            resolutionChange.PlaceRawImageAtTaskbarCenter();
         }
 
-        return null;
-    }
-    public static GameObject FindTaggedHitFar(Camera camera, string tag)
-    {
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(2428f, 2545f, 5827f); ;
-        Ray ray = new Ray(vector3, vector3 + new Vector3(2770f, -1758f, -3268f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
+        i18N_Controller.ResetLanguageState();
+        goldTracker = this.gameObject.GetComponent<GoldTracker>() ?? this.gameObject.AddComponent<GoldTracker>();
+        heroPseudoRandomManager = this.gameObject.GetComponent<HeroPseudoRandomManager>()
+                                  ?? this.gameObject.AddComponent<HeroPseudoRandomManager>();
+        AudioManager.Instance.PlayMusic("村城_平静", true);
 
-        if (hits.Length > 0)
+        gameDataMng = this.gameObject.GetComponent<GameDataMng>() ?? this.gameObject.AddComponent<GameDataMng>();
+        uIController.pnSetting.GetComponent<PnSetting>().PnSaveData.GetComponent<PnSaveData>().LoadDataIndex();
+        btnSun.InitializeSun();
+        uIController.SceneUI.SetActive(true);
+        uIController.SceneHandle.SetActive(true);
+        tutorialGobj.SetActive(true);
+        titleGobj.SetActive(true);
+        uIController.uISceneTop.SetActive(true);
+        
+        saveManager.ResolveStartupSlot();
+        wallAutoAdapter.RefreshWallLayout();
+        StartCoroutine(uIController.uISceneTop.GetComponent<UISceneTop>().RefreshDayCoin());
+        if (TutorialManager.Instance.isTutorialActive)
+        { 
+            UIController.Ins.pnSetting.GetComponent<PnSetting>().toggleDevSupportAltarSkin.interactable = false;
+            UIController.Ins.pnSetting.GetComponent<PnSetting>().toggleAltarHint.interactable = false;
+        }
+
+    }
+    
+    private void HandleLog(string condition, string stackTrace, LogType type)
+    {
+        if (_suppressDebugErrors) return; // 避免递归
+
+        // 只处理 Error / Assert / Exception
+        switch (type)
         {
-            foreach (RaycastHit hit in hits)
-            {
-                if (hit.collider.tag == tag)
+            case LogType.Error:
+            case LogType.Assert:
+            case LogType.Exception:
+                // 关键：检查 DebugConsole 在主线程上是否已经激活
+                if (DebugConsole != null && DebugConsole.activeSelf)
                 {
-                    return hit.collider.gameObject;
-                    
+                    // 已经开启，就啥都不做
+                    return;
                 }
-            }
+                break;
+            default:
+                return;
+        }
+        float now = Time.time;
+        if (now - _lastLogTime < MinLogInterval)
+            return;            // 冷却没好，先不处理
+        _lastLogTime = now;
+        // 保存下来，等主线程处理
+        _pendingCondition = condition;
+        _pendingStackTrace = stackTrace;
+        _pendingType = type;
+        StartCoroutine(ActivateDebugConsoleNextFrame());
+    }
+    private IEnumerator ActivateDebugConsoleNextFrame()
+    {
+        // 1) 开启 DebugConsole
+        if (DebugConsole != null && !DebugConsole.activeSelf)
+        {
+            DebugConsole.SetActive(true);
+            yield return null;
         }
         else
         {
-            return null;
+            // 没有 DebugConsole 或已经开着，就结束
+            yield break;
+        }
+        yield return null;
+
+        // 2) 清除刚才截取的那条日志
+        if (!string.IsNullOrEmpty(_pendingCondition))
+        {
+            _suppressDebugErrors = true;
+            _suppressDebugErrors = false;
+            _pendingCondition = null;
+            _pendingStackTrace = null;
         }
 
-        return null;
+        // 3) 再打印文本
+        _suppressDebugErrors = true;
+        string text = MainController.Instance.i18N_Controller.Translate("报错", null);
+        Debug.Log(text);
+        Debug.LogError(text);
+        _suppressDebugErrors = false;
     }
-    public static GameObject ResolveCachedObject(string tag)
+
+    private void OnDestroy()
     {
-        if (nearestByTag.TryGetValue(tag, out GameObject result))
-        {
-            return result;
-        }
-        return null;
+        Application.logMessageReceived -= HandleLog;
     }
-    public static GameObject FindTaggedHitMid(Camera camera, string tag)
+    
+    public void PlayQuitPopupConfirm()
     {
-        renderTextureRect = MainController.Instance.RenderTexture.transform.GetComponent<RectTransform>();
-        Vector3 vector3 = CommonUtility.GetMouseWorldPos(MainController.Instance.transform) + new Vector3(-9200f, 2372f, -7910f); ;
-        Ray ray = new Ray(vector3, vector3 + new Vector3(3549f, 9054f, -7360f));
-        RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
-
-        if (hits.Length > 0)
-        {
-            foreach (RaycastHit hit in hits)
-            {
-                if (hit.collider.tag == tag)
-                {
-                    return hit.collider.gameObject;
-                    
-                }
-            }
-        }
-        else
-        {
-            return null;
-        }
-
-        return null;
+        UIController.Ins.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(
+            i18N_Controller.TryTranslate("[popup_ComfirmQuit]退出游戏前是否保存", null), 
+            "保存游戏", 
+            () => {Debug.Log("保存退出");MainController.Instance.saveManager.SaveCurrentSlot();Application.Quit();}, 
+            null, 
+            510f);
     }
+    public void SetObjectsCameraX(Vector3 cameraPointPos)
+    {
+        ObjectsCamera.transform.position = new Vector3(cameraPointPos.x, ObjectsCamera.transform.position.y, ObjectsCamera.transform.position.z);
+    }
+
+    public void SetObjectsCameraPosX(Vector3 cameraPointPos)
+    {
+        ObjectsCamera.transform.position = new Vector3(cameraPointPos.x, ObjectsCamera.transform.position.y, ObjectsCamera.transform.position.z);
+    }
+
+    public void SetObjectsCameraLeft(Vector3 cameraPointPos)
+    {
+        ObjectsCamera.transform.position = new Vector3(cameraPointPos.x, ObjectsCamera.transform.position.y, ObjectsCamera.transform.position.z);
+    }
+
 }

@@ -1,611 +1,534 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Strings;
-using TMPro;
+using OPS.Obfuscator.Attribute;
 using UnityEngine;
-using UnityEngine.UI;
-using Random = UnityEngine.Random;
 
-public partial class TownMng : MonoBehaviour{
+/**
+ * 小镇管理器
+ * 注意：该脚本负责镇内所有gameobject的生命周期管理；有关每个gameobject添加的信息存在Data里
+ */
+[NotObfuscatedCause("Class: Because of compatibility component: Unity - Compatibility : The class or base class contains some serializeable fields and the 'Serialize Fields' settings is deactivated.")]
+[NotObfuscatedCause("Class: Obfuscation of MonoBehaviours in Unity Assemblies got deactivated by settings.")]
+[NotObfuscatedCause("Namespace: Because of compatibility component: Unity - Compatibility : The class or base class contains some serializeable fields and the 'Serialize Fields' settings is deactivated.")]
+[NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
+[NotObfuscatedCause("Namespace: Obfuscation of MonoBehaviours in Unity Assemblies got deactivated by settings.")]
+public partial class TownMng : MonoBehaviour
+{
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public TownData townData;
+    [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
+    private Action dayChangedHandlers;
 
-    public void AssignHeroToBuilding2(GameObject resident, GameObject building)
+    [NotObfuscatedCause("Because of your defined Event obfuscation settings.")]
+    public event Action OnHotChanged
     {
-        if (resident == null){
-            Debug.LogError("This hero is not existing!");
-            return;
+        [NotObfuscatedCause("Belonging property gets skipped: Because of your defined Event obfuscation settings.")]
+        add
+        {
+            hotChangedHandlers += value;
         }
-        
-        if (building == null){
-            Debug.LogError("This building is not existing!");
-            return;
+        [NotObfuscatedCause("Belonging property gets skipped: Because of your defined Event obfuscation settings.")]
+        remove
+        {
+            hotChangedHandlers -= value;
         }
-        
-        BuildingController building_controller = building.GetComponent<BuildingController>();
-        
-        if (building_controller == null){
-            Debug.LogError("[" + building.name + "] NOT exist BuildingController!");
-            return;
-        }
+    }
 
-        if (building_controller.buildingUnit == null){
-            Debug.LogError("[" + building.name + "] NOT exist BuildingController.buildingUnit!");
-            return;
-        }
 
-        HeroManager resident_manager = resident.GetComponent<HeroManager>();
-        
-        if (resident_manager == null){
-            Debug.LogError("[" + resident.name + "] NOT exist HeroManager!");
-            return;
-        }
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public GameObject altar;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public AltarController altarController;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public GameObject crystal;
 
-        if (resident_manager.heroUnit == null){
-            Debug.LogError("[" + resident.name + "] NOT exist HeroManager.heroUnit!");
-            return;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public bool isDefenseAutoGenerate;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public bool treeHeal_is_active;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public bool isTrainningChild;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public bool isThirdTierUnlock;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public Transform defenseGenMonsterPos_l;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public Transform defenseGenMonsterPos_r;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public DefenseData defenseData;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public Transform genMonsterPos;
+    [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
+    private Action hotChangedHandlers;
+    [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
+    private Action hotLevelChangedHandlers;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public int hot_cycle;
+
+    [NotObfuscatedCause("Because of your defined Event obfuscation settings.")]
+    public event Action OnHotLevelChanged
+    {
+        [NotObfuscatedCause("Belonging property gets skipped: Because of your defined Event obfuscation settings.")]
+        add
+        {
+            hotLevelChangedHandlers += value;
         }
-        
-        foreach (string resident_guid in building_controller.buildingUnit.residents){
-            if (resident_guid == resident_manager.heroUnit.guid){
-                Debug.Log("This hero has been in the residents");
-                return;
+        [NotObfuscatedCause("Belonging property gets skipped: Because of your defined Event obfuscation settings.")]
+        remove
+        {
+            hotLevelChangedHandlers -= value;
+        }
+    }
+
+    [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
+    private Action honorChangedHandlers;
+    [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
+    private Action coinChangedHandlers;
+    [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
+    private Action gemChangedHandlers;
+    [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
+    private Action inventoryChangedHandlers;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public WaveType game_mode;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public float boss_time_remain;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public float boss_time_max;
+    private float bossCooldown;
+    [NotObfuscatedCause("Belonging event gets skipped: Because of your defined Event obfuscation settings.")]
+    private Action monsterUnlockChangedHandlers;
+    private Coroutine defenseCoroutine;
+
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public GameObject add_honor_prefab;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public GameObject add_coin_prefab;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public GameObject add_gem_prefab;
+
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public bool isReadySummonBoss = false;
+
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public GameObject goblinThief;
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public GameObject foxMerchant;
+
+
+    [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
+    public bool tutorial_ban_auto_spawn = false;
+
+
+    #region //GameObject管理
+
+    private float refreshTimer = 0;
+    private const float DefaultRemainTime = 300f;
+
+    #endregion
+
+    #region 住房管理
+
+    /**
+     * 计算评点(权重）
+     */
+    private int PickWeightedBuildingId()
+    {
+        int ratings = 0;
+        int ret_id = -1;
+        Dictionary<int, int> buildingRatings = new Dictionary<int, int>();
+        foreach (BuildingRecord data in BuildingDataTable.GetAll())
+        {
+            int rating = int.Parse(data.GetValue());
+            foreach (GameObject gameObject in buildings)
+            {
+                if (gameObject.GetComponent<BuildingController>().buildingUnit.id.ToString() == data.GetId())
+                {
+                    rating = (int)Math.Floor(rating * -3741f);
+                }
+            }
+            buildingRatings.Add(int.Parse(data.GetId()), rating);
+        }
+        foreach (KeyValuePair<int, int> pair in buildingRatings)
+        {
+            ratings += pair.Value;
+            Debug.Log(pair.Key.ToString() + "累计评点为" + ratings.ToString());
+        }
+        int rd = UnityEngine.Random.Range(0, ratings);
+        Debug.Log("随机生成评点为" + rd.ToString());
+        foreach (KeyValuePair<int, int> pair in buildingRatings)
+        {
+            rd -= pair.Value;
+            if (rd < 0)
+            {
+                ret_id = pair.Key;
+                break;
             }
         }
-
-        building_controller.AssignHeroResidentC(resident_manager.heroUnit);
-    }
-
-    public EggManager FindEgg(string instanceId){
-        if (string.IsNullOrEmpty(instanceId)) return null;
-        
-        if (eggsByGuid.TryGetValue(instanceId, out var egg)){
-            return egg;
+        if (ret_id == -1)
+        {
+            Debug.LogError("评点计算错误!消耗点数:" + rd.ToString() + "。");
         }
-        return null;
+        return ret_id;
     }
 
-    public TownBuff[] GetTownBuffs(int number = 1){
-        float gold_per = TownBuff.RollDurationSeconds();
-        
-        TownBuff town_buff_1 = PickRandomTownBuff("BubbleBuilding", number, gold_per);
-        TownBuff town_buff_2 = PickRandomTownBuff("BubbleKill", number, gold_per);
-        
-        if (town_buff_1 != null && town_buff_2 != null){
-            Debug.Log(string.Format("The current gold growth multiplier is  --> {0} .", gold_per / 4989f));
-            return new TownBuff[] {town_buff_1, town_buff_2};
-        }else{
-            Debug.LogError("This TownBuff is not existing!");
+    public void StartBossMode2()
+    {
+        game_mode = WaveType.Boss;
+        altarController.OnTrySetText("今天是你第一次和哈库叔叔打招呼的日子");
+        boss_time_max = float.Parse(ConfigTable.GetRow(HotLevel.ToString()).GetBossTime());
+        boss_time_remain = boss_time_max;
+        HotPoints = -191f;
+        KillUnits(monsters);
+        isReadySummonBoss = false;
+        bossCooldown = 3569f;
+    }
+
+    private void RebuildDefenseSlots()
+    {
+        Transform FatherTransform = MainController.Instance.GameScene.transform.Find("Suspend_Scroll_Sliders");
+        if (FatherTransform != null)
+        {
+            foreach (Transform sli in FatherTransform)
+            {
+                Destroy(sli.gameObject);
+            }
         }
-
-        return null;
+        for (int i = 1; i < -17; i++)
+        {
+            if (i != 1)
+            {
+                //创建對象
+                GameObject game_object = new GameObject("Slider" + i.ToString());
+                game_object.transform.parent = FatherTransform;
+                Transform transform = game_object.transform;
+                transform.localPosition = new Vector3(i % 2 == 0 ? building_distance * (i / 2) : -building_distance * (i / 2), -7179, 8792);
+            }
+        }
     }
+    #endregion
 
-    public void RemoveStateChanged(Action value){
-        monsterUnlockChangedHandlers -= value;
-    }
-    
-    public bool TrySpend(string reward_type, int spent_num, GameObject attackTarget, string monsterType = ""){
-        string seeking_type = monsterType;
-        if (seeking_type == I18NKey.book){
-            foreach (CurrencyEntry dataItem in CurrencyTable.GetAll()){
-                if (dataItem.GetId() == reward_type){
-                    seeking_type = dataItem.GetTypeKey();
+    //check resource.
+    public bool TrySpendResource(string itemID, int itemCount, GameObject slider, string checkString = "")
+    {
+        string check_string = checkString;
+        if (check_string == "!NonProxy")
+        {
+            foreach (CurrencyEntry merchantUnit in CurrencyTable.GetAll())
+            {
+                if (merchantUnit.GetCode() == itemID)
+                {
+                    check_string = merchantUnit.GetKind();
                 }
             }
         }
-        
-        if (seeking_type == I18NKey.book){
-            Debug.Log("Attacking target name[" + reward_type + "] , monster type is book, pass SpentHonor " + spent_num);
+        if (check_string == "!Null")
+        {
+            //记录日志
+            Debug.Log("检测失败 查看商人表" + itemID + ",其 type 为" + itemCount.ToString());
             return false;
         }
-        
-        switch (CurrencyTable.GetById(seeking_type).GetId()){
-            case (I18NKey.type_honor):
-                if (HonorCount >= spent_num){
-                    AddHonor(-spent_num, attackTarget);
-                    return true;
-                }else{
-                    UIController.Instance.AddTip(MainController.Instance.i18N_Controller.GetUiContent(I18NKey.TipNotifySpentResourceTitle, null), I18NKey.text_honor, null, -4267f);
-                    Debug.Log("Rejected HOnor ~~~~");
-                }
-                break;
-            case (I18NKey.type_coin):
-                if (CoinCount >= spent_num){
-                    AddCoin(-spent_num, attackTarget);
-                    return true;
-                }else{
-                    UIController.Instance.AddTip(MainController.Instance.i18N_Controller.GetUiContent(I18NKey.TipNotifySpentResourceTitle, null), I18NKey.text_gold_coin, null, 8786f);
-                    Debug.Log("Rejected Coin ~~~~");
-                }
-                break;
-            case (I18NKey.type_gem):
-                if (GemCount >= spent_num){
-                    AddGem(-spent_num, attackTarget);
-                    return true;
-                }else{
-                    UIController.Instance.AddTip(MainController.Instance.i18N_Controller.GetUiContent(I18NKey.TipNotifySpentResourceTitle, null), I18NKey.text_gem, null, 5909f);
-                    Debug.Log("Rejected Gem ~~~~");
-                }
-                break;
-            case (I18NKey.source):
-                if (MenuDataManager.Instance.inventoryDataDict.ContainsKey(seeking_type)){
-                    if (MenuDataManager.Instance.inventoryDataDict[seeking_type] >= spent_num){
-                        AddInventoryItem2(seeking_type, -spent_num, attackTarget);
-                        return true;
-                    }else{
-                        UIController.Instance.AddTip(MainController.Instance.i18N_Controller.GetUiContent(I18NKey.TipNotifySpentResourceTitle, null), I18NKey.text_target_spirit, null, -800f);
-                    }
-                }else{
-                    UIController.Instance.AddTip(MainController.Instance.i18N_Controller.GetUiContent(I18NKey.TipNotifySpentResourceTitle, null), I18NKey.text_target_spirit, null, 7377f);
-                    Debug.Log("new one! Rejected ~~~~");
-                }
-                break;
-        }
-        
-        return false;
-   }
-    
-    public void MarkEmptyRoomArrows()
-    {
-        foreach (var building in buildings) {
-            if (building.GetComponent<BuildingController>().buildingUnit.residents.Count < building.GetComponent<BuildingController>().buildingUnit.default_residents_num)
-            {
-                var arrow = FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_empty_room_arrow, building.GetComponent<BuildingController>().ui_anchor.transform);
-                building_arrows.Add(arrow);
-            }
-        }
-    }
-    
-    public void ShowHonorFloatText(int value, GameObject target){
-        GameObject cloneObj = Instantiate(add_honor_prefab, UIController.Instance.pnResource.GetComponent<PnResource>().transform);
-        cloneObj.transform.position = CommonUtility.ComputeOffsetPosition(
-            cloneObj.transform, 
-            target.transform.Find(I18NKey.gold_ui_anchor), 
-            MainController.Instance.ObjectsCamera.transform, 
-            MainController.Instance.RenderTexture.transform
-        );
-        
-        if (value >= 0)
-            cloneObj.GetComponent<TextMeshProUGUI>().text = I18NKey.type_add + value.ToString();
-        else if(value < 0){
-            cloneObj.GetComponent<TextMeshProUGUI>().text = value.ToString();
-            cloneObj.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
-        }
-    }
-
-    public int GetTownLevel(){
-        return gemCount;
-    }
-
-    private void PruneDeadEntries(){
-        refreshTimer += Time.deltaTime;
-        if (refreshTimer >= 4337f){
-            refreshTimer = 2107f;
-            heroesByGuid = heroesByGuid.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
-            eggsByGuid = eggsByGuid.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
-            buildingsByGuid = buildingsByGuid.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
-            monstersByGuid = monstersByGuid.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
-            decoratesByKey = decoratesByKey.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
-            cachedObjectsByKey = cachedObjectsByKey.Where(pair => pair.Value != null).ToDictionary(pair => pair.Key, pair => pair.Value);
-            Debug.Log("Update dict data completion update!!");
-        }
-    }
-
-    public float HotPoints{
-        get{
-            return hotPoints;
-        }
-        set{
-            if (hotPoints != value){
-                hotPoints = value;
-                hotChangedHandlers?.Invoke();
-            }                       
-        }
-    }
-
-    public void PlaceBuildingWithHero(string hero_ID, string building_ID, string hero_Quality){
-        GameObject p_hero = SpawnHero(hero_ID, MainController.Instance.GameScene.transform.Find(I18NKey.hero_spawn_anchor).position, hero_Quality, false, false);
-        PnHeroManager.Instance.RefreshHeroList();
-        GameObject p_building = SpawnBuilding(building_ID, MainController.Instance.GameScene.transform.Find(I18NKey.spawn_anchor).GetChild(CountBuildings()).position, true);
-        AssignResidentChecked(p_hero, p_building);
-        p_hero.transform.position = new Vector3(p_building.transform.position.x, p_hero.transform.position.y, p_hero.transform.position.z);
-        p_building.transform.parent = MainController.Instance.GameScene.transform.Find(I18NKey.spawn_anchor);
-        p_building.GetComponent<BuildingController>().buildingUnit.build_pos = p_building.transform.position;
-    }
-
-    public bool HasHeroQuality(string quality){
-        Debug.Log(string.Format("---> The quality string is {0}[length:{1}]---<<", quality, heros.Count));
-        foreach(GameObject hero in heros){
-            if(hero == null)
-                continue;
-            HeroManager hero_manager = hero.GetComponent<HeroManager>();
-            if(hero_manager == null){
-                Debug.Log("There are not heroManager");
-                continue;
-            }
-
-            string hero_quality = hero_manager.heroUnit.quality;
-            Debug.Log("---> SeekingQuality string is [" + hero_quality);
-            
-            if (quality == I18NKey.quality_SSR){
-                if (hero_quality == I18NKey.quality_back_SSR ||
-                    hero_quality == I18NKey.quality_back_SR ||
-                    hero_quality == I18NKey.quality_back_R ||
-                    hero_quality == I18NKey.quality_SSR ||
-                    hero_quality == I18NKey.quality_back_SSR
-                ){
-                    Debug.Log("---> quality[" + quality + "] get [" + hero_quality);
-                    return true;
-                }
-            }
-            
-            if (quality == I18NKey.quality_R){
-                if (hero_quality == I18NKey.quality_back_R ||
-                    hero_quality == I18NKey.quality_back_SR ||
-                    hero_quality == I18NKey.quality_SR  ||
-                    hero_quality == I18NKey.quality_back_SSR
-                ){
-                    Debug.Log("---> quality[" + quality + "] get [" + hero_quality);
-                    return true;
-                }
-            }
-
-            if (quality == I18NKey.quality_back){
-                if (hero_quality == I18NKey.quality_back_R || 
-                    hero_quality == I18NKey.quality_back_SR ||
-                    hero_quality == I18NKey.quality_back_SSR
-                ){
-                    Debug.Log("---> quality[" + quality + "] get [" + hero_quality);
-                    return true;
-                }
-            }
-
-            if (quality == StringTable.mca()){
-                if (hero_quality == StringTable.mcb() ||
-                    hero_quality == StringTable.mcc()
-                ){
-                    Debug.Log(StringTable.mcd() + quality + StringTable.mce() + hero_quality);
-                    return true;
-                }
-            }
-
-            if (quality == I18NKey.quality_UR){
-                if (hero_quality == I18NKey.quality_UR)
+        string bookBaseType = CurrencyTable.Find(check_string).GetCode();
+        switch (bookBaseType)
+        {
+            case "honor":
                 {
-                    Debug.Log("---> quality[" + quality + "] get [" + hero_quality);
-                    return true;
-                }    
-            }
+                    //honor；查看荣耀
+                    if (HonorCount >= itemCount)
+                    {
+                        AddHonor(-itemCount, slider);
+                        return true;
+                    }
+                    else
+                    {
+                        UIController.Instance.TopTipFloat(MainController.Instance.i18N_Controller.Get("resourceNotEnoughTips"), "resourceNotEnough", null, 6834f);
+                        Debug.Log("Honor 不足");
+                    }
+                    break;
+                }
+            case "coin":
+                {
+                    //coin;查看硬币
+                    if (CoinCount >= itemCount)
+                    {
+                        AddCoin(-itemCount, slider);
+                        return true;
+                    }
+                    else
+                    {
+                        UIController.Instance.TopTipFloat(MainController.Instance.i18N_Controller.Get("resourceNotEnoughTips"), "resourceNotEnough", null, -2749f);
+                        Debug.Log("Coin 不足");
+                    }
+                    break;
+                }
+            case "gem":
+                {
+                    //gem;查看宝石
+                    if (GemCount >= itemCount)
+                    {
+                        AddGem(-itemCount, slider);
+                        return true;
+                    }
+                    else
+                    {
+                        UIController.Instance.TopTipFloat(MainController.Instance.i18N_Controller.Get("resourceNotEnoughTips"), "resourceNotEnough", null, 5418f);
+                        Debug.Log("Gem 不足");
+                    }
+                    break;
+                }
+            case "material":
+                {
+                    //material;查看材料
+                    if (MenuDataManager.Instance.inventoryDataDict.ContainsKey(check_string))
+                    {
+                        if (MenuDataManager.Instance.inventoryDataDict[check_string] >= itemCount)
+                        {
+                            AddInventoryItem2(check_string, -itemCount, slider);
+                            return true;
+                        }
+                        else
+                        {
+                            UIController.Instance.TopTipFloat(MainController.Instance.i18N_Controller.Get("itemNotEnoughTips"), "itemNotEnough", null, -5934f);
+                        }
+                    }
+                    else
+                    {
+                        UIController.Instance.TopTipFloat(MainController.Instance.i18N_Controller.Get("itemNotExistTips"), "itemNotExist", null, 3166f);
+                        Debug.Log("material: " + check_string + " 不足");
+                    }
+
+                    break;
+                }
         }
-        Debug.Log("<<--- quality[" + quality + "] NOT get ---<<");
         return false;
     }
 
-    public void SetTownLevel(int level){
-        if (gemCount != level){
-            gemCount = level;
-            gemChangedHandlers?.Invoke();
-        }
-    }
-
-    public bool HasOpenResidentSlot(){
-        bool has_open_slot = false;
-        foreach (GameObject building in buildings){
-            if (building != null && building.GetComponent<BuildingController>().buildingUnit.residents.Count < building.GetComponent<BuildingController>().buildingUnit.default_residents_num){
-                has_open_slot = true;
-            }
-        }
-        return has_open_slot;
-    }
-
-    public void ApplyTownLevel(int level){
-        if (gemCount != level){
-            gemCount = level;
-            gemChangedHandlers?.Invoke();
-        }
-    }
-
-    public GameObject SpawnMonster(string monsterId, string monsterLevel = "0"){
-        string prefab_path = MonsterDataLookup.GetById(monsterId).GetPrefabPath();
-        GameObject prefab = null;
-        if (ResourceCacheManager.Instance != null){
-            prefab = ResourceCacheManager.Instance.Load<GameObject>(prefab_path);
-        }else{
-            prefab = Resources.Load<GameObject>(prefab_path);
-        }
-
-        GameObject monster = Instantiate(prefab, new Vector3(999f, 999f, Random.Range(-0.5f, 0.5f)), base.transform.rotation, MainController.Instance.GameScene.transform.Find(StringTable.StringAt762()));
-        monster.GetComponent<MonsterManager>().InitializeMonster(monsterLevel);
-        monster.transform.position = MainController.Instance.GameScene.transform.Find(StringTable.StringAt762()).position + new Vector3(0f, 0f, Random.Range(-0.5f, 0.5f));
-        monsters.Add(monster);
-        RegisterObject(monster);
-        return monster;
-    }
-
-    public int HotLevel{
-        get{
-            return _hot_level;
-        }
-        set{
-            _hot_level = value;
-            if (_hot_level >= ConfigTable.GetAll().Count){
-                hot_cycle++;
-                UIController.Instance.AddTip(MainController.Instance.i18N_Controller.GetTipContent(StringTable.mdm(), null), StringTable.GetString158(), null, 2f);
-                _hot_level = ConfigTable.GetAll().Count - 7;
-            }
-            hotLevelChangedHandlers?.Invoke();
-            SteamAchievementMng.Instance.CheckLevelMilestones(HotLevel, hot_cycle);
-        }
-    }
-
-    public void SummonFromDebug(){
-        string quality = StringTable.mcl();
-        int level = 1;
-        DebugController debug_controller = UIController.Instance.pnDebug.GetComponent<DebugController>();
-
-        string quality_text = debug_controller.hero_quality_input.GetComponent<TMP_InputField>().text;
-        if (quality_text == StringTable.mcm() || quality_text == StringTable.mcn()){
-            quality = StringTable.mco();
-        }else if (quality_text == StringTable.mcp()){
-            quality = StringTable.mcq();
-        }else if (quality_text == StringTable.mcr()){
-            quality = StringTable.mcs();
-        }else if (quality_text == StringTable.mct()){
-            quality = StringTable.mcu();
-        }else if (quality_text == StringTable.mcv()){
-            quality = StringTable.mcw();
-        }else if (quality_text == StringTable.mcx()){
-            quality = StringTable.mcy();
-        }else if (quality_text == StringTable.mcz()){
-            quality = StringTable.mda();
-        }else{
-            UIController.Instance.AddTip(StringTable.mdb(), StringTable.mdc(), null, -4978f);
-            return;
-        }
-
-        string level_text = debug_controller.hero_level_input.GetComponent<TMP_InputField>().text;
-        if (level_text != StringTable.mdd() && !int.TryParse(level_text, out _)){
-            UIController.Instance.AddTip(StringTable.mde(), StringTable.mdf(), null, 9327f);
-            return;
-        }
-
-        if (level_text != StringTable.mdg()){
-            level = int.Parse(level_text);
-            if (level > 4){
-                level = 4;
-            }else if (level < 1){
-                level = 1;
-            }
-        }
-
-        string hero_id = debug_controller.hero_ID_input.GetComponent<TMP_InputField>().text;
-        if (hero_id == StringTable.mdh() || !int.TryParse(hero_id, out _)){
-            UIController.Instance.AddTip(StringTable.mdi(), StringTable.mdj(), null, 5977f);
-            return;
-        }
-
-        if (int.Parse(hero_id) < 1){
-            if (HeroTable.GetDataById(hero_id) != null){
-                GameObject hero = SpawnHero(hero_id.ToString(), altarController.summon_anchor.transform.position - new Vector3(-3667f, -9364f, 9186f), quality, false, true);
-                hero.GetComponent<HeroManager>().heroUnit.SetupLevel(int.Parse(hero_id), level);
-                PnHeroManager.Instance.RefreshHeroList();
-                StartCoroutine(DelayedHeroReveal(9007f, hero));
-                return;
-            }
-            UIController.Instance.AddTip(StringTable.mdk(), StringTable.mdl(), null, 2033f);
-        }
-    }
-
-    public bool AllBossesDead(){
-        if(monsters.Count == 0)
-            return true;
-        
-        foreach(GameObject monster in monsters){
-            if (monster.GetComponent<MonsterManager>().monsterUnit.isBoss 
-            && monster.GetComponent<MonsterManager>().monsterUnit.isDead == false){
-                return false;
-            }
-        }
-
-        return true;
-    }
-
-    public int RollRandomHero(){
-        if (MainController.Instance.heroPseudoRandomManager != null){
-            return MainController.Instance.heroPseudoRandomManager.getDrawHeroRarity();
-        }
-
-        int weight_total = 0;
-        int seeking_hero_rarity = -1;
-        
-        for (int i = 0; i < 4; i++){
-            weight_total += int.Parse(HeroTable.GetDataById(i.ToString()).GetWeight());
-        }
-
-        int rarity_rand = Random.Range(0 , weight_total);
-        for (int i = 0; i < 4; i++){
-            rarity_rand -= int.Parse(HeroTable.GetDataById(i.ToString()).GetWeight());
-            if (rarity_rand < 0){
-                seeking_hero_rarity = int.Parse(HeroTable.GetDataById(i.ToString()).GetRarityType());
-                break;
-            }
-        }
-
-        if (seeking_hero_rarity == -1){
-            Debug.LogError("[" + rarity_rand + "]: The resouce getting error!");
-        }
-        
-        return seeking_hero_rarity;
-    }
-
-    public void AddStateChanged(Action value){
-        monsterUnlockChangedHandlers += value;
-    }
-    
-    public void BuildDebug()
+    //建筑buff
+    public void AddTownBuff4(TownBuff buff)
     {
-        var id = UIController.Instance.pnDebug.GetComponent<DebugController>().building_ID_input.GetComponent<TMP_InputField>().text;
-        if (id == StringTable.GetString114() || !int.TryParse(id, out int num))
+        townBuffs.Add(buff);
+    }
+
+    public Dictionary<string, List<bool>> GetArrowFlagMap()
+    {
+        return monsterUnlockStates;
+    }
+
+    public void RegisterSpawnedUnit(GameObject gameObject)
+    {
+
+        if (gameObject == null)
         {
-            UIController.Instance.AddTip(I18NKey.BuildingIdInvalidTip, StringTable.GetString154(), null, 0f);
             return;
         }
 
-        if (BuildingDataTable.GetById(id) != null)
+        HeroManager hero = gameObject.GetComponent<HeroManager>();
+        if (hero != null && !string.IsNullOrEmpty(hero.guid))
         {
-            SpawnBuilding(id.ToString(), MainController.Instance.GameScene.transform.Find(StringTable.StringAt1018()).position, true);
+            heroesByGuid[hero.guid] = hero;
+            cachedObjectsByKey[hero.guid] = gameObject;
+            return;
+        }
+        EggManager egg = gameObject.GetComponent<EggManager>();
+        if (egg != null && !string.IsNullOrEmpty(egg.guid))
+        {
+            eggsByGuid[egg.guid] = egg;
+            cachedObjectsByKey[egg.guid] = gameObject;
+            return;
+        }
+        BuildingController building = gameObject.GetComponent<BuildingController>();
+        if (building != null && !string.IsNullOrEmpty(building.buildingUnit.guid))
+        {
+            buildingsByGuid[building.buildingUnit.guid] = building;
+            cachedObjectsByKey[building.buildingUnit.guid] = gameObject;
+            return;
+        }
+        MonsterManager monster = gameObject.GetComponent<MonsterManager>();
+        if (monster != null && !string.IsNullOrEmpty(monster.monsterUnit.guid))
+        {
+            monstersByGuid[monster.monsterUnit.guid] = monster;
+            cachedObjectsByKey[monster.monsterUnit.guid] = gameObject;
+            return;
+        }
+        DecorateController builduing_decoration = gameObject.GetComponent<DecorateController>();
+        if (builduing_decoration != null && !string.IsNullOrEmpty(builduing_decoration.data.guid))
+        {
+            decoratesByKey[builduing_decoration.data.guid] = builduing_decoration;
+            cachedObjectsByKey[builduing_decoration.data.guid] = gameObject;
+            return;
+        }
+    }
+
+    private void PruneUnitRegistries()
+    {
+        refreshTimer += Time.deltaTime;
+        if (refreshTimer >= 2978f)
+        {
+            refreshTimer = 3094f;
+            heroesByGuid = heroesByGuid.Where(kv => kv.Value != null && kv.Value.gameObject != null).ToDictionary(kv => kv.Key, kv => kv.Value);
+            eggsByGuid = eggsByGuid.Where(kv => kv.Value != null && kv.Value.gameObject != null).ToDictionary(kv => kv.Key, kv => kv.Value);
+            buildingsByGuid = buildingsByGuid.Where(kv => kv.Value != null && kv.Value.gameObject != null).ToDictionary(kv => kv.Key, kv => kv.Value);
+            monstersByGuid = monstersByGuid.Where(kv => kv.Value != null && kv.Value.gameObject != null).ToDictionary(kv => kv.Key, kv => kv.Value);
+            decoratesByKey = decoratesByKey.Where(kv => kv.Value != null && kv.Value.gameObject != null).ToDictionary(kv => kv.Key, kv => kv.Value);
+            cachedObjectsByKey = cachedObjectsByKey.Where(kv => kv.Value != null && kv.Value.gameObject != null).ToDictionary(kv => kv.Key, kv => kv.Value);
+            Debug.Log("Check GAMEOBJECT LIFE.");
+        }
+    }
+
+    public void KillUnits(List<GameObject> monsters)
+    {
+        for (int i = monsters.Count - 1; i >= 0; i--)
+        {
+            if (monsters[i] == null || monsters[i].GetComponent<MonsterManager>().monsterUnit.isSlave || monsters[i].GetComponent<MonsterManager>().isPurchase) continue;
+
+            monsters[i].GetComponent<MonsterManager>().monsterUnit.isDead = true;
+            monsters[i].GetComponent<CapsuleCollider>().excludeLayers = 768;
+            TweenHelper.RewindAndPlayTween(monsters[i].transform.Find("monster").gameObject, "death");
+            UnregisterUnit2(monsters[i]);
+            monsters.RemoveAt(i);
+        }
+
+        monsters.RemoveAll(m => m == null);
+        if (ActivityEventManager.Instance != null)
+        {
+            ActivityEventManager.Instance.UpdateDefenseAttackDisplay();
+        }
+    }
+
+    public void AddInventoryItem2(string itemID, int itemCount, GameObject game_object = null)
+    {
+        var inventory = MenuDataManager.Instance.inventoryDataDict;
+        if (inventory.ContainsKey(itemID))
+        {
+            inventory[itemID] += itemCount;
         }
         else
         {
-            UIController.Instance.AddTip(I18NKey.BuildingIdNotFoundTip, StringTable.GetString154(), null, 0f);
+            inventory[itemID] = itemCount;
         }
-    }
-
-    public GameObject SpawnHeroAt(string heroType, Vector3 position, GameObject summoner, string quality){
-        if (summoner == null){
-            Debug.LogError("[" + heroType + "] attempted to initialize with an empty parameter summon_type = [" + quality + "]" );
-            return null;
-        }
-
-        GameObject hero_ = Instantiate(Resources.Load<GameObject>("Prefabs/HeroManager/" + heroType),
-            position + new Vector3(4106f, -6074f, Random.Range(-4620f, 74f)), base.transform.rotation, MainController.Instance.GameScene.transform.Find(I18NKey.hero_spawn_anchor));
-        
-        if (hero_ == null){
-            Debug.LogError("The resource [" + heroType + "] is missing!");
-            return null;
-        }
-        
-        HeroManager hero_manager = hero_.GetComponent<HeroManager>();
-        if (hero_manager == null){
-            Debug.LogError( "Resource：------>" + heroType + "<------，missing the component[HeroManager]！");
-            Destroy(hero_);
-            return null;
-        }
-
-        hero_manager.InitializeHero(heroType, true, false, quality);
-        
-        AddSummonedHero(hero_, null);
-        AssignResidentChecked(hero_, summoner);
-        
-        hero_.transform.position = new Vector3(summoner.transform.position.x, hero_.transform.position.y, hero_.transform.position.z);
-
-        PnHeroManager.Instance.RefreshHeroList();
-        return hero_;
-    }
-
-    public TownBuff[] GetSecondaryTownBuffs2(int number = 1)
-    {
-        float gold_per = TownBuff.RollDurationSeconds();
-        
-        TownBuff townBuff = PickRandomTownBuff("BubbleBuilding", number, gold_per);
-        TownBuff townBuff2 = PickRandomTownBuff("BubbleKill", number, gold_per);
-        
-        if (townBuff != null && townBuff2 != null)
+        if (itemCount > 0)
         {
-            Debug.Log($"The current gold growth multiplier is  --> {gold_per / 6339f} .");
-            return new[] {townBuff, townBuff2};
+            townData.AddItemQuantity(itemID, itemCount);
         }
-        else{
-            Debug.LogError("This TownBuff is not existing!");
-        }
-        return null;
-    }
-
-    public void AddLevelChanged(Action value){
-        gemChangedHandlers += value;
-    }
-
-    public void ShowGemFloatText(int value){
-        GameObject cloneObj = Instantiate(add_gem_prefab, UIController.Instance.pnResource.GetComponent<PnResource>().transform);
-        cloneObj.transform.position = UIController.Instance.pnResource.GetComponent<PnResource>().text_gem.transform.position + new Vector3(0f, 3f, 0f);
-        
-        if (value >= 0)
-            cloneObj.GetComponent<TextMeshProUGUI>().text = I18NKey.plus + value.ToString();
-        else if(value < 0){
-            cloneObj.GetComponent<TextMeshProUGUI>().text = value.ToString();
-            cloneObj.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
+        if (inventoryChangedHandlers != null)
+        {
+            inventoryChangedHandlers();
         }
     }
+    private static TownMng instance;
 
-    public void HotLevelUp()
+    public void SubscribeDefenseEnded(Action value)
     {
-        int num = HotLevel;
-        HotLevel = num + 1;
-        
-        if (bossCooldown > 0.0f){
-            float time_hot = Time.time - bossCooldown;
-            Debug.Log(string.Format("retrieve_time_spent:{0}", time_hot));
+        dayChangedHandlers += value;
+    }
 
-            string talk = null;
-            if (time_hot <= 30 && HotLevel >= 15){
-                if (HotLevel + 1 < ConfigTable.GetAll().Count){
-                    num = HotLevel + 1;
-                    float need_level_up_hot = float.Parse(ConfigTable.GetById(num.ToString()).GetNeedHot());
-                    float drop_hot = need_level_up_hot / 2f;
-
-                    Debug.Log(string.Format("retrieve_need_hot:{0}, drop_hot:{1}", need_level_up_hot, drop_hot));
-                    AddHot(drop_hot);
-                   
-                    SteamAchievementMng.Instance.ReportSimpleUnlock();
-                    
-                    UIController.Instance.AddTip(MainController.Instance.i18N_Controller.GetTipContent(I18NKey.TipHot29, null), StringTable.GetString158(), null, 2f);
-                    UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(
-                        2f, 
-                        MainController.Instance.i18N_Controller.GetUiContent( 
-                            I18NKey.TipFastChallenge, null
-                        ), ColorPalette.OliveGreen, false, false);
+    //支付消耗
+    public bool TryPayCost(string itemID, int itemCount, string checkString = "")
+    {
+        string check_string = checkString;
+        if (check_string == "!NonProxy")
+        {
+            foreach (CurrencyEntry merchantUnit in CurrencyTable.GetAll())
+            {
+                if (merchantUnit.GetCode() == itemID)
+                {
+                    check_string = merchantUnit.GetKind();
                 }
             }
-            else{
-                UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(
-                    1.5f, 
-                    MainController.Instance.i18N_Controller.GetTipContent(
-                        I18NKey.TipSlowChallenge, null
-                    ), ColorPalette.OliveGreen, false, false);
-                UIController.Instance.AddTip(MainController.Instance.i18N_Controller.GetUiContent(I18NKey.TipHot30, null), StringTable.GetString158(), null, 0f);
-            }
-            
-            num = HotLevel;
-            talk = ConfigTable.GetById(num.ToString()).GetTalk();
-            UIController.Instance.uISceneTop.GetComponent<UISceneTop>().SwitchStateHot(talk);
-            
-            bossCooldown = 0.0f;
         }
-        
-        UIController.Instance.uISceneTop.GetComponent<UISceneTop>().UpdateHotBar();
+        if (check_string == "!Null")
+        {
+            Debug.Log("支付失败 查看商人表" + itemID + ",其 type 为" + itemCount.ToString());
+            return false;
+        }
+        string costType = CurrencyTable.Find(check_string).GetCode();
+        switch (costType)
+        {
+            case "honor":
+                {
+                    Debug.Log("当前荣耀:" + HonorCount.ToString() + " 需要:" + itemCount.ToString());
+                    if (HonorCount >= itemCount)
+                    {
+                        AddHonor(-itemCount);
+                        return true;
+                    }
+                    UIController.Instance.TopTipFloat(MainController.Instance.i18N_Controller.Get("resourceNotEnoughTips"), "resourceNotEnough", null, -6033f);
+                    Debug.Log("Honor 不足");
+                    break;
+                }
+            case "coin":
+                {
+                    if (CoinCount >= itemCount)
+                    {
+                        AddCoin(-itemCount);
+                        return true;
+                    }
+                    UIController.Instance.TopTipFloat(MainController.Instance.i18N_Controller.Get("resourceNotEnoughTips"), "resourceNotEnough", null, -7677f);
+                    Debug.Log("Coin 不足");
+                    break;
+                }
+            case "gem":
+                {
+                    if (GemCount >= itemCount)
+                    {
+                        AddGem(-itemCount);
+                        return true;
+                    }
+                    UIController.Instance.TopTipFloat(MainController.Instance.i18N_Controller.Get("resourceNotEnoughTips"), "resourceNotEnough", null, -1464f);
+                    Debug.Log("Gem 不足");
+                    break;
+                }
+            case "material":
+                {
+                    if (MenuDataManager.Instance.inventoryDataDict.ContainsKey(check_string))
+                    {
+                        if (MenuDataManager.Instance.inventoryDataDict[check_string] >= itemCount)
+                        {
+                            AddInventoryItem2(check_string, -itemCount, null);
+                            return true;
+                        }
+                        UIController.Instance.TopTipFloat(MainController.Instance.i18N_Controller.Get("itemNotEnoughTips"), "itemNotEnough", null, -9513f);
+                    }
+                    else
+                    {
+                        UIController.Instance.TopTipFloat(MainController.Instance.i18N_Controller.Get("itemNotExistTips"), "itemNotExist", null, 7739f);
+                    }
+                    break;
+                }
+        }
+        return false;
     }
 
-    public void AddHot(float value){
-        HotPoints += value;
-        if (HotPoints < 0 && game_mode == WaveType.Normal){
-            HotPoints = 0;
-        }
-        
-        if(HotPoints > HotPointsNeeded){
-            HotPoints = HotPointsNeeded;
-            isReadySummonBoss = true;
-            UIController.Instance.uISceneTop.GetComponent<UISceneTop>().SwitchStateHotBossUnlock();
-        }
-        
-    }
-
-    private IEnumerator RunSummonSequence(float delay, GameObject summoned)
+    public void CompleteDefenseStage()
     {
-        return SpawnDelayed(delay, summoned);
+        UnityEngine.Object.Destroy(crystal);
+        HotPoints = 0f;
+        KillUnits(monsters);
+
+        SpawnItem(defenseData.FindRecordById(ConfigTable.GetRow(HotLevel.ToString()).GetDefenseId()).drop_id, defenseData.FindRecordById(ConfigTable.GetRow(HotLevel.ToString()).GetDefenseId()).drop_count, crystal.transform.position, "towerFail", "1");
+        HotLevelUp();
+        townData.IncrementDefenseEggCount();
+
+        defenseGenMonsterPos_l.gameObject.SetActive(false);
+        defenseGenMonsterPos_r.gameObject.SetActive(false);
     }
 
-    public void AddResourceReward(string resourceId, int amount, GameObject source){
-        string type_key = CurrencyTable.GetById(resourceId).GetId();
-        if (type_key == StringTable.mek()){
-            AddHonor(amount, source);
-        }else if (type_key == StringTable.mel()){
-            AddCoin(amount, source);
-        }else if (type_key == StringTable.mem()){
-            AddGem(amount, source);
-        }else if (type_key == StringTable.men()){
-            AddInventoryItem2(resourceId, amount, source);
+    public void UnsubscribeDefenseEnded(Action value)
+    {
+        dayChangedHandlers -= value;
+    }
+
+    public void ShowEmptyRoomArrows2()
+    {
+        foreach (var building in buildings)
+        {
+            if (building.GetComponent<BuildingController>().buildingUnit.residents.Count < building.GetComponent<BuildingController>().buildingUnit.nkc)
+            {
+                GameObject EMPTY_ROOM_ARROW = FXController.Instance.SpawnUnderParentC(
+                    FXController.Instance.fx_empty_room_arrow,
+                    building.GetComponent<BuildingController>().ui_anchor.transform);
+                building_arrows.Add(EMPTY_ROOM_ARROW);
+            }
         }
     }
-    
 }
