@@ -65,6 +65,8 @@ namespace Game.Tests
         public void ARangedHeroShootsItsBulletsAtAMonsterFromAfarAndTheDamageShows()
         {
             using var game = Fight.NewGame();
+            game.Input.Click("monsterTab");
+            game.Input.Click("toggle_auto");    // auto mode with no monster slotted: no other monster comes into its line of fire
             var hero = TownMng.Instance.SpawnHero("1", Fight.Hero.transform.position + new Vector3(400f, 0f, 0f), "0", false, false).GetComponent<HeroManager>();
             game.Frames(2);
             var monster = Fight.Monster("Slime", hero.transform.position.x + 100f, 1000f);

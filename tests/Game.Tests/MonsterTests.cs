@@ -274,6 +274,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheGoblinThiefComesAgainAfterARandomTwoToFiveMinutes()
+        {
+            using var game = Town();
+            TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level = 2;
+            game.Input.Click("monsterTab");
+            game.Input.Click("toggle_auto");    // auto mode with no monster slotted: the town stays quiet
+            MonsterManager Thief() => TownMng.Instance.monsters.Select(m => m?.GetComponent<MonsterManager>()).FirstOrDefault(m => m != null && m.monsterID == "GoblinThief");
+            var waits = new System.Collections.Generic.List<float>();
+            for (int i = 0; i < 3; i++)
+            {
+                float gone = Time.time;
+                Assert.True(game.Until(() => Thief() != null, (int)(301 / UnityEngine.Host.Player.DeltaTime)));
+                waits.Add(Time.time - gone);
+                game.Frames(2);
+                Thief().DestroySelf();          // driven off
+                game.Frames(40);
+            }
+            Assert.All(waits, wait => Assert.InRange(wait, 119f, 301f));
+            Assert.Contains(waits, wait => wait > 140f);    // not always at the two minutes
+        }
+
+        [Fact]
         public void ASummonersAttackBringsAMinionThatFightsItsTargetAndVanishesAfterItsLifetime()
         {
             using var game = Town();

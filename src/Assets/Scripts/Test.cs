@@ -45,8 +45,10 @@ public class MonsterSpawner
     private const float spawn_merchant_percentage = 0.2f;
 
     private float current_time_merchant = 0f;
+    private float spawn_time_merchant = -1f;     // 这一轮的随机出现时间，出现后重抽
     private GameObject obj_merchant = null;
     private float current_time_for_cryaat = 0f;
+    private float spawn_time_for_cryaat = -1f;
     private GameObject obj_cryaat = null;
 
     public void TickAltarSpawn(List<GameObject> list_monster, GameObject obj_buiding, Transform parentTransform_monster, int nfloorIndx_monster)
@@ -75,7 +77,7 @@ public class MonsterSpawner
         if (!foundMonster)
         {
             current_time_merchant += Time.deltaTime;
-            float randomTime = UnityEngine.Random.Range(MinSpawnTime_merchant, MaxSpawnTime_merchant);
+            if (spawn_time_merchant < 0f) spawn_time_merchant = UnityEngine.Random.Range(MinSpawnTime_merchant, MaxSpawnTime_merchant);
             if (obj_buiding == null)
             {
                 Debug.LogError(Strings.StringTable.njf());
@@ -95,9 +97,10 @@ public class MonsterSpawner
                 return;
             }
             
-            if (current_time_merchant >= randomTime && altarController.altarUnit.level >= 2)
+            if (current_time_merchant >= spawn_time_merchant && altarController.altarUnit.level >= 2)
             {
                 current_time_merchant = 0;
+                spawn_time_merchant = -1f;
                 // Spawn a new monster
                 SpawnMerchantMonsterInArea(parentTransform_monster, nfloorIndx_monster);
                
@@ -307,7 +310,7 @@ public class MonsterSpawner
         if (!foundMonster)
         {
             current_time_for_cryaat += Time.deltaTime;
-            float randomTime = UnityEngine.Random.Range(MinSpawnTime, MaxSpawnTime);
+            if (spawn_time_for_cryaat < 0f) spawn_time_for_cryaat = UnityEngine.Random.Range(MinSpawnTime, MaxSpawnTime);
             if (obj_buiding == null)
             {
                 Debug.LogError(Strings.StringTable.njf());
@@ -327,9 +330,10 @@ public class MonsterSpawner
                 return;
             }
             
-            if (current_time_for_cryaat >= randomTime && altarController.altarUnit.level >= 2)
+            if (current_time_for_cryaat >= spawn_time_for_cryaat && altarController.altarUnit.level >= 2)
             {
                 current_time_for_cryaat = 0;
+                spawn_time_for_cryaat = -1f;
                 // Spawn a new monster
                 SpawnCryaatInArea(parentTransform_monster, nfloorIndx_monster);
                
