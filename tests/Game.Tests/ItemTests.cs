@@ -96,6 +96,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATombClickedThreeTimesLeavesItsGoldAsCoins()
+        {
+            using var game = AfterTutorial();
+            game.Input.Click("monsterTab");
+            game.Input.Click("toggle_auto");                                // auto mode with no monster slotted: no monster on it
+            long coin = TownMng.Instance.CoinCount;
+            var hero = TownMng.Instance.heros[0].GetComponent<HeroManager>().heroUnit;
+            TownMng.Instance.SpawnTomb(12, new Vector3(400f, 0f, 0f), hero).name = "tomb";
+            game.Frames(90);                                                // it lands
+            for (int i = 0; i < 3; i++) game.Input.Click("tomb");
+            game.Frames(150);
+            Assert.Empty(TownMng.Instance.tombs);
+            Assert.Equal(coin + 12, TownMng.Instance.CoinCount);
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
         public void AMonstersLootTableDropsABlueprintThatTheMouseTurnsIntoItsDecoration()
         {
             using var game = AfterTutorial();

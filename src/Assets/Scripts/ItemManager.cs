@@ -117,7 +117,7 @@ public class ItemManager : MonoBehaviour
         animatorUtil = ComponentExtensions.GetOrAddComponent<AnimatorUtil>(this.gameObject);
         animatorUtil._Animator = GetComponent<Animator>();
 
-        if (int.Parse(_itemNo) >= 15)
+        if (!int.TryParse(_itemNo, out int itemNo) || itemNo >= 15)
         {
             img.sprite = Resources.Load<Sprite>(CurrencyTable.GetItemData(_itemNo).itemSpritePath);
         }
