@@ -505,7 +505,7 @@ public class I18N_Controller : MonoBehaviour
 
             if (string.IsNullOrEmpty(result))
             {
-                result = text;
+                result = string.IsNullOrEmpty(data.English) ? text : data.English;
             }
         }
         catch (Exception ex)

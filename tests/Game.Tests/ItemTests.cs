@@ -183,6 +183,8 @@ namespace Game.Tests
             game.Input.Click("Item 7: German");
             Assert.Equal(Language.German, MainController.Instance.i18N_Controller.language);
             Assert.Contains("t_language: Language", Shown("pnSetting"));
+            // a tip the code names by its Chinese text, as the monster shop's placing hint
+            Assert.Equal("Click in the town to place the monster.", MainController.Instance.i18N_Controller.TryTranslate("点击城镇放置怪物。"));
         }
 
         [Fact]
