@@ -2263,7 +2263,7 @@ namespace Strings
         public static string sri() => "B";
         public static string srj() => "M";
         public static string srk() => "K";
-        public static string srl() => "short";
+        public static string srl() => "F1";
         public static string ssk() => "0";
         public static string ssl() => "F";
         public static string ssm() => "{0:D2}:{1:D2}";

@@ -147,7 +147,7 @@ namespace Game.Tests
             string bar = Shown("uISceneTop"), resources = Shown("pnResource");
             Assert.Contains("text_hot: 42/" + Mathf.FloorToInt(town.HotPointsNeeded), bar);
             Assert.Contains("text_hot_level: " + town.HotLevel, bar);
-            Assert.Contains("text_coin: 2000", resources);
+            Assert.Contains("text_coin: 2K", resources);                  // shortened from a thousand on
             Assert.Contains("text_honor: 15", resources);
             Assert.Contains("text_gem: 0", resources);
         }
