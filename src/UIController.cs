@@ -92,6 +92,7 @@ public class UIController : MonoBehaviour
         Instance = this;
         foreach (PnHeroManager pn in FindObjectsOfType<PnHeroManager>(true)) pn.InitializeSingleton();
         pnHeroInfo.GetComponent<PnHeroInfo>().init();
+        pnInventory.GetComponent<PnInventory>().InitButtons();
         closeAllPanel();
     }
 

@@ -83,6 +83,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnceTheRiteIsOpenTheInventoryExchangesHonorForCoins()
+        {
+            using var game = AfterTutorial();
+            TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level = 1;    // the rite opens at altar level 1
+            TownMng.Instance.HonorCount = 100;
+            long coin = TownMng.Instance.CoinCount;
+            game.Input.Click("inventoryTab");
+            game.Input.Click("btn_exchange_coin");
+            Assert.Equal(90, TownMng.Instance.HonorCount);
+            Assert.Equal(coin + 30000, TownMng.Instance.CoinCount);
+        }
+
+        [Fact]
         public void CoinsGoToTheTownAndNotToTheInventory()
         {
             using var game = AfterTutorial();
