@@ -189,6 +189,7 @@ namespace Game.Tests
             first.Input.Click("toggleMuteMusic");
             Assert.Equal(0f, AudioManager.Instance.musicSource.volume);
             first.Input.Click("btn_resolution_plus");                                   // the view is clamped to (0,0)
+            first.Input.Click("toggleMiniScreen");
             using var game = Relaunch.Again(first);
             game.Frames(10);
             var setting = UIController.Instance.pnSetting.GetComponent<PnSetting>();
@@ -198,6 +199,8 @@ namespace Game.Tests
             Assert.True(setting.toggleMuteMusic.isOn);
             Assert.Equal(0.25f, setting.sliderMusic.value, 3);
             Assert.Equal(0f, AudioManager.Instance.musicSource.volume);
+            Assert.True(setting.toggleMiniScreen.isOn);                                 // and the view is mini again
+            Assert.Equal(setting.settingData.MiniScreenWidth, MainController.Instance.ObjectsCamera.GetComponent<UnityEngine.Experimental.Rendering.Universal.PixelPerfectCamera>().refResolutionX);
             game.Input.Click("settingTab");
             game.Input.Click("toggleMuteMusic");
             Assert.Equal(0.25f, AudioManager.Instance.musicSource.volume, 3);

@@ -74,7 +74,7 @@ public class PnSetting : MonoBehaviour
     }
 
     /// <summary>
-    /// 开关显示当前设置，并把声音设置交给 AudioManager，语言设置交给 I18N_Controller
+    /// 开关显示当前设置，并把声音设置交给 AudioManager，小窗宽度交给 ResolutionChange，语言设置交给 I18N_Controller
     /// </summary>
     public void LoadSettingDataUI()
     {
@@ -95,6 +95,7 @@ public class PnSetting : MonoBehaviour
         isLoadingUI = false;
         AudioManager.Instance.ApplyMusicMuteFlag(settingData.isMuteMusic);
         AudioManager.Instance.SetSfxMutedOrDefault(settingData.isMuteSFX);
+        MainController.Instance.resolutionChange.ApplyMiniScreenWidth();
         // 读档后换成存档的语言（换语言会重新打开设置面板，再回到这里时语言已一致）
         DropDown_I18N languages = languageDropdown.GetComponent<DropDown_I18N>();
         if (languages.dropdown.value != settingData.language)
