@@ -109,6 +109,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABossBeatenWhileTheGameIsInTheBackgroundLeavesTheMusicMuted()
+        {
+            using var game = NewTown();
+            OpenStage(game, 0);
+            game.Frames(120);                                               // the boss lands
+            Player.SetFocus(false);                                         // the player works in another window
+            Assert.Equal(0f, AudioManager.Instance.musicSource.volume);    // muted in the background, as set by default
+            Boss().hp = 1;
+            FramesUntil(game, () => Town.HotLevel == 1);
+            Assert.Equal(0f, AudioManager.Instance.musicSource.volume);
+            Player.SetFocus(true);
+            Assert.True(AudioManager.Instance.musicSource.volume > 0f);
+        }
+
+        [Fact]
         public void DefenseStageGuardsTheCrystalAgainstWavesFromBothSidesUntilTheTimeRunsOut()
         {
             using var game = NewTown();

@@ -35,6 +35,7 @@ public class AudioManager : MonoBehaviour
     public void ApplyMusicMuteFlag(bool isMute)
     {
         musicVolume = isMute ? 0 : UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.musicVolume;
+        if (mutedInBackground && !isMute) return;   // 后台静音中：回到前台时由 OnApplicationFocus 恢复
         musicSource.volume = musicVolume;
         mutedInBackground = false;
     }
