@@ -79,7 +79,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
             requireAlt = (customModifierKey == KeyCode.LeftAlt || customModifierKey == KeyCode.RightAlt);
             requireShift = (customModifierKey == KeyCode.LeftShift || customModifierKey == KeyCode.RightShift);
             
-            UpdateGlobalHotkey();
+            if (isQuickHideEnabled) UpdateGlobalHotkey();   // 关闭时只记下，开启时再注册
             SaveSettings();
             Debug.Log(LM.GetText2("IDS_z_zidingyikuaijiejia_877") + GetHotkeyLabel());
         }

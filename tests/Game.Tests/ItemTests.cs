@@ -319,6 +319,15 @@ namespace Game.Tests
             using var game = Relaunch.Again(first);
             game.Frames(10);
             Assert.Equal(KeyCode.F, QuickHideHotkeyManager.Instance.primaryKey);
+
+            game.Input.Click("settingTab");
+            game.Input.Click("toggleQuickHide");                            // quick hide off: a new key is kept, not taken
+            int logs = game.Logs.Count;
+            game.Input.Click("btnQuickHideCustomHotkeyEdit");
+            game.Input.Run("key G");
+            game.Frames(3);
+            Assert.Contains("txtQuickHideCustomHotkey: Ctrl + G", Shown("pnSetting"));
+            Assert.DoesNotContain(game.Logs.Skip(logs), log => log.StartsWith("[GlobalHotkey] Setting hotkey as"));
         }
     }
 }
