@@ -18,8 +18,9 @@ public class LogFileFilter : MonoBehaviour
     // 日志存储路径
     private static string logFilePath;
     
-    // 日志文件写入器
+    // 日志文件写入器（主线程与其他线程都会写日志，写入时加锁）
     private static StreamWriter logWriter;
+    private static readonly object logWriterLock = new object();
     
     // 是否已经初始化
     private static bool isInitialized = false;
@@ -102,6 +103,7 @@ public class LogFileFilter : MonoBehaviour
     // 写入日志文件
     private void WriteToLogFile(string logString, string stackTrace, LogType type)
     {
+        lock (logWriterLock)
         try
         {
             // 初始化文件写入器
@@ -138,6 +140,7 @@ public class LogFileFilter : MonoBehaviour
         Application.logMessageReceivedThreaded -= HandleLog;
         
         // 关闭文件写入器
+        lock (logWriterLock)
         if (logWriter != null)
         {
             logWriter.Close();
