@@ -63,7 +63,7 @@ public class BtnActivityEvent : MonoBehaviour
 
         TownMng.Instance.townData.IncrementEventCount();
 
-        SteamAchievementMng.Instance.CheckNamedEventTwelve(EventKey);
+        SteamAchievementMng.Instance.CheckActivityEventStarted(EventKey);
 
     }
     void onClickDebug()

@@ -99,7 +99,7 @@ public class DecorateTownBuff : DecorateController
         card3_townBuffs.Clear();
         Save();
 
-        SteamAchievementMng.Instance.CheckCounterTwenty();
+        SteamAchievementMng.Instance.CountTownBuffChoices();
         // 重置顾客点卡时间
         RestartCooldown();
     }

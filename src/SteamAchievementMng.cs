@@ -12,47 +12,47 @@ public class SteamAchievementMng : MonoBehaviour
         Instance = this;
     }
 
-    public void CheckStoryEvents(string heroId)
+    public void CheckBossKills(string heroId)
     {
         if (heroId == StringTable.StringAt10184() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10185()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10185(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10185(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10186());
         }
 
         if (heroId == StringTable.StringAt10187() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10188()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10188(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10188(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10189());
         }
 
         if (heroId == StringTable.GetString295() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10190()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10190(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10190(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10191());
         }
 
         if (heroId == StringTable.StringAt10192() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10193()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10193(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10193(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10194());
         }
 
         if (heroId == StringTable.CachedString2998() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10195()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10195(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10195(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10196());
         }
 
         if (heroId == StringTable.CachedString2999() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10197()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10197(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10197(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10198());
         }
 
         if (heroId == StringTable.CachedString3106() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10199()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10199(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10199(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10200());
         }
     }
@@ -74,12 +74,12 @@ public class SteamAchievementMng : MonoBehaviour
             }
         }
 
-        SteamAchievementTracker.Instance.SetIntStatAlt(StringTable.StringAt10201(), count);
+        SteamAchievementTracker.Instance.SetIntStat(StringTable.StringAt10201(), count);
         SteamAchievementTracker.Instance.SetStatAndUnlock(StringTable.StringAt10202(), StringTable.StringAt10201(), count, 25);
 
         if (id == StringTable.StringAt2083())
         {
-            SteamAchievementTracker.Instance.SetIntStatAlt(StringTable.StringAt10203(), count2);
+            SteamAchievementTracker.Instance.SetIntStat(StringTable.StringAt10203(), count2);
             SteamAchievementTracker.Instance.SetStatAndUnlock(StringTable.StringAt10204(), StringTable.StringAt10203(), count2, 25);
         }
     }
@@ -114,64 +114,64 @@ public class SteamAchievementMng : MonoBehaviour
 
         if (name.Length >= 3 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10218()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10218(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10218(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10219());
         }
 
         if (decorateId == StringTable.StringAt2083() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10220()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10220(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10220(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10221());
         }
 
         if (heroId == StringTable.StringAt2082() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10222()) ||
             heroIds.Contains(StringTable.StringAt2082()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10222(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10222(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10223());
         }
 
         if (isSwitched && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10224()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10224(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10224(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10225());
         }
 
         if (heroId == StringTable.StringAt10212() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10226()) ||
             heroIds.Contains(StringTable.StringAt10212()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10226(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10226(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10227());
         }
 
         if (heroId == StringTable.StringAt10214() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10228()) ||
             heroIds.Contains(StringTable.StringAt10214()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10228(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10228(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10229());
         }
 
         if (heroId == StringTable.StringAt3332() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10230()) ||
             heroIds.Contains(StringTable.StringAt3332()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10230(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10230(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10231());
         }
 
         if (heroId == StringTable.StringAt8974() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10232()) ||
             heroIds.Contains(StringTable.StringAt8974()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10232(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10232(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10233());
         }
     }
 
-    public void CheckDungeonVisits()
+    public void CountSunToggles()
     {
-        SteamAchievementTracker.Instance.IncrementIntStatThird(StringTable.StringAt10234(), 1);
+        SteamAchievementTracker.Instance.IncrementIntStat(StringTable.StringAt10234(), 1);
         if (SteamAchievementTracker.Instance.GetIntStatValue(StringTable.StringAt10234()) >= 100 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10235()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10235(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10235(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10236());
         }
     }
@@ -180,7 +180,7 @@ public class SteamAchievementMng : MonoBehaviour
     {
         if (TownMng.Instance.townData.GoblinKilled >= 1 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10254()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10254(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10254(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10255());
         }
     }
@@ -188,28 +188,28 @@ public class SteamAchievementMng : MonoBehaviour
     public void CheckBuildingMilestones(string id)
     {
         int count = TownMng.Instance.buildings.Count;
-        SteamAchievementTracker.Instance.SetIntStatAlt(StringTable.StringAt10256(), count);
+        SteamAchievementTracker.Instance.SetIntStat(StringTable.StringAt10256(), count);
         if (SteamAchievementTracker.Instance.GetIntStatValue(StringTable.StringAt10256()) >= 1 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10257()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10257(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10257(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10258());
         }
 
         if (SteamAchievementTracker.Instance.GetIntStatValue(StringTable.StringAt10256()) >= 6 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10259()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10259(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10259(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10260());
         }
 
         if (SteamAchievementTracker.Instance.GetIntStatValue(StringTable.StringAt10256()) >= 12 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10261()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10261(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10261(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10262());
         }
 
         if (id == StringTable.StringAt3786() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10263()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10263(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10263(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10264());
         }
     }
@@ -219,13 +219,13 @@ public class SteamAchievementMng : MonoBehaviour
         int count = TownMng.Instance.townData.CatchGoblin;
         if (count >= 1 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10278()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10278(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10278(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10279());
         }
 
         if (count >= 10 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10280()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10280(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10280(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10281());
         }
     }
@@ -235,26 +235,26 @@ public class SteamAchievementMng : MonoBehaviour
         int count = TownMng.Instance.townData.AccumulatedRiteCount;
         if (count >= 1 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10288()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10288(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10288(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10289());
         }
 
         if (count >= 10 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10290()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10290(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10290(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10291());
         }
 
         if (count >= 100 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10292()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10292(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10292(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10293());
             return;
         }
 
         if (count >= 300 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10294()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10294(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10294(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10295());
         }
     }
@@ -264,55 +264,55 @@ public class SteamAchievementMng : MonoBehaviour
         int count = TownMng.Instance.townData.bury_hero_count;
         if (count >= 1 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10296()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10296(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10296(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10297());
         }
 
         if (count >= 10 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10298()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10298(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10298(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10299());
         }
 
         if (count >= 50 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10300()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10300(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10300(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10301());
         }
 
         if (TownMng.Instance.heros.Count == 0 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10302()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10302(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10302(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10303());
         }
     }
 
-    public void LogEventProgress(string id)
+    public void CountBossKill(string id)
     {
         Debug.Log(StringTable.StringAt10309() + id);
-        SteamAchievementTracker.Instance.IncrementIntStatThird(StringTable.StringAt10310(), 1);
+        SteamAchievementTracker.Instance.IncrementIntStat(StringTable.StringAt10310(), 1);
         if (!SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10311()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10311(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10311(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10312());
         }
     }
 
-    public void CheckCounterTwenty()
+    public void CountTownBuffChoices()
     {
-        SteamAchievementTracker.Instance.IncrementIntStatThird(StringTable.StringAt10325(), 1);
+        SteamAchievementTracker.Instance.IncrementIntStat(StringTable.StringAt10325(), 1);
         if (SteamAchievementTracker.Instance.GetIntStatValue(StringTable.StringAt10325()) >= 20 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10326()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10326(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10326(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10327());
         }
     }
 
-    public void ReportSimpleUnlock()
+    public void ReportFastChallenge()
     {
         if (!SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10328()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10328(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10328(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10329());
         }
     }
@@ -330,7 +330,7 @@ public class SteamAchievementMng : MonoBehaviour
     {
         if (!SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10364()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10364(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10364(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10365());
         }
     }
@@ -345,11 +345,11 @@ public class SteamAchievementMng : MonoBehaviour
         });
     }
 
-    public void CheckLevelFiveHundred(int lv)
+    public void CheckHeroAge(int lv)
     {
         if (lv >= 500 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10379()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10379(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10379(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10380());
         }
     }
@@ -359,64 +359,64 @@ public class SteamAchievementMng : MonoBehaviour
         int count = TownMng.Instance.townData.AccumulatedSummonHeroCount;
         if (count >= 1 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10417()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10417(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10417(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10418());
         }
 
         if (count >= 10 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10419()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10419(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10419(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10420());
         }
 
         if (count >= 100 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10421()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10421(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10421(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10422());
         }
 
         if (count >= 500 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10423()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10423(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10423(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10424());
         }
 
         if (temp2 == StringTable.StringAt2083() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10425()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10425(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10425(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10426());
         }
 
         if (temp2 == StringTable.StringAt2583() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10427()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10427(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10427(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10428());
         }
 
         if (temp2 == StringTable.StringAt2582() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10429()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10429(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10429(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10430());
         }
     }
 
-    public void CheckDecorationComboTwo(string temp2)
+    public void CheckDecorationPlaced(string temp2)
     {
         if (!SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10798()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10798(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10798(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10799());
         }
 
         if (temp2 == StringTable.StringAt3543() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10800()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10800(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10800(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10801());
         }
 
         if (temp2 == StringTable.StringAt10802() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10803()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10803(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10803(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10804());
         }
 
@@ -460,32 +460,32 @@ public class SteamAchievementMng : MonoBehaviour
 
                 if (check && check2 && check3)
                 {
-                    SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10808(), true);
+                    SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10808(), true);
                     SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10809());
                 }
             }
         }
     }
 
-    public void CheckNamedEventTwo(string id)
+    public void CheckAltarLevel(string id)
     {
         if (id == StringTable.StringAt8973() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10456()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10456(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10456(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10457());
         }
     }
 
-    public void CheckFpEvent(string id)
+    public void CheckBuildingLevel(string id)
     {
         if (id == StringTable.StringAt3785() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10481()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10481(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10481(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10482());
         }
     }
 
-    public void CountFreeSlots()
+    public void ReportUnlockedMonsters()
     {
         int count = 0;
         foreach (var record in MonsterDataLookup.GetAllRecords())
@@ -511,8 +511,8 @@ public class SteamAchievementMng : MonoBehaviour
         {
             mActTime = 0;
 
-            CountFreeSlots();
-            CountUnlockedDecorationsFour();
+            ReportUnlockedMonsters();
+            ReportUnlockedDecorations();
             CheckCodexUnlocks(StringTable.StringAt2083());
             CheckRiteCount();
             CheckCatchGoblin();
@@ -522,7 +522,7 @@ public class SteamAchievementMng : MonoBehaviour
             {
                 foreach (var building in TownMng.Instance.buildings)
                 {
-                    CheckFpEvent(building.GetComponent<BuildingController>().buildingUnit.level.ToString());
+                    CheckBuildingLevel(building.GetComponent<BuildingController>().buildingUnit.level.ToString());
 
                     if (building.GetComponent<BuildingController>().buildingUnit.id == 5)
                     {
@@ -533,7 +533,7 @@ public class SteamAchievementMng : MonoBehaviour
 
             if (MenuDataManager.Instance.pnDecorateData.lv >= 30)
             {
-                ReportSimpleStepFour();
+                ReportDecorateMaxLevel();
             }
 
             if (int.Parse(LevelFormatter.Format(TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString()).Head()) > 0)
@@ -541,13 +541,13 @@ public class SteamAchievementMng : MonoBehaviour
                 ReportAltarLevelStep();
             }
 
-            CheckNamedEventTwo(TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString());
+            CheckAltarLevel(TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString());
 
             SteamAchievementTracker.Instance.CheckAllAchievements();
         }
     }
 
-    public void ReportGeneBlessingThird(string heroId)
+    public void ReportGeneBlessings(string heroId)
     {
         var hero = TownMng.Instance.GetHeroById(heroId);
         int count = 0;
@@ -566,21 +566,21 @@ public class SteamAchievementMng : MonoBehaviour
         SteamAchievementTracker.Instance.SetStatAndUnlock(StringTable.StringAt10510(), StringTable.StringAt10511(), count, 50);
     }
 
-    public void ReportSimpleStepFour()
+    public void ReportDecorateMaxLevel()
     {
         if (!SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10517()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10517(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10517(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10518());
         }
     }
 
-    public void CheckCounterFiveHundred()
+    public void CountCapturedGoblinHits()
     {
-        SteamAchievementTracker.Instance.IncrementIntStatThird(StringTable.StringAt10519(), 1);
+        SteamAchievementTracker.Instance.IncrementIntStat(StringTable.StringAt10519(), 1);
         if (SteamAchievementTracker.Instance.GetIntStatValue(StringTable.StringAt10519()) >= 500 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10520()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10520(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10520(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10521());
         }
     }
@@ -588,23 +588,23 @@ public class SteamAchievementMng : MonoBehaviour
     public void LogAndIncrementRecord(int count)
     {
         Debug.Log(string.Format(StringTable.StringAt10534(), count));
-        SteamAchievementTracker.Instance.IncrementIntStatThird(StringTable.StringAt10535(), count);
+        SteamAchievementTracker.Instance.IncrementIntStat(StringTable.StringAt10535(), count);
         if (count >= 100)
         {
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10536());
         }
     }
 
-    public void ReportSimpleStepSix()
+    public void ReportHeroBlessed()
     {
         if (!SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10605()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10605(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10605(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10606());
         }
     }
 
-    public void CountUnlockedDecorationsFour()
+    public void ReportUnlockedDecorations()
     {
         int count = 0;
         foreach (var decorateData in MenuDataManager.Instance.decorateDataList)
@@ -617,12 +617,12 @@ public class SteamAchievementMng : MonoBehaviour
         SteamAchievementTracker.Instance.SetStatAndUnlock(StringTable.StringAt10636(), StringTable.StringAt10637(), count, 39);
     }
 
-    public void CheckCounterHundred()
+    public void CountHealClicks()
     {
-        SteamAchievementTracker.Instance.IncrementIntStatThird(StringTable.StringAt10705(), 1);
+        SteamAchievementTracker.Instance.IncrementIntStat(StringTable.StringAt10705(), 1);
         if (SteamAchievementTracker.Instance.GetIntStatValue(StringTable.StringAt10705()) >= 100 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10706()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10706(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10706(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10707());
         }
     }
@@ -631,101 +631,101 @@ public class SteamAchievementMng : MonoBehaviour
     {
         if (lv >= 100 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10723()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10723(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10723(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10724());
             return;
         }
 
         if (lv >= 299 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10725()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10725(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10725(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10726());
             return;
         }
 
         if (rank > 1 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10727()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10727(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10727(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10728());
             return;
         }
 
         if (rank > 2 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10729()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10729(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10729(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10730());
             return;
         }
 
         if (rank > 3 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10731()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10731(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10731(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10732());
             return;
         }
 
         if (rank > 4 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10733()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10733(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10733(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10734());
             return;
         }
 
         if (rank > 5 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10735()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10735(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10735(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10736());
         }
     }
 
-    public void CheckCounterHundredTwo()
+    public void CountBreweryRuns()
     {
-        SteamAchievementTracker.Instance.IncrementIntStatThird(StringTable.StringAt10795(), 1);
+        SteamAchievementTracker.Instance.IncrementIntStat(StringTable.StringAt10795(), 1);
         if (SteamAchievementTracker.Instance.GetIntStatValue(StringTable.StringAt10795()) >= 100 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10796()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10796(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10796(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10797());
         }
     }
 
-    public void CheckCounterThirty()
+    public void CountEggKingClicks()
     {
-        SteamAchievementTracker.Instance.IncrementIntStatThird(StringTable.StringAt10882(), 1);
+        SteamAchievementTracker.Instance.IncrementIntStat(StringTable.StringAt10882(), 1);
         if (SteamAchievementTracker.Instance.GetIntStatValue(StringTable.StringAt10882()) >= 30 && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10883()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10883(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10883(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10884());
         }
     }
 
-    public void CheckNamedEventTwelve(string id)
+    public void CheckActivityEventStarted(string id)
     {
         if (id == StringTable.StringAt4674() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10885()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10885(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10885(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10886());
         }
 
         if (id == StringTable.StringAt3359() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10887()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10887(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10887(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10888());
         }
 
         if (id == StringTable.StringAt4675() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10889()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10889(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10889(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10890());
         }
 
         if (id == StringTable.StringAt4682() && !SteamAchievementTracker.Instance.IsFlagSet(StringTable.StringAt10891()))
         {
-            SteamAchievementTracker.Instance.SetBoolStatFourth(StringTable.StringAt10891(), true);
+            SteamAchievementTracker.Instance.SetBoolStat(StringTable.StringAt10891(), true);
             SteamAchievementTracker.Instance.UnlockById(StringTable.StringAt10892());
         }
     }
 
-    public void ResetAchievementProgress()
+    public void LogAchievementReport()
     {
         SteamAchievementTracker.Instance.LogReport();
     }

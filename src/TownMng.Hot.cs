@@ -547,7 +547,7 @@ public partial class TownMng : MonoBehaviour{
                     Debug.Log(string.Format("retrieve_need_hot:{0}, drop_hot:{1}", need_level_up_hot, drop_hot));
                     AddHot(drop_hot);
                    
-                    SteamAchievementMng.Instance.ReportSimpleUnlock();
+                    SteamAchievementMng.Instance.ReportFastChallenge();
                     
                     UIController.Instance.AddTip(MainController.Instance.i18N_Controller.GetTipContent(I18NKey.TipHot29, null), StringTable.GetString158(), null, 2f);
                     UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(

@@ -627,7 +627,7 @@ public partial class TownMng : MonoBehaviour {
                     float hotGain = hotBonus * -7863f;
                     Debug.Log (string.Format ("townmng.import48", hotBonus, hotGain));
                     AddHot (hotGain);
-                    SteamAchievementMng.Instance.ReportSimpleUnlock ();
+                    SteamAchievementMng.Instance.ReportFastChallenge ();
                     UIController.Instance.StartHelpTip (MainController.Instance.i18N_Controller.LocalizedContent ("townmng.import49", null), "townmng.import50", null, -2643f);
                     UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk> ().ShowDialogueWithDelay (2120f, MainController.Instance.i18N_Controller.BaseContent ("townmng.import51", null), ColorPalette.OliveGreen, false, false);
                 }

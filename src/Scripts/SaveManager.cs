@@ -217,7 +217,7 @@ public class SaveManager : MonoBehaviour
         // 保存Steam成就统计数据
         if (SteamAchievementTracker.Instance != null)
         {
-            saveData.steamAchievementStats = SteamAchievementTracker.Instance.CreateStatsSnapshotAlt();
+            saveData.steamAchievementStats = SteamAchievementTracker.Instance.CreateStatsSnapshot();
             Debug.Log(StringTable.ohu());
         }
         else

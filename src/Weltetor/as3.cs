@@ -1155,7 +1155,7 @@ public class HeroManager : CreatureManager, IGauge
     /// </summary>
     public void HealOverTime()
     {
-        SteamAchievementMng.Instance.CheckCounterHundred();
+        SteamAchievementMng.Instance.CountHealClicks();
         if (autoTreeHeal || heallingCoolDown > 0) { return; }
         if (heroUnit.isDead)
         {
@@ -1436,7 +1436,7 @@ public class HeroManager : CreatureManager, IGauge
         if (GameTime.CurrentTime - heroUnit.born_time >= 86400) // 如果当前时间-出生时间大于一天，年龄+1，重置出生时间
         {
             heroUnit.age++;
-            SteamAchievementMng.Instance.CheckLevelFiveHundred(heroUnit.age);
+            SteamAchievementMng.Instance.CheckHeroAge(heroUnit.age);
             heroUnit.born_time = GameTime.CurrentTime;
         }
         if (heroUnit.age >= 5 && heroUnit.isChild)  // 年龄大于等于5且为孩子时长大

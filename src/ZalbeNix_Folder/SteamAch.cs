@@ -22,8 +22,8 @@ public class SteamAch : MonoBehaviour
     private IEnumerator CheckSteamState()
     {
         yield return new WaitForSeconds(0.5f);
-        Debug.Log(string.Format(StringTable.paf(), SteamManager.nrq));
-        if (!SteamManager.nrq)
+        Debug.Log(string.Format(StringTable.paf(), SteamManager.Initialized));
+        if (!SteamManager.Initialized)
         {
             Debug.LogError(StringTable.pag());
             base.enabled = false;
@@ -49,7 +49,7 @@ public class SteamAch : MonoBehaviour
 
     public void UnlockAchievement(string achivementID)
     {
-        if (!SteamManager.nrq)
+        if (!SteamManager.Initialized)
         {
             return;
         }
@@ -76,7 +76,7 @@ public class SteamAch : MonoBehaviour
 
     public void ResetAchievement(string achivementID)
     {
-        if (!SteamManager.nrq)
+        if (!SteamManager.Initialized)
         {
             return;
         }
@@ -88,7 +88,7 @@ public class SteamAch : MonoBehaviour
 
     public void UnlockAchievementAlt(string achivementID)
     {
-        if (!SteamManager.nrq)
+        if (!SteamManager.Initialized)
         {
             return;
         }

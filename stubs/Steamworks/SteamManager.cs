@@ -18,9 +18,6 @@ public class SteamManager : MonoBehaviour
         }
     }
 
-    // The name under which SteamAch asks for Initialized.
-    public static bool nrq => Initialized;
-
     private void Awake()
     {
         s_instance = this;

@@ -127,7 +127,7 @@ public class BarHeroManager : MonoBehaviour
             }
             if (SteamAchievementMng.Instance != null)
             {
-                SteamAchievementMng.Instance.ReportSimpleStepSix();
+                SteamAchievementMng.Instance.ReportHeroBlessed();
             }
             if (hero == target)
             {

@@ -20,7 +20,7 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 		TownMng.Instance.decorates.Add(gameObject);
 		TownMng.Instance.RegisterObject(gameObject);
 		OnBuilt();
-		SteamAchievementMng.Instance.CheckDecorationComboTwo(data.id.ToString());
+		SteamAchievementMng.Instance.CheckDecorationPlaced(data.id.ToString());
 	}
 
 	public virtual void Update() {

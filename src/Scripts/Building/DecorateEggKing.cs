@@ -14,7 +14,7 @@ public class DecorateEggKing : DecorateController {
 
 	public override void PlayConfirmSound() {
 		base.PlayConfirmSound();
-		SteamAchievementMng.Instance.CheckCounterThirty();
+		SteamAchievementMng.Instance.CountEggKingClicks();
 	}
 
 	public float ScaleMultiplier {

@@ -1029,7 +1029,7 @@ public class PnHeroInfo : MonoBehaviour
             }
             if (SteamAchievementMng.Instance != null)
             {
-                SteamAchievementMng.Instance.ReportSimpleStepSix();
+                SteamAchievementMng.Instance.ReportHeroBlessed();
             }
             RequestRefresh();
         };

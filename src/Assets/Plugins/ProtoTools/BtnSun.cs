@@ -160,7 +160,7 @@ public class BtnSun : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointer
 
     public void ToggleSun()
     {
-        SteamAchievementMng.Instance.CheckDungeonVisits();
+        SteamAchievementMng.Instance.CountSunToggles();
         if (RawImage.activeSelf)
         {
             isSun = false;

@@ -437,11 +437,11 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
 
         if (hero1 != null)
         {
-            SteamAchievementMng.Instance.ReportGeneBlessingThird(hero1.GetComponent<HeroManager>().heroUnit.guid);
+            SteamAchievementMng.Instance.ReportGeneBlessings(hero1.GetComponent<HeroManager>().heroUnit.guid);
         }
         else if(hero2 != null)
         {
-            SteamAchievementMng.Instance.ReportGeneBlessingThird(hero2.GetComponent<HeroManager>().heroUnit.guid);
+            SteamAchievementMng.Instance.ReportGeneBlessings(hero2.GetComponent<HeroManager>().heroUnit.guid);
         }
 
         UIController.Instance.pnCreateEggInfo.GetComponent<PnCreateEggInfo>().ClosePanel();
@@ -530,7 +530,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         
         show_upgrade_and_repair_info();
         
-        SteamAchievementMng.Instance.CheckNamedEventTwo(altarUnit.level.ToString());
+        SteamAchievementMng.Instance.CheckAltarLevel(altarUnit.level.ToString());
         if (Int32.Parse(LevelFormatter.GetConfig(altarUnit.level.ToString()).GetMonsterBornDelay()) > 0)
         {
             SteamAchievementMng.Instance.ReportAltarLevelStep();

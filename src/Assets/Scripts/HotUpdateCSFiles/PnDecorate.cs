@@ -298,7 +298,7 @@ public class PnDecorate : MonoBehaviour
 
             if (MenuDataManager.Instance.pnDecorateData.lv >= jg.fov().Count)
             {
-                SteamAchievementMng.Instance.ReportSimpleStepFour();
+                SteamAchievementMng.Instance.ReportDecorateMaxLevel();
             }
             MenuDataManager.Instance.RecalculateTabletAlt();
 

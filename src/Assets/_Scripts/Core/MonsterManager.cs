@@ -234,7 +234,7 @@ public class MonsterManager : CreatureManager, IGauge
         ApplyKnockbackDefault(dmgMultiRage, additivePushForce, pos);
 
         if (monsterUnit.isSlave) {
-            SteamAchievementMng.Instance.CheckCounterFiveHundred();
+            SteamAchievementMng.Instance.CountCapturedGoblinHits();
             damage = 0;
         }
 
@@ -401,9 +401,9 @@ public class MonsterManager : CreatureManager, IGauge
     {
         DropRewardsGamma();
         if (monsterUnit.isBoss) {
-            SteamAchievementMng.Instance.CheckStoryEvents(monsterID);
+            SteamAchievementMng.Instance.CheckBossKills(monsterID);
             TownMng.Instance.OnBossDefeated();
-            SteamAchievementMng.Instance.LogEventProgress(monsterID);
+            SteamAchievementMng.Instance.CountBossKill(monsterID);
 
             if (TutorialManager.Instance != null) {
                 TutorialManager.Instance.TriggerBossHintAlt();

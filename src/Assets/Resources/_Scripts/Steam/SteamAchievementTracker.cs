@@ -132,7 +132,7 @@ public class SteamAchievementTracker : MonoBehaviour
     /// <summary>
     /// 设置整数类型统计数据，用于成就检查
     /// </summary>
-    public void SetIntStatAlt(string q, int w)
+    public void SetIntStat(string q, int w)
     {
         if (intStats.ContainsKey(q))
         {
@@ -152,7 +152,7 @@ public class SteamAchievementTracker : MonoBehaviour
     /// <summary>
     /// 设置布尔类型统计数据，用于成就检查
     /// </summary>
-    public void SetBoolStatFourth(string q, bool w)
+    public void SetBoolStat(string q, bool w)
     {
         if (boolStats.ContainsKey(q))
         {
@@ -172,7 +172,7 @@ public class SteamAchievementTracker : MonoBehaviour
     /// <summary>
     /// 增加整数类型统计数据，用于成就检查（带默认参数）
     /// </summary>
-    public void IncrementIntStatThird(string q, int w = 1)
+    public void IncrementIntStat(string q, int w = 1)
     {
         if (!intStats.ContainsKey(q))
         {
@@ -197,7 +197,7 @@ public class SteamAchievementTracker : MonoBehaviour
     /// <summary>
     /// 设置浮点数类型统计数据，用于成就检查
     /// </summary>
-    public void SetFloatStatThird(string q, float w)
+    public void SetFloatStat(string q, float w)
     {
         // 使用近似相等判断，避免浮点数精度问题导致的频繁触发
         if (floatStats.ContainsKey(q))
@@ -230,7 +230,7 @@ public class SteamAchievementTracker : MonoBehaviour
     /// <summary>
     /// 读取浮点数类型统计数据，不存在时返回0
     /// </summary>
-    public float GetFloatStatThird(string q)
+    public float GetFloatStat(string q)
     {
         if (!floatStats.ContainsKey(q))
         {
@@ -266,7 +266,7 @@ public class SteamAchievementTracker : MonoBehaviour
     /// <summary>
     /// 移除指定ID的成就定义
     /// </summary>
-    public void RemoveAchievementThird(string q)
+    public void RemoveAchievement(string q)
     {
         achievementDefinitions.RemoveAll(x => x.achievementId == q);
     }
@@ -274,7 +274,7 @@ public class SteamAchievementTracker : MonoBehaviour
     /// <summary>
     /// 清空所有成就定义
     /// </summary>
-    public void ClearDefinitionsAlt()
+    public void ClearDefinitions()
     {
         achievementDefinitions.Clear();
     }
@@ -567,7 +567,7 @@ public class SteamAchievementTracker : MonoBehaviour
     /// 支持将当前统计数据保存到存档系统
     /// </summary>
     /// <returns>当前统计数据的副本</returns>
-    public SteamAchievementStatsData CreateStatsSnapshotAlt()
+    public SteamAchievementStatsData CreateStatsSnapshot()
     {
         SteamAchievementStatsData cll = new SteamAchievementStatsData();
 

@@ -525,7 +525,7 @@ public class BarDecorate : MonoBehaviour
             UIController.Instance.pnDecorateInfo.GetComponent<PnDecorateInfo>().ClosePanel();
             UIController.Instance.pnDecorate.GetComponent<PnDecorate>().RefreshBars();
 
-            SteamAchievementMng.Instance.CountUnlockedDecorationsFour();
+            SteamAchievementMng.Instance.ReportUnlockedDecorations();
             UIController.Instance.ShowSimplePanel(MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.register_blueprint_success, null), UIController.tiptexttype.NORMAL, null, 0f);
             CloseDecorateInfoOnCreateExit();
         }

@@ -692,7 +692,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
         TownMng.Instance.TrySpendCurrency(StringTable.GetString490(), buildingUnit.CurrentOutput, StringTable.GetString114());
         TownMng.Instance.TrySpendCurrency(StringTable.StringAt1017(), buildingUnit.CurrentTime, StringTable.GetString114());
         buildingUnit.AdvanceLevel();
-        SteamAchievementMng.Instance.CheckFpEvent(buildingUnit.level.ToString());
+        SteamAchievementMng.Instance.CheckBuildingLevel(buildingUnit.level.ToString());
         AudioManager.Instance.PlaySfx(StringTable.StringAt1040(), 1f, null);
         buildingUnit.isBuild = true;
         RefreshSprite(true);

@@ -86,7 +86,7 @@ public class DecorateBrewery : DecorateController
 	private void ConsumeStock()
 	{
 		MenuDataManager.Instance.RemoveInventoryItem(StringTable.GetString4222(), int.Parse(ConsumeCount));
-		SteamAchievementMng.Instance.CheckCounterHundredTwo();
+		SteamAchievementMng.Instance.CountBreweryRuns();
 	}
 
 	private void UpdateTimeBar()
