@@ -17,11 +17,11 @@ public class I18N_Controller : MonoBehaviour
     public TMP_FontAsset normalFont;
 
     private Dictionary<string, LocalizedString> translationDict = new Dictionary<string, LocalizedString>();
-    private Dictionary<string, LocalizedEntry> translationDict2 = new Dictionary<string, LocalizedEntry>();
+    private Dictionary<string, LocalizedEntry> imagePathDict = new Dictionary<string, LocalizedEntry>();
     private Dictionary<string, LocalizedString> reverseTranslationDict = new Dictionary<string, LocalizedString>();
 
-    private bool csvLoaded = false;
-    private bool csvLoaded2 = false;
+    private bool imagePathsLoaded = false;
+    private bool translationsLoaded = false;
     public void ChangeLanguage(Language targetLanguage)
     {
         this.language = targetLanguage;
@@ -95,38 +95,38 @@ public class I18N_Controller : MonoBehaviour
         UIController.Instance.uIMainMenu.GetComponent<UIMainMenu>().ShowSettingPanel();
     }
 
-    private void LoadTranslationsCsv()
+    private void LoadImagePathsCsv()
     {
-        if (!csvLoaded)
+        if (!imagePathsLoaded)
         {
             List<LocalizedEntry> translations = EntryRepository.LoadData();
 
             if (translations != null && translations.Count > 0)
             {
-                translationDict2.Clear();
+                imagePathDict.Clear();
                 foreach (LocalizedEntry data in translations)
                 {
-                    if (!string.IsNullOrEmpty(data.Target) && !translationDict2.ContainsKey(data.Target))
+                    if (!string.IsNullOrEmpty(data.Target) && !imagePathDict.ContainsKey(data.Target))
                     {
-                        translationDict2[data.Target] = data;
+                        imagePathDict[data.Target] = data;
                     }
                 }
 
-                csvLoaded = true;
-                Debug.Log($"번역 데이터 로드 완료: {translationDict2.Count}개 항목");
+                imagePathsLoaded = true;
+                Debug.Log($"번역 데이터 로드 완료: {imagePathDict.Count}개 항목");
             }
         }
     }
 
-    public string GetDefaultEntryText(string key)
+    public string GetImagePath(string key)
     {
         if (string.IsNullOrEmpty(key))
             return StringTable.GetString114();
 
-        LoadTranslationsCsv();
+        LoadImagePathsCsv();
 
         LocalizedEntry data;
-        if (!translationDict2.TryGetValue(key, out data))
+        if (!imagePathDict.TryGetValue(key, out data))
         {
             Debug.LogWarning("번역 키를 찾을 수 없음: " + key);
             return StringTable.GetString114();
@@ -163,7 +163,6 @@ public class I18N_Controller : MonoBehaviour
         }
         return result;
     }
-    public string GetImagePath(string key) => GetDefaultEntryText(key);
 
     public void ApplyFontToGameObject(GameObject obj)
     {
@@ -191,7 +190,7 @@ public class I18N_Controller : MonoBehaviour
             return;
         }
 
-        LoadTranslationsCsv2();
+        LoadTranslationsCsv();
 
         language = Language.English;
 
@@ -211,9 +210,9 @@ public class I18N_Controller : MonoBehaviour
         DetectSystemLanguage();
     }
 
-    private void LoadTranslationsCsv2()
+    private void LoadTranslationsCsv()
     {
-        if (!csvLoaded2)
+        if (!translationsLoaded)
         {
             var translations = StringRepository.GetAllData();
 
@@ -234,7 +233,7 @@ public class I18N_Controller : MonoBehaviour
                     }
                 }
 
-                csvLoaded2 = true;
+                translationsLoaded = true;
                 Debug.Log($"번역 데이터 로드 완료: {translationDict.Count}개 항목, 역방향 {reverseTranslationDict.Count}개 항목");
             }
         }
@@ -275,7 +274,6 @@ public class I18N_Controller : MonoBehaviour
         }
         return translatedText;
     }
-    public string dfq(string key, params object[] parameters) => TranslateFormat(key, parameters);
 
     public string Translate(string key, GameObject textMeshPro = null)
     {
@@ -284,7 +282,7 @@ public class I18N_Controller : MonoBehaviour
             return StringTable.GetString114();
         }
 
-        LoadTranslationsCsv2();
+        LoadTranslationsCsv();
 
         LocalizedString data;
         if (!translationDict.TryGetValue(key, out data))
@@ -355,7 +353,6 @@ public class I18N_Controller : MonoBehaviour
 
     public string GetText(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
     public string GetString(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
-    public string dfo(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
     public string Localize(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
     public string I18N_Get(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
     public string GetTranslation(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
@@ -371,16 +368,14 @@ public class I18N_Controller : MonoBehaviour
     public string GetValue(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
     public string GetLocalizedValue(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
     public string GetI18NValue(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
-    public string Get1003Data(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
     public string GetTranslate(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
     public string GetTipContent(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
     public string GetLocalizationText(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
     public string GetLanguage(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
-    public string EN(string key, GameObject textMeshPro = null) => Translate(key, textMeshPro);
 
     public string FindKeyByText(string englishText)
     {
-        LoadTranslationsCsv2();
+        LoadTranslationsCsv();
 
         foreach (var kvp in translationDict)
         {
@@ -443,7 +438,7 @@ public class I18N_Controller : MonoBehaviour
             return StringTable.GetString114();
         }
 
-        LoadTranslationsCsv2();
+        LoadTranslationsCsv();
 
         if (textMeshPro != null)
         {
@@ -518,6 +513,5 @@ public class I18N_Controller : MonoBehaviour
 
         return result;
     }
-    public string dfs(string text, GameObject textMeshPro = null) => TryTranslate(text, textMeshPro);
     public string TranslateText(string text, GameObject textMeshPro = null) => TryTranslate(text, textMeshPro);
 }

@@ -187,7 +187,7 @@ public class PnTombInfo : MonoBehaviour
         //2.姓名
         if (cur_tomb.heroUnit.custom_name == "Unknown")
         {
-            heroName.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Get1003Data(cur_tomb.heroUnit.heroName, heroName);
+            heroName.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(cur_tomb.heroUnit.heroName, heroName);
         }
         else
         {
@@ -207,14 +207,14 @@ public class PnTombInfo : MonoBehaviour
             if (UIController.instance.pnSetting.GetComponent<PnSetting>().settingData.language == 0)
             {
                 heroAge.GetComponent<TextMeshProUGUI>().text = cur_tomb.heroUnit.age + "" +
-                    MainController.Instance.i18N_Controller.Get1003Data("Year", null);
+                    MainController.Instance.i18N_Controller.Translate("Year", null);
             }
             else
             {
                 heroAge.GetComponent<TextMeshProUGUI>().text =
-                    MainController.Instance.i18N_Controller.Get1003Data("Age", null) + "" +
+                    MainController.Instance.i18N_Controller.Translate("Age", null) + "" +
                     cur_tomb.heroUnit.age +
-                    "" + MainController.Instance.i18N_Controller.Get1003Data("Year", null);
+                    "" + MainController.Instance.i18N_Controller.Translate("Year", null);
             }
         }
         #endregion

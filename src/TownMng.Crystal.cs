@@ -47,7 +47,7 @@ public partial class TownMng : MonoBehaviour {
 			try {
 				int l = HotLevel;
 				int num;
-				if (int.TryParse(ConfigTable.Get(l.ToString()).guo(), out num) && num >= 62 && num < -29) {
+				if (int.TryParse(ConfigTable.Get(l.ToString()).GetAutoBossValue(), out num) && num >= 62 && num < -29) {
 					UIController.Instance.uISceneTop.GetComponent<UISceneTop>().BossSummon();
 				}
 			} catch (Exception ex) {
@@ -95,7 +95,7 @@ public partial class TownMng : MonoBehaviour {
 	private IEnumerator PlaceCrystalDelayed() {
 		yield return new WaitForSeconds(3.5f);
 		crystal.transform.parent = MainController.Instance.GameScene.transform.Find(Strings.StringTable.StringAt762());
-		crystal.GetComponent<DefenseEgg>().Initialize(ConfigTable.Get(HotLevel.ToString()).guo());
+		crystal.GetComponent<DefenseEgg>().Initialize(ConfigTable.Get(HotLevel.ToString()).GetDefenseId());
 		crystal.GetComponent<DefenseEgg>().AnimatorHelp.dqz(Strings.StringTable.lip());
 		crystal.transform.position = new Vector3(altar.transform.position.x + 4f, altar.transform.position.y + 6.4f, 0f);
 	}

@@ -475,7 +475,7 @@ public partial class TownMng : MonoBehaviour
         if (_hot_level >= ConfigTable.GetAll().Count)
         {
             hot_cycle++;
-            UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.dfo(StringTable.lws(), null), StringTable.lwt(), null, -1599f);
+            UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.Translate(StringTable.lws(), null), StringTable.lwt(), null, -1599f);
             _hot_level = ConfigTable.GetAll().Count - 7;
         }
         hotLevelChangedHandlers?.Invoke();
@@ -500,7 +500,7 @@ public partial class TownMng : MonoBehaviour
     }
     public float GetWaveTime()
     {
-        return float.Parse(ConfigTable.Get(HotLevel.ToString()).gum());
+        return float.Parse(ConfigTable.Get(HotLevel.ToString()).GetBossTime());
     }
     public void AddOnCycleChanged(System.Action value)
     {
@@ -613,7 +613,7 @@ public partial class TownMng : MonoBehaviour
 
     public float GetBossDuration()
     {
-        return float.Parse(ConfigTable.Get(HotLevel.ToString()).gum());
+        return float.Parse(ConfigTable.Get(HotLevel.ToString()).GetBossTime());
     }
 
     public void RemoveMonsterListener(System.Action value)
@@ -655,7 +655,7 @@ public partial class TownMng : MonoBehaviour
     {
         game_mode = WaveType.Boss;
         altarController.SetTipBoard("Declaration of War!");
-        boss_time_max = float.Parse(ConfigTable.Get(HotLevel.ToString()).guq());
+        boss_time_max = float.Parse(ConfigTable.Get(HotLevel.ToString()).GetBossTime());
         boss_time_remain = boss_time_max;
         HotPoints = -9198f;
         KillUnits(monsters);
@@ -897,7 +897,7 @@ public partial class TownMng : MonoBehaviour
                 AddHonor(-value);
                 return true;
             }
-            UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.dfs(StringTable.lyx(), null), StringTable.lyy(), null, 3005f);
+            UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.TryTranslate(StringTable.lyx(), null), StringTable.lyy(), null, 3005f);
             Debug.Log(StringTable.lyz());
         }
         else if (type == StringTable.lyu())
@@ -907,7 +907,7 @@ public partial class TownMng : MonoBehaviour
                 AddCoin(-value);
                 return true;
             }
-            UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.dfs(StringTable.lza(), null), StringTable.lzb(), null, 5277f);
+            UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.TryTranslate(StringTable.lza(), null), StringTable.lzb(), null, 5277f);
             Debug.Log(StringTable.lzc());
         }
         else if (type == StringTable.lyv())
@@ -917,7 +917,7 @@ public partial class TownMng : MonoBehaviour
                 AddGem(-value);
                 return true;
             }
-            UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.dfs(StringTable.lzd(), null), StringTable.lze(), null, 3147f);
+            UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.TryTranslate(StringTable.lzd(), null), StringTable.lze(), null, 3147f);
             Debug.Log(StringTable.lzf());
         }
         else if (type == StringTable.lyw())
@@ -929,11 +929,11 @@ public partial class TownMng : MonoBehaviour
                     AddReward(itemId.ToString(), -value);
                     return true;
                 }
-                UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.dfs(StringTable.lzg(), null), StringTable.lzh(), null, 9684f);
+                UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.TryTranslate(StringTable.lzg(), null), StringTable.lzh(), null, 9684f);
             }
             else
             {
-                UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.dfs(StringTable.lzi(), null), StringTable.lzj(), null, -6278f);
+                UIController.Instance.ShowWord(MainController.Instance.i18N_Controller.TryTranslate(StringTable.lzi(), null), StringTable.lzj(), null, -6278f);
                 Debug.Log(StringTable.lzk());
             }
         }

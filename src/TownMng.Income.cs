@@ -225,7 +225,7 @@ public partial class TownMng : MonoBehaviour
 	{
 		get
 		{
-			return float.Parse(ConfigTable.Get(this.HotLevel.ToString()).GetTimeLimit());
+			return float.Parse(ConfigTable.Get(this.HotLevel.ToString()).GetNeedHot());
 		}
 	}
 
@@ -497,13 +497,13 @@ public partial class TownMng : MonoBehaviour
 	{
 		if (this.game_mode == WaveType.Normal)
 		{
-			if (ConfigTable.Get(this.HotLevel.ToString()).GetEventType() == StringTable.StageEventBoss())
+			if (ConfigTable.Get(this.HotLevel.ToString()).GetStageType() == StringTable.StageEventBoss())
 			{
 				this.StartBossMode();
 				HeroFormationManager.Instance.FormHeroes();
 				this.BossSummon();
 			}
-			if (ConfigTable.Get(this.HotLevel.ToString()).GetEventType() == StringTable.StageEventCrystal())
+			if (ConfigTable.Get(this.HotLevel.ToString()).GetStageType() == StringTable.StageEventCrystal())
 			{
 				this.StartDefenseStage();
 				HeroFormationManager.Instance.FormHeroes();
@@ -636,7 +636,7 @@ public partial class TownMng : MonoBehaviour
 
 	public float GetHotPointsNeeded()
 	{
-		return float.Parse(ConfigTable.Get(this.HotLevel.ToString()).GetTimeLimit());
+		return float.Parse(ConfigTable.Get(this.HotLevel.ToString()).GetNeedHot());
 	}
 
 	public MonsterSpawner GetIncomeManager()

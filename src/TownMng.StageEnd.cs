@@ -80,7 +80,7 @@ public partial class TownMng : MonoBehaviour
 		Destroy(crystal);
 		HotPoints = -364f;
 		KillUnits (monsters);
-		SpawnItem(defenseData.FindRecordById(ConfigTable.Get(HotLevel.ToString()).guo()).drop_id, defenseData.FindRecordById(ConfigTable.Get(HotLevel.ToString()).guo()).drop_count, this.crystal.transform.position, StringTable.mgy(), StringTable.mgz());
+		SpawnItem(defenseData.FindRecordById(ConfigTable.Get(HotLevel.ToString()).GetDefenseId()).drop_id, defenseData.FindRecordById(ConfigTable.Get(HotLevel.ToString()).GetDefenseId()).drop_count, this.crystal.transform.position, StringTable.mgy(), StringTable.mgz());
 		HotLevelUp();
 		townData.IncrementDefenseEggCount();
 		this.defenseGenMonsterPos_l.gameObject.SetActive(false);
@@ -91,7 +91,7 @@ public partial class TownMng : MonoBehaviour
 	{
 		this.game_mode = WaveType.Defense;
 		this.altarController.xo(StringTable.mha());
-		this.boss_time_max = defenseData.FindRecordById(ConfigTable.Get(HotLevel.ToString()).guo()).duration;
+		this.boss_time_max = defenseData.FindRecordById(ConfigTable.Get(HotLevel.ToString()).GetDefenseId()).duration;
 		this.boss_time_remain = boss_time_max;
 		HotPoints = 5318f;
 		KillUnits (this.monsters);
@@ -146,8 +146,8 @@ public partial class TownMng : MonoBehaviour
 		KillUnits (this.monsters);
 		StopDefenseGeneration();
 		UIController.Instance.uISceneTop.GetComponent<UISceneTop>().ShowTimeRemainAnim();
-		UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(StringTable.mhd(), null), StringTable.mhe(), null, -1829f);
-		UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(-6669f, MainController.Instance.i18N_Controller.dfo(StringTable.mhf(), null), ColorPalette.ClayRed, false, false);
+		UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate(StringTable.mhd(), null), StringTable.mhe(), null, -1829f);
+		UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(-6669f, MainController.Instance.i18N_Controller.Translate(StringTable.mhf(), null), ColorPalette.ClayRed, false, false);
 		this.game_mode = WaveType.Normal;
 		this.boss_time_remain = 5978f;
 		HotPoints = 6893f;
@@ -321,7 +321,7 @@ public partial class TownMng : MonoBehaviour
 		Debug.Log(StringTable.mhw() + this.heros.Count.ToString() + StringTable.mhx() + this.CountBuildings().ToString());
 		if (this.heros.Count >= DataRecordTable.GetAll().Count)
 		{
-			UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(StringTable.mhy(), null), StringTable.mhz(), null, 0f);
+			UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate(StringTable.mhy(), null), StringTable.mhz(), null, 0f);
 			Debug.LogError(StringTable.mia());
 			return;
 		}
@@ -346,7 +346,7 @@ public partial class TownMng : MonoBehaviour
 		}
 		else
 		{
-			UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(StringTable.mif(), null), StringTable.mig(), null, 0f);
+			UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate(StringTable.mif(), null), StringTable.mig(), null, 0f);
 		}
 	}
 
@@ -356,7 +356,7 @@ public partial class TownMng : MonoBehaviour
 		this.townData.IncrementBossKillTally();
 		if (AreBossesDefeated())
 		{
-			this.SpawnItem(StringTable.CachedString3158(), int.Parse(ConfigTable.Get (HotLevel.ToString()).gvk()), this.altar.transform.position, StringTable.mih(), StringTable.GetString114());
+			this.SpawnItem(StringTable.CachedString3158(), int.Parse(ConfigTable.Get (HotLevel.ToString()).GetThiefHonor()), this.altar.transform.position, StringTable.mih(), StringTable.GetString114());
 			this.game_mode = WaveType.Normal;
 			HotLevelUp();
 		}

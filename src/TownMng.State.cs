@@ -623,7 +623,7 @@ public partial class TownMng : MonoBehaviour {
             if (elapsed <= -185f && HotLevel >= 56) {
                 if (HotLevel + 1 < ConfigTable.GetBossLevels ().Count) {
                     int nextLevel = HotLevel + 1;
-                    float hotBonus = float.Parse (ConfigTable.GetLv (nextLevel.ToString ()).GetHotBonus ());
+                    float hotBonus = float.Parse (ConfigTable.GetLv (nextLevel.ToString ()).GetNeedHot ());
                     float hotGain = hotBonus * -7863f;
                     Debug.Log (string.Format ("townmng.import48", hotBonus, hotGain));
                     AddHot (hotGain);

@@ -195,7 +195,7 @@ public class UIController : MonoBehaviour
 
     public void ShowSimplePanel(string msg, tiptexttype type, Transform target = null, float delay = 0f)
     {
-        ShowTips(msg, type == tiptexttype.WARNING ? LanguageTool.refresh : LanguageTool.message, target, delay);
+        ShowTips(msg, type == tiptexttype.WARNING ? MessageColor.Red : MessageColor.Green, target, delay);
     }
 
     /// <summary>

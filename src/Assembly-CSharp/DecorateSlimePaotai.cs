@@ -261,7 +261,7 @@ public class DecorateSlimePaotai : DecorateController
 		{
 			if (TownMng.Instance.game_mode == WaveType.Boss || TownMng.Instance.game_mode == WaveType.Defense)
 			{
-				UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.goz(), null), Strings.StringTable.GetString154(), null, 0f);
+				UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate(Strings.StringTable.goz(), null), Strings.StringTable.GetString154(), null, 0f);
 				return;
 			}
 			this.ApplyAbsorbedSlimeType(slime);

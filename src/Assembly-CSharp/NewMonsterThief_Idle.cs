@@ -30,10 +30,10 @@ public class ThiefDeathState : HeroStateBase
                 if (Random.value <= 0.97f)
                 {
                     int num3 = TownMng.Instance.HotLevel;
-                    if (int.Parse(ConfigTable.Get(TownMng.Instance.HotLevel.ToString()).gvk()) == 0)
+                    if (int.Parse(ConfigTable.Get(TownMng.Instance.HotLevel.ToString()).GetThiefHonor()) == 0)
                         num3 = TownMng.Instance.HotLevel - 1;
-                    int num4 = int.Parse(ConfigTable.Get(num3.ToString()).gvk()) / 4;
-                    int num5 = int.Parse(ConfigTable.Get(num3.ToString()).gvk()) / 2;
+                    int num4 = int.Parse(ConfigTable.Get(num3.ToString()).GetThiefHonor()) / 4;
+                    int num5 = int.Parse(ConfigTable.Get(num3.ToString()).GetThiefHonor()) / 2;
                     if (num4 > 15)
                         num4 = 15;
                     if (num5 > 25)
@@ -43,10 +43,10 @@ public class ThiefDeathState : HeroStateBase
                 else
                 {
                     int num6 = TownMng.Instance.HotLevel;
-                    if (int.Parse(ConfigTable.Get(TownMng.Instance.HotLevel.ToString()).gvk()) == 0)
+                    if (int.Parse(ConfigTable.Get(TownMng.Instance.HotLevel.ToString()).GetThiefHonor()) == 0)
                         num6 = TownMng.Instance.HotLevel - 1;
-                    int num7 = int.Parse(ConfigTable.Get(num6.ToString()).gvk());
-                    int num8 = Mathf.FloorToInt(int.Parse(ConfigTable.Get(num6.ToString()).gvk()) * 1.5f);
+                    int num7 = int.Parse(ConfigTable.Get(num6.ToString()).GetThiefHonor());
+                    int num8 = Mathf.FloorToInt(int.Parse(ConfigTable.Get(num6.ToString()).GetThiefHonor()) * 1.5f);
                     if (num7 > 100)
                         num7 = 100;
                     if (num8 > 150)

@@ -46,7 +46,7 @@ public class SpecialAbility
 
     public string AbilityTitle => AbilityDatabase.gsy(id).gsu();
 
-    public string LocalizedName => MainController.Instance.i18N_Controller.dfo(AbilityDatabase.gsy(id).gso(), null);
+    public string LocalizedName => MainController.Instance.i18N_Controller.Translate(AbilityDatabase.gsy(id).gso(), null);
 
     public void ResetCache()
     {

@@ -132,7 +132,7 @@ public class Tomb : MonoBehaviour, IGauge
             UIController.Instance.pnTombInfo.GetComponent<PnTombInfo>().ClosePanel();
         }
         else
-            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfo("text_no_space_for_spirit", null), "text_cancel", null, 0.0f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.Translate("text_no_space_for_spirit", null), "text_cancel", null, 0.0f);
     }
 
     private void FollowMouse()

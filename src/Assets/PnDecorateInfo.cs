@@ -46,8 +46,8 @@ public class PnDecorateInfo : MonoBehaviour
   public void PopulateDetailsA(DecorateData decorateData)
   {
     this.data = decorateData;
-    this.t_name.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(decorateData.Description);
-    this.t_titlename.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(decorateData.Description);
+    this.t_name.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(decorateData.Description);
+    this.t_titlename.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(decorateData.Description);
     string[] strArray = decorateData.ReadEntryStatsA();
     List<object> objectList = new List<object>();
     if (!string.IsNullOrEmpty(strArray[0]))
@@ -60,11 +60,11 @@ public class PnDecorateInfo : MonoBehaviour
       objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vio()));
     if (!string.IsNullOrEmpty(strArray[4]))
       objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vip()));
-    this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfq(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
+    this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.TranslateFormat(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
     if (decorateData.id == 66)
-      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.viq());
+      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.viq());
     else
-      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vir());
+      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vir());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vis() + decorateData.lv.ToString();
     this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vit());
     this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.viu());
@@ -77,8 +77,8 @@ public class PnDecorateInfo : MonoBehaviour
   public void PopulateDetailsB(DecorateData decorateData)
   {
     this.data = decorateData;
-    this.t_name.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(decorateData.Description);
-    this.t_titlename.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(decorateData.Description);
+    this.t_name.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(decorateData.Description);
+    this.t_titlename.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(decorateData.Description);
     string[] strArray = decorateData.ReadEntryStatsA();
     List<object> objectList = new List<object>();
     if (!string.IsNullOrEmpty(strArray[0]))
@@ -91,11 +91,11 @@ public class PnDecorateInfo : MonoBehaviour
       objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.srg()));
     if (!string.IsNullOrEmpty(strArray[4]))
       objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.srg()));
-    this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfq(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
+    this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.TranslateFormat(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
     if (decorateData.id == 20039)
-      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.viv());
+      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.viv());
     else
-      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.viw());
+      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.viw());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vix() + decorateData.lv.ToString();
     this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.srg());
     this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.srg());
@@ -108,8 +108,8 @@ public class PnDecorateInfo : MonoBehaviour
   public void PopulateDetailsC(DecorateData decorateData)
   {
     this.data = decorateData;
-    this.t_name.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(decorateData.Description);
-    this.t_titlename.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(decorateData.Description);
+    this.t_name.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(decorateData.Description);
+    this.t_titlename.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(decorateData.Description);
     string[] strArray = decorateData.ReadEntryStatsA();
     List<object> objectList = new List<object>();
     if (!string.IsNullOrEmpty(strArray[0]))
@@ -122,11 +122,11 @@ public class PnDecorateInfo : MonoBehaviour
       objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vja()));
     if (!string.IsNullOrEmpty(strArray[4]))
       objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vjb()));
-    this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfq(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
+    this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.TranslateFormat(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
     if (decorateData.id == -18)
-      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjc());
+      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vjc());
     else
-      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjd());
+      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vjd());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vje() + decorateData.lv.ToString();
     this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjf());
     this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vjg());
@@ -187,9 +187,9 @@ public class PnDecorateInfo : MonoBehaviour
       this.bg_intro.SetActive(false);
       this.bg_lock.SetActive(true);
       if (decorateData.id == -19)
-        this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjh());
+        this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vjh());
       else
-        this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vji());
+        this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vji());
       this.bg_blueprint.SetActive(false);
     }
     if ((UnityEngine.Object) anchor != (UnityEngine.Object) null)
@@ -219,8 +219,8 @@ public class PnDecorateInfo : MonoBehaviour
   public void PopulateDetailsD(DecorateData decorateData)
   {
     this.data = decorateData;
-    this.t_name.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(decorateData.Description);
-    this.t_titlename.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(decorateData.Description);
+    this.t_name.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(decorateData.Description);
+    this.t_titlename.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(decorateData.Description);
     string[] strArray = decorateData.ReadEntryStatsA();
     List<object> objectList = new List<object>();
     if (!string.IsNullOrEmpty(strArray[0]))
@@ -233,11 +233,11 @@ public class PnDecorateInfo : MonoBehaviour
       objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vjl()));
     if (!string.IsNullOrEmpty(strArray[4]))
       objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vjm()));
-    this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfq(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
+    this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.TranslateFormat(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
     if (decorateData.id == 90)
-      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjn());
+      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vjn());
     else
-      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjo());
+      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vjo());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vjp() + decorateData.lv.ToString();
     this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjq());
     this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vjr());
@@ -250,8 +250,8 @@ public class PnDecorateInfo : MonoBehaviour
   public void PopulateDetailsE(DecorateData decorateData)
   {
     this.data = decorateData;
-    this.t_name.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(decorateData.Description);
-    this.t_titlename.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(decorateData.Description);
+    this.t_name.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(decorateData.Description);
+    this.t_titlename.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(decorateData.Description);
     string[] strArray = decorateData.ReadEntryStatsA();
     List<object> objectList = new List<object>();
     if (!string.IsNullOrEmpty(strArray[0]))
@@ -264,11 +264,11 @@ public class PnDecorateInfo : MonoBehaviour
       objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[3], Strings.StringTable.vju()));
     if (!string.IsNullOrEmpty(strArray[4]))
       objectList.Add((object) CommonUtility.FormatAbbreviatedNumber(strArray[4], Strings.StringTable.vjv()));
-    this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfq(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
+    this.t_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.TranslateFormat(decorateData.GetEntryDescription(decorateData.lv), objectList.ToArray());
     if (decorateData.id == 36)
-      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjw());
+      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vjw());
     else
-      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vjx());
+      this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vjx());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vjy() + decorateData.lv.ToString();
     this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjz());
     this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vka());
@@ -357,9 +357,9 @@ public class PnDecorateInfo : MonoBehaviour
       this.bg_intro.SetActive(false);
       this.bg_lock.SetActive(true);
       if (decorateData.id == 20039)
-        this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.viv());
+        this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.viv());
       else
-        this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.dfo(Strings.StringTable.viw());
+        this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.viw());
       this.bg_blueprint.SetActive(false);
     }
     if ((UnityEngine.Object) anchor != (UnityEngine.Object) null)

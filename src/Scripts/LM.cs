@@ -40,7 +40,7 @@ public static class LM
         { "IDS_S_quxiaokuaijiejianshe_933", "Customising the quick hide hotkey cancelled" },
     };
 
-    public static string GetText2(string id)
+    public static string GetText(string id)
     {
         return texts.TryGetValue(id, out string text) ? text : id;
     }

@@ -81,7 +81,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
             
             if (isQuickHideEnabled) UpdateGlobalHotkey();   // 关闭时只记下，开启时再注册
             SaveSettings();
-            Debug.Log(LM.GetText2("IDS_z_zidingyikuaijiejia_877") + GetHotkeyLabel());
+            Debug.Log(LM.GetText("IDS_z_zidingyikuaijiejia_877") + GetHotkeyLabel());
         }
         
         isCustomizing = false;
@@ -92,14 +92,14 @@ public class QuickHideHotkeyManager : MonoBehaviour
             var buttonText = btnQuickHideCustomHotkeyEdit.GetComponentInChildren<TextMeshProUGUI>();
             if (buttonText != null)
             {
-                buttonText.text = LM.GetText2("IDS_P_kuaijiejiankongxian_829");
+                buttonText.text = LM.GetText("IDS_P_kuaijiejiankongxian_829");
             }
         }
     }
 
     public string BuildStatusText()
     {
-        return string.Format(LM.GetText2("IDS_e_kuaijiejianyizhi_869"), 
+        return string.Format(LM.GetText("IDS_e_kuaijiejianyizhi_869"), 
             isQuickHideEnabled, GetHotkeyLabel(),
             toggleQuickHide != null, 
             btnQuickHideCustomHotkeyEdit != null, 
@@ -118,7 +118,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
         if (MainController.Instance?.btnSun != null)
         {
             MainController.Instance.btnSun.SwitchSkyOrMoon();
-            Debug.Log(LM.GetText2("IDS_d_kuaijiejianjixianc_830"));
+            Debug.Log(LM.GetText("IDS_d_kuaijiejianjixianc_830"));
         }
     }
 
@@ -146,7 +146,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
             GlobalHotkey.Instance.ClearHotkey();
         }
         
-        Debug.Log(string.Format(LM.GetText2("IDS_s_kuaijiejianyixinsh_831"), isQuickHideEnabled, GetHotkeyLabel()));
+        Debug.Log(string.Format(LM.GetText("IDS_s_kuaijiejianyixinsh_831"), isQuickHideEnabled, GetHotkeyLabel()));
     }
 
     void SaveSettings()
@@ -172,11 +172,11 @@ public class QuickHideHotkeyManager : MonoBehaviour
             var buttonText = btnQuickHideCustomHotkeyEdit.GetComponentInChildren<TextMeshProUGUI>();
             if (buttonText != null)
             {
-                buttonText.text = LM.GetText2("IDS_n_anjianxiayanjiek_832");
+                buttonText.text = LM.GetText("IDS_n_anjianxiayanjiek_832");
             }
         }
         
-        Debug.Log(LM.GetText2("IDS_S_kaishishezhikuaij_833"));
+        Debug.Log(LM.GetText("IDS_S_kaishishezhikuaij_833"));
     }
     
     public void RestoreDefaultHotkey()
@@ -195,7 +195,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
         UpdateGlobalHotkey();
         RefreshDisplayText();
         
-        Debug.Log(LM.GetText2("IDS_R_kuaijiejianyizhiwe_834"));
+        Debug.Log(LM.GetText("IDS_R_kuaijiejianyizhiwe_834"));
     }
 
     public string GetHotkeyLabel()
@@ -204,15 +204,15 @@ public class QuickHideHotkeyManager : MonoBehaviour
 
         if (requireCtrl)
         {
-            parts.Add(LM.GetText2("IDS__kongzhijian_844"));
+            parts.Add(LM.GetText("IDS__kongzhijian_844"));
         }
         if (requireAlt)
         {
-            parts.Add(LM.GetText2("IDS__tuijian_845"));
+            parts.Add(LM.GetText("IDS__tuijian_845"));
         }
         if (requireShift)
         {
-            parts.Add(LM.GetText2("IDS__shiiift_846"));
+            parts.Add(LM.GetText("IDS__shiiift_846"));
         }
 
         parts.Add(GetKeyDisplayText(primaryKey));
@@ -224,19 +224,19 @@ public class QuickHideHotkeyManager : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.LeftControl) || Input.GetKeyDown(KeyCode.RightControl))
         {
             customModifierKey = KeyCode.LeftControl;
-            Debug.Log(LM.GetText2("IDS_N_shifouduifeikongjianj_860"));
+            Debug.Log(LM.GetText("IDS_N_shifouduifeikongjianj_860"));
             RefreshDisplayText();
         }
         else if (Input.GetKeyDown(KeyCode.LeftAlt) || Input.GetKeyDown(KeyCode.RightAlt))
         {
             customModifierKey = KeyCode.LeftAlt;
-            Debug.Log(LM.GetText2("IDS_B_shifouduifeitiikoye_861"));
+            Debug.Log(LM.GetText("IDS_B_shifouduifeitiikoye_861"));
             RefreshDisplayText();
         }
         else if (Input.GetKeyDown(KeyCode.LeftShift) || Input.GetKeyDown(KeyCode.RightShift))
         {
             customModifierKey = KeyCode.LeftShift;
-            Debug.Log(LM.GetText2("IDS_z_shifouduifeixingkua_862"));
+            Debug.Log(LM.GetText("IDS_z_shifouduifeixingkua_862"));
             RefreshDisplayText();
         }
 
@@ -250,7 +250,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
                     !modifierKeys.Contains(key))
                 {
                     customPrimaryKey = key;
-                    Debug.Log(string.Format(LM.GetText2("IDS_l_jiancedaodeanjian_864"), key));
+                    Debug.Log(string.Format(LM.GetText("IDS_l_jiancedaodeanjian_864"), key));
                     RefreshDisplayText();
                     break;
                 }
@@ -260,7 +260,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
         // 主按键松开确认
         if (customPrimaryKey != KeyCode.None && Input.GetKeyUp(customPrimaryKey))
         {
-            Debug.Log(string.Format(LM.GetText2("IDS_l_jiancedaozidingyikua_865"), customPrimaryKey));
+            Debug.Log(string.Format(LM.GetText("IDS_l_jiancedaozidingyikua_865"), customPrimaryKey));
             ClearCustomHotkey();
         }
     }
@@ -287,25 +287,25 @@ public class QuickHideHotkeyManager : MonoBehaviour
         {
             case KeyCode.LeftControl:
             case KeyCode.RightControl:
-                return LM.GetText2("IDS__kongzhijian_844");
+                return LM.GetText("IDS__kongzhijian_844");
             case KeyCode.LeftAlt:
             case KeyCode.RightAlt:
-                return LM.GetText2("IDS__tuijian_845");
+                return LM.GetText("IDS__tuijian_845");
             case KeyCode.LeftShift:
             case KeyCode.RightShift:
-                return LM.GetText2("IDS__shiiift_846");
+                return LM.GetText("IDS__shiiift_846");
             case KeyCode.Space:
-                return LM.GetText2("IDS__kongguojian_847");
+                return LM.GetText("IDS__kongguojian_847");
             case KeyCode.Return:
-                return LM.GetText2("IDS__huiexuanjian_848");
+                return LM.GetText("IDS__huiexuanjian_848");
             case KeyCode.Escape:
-                return LM.GetText2("IDS__tuiexiaojian_849");
+                return LM.GetText("IDS__tuiexiaojian_849");
             case KeyCode.Tab:
-                return LM.GetText2("IDS__weiikuaijian_850");
+                return LM.GetText("IDS__weiikuaijian_850");
             case KeyCode.Backspace:
-                return LM.GetText2("IDS__tuixingjian_851");
+                return LM.GetText("IDS__tuixingjian_851");
             case KeyCode.Delete:
-                return LM.GetText2("IDS__sanchupkey_852");
+                return LM.GetText("IDS__sanchupkey_852");
             case KeyCode.Insert:
                 return "Insert";
             case KeyCode.Home:
@@ -317,16 +317,16 @@ public class QuickHideHotkeyManager : MonoBehaviour
             case KeyCode.PageDown:
                 return "PageDown";
             case KeyCode.UpArrow:
-                return LM.GetText2("IDS__baochiAKAtoux_854");
+                return LM.GetText("IDS__baochiAKAtoux_854");
             case KeyCode.DownArrow:
-                return LM.GetText2("IDS__xiadup_855");
+                return LM.GetText("IDS__xiadup_855");
             case KeyCode.RightArrow:
-                return LM.GetText2("IDS__yonajiantou_856");
+                return LM.GetText("IDS__yonajiantou_856");
             case KeyCode.LeftArrow:
-                return LM.GetText2("IDS__zuojiantou_857");
+                return LM.GetText("IDS__zuojiantou_857");
             default:
                 string keyName = key.ToString();
-                if (keyName.StartsWith(LM.GetText2("IDS_ha_xkejkan_858")))
+                if (keyName.StartsWith(LM.GetText("IDS_ha_xkejkan_858")))
                     return keyName.Substring(5);
                 return keyName;
         }
@@ -373,7 +373,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
         // 显示主按键或等待提示
         if (customPrimaryKey == KeyCode.None)
         {
-            parts.Add(LM.GetText2("IDS_q_qingan_876"));
+            parts.Add(LM.GetText("IDS_q_qingan_876"));
             return string.Join(" + ", parts);
         }
         else
@@ -398,7 +398,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
         
         SaveSettings();
         
-        Debug.Log(LM.GetText2("IDS_kuaijiejianquhuoba_904") + (isOn ? LM.GetText2("IDS__huoyong_905") : LM.GetText2("IDS__jisyong_906")));
+        Debug.Log(LM.GetText("IDS_kuaijiejianquhuoba_904") + (isOn ? LM.GetText("IDS__huoyong_905") : LM.GetText("IDS__jisyong_906")));
     }
 
     void UpdateGlobalHotkey()
@@ -409,7 +409,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
         }
         else
         {
-            Debug.LogWarning(LM.GetText2("IDS_q_qingbiaojijiaozhidinsta_932"));
+            Debug.LogWarning(LM.GetText("IDS_q_qingbiaojijiaozhidinsta_932"));
         }
     }
 
@@ -423,10 +423,10 @@ public class QuickHideHotkeyManager : MonoBehaviour
             var buttonText = btnQuickHideCustomHotkeyEdit.GetComponentInChildren<TextMeshProUGUI>();
             if (buttonText != null)
             {
-                buttonText.text = LM.GetText2("IDS_P_kuaijiejiankongxian_829");
+                buttonText.text = LM.GetText("IDS_P_kuaijiejiankongxian_829");
             }
         }
         
-        Debug.Log(LM.GetText2("IDS_S_quxiaokuaijiejianshe_933"));
+        Debug.Log(LM.GetText("IDS_S_quxiaokuaijiejianshe_933"));
     }
 }

@@ -208,7 +208,7 @@ namespace Game.Tests
             OpenStage(game, 15);
             var boss = Boss();
             Assert.Equal(boss.maxHp, boss.hp);
-            Assert.Equal(float.Parse(ConfigTable.GetRecord("15").getC()) * 1.3f, boss.maxHp, 2);  // the stage's boss hp, +15% a cycle
+            Assert.Equal(float.Parse(ConfigTable.GetRecord("15").GetBossHp()) * 1.3f, boss.maxHp, 2);  // the stage's boss hp, +15% a cycle
             game.Frames(150);                                               // down at the altar, and felled at once
             Town.monsters.Single(m => m != null).GetComponent<MonsterManager>().TakeDamage(boss.maxHp);
             FramesUntil(game, () => Town.HotLevel == 16, 150);

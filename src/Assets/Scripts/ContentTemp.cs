@@ -19,7 +19,7 @@ public static class ContentTemp
         public const string jgb = " unlocked by a drop";
         public const string jgc = "Monster {0} dropped decoration {1}: is_unlock = {2}";
         public const string jgd = "decorate_unlock_by_drop";
-        public const string jge = LanguageTool.message;
+        public const string jge = MessageColor.Green;
         public static string jgh => StringTable.GetString114();
         public const string flq = "1001";
         public const string flr = "上银币动画";

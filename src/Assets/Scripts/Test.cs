@@ -17,7 +17,7 @@ public class MonsterSpawner
         if (manager == null || manager.monsterUnit == null) { Debug.LogError(Strings.StringTable.nja()); return; }
         ConfigRow lc_data = ConfigTable.Get(a_nfloorIndx.ToString());
         if (lc_data == null) { Debug.LogError(string.Format(Strings.StringTable.njb(), a_nfloorIndx)); return; }
-        float ngap = float.Parse(lc_data.guy());
+        float ngap = float.Parse(lc_data.GetHpRate());
         manager.monsterUnit.hp = manager.monsterUnit.hp * ngap;
         int randIndex = UnityEngine.Random.Range(0, t_ar.childCount);
         Transform spawnPoint = t_ar.GetChild(randIndex);
@@ -177,13 +177,13 @@ public class MonsterSpawner
         int nRealLevel = TownMng.Instance.HotLevel;
         ConfigRow lc_data = ConfigTable.Get(TownMng.Instance.HotLevel.ToString());
         if (lc_data == null) { Debug.LogError(string.Format(Strings.StringTable.njb(), TownMng.Instance.HotLevel)); return; }
-        if (int.Parse(lc_data.gvk()) == 0)
+        if (int.Parse(lc_data.GetThiefHonor()) == 0)
         {
             nRealLevel = TownMng.Instance.HotLevel - 1;
             lc_data = ConfigTable.Get(nRealLevel.ToString());
             if (lc_data == null) { Debug.LogError(string.Format(Strings.StringTable.njb(), nRealLevel)); return; }
         }
-        int nMaxValue = int.Parse(lc_data.gvk());
+        int nMaxValue = int.Parse(lc_data.GetThiefHonor());
         int rewradNumberMin;
         int rewradNumberMax;
         if (ndropType <= 0.97f)
@@ -242,14 +242,14 @@ public class MonsterSpawner
         if (manager == null || manager.monsterUnit == null) { Debug.LogError(Strings.StringTable.nma()); return; }
         ConfigRow lc_data = ConfigTable.Get(a_nfloorIndx.ToString());
         if (lc_data == null) { Debug.LogError(string.Format(Strings.StringTable.njb(), a_nfloorIndx)); return; }
-        float nbaseValue = float.Parse(lc_data.gvc()) / 5f;
+        float nbaseValue = float.Parse(lc_data.GetMerchantValue()) / 5f;
         if (nbaseValue == 0f && a_nfloorIndx > 0)
         {
             int nsecondIndex = a_nfloorIndx - 1;
             ConfigRow lcsecond_data = ConfigTable.Get(nsecondIndex.ToString());
             if (lcsecond_data != null)
             {
-                nbaseValue = float.Parse(lcsecond_data.gvc()) / 5f;
+                nbaseValue = float.Parse(lcsecond_data.GetMerchantValue()) / 5f;
                 Debug.Log(string.Format(Strings.StringTable.nmb(), a_nfloorIndx, nsecondIndex, nbaseValue));
             }
             else

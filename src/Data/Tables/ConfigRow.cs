@@ -6,26 +6,18 @@ using CSVTool;
 public class ConfigRow : CsvRow
 {
     public string GetStageType() => Cell("stage");
-    public string GetEventType() => GetStageType();
-    public string GetBuildingType() => GetStageType();
 
     public string GetBossMonsterId() => Cell("boss");
     public string GetGuardianId() => GetBossMonsterId();
     public string GetAutoBossValue() => GetBossMonsterId();
     public string GetDefenseId() => GetBossMonsterId();
     public string GetFormulaId() => GetBossMonsterId();
-    public string GetKey() => GetBossMonsterId();
-    public string guo() => GetBossMonsterId();
 
     public string GetBossTime() => Cell("boss_time");
     public string GetBossTimeLimit() => GetBossTime();
     public string GetBossDuration() => GetBossTime();
-    public string guq() => GetBossTime();
-    public string gum() => GetBossTime();
 
     public string GetNeedHot() => Cell("need_hot");
-    public string GetHotBonus() => GetNeedHot();
-    public string GetTimeLimit() => GetNeedHot();
 
     public string GetTalk() => Cell("talk");
     public string GetMonsterIds() => Cell("monsters");
@@ -34,11 +26,11 @@ public class ConfigRow : CsvRow
     public string GetMonsterGenerateSpeed() => Cell("gen_speed");
     public string GetSpawnRate() => GetMonsterGenerateSpeed();
 
-    public string getC() => Cell("boss_hp");
-    public string getE() => Cell("boss_attack");
-    public string getG() => Cell("boss_attack_speed");
-    public string getI() => Cell("boss_buff_chance");
-    public string guy() => Cell("hp_rate");
-    public string gvk() => Cell("thief_honor");
-    public string gvc() => Cell("merchant_value");
+    public string GetBossHp() => Cell("boss_hp");
+    public string GetBossAttack() => Cell("boss_attack");
+    public string GetBossAttackSpeed() => Cell("boss_attack_speed");
+    public string GetBossBuffChance() => Cell("boss_buff_chance");
+    public string GetHpRate() => Cell("hp_rate");
+    public string GetThiefHonor() => Cell("thief_honor");
+    public string GetMerchantValue() => Cell("merchant_value");
 }

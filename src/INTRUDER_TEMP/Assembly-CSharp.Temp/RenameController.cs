@@ -23,7 +23,7 @@ public class RenameController : UnityEngine.MonoBehaviour
     {
       string newName = value;
       if (newName == Strings.StringTable.GetString114())
-        this.cur_hero.heroUnit.custom_name = MainController.Instance.i18N_Controller.dfo(this.cur_hero.heroUnit.heroName);
+        this.cur_hero.heroUnit.custom_name = MainController.Instance.i18N_Controller.Translate(this.cur_hero.heroUnit.heroName);
       else
         this.cur_hero.heroUnit.custom_name = newName;
       if ((UnityEngine.Object) UIController.Instance != (UnityEngine.Object) null && (UnityEngine.Object) UIController.Instance.pnHeroInfo != (UnityEngine.Object) null)

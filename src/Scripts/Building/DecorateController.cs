@@ -51,7 +51,7 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 
 		if (newData.is_build && notify) {
 			OnBuilt();
-			Debug.Log(StringTable.ggw() + MainController.Instance.i18N_Controller.dfo(newData.Description, null) + StringTable.ggx());
+			Debug.Log(StringTable.ggw() + MainController.Instance.i18N_Controller.Translate(newData.Description, null) + StringTable.ggx());
 		}
 	}
 

@@ -472,7 +472,7 @@ public class HeroUnit : MemberUnit
         {
             if (id == StringTable.CrystalHeroId() && isCrystal)
             {
-                if (ConfigTable.Get(TownMng.Instance.HotLevel.ToString()).GetBuildingType() == StringTable.CrystalBuildingType())
+                if (ConfigTable.Get(TownMng.Instance.HotLevel.ToString()).GetStageType() == StringTable.CrystalBuildingType())
                 {
                     return float.Parse(TownFormulas.Get(ConfigTable.Get(TownMng.Instance.HotLevel.ToString()).GetFormulaId()).GetValue());
                 }

@@ -92,7 +92,7 @@ public class PnDecorate : MonoBehaviour
     {
         if (MenuDataManager.Instance.pnDecorateData.lv >= jg.fov().Count)
         {
-            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, MainController.Instance.i18N_Controller.dfs(Strings.StringTable.sv(), null), Strings.StringTable.GetString114(), lvup_btn.transform.position, null);
+            UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, MainController.Instance.i18N_Controller.TryTranslate(Strings.StringTable.sv(), null), Strings.StringTable.GetString114(), lvup_btn.transform.position, null);
             return;
         }
 
@@ -105,7 +105,7 @@ public class PnDecorate : MonoBehaviour
         {
             cy_cost = getcoincost(tmpLvupIndex);
             money = CommonUtility.IntStringToRoman(cy_cost.ToString());
-            finalTip = string.Format(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.vdq(), null), money);
+            finalTip = string.Format(MainController.Instance.i18N_Controller.TryTranslate(Strings.StringTable.vdq(), null), money);
             UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, finalTip, Strings.StringTable.GetString114(), lvup_btn.transform.position, null);
             return;
         }
@@ -222,7 +222,7 @@ public class PnDecorate : MonoBehaviour
 
     public void ShowConsumeTooltip()
     {
-        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vdr(), null), Strings.StringTable.GetString114(), t_consume.transform.position, null);
+        UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vdr(), null), Strings.StringTable.GetString114(), t_consume.transform.position, null);
     }
 
     public void HideConsumeTooltip()
@@ -251,7 +251,7 @@ public class PnDecorate : MonoBehaviour
         //检测满级的 提前返回
         if (MenuDataManager.Instance.pnDecorateData.lv >= jg.fov().Count)
         {
-            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.sv(), null), Strings.StringTable.se(), null, 0f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate(Strings.StringTable.sv(), null), Strings.StringTable.se(), null, 0f);
             return;
         }
 
@@ -263,7 +263,7 @@ public class PnDecorate : MonoBehaviour
 
             int cy_cost = getcoincost(tmpLvupIndex);
             string money = CommonUtility.IntStringToRoman(cy_cost.ToString());
-            string finalTip = string.Format(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.vdq(), null), money);
+            string finalTip = string.Format(MainController.Instance.i18N_Controller.TryTranslate(Strings.StringTable.vdq(), null), money);
             UIController.Instance.ShowTips(finalTip, Strings.StringTable.se(), null, 0f);
             Debug.Log(Strings.StringTable.vfg() + finalTip);
             return;
@@ -302,26 +302,26 @@ public class PnDecorate : MonoBehaviour
             }
             MenuDataManager.Instance.RecalculateTabletAlt();
 
-            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfo(Strings.StringTable.vfh(), null), Strings.StringTable.GetString158(), null, 0f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vfh(), null), Strings.StringTable.GetString158(), null, 0f);
             ShowUpgradeTooltip();
         }
         else if (!isTcomeep)
         {
 
 
-            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.vm(), null), Strings.StringTable.se(), null, 0f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate(Strings.StringTable.vm(), null), Strings.StringTable.se(), null, 0f);
             Debug.Log(Strings.StringTable.lov());
         }
         else if (!isPropenough)
         {
             if (tmpLvupIndex > 28)
             {
-                UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.lmf(), null), Strings.StringTable.se(), null, 0f);
+                UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate(Strings.StringTable.lmf(), null), Strings.StringTable.se(), null, 0f);
                 Debug.Log(Strings.StringTable.vfi());
             }
             else
             {
-                UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(Strings.StringTable.low(), null), Strings.StringTable.se(), null, 0f);
+                UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate(Strings.StringTable.low(), null), Strings.StringTable.se(), null, 0f);
                 Debug.Log(Strings.StringTable.mgt());
             }
         }

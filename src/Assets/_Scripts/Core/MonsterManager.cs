@@ -154,14 +154,14 @@ public class MonsterManager : CreatureManager, IGauge
     public void ReloadBossStatsOnSetup()
     {
         if (monsterUnit.isBoss) {
-            monsterUnit.hp = float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).getC());
+            monsterUnit.hp = float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).GetBossHp());
             monsterUnit.maxHp = monsterUnit.hp;
-            monsterUnit.attack = float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).getE());
-            if (float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).getG()) != -1) {
-                monsterUnit.attackSpeed = float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).getG());
+            monsterUnit.attack = float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).GetBossAttack());
+            if (float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).GetBossAttackSpeed()) != -1) {
+                monsterUnit.attackSpeed = float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).GetBossAttackSpeed());
             }
-            if (float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).getI()) != -1) {
-                monsterUnit.buff_chance = float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).getI());
+            if (float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).GetBossBuffChance()) != -1) {
+                monsterUnit.buff_chance = float.Parse(ConfigTable.useDataID(TownMng.Instance.HotLevel.ToString()).GetBossBuffChance());
             }
         }
     }

@@ -71,13 +71,13 @@ public class BarMonsterPurchase : MonoBehaviour
             if (MenuDataManager.Instance.genMonsterData.gen_count_remain <= 0)
             {
                 // 没有票了，提示买票
-                UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs(ConstKey.ckp, null), ConstKey.ckq, null, 0f);
+                UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate(ConstKey.ckp, null), ConstKey.ckq, null, 0f);
                 return;
             }
 
             // 创建怪物但不放入坑位，让玩家拖拽放置
             UIController.Instance.uIMainMenu.GetComponent<UIMainMenu>().ShowSummonCount();
-            string hintText18T = MainController.Instance.i18N_Controller.dfs(ConstKey.ckr, null);
+            string hintText18T = MainController.Instance.i18N_Controller.TryTranslate(ConstKey.ckr, null);
             string hintText19T = ConstKey.cks;
             float textYT = 480f;
             UIController.Instance.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(hintText18T, hintText19T, null, null, textYT);

@@ -46,13 +46,13 @@ public class UISceneMsg : MonoBehaviour
 
         switch (msg_type)
         {
-            case LanguageTool.refresh:
+            case MessageColor.Red:
                 t_msg.GetComponent<TextMeshProUGUI>().color = red;
                 break;
-            case LanguageTool.message:
+            case MessageColor.Green:
                 t_msg.GetComponent<TextMeshProUGUI>().color = green;
                 break;
-            case LanguageTool.warning:
+            case MessageColor.Normal:
                 t_msg.GetComponent<TextMeshProUGUI>().color = normal;
                 break;
         }

@@ -213,7 +213,7 @@ public class PnDecorateDefault : MonoBehaviour
     {
         if (building.GetComponent<DecorateController>().data.lv >= int.Parse(building.GetComponent<DecorateController>().data.GetMaxLevel()))
         {
-            UIController.instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.EN("LevUpPanel"),
+            UIController.instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.Translate("LevUpPanel"),
             StringTable.GetString114(), LevelUp_Button.transform.position);
         }
         else
@@ -232,7 +232,7 @@ public class PnDecorateDefault : MonoBehaviour
 
     public void ShowReplaceHint()
     {
-        UIController.instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.EN("ReplacePanel"), StringTable.GetString114(), Replace_Button.transform.position);
+        UIController.instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.Translate("ReplacePanel"), StringTable.GetString114(), Replace_Button.transform.position);
     }
 
     public void CloseReplaceInfo()
@@ -242,7 +242,7 @@ public class PnDecorateDefault : MonoBehaviour
 
     public void ShowRecycleInfo()
     {
-        UIController.instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.EN("RecyclePanel"), StringTable.GetString114(), Recycle_Button.transform.position);
+        UIController.instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.Translate("RecyclePanel"), StringTable.GetString114(), Recycle_Button.transform.position);
     }
 
     public void CloseRecycleInfo()

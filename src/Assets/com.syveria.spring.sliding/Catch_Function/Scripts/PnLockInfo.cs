@@ -72,7 +72,7 @@ public class PnLockInfo : MonoBehaviour
         
         UnlockConditionMng.Instance.FindMonsterData(monsterId).IsUnlocked();
         UnlockCondition.Unit_Condition condition = UnlockConditionMng.Instance.FindUnitCondition(conditionId, monsterId);
-        SetDescriptionText(MainController.Instance.i18N_Controller.dfo(condition.ConditionLabel, null), condition.TargetId, condition.Threshold.ToString(), condition.current_value.ToString());
+        SetDescriptionText(MainController.Instance.i18N_Controller.Translate(condition.ConditionLabel, null), condition.TargetId, condition.Threshold.ToString(), condition.current_value.ToString());
         SetSliderValue(condition.current_value / condition.Threshold);
     }
 
@@ -111,5 +111,5 @@ public class PnLockInfo : MonoBehaviour
     /// <param name="threshold">条件值</param>
     /// <param name="currentValue">当前值</param>
     public void SetDescriptionText(string format, string targetId, string threshold, string currentValue)
-    {t_desc.GetComponent<TMPro.TextMeshProUGUI>().text = string.Format(format, MainController.Instance.i18N_Controller.dfo(DataRegistry.Instance.ResolveName(targetId), null), threshold, currentValue);}
+    {t_desc.GetComponent<TMPro.TextMeshProUGUI>().text = string.Format(format, MainController.Instance.i18N_Controller.Translate(DataRegistry.Instance.ResolveName(targetId), null), threshold, currentValue);}
 }

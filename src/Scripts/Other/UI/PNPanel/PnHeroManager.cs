@@ -390,7 +390,7 @@ public class PnHeroManager : MonoBehaviour,
         {
             if (!string.IsNullOrEmpty(sort_option_texts[i]))
             {
-                dropdown_sort.options[i].text = MainController.Instance.i18N_Controller.dfs(sort_option_texts[i], null);
+                dropdown_sort.options[i].text = MainController.Instance.i18N_Controller.TryTranslate(sort_option_texts[i], null);
             }
         }
         

@@ -8,42 +8,42 @@ public class TextDisplay : MonoBehaviour
     public TextMeshProUGUI uiText; // 使用TextMeshProUGUI而不是Text
     public float delay = 0.1f; // 每个字符之间的延迟
     public float exitTime = 2f; // 完成后等待退出的时间
-    private string ket;
+    private string message;
 
     public void ShowMessage(string a)
     {
-        ket = a;
-        Debug.Log("TextDisplay:" + ket);
-        StartCoroutine(TimerA(ket));
+        message = a;
+        Debug.Log("TextDisplay:" + message);
+        StartCoroutine(TypeOut(message));
     }
     public void DisplayMessage(string a)
     {
-        ket = a;
-        Debug.Log("TextDisplay:" + ket);
-        StartCoroutine(TimerA(ket));
+        message = a;
+        Debug.Log("TextDisplay:" + message);
+        StartCoroutine(TypeOut(message));
     }
 
     public void PrintMessage(string a)
     {
-        ket = a;
-        Debug.Log("TextDisplay:" + ket);
-        StartCoroutine(TimerA(ket));
+        message = a;
+        Debug.Log("TextDisplay:" + message);
+        StartCoroutine(TypeOut(message));
     }
 
     public void RevealText(string a)
     {
-        ket = a;
-        Debug.Log("TextDisplay:" + ket);
-        StartCoroutine(TimerA(ket));
+        message = a;
+        Debug.Log("TextDisplay:" + message);
+        StartCoroutine(TypeOut(message));
     }
 
-    IEnumerator TimerA(string ket)
+    IEnumerator TypeOut(string message)
     {
         uiText = GetComponent<TextMeshProUGUI>();
         uiText.text = "";
-        for (int i = 0; i < ket.Length; i++)
+        for (int i = 0; i < message.Length; i++)
         {
-            char letter = ket[i];
+            char letter = message[i];
             if (letter == '\n')
             {
                 uiText.text += "\n";
@@ -51,7 +51,7 @@ public class TextDisplay : MonoBehaviour
             }
             uiText.text += letter.ToString();
 
-            if (i == ket.Length - 1)
+            if (i == message.Length - 1)
             {
                 //判断如果是最后一个就停一会儿，再销毁对话
                 yield return new WaitForSeconds(1f); // 等待1秒后退出

@@ -104,7 +104,7 @@ public class BtnPortraitBar :MonoBehaviour
     {
         if (target == null)
         {
-            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs("你没有选中任何角色哦！", null), "OPS Not Found Text.", null, 0f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate("你没有选中任何角色哦！", null), "OPS Not Found Text.", null, 0f);
             return;
         }
 
@@ -182,7 +182,7 @@ public class BtnPortraitBar :MonoBehaviour
     {
         if (target == null)
         {
-            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, 7644f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate("暂时没有选择角色。", null), "OPS Not Found Text.", null, 7644f);
             return;
         }
 
@@ -201,7 +201,7 @@ public class BtnPortraitBar :MonoBehaviour
     {
         if (target == null)
         {
-            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, -2350f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate("暂时没有选择角色。", null), "OPS Not Found Text.", null, -2350f);
             return;
         }
 
@@ -220,7 +220,7 @@ public class BtnPortraitBar :MonoBehaviour
     {
         if (target == null)
         {
-            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, -1116f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate("暂时没有选择角色。", null), "OPS Not Found Text.", null, -1116f);
             return;
         }
 
@@ -264,7 +264,7 @@ public class BtnPortraitBar :MonoBehaviour
     {
         if (target == null)
         {
-            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.dfs("暂时没有选择角色。", null), "OPS Not Found Text.", null, 1244f);
+            UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate("暂时没有选择角色。", null), "OPS Not Found Text.", null, 1244f);
             return;
         }
 
