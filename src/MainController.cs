@@ -174,12 +174,12 @@ public class MainController : MonoBehaviour
         teamManager = this.gameObject.GetComponent<TeamManager>() ?? this.gameObject.AddComponent<TeamManager>();
         friendshipMng = this.gameObject.GetComponent<FriendshipMng>() ?? this.gameObject.AddComponent<FriendshipMng>();
         
-        float resScale = uIController.pnSetting.GetComponent<PnSetting>().GetResScaleFromTxt();
+        float resScale = uIController.pnSetting.GetComponent<PnSetting>().GetSavedResolutionIndex();
         
         resolutionChange.ApplyResolutionSetting(resScale);
         if (uIController.pnSetting.GetComponent<PnSetting>().GetCamPos() != Vector3.zero)
         {
-            uIController.pnSetting.GetComponent<PnSetting>().SetCamFre();
+            uIController.pnSetting.GetComponent<PnSetting>().RestoreGameViewPosition();
         }
         else
         {

@@ -70,7 +70,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
         }
     }
 
-    void ClearCustomHotkey()
+    void ConfirmCustomHotkey()
     {
         if (customPrimaryKey != KeyCode.None)
         {
@@ -261,7 +261,7 @@ public class QuickHideHotkeyManager : MonoBehaviour
         if (customPrimaryKey != KeyCode.None && Input.GetKeyUp(customPrimaryKey))
         {
             Debug.Log(string.Format(LM.GetText("IDS_l_jiancedaozidingyikua_865"), customPrimaryKey));
-            ClearCustomHotkey();
+            ConfirmCustomHotkey();
         }
     }
     

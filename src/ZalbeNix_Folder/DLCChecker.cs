@@ -29,7 +29,7 @@ public class DLCChecker : MonoBehaviour
             pnSetting.toggleDevSupportAltarSkin.isOn = flag;
             if (flag)
             {
-                pnSetting.ewx(flag);
+                pnSetting.SetDevSupportAltarSkin(flag);
             }
         }
         else
@@ -55,7 +55,7 @@ public class DLCChecker : MonoBehaviour
             pnSetting.toggleDevSupportAltarSkin.isOn = flag;
             if (flag)
             {
-                pnSetting.ewx(flag);
+                pnSetting.SetDevSupportAltarSkin(flag);
             }
         }
         else
@@ -81,7 +81,7 @@ public class DLCChecker : MonoBehaviour
             pnSetting.toggleDevSupportAltarSkin.isOn = flag;
             if (flag)
             {
-                pnSetting.ewx(flag);
+                pnSetting.SetDevSupportAltarSkin(flag);
             }
         }
         else
@@ -114,7 +114,7 @@ public class DLCChecker : MonoBehaviour
             pnSetting.toggleDevSupportAltarSkin.isOn = flag;
             if (flag)
             {
-                pnSetting.ewx(flag);
+                pnSetting.SetDevSupportAltarSkin(flag);
             }
         }
         else
@@ -140,7 +140,7 @@ public class DLCChecker : MonoBehaviour
             pnSetting.toggleDevSupportAltarSkin.isOn = flag;
             if (flag)
             {
-                pnSetting.ewx(flag);
+                pnSetting.SetDevSupportAltarSkin(flag);
             }
         }
         else

@@ -114,9 +114,9 @@ public class BarInventoryItem : MonoBehaviour
     {
         if (!isSellPressing)  // 如果没有长按动作，执行正常的点击出售操作
         {
-            SetBtnSellClick(1);  // 默认出售一个
+            Sell(1);  // 默认出售一个
         }
-        // 如果是长按，会在 Update 中处理所以这里不会执行。如果不是长按则执行 SetBtnSellClick() 逻辑
+        // 如果是长按，会在 Update 中处理所以这里不会执行。如果不是长按则执行 Sell() 逻辑
     }
 
     // 开始按住
@@ -132,7 +132,7 @@ public class BarInventoryItem : MonoBehaviour
         isSellPressing = false; // 松开鼠标后停止连续减少
     }
 
-    private void SetBtnSellClick(int sellAmount)
+    private void Sell(int sellAmount)
     {
         // 如果数量超过剩余库存，取实际剩余量
         int actualSellAmount = Mathf.Min(sellAmount, MenuDataManager.Instance.inventoryDataDict[itemID]);
@@ -174,7 +174,7 @@ public class BarInventoryItem : MonoBehaviour
                 if (Time.time - sellLastSellTime >= sellLongpressInterval)
                 {
                     sellLastSellTime = Time.time;
-                    SetBtnSellClick(sellAmount);
+                    Sell(sellAmount);
                 }
             }
         }

@@ -21,10 +21,10 @@ public class ItemManager : MonoBehaviour
 
     float startTime;
     bool canMagnet;
-    bool bePickedUp;
+    bool canMerge;
     GameObject magnetTarget;
 
-    float itemFadeTime = 30f;
+    float mergeDelay = 30f;
     float autoPickupTime = 3f;
     float absorbRange = 30f;
     //融合参数
@@ -136,7 +136,7 @@ public class ItemManager : MonoBehaviour
         cachedItemId = _itemNo;
     }
 
-    IEnumerator InscribedPanelDissolve(Material material, float dissolveSpeed)
+    IEnumerator DissolveRoutine(Material material, float dissolveSpeed)
     {
         float start = Time.time;
         float end = start + dissolveSpeed;
@@ -185,7 +185,7 @@ public class ItemManager : MonoBehaviour
 
         FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_item, transform, 15f);
         //播放溶解动画
-        Dissolove();
+        Dissolve();
 
         TweenHelper.RewindAndPlayTween(gameObject, ContentTemp.aa.jgl);
         TweenHelper.SetTweenCompleteCallback(gameObject, ContentTemp.aa.jgl, delegate () { DestroySelf(); });
@@ -270,7 +270,7 @@ public class ItemManager : MonoBehaviour
 
     }
 
-    private void Dissolove()
+    private void Dissolve()
     {
         Transform childTran = transform.Find(ContentTemp.aa.jgq);
 
@@ -279,7 +279,7 @@ public class ItemManager : MonoBehaviour
             if (renderer != null && renderer.material != null)
             {
                 renderer.material.SetFloat(ContentTemp.aa.ewy, 0.0f);
-                StartCoroutine(InscribedPanelDissolve(renderer.material, 0.5f));
+                StartCoroutine(DissolveRoutine(renderer.material, 0.5f));
             }
         }
     }
@@ -310,13 +310,13 @@ public class ItemManager : MonoBehaviour
             return;
         }
 
-        if (!bePickedUp && Time.time - startTime >= itemFadeTime)
+        if (!canMerge && Time.time - startTime >= mergeDelay)
         {
-            bePickedUp = true;
+            canMerge = true;
         }
 
         // 磁吸检测：物品数量过多时按间隔检测是否融合
-        if (bePickedUp && TownMng.Instance.items.Count > 50 && Time.time - lastMergeCheckTime >= mergeCheckInterval)
+        if (canMerge && TownMng.Instance.items.Count > 50 && Time.time - lastMergeCheckTime >= mergeCheckInterval)
         {
             lastMergeCheckTime = Time.time;
             TryMerge(); // 检测是否融合
@@ -349,7 +349,7 @@ public class ItemManager : MonoBehaviour
 
             // 磁吸绑定
             if ((otherItem.cachedItemId ?? otherItem.itemUnit.itemID) != myId ||
-                !otherItem.bePickedUp ||
+                !otherItem.canMerge ||
                 otherItem.canMagnet ||
                 otherItem.magnetTarget != null)
                 continue;

@@ -77,7 +77,7 @@ public class MemoryMonitor : MonoBehaviour
         }
     }
 
-    public void LogMemoryReportSecond()
+    public void LogMemoryReport()
     {
         Debug.Log(StringTable.skg());
         Debug.Log(string.Format(StringTable.skh(), Profiler.GetTotalAllocatedMemoryLong() / 1024 / 1024));

@@ -4,10 +4,10 @@ using UnityEngine;
 
 public static class TaskbarIconUtility
 {
-    private const int gwl_exstyle = -20; // 扩展窗口样式的常量值
+    private const int GWL_EXSTYLE = -20; // 扩展窗口样式的常量值
 
-    private const uint NoActivateToolwindow = 0x00000080; // 工具窗口样式
-    private const uint AppWindowToolwindow = 0x00040000; // 应用窗口样式
+    private const uint WS_EX_TOOLWINDOW = 0x00000080; // 工具窗口样式
+    private const uint WS_EX_APPWINDOW = 0x00040000; // 应用窗口样式
 
     // 导入Windows API函数
     [DllImport("user32.dll")]
@@ -30,12 +30,12 @@ public static class TaskbarIconUtility
         if (windowHandle != System.IntPtr.Zero)
         {
             // 通过位操作来添加新值到GWL_EXSTYLE扩展窗口样式
-            uint newExStyle = GetWindowLong(windowHandle, gwl_exstyle);
-            newExStyle = newExStyle & ~NoActivateToolwindow;
-            newExStyle |= AppWindowToolwindow;
+            uint newExStyle = GetWindowLong(windowHandle, GWL_EXSTYLE);
+            newExStyle = newExStyle & ~WS_EX_TOOLWINDOW;
+            newExStyle |= WS_EX_APPWINDOW;
 
             // 使用SetWindowLong函数设置窗口样式为新值
-            SetWindowLong(windowHandle, gwl_exstyle, newExStyle);
+            SetWindowLong(windowHandle, GWL_EXSTYLE, newExStyle);
         }
     }
 
@@ -50,12 +50,12 @@ public static class TaskbarIconUtility
         if (windowHandle != System.IntPtr.Zero)
         {
             // 通过位操作来添加新值到GWL_EXSTYLE扩展窗口样式
-            uint newExStyle = GetWindowLong(windowHandle, gwl_exstyle);
-            newExStyle = newExStyle & ~AppWindowToolwindow;
-            newExStyle |= NoActivateToolwindow;
+            uint newExStyle = GetWindowLong(windowHandle, GWL_EXSTYLE);
+            newExStyle = newExStyle & ~WS_EX_APPWINDOW;
+            newExStyle |= WS_EX_TOOLWINDOW;
 
             // 使用SetWindowLong函数设置窗口样式为新值
-            SetWindowLong(windowHandle, gwl_exstyle, newExStyle);
+            SetWindowLong(windowHandle, GWL_EXSTYLE, newExStyle);
         }
     }
 }

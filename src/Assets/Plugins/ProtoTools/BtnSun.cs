@@ -85,12 +85,12 @@ public class BtnSun : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointer
         screenHeight = m_canvas.GetComponent<RectTransform>().rect.height;
         btn_coin.GetComponent<InfoMouseEvent>().OnEnterChanged += OnBtnCoinEnter;
         btn_coin.GetComponent<InfoMouseEvent>().OnExitChanged += OnBtnCoinExit;
-        btn_coin.GetComponent<InfoMouseEvent>().OnPointerDownChanged += HideCoinPanel;
+        btn_coin.GetComponent<InfoMouseEvent>().OnPointerDownChanged += OnBtnCoinDown;
 
         InitButtonPosition();
     }
 
-    public void HideCoinPanel()
+    public void OnBtnCoinDown()
     {
         TownMng.Instance.CollectAllIncome();
         UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
@@ -124,7 +124,7 @@ public class BtnSun : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointer
 
     public void SwitchSkyOrMoon()
     {
-        StartCoroutine(bringSunWindowToTop());
+        StartCoroutine(ToggleSunNextFrame());
     }
 
     public void OnDrag(PointerEventData data)
@@ -139,7 +139,7 @@ public class BtnSun : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointer
         }
     }
 
-    private IEnumerator bringSunWindowToTop()
+    private IEnumerator ToggleSunNextFrame()
     {
         yield return null;
         ToggleSun();

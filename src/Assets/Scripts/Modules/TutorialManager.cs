@@ -379,7 +379,7 @@ public class TutorialManager : MonoBehaviour
             {
                 FXController.Instance.SpawnWithOffset(FXController.Instance.fx_monster_born, TownMng.Instance.altar.transform,
                     fx_spawn_offset);
-                SpawnMonsterInRoom(UIMainMenu.FoodMonsterID, spawnAmount, fx_spawn_offset);
+                SpawnMonsterInRoom(UIMainMenu.FoodItemId, spawnAmount, fx_spawn_offset);
             }
 
             // 最后一批不需要等待

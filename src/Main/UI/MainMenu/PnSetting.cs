@@ -52,8 +52,8 @@ public class PnSetting : MonoBehaviour
         toggleFreePatrol.onValueChanged.AddListener(isOn => Apply(() => settingData.isFreePatrol = isOn));
         toggleDamageWords.onValueChanged.AddListener(isOn => Apply(() => settingData.damageWords = isOn));
         toggleAltarHint.onValueChanged.AddListener(isOn => Apply(() => settingData.altarHint = isOn));
-        toggleMiniScreen.onValueChanged.AddListener(isOn => Apply(() => MainController.Instance.resolutionChange.SetMiniScreenStateAlt(isOn)));
-        toggleDevSupportAltarSkin.onValueChanged.AddListener(isOn => Apply(() => ewx(isOn)));
+        toggleMiniScreen.onValueChanged.AddListener(isOn => Apply(() => MainController.Instance.resolutionChange.SetMiniScreenState(isOn)));
+        toggleDevSupportAltarSkin.onValueChanged.AddListener(isOn => Apply(() => SetDevSupportAltarSkin(isOn)));
         btn_resolution_plus.onClick.AddListener(() => MainController.Instance.resolutionChange.PlusResolution());
         btn_resolution_minus.onClick.AddListener(() => MainController.Instance.resolutionChange.MinusResolution());
     }
@@ -108,7 +108,7 @@ public class PnSetting : MonoBehaviour
     /// <summary>
     /// 祭坛皮肤（支持者DLC）开关
     /// </summary>
-    public void ewx(bool isOn)
+    public void SetDevSupportAltarSkin(bool isOn)
     {
         settingData.devSupportAltarSkin = isOn;
         AltarController altar = TownMng.Instance.altar.GetComponent<AltarController>();
@@ -119,18 +119,18 @@ public class PnSetting : MonoBehaviour
     }
 
     #region 分辨率与画面位置
-    public float GetResScaleFromTxt()
+    public float GetSavedResolutionIndex()
     {
         return PlayerPrefs.GetFloat(ResolutionKey, 0f);
     }
 
-    public void SaveSettingData()
+    public void SaveResolutionIndex()
     {
         PlayerPrefs.SetFloat(ResolutionKey, MainController.Instance.resolutionChange.index);
         PlayerPrefs.Save();
     }
 
-    public void RefreshResolutionSlider(float index)
+    public void RefreshResolutionText(float index)
     {
         text_resolution.text = "1/" + (index + 1);
     }
@@ -154,7 +154,7 @@ public class PnSetting : MonoBehaviour
     /// <summary>
     /// 游戏画面放回保存的位置
     /// </summary>
-    public void SetCamFre()
+    public void RestoreGameViewPosition()
     {
         MainController.Instance.resolutionChange.rawImage.GetComponent<RectTransform>().anchoredPosition = GetCamPos();
     }

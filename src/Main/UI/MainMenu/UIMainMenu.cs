@@ -23,7 +23,7 @@ public class UIMainMenu : MonoBehaviour
     public GameObject t_title;
     public Button btn_wishlist;
 	public bool isOpenPanel = false;
-	public static string FoodMonsterID = StringTable.GetString284(); // the item that the tutorial gives as food: coins
+	public static string FoodItemId = StringTable.GetString284(); // the item that the tutorial gives as food: coins
 
 	DOTweenAnimation blockTween;
 	bool isOpenMainMenu;//主菜单在哪的问题

@@ -92,7 +92,7 @@ public class ResolutionChange : MonoBehaviour
             }
         }
     }
-    public void SetMiniScreenStateAlt(bool isMiniScreen)
+    public void SetMiniScreenState(bool isMiniScreen)
     {
         if (isMiniScreen)
         {
@@ -156,7 +156,7 @@ public class ResolutionChange : MonoBehaviour
         }
         MainController.Instance.sceneCamera.CameraOrthographicSizeAdapter();
     }
-    public void SetAnchorVisibilityThree(bool isChange)
+    public void SetMiniScreenAnchorActive(bool isChange)
     {
         Debug.Log("Set MiniscreenMoveAnchor value to " + isChange);
         MiniScreenMoveAnchor.SetActive(isChange);
@@ -204,7 +204,7 @@ public class ResolutionChange : MonoBehaviour
         index = nextIndex;
         fix_user_resolution = new Vector2(user_resolution.x * GetResolutionScale(index), user_resolution.y * GetResolutionScale(index));
         ApplyResolutionToLayout();
-        UIController.instance.pnSetting.GetComponent<PnSetting>().SaveSettingData();
+        UIController.instance.pnSetting.GetComponent<PnSetting>().SaveResolutionIndex();
         ApplyMiniScreenWidth();
         ClampRawImageToCanvas();
     }
@@ -230,7 +230,7 @@ public class ResolutionChange : MonoBehaviour
         index = nextIndex;
         fix_user_resolution = new Vector2(user_resolution.x * GetResolutionScale(index), user_resolution.y * GetResolutionScale(index));
         ApplyResolutionToLayout();
-        UIController.instance.pnSetting.GetComponent<PnSetting>().SaveSettingData();
+        UIController.instance.pnSetting.GetComponent<PnSetting>().SaveResolutionIndex();
         ApplyMiniScreenWidth();
         ClampRawImageToCanvas();
     }
@@ -296,7 +296,7 @@ public class ResolutionChange : MonoBehaviour
     }
     public void ApplyResolutionToLayout()
     {
-        UIController.instance.pnSetting.GetComponent<PnSetting>().RefreshResolutionSlider(index);
+        UIController.instance.pnSetting.GetComponent<PnSetting>().RefreshResolutionText(index);
         RectTransform objrect = MainController.Instance.btnSun.GetComponent<RectTransform>();
         float lastx = 0f;
         float lasty = 0f;

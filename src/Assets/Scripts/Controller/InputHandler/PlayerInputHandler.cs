@@ -7,7 +7,7 @@ public class PlayerInputHandler : MonoBehaviour
     public event System.Action<Vector3> OnLeftMouseSceneDown;
     public event System.Action<Vector3> OnLeftMouseBuildDrag;
     public event System.Action<Vector3> OnLeftMouseBuildClick;
-    public event System.Action<Vector3> OnMiddleMouseSceneDrag;
+    public event System.Action<Vector3> OnRightMouseSceneDrag;
     public event System.Action<Vector3> OnRightMouseBuildDown;
     public event System.Action<Vector3> OnRightMouseSceneDown;
     public event System.Action<Vector3> OnLeftMouseSceneUp;
@@ -72,7 +72,7 @@ public class PlayerInputHandler : MonoBehaviour
         {
             m_CurrentMousePosition = Input.mousePosition;
             m_MouseOffset = m_CurrentMousePosition - m_LastMousePosition;
-            OnMiddleMouseSceneDrag?.Invoke(m_MouseOffset);
+            OnRightMouseSceneDrag?.Invoke(m_MouseOffset);
             m_LastMousePosition = m_CurrentMousePosition;
         }
         if (Input.GetMouseButtonUp(1))
@@ -218,9 +218,9 @@ public class PlayerInputHandler : MonoBehaviour
         OnLeftMouseSceneDown += action;
     }
 
-    public void AddOnMiddleMouseSceneDrag(System.Action<Vector3> action)
+    public void AddOnRightMouseSceneDrag(System.Action<Vector3> action)
     {
-        OnMiddleMouseSceneDrag += action;
+        OnRightMouseSceneDrag += action;
     }
 
     public void AddOnRightMouseSceneDown(System.Action<Vector3> action)
