@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class CoinObject : MonoBehaviour, IStageController
+public class CoinObject : MonoBehaviour, IPoolable
 {
     [Header("金币设置")]
     public int coinValue;
@@ -9,7 +9,7 @@ public class CoinObject : MonoBehaviour, IStageController
 
     [Header("物理设置")]
     bool isAttracting = false;
-    public void Begin()
+    public void OnSpawn()
     {
         isAttracting = false;
     }
@@ -83,7 +83,7 @@ public class CoinObject : MonoBehaviour, IStageController
         isAttracting = false;
     }
 
-    public void End()
+    public void OnDespawn()
     {
         isAttracting = false;
 

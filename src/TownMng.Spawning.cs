@@ -624,8 +624,8 @@ public partial class TownMng : MonoBehaviour
         {
             this.HotLevel = ConfigTable.GetAllLevels().Count - 1;
         }
-        this.monsterSpawner.TickFieldSpawn(this.monsters, this.altar, this.genMonsterPos, this.HotLevel);
-        this.goblinThief = this.monsterSpawner.GetTrackedMonster();
+        this.monsterSpawner.TickThiefSpawn(this.monsters, this.altar, this.genMonsterPos, this.HotLevel);
+        this.goblinThief = this.monsterSpawner.GetThief();
         if (this.RemoveDeadMonsters() < int.Parse(ConfigTable.GetLevel(this.HotLevel.ToString()).GetMaxMonsters()))
         {
             this.genTime += Time.deltaTime;

@@ -600,10 +600,10 @@ public partial class TownMng : MonoBehaviour
             HotLevel = ConfigTable.GetAllRows().Count - 1;
         }
 
-        monsterSpawner.TickFieldSpawn(monsters, altar, genMonsterPos, HotLevel);
-        goblinThief = monsterSpawner.GetTrackedMonster();
-        monsterSpawner.TickAltarSpawn(monsters, altar, genMonsterPos, HotLevel);
-        foxMerchant = monsterSpawner.GetSpawnedMonster();
+        monsterSpawner.TickThiefSpawn(monsters, altar, genMonsterPos, HotLevel);
+        goblinThief = monsterSpawner.GetThief();
+        monsterSpawner.TickMerchantSpawn(monsters, altar, genMonsterPos, HotLevel);
+        foxMerchant = monsterSpawner.GetMerchant();
 
         // 몬스터 갯수 제한 알고리즘
         if (RemoveDeadMonsters() < int.Parse(ConfigTable.GetRow(HotLevel.ToString()).GetMonsterLimit()))

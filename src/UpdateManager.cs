@@ -4,11 +4,11 @@ using UnityEngine;
 
 public class UpdateManager : MonoBehaviour
 {
-	private List<IPausable> iUpdateList = new List<IPausable>();
+	private List<IUpdatable> iUpdateList = new List<IUpdatable>();
 
-	private List<IResettable> iLateUpdateList = new List<IResettable>();
+	private List<ILateUpdatable> iLateUpdateList = new List<ILateUpdatable>();
 
-	private List<IRefreshable> iFixedUpdateList = new List<IRefreshable>();
+	private List<IFixedUpdatable> iFixedUpdateList = new List<IFixedUpdatable>();
 
 	private bool isNeedToClearIUpdate;
 
@@ -56,14 +56,14 @@ public class UpdateManager : MonoBehaviour
 	{
 		if (isNeedToClearIUpdate)
 		{
-			iUpdateList.RemoveAll((IPausable temp) => temp == null || (temp is MonoBehaviour behaviour && behaviour == null));
+			iUpdateList.RemoveAll((IUpdatable temp) => temp == null || (temp is MonoBehaviour behaviour && behaviour == null));
 			isNeedToClearIUpdate = false;
 		}
 		for (int i = 0; i < iUpdateList.Count; i++)
 		{
 			if (iUpdateList[i] != null)
 			{
-				iUpdateList[i].Pause();
+				iUpdateList[i].OnUpdate();
 			}
 		}
 	}
@@ -72,14 +72,14 @@ public class UpdateManager : MonoBehaviour
 	{
 		if (isNeedToClearILateUpdate)
 		{
-			iLateUpdateList.RemoveAll((IResettable temp) => temp == null || (temp is MonoBehaviour behaviour && behaviour == null));
+			iLateUpdateList.RemoveAll((ILateUpdatable temp) => temp == null || (temp is MonoBehaviour behaviour && behaviour == null));
 			isNeedToClearILateUpdate = false;
 		}
 		for (int i = 0; i < iLateUpdateList.Count; i++)
 		{
 			if (iLateUpdateList[i] != null)
 			{
-				iLateUpdateList[i].Reset();
+				iLateUpdateList[i].OnLateUpdate();
 			}
 		}
 	}
@@ -88,19 +88,19 @@ public class UpdateManager : MonoBehaviour
 	{
 		if (isNeedToClearIFixedUpdate)
 		{
-			iFixedUpdateList.RemoveAll((IRefreshable temp) => temp == null || (temp is MonoBehaviour behaviour && behaviour == null));
+			iFixedUpdateList.RemoveAll((IFixedUpdatable temp) => temp == null || (temp is MonoBehaviour behaviour && behaviour == null));
 			isNeedToClearIFixedUpdate = false;
 		}
 		for (int i = 0; i < iFixedUpdateList.Count; i++)
 		{
 			if (iFixedUpdateList[i] != null)
 			{
-				iFixedUpdateList[i].Refresh();
+				iFixedUpdateList[i].OnFixedUpdate();
 			}
 		}
 	}
 
-	public void SubscribeUpdatable(IPausable updatable)
+	public void SubscribeUpdatable(IUpdatable updatable)
 	{
 		if (updatable != null && !iUpdateList.Contains(updatable))
 		{
@@ -108,7 +108,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void RegisterUpdatable(IPausable updatable)
+	public void RegisterUpdatable(IUpdatable updatable)
 	{
 		if (updatable != null && !iUpdateList.Contains(updatable))
 		{
@@ -116,7 +116,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void AddUpdatable(IPausable updatable)
+	public void AddUpdatable(IUpdatable updatable)
 	{
 		if (updatable != null && !iUpdateList.Contains(updatable))
 		{
@@ -124,7 +124,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void DetachUpdatable(IPausable updatable)
+	public void DetachUpdatable(IUpdatable updatable)
 	{
 		if (updatable != null && iUpdateList.Contains(updatable))
 		{
@@ -133,7 +133,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void RetractUpdatable(IPausable updatable)
+	public void RetractUpdatable(IUpdatable updatable)
 	{
 		if (updatable != null && iUpdateList.Contains(updatable))
 		{
@@ -142,7 +142,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void RemoveUpdatable(IPausable updatable)
+	public void RemoveUpdatable(IUpdatable updatable)
 	{
 		if (updatable != null && iUpdateList.Contains(updatable))
 		{
@@ -151,7 +151,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void UnregisterUpdatable(IPausable updatable)
+	public void UnregisterUpdatable(IUpdatable updatable)
 	{
 		if (updatable != null && iUpdateList.Contains(updatable))
 		{
@@ -160,7 +160,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void UnregisterFixedUpdatable(IRefreshable updatable)
+	public void UnregisterFixedUpdatable(IFixedUpdatable updatable)
 	{
 		if (updatable != null && iFixedUpdateList.Contains(updatable))
 		{
@@ -169,7 +169,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void DetachFixedUpdatable(IRefreshable updatable)
+	public void DetachFixedUpdatable(IFixedUpdatable updatable)
 	{
 		if (updatable != null && iFixedUpdateList.Contains(updatable))
 		{
@@ -178,7 +178,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void AddFixedUpdatable(IRefreshable updatable)
+	public void AddFixedUpdatable(IFixedUpdatable updatable)
 	{
 		if (updatable != null && !iFixedUpdateList.Contains(updatable))
 		{
@@ -186,7 +186,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void RemoveFixedUpdatable(IRefreshable updatable)
+	public void RemoveFixedUpdatable(IFixedUpdatable updatable)
 	{
 		if (updatable != null && iFixedUpdateList.Contains(updatable))
 		{
@@ -195,7 +195,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void SubscribeFixedUpdatable(IRefreshable updatable)
+	public void SubscribeFixedUpdatable(IFixedUpdatable updatable)
 	{
 		if (updatable != null && !iFixedUpdateList.Contains(updatable))
 		{
@@ -203,7 +203,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void RegisterFixedUpdatable(IRefreshable updatable)
+	public void RegisterFixedUpdatable(IFixedUpdatable updatable)
 	{
 		if (updatable != null && !iFixedUpdateList.Contains(updatable))
 		{
@@ -211,7 +211,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void AddLateUpdatable(IResettable updatable)
+	public void AddLateUpdatable(ILateUpdatable updatable)
 	{
 		if (updatable != null && !iLateUpdateList.Contains(updatable))
 		{
@@ -219,7 +219,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void SubscribeLateUpdatable(IResettable updatable)
+	public void SubscribeLateUpdatable(ILateUpdatable updatable)
 	{
 		if (updatable != null && !iLateUpdateList.Contains(updatable))
 		{
@@ -227,7 +227,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void RegisterLateUpdatable(IResettable updatable)
+	public void RegisterLateUpdatable(ILateUpdatable updatable)
 	{
 		if (updatable != null && !iLateUpdateList.Contains(updatable))
 		{
@@ -235,7 +235,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void RemoveLateUpdatable(IResettable updatable)
+	public void RemoveLateUpdatable(ILateUpdatable updatable)
 	{
 		if (updatable != null && iLateUpdateList.Contains(updatable))
 		{
@@ -244,7 +244,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void UnregisterLateUpdatable(IResettable updatable)
+	public void UnregisterLateUpdatable(ILateUpdatable updatable)
 	{
 		if (updatable != null && iLateUpdateList.Contains(updatable))
 		{
@@ -253,7 +253,7 @@ public class UpdateManager : MonoBehaviour
 		}
 	}
 
-	public void DetachLateUpdatable(IResettable updatable)
+	public void DetachLateUpdatable(ILateUpdatable updatable)
 	{
 		if (updatable != null && iLateUpdateList.Contains(updatable))
 		{

@@ -1,10 +1,10 @@
 using UnityEngine;
 
-public class StoneMagic : MonoBehaviour, IGameEventHandler
+public class StoneMagic : MonoBehaviour, IGrabbable
 {
 	public MagicUnit magic_unit;
 
-	public void OnStageEnter()
+	public void OnGrab()
 	{
 		this.isGrab = true;
 		this.Body.velocity = Vector3.zero;
@@ -37,7 +37,7 @@ public class StoneMagic : MonoBehaviour, IGameEventHandler
 		base.transform.position = new Vector3(this.mousePosition.x, this.mousePosition.y, base.transform.position.z);
 	}
 
-	public void OnStageExit()
+	public void OnThrow()
 	{
 		this.isGrab = false;
 		this.Body.useGravity = true;

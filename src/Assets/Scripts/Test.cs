@@ -4,16 +4,16 @@ using UnityEngine;
 
 public class MonsterSpawner
 {
-    private void SpawnCryaatInArea(Transform t_ar, int a_nfloorIndx)
+    private void SpawnThiefInArea(Transform t_ar, int a_nfloorIndx)
     {
         if (TownMng.Instance == null) { Debug.LogError(Strings.StringTable.niw()); return; }
         if (t_ar == null) { Debug.LogError(Strings.StringTable.nix()); return; }
         if (t_ar.childCount == 0) { Debug.LogError(Strings.StringTable.niy()); return; }
 
-        obj_cryaat = TownMng.Instance.SpawnMonster(Strings.StringTable.CachedString3105(), Strings.StringTable.ww());
-        if (obj_cryaat == null) { Debug.LogError(Strings.StringTable.niz()); return; }
+        obj_thief = TownMng.Instance.SpawnMonster(Strings.StringTable.CachedString3105(), Strings.StringTable.ww());
+        if (obj_thief == null) { Debug.LogError(Strings.StringTable.niz()); return; }
 
-        MonsterManager manager = obj_cryaat.GetComponent<MonsterManager>();
+        MonsterManager manager = obj_thief.GetComponent<MonsterManager>();
         if (manager == null || manager.monsterUnit == null) { Debug.LogError(Strings.StringTable.nja()); return; }
         ConfigRow lc_data = ConfigTable.Get(a_nfloorIndx.ToString());
         if (lc_data == null) { Debug.LogError(string.Format(Strings.StringTable.njb(), a_nfloorIndx)); return; }
@@ -22,23 +22,23 @@ public class MonsterSpawner
         int randIndex = UnityEngine.Random.Range(0, t_ar.childCount);
         Transform spawnPoint = t_ar.GetChild(randIndex);
         if (spawnPoint == null) { Debug.LogError(string.Format(Strings.StringTable.njc(), randIndex)); return; }
-        obj_cryaat.transform.position = spawnPoint.position + new Vector3(UnityEngine.Random.Range(-200, 200), UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-0.5f, 0.5f));
+        obj_thief.transform.position = spawnPoint.position + new Vector3(UnityEngine.Random.Range(-200, 200), UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-0.5f, 0.5f));
         if (FXController.Instance != null && FXController.Instance.fx_monster_born != null)
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, obj_cryaat.transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, obj_thief.transform, 15f);
         }
         else
             Debug.LogWarning(Strings.StringTable.njd());
     }
 
-    public GameObject GetTrackedMonster()
+    public GameObject GetThief()
     {
-        return obj_cryaat;
+        return obj_thief;
     }
     private const string modelName = "2000";
     private const float MinSpawnTime = 120f;
     private const float MaxSpawnTime = 300f;
-    private const float DamageFrequency = 0.05f;
+    private const float GoblinEggDropRate = 0.05f;
     private const string modelName_merchant = "2001";
     private const float MinSpawnTime_merchant = 300f;
     private const float MaxSpawnTime_merchant = 1500f;
@@ -47,11 +47,11 @@ public class MonsterSpawner
     private float current_time_merchant = 0f;
     private float spawn_time_merchant = -1f;     // 这一轮的随机出现时间，出现后重抽
     private GameObject obj_merchant = null;
-    private float current_time_for_cryaat = 0f;
-    private float spawn_time_for_cryaat = -1f;
-    private GameObject obj_cryaat = null;
+    private float current_time_thief = 0f;
+    private float spawn_time_thief = -1f;
+    private GameObject obj_thief = null;
 
-    public void TickAltarSpawn(List<GameObject> list_monster, GameObject obj_buiding, Transform parentTransform_monster, int nfloorIndx_monster)
+    public void TickMerchantSpawn(List<GameObject> list_monster, GameObject obj_buiding, Transform parentTransform_monster, int nfloorIndx_monster)
     {
         // check need to spawn monster or not
         if (list_monster == null)
@@ -108,16 +108,16 @@ public class MonsterSpawner
         }
     }
 
-    public GameObject GetSpawnedMonster()
+    public GameObject GetMerchant()
     {
         return obj_merchant;
     }
 
     public void ProcessTrackedThiefLoot()
     {
-        if (obj_cryaat != null)
+        if (obj_thief != null)
         {
-            MonsterTheif monsterTheif = obj_cryaat.GetComponent<MonsterTheif>();
+            MonsterTheif monsterTheif = obj_thief.GetComponent<MonsterTheif>();
             if (monsterTheif != null && monsterTheif.monsterUnit != null)
             {
                 if (monsterTheif.monsterUnit.isDead)
@@ -212,15 +212,15 @@ public class MonsterSpawner
         }
         
         TownMng.Instance.SpawnItem(Strings.StringTable.CachedString3158(), UnityEngine.Random.Range(rewradNumberMin, rewradNumberMax), monsterTheif.transform.position, monsterTheif.monsterUnit.id.ToString(), Strings.StringTable.GetString114());
-        TownMng.Instance.townData.TrySpawnGoblin(monsterTheif.transform.position, DamageFrequency);
+        TownMng.Instance.townData.TrySpawnGoblin(monsterTheif.transform.position, GoblinEggDropRate);
     }
 
-    public void ResetFieldTimer()
+    public void ResetThiefTimer()
     {
-        current_time_for_cryaat = 0f;
+        current_time_thief = 0f;
     }
 
-    public void ResetSpawnTimer()
+    public void ResetMerchantTimer()
     {
         current_time_merchant = 0f;
     }
@@ -284,7 +284,7 @@ public class MonsterSpawner
             Debug.LogWarning(Strings.StringTable.njd());
     }
 
-    public void TickFieldSpawn(List<GameObject> list_monster, GameObject obj_buiding, Transform parentTransform_monster, int nfloorIndx_monster)
+    public void TickThiefSpawn(List<GameObject> list_monster, GameObject obj_buiding, Transform parentTransform_monster, int nfloorIndx_monster)
     {
         // check need to spawn monster or not
         if (list_monster == null)
@@ -301,7 +301,7 @@ public class MonsterSpawner
                 if (monsterManager != null && monsterManager.monsterUnit != null && monsterManager.monsterUnit.id == Strings.StringTable.CachedString3105())
                 {
                     foundMonster = true;
-                    obj_cryaat = monster;
+                    obj_thief = monster;
                     break;
                 }
             }
@@ -309,8 +309,8 @@ public class MonsterSpawner
 
         if (!foundMonster)
         {
-            current_time_for_cryaat += Time.deltaTime;
-            if (spawn_time_for_cryaat < 0f) spawn_time_for_cryaat = UnityEngine.Random.Range(MinSpawnTime, MaxSpawnTime);
+            current_time_thief += Time.deltaTime;
+            if (spawn_time_thief < 0f) spawn_time_thief = UnityEngine.Random.Range(MinSpawnTime, MaxSpawnTime);
             if (obj_buiding == null)
             {
                 Debug.LogError(Strings.StringTable.njf());
@@ -330,12 +330,12 @@ public class MonsterSpawner
                 return;
             }
             
-            if (current_time_for_cryaat >= spawn_time_for_cryaat && altarController.altarUnit.level >= 2)
+            if (current_time_thief >= spawn_time_thief && altarController.altarUnit.level >= 2)
             {
-                current_time_for_cryaat = 0;
-                spawn_time_for_cryaat = -1f;
+                current_time_thief = 0;
+                spawn_time_thief = -1f;
                 // Spawn a new monster
-                SpawnCryaatInArea(parentTransform_monster, nfloorIndx_monster);
+                SpawnThiefInArea(parentTransform_monster, nfloorIndx_monster);
                
             }
         }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class WeaponCol : MonoBehaviour, IPausable
+public class WeaponCol : MonoBehaviour, IUpdatable
 {
     public GameObject heroObj; // 英雄物件
     HashSet<GameObject> collisionTriggers = new HashSet<GameObject>();
@@ -153,7 +153,7 @@ public class WeaponCol : MonoBehaviour, IPausable
         }
     }
 
-    public void Pause()
+    public void OnUpdate()
     {
         if (isInstantiate)
         {

@@ -129,10 +129,10 @@ public class PrefabPool <T>
 		// 激活对象
 		obj.gameObject.SetActive (true);
 
-		// 调用IStageController接口的Begin方法重置对象状态
-		if ( obj is IStageController poolableObj )
+		// 调用IPoolable接口的OnSpawn方法重置对象状态
+		if ( obj is IPoolable poolableObj )
 		{
-			poolableObj.Begin ();
+			poolableObj.OnSpawn ();
 		}
 
 		return obj;
@@ -158,10 +158,10 @@ public class PrefabPool <T>
 			return;
 		}
 
-		// 调用IStageController接口的End方法清理对象状态
-		if ( obj is IStageController poolableObj )
+		// 调用IPoolable接口的OnDespawn方法清理对象状态
+		if ( obj is IPoolable poolableObj )
 		{
-			poolableObj.End ();
+			poolableObj.OnDespawn ();
 		}
 
 		// 隐藏对象以减少渲染开销

@@ -1,14 +1,14 @@
-public interface IPausable
+public interface IUpdatable
 {
-    void Pause();
+    void OnUpdate();
 }
 
-public interface IRefreshable
+public interface IFixedUpdatable
 {
-    void Refresh();
+    void OnFixedUpdate();
 }
 
-public interface IResettable
+public interface ILateUpdatable
 {
-    void Reset();
+    void OnLateUpdate();
 }

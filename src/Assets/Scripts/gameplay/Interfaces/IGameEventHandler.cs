@@ -1,5 +1,5 @@
-public interface IGameEventHandler
+public interface IGrabbable
 {
-    void OnStageEnter();
-    void OnStageExit();
+    void OnGrab();
+    void OnThrow();
 }

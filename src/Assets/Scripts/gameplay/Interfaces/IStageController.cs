@@ -1,5 +1,5 @@
-public interface IStageController
+public interface IPoolable
 {
-    void Begin();
-    void End();
+    void OnSpawn();
+    void OnDespawn();
 }

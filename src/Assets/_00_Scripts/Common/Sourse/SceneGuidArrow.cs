@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-public class SceneGuidArrow : MonoBehaviour, IPausable
+public class SceneGuidArrow : MonoBehaviour, IUpdatable
 {
     public GameObject leftArrow;
     public GameObject rightArrow;
@@ -34,7 +34,7 @@ public class SceneGuidArrow : MonoBehaviour, IPausable
             UpdateManager.Instance.DetachUpdatable(this);
     }
 
-    public void Pause()
+    public void OnUpdate()
     {
         UpdateArrowsDefault();
     }

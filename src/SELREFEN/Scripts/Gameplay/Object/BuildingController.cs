@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Strings;
 
-public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
+public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
 {
     [ReadOnly]
     public string Info = StringTable.StringAt1002();
@@ -200,7 +200,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IPausable
         }
     }
 
-    public void Pause()
+    public void OnUpdate()
     {
         UpdateTaxWaitFlag();
         UpdateCoinHintAlt();

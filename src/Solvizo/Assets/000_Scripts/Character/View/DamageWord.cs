@@ -5,7 +5,7 @@ using TMPro;
 /// 伤害数字
 
 
-public class DamageWord : MonoBehaviour, IStageController
+public class DamageWord : MonoBehaviour, IPoolable
 {
     [Header("组件引用")]
     public TextMeshPro textMeshPro;
@@ -157,7 +157,7 @@ public class DamageWord : MonoBehaviour, IStageController
     /// <summary>
     /// 从对象池取出时重置状态
     /// </summary>
-    public void Begin()
+    public void OnSpawn()
     {
         isAnimating = false;
 
@@ -194,7 +194,7 @@ public class DamageWord : MonoBehaviour, IStageController
     /// <summary>
     /// 清理资源
     /// </summary>
-    public void End()
+    public void OnDespawn()
     {
         if (this == null || gameObject == null) return;
 
