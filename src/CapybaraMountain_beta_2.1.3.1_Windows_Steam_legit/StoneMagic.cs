@@ -22,7 +22,7 @@ public class StoneMagic : MonoBehaviour, IGrabbable
 
 		if (this.explode_time == 0)
 		{
-			TweenHelper.RewindAndPlayTween(base.gameObject, Localization.StringTable.SpawnTweenId());
+			TweenHelper.RewindAndPlayTween(base.gameObject, Strings.StringTable.SpawnTweenId());
 		}
 	}
 

@@ -14,7 +14,7 @@ public class RenameController : UnityEngine.MonoBehaviour
 
   private void OnNameEditEnd(string value)
   {
-    if ((UnityEngine.Object) this.cur_hero == (UnityEngine.Object) null || this.cur_hero.heroUnit == null)
+    if (this.cur_hero == null || this.cur_hero.heroUnit == null)
     {
       this.nameInputField.DeactivateInputField(false);
       this.gameObject.SetActive(false);
@@ -26,13 +26,13 @@ public class RenameController : UnityEngine.MonoBehaviour
         this.cur_hero.heroUnit.custom_name = MainController.Instance.i18N_Controller.Translate(this.cur_hero.heroUnit.heroName);
       else
         this.cur_hero.heroUnit.custom_name = newName;
-      if ((UnityEngine.Object) UIController.Instance != (UnityEngine.Object) null && (UnityEngine.Object) UIController.Instance.pnHeroInfo != (UnityEngine.Object) null)
+      if (UIController.Instance != null && UIController.Instance.pnHeroInfo != null)
       {
         PnHeroInfo component = UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>();
-        if ((UnityEngine.Object) component != (UnityEngine.Object) null && (UnityEngine.Object) component.cur_hero == (UnityEngine.Object) this.cur_hero)
+        if (component != null && component.cur_hero == this.cur_hero)
           component.RequestRefresh();
       }
-      if ((UnityEngine.Object) PnHeroManager.Instance != (UnityEngine.Object) null)
+      if (PnHeroManager.Instance != null)
         PnHeroManager.Instance.RefreshHeroList();
       this.heroName_obj.transform.localPosition = new UnityEngine.Vector3(0.0f, this.heroName_obj.transform.localPosition.y, this.heroName_obj.transform.localPosition.z);
       this.nameInputField.DeactivateInputField(false);
@@ -67,7 +67,7 @@ public class RenameController : UnityEngine.MonoBehaviour
     }
     if (count < value.Length)
       this.nameInputField.text = value.Substring(0, count);
-    if ((UnityEngine.Object) this.heroName_obj != (UnityEngine.Object) null)
+    if (this.heroName_obj != null)
       this.heroName_obj.transform.localPosition = new UnityEngine.Vector3(0.0f, this.heroName_obj.transform.localPosition.y, this.heroName_obj.transform.localPosition.z);
   }
 

@@ -22,20 +22,12 @@ public class PnPopupComfirm : MonoBehaviour
             this.icon.GetComponent<Image>().sprite = this.confirm;
             this.b_confirm.onClick.AddListener(delegate
             {
-                Action action = onConfirm;
-                if (action != null)
-                {
-                    action();
-                }
+                onConfirm?.Invoke();
                 this.Close();
             });
             this.b_cancel.onClick.AddListener(delegate
             {
-                Action action2 = onCancel;
-                if (action2 != null)
-                {
-                    action2();
-                }
+                onCancel?.Invoke();
                 this.Close();
             });
         }

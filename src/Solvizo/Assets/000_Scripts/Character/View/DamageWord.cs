@@ -28,7 +28,7 @@ public class DamageWord : MonoBehaviour, IPoolable
 
         if (bgObject == null)
         {
-            bgObject = transform.Find(Localization.StringTable.GetBackgroundName())?.gameObject;
+            bgObject = transform.Find(Strings.StringTable.GetBackgroundName())?.gameObject;
         }
     }
 
@@ -116,7 +116,7 @@ public class DamageWord : MonoBehaviour, IPoolable
                 case "暗影":
                     textMeshPro.color = new Color(0.7044024f, 0.107315f, 0.05094729f);
                     break;
-                case var type when type == Localization.StringTable.GetString158():
+                case var type when type == Strings.StringTable.GetString158():
                     textMeshPro.color = ColorPalette.OliveGreen;
                     break;
                 case "治疗":
@@ -222,7 +222,7 @@ public class DamageWord : MonoBehaviour, IPoolable
         // 重置文本
         if (textMeshPro != null)
         {
-            textMeshPro.text = Localization.StringTable.GetString114();
+            textMeshPro.text = Strings.StringTable.GetString114();
             Color color = textMeshPro.color;
             color.a = 1f;
             textMeshPro.color = color;
