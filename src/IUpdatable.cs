@@ -2,13 +2,3 @@ public interface IUpdatable
 {
     void OnUpdate();
 }
-
-public interface IFixedUpdatable
-{
-    void OnFixedUpdate();
-}
-
-public interface ILateUpdatable
-{
-    void OnLateUpdate();
-}

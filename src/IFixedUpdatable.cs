@@ -1,0 +1,4 @@
+public interface IFixedUpdatable
+{
+    void OnFixedUpdate();
+}

@@ -1,0 +1,4 @@
+public interface ILateUpdatable
+{
+    void OnLateUpdate();
+}
