@@ -109,6 +109,20 @@ namespace Game.Tests
             Assert.True(TutorialManager.Instance.isTutorialActive);
             Assert.Equal(TutorialStep.MonsterIntro, TutorialManager.Instance.currentStep);
         }
+
+        [Fact]
+        public void TheRecruitStepsGiftOfCoinsIsNotGivenAgainAfterARelaunch()
+        {
+            using var first = new Game().Start(true);
+            first.Frames(10);
+            first.PickTutorialStep(TutorialStep.RecruitHero);               // its line hands the town 1000 coins
+            first.Frames(300);
+            long coins = TownMng.Instance.CoinCount;
+            using var game = Relaunch.Again(first);
+            game.Frames(300);
+            Assert.Equal(TutorialStep.RecruitHero, TutorialManager.Instance.currentStep);
+            Assert.Equal(coins, TownMng.Instance.CoinCount);
+        }
     }
 
     // The UI hub: toasts, the top bar and resource panel, the debug panel, activity events and red dots.

@@ -596,6 +596,9 @@ public class TutorialManager : MonoBehaviour
             return;
         }
         
+        // 先存步骤起点：只有一句台词的等待步骤会在 ShowDialogue 里直接存下"最后对话"，不能被它覆盖
+        SaveTutorialProgress(DialogueStage.StepStart);
+
         // 检查是否有对话数据
         if (stepData.dialogues != null && stepData.dialogues.Length > 0)
         {
@@ -606,8 +609,6 @@ public class TutorialManager : MonoBehaviour
         {
             Debug.LogWarning($"教程：步骤 {step} 没有配置对话内容");
         }
-        
-        SaveTutorialProgress(DialogueStage.StepStart);
     }
 
     /// <summary>
