@@ -92,6 +92,7 @@ public class BuffManager : MonoBehaviour
 				buff.remainingTime = duration;
 			}
 			this.currentUnit.SetBuff(type, buff);
+			if (this.currentUnit.GetBuffOrNull(type) != buff) return;   // the unit refused it (dead, or rage on a child)
 			buff.AttachUnit(this.currentUnit);
 		}
 	}
@@ -140,6 +141,7 @@ public class BuffManager : MonoBehaviour
 				buff.remainingTime = duration;
 			}
 			this.currentUnit.SetBuff(type, buff);
+			if (this.currentUnit.GetBuffOrNull(type) != buff) return;   // the unit refused it (dead, or rage on a child)
 			buff.AttachUnit(this.currentUnit);
 		}
 	}

@@ -191,6 +191,19 @@ namespace Game.Tests
             Assert.False(tower.magic_gobj.activeSelf);
             Assert.Empty(game.GameErrors);
         }
+
+        [Fact]
+        public void AMonsterTheFireWallKillsDiesLikeAnyOther()
+        {
+            using var game = Fight.NewGame();
+            var monster = Fight.Monster("Slime", 330f, 1f);
+            Fight.Tower(monster.transform.position.x - 30f, 20042);
+            game.Frames(2);
+            game.Input.Click("20042(Clone)/magic_gobj");
+            game.Input.Click(monster.name);
+            Assert.True(game.Until(() => monster == null, 600));            // its death clip ends: loot, then gone
+            Assert.Empty(game.GameErrors);
+        }
     }
 
     public class BuffTests
