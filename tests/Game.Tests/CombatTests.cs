@@ -204,6 +204,22 @@ namespace Game.Tests
             Assert.True(game.Until(() => monster == null, 600));            // its death clip ends: loot, then gone
             Assert.Empty(game.GameErrors);
         }
+
+        [Fact]
+        public void TheFireWallThrowsTheMonstersAwayFromItOnEachSide()
+        {
+            using var game = Fight.NewGame();
+            var left = Fight.Monster("Slime", 290f, 1000f);
+            Fight.Monster("Slime", 330f, 1000f);
+            var right = Fight.Monster("Slime", 370f, 1000f);
+            Fight.Tower(300f, 20042);
+            game.Frames(2);
+            game.Input.Click("20042(Clone)/magic_gobj");
+            game.Input.Click("Slime(Clone)#2");                            // cast on the middle one
+            Assert.True(game.Until(() => left.monsterUnit.hp < 1000f && right.monsterUnit.hp < 1000f, 120));
+            Assert.True(left.knockbackVelocity.x < 0f);
+            Assert.True(right.knockbackVelocity.x > 0f);
+        }
     }
 
     public class BuffTests

@@ -111,7 +111,7 @@ public class FireWallMagic : MonoBehaviour
     /// <param name="go">遍历物体</param>
     void ApplyBurn(MonsterManager mm, GameObject go)
     {
-        mm.TakeDamage(this.magic_unit.base_damage, null, this.magic_unit.base_hor_force, this.magic_unit.base_ver_force, go.transform.position, Strings.StringTable.GetString154(), false);
+        mm.TakeDamage(this.magic_unit.base_damage, null, this.magic_unit.base_hor_force, this.magic_unit.base_ver_force, this.transform.position, Strings.StringTable.GetString154(), false);
 
         float paralyze_chance = this.magic_unit.param3;
 
