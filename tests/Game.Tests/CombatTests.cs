@@ -206,6 +206,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachStoneOfTheIceStormHitsAMonsterOnce()
+        {
+            using var game = Fight.NewGame();
+            var monster = Fight.Monster("Slime", 330f, 1000f);
+            Fight.Tower(300f, 20041);
+            game.Frames(2);
+            game.Input.Click("20041(Clone)/magic_gobj");
+            game.Input.Click(monster.name);
+            var storm = UnityEngine.Object.FindObjectOfType<IceStormMagicFeild>();
+            float stone = storm.magic_unit.base_damage, hp = monster.monsterUnit.hp;
+            var hits = new System.Collections.Generic.List<float>();
+            for (int i = 0; i < 150; i++)
+            {
+                game.Frames(1);
+                if (monster.monsterUnit.hp < hp) hits.Add(hp - monster.monsterUnit.hp);
+                hp = monster.monsterUnit.hp;
+            }
+            Assert.NotEmpty(hits);
+            Assert.All(hits, hit => Assert.Equal(stone, hit));               // a stone's damage, once
+        }
+
+        [Fact]
         public void TheFireWallThrowsTheMonstersAwayFromItOnEachSide()
         {
             using var game = Fight.NewGame();

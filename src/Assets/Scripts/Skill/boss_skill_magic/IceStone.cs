@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class IceStone : MonoBehaviour
@@ -9,6 +10,8 @@ public class IceStone : MonoBehaviour
     private float base_ver_force;
 
     private float param3;  // 新增快慢速减速%
+
+    private readonly HashSet<GameObject> hitMonsters = new HashSet<GameObject>();  // 每块冰石对每只怪物只生效一次（怪物身上有多个碰撞体）
 
     public void ConfigureFromMagic(MagicUnit mu)
     {
@@ -23,7 +26,7 @@ public class IceStone : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (other.gameObject.CompareTag("Monster"))
+        if (other.gameObject.CompareTag("Monster") && hitMonsters.Add(other.gameObject))
         {
             other.gameObject.GetComponent<MonsterManager>().TakeDamage(this.base_damage, null, this.base_hor_force, this.base_ver_force, default(Vector3), Strings.StringTable.se(), false);
 
