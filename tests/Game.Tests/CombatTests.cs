@@ -62,6 +62,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheDpsChartShowsTheLatestSeconds()
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            Fight.Monster("Slime", hero.transform.position.x + 60f, 1e6f);
+            game.Frames((int)(40 / UnityEngine.Host.Player.DeltaTime));     // more seconds than the chart has bars
+            var chart = UnityEngine.Object.FindObjectOfType<DPSDisplay>().chartContainer;
+            bool ShowsTheLatest()
+            {
+                float[] history = DPSManager.Instance.GetRecordHistory();
+                float[] latest = history.Skip(history.Length - 30).ToArray();
+                float[] bars = chart.GetComponentsInChildren<RectTransform>().Where(b => b != chart).Select(b => b.sizeDelta.y).ToArray();
+                return history.Length > 30 && bars.SequenceEqual(latest.Select(v => v / latest.Max() * chart.rect.height));
+            }
+            Assert.True(game.Until(ShowsTheLatest, 30));
+        }
+
+        [Fact]
         public void ARangedHeroShootsItsBulletsAtAMonsterFromAfarAndTheDamageShows()
         {
             using var game = Fight.NewGame();

@@ -182,14 +182,15 @@ public class DPSDisplay : MonoBehaviour
         }
         chartBars.Clear();
         
-        // 计算最大DPS值用于缩放
+        // 计算最大DPS值用于缩放（只画最近的 barsToShow 条记录，记录从旧到新）
         int barsToShow = Mathf.Min( dpsSeries.Length, maxBars );
+        int first = dpsSeries.Length - barsToShow;
         float maxValue = 0f;
         for (int i = 0; i < barsToShow; i++)
         {
-            if (dpsSeries[i] > maxValue)
+            if (dpsSeries[first + i] > maxValue)
             {
-                maxValue = dpsSeries[i];
+                maxValue = dpsSeries[first + i];
             }
         }
         
@@ -207,7 +208,7 @@ public class DPSDisplay : MonoBehaviour
             barRect.sizeDelta = new Vector2( barWidth - 2, 0 ); // 减2留出间隙
             
             // 设置高度以反映DPS值
-            float barHeight = maxValue > 0 ? ( dpsSeries[i] / maxValue ) * chartContainer.rect.height : 0;
+            float barHeight = maxValue > 0 ? ( dpsSeries[first + i] / maxValue ) * chartContainer.rect.height : 0;
             barRect.sizeDelta = new Vector2( barRect.sizeDelta.x, barHeight );
             
             // 获取Image组件来设置颜色
@@ -215,7 +216,7 @@ public class DPSDisplay : MonoBehaviour
             if (barImage != null)
             {
                 // 根据DPS值设置颜色 (绿色为低DPS -> 红色为高DPS)
-                float colorIntensity = maxValue > 0 ? dpsSeries[i] / maxValue : 0;
+                float colorIntensity = maxValue > 0 ? dpsSeries[first + i] / maxValue : 0;
                 barImage.color = Color.Lerp( Color.green, Color.red, colorIntensity );
             }
             
