@@ -93,6 +93,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASlotCardPastTheLastStageShowsItsCycleAndStep()
+        {
+            using var game = new Game().StartPastTutorial();
+            game.Frames(10);
+            TownMng.Instance.HotLevel = ConfigTable.GetAll().Count;           // past the last stage: a new cycle begins
+            MainController.Instance.saveManager.SaveCurrentSlot();
+            game.Input.Click("monsterTab");
+            game.Input.Click("settingTab");                                   // the save cards read the slots again
+            Assert.Equal("1+0", GameObject.Find("BtnSave0").GetComponent<BtnSave>().hot_level.text);
+        }
+
+        [Fact]
         public void ARelaunchContinuesTheLastSavedSlot()
         {
             using var first = new Game().Start();

@@ -53,7 +53,7 @@ public class BtnSave : MonoBehaviour
         }
         else
         {
-            hot_level.text = saveHeadInfo.HotCycle.ToString() + "+" + (saveHeadInfo.HotLevel - 292).ToString();
+            hot_level.text = saveHeadInfo.HotCycle.ToString() + "+" + (saveHeadInfo.HotLevel - (ConfigTable.GetAll().Count - 7)).ToString();   // 循环从倒数第 7 关开始（TownMng.HotLevel）
         }
         honor.text = CommonUtility.FormatAbbreviatedNumber(saveHeadInfo.Honor.ToString(), "F1");
         coin.text = CommonUtility.FormatAbbreviatedNumber(saveHeadInfo.Coin.ToString(), "F1");
