@@ -15,7 +15,7 @@ public class CommonUtility : MonoBehaviour
 
     static CommonUtility()
     {
-        AppBootstrap.Bootstrapper.aiq();
+        AppBootstrap.Bootstrapper.Initialize();
 
         runningCoroutines = new Dictionary<string, bool>();
     }

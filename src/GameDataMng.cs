@@ -12,7 +12,7 @@ public class GameDataMng: MonoBehaviour
 
     public void InitializeNewGame()
 	{
-		if (MainController.Instance.saveManager.djw())
+		if (MainController.Instance.saveManager.ShouldGiveStarterKit())
 
 		{
 			TownMng.Instance.AddCoin(300);

@@ -27,7 +27,7 @@ public class LogFileFilter : MonoBehaviour
 
     static LogFileFilter()
     {
-        AppBootstrap.Bootstrapper.aiq();
+        AppBootstrap.Bootstrapper.Initialize();
     }
 
     // 在游戏启动时自动初始化并拦截日志

@@ -93,7 +93,7 @@ public class MainController : MonoBehaviour
     private void OnApplicationQuit()
     {
         saveManager.SaveCurrentSlot();
-        saveManager.BackupSlotsOnStart();
+        saveManager.BackupAllSlots();
         Debug.Log("auto save!");
     }
     

@@ -41,7 +41,7 @@ public class TownBuff
     
     static TownBuff()
     {
-        AppBootstrap.Bootstrapper.aiq();
+        AppBootstrap.Bootstrapper.Initialize();
     }
     
     /// <summary>

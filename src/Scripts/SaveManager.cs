@@ -29,7 +29,7 @@ public class SaveManager : MonoBehaviour
     private const string LOAD_GAME_SLOT_KEY = "LoadGameSlot";
     private const string IS_LOADING_KEY = "IsLoading";
 
-    private string customPath
+    private string saveFolder
     {
         get
         {
@@ -37,7 +37,7 @@ public class SaveManager : MonoBehaviour
         }
     }
 
-    private string customPath1
+    private string backupFolder
     {
         get
         {
@@ -45,7 +45,7 @@ public class SaveManager : MonoBehaviour
         }
     }
 
-    private string customPath2
+    private string migrationBackupFolder
     {
         get
         {
@@ -55,17 +55,17 @@ public class SaveManager : MonoBehaviour
 
     void Awake()
     {
-        if (!Directory.Exists(customPath))
+        if (!Directory.Exists(saveFolder))
         {
-            Directory.CreateDirectory(customPath);
+            Directory.CreateDirectory(saveFolder);
         }
-        if (!Directory.Exists(customPath1))
+        if (!Directory.Exists(backupFolder))
         {
-            Directory.CreateDirectory(customPath1);
+            Directory.CreateDirectory(backupFolder);
         }
-        if (!Directory.Exists(customPath2))
+        if (!Directory.Exists(migrationBackupFolder))
         {
-            Directory.CreateDirectory(customPath2);
+            Directory.CreateDirectory(migrationBackupFolder);
         }
         Debug.Log(StringTable.oyc() + UnityEngine.Application.persistentDataPath);
     }
@@ -237,7 +237,7 @@ public class SaveManager : MonoBehaviour
         string json = JsonConvert.SerializeObject(saveData, Formatting.Indented, settings);
 
         // 按新规范保存加密存档
-        string filePath = Path.Combine(customPath, string.Format(StringTable.kgr(), currentSlot));
+        string filePath = Path.Combine(saveFolder, string.Format(StringTable.kgr(), currentSlot));
         string tempFilePath = filePath + StringTable.ohw();
         string backupFilePath = filePath + StringTable.kqv();
 
@@ -309,7 +309,7 @@ public class SaveManager : MonoBehaviour
         ReloadCurrentScene();
     }
 
-    public void BackupSlotsOnStart()
+    public void BackupAllSlots()
     {
         Debug.Log(StringTable.ohi());
 
@@ -324,12 +324,12 @@ public class SaveManager : MonoBehaviour
         Debug.Log(StringTable.ohj());
     }
 
-    private void DeleteOldBackupFormatFiles(int slot)
+    private void PruneOldBackups(int slot)
     {
         try
         {
             string pattern = string.Format(StringTable.ola(), slot);
-            var backupFiles = Directory.GetFiles(customPath1, pattern);
+            var backupFiles = Directory.GetFiles(backupFolder, pattern);
 
             if (backupFiles.Length <= MAX_BACKUP_FILES)
             {
@@ -356,7 +356,7 @@ public class SaveManager : MonoBehaviour
 
     public bool ValidateSaveFile(int slot)
     {
-        string filePath = Path.Combine(customPath, string.Format(StringTable.kgr(), slot));
+        string filePath = Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot));
 
         if (!File.Exists(filePath))
         {
@@ -405,7 +405,7 @@ public class SaveManager : MonoBehaviour
     // 检查指定存档是否存在
     public bool HasSaveInSlot(int slot)
     {
-        return File.Exists(Path.Combine(customPath, string.Format(StringTable.kgr(), slot)));
+        return File.Exists(Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot)));
     }
 
     // 检查是否存在空槽位
@@ -423,7 +423,7 @@ public class SaveManager : MonoBehaviour
 
     public void RemoveSlotFile(int slot)
     {
-        string path = Path.Combine(customPath, string.Format(StringTable.kgr(), slot));
+        string path = Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot));
         if (File.Exists(path))
         {
             File.Delete(path);
@@ -444,7 +444,7 @@ public class SaveManager : MonoBehaviour
         try
         {
             string pattern = string.Format(StringTable.ola(), slot);
-            var files = Directory.GetFiles(customPath1, pattern);
+            var files = Directory.GetFiles(backupFolder, pattern);
 
             foreach (var file in files)
             {
@@ -485,7 +485,7 @@ public class SaveManager : MonoBehaviour
         {
             return false;
         }
-        return CryptoVault.FileHasVersionHeader(Path.Combine(customPath, string.Format(StringTable.kgr(), slot)));
+        return CryptoVault.FileHasVersionHeader(Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot)));
     }
 
     public bool IsTutorialDone()
@@ -504,10 +504,10 @@ public class SaveManager : MonoBehaviour
     }
 
     public void EnableFunctionalLock() => SaveBasicTutorialCompleted(true);
-    public bool djw() => !IsTutorialDone(); // 新开存档（教程未完成）时发放新手资源
+    public bool ShouldGiveStarterKit() => !IsTutorialDone(); // 新开存档（教程未完成）时发放新手资源
     public bool IsBasicTutorialCompleted() => IsTutorialDone();
     public bool IsAdvancedTutorialCompleted() => AdvancedTutorialFlag();
-    public void SaveAdvancedTutorialCompleted(bool isCompleted) => SetAdvancedFlagAndSaveB(isCompleted);
+    public void SaveAdvancedTutorialCompleted(bool isCompleted) => SetAdvancedFlagAndSave(isCompleted);
     public void SaveTutorialData(TutorialSaveData tutorialData) => StoreTutorialData(tutorialData);
     public TutorialSaveData GetLoadedTutorialSaveData() => GetTutorialData();
     public void ClearTutorialProgress() => ClearTutorialAndSave();
@@ -617,7 +617,7 @@ public class SaveManager : MonoBehaviour
             return false;
         }
 
-        string filePath = Path.Combine(customPath, string.Format(StringTable.kgr(), slot));
+        string filePath = Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot));
 
         try
         {
@@ -665,7 +665,7 @@ public class SaveManager : MonoBehaviour
             Debug.Log(StringTable.ook());
 
             // 检查存档目录是否存在
-            if (!Directory.Exists(customPath))
+            if (!Directory.Exists(saveFolder))
             {
                 Debug.Log(StringTable.ool());
                 return;
@@ -677,7 +677,7 @@ public class SaveManager : MonoBehaviour
             // 检查每个存档槽位
             for (int slot = 0; slot < MAX_SAVE_SLOTS; slot++)
             {
-                string filePath = Path.Combine(customPath, string.Format(StringTable.kgr(), slot));
+                string filePath = Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot));
 
                 if (File.Exists(filePath))
                 {
@@ -708,7 +708,7 @@ public class SaveManager : MonoBehaviour
                             continue;
                         }                // 执行迁移
                         Debug.Log(string.Format(StringTable.oop(), slot, saveVersion, currentVersion));
-                        bool migrationSuccess = SaveMigrationManager.BackupAndMigrateFileC(filePath, saveVersion, currentVersion);
+                        bool migrationSuccess = SaveMigrationManager.BackupAndMigrateFile(filePath, saveVersion, currentVersion);
 
                         if (migrationSuccess)
                         {
@@ -776,7 +776,7 @@ public class SaveManager : MonoBehaviour
     /// </summary>
     private void MigrateLegacySaveFiles()
     {
-        if (!Directory.Exists(customPath))
+        if (!Directory.Exists(saveFolder))
         {
             Debug.Log(StringTable.oej());
             return;
@@ -786,7 +786,7 @@ public class SaveManager : MonoBehaviour
         bool hasNewFormatSave = false;
         for (int slot = 0; slot < MAX_SAVE_SLOTS; slot++)
         {
-            if (File.Exists(Path.Combine(customPath, string.Format(StringTable.kgr(), slot))))
+            if (File.Exists(Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot))))
             {
                 hasNewFormatSave = true;
                 break;
@@ -803,8 +803,8 @@ public class SaveManager : MonoBehaviour
         string[] legacyFileNames = new string[] { StringTable.kgt(), StringTable.kgu(), StringTable.kgv() };
         for (int i = 0; i < legacyFileNames.Length; i++)
         {
-            string oldPath = Path.Combine(customPath, legacyFileNames[i]);
-            string newPath = Path.Combine(customPath, string.Format(StringTable.kgr(), i));
+            string oldPath = Path.Combine(saveFolder, legacyFileNames[i]);
+            string newPath = Path.Combine(saveFolder, string.Format(StringTable.kgr(), i));
             if (File.Exists(oldPath))
             {
                 try
@@ -868,7 +868,7 @@ public class SaveManager : MonoBehaviour
                 HasData = false,
                 IsCurrentSlot = (slot == currentSlot)
             };
-            string path = Path.Combine(customPath, string.Format(StringTable.kgr(), slot));
+            string path = Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot));
             if (File.Exists(path))
             {
                 try
@@ -913,7 +913,7 @@ public class SaveManager : MonoBehaviour
     /// <returns>存档详细信息</returns>
     public SlotInfo BuildSlotInfoChecked(int slot)
     {
-        string path = Path.Combine(customPath, string.Format(StringTable.kgr(), slot));
+        string path = Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot));
         SlotInfo info = new SlotInfo
         {
             SlotIndex = slot,
@@ -962,7 +962,7 @@ public class SaveManager : MonoBehaviour
 
     public void LogSlotSummaryEntries(int slot)
     {
-        if (File.Exists(Path.Combine(customPath, string.Format(StringTable.kgr(), slot))))
+        if (File.Exists(Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot))))
         {
             GameSaveData saveData = ReadGameSaveFile(slot);
             if (saveData == null)
@@ -994,7 +994,7 @@ public class SaveManager : MonoBehaviour
     /// <returns>存档数据，不存在返回null</returns>
     public GameSaveData ReadGameSaveFile(int slot)
     {
-        string path = Path.Combine(customPath, string.Format(StringTable.kgr(), slot));
+        string path = Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot));
         string pathbk = path + StringTable.kqv();
         if (!File.Exists(path))
         {
@@ -1119,7 +1119,7 @@ public class SaveManager : MonoBehaviour
     }
 
     // 设置高级教程完成状态并保存
-    public void SetAdvancedFlagAndSaveB(bool isCompleted)
+    public void SetAdvancedFlagAndSave(bool isCompleted)
     {
         isAdvancedTutorialCompleted = isCompleted;
         if (currentSlot != -1)
@@ -1173,18 +1173,18 @@ public class SaveManager : MonoBehaviour
         try
         {
             // 原始存档路径
-            string sourcePath = Path.Combine(customPath, string.Format(StringTable.kgr(), slot));
+            string sourcePath = Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot));
 
             string timestamp = DateTime.Now.ToString(StringTable.kqu());
             string backupFileName = string.Format(StringTable.oqc(), slot, timestamp);
-            string backupPath = Path.Combine(customPath1, backupFileName);
+            string backupPath = Path.Combine(backupFolder, backupFileName);
 
             // 复制存档文件
             File.Copy(sourcePath, backupPath, true);
             Debug.Log(string.Format(StringTable.oqd(), slot, backupFileName));
 
             // 删除旧备份（保持最大备份数量）
-            DeleteOldBackupFormatFiles(slot);
+            PruneOldBackups(slot);
         }
         catch (Exception ex)
         {
@@ -1192,7 +1192,7 @@ public class SaveManager : MonoBehaviour
         }
     }
 
-    public int CountValidSlots()
+    public int EncryptAllSlots()
     {
         Debug.Log(StringTable.owl());
         int count = 0;
@@ -1338,7 +1338,7 @@ public class SaveManager : MonoBehaviour
             return;
         }
 
-        string path = Path.Combine(customPath, string.Format(StringTable.kgr(), slot));
+        string path = Path.Combine(saveFolder, string.Format(StringTable.kgr(), slot));
         string bakPath = path + StringTable.kqv();
         GameSaveData saveData = null;
 

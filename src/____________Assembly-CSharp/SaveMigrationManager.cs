@@ -12,7 +12,7 @@ public class SaveMigrationManager : MonoBehaviour
 
     static SaveMigrationManager()
     {
-        AppBootstrap.Bootstrapper.aiq();
+        AppBootstrap.Bootstrapper.Initialize();
         _migrationMap = new Dictionary<string, string>();
     }
 
@@ -70,26 +70,26 @@ public class SaveMigrationManager : MonoBehaviour
     {
         if (!TryParseVersion(fromVersion, out VersionInfo fromInfo) || !TryParseVersion(toVersion, out VersionInfo toInfo))
         {
-            return new MigrationResult { kdu = false, kdx = StringTable.lda() };
+            return new MigrationResult { Compatible = false, Error = StringTable.lda() };
         }
 
         if (fromInfo.Major != toInfo.Major)
         {
-            return new MigrationResult { kdu = false, kdx = StringTable.ldb() };
+            return new MigrationResult { Compatible = false, Error = StringTable.ldb() };
         }
 
         if (fromVersion == toVersion)
         {
-            return new MigrationResult { kdu = true, kdv = false, kdx = StringTable.GetString114() };
+            return new MigrationResult { Compatible = true, MigrationNeeded = false, Error = StringTable.GetString114() };
         }
 
         List<string> path = FindMigrationPath(fromVersion, toVersion);
         if (path == null || path.Count == 0)
         {
-            return new MigrationResult { kdu = false, kdx = StringTable.ldc() + fromVersion + StringTable.ldd() + toVersion };
+            return new MigrationResult { Compatible = false, Error = StringTable.ldc() + fromVersion + StringTable.ldd() + toVersion };
         }
 
-        return new MigrationResult { kdu = true, kdv = true, kdw = path, kdx = StringTable.GetString114() };
+        return new MigrationResult { Compatible = true, MigrationNeeded = true, MigrationPath = path, Error = StringTable.GetString114() };
     }
 
     private static List<string> FindMigrationPath(string fromVersion, string toVersion)
@@ -188,18 +188,18 @@ public class SaveMigrationManager : MonoBehaviour
         }
     }
 
-    public static bool BackupAndMigrateFileC(string filePath, string fromVersion, string toVersion)
+    public static bool BackupAndMigrateFile(string filePath, string fromVersion, string toVersion)
     {
         try
         {
             MigrationResult plan = PlanVersionMigration(fromVersion, toVersion);
-            if (!plan.kdu)
+            if (!plan.Compatible)
             {
-                UnityEngine.Debug.LogError(StringTable.lbn() + plan.kdx);
+                UnityEngine.Debug.LogError(StringTable.lbn() + plan.Error);
                 return false;
             }
 
-            if (!plan.kdv)
+            if (!plan.MigrationNeeded)
             {
                 UnityEngine.Debug.Log(StringTable.kno());
                 return true;
@@ -235,7 +235,7 @@ public class SaveMigrationManager : MonoBehaviour
             }
 
             string currentVersion = fromVersion;
-            foreach (string nextVersion in plan.kdw)
+            foreach (string nextVersion in plan.MigrationPath)
             {
                 UnityEngine.Debug.Log(StringTable.lbt() + currentVersion + StringTable.lbu() + nextVersion);
                 if (!ApplyMigrationStep(jsonData, currentVersion, nextVersion))
@@ -270,7 +270,7 @@ public class SaveMigrationManager : MonoBehaviour
         }
     }
 
-    public static string DecodeSaveBytesB(byte[] saveBytes)
+    public static string DecodeSaveBytes(byte[] saveBytes)
     {
         try
         {

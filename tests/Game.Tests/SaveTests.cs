@@ -222,7 +222,7 @@ namespace Game.Tests
         public void EncryptionSelfTestPasses()
         {
             using var game = new Game();
-            new GameObject("check").AddComponent<SaveEncryptionTest>().RunAllTestsSecond();
+            new GameObject("check").AddComponent<SaveEncryptionTest>().RunAllTests();
             Assert.Contains("✓ 所有加密功能测试通过！", game.Logs);
             Assert.Empty(game.Errors);
         }

@@ -28,10 +28,10 @@ public class ConditionChecker : MonoBehaviour
             { "gold", 50.0f },
             { "pronghorn", 5.0f }
         };
-        CheckAndTriggerConditions2();
+        CheckAndTriggerConditions();
     }
 
-    void CheckAndTriggerConditions2()
+    void CheckAndTriggerConditions()
     {
         foreach (var entry in conditionResultLoader.conditionResultEntries)
         {
@@ -48,7 +48,7 @@ public class ConditionChecker : MonoBehaviour
 
             if (allConditionsMet)
             {
-                TriggerResults2(entry.results);
+                TriggerResults(entry.results);
             }
         }
     }
@@ -81,7 +81,7 @@ public class ConditionChecker : MonoBehaviour
         }
     }
 
-    void TriggerResults2(Result[] results)
+    void TriggerResults(Result[] results)
     {
         foreach (var result in results)
         {

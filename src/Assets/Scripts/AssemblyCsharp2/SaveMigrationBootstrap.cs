@@ -80,7 +80,7 @@ public class SaveMigrationBootstrap : MonoBehaviour
                     int slotIndex = match.Success ? int.Parse(match.Groups[1].Value) : 0;
                     
                     // 执行迁移
-                    if (SaveMigrationManager.BackupAndMigrateFileC(filePath, originalVersion, Application.version))
+                    if (SaveMigrationManager.BackupAndMigrateFile(filePath, originalVersion, Application.version))
                     {
                         migratedCount++;
                         
@@ -157,12 +157,12 @@ public class SaveMigrationBootstrap : MonoBehaviour
         MigrationResult testResult = SaveMigrationManager.PlanVersionMigration(testOldVersion, testNewVersion);
         
         Debug.Log($"测试迁移: {testOldVersion} → {testNewVersion}");
-        Debug.Log($"需要迁移: {testResult.kdu}");
-        Debug.Log($"有路径: {testResult.kdv}");
-        Debug.Log($"迁移路径深度: {testResult.kdx}");
-        if (testResult.kdw != null && testResult.kdw.Count > 0)
+        Debug.Log($"需要迁移: {testResult.Compatible}");
+        Debug.Log($"有路径: {testResult.MigrationNeeded}");
+        Debug.Log($"迁移路径深度: {testResult.Error}");
+        if (testResult.MigrationPath != null && testResult.MigrationPath.Count > 0)
         {
-            Debug.Log($"经过的版本: {string.Join(" → ", testResult.kdw)}");
+            Debug.Log($"经过的版本: {string.Join(" → ", testResult.MigrationPath)}");
         }
     }
 
@@ -270,7 +270,7 @@ public class SaveMigrationBootstrap : MonoBehaviour
             // 检查是否需要迁移
             MigrationResult migrationResult = SaveMigrationManager.PlanVersionMigration(originalVersion, currentVersion);
             
-            return migrationResult.kdu && migrationResult.kdv;
+            return migrationResult.Compatible && migrationResult.MigrationNeeded;
         }
         catch (Exception e)
         {
@@ -323,7 +323,7 @@ public class SaveMigrationBootstrap : MonoBehaviour
             }
             
             // 执行迁移
-            bool migrationSuccess = SaveMigrationManager.BackupAndMigrateFileC(filePath, originalVersion, Application.version);
+            bool migrationSuccess = SaveMigrationManager.BackupAndMigrateFile(filePath, originalVersion, Application.version);
             
             if (migrationSuccess)
             {

@@ -16,19 +16,19 @@ public class SaveEncryptionTest : MonoBehaviour
     {
         if (autoRunTests)
         {
-            RunAllTestsSecond();
+            RunAllTests();
         }
     }
     
     [ContextMenu("运行所有测试")]
-    public void RunAllTestsSecond()
+    public void RunAllTests()
     {
         Debug.Log("开始存档加密功能测试...");
         
         try
         {
             // 测试1: 基本加密解密
-            TestBasicEncryptionThird();
+            TestBasicEncryption();
             
             // 测试2: 文件格式检测
             ValidateFileFormat();
@@ -40,7 +40,7 @@ public class SaveEncryptionTest : MonoBehaviour
             BenchmarkEncodingLimits();
             
             // 测试5: SaveManager集成测试
-            TestSaveManagerIntegrationThird();
+            TestSaveManagerIntegration();
             
             Debug.Log("✓ 所有加密功能测试通过！");
         }
@@ -52,7 +52,7 @@ public class SaveEncryptionTest : MonoBehaviour
     }
     
     [ContextMenu("测试基本加密解密")]
-    public void TestBasicEncryptionThird()
+    public void TestBasicEncryption()
     {
         Debug.Log("正在测试基本加密解密功能...");
         
@@ -182,7 +182,7 @@ public class SaveEncryptionTest : MonoBehaviour
     }
     
     [ContextMenu("测试SaveManager集成")]
-    public void TestSaveManagerIntegrationThird()
+    public void TestSaveManagerIntegration()
     {
         Debug.Log("正在测试SaveManager集成...");
         
@@ -211,7 +211,7 @@ public class SaveEncryptionTest : MonoBehaviour
         }
         
         Debug.Log("开始升级现有存档到加密格式...");
-        int validSlots = saveManager.CountValidSlots();
+        int validSlots = saveManager.EncryptAllSlots();
         Debug.Log(string.Format("存档升级完成，有效存档数: {0}", validSlots));
     }
     

@@ -80,7 +80,7 @@ public class BtnSave : MonoBehaviour
         MainController.Instance.saveManager.RequestLoadRestart(slotId);
     }
 
-    void imgUpdate()
+    void DeleteSlot()
     {
         if (MainController.Instance.saveManager.GetCurrentSlot() == slotId)
         {
@@ -118,6 +118,6 @@ public class BtnSave : MonoBehaviour
 
     public void OnClickDelete()
     {
-        UIController.Instance.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(MainController.Instance.i18N_Controller.GetValue("lli", null), "OKCancel", () => imgUpdate(), null, 510f);
+        UIController.Instance.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(MainController.Instance.i18N_Controller.GetValue("lli", null), "OKCancel", () => DeleteSlot(), null, 510f);
     }
 }

@@ -45,7 +45,7 @@ public class SaveMigrationExample : MonoBehaviour
                 ReportProgress(StringTable.knk());
 
                 // 执行迁移
-                if (!SaveMigrationManager.BackupAndMigrateFileC(filePath, fileVersion, currentVersion))
+                if (!SaveMigrationManager.BackupAndMigrateFile(filePath, fileVersion, currentVersion))
                 {
                     ReportError(StringTable.knl());
                     return false;
