@@ -56,8 +56,8 @@ namespace Example
             DebugButton("btn_hero", debug, townMng.HeroJoinDebug);
             DebugButton("btn_build", debug, townMng.BuildDebug);
             DebugButton("btn_monster", debug, townMng.MonsterJoinDebug);
-            DebugButton("btn_decor", debug, () => MenuDataManager.Instance.DebugUnlockDecorateAlt());
-            DebugButton("btn_item", debug, () => MenuDataManager.Instance.DebugAddItemHighRange());
+            DebugButton("btn_decor", debug, () => MenuDataManager.Instance.DebugUnlockDecorate());
+            DebugButton("btn_item", debug, () => MenuDataManager.Instance.DebugAddItem());
             DebugButton("btn_close", debug, () => ui.pnDebug.SetActive(false));
             var tester = Ui("TutorialTester", debug).AddComponent<TutorialTester>();
             tester.stepSelector = Ui("stepSelector", tester.transform).AddComponent<Dropdown>();

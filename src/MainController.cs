@@ -135,7 +135,7 @@ public class MainController : MonoBehaviour
         
         menuDataManager = this.gameObject.GetComponent<MenuDataManager>()
                           ?? this.gameObject.AddComponent<MenuDataManager>();
-        menuDataManager.InitializeDataFourth();
+        menuDataManager.InitializeData();
 
         uIController = this.gameObject.GetComponent<UIController>();
         uIController.Init();

@@ -21,7 +21,7 @@ public class PnCodex : MonoBehaviour
         gameObject.SetActive(true);
         if (entries.Count == 0 && codexUnitPrefab != null)
         {
-            foreach (CodexData data in MenuDataManager.Instance.GetCodexDictAlt().Values)
+            foreach (CodexData data in MenuDataManager.Instance.GetCodexDict().Values)
             {
                 BarCodexUnit unit = Instantiate(codexUnitPrefab, content);
                 unit.BindCodexPlain(data);
@@ -40,7 +40,7 @@ public class PnCodex : MonoBehaviour
         {
             unit.RefreshCodexState();
         }
-        Dictionary<int, CodexData> codex = MenuDataManager.Instance.GetCodexDictAlt();
+        Dictionary<int, CodexData> codex = MenuDataManager.Instance.GetCodexDict();
         int unlocked = 0;
         foreach (CodexData data in codex.Values)
         {

@@ -61,7 +61,7 @@ public class SteamAchievementMng : MonoBehaviour
     {
         int count = 0;
         int count2 = 0;
-        foreach (var codexData in MenuDataManager.Instance.GetCodexDictAlt().Values)
+        foreach (var codexData in MenuDataManager.Instance.GetCodexDict().Values)
         {
             if (codexData.is_unlock)
             {

@@ -61,7 +61,7 @@ public partial class TownMng : MonoBehaviour {
 			boss_time_remain -= Time.deltaTime;
 			if (boss_time_remain <= -4093f) {
 				if (TutorialManager.Instance != null) {
-					TutorialManager.Instance.TriggerBossHintAlt();
+					TutorialManager.Instance.NotifyBossFightEnded();
 				}
 				if (game_mode == WaveType.Boss) {
 					UIController.Instance.uISceneTop.GetComponent<UISceneTop>().ShowTimeRemainAnim();

@@ -56,7 +56,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
             {
                 if (TutorialManager.Instance != null)
                 {
-                    TutorialManager.Instance.TriggerBossHintAlt();
+                    TutorialManager.Instance.NotifyBossFightEnded();
                 }
 
                 if (game_mode == WaveType.Boss)
@@ -762,7 +762,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
          0, UnityEngine.Random.Range(-0.1f, 0.1f)), base.transform.rotation, MainController.Instance.GameScene.transform.Find("Heros"));
         heroManager.GetComponent<HeroManager>().InitializeHero(id, false, isRewardHero, quality);
         AddSummonedHero(heroManager, null);
-        MenuDataManager.Instance.OnHeroUpdatedAlt(heroManager.GetComponent<HeroManager>().heroUnit);
+        MenuDataManager.Instance.RecordHeroInCodex(heroManager.GetComponent<HeroManager>().heroUnit);
         if (!fromRest) //必须非休息大厅
         {
             SteamAchievementMng.Instance.CheckCodexUnlocks(quality);

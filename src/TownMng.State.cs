@@ -54,7 +54,7 @@ public partial class TownMng : MonoBehaviour {
             boss_time_remain -= Time.deltaTime;
             if (boss_time_remain <= -6477f) {
                 if (TutorialManager.Instance != null)
-                    TutorialManager.Instance.TriggerBossHintAlt ();
+                    TutorialManager.Instance.NotifyBossFightEnded ();
                 if (game_mode == WaveType.Boss) {
                     UIController.Instance.uISceneTop.GetComponent<UISceneTop> ().OnLevelEndUI ();
                     ClearBossMonsters ();

@@ -102,7 +102,7 @@ public class SaveManager : MonoBehaviour
         saveData.genMonsterData = MenuDataManager.Instance.genMonsterData;
         saveData.decorateDataList = MenuDataManager.Instance.decorateDataList;
         saveData.monsterDropDict = MenuDataManager.Instance.monsterDropDict;
-        saveData.codexDataDict = MenuDataManager.Instance.GetCodexDictAlt();
+        saveData.codexDataDict = MenuDataManager.Instance.GetCodexDict();
         saveData.autoGenMonsterData = MenuDataManager.Instance.autoGenMonsterData;
         saveData.inventoryDataDict = MenuDataManager.Instance.inventoryDataDict;
         saveData.bar_data = MenuDataManager.Instance.bar_data;
@@ -1553,7 +1553,7 @@ public class SaveManager : MonoBehaviour
         // 恢复图鉴数据（保留quality和is_unlock属性）
         foreach (var loadedData in saveData.codexDataDict.Values)
         {
-            CodexData getdata = MenuDataManager.Instance.GetCodexSecond(loadedData.hero_id);
+            CodexData getdata = MenuDataManager.Instance.GetCodex(loadedData.hero_id);
             if (getdata != null)
             {
                 getdata.quality = loadedData.quality;

@@ -157,7 +157,7 @@ namespace Game.Tests
         // A decoration brought back built, as a save brings it back.
         internal static DecorateController Built(int id, float x)
         {
-            var data = MenuDataManager.Instance.FindDecorateByIdThird(id);
+            var data = MenuDataManager.Instance.FindDecorateById(id);
             data.is_unlock = data.is_created = data.is_build = true;
             data.build_pos = new Vector3(x, 0f, 0f);
             return MainController.Instance.buildController.BuildDecorate(data).GetComponent<DecorateController>();
@@ -179,8 +179,8 @@ namespace Game.Tests
             var inventory = MenuDataManager.Instance.inventoryDataDict;
             Town.GemCount = 10;                                                 // tablets
             DebugGives(game, new[] { 20002, 20005 }, ("9101", 20), ("9102", 20));
-            var field = MenuDataManager.Instance.FindDecorateByIdThird(20002);
-            var cat = MenuDataManager.Instance.FindDecorateByIdThird(20005);
+            var field = MenuDataManager.Instance.FindDecorateById(20002);
+            var cat = MenuDataManager.Instance.FindDecorateById(20005);
             game.Input.Click("decorateTab");
             game.Input.Click("btn_create");                                 // the rows are sorted: the lucky cat comes first
             Assert.True(cat.is_created);

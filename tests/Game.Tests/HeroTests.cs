@@ -307,7 +307,7 @@ namespace Game.Tests
         public void TheInfoPanelSendsAHeroToTheBarAndItsRowInTheListBringsItBack()
         {
             using var game = StartWithoutTutorial();
-            var data = MenuDataManager.Instance.FindDecorateByIdThird(20038);   // a bar, brought back built by a save
+            var data = MenuDataManager.Instance.FindDecorateById(20038);   // a bar, brought back built by a save
             data.is_unlock = data.is_created = data.is_build = true;
             data.build_pos = new Vector3(300f, 0f, 0f);
             MainController.Instance.buildController.BuildDecorate(data);

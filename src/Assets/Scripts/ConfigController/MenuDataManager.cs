@@ -76,7 +76,7 @@ public class MenuDataManager : MonoBehaviour
     /// <summary>
     /// 初始化菜单数据
     /// </summary>
-    public void InitializeDataFourth()
+    public void InitializeData()
     {
         pnDecorateData = new PnDecorateData();
         pnDecorateData.ResetProgress();
@@ -154,7 +154,7 @@ public class MenuDataManager : MonoBehaviour
     /// <summary>
     /// 英雄更新时刷新图鉴
     /// </summary>
-    public void OnHeroUpdatedAlt(HeroUnit hero)
+    public void RecordHeroInCodex(HeroUnit hero)
     {
         if (hero.isHeroicSpirit)
         {
@@ -181,7 +181,7 @@ public class MenuDataManager : MonoBehaviour
     /// <summary>
     /// 获取图鉴数据
     /// </summary>
-    public CodexData GetCodexAlt(int heroId)
+    public CodexData GetCodex(int heroId)
     {
         CodexData codexData;
         if (codexDataDict.TryGetValue(heroId, out codexData))
@@ -196,14 +196,9 @@ public class MenuDataManager : MonoBehaviour
     /// <summary>
     /// 获取图鉴数据
     /// </summary>
-    public Dictionary<int, CodexData> GetCodexDictAlt ()
+    public Dictionary<int, CodexData> GetCodexDict ()
     {
         return codexDataDict;
-    }
-
-    public CodexData GetCodexSecond(int heroId)
-    {
-        return GetCodexAlt(heroId);
     }
 
     /// <summary>
@@ -225,7 +220,7 @@ public class MenuDataManager : MonoBehaviour
     /// <summary>
     /// 用于装饰
     /// </summary>
-    public void DebugUnlockDecorateAlt()
+    public void DebugUnlockDecorate()
     {
         int decorate_id;
         string decorate_input = DebugController.Instance.btn_decor_input.GetComponent<TMP_InputField>().text;
@@ -269,7 +264,7 @@ public class MenuDataManager : MonoBehaviour
     /// <summary>
     /// 调试-添加物品到物品栏
     /// </summary>
-    public void DebugAddItemHighRange()
+    public void DebugAddItem()
     {
         string item_id = DebugController.Instance.item_ID_input.GetComponent<TMP_InputField>().text;
         int item_id_int;
@@ -314,7 +309,7 @@ public class MenuDataManager : MonoBehaviour
         CurrencyEntry item = CurrencyTable.GetById(item_id_int.ToString());
         if (item != null)
         {
-            AddInventoryItemAlt(item.GetId().ToString(), num);
+            AddInventoryItem(item.GetId().ToString(), num);
             ok = true;
         }
 
@@ -331,7 +326,7 @@ public class MenuDataManager : MonoBehaviour
     /// <summary>
     /// 添加物品到物品栏
     /// </summary>
-    public void AddInventoryItemAlt(string item_id, int num)
+    public void AddInventoryItem(string item_id, int num)
     {
         if (inventoryDataDict.ContainsKey(item_id))
         {
@@ -375,7 +370,7 @@ public class MenuDataManager : MonoBehaviour
     /// <summary>
     /// 根据ID获取装饰物
     /// </summary>
-    public DecorateData FindDecorateByIdThird(int id)
+    public DecorateData FindDecorateById(int id)
     {
         return decorateDataList.FirstOrDefault(x => x.id == id);
     }
@@ -409,7 +404,7 @@ public class MenuDataManager : MonoBehaviour
     /// <summary>
     /// 根据已建造的装饰物重新计算奥体板子
     /// </summary>
-    public void RecalculateTabletAlt()
+    public void RecalculateTablets()
     {
         pnDecorateData.c_tablet = 0;
         foreach (DecorateData decorateData in decorateDataList)

@@ -188,7 +188,7 @@ public class PnDecorate : MonoBehaviour
     //坏境数据发生变动时调用，同步数据和界面
     public void RefreshBars()
     {
-        MenuDataManager.Instance.RecalculateTabletAlt();
+        MenuDataManager.Instance.RecalculateTablets();
 
         //让所有横条更新
         foreach (Transform tmp in content)
@@ -300,7 +300,7 @@ public class PnDecorate : MonoBehaviour
             {
                 SteamAchievementMng.Instance.ReportDecorateMaxLevel();
             }
-            MenuDataManager.Instance.RecalculateTabletAlt();
+            MenuDataManager.Instance.RecalculateTablets();
 
             UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vfh(), null), Strings.StringTable.GetString158(), null, 0f);
             ShowUpgradeTooltip();

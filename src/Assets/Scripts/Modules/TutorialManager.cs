@@ -168,7 +168,7 @@ public class TutorialManager : MonoBehaviour
     }
 
     // 辅助方法 - 只启用怪物标签和设置标签
-    private void DeactivateMainMenuTab1AndTab2()
+    private void LimitMainMenuToMonsterAndSettingTabs()
     {
         if (UIController.Instance.uIMainMenu != null)
         {
@@ -337,7 +337,7 @@ public class TutorialManager : MonoBehaviour
     }
 
     // 辅助方法 - 在指定房间生成生物
-    private void SpawnMonsterInRoom(string monsterId, int spawnNum, Vector3 offset)
+    private void SpawnItemAtAltar(string monsterId, int spawnNum, Vector3 offset)
     {
         if (TownMng.Instance != null && TownMng.Instance.altar != null)
         {
@@ -379,7 +379,7 @@ public class TutorialManager : MonoBehaviour
             {
                 FXController.Instance.SpawnWithOffset(FXController.Instance.fx_monster_born, TownMng.Instance.altar.transform,
                     fx_spawn_offset);
-                SpawnMonsterInRoom(UIMainMenu.FoodItemId, spawnAmount, fx_spawn_offset);
+                SpawnItemAtAltar(UIMainMenu.FoodItemId, spawnAmount, fx_spawn_offset);
             }
 
             // 最后一批不需要等待
@@ -477,7 +477,7 @@ public class TutorialManager : MonoBehaviour
     /// <summary>
     /// 触发击杀boss的提示事件
     /// </summary>
-    public void TriggerBossHintAlt()
+    public void NotifyBossFightEnded()
     {
         if (currentStep == TutorialStep.SummonAndKillBoss || currentStep == TutorialStep.BossFightTip)
         {
@@ -587,7 +587,7 @@ public class TutorialManager : MonoBehaviour
         // 执行步骤开始回调
         stepData.onStepStart?.Invoke();
 
-        RunwhenStartStep(step);
+        RunWhenStartStep(step);
         
         // 处理步骤的特殊情况
         if (step == TutorialStep.Completed || step == TutorialStep.ExtraTutorialCompleted)
@@ -732,7 +732,7 @@ public class TutorialManager : MonoBehaviour
     /// 在开始步骤时设置界面状态
     /// </summary>
     /// <param name="step"></param>
-    private void RunwhenStartStep(TutorialStep step)
+    private void RunWhenStartStep(TutorialStep step)
     {
         bool loadedFromSave = isSaveLoaded; // 是否是从存档恢复的步骤
         if (isSaveLoaded)
@@ -782,7 +782,7 @@ public class TutorialManager : MonoBehaviour
                 DeactivateNoNeedButtons();
                 ActivateFoodButton();
                 UnlockPlayerAutoSpawn();
-                DeactivateMainMenuTab1AndTab2();
+                LimitMainMenuToMonsterAndSettingTabs();
                 break;
             case TutorialStep.BossFightTip:
                 Debug.Log($"教程：当前步骤是{TutorialStep.BossFightTip}");
@@ -792,7 +792,7 @@ public class TutorialManager : MonoBehaviour
                 DeactivateNoNeedButtons();
                 ActivateFoodButton();
                 UnlockPlayerAutoSpawn();
-                DeactivateMainMenuTab1AndTab2();
+                LimitMainMenuToMonsterAndSettingTabs();
                 ActivateTopUI();
                 HideAllBuildingPanels();
 
@@ -801,7 +801,7 @@ public class TutorialManager : MonoBehaviour
                 {
                     FXController.Instance.SpawnWithOffset(FXController.Instance.fx_monster_born,
                         TownMng.Instance.altar.transform, new Vector3(-5,5,-0.1f));
-                    SpawnMonsterInRoom(IconService_Arena.MONSTER_ID_MASTEROFARTS, 10, new Vector3(-5f, 5f, -0.1f));
+                    SpawnItemAtAltar(TutorialReward.HonorItemId, 10, new Vector3(-5f, 5f, -0.1f));
                 }
 
                 break;
@@ -810,7 +810,7 @@ public class TutorialManager : MonoBehaviour
                 DeactivateNoNeedButtons();
                 ActivateFoodButton();
                 UnlockPlayerAutoSpawn();
-                DeactivateMainMenuTab1AndTab2();
+                LimitMainMenuToMonsterAndSettingTabs();
                 ActivateTopUI();
                 HideAllBuildingPanels();
                 ActivateHeroButtons();
@@ -873,7 +873,7 @@ public class TutorialManager : MonoBehaviour
                 {
                     FXController.Instance.SpawnWithOffset(FXController.Instance.fx_monster_born,
                         TownMng.Instance.altar.transform, new Vector3(-5f, 5f, -0.1f));
-                    SpawnMonsterInRoom(IconService_Arena.MONSTER_ID_MASTEROFARTS, 10, new Vector3(-5f, 5f, -0.1f));
+                    SpawnItemAtAltar(TutorialReward.HonorItemId, 10, new Vector3(-5f, 5f, -0.1f));
                 }
 
                 DeactivateNoNeedButtons();
@@ -889,7 +889,7 @@ public class TutorialManager : MonoBehaviour
                 DeactivateNoNeedButtons();
                 ActivateFoodButton();
                 UnlockPlayerAutoSpawn();
-                DeactivateMainMenuTab1AndTab2();
+                LimitMainMenuToMonsterAndSettingTabs();
                 break;
             case TutorialStep.SummonAndKillBoss:
                 if (!loadedFromSave)
@@ -900,14 +900,14 @@ public class TutorialManager : MonoBehaviour
                 DeactivateNoNeedButtons();
                 ActivateFoodButton();
                 UnlockPlayerAutoSpawn();
-                DeactivateMainMenuTab1AndTab2();
+                LimitMainMenuToMonsterAndSettingTabs();
                 ActivateTopUI();
                 break;
             case TutorialStep.UpgradeHouse:
                 DeactivateNoNeedButtons();
                 ActivateFoodButton();
                 UnlockPlayerAutoSpawn();
-                DeactivateMainMenuTab1AndTab2();
+                LimitMainMenuToMonsterAndSettingTabs();
                 ActivateTopUI();
                 HideAllBuildingPanels();
                 break;
@@ -920,7 +920,7 @@ public class TutorialManager : MonoBehaviour
                 DeactivateNoNeedButtons();
                 ActivateFoodButton();
                 UnlockPlayerAutoSpawn();
-                DeactivateMainMenuTab1AndTab2();
+                LimitMainMenuToMonsterAndSettingTabs();
                 ActivateTopUI();
                 HideAllBuildingPanels();
                 ActivateHeroButtons();
@@ -1180,7 +1180,7 @@ public class TutorialManager : MonoBehaviour
             Debug.Log("教程：完成额外引导");
 
             TownMng.Instance.ClearBuildingArrows();
-            DestoryAltarMagicCircleArrow();
+            DestroyAltarMagicCircleArrow();
         }
         else
         {
@@ -1300,7 +1300,7 @@ public class TutorialManager : MonoBehaviour
     #endregion
 
     // 销毁魔法阵在祭坛
-    private void DestoryAltarMagicCircleArrow()
+    private void DestroyAltarMagicCircleArrow()
     {
         if (fx_empty_room_arrow_ins != null)
         {

@@ -406,7 +406,7 @@ public class MonsterManager : CreatureManager, IGauge
             SteamAchievementMng.Instance.CountBossKill(monsterID);
 
             if (TutorialManager.Instance != null) {
-                TutorialManager.Instance.TriggerBossHintAlt();
+                TutorialManager.Instance.NotifyBossFightEnded();
             }
         }
 

@@ -175,7 +175,7 @@ public class UnlockCondition: MonoBehaviour
                         break;
 
                     case UnlockConditionType.DecorateIdOwned:
-                        condition.current_value = MenuDataManager.Instance.FindDecorateByIdThird(int.Parse(condition.TargetId)).is_unlock ? 1 : 0;
+                        condition.current_value = MenuDataManager.Instance.FindDecorateById(int.Parse(condition.TargetId)).is_unlock ? 1 : 0;
                         if (condition.current_value == 0)
                         {
                             return false;
@@ -412,7 +412,7 @@ public class UnlockCondition: MonoBehaviour
                         break;
 
                     case UnlockConditionType.DecorateIdOwned:
-                        condition.current_value = MenuDataManager.Instance.FindDecorateByIdThird(int.Parse(condition.TargetId)).is_unlock ? 1 : 0;
+                        condition.current_value = MenuDataManager.Instance.FindDecorateById(int.Parse(condition.TargetId)).is_unlock ? 1 : 0;
                         if (condition.current_value == 0)
                         {
                             return false;
@@ -649,7 +649,7 @@ public class UnlockCondition: MonoBehaviour
                         break;
 
                     case UnlockConditionType.DecorateIdOwned:
-                        condition.current_value = MenuDataManager.Instance.FindDecorateByIdThird(int.Parse(condition.TargetId)).is_unlock ? 1 : 0;
+                        condition.current_value = MenuDataManager.Instance.FindDecorateById(int.Parse(condition.TargetId)).is_unlock ? 1 : 0;
                         if (condition.current_value == 0)
                         {
                             return false;

@@ -8,9 +8,9 @@ public class HintController : MonoBehaviour
     public string[] msgList;
 
     private Coroutine voiceRoutine;
-    private Coroutine gearVoiceRoutine;
+    private Coroutine riteHintRoutine;
     private bool voiceActive;
-    private bool gearVoiceActive;
+    private bool riteHintActive;
     private bool equipHintVisible;
 
     public float minInterval = 120f; // 2분
@@ -122,25 +122,25 @@ public class HintController : MonoBehaviour
     }
     public void StartAltarLoop()
     {
-        if (gearVoiceActive) return;
-        if (gearVoiceRoutine != null)
+        if (riteHintActive) return;
+        if (riteHintRoutine != null)
         {
-            StopCoroutine(gearVoiceRoutine);
-            gearVoiceRoutine = null;
+            StopCoroutine(riteHintRoutine);
+            riteHintRoutine = null;
         }
-        gearVoiceActive = true;
-        gearVoiceRoutine = StartCoroutine(GearVoice());
+        riteHintActive = true;
+        riteHintRoutine = StartCoroutine(RiteHintRoutine());
     }
     public void StopAltarLoop()
     {
-        if (gearVoiceRoutine != null)
+        if (riteHintRoutine != null)
         {
-            StopCoroutine(gearVoiceRoutine);
-            gearVoiceRoutine = null;
+            StopCoroutine(riteHintRoutine);
+            riteHintRoutine = null;
         }
-        gearVoiceActive = false;
+        riteHintActive = false;
     }
-    IEnumerator GearVoice()
+    IEnumerator RiteHintRoutine()
     {
         yield return new WaitForSeconds(5f);
         while (true) // 30초 단위로 말을 건다.

@@ -35,7 +35,7 @@ public class PnDecorateLvupInfo : MonoBehaviour
     private void LateUpdate()
     {
         if(followTarget != null)
-            transform.position = followTarget.position + new Vector3(0, 42+38*MenuDataManager.Instance.FindDecorateByIdThird(data.id).ReadSplitCounts(data.id, data.lv).Count, 0);
+            transform.position = followTarget.position + new Vector3(0, 42+38*MenuDataManager.Instance.FindDecorateById(data.id).ReadSplitCounts(data.id, data.lv).Count, 0);
         else
             transform.position = UIController.Instance.pnDecorateInfo.transform.position + new Vector3(0f, 50f, 0f);
 
@@ -95,7 +95,7 @@ public class PnDecorateLvupInfo : MonoBehaviour
             Destroy(item.gameObject);
 
         //Find RequireItemInfo
-        var _requireItemInfo = MenuDataManager.Instance.FindDecorateByIdThird(newData.id);
+        var _requireItemInfo = MenuDataManager.Instance.FindDecorateById(newData.id);
 
         if (_requireItemInfo.ReadSplitCounts(newData.id, newData.lv).Count > 0)
         {

@@ -142,7 +142,7 @@ public class BarDecorate : MonoBehaviour
             UIController.Instance.ShowSimplePanel(MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.building_upgrate_fail_has_max, null), UIController.tiptexttype.WARNING, null, 0f);
             return;
         }
-        if (TownMng.Instance.CanMeetLimit("tablet", int.Parse(MenuDataManager.Instance.FindDecorateByIdThird(data.id).GetEntryTitle(data.lv)), "tablet") && TownMng.Instance.ValidateRequirements(MenuDataManager.Instance.FindDecorateByIdThird(data.id).ReadPipeCounts(data.lv)))
+        if (TownMng.Instance.CanMeetLimit("tablet", int.Parse(MenuDataManager.Instance.FindDecorateById(data.id).GetEntryTitle(data.lv)), "tablet") && TownMng.Instance.ValidateRequirements(MenuDataManager.Instance.FindDecorateById(data.id).ReadPipeCounts(data.lv)))
         {
 
             if (data.is_build)
@@ -150,9 +150,9 @@ public class BarDecorate : MonoBehaviour
                 TownMng.Instance.FindDecorate(data.id.ToString()).GetComponent<DecorateController>().OnTierLocked();
             }
 
-            TownMng.Instance.TrySpendCurrency("tablet", int.Parse(MenuDataManager.Instance.FindDecorateByIdThird(data.id).GetEntryTitle(data.lv)), "tablet");
+            TownMng.Instance.TrySpendCurrency("tablet", int.Parse(MenuDataManager.Instance.FindDecorateById(data.id).GetEntryTitle(data.lv)), "tablet");
 
-            TownMng.Instance.TrySpendAll(MenuDataManager.Instance.FindDecorateByIdThird(data.id).ReadPipeCounts(data.lv));
+            TownMng.Instance.TrySpendAll(MenuDataManager.Instance.FindDecorateById(data.id).ReadPipeCounts(data.lv));
 
             data.lv++;
 

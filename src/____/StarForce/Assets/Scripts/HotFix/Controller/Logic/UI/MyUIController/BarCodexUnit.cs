@@ -37,7 +37,7 @@ public class BarCodexUnit : MonoBehaviour
         img_character.SetNativeSize();
         img_codex_bg.GetComponent<InfoMouseEvent>().OnEnterChanged += ShowHoverInfo;
         img_codex_bg.GetComponent<InfoMouseEvent>().OnExitChanged += OnHoverExit;
-        CodexData new_data = MenuDataManager.Instance.GetCodexAlt(data.hero_id);
+        CodexData new_data = MenuDataManager.Instance.GetCodex(data.hero_id);
         if (new_data.is_unlock)
         {
             img_character.color = new Color(1, 1, 1, 1);
@@ -64,7 +64,7 @@ public class BarCodexUnit : MonoBehaviour
     /// </summary>
     public void RefreshCodexState()
     {
-        codexData = MenuDataManager.Instance.GetCodexAlt(codexData.hero_id);//刷新数据
+        codexData = MenuDataManager.Instance.GetCodex(codexData.hero_id);//刷新数据
         var lang = MainController.Instance.i18N_Controller.language;
         bool dirty = cacheLang != lang;
         string heroIdTxt = codexData.hero_id.ToString();
@@ -84,7 +84,7 @@ public class BarCodexUnit : MonoBehaviour
         if (codexData.is_unlock)
         {
             img_character.color = new Color(1, 1, 1, 1);
-            img_codex_bg.sprite = sp_quality[MenuDataManager.Instance.GetCodexSecond(codexData.hero_id).quality];
+            img_codex_bg.sprite = sp_quality[MenuDataManager.Instance.GetCodex(codexData.hero_id).quality];
             content.gameObject.SetActive(true);
             GeneGray(false);
         }
