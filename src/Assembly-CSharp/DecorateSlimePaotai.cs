@@ -37,7 +37,7 @@ public class DecorateSlimePaotai : DecorateController
 					if (UnityEngine.Random.value < (float)this.data.lv * 0.025f && !component.monsterUnit.isBoss)
 					{
 						Buff fear = new FearBuff(2f, null);
-						component.buffManager.vw(fear);
+						component.buffManager.AddBuff(fear);
 					}
 				}
 			}
@@ -47,7 +47,7 @@ public class DecorateSlimePaotai : DecorateController
 				if (UnityEngine.Random.value < (float)this.data.lv * 0.025f && !component.monsterUnit.isBoss)
 				{
 					Buff frozen = new FrozenBuff(2f, false, 1, FXController.Instance.fx_buff_frozen);
-					component.buffManager.vw(frozen);
+					component.buffManager.AddBuff(frozen);
 				}
 			}
 		}
@@ -57,7 +57,7 @@ public class DecorateSlimePaotai : DecorateController
 			if (UnityEngine.Random.value < (float)this.data.lv * 0.015f)
 			{
 				Buff poison = new PoisonBuff(5f, (float)this.data.lv * 15f, true, 10, FXController.Instance.fx_buff_poison);
-				component.buffManager.vw(poison);
+				component.buffManager.AddBuff(poison);
 			}
 		}
 		component.TakeDamage(value, null, 1f, 0f, default(Vector3), Strings.StringTable.se(), false);

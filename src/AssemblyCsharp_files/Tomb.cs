@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-public class Tomb : MonoBehaviour, IGauge
+public class Tomb : MonoBehaviour, ISpriteHeight
 {
     public int gold;
 
@@ -29,7 +29,7 @@ public class Tomb : MonoBehaviour, IGauge
 
     public DecorateStoneSword decorateStoneSword = null;
 
-    float IGauge.Amount
+    float ISpriteHeight.SpriteHeight
     {
         get
         {
@@ -138,9 +138,9 @@ public class Tomb : MonoBehaviour, IGauge
     private void FollowMouse()
     {
         mousePosition = MainController.Instance.playerController.mousePosition;
-        if (MainController.Instance.playerController.mousePosition.y < MainController.Instance.GameScene.transform.Find("Canvas").position.y + ((IGauge)this).Amount / 2f)
-            MainController.Instance.playerController.mousePosition.y = MainController.Instance.GameScene.transform.Find("Canvas").position.y + ((IGauge)this).Amount / 2f;
-        transform.position = new Vector3(MainController.Instance.playerController.mousePosition.x, MainController.Instance.playerController.mousePosition.y - ((IGauge)this).Amount / 2f + 5f, transform.position.z);
+        if (MainController.Instance.playerController.mousePosition.y < MainController.Instance.GameScene.transform.Find("Canvas").position.y + ((ISpriteHeight)this).SpriteHeight / 2f)
+            MainController.Instance.playerController.mousePosition.y = MainController.Instance.GameScene.transform.Find("Canvas").position.y + ((ISpriteHeight)this).SpriteHeight / 2f;
+        transform.position = new Vector3(MainController.Instance.playerController.mousePosition.x, MainController.Instance.playerController.mousePosition.y - ((ISpriteHeight)this).SpriteHeight / 2f + 5f, transform.position.z);
         MainController.Instance.playerController.GrabGobj = gameObject;
     }
 

@@ -114,16 +114,16 @@ public class MagicManager : MonoBehaviour
 
         foreach (BuffDataRow item in BuffDataTable.gkk())
         {
-            if (item.gjm() == name && item.gjo() == level)
+            if (item.GetSkillName() == name && item.GetLevel() == level)
             {
-                unit.param2 = float.Parse(item.gjs());
-                unit.cooldown = float.Parse(item.gjw());
-                unit.base_damage = float.Parse(item.gjy());
-                unit.base_hor_force = float.Parse(item.gka());
-                unit.base_ver_force = float.Parse(item.gkc());
-                unit.cast_radius_mul = float.Parse(item.gke());
-                unit.param1 = float.Parse(item.gjq());
-                unit.param3 = float.Parse(item.gju());
+                unit.param2 = float.Parse(item.GetAttackMultiplier());
+                unit.cooldown = float.Parse(item.GetCooldown());
+                unit.base_damage = float.Parse(item.GetDamage());
+                unit.base_hor_force = float.Parse(item.GetHorForce());
+                unit.base_ver_force = float.Parse(item.GetVerForce());
+                unit.cast_radius_mul = float.Parse(item.GetRadius());
+                unit.param1 = float.Parse(item.GetDuration());
+                unit.param3 = float.Parse(item.GetAttackSpeedMultiplier());
 
             }
         }

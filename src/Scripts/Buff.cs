@@ -147,9 +147,9 @@ public abstract class Buff
 		return null;
 	}
 
-	public void SetSuspended(bool b)
+	public void SetRestoring(bool b)
 	{
-		this.isSuspended = b;
+		this.isRestoring = b;
 	}
 
 	public virtual void AttachUnit(MemberUnit target)
@@ -227,7 +227,7 @@ public abstract class Buff
 	public int maxStacks;
 
 	[NonSerialized]
-	protected bool isSuspended;
+	protected bool isRestoring;
 
 	[NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The field is serializable and the settings 'Obfuscate SerializeAble fields' got deactivated.")]
 	public int currentStacks = 1;

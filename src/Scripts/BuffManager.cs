@@ -97,8 +97,6 @@ public class BuffManager : MonoBehaviour
 		}
 	}
 
-	public void vw(Buff buff) => this.AddBuff(buff);
-
 	private List<string> expiredBuffKeys = new List<string>();
 
 	public void AssignOwner(MemberUnit unit)

@@ -1650,9 +1650,9 @@ public class SaveManager : MonoBehaviour
 
             foreach (var kvp in hero.GetComponent<HeroManager>().heroUnit.activeBuffs.ToList())
             {
-                kvp.Value.SetSuspended(true);
+                kvp.Value.SetRestoring(true);
                 kvp.Value.AttachUnit(hero.GetComponent<HeroManager>().heroUnit);
-                kvp.Value.SetSuspended(false);
+                kvp.Value.SetRestoring(false);
             }
         }
         foreach (var save in saveData.eggs)
@@ -1763,9 +1763,9 @@ public class SaveManager : MonoBehaviour
                     {
                         foreach (var kvp in monsterObject.GetComponent<MonsterManager>().monsterUnit.activeBuffs.ToList())
                         {
-                            kvp.Value.SetSuspended(true);
+                            kvp.Value.SetRestoring(true);
                             kvp.Value.AttachUnit(monsterObject.GetComponent<MonsterManager>().monsterUnit);
-                            kvp.Value.SetSuspended(false);
+                            kvp.Value.SetRestoring(false);
                         }
                     }
                     if (monsterObject.transform.position.y < -10f)

@@ -11,7 +11,7 @@ using Strings;
 [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of compatibility component: Unity - Compatibility : The class or base class contains some serializeable fields and the 'Serialize Fields' settings is deactivated.")]
 [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
 [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Obfuscation of MonoBehaviours in Unity Assemblies got deactivated by settings.")]
-public class HeroManager : CreatureManager, IGauge
+public class HeroManager : CreatureManager, ISpriteHeight
 {
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     [Header("[必填]")]
@@ -94,7 +94,7 @@ public class HeroManager : CreatureManager, IGauge
 
     [SerializeField][OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The field is serializable and the settings 'Obfuscate SerializeAble fields' got deactivated.")]
     float _spriteHeight;
-    float IGauge.Amount { get => _spriteHeight; set => _spriteHeight = value; }
+    float ISpriteHeight.SpriteHeight { get => _spriteHeight; set => _spriteHeight = value; }
 
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public bool autoTreeHeal;
@@ -1379,7 +1379,7 @@ public class HeroManager : CreatureManager, IGauge
             fsm.ChangeState(NpcBehavior.grab);
         }
         GetComponent<CapsuleCollider>().excludeLayers = 768;
-        float halfHeight = ((IGauge)this).Amount / 2f;
+        float halfHeight = ((ISpriteHeight)this).SpriteHeight / 2f;
         if (MainController.Instance.playerController.mousePosition.y < MainController.Instance.GameScene.transform.Find(StringTable.StringAt1067()).position.y + halfHeight)
         {
             MainController.Instance.playerController.mousePosition.y = MainController.Instance.GameScene.transform.Find(StringTable.StringAt1067()).position.y + halfHeight;
@@ -1617,9 +1617,9 @@ public class HeroManager : CreatureManager, IGauge
         fsm = GetComponent<FSM>();
         fsm.Init();
         RestoreState();
-        if (((IGauge)this).Amount == 0)
+        if (((ISpriteHeight)this).SpriteHeight == 0)
         {
-            ((IGauge)this).Amount = transform.Find(StringTable.CachedString3256()).GetComponent<SpriteRenderer>().bounds.size.y;
+            ((ISpriteHeight)this).SpriteHeight = transform.Find(StringTable.CachedString3256()).GetComponent<SpriteRenderer>().bounds.size.y;
         }
         rd = GetComponent<Rigidbody>();
         this.spriteMaterial = transform.Find(StringTable.CachedString3256()).GetComponent<SpriteRenderer>().material; // 获取人物身体上材质

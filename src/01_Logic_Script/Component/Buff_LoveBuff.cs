@@ -98,7 +98,7 @@ public class LoveBuff : Buff
                 }
                 monster.monsterUnit.isCharm = true;
                 monster.target = null;
-                if (this.isSuspended)
+                if (this.isRestoring)
                 {
                     return;
                 }

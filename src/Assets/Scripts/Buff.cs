@@ -64,10 +64,10 @@ public class BurnBuff : Buff
             currentBurnEffect = GameObject.Instantiate(burnEffectPrefab, targetObject.transform.position, Quaternion.identity);
             currentBurnEffect.transform.SetParent(targetObject.transform);
 
-            var gauge = targetObject.GetComponents<MonoBehaviour>().OfType<IGauge>().FirstOrDefault();
+            var gauge = targetObject.GetComponents<MonoBehaviour>().OfType<ISpriteHeight>().FirstOrDefault();
             if (gauge != null)
             {
-                var height_ = gauge.Amount;
+                var height_ = gauge.SpriteHeight;
                 currentBurnEffect.transform.localPosition = Vector3.zero;
                 currentBurnEffect.transform.position = currentBurnEffect.transform.position + new Vector3(0, height_ / 5, 0);
             }
@@ -212,7 +212,7 @@ public class FearBuff : Buff
     public override void AttachUnit(MemberUnit target)
     {
         base.AttachUnit(target);
-        if (isSuspended)
+        if (isRestoring)
         {
             return;
         }

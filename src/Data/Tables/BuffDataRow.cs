@@ -5,21 +5,13 @@ using CSVTool;
 public class BuffDataRow : CsvRow
 {
     public string GetSkillName() => Cell("name");
-    public string gjm() => GetSkillName();
-    public string translate => GetSkillName();
     public string GetLevel() => Cell("level");
-    public string gjo() => GetLevel();
     public string GetDuration() => Cell("param1");
-    public string gjq() => GetDuration();
     public string GetAttackMultiplier() => Cell("param2");
-    public string gjs() => GetAttackMultiplier();
     public string GetAttackSpeedMultiplier() => Cell("param3");
-    public string gju() => GetAttackSpeedMultiplier();
-    public string gjw() => Cell("cooldown");
-    public string value => gjw();
-    public string gjy() => Cell("damage");
-    public string getDamage() => gjy();
-    public string gka() => Cell("hor_force");
-    public string gkc() => Cell("ver_force");
-    public string gke() => Cell("radius");
+    public string GetCooldown() => Cell("cooldown");
+    public string GetDamage() => Cell("damage");
+    public string GetHorForce() => Cell("hor_force");
+    public string GetVerForce() => Cell("ver_force");
+    public string GetRadius() => Cell("radius");
 }

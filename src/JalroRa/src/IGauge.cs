@@ -1,4 +1,4 @@
-public interface IGauge
+public interface ISpriteHeight
 {
-	float Amount { get; set; }
+	float SpriteHeight { get; set; }
 }

@@ -34,7 +34,7 @@ public static class RageBuffExtensions
         RageBuff rageBuff = unit.GetBuffOrNull(StringTable.GetString205()) as RageBuff;
         if (rageBuff != null)
         {
-            return rageBuff.GetAttackSpeedRate();
+            return rageBuff.GetAttackSpeedMultiplier();
         }
         return 1f;
     }

@@ -27,12 +27,12 @@ public class ShieldBuff : Buff
         maxStacks = 5;
         foreach (var item in BuffDataTable.gkk())
         {
-            if (item.gjm() == StringTable.GetString204())
+            if (item.GetSkillName() == StringTable.GetString204())
             {
-                if (item.gjo() == level.ToString())
+                if (item.GetLevel() == level.ToString())
                 {
-                    duration = float.Parse(item.gjq());
-                    shieldAmount = float.Parse(item.gju());
+                    duration = float.Parse(item.GetDuration());
+                    shieldAmount = float.Parse(item.GetAttackSpeedMultiplier());
                 }
             }
         }
@@ -162,11 +162,11 @@ public class ShieldBuff : Buff
 
             var gauge = target
                 .GetComponents<MonoBehaviour>()
-                .OfType<IGauge>()
+                .OfType<ISpriteHeight>()
                 .FirstOrDefault();
             if (gauge != null)
             {
-                _ = gauge.Amount;
+                _ = gauge.SpriteHeight;
                 // 保持相对父级的局部坐标为 (0,0,0)
                 currentShieldEffect.transform.localPosition = Vector3.zero;
             }

@@ -15,7 +15,7 @@ using Random = UnityEngine.Random;
 [NotObfuscatedCause("Namespace: Because of compatibility component: Unity - Compatibility : The class or base class contains some serializeable fields and the 'Serialize Fields' settings is deactivated.")]
 [NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
 [NotObfuscatedCause("Namespace: Obfuscation of MonoBehaviours in Unity Assemblies got deactivated by settings.")]
-public class MonsterManager : CreatureManager, IGauge
+public class MonsterManager : CreatureManager, ISpriteHeight
 {
     [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public string monsterID;
@@ -117,7 +117,7 @@ public class MonsterManager : CreatureManager, IGauge
         "Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public GameObject emoji;
 
-    float IGauge.Amount { get => _spriteHeight; set => _spriteHeight = value; }
+    float ISpriteHeight.SpriteHeight { get => _spriteHeight; set => _spriteHeight = value; }
 
     public virtual void RestoreFromSave(MonsterSaveData data)
     {
@@ -680,15 +680,15 @@ public class MonsterManager : CreatureManager, IGauge
             lastMousePosition = MainController.Instance.playerController.mousePosition;
             if (MainController.Instance.playerController.mousePosition.y <
                 MainController.Instance.GameScene.transform.Find("Ground").position.y +
-                ((IGauge)this).Amount / 2) {
+                ((ISpriteHeight)this).SpriteHeight / 2) {
                 MainController.Instance.playerController.mousePosition.y =
                     MainController.Instance.GameScene.transform.Find("Ground").position.y +
-                    ((IGauge)this).Amount / 2;
+                    ((ISpriteHeight)this).SpriteHeight / 2;
             }
 
             transform.position = new Vector3(MainController.Instance.playerController.mousePosition.x,
                 MainController.Instance.playerController.mousePosition.y -
-                ((IGauge)this).Amount / 2 + 10, transform.position.z);
+                ((ISpriteHeight)this).SpriteHeight / 2 + 10, transform.position.z);
         }
     }
 

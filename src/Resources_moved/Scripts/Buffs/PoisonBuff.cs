@@ -82,10 +82,10 @@ public class PoisonBuff : Buff
                 poisonEffectInstance = Object.Instantiate(poisonEffectPrefab, member.transform.position, Quaternion.identity);
                 poisonEffectInstance.transform.SetParent(member.transform);
 
-                var gauge = member.GetComponents<MonoBehaviour>().OfType<IGauge>().FirstOrDefault();
+                var gauge = member.GetComponents<MonoBehaviour>().OfType<ISpriteHeight>().FirstOrDefault();
                 if (gauge != null)
                 {
-                    float yOffset = gauge.Amount;
+                    float yOffset = gauge.SpriteHeight;
                     poisonEffectInstance.transform.localPosition = Vector3.zero;
                     poisonEffectInstance.transform.position += new Vector3(0, yOffset / 5f, 0);
                 }

@@ -241,10 +241,10 @@ public class DecorateData
         }
         if (kind == Strings.StringTable.GetString212())
         {
-            kind = BuffDataTable.gki(buffKey).gjs();
-            detailA = BuffDataTable.gki(buffKey).gju();
-            detailB = BuffDataTable.gki(buffKey).gjw();
-            buffKey = BuffDataTable.gki(buffKey).gjq();
+            kind = BuffDataTable.gki(buffKey).GetAttackMultiplier();
+            detailA = BuffDataTable.gki(buffKey).GetAttackSpeedMultiplier();
+            detailB = BuffDataTable.gki(buffKey).GetCooldown();
+            buffKey = BuffDataTable.gki(buffKey).GetDuration();
         }
         return new string[] { scaleText, buffKey, kind, detailA, detailB };
     }
@@ -253,7 +253,7 @@ public class DecorateData
 
     public float ReadScaledValueC()
     {
-        return float.Parse(BuffDataTable.gki(AbilityTable.frm(this.GetEntryKey(this.id, this.lv)).frc()).gke()) * 50f;
+        return float.Parse(BuffDataTable.gki(AbilityTable.frm(this.GetEntryKey(this.id, this.lv)).frc()).GetRadius()) * 50f;
     }
 
     public string GetEntryKey(int a, int b)

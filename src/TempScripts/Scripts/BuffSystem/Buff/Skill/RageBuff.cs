@@ -102,7 +102,7 @@ public class RageBuff : Buff
 
         RemoveBuffStats(); // 적용된 스탯 제거
         DisableRageEffect();
-        DisableHitEffect();
+        ResetAppliedBonuses();
     }
 
     /// <summary>
@@ -144,13 +144,13 @@ public class RageBuff : Buff
         float currentAttackBonus = currentAttackMultiplier - 1f;
         float currentAttackSpeedBonus = currentAttackSpeedMultiplier - 1f;
 
-        bool updateAttack = isSuspended || currentAttackBonus > lastAppliedAttackBonus;
-        bool updateAttackSpeed = isSuspended || currentAttackSpeedBonus > lastAppliedAttackSpeedBonus;
+        bool updateAttack = isRestoring || currentAttackBonus > lastAppliedAttackBonus;
+        bool updateAttackSpeed = isRestoring || currentAttackSpeedBonus > lastAppliedAttackSpeedBonus;
 
         // 공격력 보너스 업데이트
         if (updateAttack)
         {
-            if (lastAppliedAttackBonus != 0f && !isSuspended)
+            if (lastAppliedAttackBonus != 0f && !isRestoring)
             {
                 target.RemoveExactModifier(Strings.StringTable.GetString358(), lastAppliedAttackBonus, BuffSource.Buff, buffId);
             }
@@ -161,7 +161,7 @@ public class RageBuff : Buff
         // 공격속도 보너스 업데이트
         if (updateAttackSpeed)
         {
-            if (lastAppliedAttackSpeedBonus != 0f && !isSuspended)
+            if (lastAppliedAttackSpeedBonus != 0f && !isRestoring)
             {
                 target.RemoveExactModifier(Strings.StringTable.GetString294(), lastAppliedAttackSpeedBonus, BuffSource.Buff, buffId);
             }
@@ -255,7 +255,7 @@ public class RageBuff : Buff
     /// <summary>
     /// 적용된 보너스 기록 초기화
     /// </summary>
-    private void DisableHitEffect()
+    private void ResetAppliedBonuses()
     {
         lastAppliedAttackBonus = 0f;
         lastAppliedAttackSpeedBonus = 0f;
@@ -282,7 +282,7 @@ public class RageBuff : Buff
     /// <summary>
     /// 현재 공격속도 배율
     /// </summary>
-    public float GetAttackSpeedRate()
+    public float GetAttackSpeedMultiplier()
     {
         return CalculateAttackSpeedMultiplier();
     }

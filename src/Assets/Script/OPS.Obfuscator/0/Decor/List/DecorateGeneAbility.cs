@@ -250,10 +250,10 @@ public class DecorateMagicTower : DecorateController {
             return;
         }
         Debug.Log(kjd);
-        UIController.gUIController.UIMagic.GetComponent<UIMagic>().BeginCast(BuffDataTable.getConstStr(kjd).translate, this);
+        UIController.gUIController.UIMagic.GetComponent<UIMagic>().BeginCast(BuffDataTable.getConstStr(kjd).GetSkillName(), this);
     }
     public void LoadCooldownFromData() {
-        data.cd_current = float.Parse(BuffDataTable.getConstStr(kjd).value);
+        data.cd_current = float.Parse(BuffDataTable.getConstStr(kjd).GetCooldown());
     }
 }
 
