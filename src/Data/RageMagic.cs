@@ -54,7 +54,7 @@ public class RageMagic : MonoBehaviour
             }
             else
             {
-                AddBuffFirren(col.gameObject);
+                StackRage(col.gameObject);
                 heroCount++;
             }
 
@@ -73,7 +73,7 @@ public class RageMagic : MonoBehaviour
             buffManager.ApplyBuffDirect(buff);
         }
     }
-    void AddBuffFirren(GameObject target)
+    void StackRage(GameObject target)
     {
         HeroUnit heroUnit = target.GetComponent<HeroManager>()?.heroUnit;
         if (heroUnit != null && heroUnit.IsBuffActive(Strings.StringTable.GetString205()) && target.GetComponent<BuffManager>() != null)

@@ -73,14 +73,14 @@ public class ShieldMagic : MonoBehaviour
 
             if (!ShieldBuffExtensions.HasActiveShield(hm.heroUnit))
             {
-                ApplyTeamGetMagicBuffToHero(hm.gameObject);
+                ApplyShieldBuff(hm.gameObject);
                 hitCount++;
 
                 BuffGainEffect(hm.gameObject);
             }
             else
             {
-                MagicIncreaseParms(hm.gameObject);
+                StackShield(hm.gameObject);
                 hitCount++;
             }
         }
@@ -102,7 +102,7 @@ public class ShieldMagic : MonoBehaviour
     /// <summary>
     /// 职业可以叠加的BUFF
     /// </summary>
-    private void ApplyTeamGetMagicBuffToHero(GameObject target)
+    private void ApplyShieldBuff(GameObject target)
     {
         BuffManager buffManager = target.GetComponent<BuffManager>();
         if (buffManager == null)
@@ -126,7 +126,7 @@ public class ShieldMagic : MonoBehaviour
     }
 
 
-    private void MagicIncreaseParms(GameObject target)
+    private void StackShield(GameObject target)
     {
         HeroUnit heroUnit = target.GetComponent<HeroManager>()?.heroUnit;
         if (heroUnit == null || !heroUnit.IsBuffActive(StringTable.GetString204()))
@@ -140,6 +140,6 @@ public class ShieldMagic : MonoBehaviour
             return;
         }
 
-        ApplyTeamGetMagicBuffToHero(target);
+        ApplyShieldBuff(target);
     }
 }

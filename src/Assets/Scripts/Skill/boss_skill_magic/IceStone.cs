@@ -30,7 +30,7 @@ public class IceStone : MonoBehaviour
         {
             other.gameObject.GetComponent<MonsterManager>().TakeDamage(this.base_damage, null, this.base_hor_force, this.base_ver_force, default(Vector3), Strings.StringTable.se(), false);
 
-            ApplyParalyze(other.gameObject, ScriptLocalization.bossstuff.slow_down, this.param3);
+            ApplySlow(other.gameObject, ScriptLocalization.bossstuff.slow_down, this.param3);
         }
     }
 
@@ -42,7 +42,7 @@ public class IceStone : MonoBehaviour
     /// <param name="obj"></param>
     /// <param name="buffName"></param>
     /// <param name="chance"></param>
-    void ApplyParalyze(GameObject obj, string buffName, float chance)
+    void ApplySlow(GameObject obj, string buffName, float chance)
     {
         // 先检查生成目标是否已死亡
         MonsterManager mm = obj.GetComponent<MonsterManager>();

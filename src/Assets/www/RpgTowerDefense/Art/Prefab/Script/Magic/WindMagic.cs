@@ -16,8 +16,8 @@ public class WindMagic : MonoBehaviour
 
     public float detectionRadius = 100f;
 
-    private LayerMask monsterLayer = 1 << 8;
-    private LayerMask heroLayer = 1 << 9;
+    private LayerMask heroLayer = 1 << 8;
+    private LayerMask monsterLayer = 1 << 9;
 
     private bool isMoving = false;
     private float moveSpeed = 0f;
