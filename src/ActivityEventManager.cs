@@ -99,7 +99,7 @@ public class ActivityEventManager : MonoBehaviour
         string id = ids[Random.Range(0, ids.Length)];
         GameObject monster = TownMng.Instance.SpawnMonster(id, Strings.StringTable.DefaultMonsterLevel());
         monster.transform.position = TownMng.Instance.GetRandomMonsterPosition();
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, monster.transform, 15f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, monster.transform, 15f);
         unit.summon_count++;
         Debug.Log("[ActivityEvent] " + unit.eventId + " 召唤 " + id + " " + unit.summon_count + "/" + unit.max_count + "，第 " + (unit.max_summon_duration - unit.current_summon_duration).ToString("0.0") + " 秒");
     }

@@ -61,12 +61,12 @@ public class BtnCreateEgg : MonoBehaviour
 			Debug.Log((object)(StringTable.FirstHeroLogLabel() + component.hero1.GetComponent<HeroManager>().heroUnit.id + StringTable.BlessedLogSeparator() + component.hero1.GetComponent<HeroManager>().heroUnit.isBlessed + StringTable.SecondHeroLogLabel() + component.hero2.GetComponent<HeroManager>().heroUnit.id + StringTable.BlessedLogSeparator() + component.hero2.GetComponent<HeroManager>().heroUnit.isBlessed));
 			if (!component.hero1.GetComponent<HeroManager>().heroUnit.isBlessed)
 			{
-				FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_spirite, component.hero1.transform, 15f);
+				FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_spirite, component.hero1.transform, 15f);
 				component.fx_lightning_l.SetActive(value: false);
 			}
 			else if (!component.hero2.GetComponent<HeroManager>().heroUnit.isBlessed)
 			{
-				FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_spirite, component.hero2.transform, 15f);
+				FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_spirite, component.hero2.transform, 15f);
 				component.fx_lightning_r.SetActive(value: false);
 			}
 			component.CreateNewHeroEgg();
@@ -79,8 +79,8 @@ public class BtnCreateEgg : MonoBehaviour
 		else
 		{
 			Debug.Log((object)StringTable.NoBlessedHeroLogMessage());
-			FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_spirite, component.hero1.transform, 15f);
-			FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_spirite, component.hero2.transform, 15f);
+			FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_spirite, component.hero1.transform, 15f);
+			FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_spirite, component.hero2.transform, 15f);
 			component.hero1.transform.position += new Vector3(0f, 9999f, 0f);
 			component.hero2.transform.position += new Vector3(0f, 9999f, 0f);
 			component.fx_lightning_l.SetActive(value: false);

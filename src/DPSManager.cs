@@ -38,7 +38,7 @@ public class DPSManager : MonoBehaviour
     private float totalDamage = 0f; // 总伤害
     private float battleStartTime; // 战斗开始时间
     private Queue<float> damageHistory = new Queue<float>(); // 伤害历史队列
-    private float lastRecordTime = 0f; // 上次记录时间
+    private float timeSinceLastRecord = 0f; // 距上次记录的时间
     private float currentDPS = 0f; // 当前DPS
     private float avgDPS = 0f; // 平均DPS
 
@@ -67,18 +67,18 @@ public class DPSManager : MonoBehaviour
     private void Start()
     {
         battleStartTime = Time.time;
-        lastRecordTime = 0f;
+        timeSinceLastRecord = 0f;
         Debug.Log(Strings.StringTable.sfh());
     }
 
     [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : Is MonoBehaviour Method.")]
     private void Update()
     {
-        lastRecordTime += Time.deltaTime;
-        if (lastRecordTime >= recordInterval)
+        timeSinceLastRecord += Time.deltaTime;
+        if (timeSinceLastRecord >= recordInterval)
         {
             RecordDPS();
-            lastRecordTime = 0f;
+            timeSinceLastRecord = 0f;
         }
     }
 
@@ -188,7 +188,7 @@ public class DPSManager : MonoBehaviour
     /// </summary>
     public void RestartTimer()
     {
-        lastRecordTime = 0f;
+        timeSinceLastRecord = 0f;
         Debug.Log(Strings.StringTable.sfd());
     }
 

@@ -75,7 +75,7 @@ public class DecorateTownBuff : DecorateController
             TownMng.Instance.AddTownBuff(card1_townBuffs[0]);
             //买下通用卡
             TownMng.Instance.AddTownBuff(card1_townBuffs[1]);
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_card_apply, choose_cards.transform.Find("btn_card1").transform, 15);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_card_apply, choose_cards.transform.Find("btn_card1").transform, 15);
         }
         else if (_buttonName == "btn_card2")// 评级+通用1
         {
@@ -83,7 +83,7 @@ public class DecorateTownBuff : DecorateController
             TownMng.Instance.AddTownBuff(card2_townBuffs[0]);
             //买下通用卡
             TownMng.Instance.AddTownBuff(card2_townBuffs[1]);
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_card_apply, choose_cards.transform.Find("btn_card2").transform, 15);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_card_apply, choose_cards.transform.Find("btn_card2").transform, 15);
         }
         else if (_buttonName == "btn_card3")// 概率+通用1
         {
@@ -91,7 +91,7 @@ public class DecorateTownBuff : DecorateController
             TownMng.Instance.AddTownBuff(card3_townBuffs[0]);
             //买下通用卡
             TownMng.Instance.AddTownBuff(card3_townBuffs[1]);
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_card_apply, choose_cards.transform.Find("btn_card3").transform, 15);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_card_apply, choose_cards.transform.Find("btn_card3").transform, 15);
         }
         //重置卡牌
         card1_townBuffs.Clear();

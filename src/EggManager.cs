@@ -176,7 +176,7 @@ public class EggManager : MonoBehaviour
             quality = Strings.StringTable.StringAt1019();
         }
         GameObject hero = TownMng.Instance.SpawnHero(ChooseHeroId(), transform.position, quality, false, false);
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, transform, 15f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, transform, 15f);
         if (hero != null && building != null)
         {
             TownMng.Instance.AssignResidentChecked(hero, building.gameObject);

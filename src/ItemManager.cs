@@ -183,7 +183,7 @@ public class ItemManager : MonoBehaviour
         //取消进场动画
         GetComponent<Animator>().enabled = false;
 
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_item, transform, 15f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_item, transform, 15f);
         //播放溶解动画
         Dissolve();
 
@@ -208,7 +208,7 @@ public class ItemManager : MonoBehaviour
         }
 
         TownMng.Instance.items.Remove(gameObject);
-        UIController.Instance.ScreenGuidArrow.GetComponent<SceneGuidArrow>().RemoveTargetByRef(gameObject);
+        UIController.Instance.ScreenGuidArrow.GetComponent<SceneGuidArrow>().RemoveTarget(gameObject);
         Destroy(gameObject);
     }
 
@@ -249,19 +249,19 @@ public class ItemManager : MonoBehaviour
     {
         if (_itemNo == ContentTemp.aa.sw)
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_coin, transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_coin, transform, 15f);
         }
         else if (_itemNo == ContentTemp.aa.bnd)
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_honor, transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_honor, transform, 15f);
         }
         else if (_itemNo == ContentTemp.aa.hkq)
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_gem, transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_gem, transform, 15f);
         }
         else if (_itemNo == ContentTemp.aa.hkr)
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_treasure, transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_treasure, transform, 15f);
         }
         else
         {

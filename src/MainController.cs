@@ -143,7 +143,7 @@ public class MainController : MonoBehaviour
                          ?? this.gameObject.AddComponent<HintController>();
         fxController = this.gameObject.GetComponent<FXController>()
                        ?? this.gameObject.AddComponent<FXController>();
-        fxController.LoadEffectPrefabsA();
+        fxController.LoadEffectPrefabs();
         if (weaponPoolGobj.GetComponent<WeaponPool>() == null)
         {
             weaponPoolGobj.AddComponent<WeaponPool>();

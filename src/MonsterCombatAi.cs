@@ -259,7 +259,7 @@ public class MonsterCombatAi : HeroStateBase
 		if (component != null && component.buildingUnit.tax > 0)
 		{
 			float num2 = (float)component.buildingUnit.tax * 0.02f;
-			GameObject gameObject = FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_coin_particle, this.currentTarget.transform.Find(Strings.StringTable.rj()), 15f);
+			GameObject gameObject = FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_coin_particle, this.currentTarget.transform.Find(Strings.StringTable.rj()), 15f);
 			TweenHelper.RewindAndPlayTween(this.currentTarget.transform.Find((component.buildingUnit.level - 1).ToString()).gameObject, Strings.StringTable.wy());
 			gameObject.transform.Find(Strings.StringTable.crg()).GetComponent<ParticleSystem>().collision.SetPlane(0, MainController.Instance.GameScene.transform.Find(Strings.StringTable.StringAt1067()));
 			if (!this.monster.monsterUnit.isSlave)

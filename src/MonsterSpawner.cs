@@ -25,7 +25,7 @@ public class MonsterSpawner
         obj_thief.transform.position = spawnPoint.position + new Vector3(UnityEngine.Random.Range(-200, 200), UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-0.5f, 0.5f));
         if (FXController.Instance != null && FXController.Instance.fx_monster_born != null)
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, obj_thief.transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, obj_thief.transform, 15f);
         }
         else
             Debug.LogWarning(Strings.StringTable.njd());
@@ -278,7 +278,7 @@ public class MonsterSpawner
         obj_merchant.transform.position = spawnPoint.position + new Vector3(UnityEngine.Random.Range(-200, 200), UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-0.5f, 0.5f));
         if (FXController.Instance != null && FXController.Instance.fx_monster_born != null)
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, obj_merchant.transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, obj_merchant.transform, 15f);
         }
         else
             Debug.LogWarning(Strings.StringTable.njd());

@@ -66,7 +66,7 @@ public class PnTombInfo : MonoBehaviour
         this.gameObject.SetActive(false);
         cur_tomb = null;
         UIController.instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
-        UIController.instance.ScreenGuidArrow.GetComponent<SceneGuidArrow>().RemoveTargetByRef(this.gameObject);
+        UIController.instance.ScreenGuidArrow.GetComponent<SceneGuidArrow>().RemoveTarget(this.gameObject);
     }
 
     //--------快乐分割------

@@ -780,7 +780,7 @@ public class TownData
 
         TownMng.Instance.RegisterObject(eggGo);
 
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, eggGo.transform, 15);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, eggGo.transform, 15);
         Debug.Log("GOBLIN+S+DROP:” J+G+S+10+Egg.fx.see");
     }
 

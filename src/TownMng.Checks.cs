@@ -213,7 +213,7 @@ public partial class TownMng : MonoBehaviour
             var controller = building.GetComponent<BuildingController>();
             if (controller.buildingUnit.residents.Count < controller.buildingUnit.capacity)
             {
-                GameObject arrow = FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_empty_room_arrow, controller.ui_anchor.transform);
+                GameObject arrow = FXController.Instance.SpawnUnderParent(FXController.Instance.fx_empty_room_arrow, controller.ui_anchor.transform);
                 building_arrows.Add(arrow);
             }
         }
@@ -575,7 +575,7 @@ public partial class TownMng : MonoBehaviour
     public void SpawnCrystal2()
     {
         // 召唤水晶
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, -2613f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, -2613f);
         crystal = Instantiate(Resources.Load<GameObject>(StringTable.CrystalPrefabPath())
             , new Vector3(altar.transform.position.x, altar.transform.position.y - -3959f, -3536f), Quaternion.identity);
         StartCoroutine(PlaceCrystalDelayed());

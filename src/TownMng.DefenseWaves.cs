@@ -39,7 +39,7 @@ public partial class TownMng : MonoBehaviour
                 monster.GetComponent<MonsterManager>().monsterUnit.isDenfenseGeneral = true;
                 monster.transform.position = new Vector3(defenseGenMonsterPos_l.position.x, defenseGenMonsterPos_l.transform.position.y, monster.transform.position.z);
                 monster.GetComponent<Rigidbody>().AddForce(new Vector3(UnityEngine.Random.Range(1, 8) * 50000, UnityEngine.Random.Range(1, 4) * 50000, 0f), ForceMode.Impulse);
-                FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, monster.transform, 15f);
+                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, monster.transform, 15f);
                 yield return new WaitForSeconds(0.2f);
             }
 
@@ -72,7 +72,7 @@ public partial class TownMng : MonoBehaviour
                 monster.GetComponent<MonsterManager>().monsterUnit.isDenfenseGeneral = true;
                 monster.transform.position = new Vector3(defenseGenMonsterPos_r.position.x, defenseGenMonsterPos_r.transform.position.y, monster.transform.position.z);
                 monster.GetComponent<Rigidbody>().AddForce(new Vector3(-UnityEngine.Random.Range(1, 8) * 50000, UnityEngine.Random.Range(1, 4) * 50000, 0f), ForceMode.Impulse);
-                FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, monster.transform, 15f);
+                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, monster.transform, 15f);
                 yield return new WaitForSeconds(0.2f);
             }
 

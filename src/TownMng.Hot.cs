@@ -151,7 +151,7 @@ public partial class TownMng : MonoBehaviour{
         foreach (var building in buildings) {
             if (building.GetComponent<BuildingController>().buildingUnit.residents.Count < building.GetComponent<BuildingController>().buildingUnit.default_residents_num)
             {
-                var arrow = FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_empty_room_arrow, building.GetComponent<BuildingController>().ui_anchor.transform);
+                var arrow = FXController.Instance.SpawnUnderParent(FXController.Instance.fx_empty_room_arrow, building.GetComponent<BuildingController>().ui_anchor.transform);
                 building_arrows.Add(arrow);
             }
         }

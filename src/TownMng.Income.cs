@@ -320,7 +320,7 @@ public partial class TownMng : MonoBehaviour
 		{
 			if (gameObject.GetComponent<BuildingController>().buildingUnit.residents.Count < gameObject.GetComponent<BuildingController>().buildingUnit.Capacity)
 			{
-				GameObject gameObject2 = FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_empty_room_arrow, gameObject.GetComponent<BuildingController>().ui_anchor.transform);
+				GameObject gameObject2 = FXController.Instance.SpawnUnderParent(FXController.Instance.fx_empty_room_arrow, gameObject.GetComponent<BuildingController>().ui_anchor.transform);
 				this.building_arrows.Add(gameObject2);
 			}
 		}

@@ -312,7 +312,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
         else if (TrySpendCurrency("104", GetRecruitCost(), "log_summon"))
         {
 
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, -1107f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, -1107f);
             int id = PickWeightedHeroIndex();
             string quality = RollRecruitQuality();
 

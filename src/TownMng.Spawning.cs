@@ -83,7 +83,7 @@ public partial class TownMng : MonoBehaviour
 
     public void SpawnSummonCrystal()
     {
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, this.altarController.summon_anchor.transform, 8677f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_hero_born, this.altarController.summon_anchor.transform, 8677f);
         this.crystal = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>(StringTable.StringAt8450()), new Vector3(this.altar.transform.position.x, this.altar.transform.position.y + 442f, 1518f), Quaternion.identity);
         this.StartCoroutine(this.PlaceCrystalDelayed());
     }
@@ -163,7 +163,7 @@ public partial class TownMng : MonoBehaviour
 
     public void SpawnAltarCrystal()
     {
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, this.altarController.summon_anchor.transform, 2265f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_hero_born, this.altarController.summon_anchor.transform, 2265f);
         this.crystal = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>(StringTable.StringAt8464()), new Vector3(this.altar.transform.position.x, this.altar.transform.position.y - 8557f, -1255f), Quaternion.identity);
         this.StartCoroutine(this.PlaceCrystalDelayed());
     }
@@ -650,7 +650,7 @@ public partial class TownMng : MonoBehaviour
                     GameObject gameObject = this.SpawnMonster(list[UnityEngine.Random.Range(0, list.Count)], MenuDataManager.Instance.autoGenMonsterData.dif_level.ToString());
                     this.ApplyGeneralMonsterBoost(gameObject);
                     gameObject.transform.position = this.GetRandomMonsterPosition();
-                    FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, gameObject.transform, 2328f);
+                    FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, gameObject.transform, 2328f);
                     return;
                 }
             }
@@ -662,7 +662,7 @@ public partial class TownMng : MonoBehaviour
                 list2.AddRange(ConfigTable.GetLevel(this.HotLevel.ToString()).GetMonsterIds().Split('S', StringSplitOptions.None));
                 GameObject gameObject2 = this.SpawnMonster(list2[UnityEngine.Random.Range(0, list2.Count)], StringTable.StringAt8542());
                 gameObject2.transform.position = this.GetRandomMonsterPosition();
-                FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, gameObject2.transform, -7978f);
+                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, gameObject2.transform, -7978f);
             }
         }
     }

@@ -428,7 +428,7 @@ public partial class TownMng : MonoBehaviour
 
         if (TrySpendCurrency("money", GetRecruitCost(), ""))
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 5);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 5);
             var num = PickWeightedHeroIndex();
             var specialEffectQuality = RollRecruitQuality();
 

@@ -102,7 +102,7 @@ public partial class TownMng : MonoBehaviour
 
 	public void SpawnCrystal()
 	{
-		FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, this.altarController.summon_anchor.transform, 15);
+		FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_hero_born, this.altarController.summon_anchor.transform, 15);
 		this.crystal = Instantiate(Resources.Load<GameObject>(StringTable.mhb()), new Vector3(this.altar.transform.position.x, this.altar.transform.position.y - 999, 0), Quaternion.identity);
 		StartCoroutine(PlaceCrystalDelayed());
 	}

@@ -339,7 +339,7 @@ public partial class TownMng : MonoBehaviour
         }
         if (TrySpendCurrency(StringTable.SummonCostType(), GetRecruitCost(), StringTable.SummonCostTag()))
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 119f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 119f);
 
             int rarity = CalculateGenHeroRandomValueByWeight();
             string heroId = RollRecruitQuality();
@@ -424,7 +424,7 @@ public partial class TownMng : MonoBehaviour
 
     public void BossSummon()
     {
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_boss_born, altarController.summon_anchor.transform, 15f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_boss_born, altarController.summon_anchor.transform, 15f);
 
         GameObject boss = SpawnMonster(ConfigTable.GetRow(HotLevel.ToString()).GetBossMonsterId(), StringTable.DefaultMonsterLevel());
         if (hot_cycle > 0)
@@ -641,7 +641,7 @@ public partial class TownMng : MonoBehaviour
                     monster.transform.position = GetRandomMonsterPosition();
 
                     // 몬스터가 생성 이펙트
-                    FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, monster.transform, 15f);
+                    FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, monster.transform, 15f);
 
                 }
 
@@ -662,7 +662,7 @@ public partial class TownMng : MonoBehaviour
                     monster.transform.position = GetRandomMonsterPosition();
 
                     // 몬스터가 생성 이펙트
-                    FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, monster.transform, 15f);
+                    FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, monster.transform, 15f);
                 }
             }
         }
@@ -896,7 +896,7 @@ public partial class TownMng : MonoBehaviour
 
     public void PlaceAltarCrystal()
     {
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, -566f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, -566f);
 
         GameObject herb = Resources.Load<GameObject>(StringTable.CrystalPrefabPath());
         crystal = Instantiate(herb, new Vector3(altar.transform.position.x, altar.transform.position.y - 496f, 2411f), Quaternion.identity);

@@ -201,7 +201,7 @@ public partial class TownMng : MonoBehaviour {
     /// 召唤Boss怪物
     ///</summary>
     public void SpawnBossMonster () {
-        FXController.Instance.SpawnAtTransformWithDepthB (FXController.Instance.fx_boss_born, altarController.summon_anchor.transform, -103f);
+        FXController.Instance.SpawnAtTransformWithDepth (FXController.Instance.fx_boss_born, altarController.summon_anchor.transform, -103f);
         GameObject boss_mon = SpawnMonster (ConfigTable.GetLv (HotLevel.ToString ()).GetGuardianId (), "import13");
         //召唤boss数值变化
         if (hot_cycle > 0) {
@@ -247,7 +247,7 @@ public partial class TownMng : MonoBehaviour {
             return;
         }
         if (TrySpendCurrency ("town.import24", GetRecruitCost (), "town.import25")) {
-            FXController.Instance.SpawnAtTransformWithDepthB (FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 2539f);
+            FXController.Instance.SpawnAtTransformWithDepth (FXController.Instance.fx_hero_born, altarController.summon_anchor.transform, 2539f);
 
             int nextIDToGenerate = PickWeightedHeroIndex ();
             string recruitType = RollRecruitQuality ();

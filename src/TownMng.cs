@@ -524,7 +524,7 @@ public partial class TownMng : MonoBehaviour
         {
             if (building.GetComponent<BuildingController>().buildingUnit.residents.Count < building.GetComponent<BuildingController>().buildingUnit.nkc)
             {
-                GameObject EMPTY_ROOM_ARROW = FXController.Instance.SpawnUnderParentC(
+                GameObject EMPTY_ROOM_ARROW = FXController.Instance.SpawnUnderParent(
                     FXController.Instance.fx_empty_room_arrow,
                     building.GetComponent<BuildingController>().ui_anchor.transform);
                 building_arrows.Add(EMPTY_ROOM_ARROW);

@@ -191,8 +191,8 @@ public class DecorateSlimePaotai : DecorateController
 				{
 					if (slime != null)
 					{
-						this.fx_slime_fragment = FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_slime_fragment, slime.transform, 15f);
-						FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, slime.transform, 15f);
+						this.fx_slime_fragment = FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_slime_fragment, slime.transform, 15f);
+						FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, slime.transform, 15f);
 						slime.GetComponent<MonsterManager>().DestroySelf();
 						this.fx_slime_fragment.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetTexture(Strings.StringTable.goe(), this.yellow_fragment);
 					}
@@ -207,8 +207,8 @@ public class DecorateSlimePaotai : DecorateController
 			{
 				if (slime != null)
 				{
-					this.fx_slime_fragment = FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_slime_fragment, slime.transform, 15f);
-					FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, slime.transform, 15f);
+					this.fx_slime_fragment = FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_slime_fragment, slime.transform, 15f);
+					FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, slime.transform, 15f);
 					slime.GetComponent<MonsterManager>().DestroySelf();
 					this.fx_slime_fragment.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetTexture(Strings.StringTable.goe(), this.blue_fragment);
 				}
@@ -223,8 +223,8 @@ public class DecorateSlimePaotai : DecorateController
 		{
 			if (slime != null)
 			{
-				this.fx_slime_fragment = FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_slime_fragment, slime.transform, 15f);
-				FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, slime.transform, 15f);
+				this.fx_slime_fragment = FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_slime_fragment, slime.transform, 15f);
+				FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, slime.transform, 15f);
 				slime.GetComponent<MonsterManager>().DestroySelf();
 				this.fx_slime_fragment.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetTexture(Strings.StringTable.goe(), this.green_fragment);
 			}

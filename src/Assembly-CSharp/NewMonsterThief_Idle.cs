@@ -59,7 +59,7 @@ public class ThiefDeathState : HeroStateBase
             this.中文_怪物管理器.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
             if (this.中文_怪物管理器.GetComponent<MonsterTheif>().deadTimer >= 中文_尸体消失时间)
             {
-                FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, this.中文_怪物管理器.gameObject.transform, 15f);
+                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, this.中文_怪物管理器.gameObject.transform, 15f);
                 this.中文_怪物管理器.DestroySelf();
                 return;
             }

@@ -82,8 +82,8 @@ public class Tomb : MonoBehaviour, ISpriteHeight
         }
         else
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_spirite, transform, 15f);
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_spirite, transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, transform, 15f);
             TownMng.Instance.SpawnItem("gold (weak)", gold, transform.position + new Vector3(0.0f, 10f, 0.0f), null, "object_attack_item_grave");
             TownMng.Instance.tombs.Remove(gameObject);
             Destroy(gameObject);

@@ -166,7 +166,7 @@ public class StoneMagic : MonoBehaviour, IGrabbable
 				}
 			}
 		}
-		FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_stone_magic_explode, base.transform, 15f);
+		FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_stone_magic_explode, base.transform, 15f);
 		Object.Destroy(base.gameObject);
 	}
 

@@ -208,7 +208,7 @@ public class LevelUpState : HeroStateBase
     public void EnterLevelUp()
     {
         brain.isWorking = true;
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_lvup, hero.GetComponent<HeroManager>().bubbleAnchor, 15f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_lvup, hero.GetComponent<HeroManager>().bubbleAnchor, 15f);
         hero.AnimatorHelp.PlayOnce(Strings.StringTable.LevelUpAnimName(), new System.Action(OnLevelUpAnimationEnd), true);
         if (hero.heroUnit.isChild == true)
         {

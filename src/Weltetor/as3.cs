@@ -268,7 +268,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
                         heroUnit.hp = heroUnit.ComputeScaledStatC(StringTable.StringAt761());
                     }
                     registerTimeCount = 0;
-                    FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_heal, transform, 15);
+                    FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_heal, transform, 15);
                 }
             }
         }
@@ -439,7 +439,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         if (amount < originAmount && FXController.Instance != null) // 如果护盾起作用了（即受到的伤害比原始伤害小）
         {
             GameObject shieldWord = FXController.Instance.SpawnBubbleAt(FXController.Instance.fx_shield_word, transform.Find(StringTable.CachedString3264()));
-            FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_shield_beAttack, transform);
+            FXController.Instance.SpawnUnderParent(FXController.Instance.fx_shield_beAttack, transform);
             if (shieldWord != null)
             {
                 shieldWord.transform.localPosition += new Vector3(UnityEngine.Random.Range(-15f, 15f), 10 + UnityEngine.Random.Range(0f, 10f), -3f); // 随机调整特效位置
@@ -894,7 +894,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         {
             Destroy(emoji);
         }
-        emoji = FXController.Instance.SpawnUnderParentC(obj, bubbleAnchor);
+        emoji = FXController.Instance.SpawnUnderParent(obj, bubbleAnchor);
     }
 
     /// <summary>
@@ -1138,7 +1138,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         GetComponent<Collider>().excludeLayers = 768;
         if (registerFx == null)
         {
-            registerFx = FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_wait_to_register, bubbleAnchor);
+            registerFx = FXController.Instance.SpawnUnderParent(FXController.Instance.fx_wait_to_register, bubbleAnchor);
         }
     }
 
@@ -1170,7 +1170,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         {
             heroUnit.hp = heroUnit.ComputeScaledStatC(StringTable.StringAt761());
         }
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_heal, transform, 15);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_heal, transform, 15);
         heallingCoolDown = 0.1f;
     }
 
@@ -1222,7 +1222,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         TownMng.Instance.UnregisterUnit2(gameObject);
         TownMng.Instance.heros.Remove(gameObject);
         TownMng.Instance.heroicSpirits.Remove(gameObject);
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, gameObject.transform, 0f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, gameObject.transform, 0f);
         if (!heroUnit.isHeroicSpirit)
         {
             GameObject tomb = Instantiate(Resources.Load<GameObject>(StringTable.CachedString3360()), MainController.Instance.GameScene.transform.Find(StringTable.StringAt762()).transform);
@@ -1359,13 +1359,13 @@ public class HeroManager : CreatureManager, ISpriteHeight
     public void PlayTeamUpGlow()
     {
         Debug.Log(StringTable.CachedString3349());
-        FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_teamup, bubbleAnchor);
+        FXController.Instance.SpawnUnderParent(FXController.Instance.fx_teamup, bubbleAnchor);
     }
 
     public void PlayDisteamUpBurst()
     {
         Debug.Log(StringTable.CachedString3606());
-        FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_disteamup, bubbleAnchor);
+        FXController.Instance.SpawnUnderParent(FXController.Instance.fx_disteamup, bubbleAnchor);
     }
 
     /// <summary>

@@ -123,7 +123,7 @@ public class BarHeroManager : MonoBehaviour
             target.heroUnit.isBlessed = true;
             if (FXController.Instance != null && target.transform != null)
             {
-                FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_bless_light, target.transform, 15f);
+                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_bless_light, target.transform, 15f);
             }
             if (SteamAchievementMng.Instance != null)
             {

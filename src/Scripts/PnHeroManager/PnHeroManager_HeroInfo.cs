@@ -626,7 +626,7 @@ public class PnHeroInfo : MonoBehaviour
             PnHeroManager.Instance.RefreshBarsFromContentAlt();
         }
         UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
-        UIController.Instance.ScreenGuidArrow.GetComponent<SceneGuidArrow>().RemoveTargetByRef(gameObject);
+        UIController.Instance.ScreenGuidArrow.GetComponent<SceneGuidArrow>().RemoveTarget(gameObject);
         isGeneCountBlessed = false;
         if (gene_bless_count_bg != null)
         {
@@ -1025,7 +1025,7 @@ public class PnHeroInfo : MonoBehaviour
             localHero.heroUnit.isBlessed = true;
             if (FXController.Instance != null && localHero.transform != null)
             {
-                FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_bless_light, localHero.transform, 15f);
+                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_bless_light, localHero.transform, 15f);
             }
             if (SteamAchievementMng.Instance != null)
             {

@@ -37,7 +37,7 @@ public class HeroFollowBehaviour : HeroStateBase
 
     public void ExitPatrol()
     {
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, hm.transform, 15f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, hm.transform, 15f);
         brain.isWorking = false;
         player = null;
         isFind = false;

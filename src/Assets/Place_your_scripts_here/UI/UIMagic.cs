@@ -177,7 +177,7 @@ public class UIMagic : MonoBehaviour {
 
 	public void UpdateRangeFieldFx(){
 		if (fxUIMagicField == null) {
-			fxUIMagicField = FXController.Instance.SpawnAtTransformWithDepthB (FXController.Instance.fx_ui_magic_field, decorate_magic_tower.gameObject.transform, 15f);
+			fxUIMagicField = FXController.Instance.SpawnAtTransformWithDepth (FXController.Instance.fx_ui_magic_field, decorate_magic_tower.gameObject.transform, 15f);
 			fxUIMagicField.transform.position += new Vector3 (0, -0.5f);
 		}
 

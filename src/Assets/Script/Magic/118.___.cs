@@ -91,7 +91,7 @@ public class ShieldMagic : MonoBehaviour
     {
         if (FXController.Instance == null) return;
 
-        FXController.Instance.SpawnUnderParentC(shieldGainEffectPrefab, target.transform);
+        FXController.Instance.SpawnUnderParent(shieldGainEffectPrefab, target.transform);
     }
 
     public void DestroySelf()  //文档：界面自毁函数

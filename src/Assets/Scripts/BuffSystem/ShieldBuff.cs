@@ -93,7 +93,7 @@ public class ShieldBuff : Buff
         GameObject target = TownMng.Instance.GetCachedObject(targetGuid);
         if (target != null)
         {
-            FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_gain_shield, target.transform);
+            FXController.Instance.SpawnUnderParent(FXController.Instance.fx_gain_shield, target.transform);
         }
 
         // 如果有清理减益效果属性却设为true，就在这里清除
@@ -131,7 +131,7 @@ public class ShieldBuff : Buff
         if (target != null && FXController.Instance != null)
         {
             // 播放护盾维持特效并获取特效实例
-            currentHaloInstance = FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_shield_buff, target.transform);
+            currentHaloInstance = FXController.Instance.SpawnUnderParent(FXController.Instance.fx_shield_buff, target.transform);
         }
     }
 
@@ -186,7 +186,7 @@ public class ShieldBuff : Buff
         GameObject target = TownMng.Instance.GetCachedObject(targetGuid);
         if (target != null)
         {
-            FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_gain_shield, target.transform);
+            FXController.Instance.SpawnUnderParent(FXController.Instance.fx_gain_shield, target.transform);
         }
 
         // 重置持续时间（刷新）

@@ -189,7 +189,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
         
         if (heroManager != null)
         {
-            fx_finger = FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_finger, heroManager.bubbleAnchor);
+            fx_finger = FXController.Instance.SpawnUnderParent(FXController.Instance.fx_finger, heroManager.bubbleAnchor);
             if (isRightPress)
             {
                 ShowGene();
@@ -198,7 +198,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
         
         if (eggManager != null)
         {
-            fx_finger = FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_finger, eggManager.bubbleAnchor);
+            fx_finger = FXController.Instance.SpawnUnderParent(FXController.Instance.fx_finger, eggManager.bubbleAnchor);
         }
         
         if (MainController.Instance.playerController.mouseDownHero != null)

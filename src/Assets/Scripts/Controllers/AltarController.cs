@@ -371,7 +371,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
             hero2Unit.IsCivilian);
 
         //播生成动画
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, spawn_point.transform, 5f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, spawn_point.transform, 5f);
         
         altar.hero1.GetComponent<HeroManager>().RemoveHeroB();
         altar.hero2.GetComponent<HeroManager>().RemoveHeroB();
@@ -398,12 +398,12 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
             RiteAutoBlessHero();
             if (hero1 != null)
             {
-                FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_spirite, h2_anchor.transform, 15f);
+                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_spirite, h2_anchor.transform, 15f);
             }
 
             if (hero2 != null)
             {
-                FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_spirite, h1_anchor.transform, 15f);
+                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_spirite, h1_anchor.transform, 15f);
             }
         }
         else

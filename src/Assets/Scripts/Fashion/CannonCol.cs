@@ -188,7 +188,7 @@ public class CannonCol : MonoBehaviour {
 
     private void OnTriggerEnter(Collider other) {
         if (other.gameObject.CompareTag(ConstValue.BUILDING_TAG)) {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_beAttack, transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_beAttack, transform, 15f);
             Destroy(gameObject);
             return;
         }

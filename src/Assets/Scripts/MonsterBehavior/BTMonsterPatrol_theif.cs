@@ -258,7 +258,7 @@ public class BTMonsterPatrol_theif : Action
     {
         if (GetComponent<MonsterManager>().target != null)
         {
-            smokeEffect = FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_run_smoke, transform);
+            smokeEffect = FXController.Instance.SpawnUnderParent(FXController.Instance.fx_run_smoke, transform);
             Object.Destroy(smokeEffect, 2f);
 
             GetComponent<CapsuleCollider>().excludeLayers = (1 << 8) | (1 << 9);

@@ -86,13 +86,6 @@ public class BubbleText : MonoBehaviour
         Invoke(nameof(HandleReturnToPool), autoReturnDelay);
     }
 
-    /// <summary>
-    /// 设置回收池
-    /// </summary>
-    public void RescheduleAutoReturn(GameObject poolKey)
-    {
-        ScheduleAutoReturn(poolKey);
-    }
     
     /// <summary>
     /// 取消自动返回池并清理动画

@@ -297,7 +297,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
             Destroy(emoji);
         }
 
-        emoji = FXController.Instance.SpawnUnderParentC(
+        emoji = FXController.Instance.SpawnUnderParent(
             type,
             transform.Find("Emoji"));
     }

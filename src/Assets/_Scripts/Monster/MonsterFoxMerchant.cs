@@ -162,7 +162,7 @@ public class MonsterFoxMerchant : MonsterManager
     {
         if (FXController.Instance != null && FXController.Instance.fx_monster_born != null)
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, transform.Find(StringTable.FxPointName()).transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, transform.Find(StringTable.FxPointName()).transform, 15f);
         }
     }
 

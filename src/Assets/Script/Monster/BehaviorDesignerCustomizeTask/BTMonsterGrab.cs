@@ -22,7 +22,7 @@ public class BTMonsterGrab : Action
                     time += Time.deltaTime;
                     if (time >= destroyTime)
                     {
-                        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, gameObject.transform, destroyTime);
+                        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, gameObject.transform, destroyTime);
                         GetComponent<MonsterManager>().DestroySelf();
                         return TaskStatus.Failure;
                     }

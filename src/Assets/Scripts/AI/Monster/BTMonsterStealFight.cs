@@ -143,7 +143,7 @@ public class BTMonsterStealFight : Action
 
 
 
-                    GameObject go = FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_coin_particle, taxBuilding.transform.Find(Strings.StringTable.CoinFxAnchorName()), 15f);//创建偷钱的FX
+                    GameObject go = FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_coin_particle, taxBuilding.transform.Find(Strings.StringTable.CoinFxAnchorName()), 15f);//创建偷钱的FX
                     TweenHelper.RewindAndPlayTween(taxBuilding.transform.Find((bC.buildingUnit.level - 1).ToString()).gameObject, Strings.StringTable.StealTweenName());
                     (go.transform.Find(Strings.StringTable.CoinParticleChildName()).GetComponent<ParticleSystem>().collision).SetPlane(0, MainController.Instance.GameScene.transform.Find(Strings.StringTable.StringAt1067()));//传入清除烟火的 平面
 

@@ -160,7 +160,7 @@ public class BarDecorate : MonoBehaviour
             GameObject building = TownMng.Instance.FindDecorate(data.id.ToString());
             if (building != null)
             {
-                FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_lvup,
+                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_lvup,
                     building.transform.Find("FX_Point_Top").transform, 15f);
             }
 

@@ -144,7 +144,6 @@ public class SceneGuidArrow : MonoBehaviour, IUpdatable
             targets.Remove(go);
     }
 
-    public void RemoveTargetByRef(GameObject go) => RemoveTarget(go);
 
     public void HideRightArrow()
     {

@@ -560,7 +560,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
         buildingUnit.isBuild = false;
         buildingUnit.build_time = 0f;
 
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_smoke, transform.Find(StringTable.StringAt818()).transform, 15f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_smoke, transform.Find(StringTable.StringAt818()).transform, 15f);
         RefreshSprite(true);
         UIController.Instance.pnBuild.GetComponent<PnBuild>().ClosePanel(this);
 
@@ -787,7 +787,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
 
         if (showSmoke)
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_smoke, smoke_anchor.transform, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_smoke, smoke_anchor.transform, 15f);
         }
 
         PositionAnchors();

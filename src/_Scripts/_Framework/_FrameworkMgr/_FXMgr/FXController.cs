@@ -135,7 +135,7 @@ public class FXController : MonoBehaviour
         }
         
     }
-    public void LoadEffectPrefabsA()
+    public void LoadEffectPrefabs()
     {
         fx_lvup = Resources.Load<GameObject>(FilePath.ANIMATION_EFFECT_LVUP);
         fx_heal = Resources.Load<GameObject>(FilePath.ANIMATION_EFFECT_HEAL);
@@ -208,7 +208,6 @@ public class FXController : MonoBehaviour
         fxInstance.transform.position = new Vector3(fxInstance.transform.position.x, fxInstance.transform.position.y, fxInstance.transform.position.z-zOffset);
         return fxInstance;
     }
-    public GameObject SpawnAtTransformWithDepthB(GameObject prefab, Transform parent, float zOffset = 15f) => SpawnAtTransformWithDepth(prefab, parent, zOffset);
     public void DestroyEffect(GameObject obj)
     {
         GameObject.Destroy(obj);
@@ -255,7 +254,7 @@ public class FXController : MonoBehaviour
 
             bubbleText = fxInstance.AddComponent<BubbleText>();
         }
-        bubbleText.RescheduleAutoReturn(prefab);
+        bubbleText.ScheduleAutoReturn(prefab);
 
         return fxInstance;
     }
@@ -301,7 +300,6 @@ public class FXController : MonoBehaviour
         fxInstance.SetActive(true);
         return fxInstance;
     }
-    public GameObject SpawnUnderParentC(GameObject prefab, Transform target) => SpawnUnderParent(prefab, target);
     public GameObject SpawnWithOffset(GameObject prefab, Transform parent, Vector3 offset)
     {
         GameObject fxInstance = GameObject.Instantiate(prefab, parent.position, parent.rotation);

@@ -22,7 +22,7 @@ public class BTLevelup : Action
 
         if (FXController.Instance != null && Hero != null)
         {
-            FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_lvup, Hero.bubbleAnchor, 15f);
+            FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_lvup, Hero.bubbleAnchor, 15f);
             isEffectPlayed = true;
         }
 

@@ -245,7 +245,7 @@ public class RageBuff : Buff
             // 분노 이펙트 프리팹으로 이펙트 생성
             if (FXController.Instance != null && rageEffectInstance == null && anchor != null)
             {
-                rageEffectInstance = FXController.Instance.SpawnUnderParentC(rageEffectPrefab, anchor);
+                rageEffectInstance = FXController.Instance.SpawnUnderParent(rageEffectPrefab, anchor);
             }           
             
             UpdateRageEffectColor(); // 중첩 수에 따른 이펙트 색상 설정

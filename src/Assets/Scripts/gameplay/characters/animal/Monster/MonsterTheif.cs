@@ -62,7 +62,7 @@ public class MonsterTheif : MonsterManager
     //摧毁自身
     public void PlayDestroyFX()
     {
-        FXController.Instance.SpawnAtTransformWithDepthB(FXController.Instance.fx_monster_born, transform.Find(GameTag.Game01).transform, 15f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, transform.Find(GameTag.Game01).transform, 15f);
     }
 
     protected override void LateUpdate()

@@ -261,7 +261,7 @@ public class MonsterBehaviour2 : HeroStateBase
   {
     if (this.monster.target == null)
       return;
-    UnityEngine.Object.Destroy(FXController.Instance.SpawnUnderParentC(FXController.Instance.fx_run_smoke, this.monster.transform), 2f);
+    UnityEngine.Object.Destroy(FXController.Instance.SpawnUnderParent(FXController.Instance.fx_run_smoke, this.monster.transform), 2f);
     this.monster.GetComponent<CapsuleCollider>().excludeLayers = 768;
     this.fsm.bht(MonsterState.escape);
   }
