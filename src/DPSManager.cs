@@ -42,13 +42,11 @@ public class DPSManager : MonoBehaviour
     private float currentDPS = 0f; // 当前DPS
     private float avgDPS = 0f; // 平均DPS
 
-    [System.Runtime.CompilerServices.SpecialName]
     public static DPSManager FetchInstance()
     {
         return _instance;
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
     public static DPSManager GetInstance()
     {
         return _instance;

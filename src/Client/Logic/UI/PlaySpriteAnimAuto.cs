@@ -37,7 +37,7 @@ public class PlaySpriteAnimAuto : MonoBehaviour
     }
     else
     {
-      if (!((Object) this.spriteRenderer != (Object) null))
+      if (this.spriteRenderer == null)
         return;
       this.spriteRenderer.enabled = true;
     }
@@ -58,13 +58,13 @@ public class PlaySpriteAnimAuto : MonoBehaviour
     if (!this.isPlaying || this.frames == null || this.frames.Length == 0 || (double) Time.time < (double) this.nextFrameTime)
       return;
     this.currentFrame = (this.currentFrame + 1) % this.frames.Length;
-    if ((Object) this.spriteRenderer != (Object) null && (Object) this.frames[this.currentFrame] != (Object) null)
+    if (this.spriteRenderer != null && this.frames[this.currentFrame] != null)
       this.spriteRenderer.sprite = this.frames[this.currentFrame];
     this.nextFrameTime = Time.time + 1f / this.frameRate;
     if (this.isLoop || this.currentFrame != this.frames.Length - 1)
       return;
-    if ((Object) this.spawnObj != (Object) null)
-      Object.Destroy((Object) this.spawnObj);
+    if (this.spawnObj != null)
+      Object.Destroy(this.spawnObj);
     else
       this.gameObject.SetActive(false);
   }
@@ -113,7 +113,7 @@ public class PlaySpriteAnimAuto : MonoBehaviour
     else
     {
       this.currentFrame = 0;
-      if ((Object) this.spriteRenderer != (Object) null && this.frames.Length != 0)
+      if (this.spriteRenderer != null && this.frames.Length != 0)
         this.spriteRenderer.sprite = this.frames[0];
       this.BeginPlayback();
     }
@@ -130,7 +130,7 @@ public class PlaySpriteAnimAuto : MonoBehaviour
     else
     {
       this.currentFrame = 0;
-      if ((Object) this.spriteRenderer != (Object) null && this.frames.Length != 0)
+      if (this.spriteRenderer != null && this.frames.Length != 0)
         this.spriteRenderer.sprite = this.frames[0];
       this.BeginPlayback();
     }
@@ -199,7 +199,7 @@ public class PlaySpriteAnimAuto : MonoBehaviour
 
   private string BuildStateReport(string header, string rendererFormat, string framesFormat, string playingFormat, string frameIndexFormat, string frameRateFormat, string nextFrameFormat, string timeFormat)
   {
-    bool hasRenderer = (Object) this.spriteRenderer != (Object) null;
+    bool hasRenderer = this.spriteRenderer != null;
     int frameCount = this.frames?.Length ?? 0;
     return header
       + string.Format(rendererFormat, (object) hasRenderer)

@@ -23,7 +23,7 @@ public class ParticleAutoDestruction : MonoBehaviour
     }
     if (!flag)
       return;
-    Object.Destroy((Object) this.EffectRoot);
-    Object.Destroy((Object) this.gameObject);
+    Object.Destroy(this.EffectRoot);
+    Object.Destroy(this.gameObject);
   }
 }
