@@ -1,20 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-[System.Serializable]
-public class ConditionResultEntry
-{
-    public Condition[] conditions;
-    public Result[] results;
-}
-
-public class ConditionResultLoader : MonoBehaviour
-{
-    public string excelFilePath; // Excel 文件路径
-    public List<ConditionResultEntry> conditionResultEntries; // 存储加载后的规则
-            
-}
-
 public class ConditionChecker : MonoBehaviour
 {
     public ConditionResultLoader conditionResultLoader;
