@@ -1319,17 +1319,22 @@ public class HeroManager : CreatureManager, ISpriteHeight
     /// </summary>
     public void ReleaseThrow(bool unused = false)
     {
+        bool thrown = isGrab;
         isGrab = false;
         isMouseDown = false;
         mouseDownTime = float.PositiveInfinity;
         mousePortraitDownTime = float.PositiveInfinity;
-        isFirstfeel = true;
         TownMng.Instance.ClearBuildingArrows();
         if (TownMng.Instance.GetHeroById(heroUnit.targetTeamHeroGuid) == null)
         {
             heroUnit.targetTeamHeroGuid = StringTable.GetString114();
         }
+        if (!thrown)
+        {
+            return;     // a click that grabbed nothing throws nothing
+        }
 
+        isFirstfeel = true;
         rd.useGravity = true;
         Debug.Log(StringTable.CachedString3327() + throwForceDir.ToString());
         rd.velocity = throwForceDir * throwForce;

@@ -240,6 +240,18 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
+        [Fact]
+        public void AHeroClickedAfterAThrowIsNotThrownAgain()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            game.Input.Throw(hero.name, 300f, 150f);
+            game.Frames(200);                                                   // landed and walking again
+            game.Input.Click(hero.name);
+            Assert.Equal(0f, hero.GetComponent<Rigidbody>().velocity.y, 1);
+        }
+
         // ---- the info panel and the hero list ----
 
         static PnHeroInfo Info => UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>();
