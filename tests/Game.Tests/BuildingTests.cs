@@ -511,6 +511,16 @@ namespace Game.Tests
             Assert.Equal(3, blessed.heroUnit.geneBlessCount.Values.Sum());
             Assert.Equal(honor - cost, Town.HonorCount);                    // paid in honor
             Assert.Empty(game.GameErrors);
+            // A relaunch gives the blessings back as the rites gave them, to a hero saved knocked out too.
+            string[] stats = { "attack", "EVA", "speedAttack", "HpMax" };
+            float[] given = stats.Select(s => blessed.heroUnit.SumStatBySource(s, BuffSource.Blessed)).ToArray();
+            blessed.ReceiveDamage(1e9f, 0f, 0f, blessed.transform.position);
+            string guid = blessed.heroUnit.guid;
+            using var again = Relaunch.Again(game);
+            again.Frames(10);
+            var loaded = Town.GetHeroById(guid).GetComponent<HeroManager>().heroUnit;
+            Assert.True(loaded.isDead);
+            for (int i = 0; i < stats.Length; i++) Assert.Equal(given[i], loaded.SumStatBySource(stats[i], BuffSource.Blessed), 4);
         }
 
         [Fact]

@@ -237,7 +237,7 @@ public class HeroUnit : MemberUnit
                     if (value > 0f)
                     {
                         float rate = value / 100f;
-                        AddCappedModifier(stat, rate, BuffSource.Blessed, StringTable.BlessSourcePrefix() + gene);
+                        base.AddCappedModifier(stat, rate, BuffSource.Blessed, StringTable.BlessSourcePrefix() + gene);   // a blessing stays while knocked out
                         Debug.Log(string.Format(StringTable.BlessAppliedLogFormat(), heroName, gene, stat, value, count));
                     }
                 }
