@@ -276,6 +276,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheHealingTreeHealsTheHeroWhoseInfoIsShown()
+        {
+            using var game = NewTown();
+            Built(20006, 200f);
+            var first = Town.heros[0].GetComponent<HeroManager>();
+            var other = Hero("1", 300f, "other");
+            game.Frames(2);
+            game.Input.Click(first.name);
+            first.heroUnit.hp = other.heroUnit.hp = 1f;
+            game.Frames(160);                                              // the tree's first level: 10 every 5 s
+            Assert.InRange(first.heroUnit.hp - other.heroUnit.hp, 8f, 12f);  // beside both heroes' own healing
+        }
+
+        [Fact]
         public void ADefeatedGoblinDroppedOnTheTaxStationIsHeldThereAndAddsItsShareToTheTax()
         {
             var game = NewTown();
