@@ -287,6 +287,10 @@ namespace Game.Tests
             first.heroUnit.hp = other.heroUnit.hp = 1f;
             game.Frames(160);                                              // the tree's first level: 10 every 5 s
             Assert.InRange(first.heroUnit.hp - other.heroUnit.hp, 8f, 12f);  // beside both heroes' own healing
+            game.Input.Click("other");                                      // the info turns to the other hero
+            first.heroUnit.hp = other.heroUnit.hp = 1f;
+            game.Frames(160);
+            Assert.InRange(other.heroUnit.hp - first.heroUnit.hp, 8f, 12f);
         }
 
         [Fact]

@@ -548,7 +548,10 @@ public class PnHeroInfo : MonoBehaviour
     {
         _isFromSlot = false;
         uiElement = null;
-        heroManager.DisableTreeHeal();
+        if (cur_hero != null)
+        {
+            cur_hero.DisableTreeHeal();
+        }
         cur_hero = heroManager;
         debug_hero = cur_hero;
         isGeneCountBlessed = false;
