@@ -447,7 +447,10 @@ public class HeroManager : CreatureManager, ISpriteHeight
         }
 
         if (amount <= 0)
+        {
             ApplyKnockbackB(attackPos, 0.25f, knockX, knockY);
+            return;
+        }
 
         //受到攻击
         heroUnit.hp -= amount;

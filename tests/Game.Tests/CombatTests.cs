@@ -290,6 +290,19 @@ namespace Game.Tests
             Assert.True(monster.monsterUnit.IsBuffActive("burn"));
         }
 
+        [Fact]
+        public void AHitTheShieldTakesWholeThrowsTheHeroBackAQuarterAsFar()
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            Vector3 from = hero.transform.position + Vector3.right * 10f;
+            hero.ReceiveDamage(1f, 2f, 0f, from);
+            float full = hero.knockbackVelocity.x;
+            hero.buffManager.AddBuff(Buff.CreateBuff("shield", "magic", null, hero.gameObject, 1, hero.gameObject));
+            hero.ReceiveDamage(1f, 2f, 0f, from);
+            Assert.Equal(full / 4f, hero.knockbackVelocity.x, 2);
+        }
+
         [Theory]
         [InlineData("slow", "monster", true)]
         [InlineData("stun", "monster", true)]
