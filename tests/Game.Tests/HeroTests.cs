@@ -315,6 +315,29 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
+        // Kicked out of its house (from its row in the list or from its info) while inside, a hero comes out and walks.
+        [Theory]
+        [InlineData("BarHeroManager(Clone)/btn_kickout")]
+        [InlineData("pnHeroInfo/btn_kickout")]
+        public void AHeroKickedOutWhileInsideItsHouseComesOut(string button)
+        {
+            using var game = StartWithoutTutorial();
+            var hero = FirstHero();
+            var house = House();
+            hero.heroUnit.stamina = 0f;
+            hero.fsm.ChangeState(NpcBehavior.sleep);
+            Assert.True(game.Until(() => hero.heroUnit.isInHouse, 600));
+            game.Input.Click("btn_heroList");
+            game.Frames(2);
+            game.Input.Click("BarHeroManager(Clone)/portrait");             // its info
+            game.Input.Click(button);
+            Assert.False(hero.heroUnit.isInHouse);
+            Assert.DoesNotContain(hero.heroUnit.guid, house.buildingUnit.herosInBuilding);
+            float x = hero.transform.position.x;
+            Assert.True(game.Until(() => Mathf.Abs(hero.transform.position.x - x) > 40f, 900));
+            Assert.Empty(game.GameErrors);
+        }
+
         [Fact]
         public void TheInfoPanelSendsAHeroToTheBarAndItsRowInTheListBringsItBack()
         {

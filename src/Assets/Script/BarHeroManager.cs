@@ -439,6 +439,10 @@ public class BarHeroManager : MonoBehaviour
             return;
         }
 
+        if (hero.heroUnit.isInHouse)
+        {
+            hero.LeaveHouse(true, false);
+        }
         hero.AssignedBuilding.EvictHeroResident(hero.heroUnit);
         UIController.Instance.ShowFadeMessage(MainController.Instance.i18N_Controller.GetString("BARHERO-59", null), "paidSuccess", null, 0f);
         if (UIController.Instance != null && UIController.Instance.pnHeroInfo != null)

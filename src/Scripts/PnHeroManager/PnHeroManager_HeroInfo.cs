@@ -879,6 +879,10 @@ public class PnHeroInfo : MonoBehaviour
             UIController.Instance.PopUpDialog(MainController.Instance.i18N_Controller.I18N_Get(StringTable.tru(), null), StringTable.GetString154(), null, 0f);
             return;
         }
+        if (cur_hero.heroUnit.isInHouse)
+        {
+            cur_hero.LeaveHouse(true, false);
+        }
         cur_hero.AssignedBuilding.EvictHeroResident(cur_hero.heroUnit);
         UIController.Instance.PopUpDialog(MainController.Instance.i18N_Controller.I18N_Get("80138", null), StringTable.se(), null, 0f);
         UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>().RebuildAbilityIconsOnShow();
