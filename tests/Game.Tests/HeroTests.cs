@@ -365,6 +365,34 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
+        [Theory]
+        [InlineData("BarHeroManager(Clone)/btn_bar")]
+        [InlineData("pnHeroInfo/btn_bar")]
+        public void AHeroSentToTheBarFromInsideItsHouseWalksAgainWhenBroughtBack(string button)
+        {
+            using var game = StartWithoutTutorial();
+            var data = MenuDataManager.Instance.FindDecorateById(20038);
+            data.is_unlock = data.is_created = data.is_build = true;
+            data.build_pos = new Vector3(300f, 0f, 0f);
+            MainController.Instance.buildController.BuildDecorate(data);
+            var hero = FirstHero();
+            hero.heroUnit.stamina = 0f;
+            hero.fsm.ChangeState(NpcBehavior.sleep);
+            Assert.True(game.Until(() => hero.heroUnit.isInHouse, 600));
+            game.Input.Click("btn_heroList");
+            game.Frames(2);
+            game.Input.Click("BarHeroManager(Clone)/portrait");
+            game.Input.Click(button);
+            Assert.True(hero.heroUnit.isInBar);
+            Assert.False(hero.heroUnit.isInHouse);
+            game.Frames(2);
+            game.Input.Click("BarHeroManager(Clone)/btn_bar");             // back out of the bar, from the list still open
+            game.Frames(300);
+            float x = hero.transform.position.x;
+            Assert.True(game.Until(() => Mathf.Abs(hero.transform.position.x - x) > 40f, 900));
+            Assert.Empty(game.GameErrors);
+        }
+
         [Fact]
         public void TheTopBarOpensTheHeroListSortedByTheChosenKey()
         {

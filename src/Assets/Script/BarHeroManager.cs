@@ -249,7 +249,7 @@ public class BarHeroManager : MonoBehaviour
         // 如果在阁楼上，先下楼
         if (hero.heroUnit.isInHouse && hero.AssignedBuilding != null)
         {
-            hero.AssignedBuilding.EvictHeroResident(hero.heroUnit);
+            hero.LeaveHouse(true, false);      // SitInDecorateBar then takes it off the residents
         }
 
         hero.SitInDecorateBar(barLogic);

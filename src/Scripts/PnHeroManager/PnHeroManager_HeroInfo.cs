@@ -970,7 +970,7 @@ public class PnHeroInfo : MonoBehaviour
         }
         if (cur_hero.heroUnit.isInHouse && cur_hero.AssignedBuilding != null)
         {
-            cur_hero.AssignedBuilding.EvictHeroResident(cur_hero.heroUnit);
+            cur_hero.LeaveHouse(true, false);      // SitInDecorateBar then takes it off the residents
         }
         cur_hero.SitInDecorateBar(bar);
         UIController.Instance.PopUpDialog(MainController.Instance.i18N_Controller.I18N_Get("66035", null), StringTable.se(), null, 0f);
