@@ -422,6 +422,13 @@ namespace Game.Tests
             Assert.Equal(new[] { Text(first), Text(second) }, Names());
             game.Input.Click("btn_heroList");
             Assert.False(list.gameObject.activeSelf);
+            game.Input.Click(second.name);                                          // buried while the list is closed
+            game.Input.Click("pnHeroInfo/btn_bury");
+            game.Input.Click("pnPopupComfirm/b_confirm");
+            game.Frames(2);
+            game.Input.Click("btn_heroList");
+            game.Frames(3);
+            Assert.Equal(new[] { Text(first) }, Names());
             Assert.Empty(game.GameErrors);
         }
 

@@ -654,6 +654,8 @@ public class PnHeroManager : MonoBehaviour,
         LoopScrollRect loopScrollRect = GetComponent<LoopScrollRect>();
         if (loopScrollRect == null)
             return;
+        if (!gameObject.activeInHierarchy || !enabled)
+            return;     // a closed list keeps the heroes its rows show, and is compared and filled again when it opens
         
         // 保存当前滚动位置
         float normalizedPosition = loopScrollRect.normalizedPosition;
