@@ -417,6 +417,16 @@ namespace Game.Tests
             game.Frames(3);
             Assert.Equal("Level", list.Find("dropdown_sort/Label").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.Equal(new[] { Text(second), Text(first) }, Names());
+            var row = list.GetComponent<UnityEngine.UI.LoopScrollRect>().content.GetChild(0).GetComponent<BarHeroManager>();
+            Assert.Equal(("Attack", ((int)second.heroUnit.power).ToString()), (row.state_name2.text, row.state_value2.text));  // the value beside the level
+            game.Input.Click("dropdown_sort");
+            game.Input.Click("Item 7: Crit");
+            game.Frames(3);
+            Assert.Equal("Crit", row.state_name2.text);
+            Assert.EndsWith("%", row.state_value2.text);
+            game.Input.Click("dropdown_sort");
+            game.Input.Click("Item 3: Level");
+            game.Frames(3);
             game.Input.Click("pnHeroManager/btn_sort");
             game.Frames(3);
             Assert.Equal(new[] { Text(first), Text(second) }, Names());

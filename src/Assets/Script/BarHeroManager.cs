@@ -400,7 +400,7 @@ public class BarHeroManager : MonoBehaviour
                 if (state_name2 != null)
                     state_name2.text = MainController.Instance.i18N_Controller.GetString("BARHERO-29", null);
                 if (state_value2 != null)
-                    state_value2.text = (hero.heroUnit.getLuck(StringTable.StringAt760()) * 100f).ToString(StringTable.GetString349()) + "BarHero-217";
+                    state_value2.text = (hero.heroUnit.getLuck(StringTable.StringAt760()) * 100f).ToString(StringTable.GetString349()) + "%";
                 break;
             default:
                 if (state_value1 != null)
