@@ -216,6 +216,7 @@ namespace Game.Tests
             var member = FirstHero();
             game.Frames(2);
             game.Input.Drag(member.name, leader.name);
+            member.transform.Find("Body").localScale = Vector3.one;
             Assert.NotEqual(-1, leader.heroUnit.teamId);
             Assert.Equal(leader.heroUnit.teamId, member.heroUnit.teamId);
             Assert.True(leader.heroUnit.isTeamLeader);
@@ -223,6 +224,7 @@ namespace Game.Tests
             game.Frames(300);
             Assert.Equal("HeroFollowState", State(member));
             Assert.True(Mathf.Abs(member.transform.position.x - leader.transform.position.x) < 60f);
+            Assert.Equal(-1f, member.transform.Find("Body").localScale.x);        // it turned to walk after the leader
             Assert.Empty(game.GameErrors);
         }
 
@@ -455,6 +457,7 @@ namespace Game.Tests
             Town.AddHot(100000f);
             game.Frames(2);
             game.Input.Click("btn_boss_summon");
+            first.transform.Find("Body").localScale = new Vector3(-1f, 1f, 1f);
             Assert.Equal(WaveType.Boss, Town.game_mode);
             Assert.Equal("HeroFormationState", State(first));
             Assert.Equal("HeroFormationState", State(second));
@@ -466,6 +469,7 @@ namespace Game.Tests
                 secondInPlace |= Mathf.Abs(second.transform.position.x - (altarX - 218f)) < 1f;
                 return firstInPlace && secondInPlace;
             }, 600));
+            Assert.Equal(1f, first.transform.Find("Body").localScale.x);          // left of the altar, it faces it
             Assert.Empty(game.GameErrors);
         }
 

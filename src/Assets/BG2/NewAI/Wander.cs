@@ -200,11 +200,11 @@ public class HeroFollowBehaviour : HeroStateBase
             hm.AnimatorHelp.Play(AnimEventListen.Anim_walk);
             if (hm.transform.position.x < from.x)
             {
-                hm.transform.Find("graphics").localScale = new Vector3(1, 1, 1);
+                hm.transform.Find(Strings.StringTable.BodyChildName()).localScale = new Vector3(1, 1, 1);
             }
             else
             {
-                hm.transform.Find("graphics").localScale = new Vector3(-1, 1, 1);
+                hm.transform.Find(Strings.StringTable.BodyChildName()).localScale = new Vector3(-1, 1, 1);
             }
         }
         changeStepTimer -= Time.deltaTime;

@@ -56,7 +56,7 @@ public class HeroAction : MonoBehaviour
         GameObject obj = Instantiate(minionPrefab, transform.position, transform.rotation, MainController.Instance.GameScene.transform.Find("BulletContainer"));
         obj.transform.parent = MainController.Instance.GameScene.transform.Find("BulletContainer");
         obj.transform.position = transform.position;
-        if (transform.Find("Image").localScale.x > 0)
+        if (transform.Find(Strings.StringTable.BodyChildName()).localScale.x > 0)
         {
             obj.transform.position += new Vector3(65f, 0, 0);
         }
@@ -289,7 +289,7 @@ public class HeroAction : MonoBehaviour
     {
         if (target.GetComponent<HeroManager>() != null)
         {
-            Transform image = target.transform.Find("Image");
+            Transform image = target.transform.Find(Strings.StringTable.BodyChildName());
             if (image != null)
             {
                 return image.localScale.x > 0;

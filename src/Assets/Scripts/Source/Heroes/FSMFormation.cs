@@ -152,9 +152,9 @@ public class HeroFormationState : HeroStateBase
                 heroManager.AnimatorHelp.PlayAnimator("Walk");
 
                 if (this.heroManager.transform.position.x < this.destinationPos.x)
-                    this.heroManager.transform.Find("View").localScale = new Vector3(1, 1, 1);
+                    this.heroManager.transform.Find(Strings.StringTable.BodyChildName()).localScale = new Vector3(1, 1, 1);
                 else
-                    this.heroManager.transform.Find("View").localScale = new Vector3(-1, 1, 1);
+                    this.heroManager.transform.Find(Strings.StringTable.BodyChildName()).localScale = new Vector3(-1, 1, 1);
             }
             else
             {
@@ -169,9 +169,9 @@ public class HeroFormationState : HeroStateBase
                 }
 
                 if (this.heroManager.transform.position.x < TownMng.Instance.altar.transform.position.x)
-                    this.heroManager.transform.Find("View").localScale = new Vector3(1, 1, 1);
+                    this.heroManager.transform.Find(Strings.StringTable.BodyChildName()).localScale = new Vector3(1, 1, 1);
                 else
-                    this.heroManager.transform.Find("View").localScale = new Vector3(-1, 1, 1);
+                    this.heroManager.transform.Find(Strings.StringTable.BodyChildName()).localScale = new Vector3(-1, 1, 1);
                 this.state = FormationMode.HoldFormation;
             }
         }
@@ -218,16 +218,16 @@ public class HeroFormationState : HeroStateBase
         if (TownMng.Instance.game_mode == WaveType.Boss)
         {
             if (heroManager.transform.position.x < TownMng.Instance.altar.transform.position.x)
-                heroManager.transform.Find("View").localScale = new Vector3(1, 1, 1);
+                heroManager.transform.Find(Strings.StringTable.BodyChildName()).localScale = new Vector3(1, 1, 1);
             else
-                heroManager.transform.Find("View").localScale = new Vector3(-1, 1, 1);
+                heroManager.transform.Find(Strings.StringTable.BodyChildName()).localScale = new Vector3(-1, 1, 1);
         }
         else if (TownMng.Instance.game_mode == WaveType.Defense)
         {
             if (heroManager.transform.position.x < TownMng.Instance.altar.transform.position.x)
-                heroManager.transform.Find("View").localScale = new Vector3(-1, 1, 1);
+                heroManager.transform.Find(Strings.StringTable.BodyChildName()).localScale = new Vector3(-1, 1, 1);
             else
-                heroManager.transform.Find("View").localScale = new Vector3(1, 1, 1);
+                heroManager.transform.Find(Strings.StringTable.BodyChildName()).localScale = new Vector3(1, 1, 1);
         }
 
         if (!heroManager.AnimatorHelp.GetNowState().Contains("Battle"))

@@ -314,12 +314,12 @@ public class HeroFollowState : HeroStateBase
         if (heroManager_.transform.position.x < followingTarget.transform.position.x)
         {
             // 改变朝向
-            heroManager_.transform.Find("brainAi").localScale = new Vector3(1, 1, 1);
+            heroManager_.transform.Find(StringTable.BodyChildName()).localScale = new Vector3(1, 1, 1);
         }
         else
         {
             // 朝向
-            heroManager_.transform.Find("brainAi").localScale = new Vector3(-1, 1, 1);
+            heroManager_.transform.Find(StringTable.BodyChildName()).localScale = new Vector3(-1, 1, 1);
         }
 
         // 播放动画
