@@ -225,7 +225,7 @@ public class PnTombInfo : MonoBehaviour
         #endregion
 
         //4.攻击力
-        heroAtk.GetComponent<TextMeshProUGUI>().text = Mathf.Round(cur_tomb.heroUnit.nlk).ToString();
+        heroAtk.GetComponent<TextMeshProUGUI>().text = Mathf.Round(cur_tomb.heroUnit.Attack).ToString();
     }
 
 

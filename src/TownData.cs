@@ -772,7 +772,7 @@ public class TownData
     private void SpawnGoblinEgg(Vector3 position)
     {
         string eggId = "I-Egg-G";
-        GameObject eggGo = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(PrefabCatalog.CreateMonsterBase(eggId).getPath()));
+        GameObject eggGo = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(PrefabCatalog.Get(eggId).GetPath()));
         eggGo.GetComponent<EggManager>().SetEgg(eggId);
         eggGo.transform.SetParent(MainController.Instance.GameScene.transform.Find("EggContainer"));
         eggGo.transform.position = position + new Vector3(0, 20, 0);

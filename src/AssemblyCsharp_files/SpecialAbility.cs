@@ -44,9 +44,9 @@ public class SpecialAbility
         ResetCache();
     }
 
-    public string AbilityTitle => AbilityDatabase.gsy(id).gsu();
+    public string AbilityTitle => AbilityDatabase.Get(id).GetTitle();
 
-    public string LocalizedName => MainController.Instance.i18N_Controller.Translate(AbilityDatabase.gsy(id).gso(), null);
+    public string LocalizedName => MainController.Instance.i18N_Controller.Translate(AbilityDatabase.Get(id).GetName(), null);
 
     public void ResetCache()
     {
@@ -54,7 +54,7 @@ public class SpecialAbility
         cachedDescriptionFileLevel = null;
     }
 
-    public string StatLabel => AbilityDatabase.gsy(id).gss();
+    public string StatLabel => AbilityDatabase.Get(id).GetStat();
 
     public string Description
     {
@@ -90,5 +90,5 @@ public class SpecialAbility
         }
     }
 
-    public AbilityType Kind => (AbilityType)Enum.Parse(typeof(AbilityType), AbilityDatabase.gsy(id).gsq());
+    public AbilityType Kind => (AbilityType)Enum.Parse(typeof(AbilityType), AbilityDatabase.Get(id).GetKind());
 }

@@ -52,7 +52,6 @@ public class FSM : MonoBehaviour
         currentState.OnEnter();
     }
 
-    public void bfv(NpcBehavior next) => ChangeState(next);
     public void changeState(NpcBehavior next) => ChangeState(next);
     public void SetCurrentState(NpcBehavior next) => ChangeState(next);
     public void transitionState(NpcBehavior next) => ChangeState(next);

@@ -20,7 +20,7 @@ public class HeroFearState : HeroStateBase
     public void EnterFear()
     {
         brain.isWorking = true;
-        var buff = hero.heroUnit.bpj(Strings.StringTable.GetString201());
+        var buff = hero.heroUnit.GetBuffOrNull(Strings.StringTable.GetString201());
         fearTimer = buff != null ? buff.duration : 3f;
         destination = hero.transform.position;
         if (hero.target != null)
@@ -45,7 +45,7 @@ public class HeroFearState : HeroStateBase
         hero.transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(facing, 1, 1);
         if (hero.knockbackVelocity.magnitude == 0)
         {
-            hero.GetComponent<Rigidbody>().velocity = new Vector3(facing * hero.heroUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, hero.GetComponent<Rigidbody>().velocity.y, 0);
+            hero.GetComponent<Rigidbody>().velocity = new Vector3(facing * hero.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, hero.GetComponent<Rigidbody>().velocity.y, 0);
         }
         hero.AnimatorHelp.Play(Strings.StringTable.bzd());
     }

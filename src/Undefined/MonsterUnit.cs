@@ -330,7 +330,6 @@ public class MonsterUnit : MemberUnit
         }
         return value;
     }
-    public float bpb(string statName) => ComputeScaledStatC(statName);
     public float FindAttrOfKeyType(string statName) => ComputeScaledStatC(statName);
     public float GetValue(string statName) => ComputeScaledStatC(statName);
 

@@ -76,7 +76,7 @@ namespace Game.Tests
             Assert.Equal("WalkToTargetState", State(hero));
             Assert.Equal(House().transform.position.x, hero.transform.position.x);
             Assert.True(game.Until(() => !hero.heroUnit.isInHouse, 900));
-            Assert.Equal(hero.heroUnit.nlh, hero.heroUnit.stamina);
+            Assert.Equal(hero.heroUnit.ReachRange, hero.heroUnit.stamina);
             Assert.Equal("PatrolState2", State(hero));
             Assert.Empty(game.GameErrors);
         }
@@ -118,12 +118,12 @@ namespace Game.Tests
             game.Frames(5);
             var hero = FirstHero();
             hero.heroUnit.exp = hero.heroUnit.MaxStack - 1;
-            float attack = hero.heroUnit.nlk;
+            float attack = hero.heroUnit.Attack;
             SlimeBeside(hero, 80f);
             Assert.True(game.Until(() => hero.heroUnit.level == 2, 900));
             Assert.Equal("LevelUpState", State(hero));
             Assert.Equal(0, hero.heroUnit.exp);
-            Assert.True(hero.heroUnit.nlk > attack);
+            Assert.True(hero.heroUnit.Attack > attack);
             Assert.Equal(hero.heroUnit.GetStat(Strings.StringTable.StringAt761()), hero.heroUnit.hp);
             Assert.True(game.Until(() => State(hero) == "PatrolState2", 90));
             Assert.Empty(game.GameErrors);

@@ -670,7 +670,7 @@ public class BarHeroManager : MonoBehaviour
         else
         {
             // 8级祭坛：品质6级以上且不是孩童的可以祝福
-            isBlessable = (int.Parse(hero.heroUnit.box(hero.heroUnit.quality)) >= 6) && !hero.heroUnit.isChild;
+            isBlessable = (int.Parse(hero.heroUnit.CanonicalQuality(hero.heroUnit.quality)) >= 6) && !hero.heroUnit.isChild;
         }
 
         if (btn_bless != null)

@@ -7,5 +7,5 @@ public static class AbilityDatabase
 
     public static void Load() => table.Load();
 
-    public static AbilityData gsy(string id) => table.Get(id);
+    public static AbilityData Get(string id) => table.Get(id);
 }

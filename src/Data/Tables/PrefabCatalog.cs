@@ -7,12 +7,12 @@ public static class PrefabCatalog
 
     public static void Load() => table.Load();
 
-    public static Row fud(string id) => table.Get(id);
-    public static Row CreateMonsterBase(string id) => fud(id);
+    public static Row Get(string id) => table.Get(id);
+    public static Row CreateMonsterBase(string id) => Get(id);
 
     public class Row : CsvRow
     {
-        public string ftv() => Cell("path");
-        public string getPath() => ftv();
+        public string GetPath() => Cell("path");
+        public string getPath() => GetPath();
     }
 }

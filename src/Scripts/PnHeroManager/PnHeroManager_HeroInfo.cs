@@ -370,7 +370,7 @@ public class PnHeroInfo : MonoBehaviour
         }
         else
         {
-            isShowBtnBless = Int32.Parse(cur_hero.heroUnit.box(cur_hero.heroUnit.quality)) >= 6 && !cur_hero.heroUnit.isChild;
+            isShowBtnBless = Int32.Parse(cur_hero.heroUnit.CanonicalQuality(cur_hero.heroUnit.quality)) >= 6 && !cur_hero.heroUnit.isChild;
         }
         if (isShowBtnBless)
         {
@@ -448,7 +448,7 @@ public class PnHeroInfo : MonoBehaviour
         }
         #endregion
         #region Atk
-        string atkStr = cur_hero.heroUnit.nlk.ToString();
+        string atkStr = cur_hero.heroUnit.Attack.ToString();
         if (atkStr != any4)
         {
             heroAtk.GetComponent<TextMeshProUGUI>().text = atkStr;
@@ -456,19 +456,19 @@ public class PnHeroInfo : MonoBehaviour
         }
         #endregion
         #region HP
-        heroHp.GetComponent<Slider>().value = cur_hero.heroUnit.hp / cur_hero.heroUnit.bpb(StringTable.StringAt761());
+        heroHp.GetComponent<Slider>().value = cur_hero.heroUnit.hp / cur_hero.heroUnit.ComputeScaledStatC(StringTable.StringAt761());
         float buffChange = ShieldBuffExtensions.GetShieldAmount(cur_hero.heroUnit);
         bool isHpUp = buffChange > 0; // 是否有护盾加成
         string currentHPText;
         if (isHpUp)
         {
             int hp_cur = Mathf.FloorToInt(cur_hero.heroUnit.hp + buffChange); // 当前生命值
-            int hp_max = Mathf.FloorToInt(cur_hero.heroUnit.bpb(StringTable.StringAt761())); // 生命上限
+            int hp_max = Mathf.FloorToInt(cur_hero.heroUnit.ComputeScaledStatC(StringTable.StringAt761())); // 生命上限
             currentHPText = $"<color=#00FF33>{hp_cur.ToString()}</color>/{hp_max.ToString()}";
         }
         else
         {
-            currentHPText = Mathf.FloorToInt(cur_hero.heroUnit.hp).ToString() + "/" + Mathf.FloorToInt(cur_hero.heroUnit.bpb(StringTable.StringAt761())).ToString();
+            currentHPText = Mathf.FloorToInt(cur_hero.heroUnit.hp).ToString() + "/" + Mathf.FloorToInt(cur_hero.heroUnit.ComputeScaledStatC(StringTable.StringAt761())).ToString();
         }
 
         if (currentHPText != any6 || isHpUp != any7)
@@ -479,10 +479,10 @@ public class PnHeroInfo : MonoBehaviour
         }
         #endregion
         #region SP
-        heroSp.GetComponent<Slider>().value = cur_hero.heroUnit.stamina / cur_hero.heroUnit.nlh;
+        heroSp.GetComponent<Slider>().value = cur_hero.heroUnit.stamina / cur_hero.heroUnit.ReachRange;
         #endregion
         #region Coin
-        heroCoin.GetComponent<Slider>().value = (float)cur_hero.heroUnit.coin / cur_hero.heroUnit.nln;
+        heroCoin.GetComponent<Slider>().value = (float)cur_hero.heroUnit.coin / cur_hero.heroUnit.ProductionRate;
         #endregion
     }
     #endregion 个性面板更新
@@ -495,19 +495,19 @@ public class PnHeroInfo : MonoBehaviour
         }
         if (t_a != null)
         {
-            t_a.text = cur_hero.heroUnit.bps(StringTable.un()).ToString();
+            t_a.text = cur_hero.heroUnit.GetBlessCount(StringTable.un()).ToString();
         }
         if (t_b != null)
         {
-            t_b.text = cur_hero.heroUnit.bps(StringTable.uo()).ToString();
+            t_b.text = cur_hero.heroUnit.GetBlessCount(StringTable.uo()).ToString();
         }
         if (t_c != null)
         {
-            t_c.text = cur_hero.heroUnit.bps(StringTable.up()).ToString();
+            t_c.text = cur_hero.heroUnit.GetBlessCount(StringTable.up()).ToString();
         }
         if (t_d != null)
         {
-            t_d.text = cur_hero.heroUnit.bps(StringTable.uq()).ToString();
+            t_d.text = cur_hero.heroUnit.GetBlessCount(StringTable.uq()).ToString();
         }
     }
 
@@ -770,7 +770,7 @@ public class PnHeroInfo : MonoBehaviour
             {
                 if (playerController.mouseDownHero == cur_hero.gameObject || playerController.GrabGobj == cur_hero.gameObject)
                 {
-                    playerController.cky();
+                    playerController.OnMouseRelease();
                 }
                 playerController.GrabGobj = null;
             }
@@ -1130,13 +1130,13 @@ public class PnHeroInfo : MonoBehaviour
             abilityId = parts[0];
             sourceId = parts.Length > 1 ? parts[1] : null;
         }
-        AbilityData abilityData = AbilityDatabase.gsy(abilityId);
+        AbilityData abilityData = AbilityDatabase.Get(abilityId);
         if (abilityData == null)
         {
             UnityEngine.Debug.LogWarning(StringTable.vog() + abilityId);
             return;
         }
-        string format = MainController.Instance.i18N_Controller.I18N_Get(abilityData.gsu(), null);
+        string format = MainController.Instance.i18N_Controller.I18N_Get(abilityData.GetTitle(), null);
         SpecialAbility ability = null;
         if (string.IsNullOrEmpty(sourceId))
         {
@@ -1177,7 +1177,7 @@ public class PnHeroInfo : MonoBehaviour
             }
         }
         int index = 0;
-        string genes = cur_hero.heroUnit.nlo;
+        string genes = cur_hero.heroUnit.RaceLabel;
         for (int n = 0; n < genes.Length; n++)
         {
             Sprite geneSprite = null;
@@ -1240,7 +1240,7 @@ public class PnHeroInfo : MonoBehaviour
 
     public void OnBtnDebugSpFullClick()
     {
-        debug_hero.heroUnit.stamina = debug_hero.heroUnit.nlh;
+        debug_hero.heroUnit.stamina = debug_hero.heroUnit.ReachRange;
         RequestRefresh();
     }
 

@@ -83,7 +83,6 @@ public class HeroUnit : MemberUnit
             return Mathf.Round((1f + ComputeScaledStatC(StringTable.StringAt760()) * 1f) * ComputeScaledStatC(StringTable.GetString358()) * ComputeScaledStatC(StringTable.GetString294()));
         }
     }
-    [JsonIgnore] public float nld => BlessedMultiplier;
     [JsonIgnore] public float bathos => BlessedMultiplier;
 
     public string RaceLabel
@@ -93,7 +92,6 @@ public class HeroUnit : MemberUnit
             return HeroTable.Get(id).GetRaceLabel();
         }
     }
-    [JsonIgnore] public string nlo => RaceLabel;
     [JsonIgnore] public string germ => RaceLabel;
     [JsonIgnore] public string contraband_map => RaceLabel;
     [JsonIgnore] public string geneTable => RaceLabel;
@@ -153,7 +151,6 @@ public class HeroUnit : MemberUnit
             return 50;
         }
     }
-    [JsonIgnore] public int nln => ProductionRate;
     [JsonIgnore] public int EnterBuildingCoin => ProductionRate;
     [JsonIgnore] public int SalaryNumber => ProductionRate;
 
@@ -301,7 +298,6 @@ public class HeroUnit : MemberUnit
     {
         return base.GetBuffOrNull(v0);
     }
-    public Buff bpj(string v0) => GetBuffOrNull(v0);
 
     public float DefenseRatio
     {
@@ -347,7 +343,6 @@ public class HeroUnit : MemberUnit
             return 0;
         return geneBlessCount[x];
     }
-    public int bps(string x) => GetBlessCount(x);
 
     public void SetupWithDefaultName(string x, bool v1 = false, string v2 = "N")
     {
@@ -564,7 +559,6 @@ public class HeroUnit : MemberUnit
             return StringTable.QualityCode7();
         return StringTable.QualityCode1();
     }
-    public string box(string x) => CanonicalQuality(x);
 
     public override float ComputeScaledStatC(string x)
     {
@@ -597,7 +591,6 @@ public class HeroUnit : MemberUnit
         }
         return num;
     }
-    public float bpb(string x) => ComputeScaledStatC(x);
     public float GetStat(string x) => ComputeScaledStatC(x);
     public float GetAttribute(string x) => ComputeScaledStatC(x);
     public float returnAttrByLevel(string x) => ComputeScaledStatC(x);
@@ -611,21 +604,18 @@ public class HeroUnit : MemberUnit
     public float GetAttr(string x) => ComputeScaledStatC(x);
     public float getLuck(string x) => ComputeScaledStatC(x);
     public float GetHpMax(string unused) => ComputeScaledStatC(StringTable.StringAt761());
-    [JsonIgnore] public float nlc => ComputeScaledStatC(StringTable.StringAt761());
-    [JsonIgnore] public float maxhp => nlc;
-    [JsonIgnore] public float MaxHp => nlc;
-    [JsonIgnore] public float posi => nlc;
-    [JsonIgnore] public float nlk => ComputeScaledStatC(StringTable.GetString358());
-    [JsonIgnore] public float power => nlk;
-    public float GetAddAttack(string unused) => nlk;
+    [JsonIgnore] public float MaxHp => ComputeScaledStatC(StringTable.StringAt761());
+    [JsonIgnore] public float maxhp => MaxHp;
+    [JsonIgnore] public float posi => MaxHp;
+    [JsonIgnore] public float Attack => ComputeScaledStatC(StringTable.GetString358());
+    [JsonIgnore] public float power => Attack;
+    public float GetAddAttack(string unused) => Attack;
     [JsonIgnore] public float attackSpeed => ComputeScaledStatC(StringTable.GetString294());
 
     // How near a target must be for the hero's attack, heal or shield to reach it (StatDatabase "attack_range").
     [JsonIgnore] public float attackRange => float.TryParse(GetLevelRecord()?.GetAttackRange(), out float range) ? range : 30f;
     [JsonIgnore] public float AttackRange => attackRange;
     [JsonIgnore] public float attackRangeSqr => attackRange;
-    [JsonIgnore] public float nlg => attackRange;
-    [JsonIgnore] public float nlj => attackRange;
     [JsonIgnore] public float 攻击范围绘制距离 => attackRange;
     [JsonIgnore] public float healAttackDistance => attackRange;
     [JsonIgnore] public float summonRange => attackRange;
@@ -694,7 +684,6 @@ public class HeroUnit : MemberUnit
             return 100f;
         }
     }
-    [JsonIgnore] public float nlh => ReachRange;
 
     public bool IsCivilian
     {
@@ -703,7 +692,6 @@ public class HeroUnit : MemberUnit
             return HeroTable.Get(id).GetCategory() == StringTable.CivilianCategory();
         }
     }
-    [JsonIgnore] public bool nlq => IsCivilian;
 
     public override IEnumerable<Buff> GetBuffs()
     {

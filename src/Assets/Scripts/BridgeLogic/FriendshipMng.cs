@@ -73,7 +73,7 @@ public class FriendshipMng : MonoBehaviour
         }
         Debug.Log($"EGG_INFO: FriendshipMng - CreateEgg: objID = {monsterTableName}");
 
-        egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.fud(monsterTableName).ftv()));
+        egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.Get(monsterTableName).GetPath()));
         egg.GetComponent<EggManager>().init(monsterTableName, monster1ID, monster2ID, result, monster1Guid, monster2Guid, quality1, quality2, is_master1_rare, is_master2_rare);
         egg.transform.SetParent(MainController.Instance.GameScene.transform.Find("EggSpawnZone"));
         egg.transform.position = pos;
@@ -105,7 +105,7 @@ public class FriendshipMng : MonoBehaviour
         {
             monsterTableName = "BaseMonsterEggLegend";
         }
-        egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.fud(monsterTableName).ftv()));
+        egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.Get(monsterTableName).GetPath()));
         egg.GetComponent<EggManager>().init(monsterTableName, unit.parent1_gene, unit.parent2_gene, unit.egg_gene, unit.parent1_quality, unit.parent2_quality, unit.parent1_age, unit.parent2_age, unit.is_parent1_rare, unit.is_parent2_rare);
         egg.transform.SetParent(MainController.Instance.GameScene.transform.Find("EggSpawnZone"));
         egg.transform.position = pos;
@@ -137,7 +137,7 @@ public class FriendshipMng : MonoBehaviour
         {
             monsterTableName = "BaseMonsterEggLegend";
         }
-        egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.fud(monsterTableName).ftv()));
+        egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.Get(monsterTableName).GetPath()));
         egg.GetComponent<EggManager>().init(monsterTableName, unit.parent1_gene, unit.parent2_gene, unit.egg_gene, unit.parent1_quality, unit.parent2_quality, unit.parent1_age, unit.parent2_age, unit.is_parent1_rare, unit.is_parent2_rare);
         egg.transform.SetParent(MainController.Instance.GameScene.transform.Find("BreedContainer"));
         egg.transform.position = pos;
@@ -172,7 +172,7 @@ public class FriendshipMng : MonoBehaviour
             monsterTableName = "BaseMonsterEggBlueLegend";
         }
         Debug.Log($"EGG_INFO: FriendshipMng - CreateEgg_3: objID = {monsterTableName}");
-        egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.fud(monsterTableName).ftv()));
+        egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.Get(monsterTableName).GetPath()));
         egg.GetComponent<EggManager>().init(monsterTableName, monster1ID, monster2ID, result, monster1Guid, monster2Guid, quality1, quality2, is_master1_rare, is_master2_rare);
         egg.transform.SetParent(MainController.Instance.GameScene.transform.Find("BreedContainer_2"));
         egg.transform.position = pos;
@@ -207,7 +207,7 @@ public class FriendshipMng : MonoBehaviour
             monsterTableName = "BaseMonsterEggPinkLegend";
         }
         Debug.Log($"EGG_INFO: DropEggMng - CreateEgg_4: objID = {monsterTableName}");
-        egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.fud(monsterTableName).ftv()));
+        egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.Get(monsterTableName).GetPath()));
         egg.GetComponent<EggManager>().init(monsterTableName, monster1ID, monster2ID, result, monster1Guid, monster2Guid, quality1, quality2, is_master1_rare, is_master2_rare);
         egg.transform.SetParent(MainController.Instance.GameScene.transform.Find("BreedContainer_3"));
         egg.transform.position = pos;

@@ -117,7 +117,6 @@ public class PlayerController : MonoBehaviour
         heldAtPress = null;
     }
 
-    public void cky() => OnMouseRelease();
     public void CancelGrab() => OnMouseRelease();
     public void FloatToGround() => OnMouseRelease();
 

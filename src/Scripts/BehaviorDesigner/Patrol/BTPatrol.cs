@@ -84,19 +84,19 @@ public class BTPatrol : Action
 
 		if (GetComponent<HeroManager>().heroUnit.isWaitToRegister)
 		{
-			GetComponent<HeroManager>().fsm.bfv(NpcBehavior.WaitToRegister);
+			GetComponent<HeroManager>().fsm.ChangeState(NpcBehavior.WaitToRegister);
 			return TaskStatus.Failure;
 		}
 
 		if (GetComponent<HeroManager>().heroUnit.isChild)
 		{
-			GetComponent<HeroManager>().fsm.bfv(NpcBehavior.child);
+			GetComponent<HeroManager>().fsm.ChangeState(NpcBehavior.child);
 			return TaskStatus.Failure;
 		}
 
 		if (GetComponent<HeroManager>().AssignedBuilding != null && TownMng.Instance.game_mode == GameMode.PvE && GetComponent<HeroManager>().AssignedBuilding.buildingUnit.isBuild)
 		{
-			GetComponent<HeroManager>().fsm.bfv(NpcBehavior.build);
+			GetComponent<HeroManager>().fsm.ChangeState(NpcBehavior.build);
 			return TaskStatus.Failure;
 		}
 
@@ -108,7 +108,7 @@ public class BTPatrol : Action
 
 		}
 
-		if (TownMng.Instance.game_mode == GameMode.PvE && GetComponent<HeroManager>().heroUnit.coin >= GetComponent<HeroManager>().heroUnit.nln)
+		if (TownMng.Instance.game_mode == GameMode.PvE && GetComponent<HeroManager>().heroUnit.coin >= GetComponent<HeroManager>().heroUnit.ProductionRate)
 		{
 			GetComponent<HeroManager>().CheckCoinStorage();
 			return TaskStatus.Failure;
@@ -138,7 +138,7 @@ public class BTPatrol : Action
 				GetComponent<HeroManager>().target = closestTarget;
 				if (GetComponent<HeroManager>().fsm.currentState != GetComponent<HeroManager>().fsm.states[NpcBehavior.fight])
 				{
-					GetComponent<HeroManager>().fsm.bfv(NpcBehavior.fight_ready);
+					GetComponent<HeroManager>().fsm.ChangeState(NpcBehavior.fight_ready);
 				}
 			}
 		}
@@ -148,7 +148,7 @@ public class BTPatrol : Action
 			GameObject closestTarget = null;
 			foreach (var hitCollider in hitColliders)
 			{
-				if (hitCollider.gameObject.CompareTag("Hero") && !hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.isInHouse && !(hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.hp >= hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.bpb("maxHP")))
+				if (hitCollider.gameObject.CompareTag("Hero") && !hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.isInHouse && !(hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.hp >= hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.ComputeScaledStatC("maxHP")))
 				{
 					var distance = Vector3.Distance(transform.position, hitCollider.transform.position);
 					if (distance < closestDistance)
@@ -163,7 +163,7 @@ public class BTPatrol : Action
 				GetComponent<HeroManager>().target = closestTarget;
 				if (GetComponent<HeroManager>().fsm.currentState != GetComponent<HeroManager>().fsm.states[NpcBehavior.fight])
 				{
-					GetComponent<HeroManager>().fsm.bfv(NpcBehavior.fight_ready);
+					GetComponent<HeroManager>().fsm.ChangeState(NpcBehavior.fight_ready);
 
 				}
 			}
@@ -226,7 +226,7 @@ public class BTPatrol : Action
 				GetComponent<HeroManager>().target = CT;
 				if (GetComponent<HeroManager>().fsm.currentState != GetComponent<HeroManager>().fsm.states[NpcBehavior.fight])
 				{
-					GetComponent<HeroManager>().fsm.bfv(NpcBehavior.fight_ready);
+					GetComponent<HeroManager>().fsm.ChangeState(NpcBehavior.fight_ready);
 
 				}
 			}
@@ -273,7 +273,7 @@ public class BTPatrol : Action
 
 			if (GetComponent<HeroManager>().knockbackVelocity.magnitude == 0)
 			{
-				GetComponent<Rigidbody>().velocity = new Vector3(moveDirection * GetComponent<HeroManager>().heroUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
+				GetComponent<Rigidbody>().velocity = new Vector3(moveDirection * GetComponent<HeroManager>().heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
 			}
 			GetComponent<HeroManager>().AnimatorHelp.dqz("anim_walk");
 			if (this.transform.position.x < this.CurrentPatrolPoint.x)

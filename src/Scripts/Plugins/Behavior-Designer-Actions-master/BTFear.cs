@@ -20,9 +20,9 @@ public class BTFear : Action
         if (fearTimer <= 0)
         {
             if (heroManager.target != null)
-                heroManager.fsm.bfv(NpcBehavior.fight);
+                heroManager.fsm.ChangeState(NpcBehavior.fight);
             else
-                heroManager.fsm.bfv(NpcBehavior.patrol);
+                heroManager.fsm.ChangeState(NpcBehavior.patrol);
             return TaskStatus.Success;
         }
 
@@ -39,7 +39,7 @@ public class BTFear : Action
 
         if (GetComponent<HeroManager>().knockbackVelocity.magnitude == 0)
         {
-            GetComponent<Rigidbody>().velocity = new Vector3(facing * heroManager.heroUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
+            GetComponent<Rigidbody>().velocity = new Vector3(facing * heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
         }
 
         heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
@@ -51,7 +51,7 @@ public class BTFear : Action
     public override void OnStart()
     {
         heroManager = GetComponent<HeroManager>();
-        var buff = heroManager.heroUnit.bpj(Strings.StringTable.GetString201());
+        var buff = heroManager.heroUnit.GetBuffOrNull(Strings.StringTable.GetString201());
         if (buff != null)
         {
             fearTimer = buff.duration;

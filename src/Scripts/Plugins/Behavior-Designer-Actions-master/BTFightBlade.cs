@@ -42,9 +42,9 @@ public class BTFightBlade : Action
                 Debug.Log(Strings.StringTable.bzs() + target.name + Strings.StringTable.bzu());
                 return TaskStatus.Failure;
             }
-            if (hm.heroUnit.hp >= hm.heroUnit.nlc)
+            if (hm.heroUnit.hp >= hm.heroUnit.MaxHp)
             {
-                Debug.Log(string.Format(Strings.StringTable.bzv(),target.name,hm.heroUnit.hp,hm.heroUnit.nlc));
+                Debug.Log(string.Format(Strings.StringTable.bzv(),target.name,hm.heroUnit.hp,hm.heroUnit.MaxHp));
                 return TaskStatus.Failure;
             }
         }
@@ -57,7 +57,7 @@ public class BTFightBlade : Action
         {
             transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(-1, 1, 1);
         }
-        if (Vector3.Distance(new Vector3(transform.position.x, 0, 0), new Vector3(vector.x, 0, 0)) - target.GetComponent<CapsuleCollider>().radius + 4 < transform.GetComponent<HeroManager>().heroUnit.nlg)
+        if (Vector3.Distance(new Vector3(transform.position.x, 0, 0), new Vector3(vector.x, 0, 0)) - target.GetComponent<CapsuleCollider>().radius + 4 < transform.GetComponent<HeroManager>().heroUnit.attackRange)
         {
             if (transform.GetComponent<HeroManager>().attackType == ad.melee)
             {
@@ -83,6 +83,6 @@ public class BTFightBlade : Action
             Debug.Log(Strings.StringTable.caa());
         }
 
-        AttackDistance = (SharedFloat)GetComponent<HeroManager>().heroUnit.nlj;
+        AttackDistance = (SharedFloat)GetComponent<HeroManager>().heroUnit.attackRange;
     }
 }

@@ -63,7 +63,7 @@ public class PatrolState : HeroStateBase
 			if (Vector3.Distance(new Vector3(heroManager.transform.position.x, 0f, 0f), new Vector3(targetBuilding.transform.position.x, 0f, 0f)) < enterDistance)
 			{
 				targetBuilding.GetComponent<BuildingController>().TryAssignHero(heroManager.gameObject);
-				fsm.bfv(NpcBehavior.patrol);
+				fsm.ChangeState(NpcBehavior.patrol);
 			}
 			else
 			{
@@ -89,7 +89,7 @@ public class PatrolState : HeroStateBase
 					if (Vector3.Distance(new Vector3(heroManager.transform.position.x, 0f, 0f), new Vector3(building.transform.position.x, 0f, 0f)) < enterDistance)
 					{
 						component.TryAssignHero(heroManager.gameObject);
-						fsm.bfv(NpcBehavior.patrol);
+						fsm.ChangeState(NpcBehavior.patrol);
 					}
 					else
 					{
@@ -139,7 +139,7 @@ public class PatrolState : HeroStateBase
 			{
 				direction = -1;
 			}
-			heroManager.GetComponent<Rigidbody>().velocity = new Vector3((float)direction * heroManager.heroUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, heroManager.GetComponent<Rigidbody>().velocity.y, 0f);
+			heroManager.GetComponent<Rigidbody>().velocity = new Vector3((float)direction * heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, heroManager.GetComponent<Rigidbody>().velocity.y, 0f);
 			heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
 			if (heroManager.transform.position.x < currentTarget.x)
 			{
@@ -174,7 +174,7 @@ public class PatrolState : HeroStateBase
 	private void MoveTowards(Vector3 a)
 	{
 		int num = ((a.x > heroManager.transform.position.x) ? 1 : (-1));
-		heroManager.GetComponent<Rigidbody>().velocity = new Vector3((float)num * heroManager.heroUnit.bpb(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, heroManager.GetComponent<Rigidbody>().velocity.y, 0f);
+		heroManager.GetComponent<Rigidbody>().velocity = new Vector3((float)num * heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, heroManager.GetComponent<Rigidbody>().velocity.y, 0f);
 		heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
 		heroManager.transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(num, 1f, 1f);
 	}

@@ -887,22 +887,22 @@ public class PnHeroManager : MonoBehaviour,
         
         if (gene_a_value != null)
         {
-            gene_a_value.text = _heroManager.heroUnit.bps(Strings.StringTable.un()).ToString();
+            gene_a_value.text = _heroManager.heroUnit.GetBlessCount(Strings.StringTable.un()).ToString();
         }
         
         if (gene_b_value != null)
         {
-            gene_b_value.text = _heroManager.heroUnit.bps(Strings.StringTable.uo()).ToString();
+            gene_b_value.text = _heroManager.heroUnit.GetBlessCount(Strings.StringTable.uo()).ToString();
         }
         
         if (gene_c_value != null)
         {
-            gene_c_value.text = _heroManager.heroUnit.bps(Strings.StringTable.up()).ToString();
+            gene_c_value.text = _heroManager.heroUnit.GetBlessCount(Strings.StringTable.up()).ToString();
         }
         
         if (gene_d_value != null)
         {
-            gene_d_value.text = _heroManager.heroUnit.bps(Strings.StringTable.uq()).ToString();
+            gene_d_value.text = _heroManager.heroUnit.GetBlessCount(Strings.StringTable.uq()).ToString();
         }
     }
     
@@ -937,14 +937,14 @@ public class PnHeroManager : MonoBehaviour,
                     if (a == null || a.heroUnit == null) return 1;
                     if (b == null || b.heroUnit == null) return -1;
 
-                    int lvResult = a.heroUnit.nld.CompareTo(b.heroUnit.nld) * direction;
+                    int lvResult = a.heroUnit.BlessedMultiplier.CompareTo(b.heroUnit.BlessedMultiplier) * direction;
                     if (lvResult != 0) return lvResult;
 
                     int levelResult = a.heroUnit.level.CompareTo(b.heroUnit.level) * direction;
                     if (levelResult != 0) return levelResult;
 
-                    int qualityA = int.Parse(a.heroUnit.box(a.heroUnit.quality));
-                    int qualityB = int.Parse(b.heroUnit.box(b.heroUnit.quality));
+                    int qualityA = int.Parse(a.heroUnit.CanonicalQuality(a.heroUnit.quality));
+                    int qualityB = int.Parse(b.heroUnit.CanonicalQuality(b.heroUnit.quality));
                     return qualityA.CompareTo(qualityB) * direction;
                 });
                 break;
@@ -954,14 +954,14 @@ public class PnHeroManager : MonoBehaviour,
                     if (a == null || a.heroUnit == null) return 1;
                     if (b == null || b.heroUnit == null) return -1;
 
-                    int lvResult = a.heroUnit.nlk.CompareTo(b.heroUnit.nlk) * direction;
+                    int lvResult = a.heroUnit.Attack.CompareTo(b.heroUnit.Attack) * direction;
                     if (lvResult != 0) return lvResult;
 
                     int levelResult = a.heroUnit.level.CompareTo(b.heroUnit.level) * direction;
                     if (levelResult != 0) return levelResult;
 
-                    int qualityA = int.Parse(a.heroUnit.box(a.heroUnit.quality));
-                    int qualityB = int.Parse(b.heroUnit.box(b.heroUnit.quality));
+                    int qualityA = int.Parse(a.heroUnit.CanonicalQuality(a.heroUnit.quality));
+                    int qualityB = int.Parse(b.heroUnit.CanonicalQuality(b.heroUnit.quality));
                     return qualityA.CompareTo(qualityB) * direction;
                 });
                 break;
@@ -971,15 +971,15 @@ public class PnHeroManager : MonoBehaviour,
                     if (a == null || a.heroUnit == null) return 1;
                     if (b == null || b.heroUnit == null) return -1;
 
-                    int qualityA = int.Parse(a.heroUnit.box(a.heroUnit.quality));
-                    int qualityB = int.Parse(b.heroUnit.box(b.heroUnit.quality));
+                    int qualityA = int.Parse(a.heroUnit.CanonicalQuality(a.heroUnit.quality));
+                    int qualityB = int.Parse(b.heroUnit.CanonicalQuality(b.heroUnit.quality));
                     int qualityResult = qualityA.CompareTo(qualityB) * direction;
                     if (qualityResult != 0) return qualityResult;
 
                     int levelResult = a.heroUnit.level.CompareTo(b.heroUnit.level) * direction;
                     if (levelResult != 0) return levelResult;
 
-                    return a.heroUnit.nlk.CompareTo(b.heroUnit.nlk) * direction;
+                    return a.heroUnit.Attack.CompareTo(b.heroUnit.Attack) * direction;
                 });
                 break;
             case 3:
@@ -991,11 +991,11 @@ public class PnHeroManager : MonoBehaviour,
                     int levelResult = a.heroUnit.level.CompareTo(b.heroUnit.level) * direction;
                     if (levelResult != 0) return levelResult;
 
-                    int lvResult = a.heroUnit.nlk.CompareTo(b.heroUnit.nlk) * direction;
+                    int lvResult = a.heroUnit.Attack.CompareTo(b.heroUnit.Attack) * direction;
                     if (lvResult != 0) return lvResult;
 
-                    int qualityA = int.Parse(a.heroUnit.box(a.heroUnit.quality));
-                    int qualityB = int.Parse(b.heroUnit.box(b.heroUnit.quality));
+                    int qualityA = int.Parse(a.heroUnit.CanonicalQuality(a.heroUnit.quality));
+                    int qualityB = int.Parse(b.heroUnit.CanonicalQuality(b.heroUnit.quality));
                     return qualityA.CompareTo(qualityB) * direction;
                 });
                 break;
@@ -1005,8 +1005,8 @@ public class PnHeroManager : MonoBehaviour,
                     if (a == null || a.heroUnit == null) return 1;
                     if (b == null || b.heroUnit == null) return -1;
 
-                    string valueA = a.heroUnit.nlo ?? "";
-                    string valueB = b.heroUnit.nlo ?? "";
+                    string valueA = a.heroUnit.RaceLabel ?? "";
+                    string valueB = b.heroUnit.RaceLabel ?? "";
 
                     int lvResult = valueA.Length.CompareTo(valueB.Length) * direction;
                     if (lvResult != 0) return lvResult;
@@ -1014,15 +1014,15 @@ public class PnHeroManager : MonoBehaviour,
                     int stringComparison = valueA.CompareTo(valueB);
                     if (stringComparison != 0) return stringComparison;
 
-                    bool isDeluxeA = a.heroUnit.nlq;
-                    bool isDeluxeB = b.heroUnit.nlq;
+                    bool isDeluxeA = a.heroUnit.IsCivilian;
+                    bool isDeluxeB = b.heroUnit.IsCivilian;
                     if (isDeluxeA != isDeluxeB)
                     {
                         return isDeluxeA ? -1 : 1;
                     }
 
-                    int qualityA = int.Parse(a.heroUnit.box(a.heroUnit.quality));
-                    int qualityB = int.Parse(b.heroUnit.box(b.heroUnit.quality));
+                    int qualityA = int.Parse(a.heroUnit.CanonicalQuality(a.heroUnit.quality));
+                    int qualityB = int.Parse(b.heroUnit.CanonicalQuality(b.heroUnit.quality));
                     int qualityResult = qualityB.CompareTo(qualityA);
                     if (qualityResult != 0) return qualityResult;
 
@@ -1042,14 +1042,14 @@ public class PnHeroManager : MonoBehaviour,
                     if (a == null || a.heroUnit == null) return 1;
                     if (b == null || b.heroUnit == null) return -1;
 
-                    int lvResult = a.heroUnit.nlc.CompareTo(b.heroUnit.nlc) * direction;
+                    int lvResult = a.heroUnit.MaxHp.CompareTo(b.heroUnit.MaxHp) * direction;
                     if (lvResult != 0) return lvResult;
 
                     int levelResult = a.heroUnit.level.CompareTo(b.heroUnit.level) * direction;
                     if (levelResult != 0) return levelResult;
 
-                    int qualityA = int.Parse(a.heroUnit.box(a.heroUnit.quality));
-                    int qualityB = int.Parse(b.heroUnit.box(b.heroUnit.quality));
+                    int qualityA = int.Parse(a.heroUnit.CanonicalQuality(a.heroUnit.quality));
+                    int qualityB = int.Parse(b.heroUnit.CanonicalQuality(b.heroUnit.quality));
                     return qualityA.CompareTo(qualityB) * direction;
                 });
                 break;
@@ -1059,16 +1059,16 @@ public class PnHeroManager : MonoBehaviour,
                     if (a == null || a.heroUnit == null) return 1;
                     if (b == null || b.heroUnit == null) return -1;
 
-                    float valueA = a.heroUnit.bpb(Strings.StringTable.GetString294());
-                    float valueB = b.heroUnit.bpb(Strings.StringTable.GetString294());
+                    float valueA = a.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString294());
+                    float valueB = b.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString294());
                     int result = valueA.CompareTo(valueB) * direction;
                     if (result != 0) return result;
 
                     int levelResult = a.heroUnit.level.CompareTo(b.heroUnit.level) * direction;
                     if (levelResult != 0) return levelResult;
 
-                    int qualityA = int.Parse(a.heroUnit.box(a.heroUnit.quality));
-                    int qualityB = int.Parse(b.heroUnit.box(b.heroUnit.quality));
+                    int qualityA = int.Parse(a.heroUnit.CanonicalQuality(a.heroUnit.quality));
+                    int qualityB = int.Parse(b.heroUnit.CanonicalQuality(b.heroUnit.quality));
                     return qualityA.CompareTo(qualityB) * direction;
                 });
                 break;
@@ -1078,16 +1078,16 @@ public class PnHeroManager : MonoBehaviour,
                     if (a == null || a.heroUnit == null) return 1;
                     if (b == null || b.heroUnit == null) return -1;
 
-                    float valueA = a.heroUnit.bpb(Strings.StringTable.StringAt760());
-                    float valueB = b.heroUnit.bpb(Strings.StringTable.StringAt760());
+                    float valueA = a.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt760());
+                    float valueB = b.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt760());
                     int result = valueA.CompareTo(valueB) * direction;
                     if (result != 0) return result;
 
                     int levelResult = a.heroUnit.level.CompareTo(b.heroUnit.level) * direction;
                     if (levelResult != 0) return levelResult;
 
-                    int qualityA = int.Parse(a.heroUnit.box(a.heroUnit.quality));
-                    int qualityB = int.Parse(b.heroUnit.box(b.heroUnit.quality));
+                    int qualityA = int.Parse(a.heroUnit.CanonicalQuality(a.heroUnit.quality));
+                    int qualityB = int.Parse(b.heroUnit.CanonicalQuality(b.heroUnit.quality));
                     return qualityA.CompareTo(qualityB) * direction;
                 });
                 break;

@@ -28,7 +28,7 @@ public class HeroAttackState : HeroStateBase
         if (flag2)
         {
             UnityEngine.Debug.Log(Strings.StringTable.CachedString2896());
-            this.hfsm.bfv(NpcBehavior.patrol);
+            this.hfsm.ChangeState(NpcBehavior.patrol);
         }
         else
         {
@@ -42,7 +42,7 @@ public class HeroAttackState : HeroStateBase
         bool result;
         if (flag)
         {
-            this.hfsm.bfv(NpcBehavior.patrol);
+            this.hfsm.ChangeState(NpcBehavior.patrol);
             result = false;
         }
         else
@@ -54,14 +54,14 @@ public class HeroAttackState : HeroStateBase
                 if (flag3)
                 {
                     this.heroManager.target = null;
-                    this.hfsm.bfv(NpcBehavior.patrol);
+                    this.hfsm.ChangeState(NpcBehavior.patrol);
                     return false;
                 }
                 bool heroHealth2 = monsterManager2.monsterUnit.isDead;
                 if (heroHealth2)
                 {
                     this.heroManager.target = null;
-                    this.hfsm.bfv(NpcBehavior.patrol);
+                    this.hfsm.ChangeState(NpcBehavior.patrol);
                     return false;
                 }
             }
@@ -72,21 +72,21 @@ public class HeroAttackState : HeroStateBase
                 if (heroHealth)
                 {
                     this.heroManager.target = null;
-                    this.hfsm.bfv(NpcBehavior.patrol);
+                    this.hfsm.ChangeState(NpcBehavior.patrol);
                     return false;
                 }
-                bool flag5 = this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.bpb(Strings.StringTable.StringAt761());
+                bool flag5 = this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt761());
                 if (flag5)
                 {
                     this.heroManager.target = null;
-                    this.hfsm.bfv(NpcBehavior.patrol);
+                    this.hfsm.ChangeState(NpcBehavior.patrol);
                     return false;
                 }
                 bool flag6 = this.heroManager.attackType == AbilityKind.shield && heroManager.heroUnit.isDead;
                 if (flag6)
                 {
                     this.heroManager.target = null;
-                    this.hfsm.bfv(NpcBehavior.patrol);
+                    this.hfsm.ChangeState(NpcBehavior.patrol);
                     return false;
                 }
             }
@@ -123,7 +123,7 @@ public class HeroAttackState : HeroStateBase
         if (flag2)
         {
             UnityEngine.Debug.Log(Strings.StringTable.CachedString2897());
-            this.hfsm.bfv(NpcBehavior.patrol);
+            this.hfsm.ChangeState(NpcBehavior.patrol);
         }
         else
         {
@@ -166,9 +166,9 @@ public class HeroAttackState : HeroStateBase
                     UnityEngine.Debug.Log(Strings.StringTable.bzs() + this.target.name + Strings.StringTable.bzu());
                     return false;
                 }
-                if (this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.bpb(Strings.StringTable.StringAt761()))
+                if (this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt761()))
                 {
-                    UnityEngine.Debug.Log(string.Format(Strings.StringTable.bzv(), this.target.name, heroManager.heroUnit.hp, heroManager.heroUnit.bpb(Strings.StringTable.StringAt761())));
+                    UnityEngine.Debug.Log(string.Format(Strings.StringTable.bzv(), this.target.name, heroManager.heroUnit.hp, heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt761())));
                     return false;
                 }
                 if (this.heroManager.attackType == AbilityKind.shield && heroManager.heroUnit.isDead)
@@ -210,7 +210,7 @@ public class HeroAttackState : HeroStateBase
             else
             {
                 this.heroManager.target = null;
-                this.hfsm.bfv(NpcBehavior.patrol);
+                this.hfsm.ChangeState(NpcBehavior.patrol);
             }
         }
         else
@@ -218,7 +218,7 @@ public class HeroAttackState : HeroStateBase
             bool flag2 = this.IsAttackFinished();
             if (flag2)
             {
-                this.hfsm.bfv(NpcBehavior.fight);
+                this.hfsm.ChangeState(NpcBehavior.fight);
             }
         }
     }
@@ -235,7 +235,7 @@ public class HeroAttackState : HeroStateBase
         if (flag2)
         {
             UnityEngine.Debug.Log(Strings.StringTable.CachedString2898());
-            this.hfsm.bfv(NpcBehavior.patrol);
+            this.hfsm.ChangeState(NpcBehavior.patrol);
         }
         else
         {
@@ -256,7 +256,7 @@ public class HeroAttackState : HeroStateBase
             else
             {
                 this.heroManager.target = null;
-                this.hfsm.bfv(NpcBehavior.patrol);
+                this.hfsm.ChangeState(NpcBehavior.patrol);
             }
         }
         else
@@ -264,7 +264,7 @@ public class HeroAttackState : HeroStateBase
             bool flag2 = this.IsAttackFinished();
             if (flag2)
             {
-                this.hfsm.bfv(NpcBehavior.fight);
+                this.hfsm.ChangeState(NpcBehavior.fight);
             }
         }
     }
@@ -291,7 +291,7 @@ public class HeroAttackState : HeroStateBase
             else
             {
                 this.heroManager.target = null;
-                this.hfsm.bfv(NpcBehavior.patrol);
+                this.hfsm.ChangeState(NpcBehavior.patrol);
             }
         }
         else
@@ -299,7 +299,7 @@ public class HeroAttackState : HeroStateBase
             bool flag2 = this.IsAttackFinished();
             if (flag2)
             {
-                this.hfsm.bfv(NpcBehavior.fight);
+                this.hfsm.ChangeState(NpcBehavior.fight);
             }
         }
     }
@@ -316,7 +316,7 @@ public class HeroAttackState : HeroStateBase
         if (flag2)
         {
             UnityEngine.Debug.Log(Strings.StringTable.CachedString2899());
-            this.hfsm.bfv(NpcBehavior.patrol);
+            this.hfsm.ChangeState(NpcBehavior.patrol);
         }
         else
         {
@@ -336,7 +336,7 @@ public class HeroAttackState : HeroStateBase
         if (flag2)
         {
             UnityEngine.Debug.Log(Strings.StringTable.caa());
-            this.hfsm.bfv(NpcBehavior.patrol);
+            this.hfsm.ChangeState(NpcBehavior.patrol);
         }
         else
         {

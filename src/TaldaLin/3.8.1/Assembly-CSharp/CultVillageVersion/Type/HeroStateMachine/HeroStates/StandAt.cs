@@ -27,7 +27,7 @@ public class BuildingWorkState : HeroStateBase
             MainController.Instance.teamManager.LeaveTeam(this.heroManager.gameObject, this.heroManager.heroUnit.teamId, true);
         }
         this.targetBuilding = this.heroManager.AssignedBuilding.gameObject;
-        this.moveSpeed = this.heroManager.heroUnit.bpb(Strings.StringTable.GetString293()) * 0.8f;
+        this.moveSpeed = this.heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * 0.8f;
         this.rangeOffset = UnityEngine.Random.Range(-20f, 20f);
         this.heroManager.GetComponent<Collider>().excludeLayers = 768;
     }
@@ -48,12 +48,12 @@ public class BuildingWorkState : HeroStateBase
         if (this.targetBuilding == null)
         {
             UnityEngine.Debug.Log(Strings.StringTable.bzr());
-            this.fsm.bfv(NpcBehavior.patrol);
+            this.fsm.ChangeState(NpcBehavior.patrol);
             return;
         }
         if (this.heroManager.heroUnit.isWaitToRegister)
         {
-            this.fsm.bfv(NpcBehavior.patrol);
+            this.fsm.ChangeState(NpcBehavior.patrol);
             return;
         }
         if (!this.targetBuilding.GetComponent<BuildingController>().buildingUnit.isBuild)
@@ -63,7 +63,7 @@ public class BuildingWorkState : HeroStateBase
             {
                 this.heroManager.LeaveHouse(false, false);
             }
-            this.fsm.bfv(NpcBehavior.patrol);
+            this.fsm.ChangeState(NpcBehavior.patrol);
             this.heroManager.GetComponent<Collider>().excludeLayers = 256;
             return;
         }

@@ -31,10 +31,10 @@ public class IdleState : HeroStateBase
             {
                 if (this.heroManager.heroUnit.isChild)
                 {
-                    this.fsm.bfv(NpcBehavior.child);
+                    this.fsm.ChangeState(NpcBehavior.child);
                     return;
                 }
-                this.fsm.bfv(NpcBehavior.patrol);
+                this.fsm.ChangeState(NpcBehavior.patrol);
             }
         }
     }
