@@ -100,7 +100,7 @@ public class KnockedOutState : HeroStateBase
         fsm = owner;
         hero = owner.heroManager;
         brain = owner.brain;
-        Bind(EnterFainted, UpdateFainted, ExitStunned);
+        Bind(EnterFainted, UpdateFainted, ExitFainted);
     }
     private void OnRecovered()
     {
@@ -176,7 +176,7 @@ public class KnockedOutState : HeroStateBase
         return result;
     }
 
-    public void ExitStunned()
+    public void ExitFainted()
     {
         brain.isWorking = false;
         hero.heroUnit.isDead = false;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Strings;
 
-public class PatrolState2 : HeroStateBase
+public class HeroPatrolState : HeroStateBase
 {
     private Brain _brain;
     private FSM _fsm;
@@ -20,7 +20,7 @@ public class PatrolState2 : HeroStateBase
     private float scanInterval = 0.3f;
     private int sign = 1;
 
-    public PatrolState2(FSM fsm)
+    public HeroPatrolState(FSM fsm)
     {
         _fsm = fsm;
         hm = fsm.heroManager;

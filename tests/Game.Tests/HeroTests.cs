@@ -44,7 +44,7 @@ namespace Game.Tests
             var hero = FirstHero();
             float x = hero.transform.position.x;
             Assert.True(game.Until(() => Mathf.Abs(hero.transform.position.x - x) > 40f, 600));
-            Assert.Equal("PatrolState2", State(hero));
+            Assert.Equal("HeroPatrolState", State(hero));
             Assert.Equal(2f, hero.transform.position.y, 0);
             Assert.Empty(game.GameErrors);
         }
@@ -57,11 +57,11 @@ namespace Game.Tests
             var house = House();
             var hero = Summon(house.transform.position.x + 150f, true);
             game.Frames(1);
-            Assert.Equal("PatrolState", State(hero));
+            Assert.Equal("WaitToRegisterState", State(hero));
             Assert.True(game.Until(() => !hero.heroUnit.isWaitToRegister, 900));
             Assert.Equal(house.buildingUnit.guid, hero.heroUnit.buildingGuid);
             Assert.Contains(hero.heroUnit.guid, house.buildingUnit.residents);
-            Assert.Equal("PatrolState2", State(hero));
+            Assert.Equal("HeroPatrolState", State(hero));
             Assert.Empty(game.GameErrors);
         }
 
@@ -77,7 +77,7 @@ namespace Game.Tests
             Assert.Equal(House().transform.position.x, hero.transform.position.x);
             Assert.True(game.Until(() => !hero.heroUnit.isInHouse, 900));
             Assert.Equal(hero.heroUnit.ReachRange, hero.heroUnit.stamina);
-            Assert.Equal("PatrolState2", State(hero));
+            Assert.Equal("HeroPatrolState", State(hero));
             Assert.Empty(game.GameErrors);
         }
 
@@ -101,13 +101,13 @@ namespace Game.Tests
             game.Frames(5);
             var hero = FirstHero();
             var slime = SlimeBeside(hero, 80f);
-            Assert.True(game.Until(() => State(hero) == "HeroAttackState", 30));
+            Assert.True(game.Until(() => State(hero) == "HeroFightReadyState", 30));
             Assert.Same(slime.gameObject, hero.target);
             Assert.True(game.Until(() => State(hero) == "HeroCombatState", 60));
             Assert.True(game.Until(() => slime == null, 900));
             Assert.Equal(5, hero.heroUnit.exp);
             Assert.Equal(3, hero.heroUnit.coin);
-            Assert.True(game.Until(() => State(hero) == "PatrolState2", 60));
+            Assert.True(game.Until(() => State(hero) == "HeroPatrolState", 60));
             Assert.Empty(game.GameErrors);
         }
 
@@ -125,7 +125,7 @@ namespace Game.Tests
             Assert.Equal(0, hero.heroUnit.exp);
             Assert.True(hero.heroUnit.Attack > attack);
             Assert.Equal(hero.heroUnit.GetStat(Strings.StringTable.StringAt761()), hero.heroUnit.hp);
-            Assert.True(game.Until(() => State(hero) == "PatrolState2", 90));
+            Assert.True(game.Until(() => State(hero) == "HeroPatrolState", 90));
             Assert.Empty(game.GameErrors);
         }
 
@@ -150,7 +150,7 @@ namespace Game.Tests
             }
             Assert.Equal(hero.heroUnit.GetStat(Strings.StringTable.StringAt761()), hero.heroUnit.hp);
             Assert.True(game.Until(() => !hero.heroUnit.isDead, 90));
-            Assert.Equal("PatrolState2", State(hero));
+            Assert.Equal("HeroPatrolState", State(hero));
             Assert.Empty(game.GameErrors);
         }
 
@@ -165,10 +165,10 @@ namespace Game.Tests
             hero.fsm.ChangeState(NpcBehavior.child);
             hero.heroUnit.born_time = GameTime.CurrentTime - 86400 + 240;
             game.Frames(15);
-            Assert.Equal("HeroFollowBehaviour", State(hero));
+            Assert.Equal("ChildWanderState", State(hero));
             Assert.True(game.Until(() => !hero.heroUnit.isChild, 60));
             Assert.Equal(5, hero.heroUnit.age);
-            Assert.Equal("PatrolState2", State(hero));
+            Assert.Equal("HeroPatrolState", State(hero));
             Assert.Empty(game.GameErrors);
         }
 
@@ -185,7 +185,7 @@ namespace Game.Tests
             game.Input.Drag(hero.name, house.name);
             Assert.False(hero.heroUnit.isWaitToRegister);
             Assert.Equal(house.buildingUnit.guid, hero.heroUnit.buildingGuid);
-            Assert.True(game.Until(() => State(hero) == "PatrolState2", 60));
+            Assert.True(game.Until(() => State(hero) == "HeroPatrolState", 60));
             Assert.Empty(game.GameErrors);
         }
 
@@ -201,7 +201,7 @@ namespace Game.Tests
             game.Input.Drag(hero.name, "Altar");
             Assert.True(hero.heroUnit.isInAltar);
             Assert.Same(hero.gameObject, altar.hero1);
-            Assert.Equal("IdleState2", State(hero));
+            Assert.Equal("RitualState", State(hero));
             game.Frames(30);
             Assert.Equal(altar.h1_anchor.transform.position.x, hero.transform.position.x);
             Assert.Empty(game.GameErrors);
@@ -363,7 +363,7 @@ namespace Game.Tests
             Assert.False(hero.heroUnit.isInBar);
             Assert.DoesNotContain(hero.heroUnit.guid, MenuDataManager.Instance.bar_data.residents);
             Assert.False(hero.GetComponent<Rigidbody>().isKinematic);
-            Assert.True(game.Until(() => State(hero) == "PatrolState", 120));     // out of the bar it looks for a house again
+            Assert.True(game.Until(() => State(hero) == "WaitToRegisterState", 120));     // out of the bar it looks for a house again
             Assert.Empty(game.GameErrors);
         }
 
@@ -514,7 +514,7 @@ namespace Game.Tests
             var slime = SlimeBeside(hero, 100f);
             game.Frames(1);
             Assert.Same(slime.gameObject, hero.target);
-            Assert.Equal("HeroAttackState", State(hero));
+            Assert.Equal("HeroFightReadyState", State(hero));
             Assert.Empty(game.GameErrors);
         }
 
@@ -530,7 +530,7 @@ namespace Game.Tests
             hero.gameObject.AddComponent<BehaviorDesigner.Runtime.BehaviorTree>().SetTasks(new BTFightReady(), new BTwaitTimeToFight());
             game.Frames(20);
             Assert.Equal(-1f, hero.transform.Find("Body/Sprite").localScale.x);
-            Assert.Equal("PatrolState2", State(hero));
+            Assert.Equal("HeroPatrolState", State(hero));
             Assert.True(game.Until(() => State(hero) == "HeroCombatState", 20));
             Assert.Empty(game.GameErrors);
         }
@@ -549,7 +549,7 @@ namespace Game.Tests
             Assert.True(hero.heroUnit.isDead);
             hero.heroUnit.hp = hero.heroUnit.GetStat(Strings.StringTable.StringAt761());
             Assert.True(game.Until(() => !hero.heroUnit.isDead, 60));
-            Assert.Equal("PatrolState2", State(hero));
+            Assert.Equal("HeroPatrolState", State(hero));
             Assert.Empty(game.GameErrors);
         }
 
@@ -565,7 +565,7 @@ namespace Game.Tests
             hero.heroUnit.stamina = 1f;
             game.Frames(60);
             Assert.Equal(0f, hero.heroUnit.stamina);
-            Assert.Equal("PatrolState2", State(hero));
+            Assert.Equal("HeroPatrolState", State(hero));
             Assert.NotNull(hero.emoji);
         }
 

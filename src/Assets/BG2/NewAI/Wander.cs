@@ -3,7 +3,7 @@ using UnityEngine;
 #pragma warning disable
 
 [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
-public class HeroFollowBehaviour : HeroStateBase
+public class ChildWanderState : HeroStateBase
 {
 
     FSM fsm;
@@ -25,17 +25,17 @@ public class HeroFollowBehaviour : HeroStateBase
     bool isResting;
     float wanderTime;
 
-    public HeroFollowBehaviour(FSM _f)
+    public ChildWanderState(FSM _f)
     {
         fsm = _f;
         hm = _f.heroManager;
         brain = _f.brain;
         bt = hm.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>();
-        Bind(BeginPatrolA, UpdateFollowHero, ExitPatrol);
+        Bind(EnterWander, UpdateWander, ExitWander);
     }
 
 
-    public void ExitPatrol()
+    public void ExitWander()
     {
         FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, hm.transform, 15f);
         brain.isWorking = false;
@@ -46,7 +46,7 @@ public class HeroFollowBehaviour : HeroStateBase
     }
 
 
-    public void UpdateFollowHero()
+    public void UpdateWander()
     {
         if (hm.heroUnit.isWaitToRegister)
         {
@@ -61,7 +61,7 @@ public class HeroFollowBehaviour : HeroStateBase
         if (player == null || player.GetComponent<HeroManager>() == null || player.GetComponent<HeroManager>().heroUnit.isChild || player.GetComponent<HeroManager>().heroUnit.isInHouse || player.GetComponent<HeroManager>().heroUnit.isSleeping || player.GetComponent<HeroManager>().heroUnit.isInAltar || player.GetComponent<HeroManager>().heroUnit.isWaitToRegister || player.GetComponent<HeroManager>().heroUnit.isCrystal || Vector3.Distance(hm.transform.position, player.transform.position) > 500)
         {
 
-            var p = FindWanderPlayer();
+            var p = FindSameIdAdult();
             if (p != player)
             {
                 if (player != null && p == null)
@@ -92,7 +92,7 @@ public class HeroFollowBehaviour : HeroStateBase
 
     }
 
-    GameObject FindWanderPlayer()
+    GameObject FindSameIdAdult()
     {
         GameObject player = null;
         var id = hm.heroUnit.id;
@@ -122,7 +122,7 @@ public class HeroFollowBehaviour : HeroStateBase
         return player;
     }
 
-    public void BeginPatrolA()
+    public void EnterWander()
     {
         brain.isWorking = true;
         wanderDis = Random.Range(3, 7);

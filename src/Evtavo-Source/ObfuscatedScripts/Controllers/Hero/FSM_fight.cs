@@ -2,7 +2,7 @@ using OPS.Obfuscator.Attribute;
 using UnityEngine;
 
 [NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
-public class IdleState2 : HeroStateBase
+public class RitualState : HeroStateBase
 {
 	private Brain brain;
 
@@ -14,23 +14,23 @@ public class IdleState2 : HeroStateBase
 
 	private float timer = 1f;
 
-	public IdleState2(FSM a)
+	public RitualState(FSM a)
 	{
 		fsm = a;
 		heroManager = a.heroManager;
 		brain = a.brain;
 		behaviorTree = heroManager.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>();
-		Bind(EnterMove, UpdateMove, ExitWait);
+		Bind(EnterRitual, UpdateRitual, ExitRitual);
 	}
 
-	public void EnterMove()
+	public void EnterRitual()
 	{
 		Debug.Log(Strings.StringTable.efw());
 		brain.isWorking = true;
 		heroManager.AnimatorHelp.dqz(Strings.StringTable.clb());
 	}
 
-	public void UpdateMove()
+	public void UpdateRitual()
 	{
 		heroManager.AnimatorHelp.dqz(Strings.StringTable.clb());
 		timer -= Time.deltaTime;
@@ -40,7 +40,7 @@ public class IdleState2 : HeroStateBase
 		}
 	}
 
-	public void ExitWait()
+	public void ExitRitual()
 	{
 		Debug.Log(Strings.StringTable.efy());
 		brain.isWorking = false;

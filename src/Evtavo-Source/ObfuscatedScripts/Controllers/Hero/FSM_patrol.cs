@@ -2,7 +2,7 @@ using OPS.Obfuscator.Attribute;
 using UnityEngine;
 
 [NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
-public class PatrolState : HeroStateBase
+public class WaitToRegisterState : HeroStateBase
 {
 	private Brain brain;
 
@@ -42,7 +42,7 @@ public class PatrolState : HeroStateBase
 
 	private float searchInterval = 3f;
 
-	public void UpdatePatrol()
+	public void UpdateWaitToRegister()
 	{
 		if (!patrolStarted)
 		{
@@ -162,13 +162,13 @@ public class PatrolState : HeroStateBase
 		}
 	}
 
-	public PatrolState(FSM a)
+	public WaitToRegisterState(FSM a)
 	{
 		fsm = a;
 		heroManager = a.heroManager;
 		brain = a.brain;
 		behaviorTree = heroManager.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>();
-		Bind(StartIdle, UpdatePatrol, ExitPatrol);
+		Bind(EnterWaitToRegister, UpdateWaitToRegister, ExitWaitToRegister);
 	}
 
 	private void MoveTowards(Vector3 a)
@@ -179,7 +179,7 @@ public class PatrolState : HeroStateBase
 		heroManager.transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(num, 1f, 1f);
 	}
 
-	public void ExitPatrol()
+	public void ExitWaitToRegister()
 	{
 		brain.isWorking = false;
 		targetBuilding = null;
@@ -189,7 +189,7 @@ public class PatrolState : HeroStateBase
 		startDelay = 3f;
 	}
 
-	public void StartIdle()
+	public void EnterWaitToRegister()
 	{
 		brain.isWorking = true;
 		leftPoint = heroManager.transform.Find(Strings.StringTable.btv()).position;

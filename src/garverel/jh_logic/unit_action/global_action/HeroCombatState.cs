@@ -14,9 +14,9 @@ public class HeroCombatState : HeroStateBase
     private float attackStartTime;
     private float attackWaitTime;
     private int moveToDir = 1;
-    private float selfDesTime;
+    private float shieldScanTimer;
     private const float searchOtherTargetCD = 2f;
-    private bool isTargetVaild = true;
+    private bool monsterInView = true;
 
     private enum CombatPhase
     {
@@ -34,8 +34,8 @@ public class HeroCombatState : HeroStateBase
         this.time = 3f;
         this.searchOtherTargetTime = 0f;
         this.stopTime = false;
-        this.selfDesTime = 0f;
-        this.isTargetVaild = true;
+        this.shieldScanTimer = 0f;
+        this.monsterInView = true;
         if (this.heroManager.attackType == AbilityKind.heal || this.heroManager.attackType == AbilityKind.shield)
         {
             this.heroManager.GetComponent<CapsuleCollider>().excludeLayers = 1 << 8;
@@ -47,7 +47,7 @@ public class HeroCombatState : HeroStateBase
         this.fsm = fsm;
         this.heroManager = fsm.heroManager;
         this.brain = fsm.brain;
-        Bind(BeginChase, UpdateShieldScan, PauseCombat);
+        Bind(BeginChase, UpdateCombat, ExitCombat);
     }
 
     private void TryAttack()
@@ -222,7 +222,7 @@ public class HeroCombatState : HeroStateBase
             Debug.Log(StringTable.StringAt1343());
             return false;
         }
-        if (!this.isTargetVaild)
+        if (!this.monsterInView)
         {
             this.heroManager.target = null;
             if (this.fsm.currentState != this.fsm.states[NpcBehavior.patrol])
@@ -231,7 +231,7 @@ public class HeroCombatState : HeroStateBase
             }
             return false;
         }
-        if (!SelfTarUnitCheck())
+        if (!ShieldTargetCheck())
         {
             return false;
         }
@@ -276,19 +276,19 @@ public class HeroCombatState : HeroStateBase
         return false;
     }
 
-    public void PauseCombat()
+    public void ExitCombat()
     {
         this.brain.isWorking = false;
     }
 
-    public void UpdateShieldScan()
+    public void UpdateCombat()
     {
         if (this.heroManager.attackType == AbilityKind.shield)
         {
-            this.selfDesTime += Time.deltaTime;
-            if (this.selfDesTime >= 2f)
+            this.shieldScanTimer += Time.deltaTime;
+            if (this.shieldScanTimer >= 2f)
             {
-                this.selfDesTime = 0f;
+                this.shieldScanTimer = 0f;
                 Collider[] array = Physics.OverlapSphere(this.heroManager.transform.position, this.heroManager.heroUnit.patrolView);
                 bool flag = false;
                 Collider[] array2 = array;
@@ -304,7 +304,7 @@ public class HeroCombatState : HeroStateBase
                         }
                     }
                 }
-                this.isTargetVaild = flag;
+                this.monsterInView = flag;
             }
         }
         if (this.heroManager.target == null)
@@ -328,7 +328,7 @@ public class HeroCombatState : HeroStateBase
         }
     }
 
-    private bool SelfTarUnitCheck()
+    private bool ShieldTargetCheck()
     {
         if (this.waitingAttackTarget.TryGetComponent(out MonsterManager monsterManager))
         {

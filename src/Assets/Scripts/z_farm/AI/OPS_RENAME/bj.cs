@@ -2,7 +2,7 @@ using System;
 
 [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
 
-public class HeroAttackState : HeroStateBase
+public class HeroFightReadyState : HeroStateBase
 {
 
     #region 变量
@@ -10,11 +10,11 @@ public class HeroAttackState : HeroStateBase
     private FSM hfsm;
     private HeroManager heroManager;
     private UnityEngine.GameObject target;
-    private float heal_start;
-    private bool isheal;
+    private float readyStartTime;
+    private bool isReady;
     #endregion
 
-    private float heal_delay = 1f;
+    private float readyDelay = 1f;
 
     public void OnEnter()
     {
@@ -32,11 +32,11 @@ public class HeroAttackState : HeroStateBase
         }
         else
         {
-            this.isheal = false;
+            this.isReady = false;
         }
     }
 
-    private bool IsAttackFinished()
+    private bool IsReadyOver()
     {
         bool flag = this.heroManager.target == null;
         bool result;
@@ -90,7 +90,7 @@ public class HeroAttackState : HeroStateBase
                     return false;
                 }
             }
-            bool flag7 = this.heal_start + this.heal_delay >= UnityEngine.Time.time;
+            bool flag7 = this.readyStartTime + this.readyDelay >= UnityEngine.Time.time;
             bool result2;
             if (flag7)
             {
@@ -108,7 +108,7 @@ public class HeroAttackState : HeroStateBase
     public void OnExit()
     {
         this.brain.isWorking = false;
-        this.isheal = false;
+        this.isReady = false;
     }
 
     public void OnStart()
@@ -127,11 +127,11 @@ public class HeroAttackState : HeroStateBase
         }
         else
         {
-            this.isheal = false;
+            this.isReady = false;
         }
     }
 
-    private bool TryStartAttack()
+    private bool TryBeginReady()
     {
         bool flag = this.target == null;
         bool result;
@@ -194,18 +194,18 @@ public class HeroAttackState : HeroStateBase
     public void OnAbort()
     {
         this.brain.isWorking = false;
-        this.isheal = false;
+        this.isReady = false;
     }
 
     public void Tick()
     {
-        if (!this.isheal)
+        if (!this.isReady)
         {
-            bool flag = this.TryStartAttack();
+            bool flag = this.TryBeginReady();
             if (flag)
             {
-                this.isheal = true;
-                this.heal_start = UnityEngine.Time.time;
+                this.isReady = true;
+                this.readyStartTime = UnityEngine.Time.time;
             }
             else
             {
@@ -215,7 +215,7 @@ public class HeroAttackState : HeroStateBase
         }
         else
         {
-            bool flag2 = this.IsAttackFinished();
+            bool flag2 = this.IsReadyOver();
             if (flag2)
             {
                 this.hfsm.ChangeState(NpcBehavior.fight);
@@ -239,19 +239,19 @@ public class HeroAttackState : HeroStateBase
         }
         else
         {
-            this.isheal = false;
+            this.isReady = false;
         }
     }
 
     public void Update()
     {
-        if (!this.isheal)
+        if (!this.isReady)
         {
-            bool flag = this.TryStartAttack();
+            bool flag = this.TryBeginReady();
             if (flag)
             {
-                this.isheal = true;
-                this.heal_start = UnityEngine.Time.time;
+                this.isReady = true;
+                this.readyStartTime = UnityEngine.Time.time;
             }
             else
             {
@@ -261,7 +261,7 @@ public class HeroAttackState : HeroStateBase
         }
         else
         {
-            bool flag2 = this.IsAttackFinished();
+            bool flag2 = this.IsReadyOver();
             if (flag2)
             {
                 this.hfsm.ChangeState(NpcBehavior.fight);
@@ -269,7 +269,7 @@ public class HeroAttackState : HeroStateBase
         }
     }
 
-    public HeroAttackState(FSM fsm)
+    public HeroFightReadyState(FSM fsm)
     {
         this.hfsm = fsm;
         this.heroManager = fsm.heroManager;
@@ -280,13 +280,13 @@ public class HeroAttackState : HeroStateBase
 
     public void Process()
     {
-        if (!this.isheal)
+        if (!this.isReady)
         {
-            bool flag = this.TryStartAttack();
+            bool flag = this.TryBeginReady();
             if (flag)
             {
-                this.isheal = true;
-                this.heal_start = UnityEngine.Time.time;
+                this.isReady = true;
+                this.readyStartTime = UnityEngine.Time.time;
             }
             else
             {
@@ -296,7 +296,7 @@ public class HeroAttackState : HeroStateBase
         }
         else
         {
-            bool flag2 = this.IsAttackFinished();
+            bool flag2 = this.IsReadyOver();
             if (flag2)
             {
                 this.hfsm.ChangeState(NpcBehavior.fight);
@@ -320,7 +320,7 @@ public class HeroAttackState : HeroStateBase
         }
         else
         {
-            this.isheal = false;
+            this.isReady = false;
         }
     }
 
@@ -340,7 +340,7 @@ public class HeroAttackState : HeroStateBase
         }
         else
         {
-            this.isheal = false;
+            this.isReady = false;
         }
     }
 }

@@ -2,13 +2,13 @@ using System;
 using UnityEngine;
 
 [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
-public class IdleState : HeroStateBase
+public class HeroGrabbedState : HeroStateBase
 {
     private Brain brain;
     private FSM fsm;
     private HeroManager heroManager;
 
-    public IdleState(FSM fsm)
+    public HeroGrabbedState(FSM fsm)
     {
         this.fsm = fsm;
         this.heroManager = fsm.heroManager;

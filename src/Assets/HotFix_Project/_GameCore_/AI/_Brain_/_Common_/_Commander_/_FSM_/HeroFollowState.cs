@@ -18,7 +18,7 @@ public class HeroFollowState : HeroStateBase
         heroManager_ = heroFSM.heroManager;
         brain_ = heroFSM.brain;
         behaviorTree_ = heroManager_.GetComponent<BehaviorTree>();
-        Bind(EnterIdleMode, DecideNextAction, ExitPatrolMode);
+        Bind(EnterFollow, UpdateFollow, ExitFollow);
     }
 
     /// <summary>
@@ -55,7 +55,7 @@ public class HeroFollowState : HeroStateBase
     /// <summary>
     /// 士兵行为跟随
     /// </summary>
-    public void EnterIdleMode()
+    public void EnterFollow()
     {
         brain_.isWorking = true; // 要开始工作了
 
@@ -116,7 +116,7 @@ public class HeroFollowState : HeroStateBase
     /// <summary>
     /// 跟随 进行中
     /// </summary>
-    public void DecideNextAction()
+    public void UpdateFollow()
     {
         // 没有战队 => 卒，进入 守卫 状态
         if (heroManager_.heroUnit.teamId == -1)
@@ -263,7 +263,7 @@ public class HeroFollowState : HeroStateBase
     /// <summary>
     /// 士兵行为结束中
     /// </summary>
-    public void ExitPatrolMode()
+    public void ExitFollow()
     {
         brain_.isWorking = false;
         CapsuleCollider charControl = heroManager_.GetComponent<CapsuleCollider>();
