@@ -120,8 +120,8 @@ public class FrozenBuff : Buff
                         if (manager is HeroManager)
                         {
                             HeroManager heroManager = (HeroManager)manager;
-                            heroManager.heroUnit.ComputeScaledStatC("speedAttack");
-                            heroManager.ApplyAnimBlend();
+                            heroManager.heroUnit.ComputeScaledStat("speedAttack");
+                            heroManager.MatchAttackAnimSpeed();
                             // change status
                             if (heroManager.fsm != null)
                             {
@@ -135,7 +135,7 @@ public class FrozenBuff : Buff
                         }
                         else if (manager is MonsterManager)
                         {
-                            ((MonsterManager)manager).monsterUnit.ComputeScaledStatC("speedAttack");
+                            ((MonsterManager)manager).monsterUnit.ComputeScaledStat("speedAttack");
                             SetAnimationSpeed(animator, 1f);
                         }
                     }

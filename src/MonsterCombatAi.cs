@@ -91,13 +91,13 @@ public class MonsterCombatAi : HeroStateBase
 
 	private void ResetAttackCooldown()
 	{
-		if (monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString294()) == 0f)
+		if (monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString294()) == 0f)
 		{
 			attackInterval = 1f;
 		}
 		else
 		{
-			attackInterval = 1f / monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString294());
+			attackInterval = 1f / monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString294());
 		}
 		waitStartTime = Time.time;
 		waitDuration = attackInterval;
@@ -222,7 +222,7 @@ public class MonsterCombatAi : HeroStateBase
 			if (this.monster.knockbackVelocity.magnitude == 0f)
 			{
 				this.monster.GetComponent<Rigidbody>().velocity = new Vector3(
-                    this.direction * monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * 
+                    this.direction * monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 
                         1.15f * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
 			}
 			this.monster.AnimatorHelp.dqz(Strings.StringTable.btx());
@@ -280,7 +280,7 @@ public class MonsterCombatAi : HeroStateBase
 		}
 		if (this.monster.knockbackVelocity.magnitude == 0f)
 		{
-			this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.direction * this.monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * 1.15f * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
+			this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.direction * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 1.15f * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
 		}
 		this.monster.AnimatorHelp.dqz(Strings.StringTable.btx());
 		if (component != null)
@@ -317,7 +317,7 @@ public class MonsterCombatAi : HeroStateBase
 			this.state = MonsterCombatAi.AiState.MoveAndAttack;
 		}
 		this.chaseTimer = 2f;
-		this.moveSpeed = this.monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293());
+		this.moveSpeed = this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293());
 		if (this.kind == MonsterCombatAi.MonsterKind.BossFlower)
 		{
 			this.detectRadius = 200f;
@@ -783,7 +783,7 @@ public class MonsterCombatAi : HeroStateBase
 		this.UpdateDirection(vector);
 		if ((this.monster.attackType == AbilityKind.range || this.monster.attackType == AbilityKind.point_magic) && num2 < this.monster.monsterUnit.nearAttackRange)
 		{
-			this.monster.GetComponent<Rigidbody>().velocity = new Vector3(-this.direction * this.monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
+			this.monster.GetComponent<Rigidbody>().velocity = new Vector3(-this.direction * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
 			this.monster.AnimatorHelp.dqz(Strings.StringTable.btx());
 			if (this.monster.transform.position.x < vector.x)
 			{
@@ -799,7 +799,7 @@ public class MonsterCombatAi : HeroStateBase
 		{
 			if (this.monster.knockbackVelocity.magnitude == 0f)
 			{
-				this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.direction * this.monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
+				this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.direction * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
 			}
 			this.monster.AnimatorHelp.dqz(Strings.StringTable.btx());
 			if (this.monster.transform.position.x < vector.x)

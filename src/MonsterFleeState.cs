@@ -93,7 +93,7 @@ public class MonsterFleeState : HeroStateBase
             monster.transform.localScale = new Vector3(-1, 1, 1);
         }
 
-        monster.GetComponent<Rigidbody>().velocity = new Vector3(dir * monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, monster.GetComponent<Rigidbody>().velocity.y, 0);
+        monster.GetComponent<Rigidbody>().velocity = new Vector3(dir * monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, monster.GetComponent<Rigidbody>().velocity.y, 0);
         monster.AnimatorHelp.SetAnimation(CONSTANTS.RunAnimationName);
     }
 }

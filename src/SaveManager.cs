@@ -1804,7 +1804,7 @@ public class SaveManager : MonoBehaviour
                     HeroManager heroManager = TownMng.Instance.GetHeroById(heroId);
                     if (heroManager != null)
                     {
-                        heroManager.SitInAltarC();
+                        heroManager.RestoreInBar();
                         Debug.Log(StringTable.ozb() + heroId + StringTable.ozc());
                     }
                     else

@@ -65,14 +65,14 @@ public class StunBuff : Buff
                         if(creatureturnObject is HeroManager)
                         {
                             HeroManager hero = (HeroManager)creatureturnObject;
-                            float attackSpeed2 = hero.heroUnit.ComputeScaledStatC(StringTable.GetString294()) * 1.8f;
+                            float attackSpeed2 = hero.heroUnit.ComputeScaledStat(StringTable.GetString294()) * 1.8f;
                             SetAnimatorSpeed(animator, attackSpeed2);
                             hero.RefreshBehaviorTree();
                         }
                         else if(creatureturnObject is MonsterManager)
                         {
                             MonsterManager monster = (MonsterManager)creatureturnObject;
-                            float attackSpeed2 = monster.monsterUnit.ComputeScaledStatC(StringTable.GetString294())*1.8f;
+                            float attackSpeed2 = monster.monsterUnit.ComputeScaledStat(StringTable.GetString294())*1.8f;
                             SetAnimatorSpeed(animator, attackSpeed2);    
                         }
                     }

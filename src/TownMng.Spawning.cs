@@ -56,7 +56,7 @@ public partial class TownMng : MonoBehaviour
         component.heroUnit.geneBlessCount[StringTable.GetString534()] = 5;
         component.heroUnit.geneBlessCount[StringTable.GetString535()] = 5;
         component.heroUnit.geneBlessCount[StringTable.GetString536()] = 5;
-        component.heroUnit.RefreshBlessingsAlt();
+        component.heroUnit.RefreshBlessings();
         component.heroUnit.buildingGuid = TownMng.Instance.buildings[0].GetComponent<BuildingController>().guid;
         component.ShowFrostTint();
         this.heroicSpirits.Add(gameObject);

@@ -770,7 +770,7 @@ public partial class TownMng : MonoBehaviour
     {
         foreach (var hero in heros)
         {
-            hero.GetComponent<HeroManager>().heroUnit.hp = hero.GetComponent<HeroManager>().heroUnit.ComputeScaledStatC("HP");
+            hero.GetComponent<HeroManager>().heroUnit.hp = hero.GetComponent<HeroManager>().heroUnit.ComputeScaledStat("HP");
         }
     }
 

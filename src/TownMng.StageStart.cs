@@ -689,7 +689,7 @@ public partial class TownMng : MonoBehaviour
     {
         foreach (GameObject hero in heros)
         {
-            hero.GetComponent<HeroManager>().heroUnit.hp = hero.GetComponent<HeroManager>().heroUnit.ComputeScaledStatC(StringTable.MaxHpStatKey());
+            hero.GetComponent<HeroManager>().heroUnit.hp = hero.GetComponent<HeroManager>().heroUnit.ComputeScaledStat(StringTable.MaxHpStatKey());
         }
     }
 

@@ -38,7 +38,7 @@ public class ChaseState : HeroStateBase
             中文_计时器 = 0.8f;
         else
             中文_计时器 = 1.5f;
-        中文_冲刺速度 = 中文_怪物管理器.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293());
+        中文_冲刺速度 = 中文_怪物管理器.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293());
         中文_方向 = (double) Random.value >= 0.5 ? 1 : -1;
         if ((UnityEngine.Object) 中文_目标 != (UnityEngine.Object) null)
             return;
@@ -80,7 +80,7 @@ public class ChaseState : HeroStateBase
             {
                 this.中文_怪物管理器.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
                 this.中文_怪物管理器.transform.localScale = new Vector3((float) (中文_方向 > 0 ? 1 : -1), 1f, 1f);
-                this.中文_怪物管理器.GetComponent<Rigidbody>().velocity = new Vector3(中文_方向 * 中文_怪物管理器.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * 1.7f * Time.fixedDeltaTime * 800f, this.中文_怪物管理器.GetComponent<Rigidbody>().velocity.y, 0.0f);
+                this.中文_怪物管理器.GetComponent<Rigidbody>().velocity = new Vector3(中文_方向 * 中文_怪物管理器.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 1.7f * Time.fixedDeltaTime * 800f, this.中文_怪物管理器.GetComponent<Rigidbody>().velocity.y, 0.0f);
                 中文_怪物管理器.AnimatorHelp.dqz(Strings.StringTable.btx());
             }
         }

@@ -115,14 +115,14 @@ public class DecorateWindmill : DecorateController
         {
             foreach (GameObject hero in TownMng.Instance.heros)
             {
-                hero.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityAttr, float.Parse(AbilityAttrValue),
+                hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityAttr, float.Parse(AbilityAttrValue),
                     int.Parse(data.lv.ToString()), Strings.StringTable.GetString114(), Strings.StringTable.GetString114()));
                 Debug.Log("Windmill ability added to hero " + hero.GetComponent<HeroManager>().heroUnit.id + " : " + AbilityAttr);
             }
 
             foreach (GameObject spirit in TownMng.Instance.heroicSpirits)
             {
-                spirit.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityAttr, float.Parse(AbilityAttrValue),
+                spirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityAttr, float.Parse(AbilityAttrValue),
                     int.Parse(data.lv.ToString()), Strings.StringTable.GetString114(), Strings.StringTable.GetString114()));
                 Debug.Log("Windmill ability added to heroic spirit " + spirit.GetComponent<HeroManager>().heroUnit.id + " : " + AbilityAttr);
             }

@@ -45,7 +45,7 @@ public class HeroFearState : HeroStateBase
         hero.transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(facing, 1, 1);
         if (hero.knockbackVelocity.magnitude == 0)
         {
-            hero.GetComponent<Rigidbody>().velocity = new Vector3(facing * hero.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, hero.GetComponent<Rigidbody>().velocity.y, 0);
+            hero.GetComponent<Rigidbody>().velocity = new Vector3(facing * hero.heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, hero.GetComponent<Rigidbody>().velocity.y, 0);
         }
         hero.AnimatorHelp.Play(Strings.StringTable.bzd());
     }

@@ -316,7 +316,7 @@ public class MonsterUnit : MemberUnit
         return 0f;
     }
 
-    public override float ComputeScaledStatC(string statName)
+    public override float ComputeScaledStat(string statName)
     {
         float value = GetBaseValue(statName);
         if (statName == StringTable.StringAt3299())
@@ -330,8 +330,8 @@ public class MonsterUnit : MemberUnit
         }
         return value;
     }
-    public float FindAttrOfKeyType(string statName) => ComputeScaledStatC(statName);
-    public float GetValue(string statName) => ComputeScaledStatC(statName);
+    public float FindAttrOfKeyType(string statName) => ComputeScaledStat(statName);
+    public float GetValue(string statName) => ComputeScaledStat(statName);
 
     /// <summary>
     /// Boss 对控制类效果的数值修正
@@ -370,7 +370,7 @@ public class MonsterUnit : MemberUnit
     public override void RemoveExactModifier(string statName, float value, BuffSource source, string sourceId = "")
     {
         base.RemoveExactModifier(statName, value, source, sourceId);
-        if (statName == StringTable.GetString293() && ComputeScaledStatC(StringTable.GetString293()) <= 0f)
+        if (statName == StringTable.GetString293() && ComputeScaledStat(StringTable.GetString293()) <= 0f)
         {
             Debug.Log(monsterName + StringTable.StringAt3717());
         }

@@ -38,8 +38,8 @@ public class HeroManager : CreatureManager, ISpriteHeight
     public Vector3 knockbackVelocity = Vector3.zero;    //击飞增速度
     float knockSpeed = 15f;
 
-    float roleSpeedAdd_Time1;
-    const float roleSpeedAdd_Time2 = 1f;
+    float rageTickTimer;
+    const float RageTickInterval = 1f;
 
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public Transform bubbleAnchor;
@@ -66,14 +66,14 @@ public class HeroManager : CreatureManager, ISpriteHeight
     public float grabLandingTime = -1;
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public Material spriteMaterial;     // 身体effect材质
-    private bool isFirstfeel;           //是否为抓住后的第一个落地
+    private bool awaitingLanding;           //是否为抓住后的第一个落地
     private float blinkProgress;
-    private bool isHealRed = true;
+    private bool pulseFromRed = true;
     float blinkRate = 1f;
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public List<GameObject> minions = new List<GameObject>(); // 此英雄召唤的召唤物（旗下的生物）
 
-    Vector3 dealtMove;                  ///上一帧鼠标坐标
+    Vector3 lastMousePos;                  ///上一帧鼠标坐标
     Vector3 throwForceDir;              ///抛出方向
     const float MaxAgeBonus = 0.3f;
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
@@ -102,7 +102,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public GameObject emoji;
     GameObject registerFx;
-    float heallingCoolDown;
+    float healClickCooldown;
 
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public bool isMouseDown = false;
@@ -114,7 +114,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
     public float reproduction_recover_max = 100.0f;
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public float reproduction_recover_time;
-    float registerTimeCount;
+    float treeHealTimer;
 
     /// <summary>
     /// 英雄当前工作的建筑
@@ -165,10 +165,10 @@ public class HeroManager : CreatureManager, ISpriteHeight
         if (collision.gameObject.tag == StringTable.StringAt1067())
         {
             isGround = true;
-            if (isFirstfeel)
+            if (awaitingLanding)
             {
                 grabLandingTime = Time.time;
-                isFirstfeel = false;
+                awaitingLanding = false;
             }
         }
     }
@@ -188,7 +188,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         FIXElasticKnockbackDeal();
     }
 
-    public void SetKnockbackC(float knockX, float knockY, Vector3 attackPos)
+    public void SetKnockback(float knockX, float knockY, Vector3 attackPos)
     {
         Vector3 self_k = Vector3.zero;
         if (attackPos.x - transform.position.x > 0)
@@ -211,7 +211,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         }
     }
 
-    public void ClearHighlightB()
+    public void ClearHitFlash()
     {
         spriteMaterial.SetFloat(StringTable.CachedString3300(), 0);
         foreach (SpriteRenderer item in transform.Find(StringTable.StringAt1298()).GetComponentsInChildren<SpriteRenderer>())
@@ -224,16 +224,16 @@ public class HeroManager : CreatureManager, ISpriteHeight
     public virtual void Update()
     {
         UpdateHeroicSpiritTimer();
-        if (heallingCoolDown > 0) { heallingCoolDown -= Time.deltaTime; }
+        if (healClickCooldown > 0) { healClickCooldown -= Time.deltaTime; }
 
         if (autoTreeHeal)
         {
-            registerTimeCount += Time.deltaTime;
+            treeHealTimer += Time.deltaTime;
             GameObject healTree = TownMng.Instance.FindDecorate(StringTable.CachedString3543());
             if (healTree == null)
             {
                 autoTreeHeal = false;
-                registerTimeCount = 0;
+                treeHealTimer = 0;
             }
             else
             {
@@ -244,15 +244,15 @@ public class HeroManager : CreatureManager, ISpriteHeight
                 if (healTree_co == null || data == null || dataValue == null || dataValue.Length <= 3)
                 {
                     autoTreeHeal = false;
-                    registerTimeCount = 0;
+                    treeHealTimer = 0;
                 }
                 else if (!float.TryParse(dataValue[3], out float total) ||
                          !float.TryParse(dataValue[2], out float partValue))
                 {
                     autoTreeHeal = false;
-                    registerTimeCount = 0;
+                    treeHealTimer = 0;
                 }
-                else if (registerTimeCount >= total)
+                else if (treeHealTimer >= total)
                 {
                     if (heroUnit.isDead)
                     {
@@ -263,11 +263,11 @@ public class HeroManager : CreatureManager, ISpriteHeight
                         heroUnit.hp += partValue;
                     }
 
-                    if (heroUnit.hp >= heroUnit.ComputeScaledStatC(StringTable.StringAt761()))
+                    if (heroUnit.hp >= heroUnit.ComputeScaledStat(StringTable.StringAt761()))
                     {
-                        heroUnit.hp = heroUnit.ComputeScaledStatC(StringTable.StringAt761());
+                        heroUnit.hp = heroUnit.ComputeScaledStat(StringTable.StringAt761());
                     }
-                    registerTimeCount = 0;
+                    treeHealTimer = 0;
                     FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_heal, transform, 15);
                 }
             }
@@ -288,7 +288,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
             if (canGrab)
             {
                 isGrab = true;
-                FocusCameraOnHero();
+                ClearCameraFocus();
                 mouseDownTime = float.PositiveInfinity;
                 mousePortraitDownTime = float.PositiveInfinity;
 
@@ -304,10 +304,10 @@ public class HeroManager : CreatureManager, ISpriteHeight
             {
                 TownMng.Instance.altar.GetComponent<AltarController>().DeleteHero(gameObject);
             }
-            GrabArise();
+            FollowMouseWhileHeld();
             Vector3 newMousePos = MainController.Instance.playerController.mousePosition;
-            throwForceDir = newMousePos - dealtMove;
-            dealtMove = newMousePos;
+            throwForceDir = newMousePos - lastMousePos;
+            lastMousePos = newMousePos;
         }
 
         if (heroUnit.isInBar && gameObject.transform.position.y > -50)
@@ -316,7 +316,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         }
 
         TickRageTimer();
-        TickroleDestory();
+        TickRageBuff();
         recover_time += Time.deltaTime;
         if (recover_time > 1)
         {
@@ -325,7 +325,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         }
 
         UpdateReproduction();
-        RoleFeelFiveNixie();
+        TickAge();
     }
 
     /// <summary>
@@ -424,7 +424,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
             return;
         }
         //闪避
-        float avoidRate = heroUnit.ComputeScaledStatC(StringTable.CachedString3350());
+        float avoidRate = heroUnit.ComputeScaledStat(StringTable.CachedString3350());
         float randomNum = UnityEngine.Random.value;
         if (avoidRate > 0 && randomNum < avoidRate)
         {
@@ -448,7 +448,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
 
         if (amount <= 0)
         {
-            ApplyKnockbackB(attackPos, 0.25f, knockX, knockY);
+            ApplyKnockback(attackPos, 0.25f, knockX, knockY);
             return;
         }
 
@@ -456,14 +456,14 @@ public class HeroManager : CreatureManager, ISpriteHeight
         heroUnit.hp -= amount;
         heroUnit.hp = Mathf.Max(0, heroUnit.hp);
 
-        RoleChangeSprite();
+        FlashOnHit();
 
         if (heroUnit.hp <= 0 && !heroUnit.isDead)
         {
             heroUnit.isDead = true;
             //移除所有buff
             buffManager.ClearActiveBuffs();
-            ApplyAnimBlend();
+            MatchAttackAnimSpeed();
             heroUnit.hp = 0;
             TownMng.Instance.townData.IncrementHeroDeadCount();
             if (fsm.currentState != fsm.states[NpcBehavior.heal])
@@ -471,7 +471,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
                 fsm.ChangeState(NpcBehavior.heal);
             }
         }
-        ApplyKnockbackB(attackPos, 1f, knockX, knockY);
+        ApplyKnockback(attackPos, 1f, knockX, knockY);
     }
 
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because the method might be a gui method.")]
@@ -489,16 +489,16 @@ public class HeroManager : CreatureManager, ISpriteHeight
     {
         if (fsm.currentState != fsm.states[NpcBehavior.fight])
         {
-            heroUnit.hp += heroUnit.ComputeScaledStatC(StringTable.StringAt761()) * 0.02f * (1f + TownMng.Instance.GetParamRate(StringTable.CachedString3346()));
-            if (heroUnit.hp >= heroUnit.ComputeScaledStatC(StringTable.StringAt761()))
+            heroUnit.hp += heroUnit.ComputeScaledStat(StringTable.StringAt761()) * 0.02f * (1f + TownMng.Instance.GetParamRate(StringTable.CachedString3346()));
+            if (heroUnit.hp >= heroUnit.ComputeScaledStat(StringTable.StringAt761()))
             {
-                heroUnit.hp = heroUnit.ComputeScaledStatC(StringTable.StringAt761());
+                heroUnit.hp = heroUnit.ComputeScaledStat(StringTable.StringAt761());
             }
         }
 
         if (heroUnit.isDead)
         {
-            heroUnit.hp += heroUnit.ComputeScaledStatC(StringTable.StringAt761()) * SumAbilityBonus(StringTable.CachedString3347(), 0f);
+            heroUnit.hp += heroUnit.ComputeScaledStat(StringTable.StringAt761()) * SumAbilityBonus(StringTable.CachedString3347(), 0f);
         }
     }
 
@@ -527,7 +527,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         }
         if (heroUnit.exp >= heroUnit.MaxStack && heroUnit.level < AssignedBuilding.buildingUnit.maxLevel)
         {
-            LevelUpE();
+            LevelUp();
             return;
         }
         if (heroUnit.exp >= heroUnit.MaxStack && heroUnit.level >= AssignedBuilding.buildingUnit.maxLevel)
@@ -539,11 +539,11 @@ public class HeroManager : CreatureManager, ISpriteHeight
     /// <summary>
     /// 升级
     /// </summary>
-    public void LevelUpE()
+    public void LevelUp()
     {
         heroUnit.exp = 0;
         heroUnit.ReloadLevelStats(int.Parse(heroID), heroUnit.level + 1);
-        heroUnit.hp = heroUnit.ComputeScaledStatC(StringTable.StringAt761());
+        heroUnit.hp = heroUnit.ComputeScaledStat(StringTable.StringAt761());
         fsm.ChangeState(NpcBehavior.levelup);
         GetComponent<CapsuleCollider>().excludeLayers = 256;
         if (emoji != null)
@@ -553,14 +553,14 @@ public class HeroManager : CreatureManager, ISpriteHeight
         PnHeroManager.Instance.RefreshHeroList();
     }
 
-    private bool random(float chance = 0f)
+    private bool RollCritical(float chance = 0f)
     {
         float hitRate = chance;
-        if (UnityEngine.Random.value < heroUnit.ComputeScaledStatC(StringTable.StringAt760()) + hitRate) { return true; }
+        if (UnityEngine.Random.value < heroUnit.ComputeScaledStat(StringTable.StringAt760()) + hitRate) { return true; }
         return false;
     }
 
-    private float ScaleByAbility(float value)
+    private float ScaleByForceBonus(float value)
     {
         if (heroUnit.abilityUnits.Count == 0)
         {
@@ -580,7 +580,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         {
             can = true;
         }
-        var shieldBuff = new ShieldBuff(Mathf.FloorToInt(heroUnit.ComputeScaledStatC(StringTable.GetString358())), 5f);
+        var shieldBuff = new ShieldBuff(Mathf.FloorToInt(heroUnit.ComputeScaledStat(StringTable.GetString358())), 5f);
         shieldBuff.hasCleanseEffect = can;
         if (!applyto.GetComponent<HeroManager>().heroUnit.isDead)
         {
@@ -591,7 +591,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
     /// <summary>
     /// 移除指定触发类型的特殊能力
     /// </summary>
-    public void RemoveAbilitiesByTriggerB(SpecialAbility.AbilityType evt)
+    public void RemoveAbilitiesByTrigger(SpecialAbility.AbilityType evt)
     {
         for (int i = 0; i < heroUnit.abilityUnits.Count; i++)
         {
@@ -604,10 +604,10 @@ public class HeroManager : CreatureManager, ISpriteHeight
 
     public virtual void HealAlly(GameObject who)
     {
-        float value = heroUnit.ComputeScaledStatC(StringTable.GetString358());
-        if (who.GetComponent<HeroManager>().heroUnit.hp + value > who.GetComponent<HeroManager>().heroUnit.ComputeScaledStatC(StringTable.StringAt761()))
+        float value = heroUnit.ComputeScaledStat(StringTable.GetString358());
+        if (who.GetComponent<HeroManager>().heroUnit.hp + value > who.GetComponent<HeroManager>().heroUnit.ComputeScaledStat(StringTable.StringAt761()))
         {
-            who.GetComponent<HeroManager>().heroUnit.hp = who.GetComponent<HeroManager>().heroUnit.ComputeScaledStatC(StringTable.StringAt761());
+            who.GetComponent<HeroManager>().heroUnit.hp = who.GetComponent<HeroManager>().heroUnit.ComputeScaledStat(StringTable.StringAt761());
         }
         else
         {
@@ -616,60 +616,60 @@ public class HeroManager : CreatureManager, ISpriteHeight
         DamageTextManager.ShowDamageText(value, who.transform.Find(StringTable.CachedString3264()), StringTable.GetString158(), false);
     }
 
-    public void StartFinisher()
+    public void StartMeleeAttack()
     {
         weapon_col.GetComponent<WeaponCol>().ResetTriggers();
         weapon_col.enabled = true;
         AnimatorHelp.PlayWithCallback(StringTable.StringAt1340(), new Action(OnWeaponOut), false);
-        ApplyAnimBlend();
+        MatchAttackAnimSpeed();
     }
 
-    public void HitWeaponCombo()
+    public void StartRangedAttack()
     {
         weapon_col.GetComponent<WeaponCol>().ResetTriggers();
         weapon_col.GetComponent<WeaponCol>().ResetAtOrigin();
         AnimatorHelp.PlayState(StringTable.StringAt1340(), -1, 0f);
-        ApplyAnimBlend();
+        MatchAttackAnimSpeed();
     }
 
-    public void StartSwingCombo()
+    public void StartMagicAttack()
     {
         weapon_col.GetComponent<WeaponCol>().ResetTriggers();
         weapon_col.GetComponent<WeaponCol>().ResetAtOrigin();
         AnimatorHelp.PlayState(StringTable.StringAt1340(), -1, 0f);
-        ApplyAnimBlend();
+        MatchAttackAnimSpeed();
     }
 
     /// <summary>
     /// 召唤能力
     /// </summary>
-    public void SummonMinionD()
+    public void StartSummonAttack()
     {
         if (minions.Count >= GetComponent<HeroAction>().summon_limit + heroUnit.TotalHouseAbilityPower())
         {
             return;
         }
         AnimatorHelp.PlayState(StringTable.StringAt1340(), -1, 0f);
-        ApplyAnimBlend();
+        MatchAttackAnimSpeed();
     }
 
-    public void StartSwingComboE()
+    public void StartHealAttack()
     {
         weapon_col.GetComponent<WeaponCol>().ResetAtOrigin();
         weapon_col.GetComponent<WeaponCol>().ResetTriggers();
         AnimatorHelp.PlayState(StringTable.StringAt1340(), -1, 0f);
-        ApplyAnimBlend();
+        MatchAttackAnimSpeed();
     }
 
-    public void StartBlockSwing()
+    public void StartShieldAttack()
     {
         weapon_col.GetComponent<WeaponCol>().ResetAtOrigin();
         weapon_col.GetComponent<WeaponCol>().ResetTriggers();
         AnimatorHelp.PlayState(StringTable.StringAt1340(), -1, 0f);
-        ApplyAnimBlend();
+        MatchAttackAnimSpeed();
     }
 
-    public float GetAnimFloatB(string paramName)
+    public float GetAnimFloat(string paramName)
     {
         return AnimatorHelp.GetFloat(paramName);
     }
@@ -677,10 +677,10 @@ public class HeroManager : CreatureManager, ISpriteHeight
     /// <summary>
     /// 根据攻速调整动画播放速度
     /// </summary>
-    public void ApplyAnimBlend()
+    public void MatchAttackAnimSpeed()
     {
-        float attackSpeed = heroUnit.ComputeScaledStatC(StringTable.GetString294());
-        float clipValue = GetAnimFloatB(StringTable.StringAt1340());
+        float attackSpeed = heroUnit.ComputeScaledStat(StringTable.GetString294());
+        float clipValue = GetAnimFloat(StringTable.StringAt1340());
         if (clipValue > 1f / attackSpeed)
         {
             AnimatorHelp.SetSpeed(clipValue * attackSpeed * 1.2f, false);
@@ -705,9 +705,9 @@ public class HeroManager : CreatureManager, ISpriteHeight
         {
             bonusChance = 0.1f;
         }
-        float shieldValue = ScaleByAbility(heroUnit.ShieldValue);
-        float growthRate = ScaleByAbility(heroUnit.GrowthRate);
-        bool isCritical = random(bonusChance);
+        float shieldValue = ScaleByForceBonus(heroUnit.ShieldValue);
+        float growthRate = ScaleByForceBonus(heroUnit.GrowthRate);
+        bool isCritical = RollCritical(bonusChance);
         isCritical = TownMng.Instance.GetParamRate(StringTable.CachedString3415()) == 0f ? isCritical : false;
         if (isCritical)
         {
@@ -740,15 +740,15 @@ public class HeroManager : CreatureManager, ISpriteHeight
             }
             multiplier *= 1f + ageBonus;
         }
-        target.GetComponent<MonsterManager>().TakeDamage(heroUnit.ComputeScaledStatC(StringTable.GetString358()) * multiplier, gameObject, shieldValue, growthRate, transform.position, null, isCritical);
-        RoleExtraRecover();
+        target.GetComponent<MonsterManager>().TakeDamage(heroUnit.ComputeScaledStat(StringTable.GetString358()) * multiplier, gameObject, shieldValue, growthRate, transform.position, null, isCritical);
+        HealOnAttack();
         ApplyDebuffsToTarget(target);
     }
 
     /// <summary>
     /// 传入道具方法，增加特效修改
     /// </summary>
-    public void AddSpecialAbilityC(SpecialAbility ability)
+    public void AddAbility(SpecialAbility ability)
     {
         heroUnit.abilityUnits.Add(ability);
         if (ability.stat_name != StringTable.GetString114())
@@ -791,7 +791,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
                 var creatureManager = applyto?.GetComponent<CreatureManager>();
                 if (creatureManager == null || creatureManager.buffManager == null) return;
 
-                float totalValue = ability.chance / 100f + heroUnit.ComputeScaledStatC(StringTable.CachedString3299());
+                float totalValue = ability.chance / 100f + heroUnit.ComputeScaledStat(StringTable.CachedString3299());
                 MonsterManager monsterManager = applyto.GetComponent<MonsterManager>();
                 if (monsterManager != null)
                 {
@@ -857,15 +857,15 @@ public class HeroManager : CreatureManager, ISpriteHeight
         fsm.ChangeState(NpcBehavior.patrol);
     }
 
-    private void RoleChangeSprite()
+    private void FlashOnHit()
     {
         spriteMaterial.SetFloat(StringTable.CachedString3300(), 0.8f);
         Invoke(StringTable.CachedString3301(), 0.1f);
     }
 
-    public void ApplyKnockbackB(Vector3 attackPos, float value, float knockX, float knockY)//受击击退
+    public void ApplyKnockback(Vector3 attackPos, float value, float knockX, float knockY)//受击击退
     {
-        SetKnockbackC(knockX * value, knockY * value, attackPos);
+        SetKnockback(knockX * value, knockY * value, attackPos);
     }
 
     void FIXKnockbackDeal()
@@ -918,10 +918,10 @@ public class HeroManager : CreatureManager, ISpriteHeight
 
     void TickRageTimer()
     {
-        roleSpeedAdd_Time1 += Time.deltaTime;
-        if (roleSpeedAdd_Time1 >= roleSpeedAdd_Time2)
+        rageTickTimer += Time.deltaTime;
+        if (rageTickTimer >= RageTickInterval)
         {
-            roleSpeedAdd_Time1 = 0;
+            rageTickTimer = 0;
             TickRageSet();
         }
     }
@@ -939,7 +939,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         }
     }
 
-    void TickroleDestory()
+    void TickRageBuff()
     {
         if (heroUnit.rage_count >= heroUnit.rage_count_max)
         {
@@ -953,7 +953,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         if (heroUnit.IsBuffActive(StringTable.GetString205()) && !heroUnit.isInAltar && !heroUnit.isDead)
         {
             spriteMaterial.SetFloat(StringTable.GetString363(), 1);
-            UpdateColorPulseC();
+            PulseRageColor();
         }
     }
 
@@ -972,7 +972,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         return total;
     }
 
-    IEnumerator TakeDamageHighLight()
+    IEnumerator HighlightFlashRoutine()
     {
         TweenHelper.RewindAndPlayTween(transform.Find(StringTable.CachedString3256()).gameObject, StringTable.CachedString3257());
         Color color = Color.yellow;
@@ -1003,15 +1003,15 @@ public class HeroManager : CreatureManager, ISpriteHeight
         spriteMaterial.SetColor(StringTable.GetString364(), color);
     }
 
-    public void StartFlashRoutineB()
+    public void StartHighlightFlash()
     {
-        StartCoroutine(TakeDamageHighLight());
+        StartCoroutine(HighlightFlashRoutine());
     }
 
     /// <summary>
     /// 缴税
     /// </summary>
-    public void DepositCoinD()
+    public void DepositCoin()
     {
         if (AssignedBuilding == null)
         {
@@ -1042,7 +1042,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
             return;
         }
 
-        DepositCoinD();
+        DepositCoin();
         heroUnit.isInHouse = true;
         transform.position = new Vector3(AssignedBuilding.transform.position.x, transform.position.y, 50);
         GetComponent<Rigidbody>().velocity = Vector3.zero;
@@ -1090,7 +1090,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         PnHeroManager.Instance.RefreshHeroList();
     }
 
-    public void SitInAltarC()
+    public void RestoreInBar()
     {
         heroUnit.isInBar = true;
         transform.position = new Vector3(TownMng.Instance.altar.transform.position.x, TownMng.Instance.altar.transform.position.y - 70, 50);
@@ -1156,10 +1156,10 @@ public class HeroManager : CreatureManager, ISpriteHeight
     /// <summary>
     /// 点击治疗
     /// </summary>
-    public void HealOverTime()
+    public void ClickHeal()
     {
         SteamAchievementMng.Instance.CountHealClicks();
-        if (autoTreeHeal || heallingCoolDown > 0) { return; }
+        if (autoTreeHeal || healClickCooldown > 0) { return; }
         if (heroUnit.isDead)
         {
             heroUnit.hp += 25;
@@ -1169,12 +1169,12 @@ public class HeroManager : CreatureManager, ISpriteHeight
             heroUnit.hp += 25;
         }
 
-        if (heroUnit.hp > heroUnit.ComputeScaledStatC(StringTable.StringAt761()))
+        if (heroUnit.hp > heroUnit.ComputeScaledStat(StringTable.StringAt761()))
         {
-            heroUnit.hp = heroUnit.ComputeScaledStatC(StringTable.StringAt761());
+            heroUnit.hp = heroUnit.ComputeScaledStat(StringTable.StringAt761());
         }
         FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_heal, transform, 15);
-        heallingCoolDown = 0.1f;
+        healClickCooldown = 0.1f;
     }
 
     public void FaceTarget(Transform other)
@@ -1187,7 +1187,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         GetComponent<SpriteRenderer>().flipX = false;
     }
 
-    public void ShowHammerSpriteB()
+    public void ShowHammerSprite()
     {
         weapon_sprite.SetActive(false);
         hammer_sprite.SetActive(true);
@@ -1246,7 +1246,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
     /// <summary>
     /// 移除英雄
     /// </summary>
-    public virtual void RemoveHeroB()
+    public virtual void RemoveHero()
     {
         if (AssignedBuilding != null)
         {
@@ -1277,23 +1277,23 @@ public class HeroManager : CreatureManager, ISpriteHeight
         UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>().ShowHeroInfo(this);
         if (isCameraTarget)
         {
-            FocusCameraE();
+            FocusCamera();
         }
         TweenHelper.RewindAndPlayTween(transform.Find(StringTable.CachedString3256()).gameObject, StringTable.CachedString3257());
-        HealOverTime();
+        ClickHeal();
     }
 
     public void OnEmpty()
     {
     }
 
-    public void FocusCameraE()
+    public void FocusCamera()
     {
         TweenHelper.RewindAndPlayTween(transform.Find(StringTable.CachedString3256()).gameObject, StringTable.CachedString3257());
         MainController.Instance.sceneCamera.FocusOn(gameObject, 150f);
     }
 
-    public void FocusCameraOnHero()
+    public void ClearCameraFocus()
     {
         MainController.Instance.sceneCamera.ClearFocus();
     }
@@ -1301,7 +1301,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
     /// <summary>
     /// 左键按下刷新时刻
     /// </summary>
-    public void BeginMouseHoldE(bool isPortrait = false)
+    public void BeginMouseHold(bool isPortrait = false)
     {
         if (isPortrait)
         {
@@ -1314,7 +1314,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
             mousePortraitDownTime = float.PositiveInfinity;
         }
         isMouseDown = true;
-        dealtMove = MainController.Instance.playerController.mousePosition;
+        lastMousePos = MainController.Instance.playerController.mousePosition;
     }
 
     /// <summary>
@@ -1337,7 +1337,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
             return;     // a click that grabbed nothing throws nothing
         }
 
-        isFirstfeel = true;
+        awaitingLanding = true;
         rd.useGravity = true;
         Debug.Log(StringTable.CachedString3327() + throwForceDir.ToString());
         rd.velocity = throwForceDir * throwForce;
@@ -1379,7 +1379,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
     /// <summary>
     /// 英雄被抓住时跟随鼠标
     /// </summary>
-    void GrabArise()
+    void FollowMouseWhileHeld()
     {
         isGround = false;
         if (fsm.currentState != fsm.states[NpcBehavior.grab])
@@ -1439,7 +1439,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         }
     }
 
-    void RoleFeelFiveNixie()
+    void TickAge()
     {
         if (GameTime.CurrentTime - heroUnit.born_time >= 86400) // 如果当前时间-出生时间大于一天，年龄+1，重置出生时间
         {
@@ -1515,17 +1515,17 @@ public class HeroManager : CreatureManager, ISpriteHeight
         }
     }
 
-    public void UpdateColorPulseC()
+    public void PulseRageColor()
     {
         blinkProgress += Time.deltaTime * blinkRate;
         if (blinkProgress >= 1)
         {
             blinkProgress = 0;
-            isHealRed = !isHealRed;
+            pulseFromRed = !pulseFromRed;
         }
 
         Color color;
-        if (isHealRed)
+        if (pulseFromRed)
         {
             color = Color.Lerp(ColorPalette.VividRed, ColorPalette.AmberOrange, blinkProgress);
         }
@@ -1562,13 +1562,13 @@ public class HeroManager : CreatureManager, ISpriteHeight
         Debug.Log(StringTable.CachedString2625() + gameObject.name + StringTable.CachedString3385());
     }
 
-    void RoleExtraRecover()
+    void HealOnAttack()
     {
         if (heroUnit.abilityUnits.Count == 0) { return; }
         float value = 0f;
         float rate = SumAbilityBonus(StringTable.CachedString3485(), 0f);
         if (rate <= 0) { return; }
-        value = heroUnit.ComputeScaledStatC(StringTable.GetString358()) * rate;
+        value = heroUnit.ComputeScaledStat(StringTable.GetString358()) * rate;
         heroUnit.hp += value;
         DamageTextManager.ShowDamageText(value, transform.Find(StringTable.CachedString3264()), StringTable.GetString158(), false);
     }
@@ -1596,7 +1596,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         }
         this.heroUnit = hu;
         guid = this.heroUnit.guid;
-        this.heroUnit.RefreshBlessingsAlt();
+        this.heroUnit.RefreshBlessings();
         RestoreState();
         buffManager.AssignOwner(heroUnit);
         ResetIfFallen();

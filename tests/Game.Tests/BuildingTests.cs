@@ -502,7 +502,7 @@ namespace Game.Tests
             game.Input.Click("b_confirm");
             Assert.True(blessed.heroUnit.isBlessed);
             game.Input.Drag("blessed/MidPoint", "AltarImg");
-            float speed = blessed.heroUnit.ComputeScaledStatC("speedAttack");
+            float speed = blessed.heroUnit.ComputeScaledStat("speedAttack");
             int sacrificed = Town.townData.sacrifice_hero_count;
             foreach (var (name, rise) in new[] { ("other", 1.10f), ("next", 1.19f) })  // the gene's blessing decays the next time
             {
@@ -512,7 +512,7 @@ namespace Game.Tests
                 game.Input.Click("BtnCreateEgg");
                 Assert.Null(Town.GetHeroById(other.heroUnit.guid));
                 Assert.Same(blessed.gameObject, Altar.hero1);
-                Assert.Equal(rise, blessed.heroUnit.ComputeScaledStatC("speedAttack") / speed, 3);  // blessed by the sacrificed hero's race C
+                Assert.Equal(rise, blessed.heroUnit.ComputeScaledStat("speedAttack") / speed, 3);  // blessed by the sacrificed hero's race C
             }
             Assert.Equal(2, blessed.heroUnit.geneBlessCount["C"]);
             Assert.Equal(sacrificed + 2, Town.townData.sacrifice_hero_count);

@@ -104,7 +104,7 @@ namespace Game.Tests
             var hero = Fight.Hero;
             var monster = Fight.Monster("Slime", 700f, 1000f);
             hero.heroUnit.AddCappedModifier("EVA", 100f, BuffSource.SpecialAbility, "test");
-            float attack = hero.heroUnit.ComputeScaledStatC("attack");
+            float attack = hero.heroUnit.ComputeScaledStat("attack");
             hero.AttackMonster(monster.gameObject);
             Assert.Equal(1000f - 2f * attack, monster.monsterUnit.hp, 3);
             var number = Assert.Single(Fight.Numbers(), w => w.textMeshPro.text == Mathf.FloorToInt(2f * attack).ToString());
@@ -124,7 +124,7 @@ namespace Game.Tests
             hero.heroUnit.RemoveModifiersBySource("EVA", BuffSource.SpecialAbility, "test");
             hero.heroUnit.AddCappedModifier("EVA", -1f, BuffSource.SpecialAbility, "test");
             monster.ApplyBlowbackAlt(hero.gameObject, 1f);
-            Assert.Equal(hp - monster.monsterUnit.ComputeScaledStatC("attack"), hero.heroUnit.hp, 3);
+            Assert.Equal(hp - monster.monsterUnit.ComputeScaledStat("attack"), hero.heroUnit.hp, 3);
         }
 
         [Fact]
@@ -285,7 +285,7 @@ namespace Game.Tests
             var hero = Fight.Hero;
             var monster = Fight.Monster("Slime", 800f, 100000f);
             game.Frames(1);
-            hero.AddSpecialAbilityC(new SpecialAbility("burn", 100f, 1));
+            hero.AddAbility(new SpecialAbility("burn", 100f, 1));
             hero.AttackMonster(monster.gameObject);
             Assert.True(monster.monsterUnit.IsBuffActive("burn"));
         }

@@ -401,7 +401,7 @@ namespace Game.Tests
             using var game = StartWithoutTutorial();
             var first = FirstHero();
             var second = Summon(300f, false, "2");
-            second.LevelUpE();
+            second.LevelUp();
             game.Input.Click("btn_heroList");
             game.Frames(3);
             var list = UIController.Instance.SceneUI.transform.Find("pnHeroManager");
@@ -575,7 +575,7 @@ namespace Game.Tests
             using var game = new Game().Start();
             game.Frames(5);
             var capped = FirstHero();
-            while (capped.heroUnit.level < House().buildingUnit.maxLevel) capped.LevelUpE();
+            while (capped.heroUnit.level < House().buildingUnit.maxLevel) capped.LevelUp();
             capped.GainExperience(capped.heroUnit.MaxStack * 2);
             Assert.Equal(House().buildingUnit.maxLevel, capped.heroUnit.level);
             Assert.Equal(capped.heroUnit.MaxStack, capped.heroUnit.exp);

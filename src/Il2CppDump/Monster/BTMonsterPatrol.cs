@@ -107,7 +107,7 @@ public class BTMonsterPatrol : Action
 			}
 			if (GetComponent<MonsterManager>().knockbackVelocity.magnitude == 0f)
 			{
-				GetComponent<Rigidbody>().velocity = new Vector3((float)dir * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
+				GetComponent<Rigidbody>().velocity = new Vector3((float)dir * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
 			}
 			if (transform.position.x < currentPatrolPoint.x)
 			{

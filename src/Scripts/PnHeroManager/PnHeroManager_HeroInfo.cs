@@ -207,7 +207,7 @@ public class PnHeroInfo : MonoBehaviour
                 {
                     if (!cur_hero.isMouseDown)
                     {
-                        cur_hero.BeginMouseHoldE(true);
+                        cur_hero.BeginMouseHold(true);
                         PlayerController playerController = MainController.Instance.playerController;
                         if (playerController != null)
                         {
@@ -456,19 +456,19 @@ public class PnHeroInfo : MonoBehaviour
         }
         #endregion
         #region HP
-        heroHp.GetComponent<Slider>().value = cur_hero.heroUnit.hp / cur_hero.heroUnit.ComputeScaledStatC(StringTable.StringAt761());
+        heroHp.GetComponent<Slider>().value = cur_hero.heroUnit.hp / cur_hero.heroUnit.ComputeScaledStat(StringTable.StringAt761());
         float buffChange = ShieldBuffExtensions.GetShieldAmount(cur_hero.heroUnit);
         bool isHpUp = buffChange > 0; // 是否有护盾加成
         string currentHPText;
         if (isHpUp)
         {
             int hp_cur = Mathf.FloorToInt(cur_hero.heroUnit.hp + buffChange); // 当前生命值
-            int hp_max = Mathf.FloorToInt(cur_hero.heroUnit.ComputeScaledStatC(StringTable.StringAt761())); // 生命上限
+            int hp_max = Mathf.FloorToInt(cur_hero.heroUnit.ComputeScaledStat(StringTable.StringAt761())); // 生命上限
             currentHPText = $"<color=#00FF33>{hp_cur.ToString()}</color>/{hp_max.ToString()}";
         }
         else
         {
-            currentHPText = Mathf.FloorToInt(cur_hero.heroUnit.hp).ToString() + "/" + Mathf.FloorToInt(cur_hero.heroUnit.ComputeScaledStatC(StringTable.StringAt761())).ToString();
+            currentHPText = Mathf.FloorToInt(cur_hero.heroUnit.hp).ToString() + "/" + Mathf.FloorToInt(cur_hero.heroUnit.ComputeScaledStat(StringTable.StringAt761())).ToString();
         }
 
         if (currentHPText != any6 || isHpUp != any7)
@@ -1251,7 +1251,7 @@ public class PnHeroInfo : MonoBehaviour
             UIController.Instance.PopUpDialog(MainController.Instance.i18N_Controller.I18N_Get("00023", null), StringTable.GetString154(), null, 0f);
             return;
         }
-        debug_hero.LevelUpE();
+        debug_hero.LevelUp();
         RequestRefresh();
     }
 

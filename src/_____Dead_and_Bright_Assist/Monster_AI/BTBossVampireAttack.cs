@@ -15,7 +15,7 @@ public class BTBossVampireAttack : BehaviorDesigner.Runtime.Tasks.Action {
         if (this.GetComponent<MonsterManager>().target != null) {
             this.currentTarget = this.GetComponent<MonsterManager>().target;
         }
-        this.SharedDistance = (SharedFloat) this.GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC("enemy_num");
+        this.SharedDistance = (SharedFloat) this.GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat("enemy_num");
     }
 
     public override TaskStatus OnUpdate() {

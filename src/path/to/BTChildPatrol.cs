@@ -136,7 +136,7 @@ public class BTChildPatrol : Action
             else
             {
                 if (TargetPoint.Value.x > transform.position.x) { moveDirection = 1; } else { moveDirection = -1; }
-                base.GetComponent<Rigidbody>().velocity = new Vector3(moveDirection * base.GetComponent<HeroManager>().heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, base.GetComponent<Rigidbody>().velocity.y, 0f);
+                base.GetComponent<Rigidbody>().velocity = new Vector3(moveDirection * base.GetComponent<HeroManager>().heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, base.GetComponent<Rigidbody>().velocity.y, 0f);
                 base.GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxq());
                 if (transform.position.x < TargetPoint.Value.x)
                 {
@@ -212,7 +212,7 @@ public class BTChildPatrol : Action
                 followSide = -1;
             }
         }
-        float b = base.GetComponent<HeroManager>().heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * 2.7f;
+        float b = base.GetComponent<HeroManager>().heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 2.7f;
         Vector3 c = (a - transform.position).normalized;
         if (Vector3.Distance(transform.position, a) > 5f)
         {

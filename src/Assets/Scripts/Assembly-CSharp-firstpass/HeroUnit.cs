@@ -80,7 +80,7 @@ public class HeroUnit : MemberUnit
     {
         get
         {
-            return Mathf.Round((1f + ComputeScaledStatC(StringTable.StringAt760()) * 1f) * ComputeScaledStatC(StringTable.GetString358()) * ComputeScaledStatC(StringTable.GetString294()));
+            return Mathf.Round((1f + ComputeScaledStat(StringTable.StringAt760()) * 1f) * ComputeScaledStat(StringTable.GetString358()) * ComputeScaledStat(StringTable.GetString294()));
         }
     }
     [JsonIgnore] public float bathos => BlessedMultiplier;
@@ -274,7 +274,7 @@ public class HeroUnit : MemberUnit
     }
     public int GetAddBulletNum() => TotalChildAbilityCount();
 
-    public void RefreshBlessingsAlt()
+    public void RefreshBlessings()
     {
         EnsureBlessKeys();
         ApplyBlessings();
@@ -288,7 +288,7 @@ public class HeroUnit : MemberUnit
     public override void RemoveExactModifier(string x, float v, BuffSource v2, string v3 = "")
     {
         base.RemoveExactModifier(x, v, v2, v3);
-        if (x == StringTable.GetString293() && ComputeScaledStatC(StringTable.GetString293()) <= 0f)
+        if (x == StringTable.GetString293() && ComputeScaledStat(StringTable.GetString293()) <= 0f)
         {
             Debug.Log(heroName + StringTable.CooldownDepletedMessage());
         }
@@ -560,7 +560,7 @@ public class HeroUnit : MemberUnit
         return StringTable.QualityCode1();
     }
 
-    public override float ComputeScaledStatC(string x)
+    public override float ComputeScaledStat(string x)
     {
         var num = GetBaseValue(x);
         if (x == StringTable.TrainingStatKey())
@@ -591,26 +591,26 @@ public class HeroUnit : MemberUnit
         }
         return num;
     }
-    public float GetStat(string x) => ComputeScaledStatC(x);
-    public float GetAttribute(string x) => ComputeScaledStatC(x);
-    public float returnAttrByLevel(string x) => ComputeScaledStatC(x);
-    public float GetProperty(string x) => ComputeScaledStatC(x);
-    public float GetPropertyValue(string x) => ComputeScaledStatC(x);
-    public float GetAttributeValue(string x) => ComputeScaledStatC(x);
-    public float GetUnitValue(string x) => ComputeScaledStatC(x);
-    public float GetSpeedValue(string x) => ComputeScaledStatC(x);
-    public float GetValue(string x) => ComputeScaledStatC(x);
-    public float GetFinalValue(string x) => ComputeScaledStatC(x);
-    public float GetAttr(string x) => ComputeScaledStatC(x);
-    public float getLuck(string x) => ComputeScaledStatC(x);
-    public float GetHpMax(string unused) => ComputeScaledStatC(StringTable.StringAt761());
-    [JsonIgnore] public float MaxHp => ComputeScaledStatC(StringTable.StringAt761());
+    public float GetStat(string x) => ComputeScaledStat(x);
+    public float GetAttribute(string x) => ComputeScaledStat(x);
+    public float returnAttrByLevel(string x) => ComputeScaledStat(x);
+    public float GetProperty(string x) => ComputeScaledStat(x);
+    public float GetPropertyValue(string x) => ComputeScaledStat(x);
+    public float GetAttributeValue(string x) => ComputeScaledStat(x);
+    public float GetUnitValue(string x) => ComputeScaledStat(x);
+    public float GetSpeedValue(string x) => ComputeScaledStat(x);
+    public float GetValue(string x) => ComputeScaledStat(x);
+    public float GetFinalValue(string x) => ComputeScaledStat(x);
+    public float GetAttr(string x) => ComputeScaledStat(x);
+    public float getLuck(string x) => ComputeScaledStat(x);
+    public float GetHpMax(string unused) => ComputeScaledStat(StringTable.StringAt761());
+    [JsonIgnore] public float MaxHp => ComputeScaledStat(StringTable.StringAt761());
     [JsonIgnore] public float maxhp => MaxHp;
     [JsonIgnore] public float posi => MaxHp;
-    [JsonIgnore] public float Attack => ComputeScaledStatC(StringTable.GetString358());
+    [JsonIgnore] public float Attack => ComputeScaledStat(StringTable.GetString358());
     [JsonIgnore] public float power => Attack;
     public float GetAddAttack(string unused) => Attack;
-    [JsonIgnore] public float attackSpeed => ComputeScaledStatC(StringTable.GetString294());
+    [JsonIgnore] public float attackSpeed => ComputeScaledStat(StringTable.GetString294());
 
     // How near a target must be for the hero's attack, heal or shield to reach it (StatDatabase "attack_range").
     [JsonIgnore] public float attackRange => float.TryParse(GetLevelRecord()?.GetAttackRange(), out float range) ? range : 30f;

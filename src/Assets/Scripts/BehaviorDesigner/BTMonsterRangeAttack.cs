@@ -128,7 +128,7 @@ public class BTMonsterRangeAttack : Action
         {
             target_ = GetComponent<MonsterManager>().target;
         }
-        RangeValue = (SharedFloat)GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(StringTable.GetString294());
+        RangeValue = (SharedFloat)GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(StringTable.GetString294());
 
     }
 }

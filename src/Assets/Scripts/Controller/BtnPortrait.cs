@@ -457,7 +457,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
                     if (!pressedHero.isMouseDown)
                     {
                         // 准备进入拖拽状态
-                        pressedHero.BeginMouseHoldE(true);
+                        pressedHero.BeginMouseHold(true);
                         
                         // 设置PlayerController的mouseDownHero
                         PlayerController pc = MainController.Instance.playerController;
@@ -507,7 +507,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
         UpdateCachedComponents();
         if (heroManager != null)
         {
-            heroManager.FocusCameraE();
+            heroManager.FocusCamera();
         }
     }
 

@@ -37,7 +37,7 @@ public class PlayerController : MonoBehaviour
         if (hero != null && !hero.heroUnit.isInHouse && !hero.heroUnit.isInBar)
         {
             mouseDownHero = hero.gameObject;
-            hero.BeginMouseHoldE(false);
+            hero.BeginMouseHold(false);
             return;
         }
         MonsterManager monster = Under<MonsterManager>(null);

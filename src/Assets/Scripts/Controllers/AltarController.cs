@@ -373,8 +373,8 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         //播生成动画
         FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, spawn_point.transform, 5f);
         
-        altar.hero1.GetComponent<HeroManager>().RemoveHeroB();
-        altar.hero2.GetComponent<HeroManager>().RemoveHeroB();
+        altar.hero1.GetComponent<HeroManager>().RemoveHero();
+        altar.hero2.GetComponent<HeroManager>().RemoveHero();
     
         TownMng.Instance.townData.SetHeroNum(2);
         TownMng.Instance.townData.RemoveHeroGuid(hero1Unit.guid);
@@ -421,7 +421,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         if (hero1.GetComponent<HeroManager>().heroUnit.isBlessed)
         {
             BlessByRaceLabel(hero1, hero2);
-            hero2.GetComponent<HeroManager>().RemoveHeroB();
+            hero2.GetComponent<HeroManager>().RemoveHero();
             TownMng.Instance.townData.SetHeroNum(1);
             TownMng.Instance.townData.RemoveHeroGuid(hero2.GetComponent<HeroManager>().heroUnit.guid);
             hero2 = null;
@@ -429,7 +429,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         else if (hero2.GetComponent<HeroManager>().heroUnit.isBlessed)
         {
             BlessByRaceLabel(hero2, hero1);
-            hero1.GetComponent<HeroManager>().RemoveHeroB();
+            hero1.GetComponent<HeroManager>().RemoveHero();
             TownMng.Instance.townData.SetHeroNum(1);
             TownMng.Instance.townData.RemoveHeroGuid(hero1.GetComponent<HeroManager>().heroUnit.guid);
             hero1 = null;
@@ -601,7 +601,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         heroManager.fsm.SetState(NpcBehavior.patrol);
         heroManager.heroUnit.isInAltar = false;
         heroManager.ResetSpriteColor();
-        heroManager.ClearHighlightB();
+        heroManager.ClearHitFlash();
         
         if (lightning_l)
         {
@@ -971,7 +971,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         HeroManager heroManager = hero.GetComponent<HeroManager>();
         if (heroManager != null)
         {
-            heroManager.StartFlashRoutineB();
+            heroManager.StartHighlightFlash();
         }
     }
     #endregion
@@ -991,12 +991,12 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         {
             if (hero1 != null)
             {
-                hero1.GetComponent<HeroManager>().ClearHighlightB();
+                hero1.GetComponent<HeroManager>().ClearHitFlash();
             }
 
             if (hero2 != null)
             {
-                hero2.GetComponent<HeroManager>().ClearHighlightB();
+                hero2.GetComponent<HeroManager>().ClearHitFlash();
             }
 
             altarUnit.currentRiteReadyProcess = 0;

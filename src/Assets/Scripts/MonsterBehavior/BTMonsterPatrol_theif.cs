@@ -94,7 +94,7 @@ public class BTMonsterPatrol_theif : Action
             {
                 GetComponent<Rigidbody>().velocity =
                     new Vector3(
-                        dirTemp * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(HASH.MoveSpeed) *
+                        dirTemp * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(HASH.MoveSpeed) *
                         Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
             }
 

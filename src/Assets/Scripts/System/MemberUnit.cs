@@ -147,7 +147,7 @@ public class MemberUnit
     /// 获取动态属性总值：基础属性（从子类 GetBaseValue()）乘以（1 + 所有加成之和）， 实际属性加成系统的总入口
     /// </summary>
     //获取属性实际值 每个属性独立读取（攻击/防御/暴击/恢复率/命中 等）统一
-    public virtual float ComputeScaledStatC(string stat)
+    public virtual float ComputeScaledStat(string stat)
     {
         float baseVal = GetBaseValue(stat);
         float pctModifier = SumModifiers(stat);

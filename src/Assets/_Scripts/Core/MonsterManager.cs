@@ -566,21 +566,21 @@ public class MonsterManager : CreatureManager, ISpriteHeight
     public void ApplyBlowbackAlt(GameObject other, float multiplier)
     {
         if (other.GetComponent<HeroManager>() != null && !monsterUnit.isCharm) {
-            other.GetComponent<HeroManager>().ReceiveDamage(monsterUnit.ComputeScaledStatC(StringTable.GetString358()) * multiplier,
+            other.GetComponent<HeroManager>().ReceiveDamage(monsterUnit.ComputeScaledStat(StringTable.GetString358()) * multiplier,
                 monsterUnit.hor_force, monsterUnit.ver_force, transform.position);
-            ApplyBuffChance(other, monsterUnit.default_buff_id, monsterUnit.ComputeScaledStatC(StringTable.ewx()));
+            ApplyBuffChance(other, monsterUnit.default_buff_id, monsterUnit.ComputeScaledStat(StringTable.ewx()));
             return;
         }
 
         if (other.GetComponent<MonsterManager>() != null) {
             if (monsterUnit.isCharm || other.GetComponent<MonsterManager>().monsterUnit.isCharm) {
-                other.GetComponent<MonsterManager>().TakeDamage(monsterUnit.ComputeScaledStatC(StringTable.GetString358()) * multiplier,
+                other.GetComponent<MonsterManager>().TakeDamage(monsterUnit.ComputeScaledStat(StringTable.GetString358()) * multiplier,
                     gameObject, monsterUnit.hor_force, monsterUnit.ver_force, default, "normal", false);
-                ApplyBuffChance(other, monsterUnit.default_buff_id, monsterUnit.ComputeScaledStatC(StringTable.ewx()));
+                ApplyBuffChance(other, monsterUnit.default_buff_id, monsterUnit.ComputeScaledStat(StringTable.ewx()));
             }
         } else if (other.GetComponent<MinionManager>() != null) {
             MinionManager minion = other.GetComponent<MinionManager>();
-            float attack = monsterUnit.ComputeScaledStatC(StringTable.GetString358());
+            float attack = monsterUnit.ComputeScaledStat(StringTable.GetString358());
             float horForce = monsterUnit.hor_force;
             float verForce = monsterUnit.ver_force;
             minion.ApplyDamage(attack * multiplier, gameObject, horForce, verForce, transform.position);

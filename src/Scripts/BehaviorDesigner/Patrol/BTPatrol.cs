@@ -148,7 +148,7 @@ public class BTPatrol : Action
 			GameObject closestTarget = null;
 			foreach (var hitCollider in hitColliders)
 			{
-				if (hitCollider.gameObject.CompareTag("Hero") && !hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.isInHouse && !(hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.hp >= hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.ComputeScaledStatC("maxHP")))
+				if (hitCollider.gameObject.CompareTag("Hero") && !hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.isInHouse && !(hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.hp >= hitCollider.gameObject.GetComponent<HeroManager>().heroUnit.ComputeScaledStat("maxHP")))
 				{
 					var distance = Vector3.Distance(transform.position, hitCollider.transform.position);
 					if (distance < closestDistance)
@@ -273,7 +273,7 @@ public class BTPatrol : Action
 
 			if (GetComponent<HeroManager>().knockbackVelocity.magnitude == 0)
 			{
-				GetComponent<Rigidbody>().velocity = new Vector3(moveDirection * GetComponent<HeroManager>().heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
+				GetComponent<Rigidbody>().velocity = new Vector3(moveDirection * GetComponent<HeroManager>().heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
 			}
 			GetComponent<HeroManager>().AnimatorHelp.dqz("anim_walk");
 			if (this.transform.position.x < this.CurrentPatrolPoint.x)

@@ -39,7 +39,7 @@ public class BTFear : Action
 
         if (GetComponent<HeroManager>().knockbackVelocity.magnitude == 0)
         {
-            GetComponent<Rigidbody>().velocity = new Vector3(facing * heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
+            GetComponent<Rigidbody>().velocity = new Vector3(facing * heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
         }
 
         heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());

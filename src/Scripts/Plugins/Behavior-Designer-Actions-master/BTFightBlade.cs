@@ -61,7 +61,7 @@ public class BTFightBlade : Action
         {
             if (transform.GetComponent<HeroManager>().attackType == ad.melee)
             {
-                GetComponent<HeroManager>().StartFinisher();
+                GetComponent<HeroManager>().StartMeleeAttack();
                 return TaskStatus.Success;
             }
             Debug.LogError(Strings.StringTable.bzw());

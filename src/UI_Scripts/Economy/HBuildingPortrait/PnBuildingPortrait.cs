@@ -324,7 +324,7 @@ public class PnBuildingPortrait : MonoBehaviour
         hasPressedHeroForDrag = true;
         pressedHeroForDrag = heroManager;
         heroManager.OnSelected();
-        heroManager.BeginMouseHoldE(true);
+        heroManager.BeginMouseHold(true);
         playerController.FloatHero(heroManager);
     }
 }

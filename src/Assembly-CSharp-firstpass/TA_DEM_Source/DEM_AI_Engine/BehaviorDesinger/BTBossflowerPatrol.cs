@@ -218,7 +218,7 @@ public class BTBossflowerPatrol : Action
             GetComponent<Rigidbody>().velocity =
                 new Vector3(
                     facedir *
-                    GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(
+                    GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(
                         Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450,
                     GetComponent<Rigidbody>().velocity.y,
                     0);

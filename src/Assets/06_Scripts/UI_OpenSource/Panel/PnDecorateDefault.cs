@@ -362,7 +362,7 @@ public class PnDecorateDefault : MonoBehaviour
         isGrabbingHero = true;
         grabbedHero = hero;
         hero.OnSelected();
-        hero.BeginMouseHoldE(true);
+        hero.BeginMouseHold(true);
         player.BeginGrab(hero);
         player.GrabGobj = hero.gameObject;
     }

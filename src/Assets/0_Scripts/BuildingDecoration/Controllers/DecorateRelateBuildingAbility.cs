@@ -70,7 +70,7 @@ public class DecorateRelateBuildingAbility : DecorateController
                 }
 
                 string effectSourceId = data.id.ToString();
-                heroManager.AddSpecialAbilityC(new SpecialAbility(abilityId, float.Parse(abilityValue), int.Parse(data.lv.ToString()), abilityParam,
+                heroManager.AddAbility(new SpecialAbility(abilityId, float.Parse(abilityValue), int.Parse(data.lv.ToString()), abilityParam,
                     effectSourceId));
             }
         }

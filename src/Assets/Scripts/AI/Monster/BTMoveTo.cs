@@ -23,7 +23,7 @@ public class BTMoveTo : Action
             target = null;
             Debug.Log(Strings.StringTable.MoveNoTargetLog());
         }
-        Speed = (SharedFloat)GetComponent<HeroManager>().heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293());
+        Speed = (SharedFloat)GetComponent<HeroManager>().heroUnit.ComputeScaledStat(Strings.StringTable.GetString293());
     }
 
     public override TaskStatus OnUpdate()

@@ -65,7 +65,7 @@ private GameObject target;
         {
             if (gameObject.GetComponent<HeroManager>().attackType == AbilityKind.shield)
             {
-                GetComponent<HeroManager>().StartBlockSwing();
+                GetComponent<HeroManager>().StartShieldAttack();
                 return TaskStatus.Success;
             }
             else

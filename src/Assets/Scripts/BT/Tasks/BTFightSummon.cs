@@ -94,7 +94,7 @@ private GameObject target;
             {
                 if (gameObject.GetComponent<HeroManager>().minions.Count<GetComponent<HeroAction>().summon_limit)
                 {
-                    GetComponent<HeroManager>().SummonMinionD();
+                    GetComponent<HeroManager>().StartSummonAttack();
                 }
                 return TaskStatus.Success;
             }

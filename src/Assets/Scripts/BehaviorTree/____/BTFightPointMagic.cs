@@ -68,7 +68,7 @@ public class BTFightPointMagic : Action
         {
             if (transform.GetComponent<HeroManager>().attackType == AbilityKind.point_magic)
             {
-                GetComponent<HeroManager>().StartSwingCombo();
+                GetComponent<HeroManager>().StartMagicAttack();
                 return TaskStatus.Success;
             }
             Debug.Log(" 当前魔法到目标游戏体的距离- 过大 -- 魔法失败,原因并非是目标问题,是自己攻击点除了问题");

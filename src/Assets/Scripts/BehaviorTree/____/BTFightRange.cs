@@ -66,7 +66,7 @@ public class BTFightRange : Action
 
             if (transform.GetComponent<HeroManager>().attackType == AbilityKind.range||transform.GetComponent<HeroManager>().attackType == AbilityKind.point_range)
             {
-                GetComponent<HeroManager>().HitWeaponCombo();//有上述目标丶范围才触发...
+                GetComponent<HeroManager>().StartRangedAttack();//有上述目标丶范围才触发...
                 return TaskStatus.Success;
             }
             Debug.Log(" 当前远程到目标游戏体的距离- 过大 -- 远程失败,原因并非是目标问题,是自己攻击点除了问题");

@@ -89,7 +89,7 @@ public class MinionWeaponCol : MonoBehaviour
 		{
 			return false;
 		}
-		float num = currentHero.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt760());
+		float num = currentHero.heroUnit.ComputeScaledStat(Strings.StringTable.StringAt760());
 		return UnityEngine.Random.value < num;
 	}
 

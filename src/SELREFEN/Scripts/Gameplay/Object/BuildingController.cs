@@ -210,7 +210,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
 
     public void UnbindHero(HeroManager hero)
     {
-        hero.RemoveAbilitiesByTriggerB(SpecialAbility.AbilityType.relate_buff);
+        hero.RemoveAbilitiesByTrigger(SpecialAbility.AbilityType.relate_buff);
     }
 
     public void TryAssignHero(GameObject heroObject)

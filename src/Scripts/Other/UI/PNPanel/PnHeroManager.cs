@@ -1059,8 +1059,8 @@ public class PnHeroManager : MonoBehaviour,
                     if (a == null || a.heroUnit == null) return 1;
                     if (b == null || b.heroUnit == null) return -1;
 
-                    float valueA = a.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString294());
-                    float valueB = b.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString294());
+                    float valueA = a.heroUnit.ComputeScaledStat(Strings.StringTable.GetString294());
+                    float valueB = b.heroUnit.ComputeScaledStat(Strings.StringTable.GetString294());
                     int result = valueA.CompareTo(valueB) * direction;
                     if (result != 0) return result;
 
@@ -1078,8 +1078,8 @@ public class PnHeroManager : MonoBehaviour,
                     if (a == null || a.heroUnit == null) return 1;
                     if (b == null || b.heroUnit == null) return -1;
 
-                    float valueA = a.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt760());
-                    float valueB = b.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt760());
+                    float valueA = a.heroUnit.ComputeScaledStat(Strings.StringTable.StringAt760());
+                    float valueB = b.heroUnit.ComputeScaledStat(Strings.StringTable.StringAt760());
                     int result = valueA.CompareTo(valueB) * direction;
                     if (result != 0) return result;
 

@@ -118,7 +118,7 @@ public class HeroCombatState : HeroStateBase
             {
                 if (this.heroManager.attackType == AbilityKind.melee)
                 {
-                    this.heroManager.StartFinisher();
+                    this.heroManager.StartMeleeAttack();
                     return true;
                 }
                 Debug.LogError(StringTable.StringAt1348());
@@ -145,7 +145,7 @@ public class HeroCombatState : HeroStateBase
         {
             if (this.heroManager.attackType == AbilityKind.range || this.heroManager.attackType == AbilityKind.point_range)
             {
-                this.heroManager.HitWeaponCombo();
+                this.heroManager.StartRangedAttack();
                 return true;
             }
             Debug.Log(StringTable.StringAt1348());
@@ -171,7 +171,7 @@ public class HeroCombatState : HeroStateBase
         {
             if (this.heroManager.attackType == AbilityKind.point_magic)
             {
-                this.heroManager.StartSwingCombo();
+                this.heroManager.StartMagicAttack();
                 return true;
             }
             Debug.Log(StringTable.StringAt1348());
@@ -205,7 +205,7 @@ public class HeroCombatState : HeroStateBase
             {
                 if (this.heroManager.minions.Count < this.heroManager.GetComponent<HeroAction>().summon_limit + this.heroManager.heroUnit.GetSummonLevelValue())
                 {
-                    this.heroManager.SummonMinionD();
+                    this.heroManager.StartSummonAttack();
                 }
                 return true;
             }
@@ -241,7 +241,7 @@ public class HeroCombatState : HeroStateBase
         {
             if (this.heroManager.attackType == AbilityKind.shield)
             {
-                this.heroManager.StartBlockSwing();
+                this.heroManager.StartShieldAttack();
                 return true;
             }
             Debug.LogError(StringTable.StringAt1348());
@@ -267,7 +267,7 @@ public class HeroCombatState : HeroStateBase
         {
             if (this.heroManager.attackType == AbilityKind.heal)
             {
-                this.heroManager.StartFinisher();
+                this.heroManager.StartMeleeAttack();
                 return true;
             }
             Debug.LogError(StringTable.StringAt1348());

@@ -82,9 +82,9 @@ public class DefenseEgg : HeroManager
     {
     }
 
-    public override void RemoveHeroB()
+    public override void RemoveHero()
     {
-        base.RemoveHeroB();
+        base.RemoveHero();
     }
 
     public void OnStatusChanged(int status)
@@ -120,12 +120,12 @@ public class DefenseEgg : HeroManager
 
     public void OnRevive()
     {
-        base.RemoveHeroB();
+        base.RemoveHero();
     }
 
     public void OnDeathAnimationEnd()
     {
-        base.RemoveHeroB();
+        base.RemoveHero();
     }
 
     public void OnAttackStart()

@@ -70,7 +70,7 @@ public class BTMonsterAdvance : Action
 
                 if (GetComponent<MonsterManager>().knockbackVelocity.magnitude == 0)
                 {
-                    GetComponent<Rigidbody>().velocity = new Vector3(direction * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
+                    GetComponent<Rigidbody>().velocity = new Vector3(direction * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
                 }
 
                 GetComponent<MonsterManager>().AnimatorHelp.dqz(Strings.StringTable.btx());

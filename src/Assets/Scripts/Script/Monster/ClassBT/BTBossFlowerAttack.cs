@@ -124,7 +124,7 @@ public class BTBossFlowerAttack : Action
         if(GetComponent<MonsterManager>().target != null)
         currentTarget = GetComponent<MonsterManager>().target;
 
-        AttackDuration = GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(StringTable.GetString294());
+        AttackDuration = GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(StringTable.GetString294());
     }
 
     public void PlayMeleeAttack()

@@ -75,7 +75,7 @@ public class HeroFightReadyState : HeroStateBase
                     this.hfsm.ChangeState(NpcBehavior.patrol);
                     return false;
                 }
-                bool flag5 = this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt761());
+                bool flag5 = this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.StringAt761());
                 if (flag5)
                 {
                     this.heroManager.target = null;
@@ -166,9 +166,9 @@ public class HeroFightReadyState : HeroStateBase
                     UnityEngine.Debug.Log(Strings.StringTable.bzs() + this.target.name + Strings.StringTable.bzu());
                     return false;
                 }
-                if (this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt761()))
+                if (this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.StringAt761()))
                 {
-                    UnityEngine.Debug.Log(string.Format(Strings.StringTable.bzv(), this.target.name, heroManager.heroUnit.hp, heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.StringAt761())));
+                    UnityEngine.Debug.Log(string.Format(Strings.StringTable.bzv(), this.target.name, heroManager.heroUnit.hp, heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.StringAt761())));
                     return false;
                 }
                 if (this.heroManager.attackType == AbilityKind.shield && heroManager.heroUnit.isDead)

@@ -99,7 +99,7 @@ public class BTBossVampirePatrol : Action
                     xDir = -1;
                 }
 
-                GetComponent<Rigidbody>().velocity = new Vector3(xDir * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
+                GetComponent<Rigidbody>().velocity = new Vector3(xDir * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
 
                 if (transform.position.x < CurrentPatrolPoint.x)
                 {

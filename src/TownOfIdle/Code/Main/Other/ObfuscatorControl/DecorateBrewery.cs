@@ -317,12 +317,12 @@ public class DecorateBrewery : DecorateController
 		{
 			foreach (GameObject hero in TownMng.Instance.heros)
 			{
-				hero.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), StringTable.GetString114()));
+				hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), StringTable.GetString114()));
 			}
 		}
 		foreach (GameObject heroicSpirit in TownMng.Instance.heroicSpirits)
 		{
-			heroicSpirit.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), StringTable.GetString114()));
+			heroicSpirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), StringTable.GetString114()));
 		}
 	}
 
@@ -354,12 +354,12 @@ public class DecorateBrewery : DecorateController
 		{
 			foreach (GameObject hero in TownMng.Instance.heros)
 			{
-				hero.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString4165(), StringTable.GetString4166()));
+				hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString4165(), StringTable.GetString4166()));
 			}
 		}
 		foreach (GameObject heroicSpirit in TownMng.Instance.heroicSpirits)
 		{
-			heroicSpirit.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString4167(), StringTable.GetString4168()));
+			heroicSpirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString4167(), StringTable.GetString4168()));
 		}
 	}
 

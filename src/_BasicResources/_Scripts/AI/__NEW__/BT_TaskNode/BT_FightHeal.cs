@@ -66,7 +66,7 @@ public class BTFightHeal : Action
             // 当前行为是治疗
             if (transform.GetComponent<HeroManager>().attackType == AbilityKind.heal)
             {
-                this.GetComponent<HeroManager>().StartSwingComboE();
+                this.GetComponent<HeroManager>().StartHealAttack();
                 return TaskStatus.Success;
             }
             else

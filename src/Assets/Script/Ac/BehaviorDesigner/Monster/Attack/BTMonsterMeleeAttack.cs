@@ -100,6 +100,6 @@ public class BTMonsterMeleeAttack : Action
         {
             target = GetComponent<MonsterManager>().target;
         }
-        AttackRangeValue = GetComponent<MonsterManager>().monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString294());
+        AttackRangeValue = GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(Strings.StringTable.GetString294());
     }
 }

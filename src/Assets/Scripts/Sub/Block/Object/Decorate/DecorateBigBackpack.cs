@@ -128,7 +128,7 @@ public class DecorateBigBackpack : DecorateController
                     }
                     if (HeroIds[i] == hero.GetComponent<HeroManager>().heroUnit.id)
                     {
-                        hero.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]) ,int.Parse(data.lv.ToString()),"",""));
+                        hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]) ,int.Parse(data.lv.ToString()),"",""));
                         Debug.Log("隨機存檔加" + hero.GetComponent<HeroManager>().heroUnit.id + "添加特技" + AbilityIds[i]);
                     }
                 }
@@ -144,7 +144,7 @@ public class DecorateBigBackpack : DecorateController
                     if (string.IsNullOrEmpty(AbilityIds[i]) || string.IsNullOrEmpty(AbilityValues[i])) continue;
                     if (HeroIds[i] == heroicspirit.GetComponent<HeroManager>().heroUnit.id)
                     { 
-                        heroicspirit.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",""));
+                        heroicspirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",""));
                         Debug.Log("对已变形的项圈加" + heroicspirit.GetComponent<HeroManager>().heroUnit.id + "添加特技" + AbilityIds[i]);
                     }
                 }
@@ -211,7 +211,7 @@ public class DecorateBigBackpack : DecorateController
                     }
                     if (HeroIds[i] == hero.GetComponent<HeroManager>().heroUnit.id)
                     {
-                        hero.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",""));
+                        hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",""));
                         Debug.Log("隨機存檔" + hero.GetComponent<HeroManager>().heroUnit.id + "添加特技" + AbilityIds[i]);
                     }
                 }
@@ -227,7 +227,7 @@ public class DecorateBigBackpack : DecorateController
                     if (string.IsNullOrEmpty(AbilityIds[i]) || string.IsNullOrEmpty(AbilityValues[i])) continue;
                     if (HeroIds[i] == heroicspirit.GetComponent<HeroManager>().heroUnit.id)
                     { 
-                        heroicspirit.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",""));
+                        heroicspirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",""));
                         Debug.Log("已变形象" + heroicspirit.GetComponent<HeroManager>().heroUnit.id + "添加特技" + AbilityIds[i]);
                     }
                 }
@@ -258,7 +258,7 @@ public class DecorateBigBackpack : DecorateController
                     }
                     if (HeroIds[i] == hero.GetComponent<HeroManager>().heroUnit.id)
                     {
-                        hero.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gbq(),StringTable.gbr()));
+                        hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gbq(),StringTable.gbr()));
                         Debug.Log(StringTable.gbs() + hero.GetComponent<HeroManager>().heroUnit.id + StringTable.gbt() + AbilityIds[i]);
                     }
                 }
@@ -274,7 +274,7 @@ public class DecorateBigBackpack : DecorateController
                     if (string.IsNullOrEmpty(AbilityIds[i]) || string.IsNullOrEmpty(AbilityValues[i])) continue;
                     if (HeroIds[i] == heroicspirit.GetComponent<HeroManager>().heroUnit.id)
                     { 
-                        heroicspirit.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gbu(),StringTable.gbv()));
+                        heroicspirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gbu(),StringTable.gbv()));
                         Debug.Log(StringTable.gbw() + heroicspirit.GetComponent<HeroManager>().heroUnit.id + StringTable.gbx() + AbilityIds[i]);
                     }
                 }
@@ -305,7 +305,7 @@ public class DecorateBigBackpack : DecorateController
                     }
                     if (HeroIds[i] == hero.GetComponent<HeroManager>().heroUnit.id)
                     {
-                        hero.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gcd(),StringTable.gce()));
+                        hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gcd(),StringTable.gce()));
                         Debug.Log(StringTable.gcf() + hero.GetComponent<HeroManager>().heroUnit.id + StringTable.gcg() + AbilityIds[i]);
                     }
                 }
@@ -321,7 +321,7 @@ public class DecorateBigBackpack : DecorateController
                     if (string.IsNullOrEmpty(AbilityIds[i]) || string.IsNullOrEmpty(AbilityValues[i])) continue;
                     if (HeroIds[i] == heroicspirit.GetComponent<HeroManager>().heroUnit.id)
                     { 
-                        heroicspirit.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gch(),StringTable.gci()));
+                        heroicspirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gch(),StringTable.gci()));
                         Debug.Log(StringTable.gcj() + heroicspirit.GetComponent<HeroManager>().heroUnit.id + StringTable.gck() + AbilityIds[i]);
                     }
                 }
@@ -352,7 +352,7 @@ public class DecorateBigBackpack : DecorateController
                     }
                     if (HeroIds[i] == hero.GetComponent<HeroManager>().heroUnit.id)
                     {
-                        hero.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gcr(),StringTable.gcs()));
+                        hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gcr(),StringTable.gcs()));
                         Debug.Log(StringTable.gct() + hero.GetComponent<HeroManager>().heroUnit.id + StringTable.gcu() + AbilityIds[i]);
                     }
                 }
@@ -368,7 +368,7 @@ public class DecorateBigBackpack : DecorateController
                     if (string.IsNullOrEmpty(AbilityIds[i]) || string.IsNullOrEmpty(AbilityValues[i])) continue;
                     if (HeroIds[i] == heroicspirit.GetComponent<HeroManager>().heroUnit.id)
                     { 
-                        heroicspirit.GetComponent<HeroManager>().AddSpecialAbilityC(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gcv(),StringTable.gcw()));
+                        heroicspirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),StringTable.gcv(),StringTable.gcw()));
                         Debug.Log(StringTable.gcx() + heroicspirit.GetComponent<HeroManager>().heroUnit.id + StringTable.gcy() + AbilityIds[i]);
                     }
                 }

@@ -336,7 +336,7 @@ public class MonsterBehaviour2 : HeroStateBase
         this.monster.transform.localScale = new Vector3(-1f, 1f, 1f);
       }
       if (this.monster.knockbackVelocity.magnitude == 0.0f)
-        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       this.monster.AnimatorHelp.dqz("Walk");
       if (TownMng.Instance.crystal != null)
       {
@@ -395,7 +395,7 @@ public class MonsterBehaviour2 : HeroStateBase
     {
       this.moveDirection = this.currentPoint.x <= this.monster.transform.position.x ? -1 : 1;
       if (this.monster.knockbackVelocity.magnitude == 0.0f)
-        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -453,7 +453,7 @@ public class MonsterBehaviour2 : HeroStateBase
     {
       this.moveDirection = this.currentPoint.x <= this.monster.transform.position.x ? -1 : 1;
       if (this.monster.knockbackVelocity.magnitude == 0.0f)
-        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -516,7 +516,7 @@ public class MonsterBehaviour2 : HeroStateBase
     else
     {
       this.moveDirection = this.currentPoint.x <= this.monster.transform.position.x ? -1 : 1;
-      this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+      this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -578,7 +578,7 @@ public class MonsterBehaviour2 : HeroStateBase
     else
     {
       this.moveDirection = this.currentPoint.x <= this.monster.transform.position.x ? -1 : 1;
-      this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+      this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -641,7 +641,7 @@ public class MonsterBehaviour2 : HeroStateBase
     {
       this.moveDirection = this.currentPoint.x <= this.monster.transform.position.x ? -1 : 1;
       if (this.monster.knockbackVelocity.magnitude == 0.0f)
-        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+        this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);

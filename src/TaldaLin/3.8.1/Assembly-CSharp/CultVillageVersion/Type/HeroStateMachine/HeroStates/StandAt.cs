@@ -21,13 +21,13 @@ public class BuildingWorkState : HeroStateBase
     {
         UnityEngine.Debug.Log(Strings.StringTable.ebv());
         this.brain.isWorking = true;
-        this.heroManager.ShowHammerSpriteB();
+        this.heroManager.ShowHammerSprite();
         if (this.heroManager.heroUnit.teamId != -1)
         {
             MainController.Instance.teamManager.LeaveTeam(this.heroManager.gameObject, this.heroManager.heroUnit.teamId, true);
         }
         this.targetBuilding = this.heroManager.AssignedBuilding.gameObject;
-        this.moveSpeed = this.heroManager.heroUnit.ComputeScaledStatC(Strings.StringTable.GetString293()) * 0.8f;
+        this.moveSpeed = this.heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 0.8f;
         this.rangeOffset = UnityEngine.Random.Range(-20f, 20f);
         this.heroManager.GetComponent<Collider>().excludeLayers = 768;
     }

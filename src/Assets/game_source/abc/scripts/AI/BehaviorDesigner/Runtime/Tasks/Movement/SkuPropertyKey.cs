@@ -1,6 +1,6 @@
 using Strings;
 
-// Stat keys the hero wait tasks read (HeroUnit.ComputeScaledStatC).
+// Stat keys the hero wait tasks read (HeroUnit.ComputeScaledStat).
 public static class SkuPropertyKey
 {
     public static readonly string attackSpeed = StringTable.GetString294();
