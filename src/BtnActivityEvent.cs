@@ -6,7 +6,7 @@ public class BtnActivityEvent : MonoBehaviour
 {
     public string ActivityEventId;
 
-    public string EventKey => E.Localization.GetString(ActivityEventId).Id;
+    public string EventKey => ActivityEventLabel.Localization.GetString(ActivityEventId).Id;
     public Image btn_img;
 
     public GameObject mark;
@@ -31,7 +31,7 @@ public class BtnActivityEvent : MonoBehaviour
 
     private void OnMouseEnter()
     {
-        UIController.instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetString(E.Localization.GetString(ActivityEventId).Name), Strings.StringTable.GetString114(), this.transform.position + new Vector3(0,10,0));
+        UIController.instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ShowHint(false, false, MainController.Instance.i18N_Controller.GetString(ActivityEventLabel.Localization.GetString(ActivityEventId).Name), Strings.StringTable.GetString114(), this.transform.position + new Vector3(0,10,0));
         MainController.Instance.activityEventManager.eventDict[EventKey].isNew = false;
         mark.SetActive(false);
     }

@@ -13,7 +13,7 @@ public class HeroPatrolState : HeroStateBase
     private Vector3[] allPoints = new Vector3[2];
 
     private bool isPatrol = false;
-    private float patrolIdleTime = 0;
+    private float timeSinceScan = 0;
     private float idleTime = 1.5f;
     private int walkOrIdle = -1;
     private float waitForMove = 10f;
@@ -25,7 +25,7 @@ public class HeroPatrolState : HeroStateBase
         _fsm = fsm;
         hm = fsm.heroManager;
         _brain = fsm.brain;
-        Bind(BeginPatrolFourth, UpdatePatrol, StopPatrol);
+        Bind(BeginPatrol, UpdatePatrol, StopPatrol);
     }
 
     void drawPatrolMarkPosNow()
@@ -42,7 +42,7 @@ public class HeroPatrolState : HeroStateBase
         }
     }
 
-    void Movet_by_scan(Collider[] cols)
+    void TargetNearestMonster(Collider[] cols)
     {
         float closetDis = float.MaxValue;
         GameObject closetMonster = null;
@@ -167,7 +167,7 @@ public class HeroPatrolState : HeroStateBase
             CalculatePatrolPositionBasic();
         }
 
-        CalculatePatrolPositionByWallWith();
+        ClampPatrolPointsToWalls();
 
         if (Random.Range(0f, 1f) < 0.5f)
         {
@@ -283,7 +283,7 @@ public class HeroPatrolState : HeroStateBase
             }
         }
     }
-    bool TryToFindBed()
+    bool TryLeavePatrol()
     {
         if (hm.heroUnit.isWaitToRegister)
         {
@@ -334,7 +334,7 @@ public class HeroPatrolState : HeroStateBase
         hm.AnimatorHelp.Play(StringTable.WalkAnimation());
         face_dir();
     }
-    void IdleStateActionEnter()
+    void StartWalking()
     {
         hm.AnimatorHelp.Play(StringTable.WalkAnimation());
         if (hm.attackType == AbilityKind.heal || hm.attackType == AbilityKind.shield)
@@ -369,7 +369,7 @@ public class HeroPatrolState : HeroStateBase
         walkOrIdle = -1;
         idleTime = 1.5f;
         waitForMove = 10f;
-        patrolIdleTime = 0f;
+        timeSinceScan = 0f;
     }
     void CalculatePatrolPositionByOwnBuilding()
     {
@@ -414,7 +414,7 @@ public class HeroPatrolState : HeroStateBase
             allPoints[1] = hm.transform.Find(StringTable.PatrolAnchorB()).position + new Vector3(Random.Range(-400f, 150f), 0, 0);
         }
     }
-    void CalculatePatrolPositionByWallWith()
+    void ClampPatrolPointsToWalls()
     {
         float margin = hm.GetComponent<CapsuleCollider>().radius + 5f;
         for (int i = 0; i < allPoints.Length; i++)
@@ -488,7 +488,7 @@ public class HeroPatrolState : HeroStateBase
             case AbilityKind.point_magic:
             case AbilityKind.point_range:
             case AbilityKind.Summon:
-                Movet_by_scan(cols);
+                TargetNearestMonster(cols);
                 break;
             case AbilityKind.heal:
                 TryToCheck_Heal(cols);
@@ -498,7 +498,7 @@ public class HeroPatrolState : HeroStateBase
                 break;
         }
     }
-    public void BeginPatrolFourth()
+    public void BeginPatrol()
     {
         if (hm.heroUnit.isChild)
         {
@@ -508,8 +508,8 @@ public class HeroPatrolState : HeroStateBase
         hm.GetComponent<CapsuleCollider>().excludeLayers = 768;
         _brain.isWorking = true;
         CalculatePatrolPosition();
-        IdleStateActionEnter();
-        patrolIdleTime = 0f;
+        StartWalking();
+        timeSinceScan = 0f;
         scanInterval = Random.Range(0.3f, 0.5f);
         isPatrol = true;
     }
@@ -534,16 +534,16 @@ public class HeroPatrolState : HeroStateBase
         }
 
         drawPatrolMarkPosNow();
-        if (TryToFindBed())
+        if (TryLeavePatrol())
         {
             return;
         }
 
-        patrolIdleTime += Time.deltaTime;
-        if (patrolIdleTime >= scanInterval)
+        timeSinceScan += Time.deltaTime;
+        if (timeSinceScan >= scanInterval)
         {
             ScanAround();
-            patrolIdleTime = 0f;
+            timeSinceScan = 0f;
             scanInterval = Random.Range(0.3f, 0.5f);
         }
 

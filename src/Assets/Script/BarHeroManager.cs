@@ -164,7 +164,7 @@ public class BarHeroManager : MonoBehaviour
     }
 
     // 游玩回调
-    void PnHeroInfo_Bar()
+    void ToggleBar()
     {
         if (hero == null || hero.heroUnit == null)
         {
@@ -569,7 +569,7 @@ public class BarHeroManager : MonoBehaviour
                 }
 
                 // 刷新背景显示
-                RefreshOutlineB();
+                RefreshOutline();
                 return;
             }
 
@@ -712,7 +712,7 @@ public class BarHeroManager : MonoBehaviour
     }
 
     // 状态显示
-    public void RefreshOutlineB()
+    public void RefreshOutline()
     {
         if (bg_outline == null)
             return;
@@ -777,7 +777,7 @@ public class BarHeroManager : MonoBehaviour
             AdjustButtonState();
 
             // 刷新背景显示
-            RefreshOutlineB();
+            RefreshOutline();
 
             // 刷新属性显示
             RefreshDisplay();
@@ -830,10 +830,10 @@ public class BarHeroManager : MonoBehaviour
 
         // 注册按钮回调
         btn_rename.onClick.AddListener(Rename);
-        btn_scrf.onClick.AddListener(Scrf);
+        btn_scrf.onClick.AddListener(SendToAltar);
         btn_kickout.onClick.AddListener(Kickout);
         btn_bury.onClick.AddListener(Bury);
-        btn_bar.onClick.AddListener(PnHeroInfo_Bar);
+        btn_bar.onClick.AddListener(ToggleBar);
         btn_bless.onClick.AddListener(Bless);
         // 刷新基因显示
         RefreshGenes();
@@ -841,13 +841,13 @@ public class BarHeroManager : MonoBehaviour
         // 注册祝福图标的鼠标事件
         RegisterBlessEvents();
         // 刷新背景显示
-        RefreshOutlineB();
+        RefreshOutline();
         // 刷新属性显示
         RefreshDisplay();
     }
 
     // 英灵升天
-    void Scrf()
+    void SendToAltar()
     {
         if (hero == null || hero.heroUnit == null)
         {

@@ -106,19 +106,19 @@ public class PnHeroInfo : MonoBehaviour
 
     public Sprite outline_bg_bless;
 
-    string any1 = StringTable.GetString114(); // 名字
-    string any2 = StringTable.GetString114(); // 年龄
-    string any3 = StringTable.GetString114(); // 等级
-    string any4 = StringTable.GetString114(); // 攻击力
-    string any5 = StringTable.GetString114(); // 品级
-    string any6 = StringTable.GetString114(); // 血量
-    bool any7; // 血量是否是增减值
+    string shownName = StringTable.GetString114(); // 名字
+    string shownAge = StringTable.GetString114(); // 年龄
+    string shownLevel = StringTable.GetString114(); // 等级
+    string shownAttack = StringTable.GetString114(); // 攻击力
+    string shownQuality = StringTable.GetString114(); // 品级
+    string shownHpText = StringTable.GetString114(); // 血量
+    bool shownHpUp; // 血量是否是增减值
 
-    private bool isGeneCountBlessed = false;
+    private bool isBlessCountHovered = false;
     private CanvasGroup canvasGroup;
     private bool isShow;
     private InfoMouseEvent genePointerHandler;
-    private Image geneBlessCountCanvasGroup;
+    private Image blessCountImage;
     private bool _isGenePointerHandlerInitialized;
     private bool _isMouseDown;
     private float _mouseDownTime;
@@ -126,8 +126,8 @@ public class PnHeroInfo : MonoBehaviour
     private List<GameObject> geneItemList = new List<GameObject>(); // 存储基因实例化的对象
     private Dictionary<string, Sprite> _abilityIconCache = new Dictionary<string, Sprite>();
     private List<GameObject> abilityItemList = new List<GameObject>();
-    private Dictionary<GameObject, string> geneItemExplainKeys = new Dictionary<GameObject, string>();
-    int sp_isto = 0; // 计数
+    private Dictionary<GameObject, string> abilityItemKeys = new Dictionary<GameObject, string>();
+    int refreshFrameCount = 0; // 计数
     private const int RefreshInterval = 3;
     private bool _isFromSlot;
 
@@ -161,9 +161,9 @@ public class PnHeroInfo : MonoBehaviour
         canvasGroup.interactable = false;
         canvasGroup.blocksRaycasts = false;
         isShow = true;
-        if (geneBlessCountCanvasGroup == null)
+        if (blessCountImage == null)
         {
-            geneBlessCountCanvasGroup = btn_bless.GetComponent<Image>();
+            blessCountImage = btn_bless.GetComponent<Image>();
         }
         if (!_isGenePointerHandlerInitialized)
         {
@@ -242,11 +242,11 @@ public class PnHeroInfo : MonoBehaviour
                 PositionPanelAboveElement();
             }
             TickInteractCircle();
-            sp_isto++;
-            if (sp_isto >= RefreshInterval)
+            refreshFrameCount++;
+            if (refreshFrameCount >= RefreshInterval)
             {
-                sp_isto = 0;
-                updatePortrait();
+                refreshFrameCount = 0;
+                RefreshPanel();
             }
         }
         #region Debug模式下的属性增加
@@ -267,10 +267,10 @@ public class PnHeroInfo : MonoBehaviour
 
     public void RequestRefresh()
     {
-        updatePortrait();
+        RefreshPanel();
     }
 
-    private void updatePortrait()
+    private void RefreshPanel()
     {
         if (cur_hero == null)
         {
@@ -314,20 +314,20 @@ public class PnHeroInfo : MonoBehaviour
         #region 名字
         string l18N_customName = cur_hero.heroUnit.custom_name == StringTable.GetString114() ? MainController.Instance.i18N_Controller.I18N_Get(cur_hero.heroUnit.heroName, heroName) : cur_hero.heroUnit.custom_name;
         string quality = cur_hero.heroUnit.quality;
-        if (l18N_customName != any1 || quality != any5)
+        if (l18N_customName != shownName || quality != shownQuality)
         {
             heroName.GetComponent<TextMeshProUGUI>().text = l18N_customName;
-            any1 = l18N_customName;
+            shownName = l18N_customName;
             heroName.GetComponent<TextMeshProUGUI>().color = ColorPalette.ColorForQuality(quality);
-            any5 = quality;
+            shownQuality = quality;
         }
         #endregion
         #region 岁数
         string age = cur_hero.heroUnit.age >= 999 ? $"∞" : cur_hero.heroUnit.age.ToString();
-        if (age != any2)
+        if (age != shownAge)
         {
             heroAge.GetComponent<TextMeshProUGUI>().text = $"{age} {MainController.Instance.i18N_Controller.I18N_Get("cs_22038", null)}";
-            any2 = age;
+            shownAge = age;
         }
         #endregion
 
@@ -375,13 +375,13 @@ public class PnHeroInfo : MonoBehaviour
         if (isShowBtnBless)
         {
             btn_bless.gameObject.SetActive(true);
-            if (geneBlessCountCanvasGroup == null)
+            if (blessCountImage == null)
             {
-                geneBlessCountCanvasGroup = btn_bless.transform.Find("Bg_count").GetComponent<Image>();
+                blessCountImage = btn_bless.transform.Find("Bg_count").GetComponent<Image>();
             }
-            if (geneBlessCountCanvasGroup != null)
+            if (blessCountImage != null)
             {
-                geneBlessCountCanvasGroup.sprite = cur_hero.heroUnit.isBlessed ? gene_bless_count_bg_bless : gene_bless_count_bg_normal;
+                blessCountImage.sprite = cur_hero.heroUnit.isBlessed ? gene_bless_count_bg_bless : gene_bless_count_bg_normal;
             }
             // 祝福按钮在已祝福时禁用
             btn_bless.interactable = !cur_hero.heroUnit.isBlessed;
@@ -392,15 +392,15 @@ public class PnHeroInfo : MonoBehaviour
         }
         if (cur_hero.heroUnit.isBlessed)
         {
-            cal_genecount();
-            if (gene_bless_count_bg != null && !isGeneCountBlessed)
+            ShowBlessCounts();
+            if (gene_bless_count_bg != null && !isBlessCountHovered)
             {
                 gene_bless_count_bg.SetActive(false);
             }
         }
         else
         {
-            isGeneCountBlessed = false;
+            isBlessCountHovered = false;
             if (gene_bless_count_bg != null)
             {
                 gene_bless_count_bg.SetActive(false);
@@ -441,18 +441,18 @@ public class PnHeroInfo : MonoBehaviour
         }
         #region Level
         string cur_lv_Str = cur_hero.heroUnit.level.ToString();
-        if (cur_lv_Str != any3)
+        if (cur_lv_Str != shownLevel)
         {
             heroLevel.GetComponent<TextMeshProUGUI>().text = cur_lv_Str;
-            any3 = cur_lv_Str;
+            shownLevel = cur_lv_Str;
         }
         #endregion
         #region Atk
         string atkStr = cur_hero.heroUnit.Attack.ToString();
-        if (atkStr != any4)
+        if (atkStr != shownAttack)
         {
             heroAtk.GetComponent<TextMeshProUGUI>().text = atkStr;
-            any4 = atkStr;
+            shownAttack = atkStr;
         }
         #endregion
         #region HP
@@ -471,11 +471,11 @@ public class PnHeroInfo : MonoBehaviour
             currentHPText = Mathf.FloorToInt(cur_hero.heroUnit.hp).ToString() + "/" + Mathf.FloorToInt(cur_hero.heroUnit.ComputeScaledStat(StringTable.StringAt761())).ToString();
         }
 
-        if (currentHPText != any6 || isHpUp != any7)
+        if (currentHPText != shownHpText || isHpUp != shownHpUp)
         {
             t_heroHp.GetComponent<TextMeshProUGUI>().text = currentHPText;
-            any6 = currentHPText;
-            any7 = isHpUp;
+            shownHpText = currentHPText;
+            shownHpUp = isHpUp;
         }
         #endregion
         #region SP
@@ -487,7 +487,7 @@ public class PnHeroInfo : MonoBehaviour
     }
     #endregion 个性面板更新
 
-    private void cal_genecount()
+    private void ShowBlessCounts()
     {
         if (cur_hero == null || cur_hero.heroUnit == null)
         {
@@ -523,8 +523,8 @@ public class PnHeroInfo : MonoBehaviour
         {
             return;
         }
-        isGeneCountBlessed = true;
-        cal_genecount();
+        isBlessCountHovered = true;
+        ShowBlessCounts();
         // 显示祝福计数背景
         if (gene_bless_count_bg != null)
         {
@@ -534,7 +534,7 @@ public class PnHeroInfo : MonoBehaviour
 
     private void OnGenePointerExit()
     {
-        isGeneCountBlessed = false;
+        isBlessCountHovered = false;
         // 隐藏祝福计数背景
         if (gene_bless_count_bg != null)
         {
@@ -554,7 +554,7 @@ public class PnHeroInfo : MonoBehaviour
         }
         cur_hero = heroManager;
         debug_hero = cur_hero;
-        isGeneCountBlessed = false;
+        isBlessCountHovered = false;
         if (gene_bless_count_bg != null)
         {
             gene_bless_count_bg.SetActive(false);
@@ -576,7 +576,7 @@ public class PnHeroInfo : MonoBehaviour
         UIController.Instance.ScreenGuidArrow.GetComponent<SceneGuidArrow>().AddTarget(gameObject);
         if (PnHeroManager.Instance != null)
         {
-            PnHeroManager.Instance.RefreshBarsFromContentAlt();
+            PnHeroManager.Instance.RefreshRowOutlines();
         }
     }
 
@@ -626,11 +626,11 @@ public class PnHeroInfo : MonoBehaviour
         UIController.Instance.pnPopupComfirm.GetComponent<PnPopupComfirm>().Close();
         if (PnHeroManager.Instance != null)
         {
-            PnHeroManager.Instance.RefreshBarsFromContentAlt();
+            PnHeroManager.Instance.RefreshRowOutlines();
         }
         UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel();
         UIController.Instance.ScreenGuidArrow.GetComponent<SceneGuidArrow>().RemoveTarget(gameObject);
-        isGeneCountBlessed = false;
+        isBlessCountHovered = false;
         if (gene_bless_count_bg != null)
         {
             gene_bless_count_bg.SetActive(false);
@@ -1081,15 +1081,15 @@ public class PnHeroInfo : MonoBehaviour
                 }
                 mouseEvent.OnEnterChanged += () =>
                 {
-                    if (geneItemExplainKeys.ContainsKey(itemGo))
+                    if (abilityItemKeys.ContainsKey(itemGo))
                     {
-                        ShowAbilityTip(geneItemExplainKeys[itemGo], itemGo.transform);
+                        ShowAbilityTip(abilityItemKeys[itemGo], itemGo.transform);
                     }
                 };
                 mouseEvent.OnExitChanged += () => { UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ClosePanel(); };
             }
             string itemKey = string.IsNullOrEmpty(sa.sourceId) ? sa.id : sa.id + StringTable.fuy() + sa.sourceId;
-            geneItemExplainKeys[itemGo] = itemKey;
+            abilityItemKeys[itemGo] = itemKey;
             // 设置特技图标的Image的sprite
             Transform spriteTrans = itemGo.transform.Find("Sprite");
             if (spriteTrans != null)

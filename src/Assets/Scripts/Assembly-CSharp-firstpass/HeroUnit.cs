@@ -615,11 +615,8 @@ public class HeroUnit : MemberUnit
     // How near a target must be for the hero's attack, heal or shield to reach it (StatDatabase "attack_range").
     [JsonIgnore] public float attackRange => float.TryParse(GetLevelRecord()?.GetAttackRange(), out float range) ? range : 30f;
     [JsonIgnore] public float AttackRange => attackRange;
-    [JsonIgnore] public float attackRangeSqr => attackRange;
-    [JsonIgnore] public float 攻击范围绘制距离 => attackRange;
     [JsonIgnore] public float healAttackDistance => attackRange;
     [JsonIgnore] public float summonRange => attackRange;
-    [JsonIgnore] public float 友好度 => attackRange;
 
     public void ResetAllCaches()
     {

@@ -46,10 +46,10 @@ public class FriendshipMng : MonoBehaviour
         return Instance;
     }
 
-    public GameObject SpawnEggWithParents(string monster1ID, string monster2ID, string monster1Guid, string monster2Guid, Vector3 pos, float quality1, float quality2, bool is_master1_rare, bool is_master2_rare)
+    public GameObject SpawnEggWithParents(string parent1Genes, string parent2Genes, string parent1Quality, string parent2Quality, Vector3 pos, float parent1Age, float parent2Age, bool isParent1Rare, bool isParent2Rare)
     {
-        string monster1Gene = monster1ID;
-        string monster2Gene = monster2ID;
+        string monster1Gene = parent1Genes;
+        string monster2Gene = parent2Genes;
         string result = CombineGenes(monster1Gene, monster2Gene);
         Debug.Log($"EGG_INFO: FriendshipMng - CreateEgg: child_monster_eggID = {result}");
         GameObject egg = null;
@@ -74,7 +74,7 @@ public class FriendshipMng : MonoBehaviour
         Debug.Log($"EGG_INFO: FriendshipMng - CreateEgg: objID = {monsterTableName}");
 
         egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.Get(monsterTableName).GetPath()));
-        egg.GetComponent<EggManager>().init(monsterTableName, monster1ID, monster2ID, result, monster1Guid, monster2Guid, quality1, quality2, is_master1_rare, is_master2_rare);
+        egg.GetComponent<EggManager>().init(monsterTableName, parent1Genes, parent2Genes, result, parent1Quality, parent2Quality, parent1Age, parent2Age, isParent1Rare, isParent2Rare);
         egg.transform.SetParent(MainController.Instance.GameScene.transform.Find("EggSpawnZone"));
         egg.transform.position = pos;
         TownMng.Instance.eggs.Add(egg);
@@ -146,10 +146,10 @@ public class FriendshipMng : MonoBehaviour
         return egg;
     }
 
-    public GameObject SpawnEggWithGenes(string monster1ID, string monster2ID, string monster1Guid, string monster2Guid, Vector3 pos, float quality1, float quality2, bool is_master1_rare, bool is_master2_rare)
+    public GameObject SpawnEggWithGenes(string parent1Genes, string parent2Genes, string parent1Quality, string parent2Quality, Vector3 pos, float parent1Age, float parent2Age, bool isParent1Rare, bool isParent2Rare)
     {
-        string monster1Gene = monster1ID;
-        string monster2Gene = monster2ID;
+        string monster1Gene = parent1Genes;
+        string monster2Gene = parent2Genes;
         string result = CombineGenes(monster1Gene, monster2Gene);
         Debug.Log($"EGG_INFO: FriendshipMng - CreateEgg_3: child_monster_eggID = {result}");
         GameObject egg = null;
@@ -173,7 +173,7 @@ public class FriendshipMng : MonoBehaviour
         }
         Debug.Log($"EGG_INFO: FriendshipMng - CreateEgg_3: objID = {monsterTableName}");
         egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.Get(monsterTableName).GetPath()));
-        egg.GetComponent<EggManager>().init(monsterTableName, monster1ID, monster2ID, result, monster1Guid, monster2Guid, quality1, quality2, is_master1_rare, is_master2_rare);
+        egg.GetComponent<EggManager>().init(monsterTableName, parent1Genes, parent2Genes, result, parent1Quality, parent2Quality, parent1Age, parent2Age, isParent1Rare, isParent2Rare);
         egg.transform.SetParent(MainController.Instance.GameScene.transform.Find("BreedContainer_2"));
         egg.transform.position = pos;
         TownMng.Instance.eggs.Add(egg);
@@ -181,10 +181,10 @@ public class FriendshipMng : MonoBehaviour
         return egg;
     }
 
-    public GameObject SpawnEggWithTraits(string monster1ID, string monster2ID, string monster1Guid, string monster2Guid, Vector3 pos, float quality1, float quality2, bool is_master1_rare, bool is_master2_rare)
+    public GameObject SpawnEggWithTraits(string parent1Genes, string parent2Genes, string parent1Quality, string parent2Quality, Vector3 pos, float parent1Age, float parent2Age, bool isParent1Rare, bool isParent2Rare)
     {
-        string monster1Gene = monster1ID;
-        string monster2Gene = monster2ID;
+        string monster1Gene = parent1Genes;
+        string monster2Gene = parent2Genes;
         string result = CombineGenes(monster1Gene, monster2Gene);
         Debug.Log($"EGG_INFO: FriendshipMng - CreateEgg_4: child_monster_eggID = {result}");
         GameObject egg = null;
@@ -208,7 +208,7 @@ public class FriendshipMng : MonoBehaviour
         }
         Debug.Log($"EGG_INFO: DropEggMng - CreateEgg_4: objID = {monsterTableName}");
         egg = Instantiate(Resources.Load<GameObject>(PrefabCatalog.Get(monsterTableName).GetPath()));
-        egg.GetComponent<EggManager>().init(monsterTableName, monster1ID, monster2ID, result, monster1Guid, monster2Guid, quality1, quality2, is_master1_rare, is_master2_rare);
+        egg.GetComponent<EggManager>().init(monsterTableName, parent1Genes, parent2Genes, result, parent1Quality, parent2Quality, parent1Age, parent2Age, isParent1Rare, isParent2Rare);
         egg.transform.SetParent(MainController.Instance.GameScene.transform.Find("BreedContainer_3"));
         egg.transform.position = pos;
         TownMng.Instance.eggs.Add(egg);

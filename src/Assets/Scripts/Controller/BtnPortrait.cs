@@ -21,7 +21,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
     public GameObject gene_icon_prefab;
 
     // Portrait拖拽检测
-    private bool isPotraitDown = false;
+    private bool isPortraitDown = false;
     private float portraitPressDownTime = 0f;
     private const float HOLD_THRESHOLD = 0.16f;  // 整体抓取判定时间
     private HeroManager pressedHero = null;
@@ -31,7 +31,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
     private EggManager eggManager;
     private GameObject cachedTarget;
 
-    private bool isRightPress = false;
+    private bool showGenesOnHover = false;
     private float rightPressTimer = 0f;
     private const float RIGHT_PRESS_INTERVAL = 0.3f;  // 长按右键检测间隔
     private float hpSliderTimer = 0f;  // HP滑动条更新计时器
@@ -52,7 +52,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
 
     public void SetPortrait(string ID, bool generate_gene = true)
     {
-        isRightPress = generate_gene;
+        showGenesOnHover = generate_gene;
         
         if (string.IsNullOrEmpty(ID))
         {
@@ -190,7 +190,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
         if (heroManager != null)
         {
             fx_finger = FXController.Instance.SpawnUnderParent(FXController.Instance.fx_finger, heroManager.bubbleAnchor);
-            if (isRightPress)
+            if (showGenesOnHover)
             {
                 ShowGene();
             }
@@ -288,7 +288,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
     public void OnMouseUp()
     {
         // 只做拖拽状态的清理，点击导航已在OnClick中直接处理
-        if (!isPotraitDown || pressedHero == null)
+        if (!isPortraitDown || pressedHero == null)
         {
             return;
         }
@@ -331,7 +331,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
         }
         
         // 重置拖拽检测
-        isPotraitDown = false;
+        isPortraitDown = false;
         pressedHero = null;
     }
 
@@ -424,7 +424,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
             }
         }
         
-        if (isPotraitDown && pressedHero != null)
+        if (isPortraitDown && pressedHero != null)
         {
             float pressHoldTime = Time.time - portraitPressDownTime;
             
@@ -435,7 +435,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
                 {
                     pressedHero.ReleaseThrow(false);
                 }
-                isPotraitDown = false;
+                isPortraitDown = false;
                 pressedHero = null;
                 return;
             }
@@ -447,7 +447,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
                 if (pressedHero.heroUnit != null && pressedHero.heroUnit.isDead)
                 {
                     // 死亡的英雄不允许拖出来
-                    isPotraitDown = false;
+                    isPortraitDown = false;
                     pressedHero = null;
                     return;
                 }
@@ -565,7 +565,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
             // 同时启动拖拽检测状态跟踪 
             if (heroManager != null)
             {
-                isPotraitDown = true;
+                isPortraitDown = true;
                 portraitPressDownTime = Time.time;
                 pressedHero = heroManager;
             }

@@ -9,7 +9,7 @@ using UnityEngine;
 public class BTMoveToBuild : Action
 {
 
-    GameObject heroGameObject;
+    GameObject buildingObject;
 
 	//移动速度
 	public SharedFloat BuildSpeed;
@@ -26,7 +26,7 @@ public class BTMoveToBuild : Action
         {
             MainController.Instance.teamManager.LeaveTeam(gameObject, GetComponent<HeroManager>().heroUnit.teamId, true);
         }
-        heroGameObject = GetComponent<HeroManager>().AssignedBuilding.gameObject;
+        buildingObject = GetComponent<HeroManager>().AssignedBuilding.gameObject;
         BuildSpeed = GetComponent<HeroManager>().heroUnit.GetFinalValue(StringTable.GetString293()) * 0.8f;
 
 		//高度随机范围
@@ -40,7 +40,7 @@ public class BTMoveToBuild : Action
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Some other Method in the Method group getting skipped.")]
     public override TaskStatus OnUpdate()
     {
-        if (heroGameObject == null)
+        if (buildingObject == null)
         {
             Debug.Log("无房屋走了");
             return TaskStatus.Failure;
@@ -55,7 +55,7 @@ public class BTMoveToBuild : Action
 
 
         //如果建筑正在被拆除，则取消此行为
-        if (heroGameObject.GetComponent<BuildingController>().buildingUnit.isBuild == false)
+        if (buildingObject.GetComponent<BuildingController>().buildingUnit.isBuild == false)
         {
             Debug.Log("目标建筑正在拆除");
             if (GetComponent<HeroManager>().heroUnit.isInHouse)
@@ -76,7 +76,7 @@ public class BTMoveToBuild : Action
         }
 
 
-        Vector3 buildingPosition = new Vector3(heroGameObject.transform.position.x,heroGameObject.transform.position.y, transform.position.z);
+        Vector3 buildingPosition = new Vector3(buildingObject.transform.position.x,buildingObject.transform.position.y, transform.position.z);
 
 
         if (Vector3.Distance(new Vector3(transform.position.x,0,0), new Vector3(buildingPosition.x, 0, 0)) < GetComponent<HeroManager>().heroUnit.interactRange + rangeOffset)
@@ -86,7 +86,7 @@ public class BTMoveToBuild : Action
 		}
 
         //判断方向并翻转
-        if (heroGameObject.transform.position.x > transform.position.x)
+        if (buildingObject.transform.position.x > transform.position.x)
 		{
 			transform.Find(StringTable.bxy()).localScale = new Vector3(1, 1, 1);
 		}

@@ -59,7 +59,7 @@ public class BTFightBlade : Action
         }
         if (Vector3.Distance(new Vector3(transform.position.x, 0, 0), new Vector3(vector.x, 0, 0)) - target.GetComponent<CapsuleCollider>().radius + 4 < transform.GetComponent<HeroManager>().heroUnit.attackRange)
         {
-            if (transform.GetComponent<HeroManager>().attackType == ad.melee)
+            if (transform.GetComponent<HeroManager>().attackType == AbilityKind.melee)
             {
                 GetComponent<HeroManager>().StartMeleeAttack();
                 return TaskStatus.Success;

@@ -5,7 +5,7 @@ using BehaviorDesigner.Runtime;
 
 public class BTFightRange : Action
 {
-    public SharedFloat 元素的契合度;
+    public SharedFloat AttackRange;
     private GameObject 目标;
 
     public override TaskStatus OnUpdate()//相当于Update
@@ -61,7 +61,7 @@ public class BTFightRange : Action
        
         
         if (Vector3.Distance(new Vector3(transform.position.x, 0, 0),new Vector3(otPoi.x,0,0))-目标.GetComponent<CapsuleCollider>().radius+4 // +4是为了优化计算过早失败
-            < transform.GetComponent<HeroManager>().heroUnit.攻击范围绘制距离)
+            < transform.GetComponent<HeroManager>().heroUnit.attackRange)
         {
 
             if (transform.GetComponent<HeroManager>().attackType == AbilityKind.range||transform.GetComponent<HeroManager>().attackType == AbilityKind.point_range)
@@ -88,7 +88,7 @@ public class BTFightRange : Action
             Debug.Log("在OnStart()时 target为空 ");
         }
 
-        元素的契合度 = GetComponent<HeroManager>().heroUnit.友好度;
+        AttackRange = GetComponent<HeroManager>().heroUnit.attackRange;
     
         
     }

@@ -367,7 +367,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <summary>
     /// 更新英雄排序选项的文本显示（使用国际化翻译）
     /// </summary>
-    private void destroyHerolist()
+    private void TranslateSortOptions()
     {
         if (dropdown_sort == null || MainController.Instance == null || MainController.Instance.i18N_Controller == null)
             return;
@@ -516,7 +516,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <summary>
     /// 刷新列表中所有可见条目的显示
     /// </summary>
-    public void RefreshBarsFromContentAlt()
+    public void RefreshRowOutlines()
     {
         LoopScrollRect loopScrollRect = GetComponent<LoopScrollRect>();
         if (loopScrollRect == null)
@@ -538,7 +538,7 @@ public class PnHeroManager : MonoBehaviour,
                 var barHeroManager = child.GetComponent<BarHeroManager>();
                 if (barHeroManager != null)
                 {
-                    barHeroManager.RefreshOutlineB();
+                    barHeroManager.RefreshOutline();
                 }
             }
         }
@@ -629,7 +629,7 @@ public class PnHeroManager : MonoBehaviour,
         if (dropdown_sort == null || MainController.Instance == null || MainController.Instance.i18N_Controller == null)
             return;
         
-        destroyHerolist();
+        TranslateSortOptions();
         
         Transform captionText = dropdown_sort.transform.Find("Label");
         if (captionText != null)
@@ -773,7 +773,7 @@ public class PnHeroManager : MonoBehaviour,
                 BarHeroManager barHeroManager = child.GetComponent<BarHeroManager>();
                 if (barHeroManager != null)
                 {
-                    UpdateHeroElementIDIfNeeded(barHeroManager);
+                    RefreshRowPortrait(barHeroManager);
                 }
             }
         }
@@ -825,7 +825,7 @@ public class PnHeroManager : MonoBehaviour,
                     if (heros.IndexOf(barHeroManager.CurrentHero) >= 0)
                         barHeroManager.SetHero(barHeroManager.CurrentHero);
                     
-                    UpdateHeroElementIDIfNeeded(barHeroManager);
+                    RefreshRowPortrait(barHeroManager);
                 }
             }
         }
@@ -834,7 +834,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <summary>
     /// 如有必要，刷新条目的头像状态
     /// </summary>
-    private void UpdateHeroElementIDIfNeeded(BarHeroManager _item)
+    private void RefreshRowPortrait(BarHeroManager _item)
     {
         if (_item == null || _item.CurrentHero == null || _item.CurrentHero.heroUnit == null)
             return;
@@ -1121,7 +1121,7 @@ public class PnHeroManager : MonoBehaviour,
         btn_sort.onClick.AddListener(OnSortButtonClicked);
         
         UpdateSortButtonIcon();
-        UpdateHandles();
+        SetUpHandles();
         RefreshHeroList();
         UpdateCurrentSortText();
     }
@@ -1129,7 +1129,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <summary>
     /// 初始化主背景和Canvas引用，并注册拖动与缩放事件
     /// </summary>
-    private void UpdateHandles()
+    private void SetUpHandles()
     {
         if (main_bg == null)
         {
@@ -1179,17 +1179,17 @@ public class PnHeroManager : MonoBehaviour,
             
             EventTrigger.Entry entryBeginDrag = new EventTrigger.Entry();
             entryBeginDrag.eventID = EventTriggerType.BeginDrag;
-            entryBeginDrag.callback.AddListener(OnDragBegin_555);
+            entryBeginDrag.callback.AddListener(OnMoveHandleBeginDrag);
             trigger.triggers.Add(entryBeginDrag);
             
             EventTrigger.Entry entryDrag = new EventTrigger.Entry();
             entryDrag.eventID = EventTriggerType.Drag;
-            entryDrag.callback.AddListener(OnDrag_555);
+            entryDrag.callback.AddListener(OnMoveHandleDrag);
             trigger.triggers.Add(entryDrag);
             
             EventTrigger.Entry entryEndDrag = new EventTrigger.Entry();
             entryEndDrag.eventID = EventTriggerType.EndDrag;
-            entryEndDrag.callback.AddListener(OnDragEnd_555);
+            entryEndDrag.callback.AddListener(OnMoveHandleEndDrag);
             trigger.triggers.Add(entryEndDrag);
         }
         
@@ -1205,17 +1205,17 @@ public class PnHeroManager : MonoBehaviour,
             
             EventTrigger.Entry entryScaleBeginDrag = new EventTrigger.Entry();
             entryScaleBeginDrag.eventID = EventTriggerType.BeginDrag;
-            entryScaleBeginDrag.callback.AddListener(OnScaleBeginDrag_Update);
+            entryScaleBeginDrag.callback.AddListener(OnScaleHandleBeginDrag);
             scaleTrigger.triggers.Add(entryScaleBeginDrag);
             
             EventTrigger.Entry entryScaleDrag = new EventTrigger.Entry();
             entryScaleDrag.eventID = EventTriggerType.Drag;
-            entryScaleDrag.callback.AddListener(OnScaleDrag_Update);
+            entryScaleDrag.callback.AddListener(OnScaleHandleDrag);
             scaleTrigger.triggers.Add(entryScaleDrag);
             
             EventTrigger.Entry entryScaleEndDrag = new EventTrigger.Entry();
             entryScaleEndDrag.eventID = EventTriggerType.EndDrag;
-            entryScaleEndDrag.callback.AddListener(OnScaleEndDrag_Update);
+            entryScaleEndDrag.callback.AddListener(OnScaleHandleEndDrag);
             scaleTrigger.triggers.Add(entryScaleEndDrag);
         }
     }
@@ -1223,7 +1223,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <summary>
     /// 拖动开始事件处理
     /// </summary>
-    private void OnDragBegin_555(BaseEventData eventData)
+    private void OnMoveHandleBeginDrag(BaseEventData eventData)
     {
         OnDragBegin((PointerEventData)eventData);
     }
@@ -1231,7 +1231,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <summary>
     /// 拖动事件处理
     /// </summary>
-    private void OnDrag_555(BaseEventData eventData)
+    private void OnMoveHandleDrag(BaseEventData eventData)
     {
         OnHandleDrag((PointerEventData)eventData);
     }
@@ -1239,7 +1239,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <summary>
     /// 拖动结束事件处理
     /// </summary>
-    private void OnDragEnd_555(BaseEventData eventData)
+    private void OnMoveHandleEndDrag(BaseEventData eventData)
     {
         OnDragEnd((PointerEventData)eventData);
     }
@@ -1257,7 +1257,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <summary>
     /// 缩放拖动开始事件处理
     /// </summary>
-    private void OnScaleBeginDrag_Update(BaseEventData eventData)
+    private void OnScaleHandleBeginDrag(BaseEventData eventData)
     {
         OnScaleBeginDrag((PointerEventData)eventData);
     }
@@ -1265,7 +1265,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <summary>
     /// 缩放拖动事件处理
     /// </summary>
-    private void OnScaleDrag_Update(BaseEventData eventData)
+    private void OnScaleHandleDrag(BaseEventData eventData)
     {
         OnScaleDrag((PointerEventData)eventData);
     }
@@ -1273,7 +1273,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <summary>
     /// 缩放拖动结束事件处理
     /// </summary>
-    private void OnScaleEndDrag_Update(BaseEventData eventData)
+    private void OnScaleHandleEndDrag(BaseEventData eventData)
     {
         OnScaleEndDrag((PointerEventData)eventData);
     }

@@ -18,9 +18,9 @@ public class BTFightMoveTo : Action
     bool startTimer;
 
     //计时器
-    float Timer = 5;
+    float timeout = 5;
     //是正负
-    int Zhengfu = 1;
+    int direction = 1;
 
     [OPS.Obfuscator.Attribute.NotObfuscated]
     public override void OnStart()
@@ -36,7 +36,7 @@ public class BTFightMoveTo : Action
         }
         MoveSpeed = (SharedFloat)GetComponent<HeroManager>().heroUnit.GetValue(Strings.StringTable.GetString293());
 
-        Timer = 3;
+        timeout = 3;
 
         timer = 0;
         startTimer = false;
@@ -55,8 +55,8 @@ public class BTFightMoveTo : Action
         {
             return TaskStatus.Failure;
         }
-        Timer -= Time.deltaTime;
-        if (Timer <=0)
+        timeout -= Time.deltaTime;
+        if (timeout <=0)
         {
             Debug.Log(Strings.StringTable.MoveTimeoutLog());
             return TaskStatus.Failure;
@@ -65,7 +65,7 @@ public class BTFightMoveTo : Action
         Vector3 targetPosition = new Vector3(target.transform.position.x, target.transform.position.y, transform.position.z);
         //测体距离
         if (Vector3.Distance(new Vector3(transform.position.x, 0, 0), new Vector3(targetPosition.x, 0, 0)) - target.GetComponent<CapsuleCollider>().radius+4
-            < GetComponent<HeroManager>().heroUnit.attackRangeSqr)
+            < GetComponent<HeroManager>().heroUnit.attackRange)
         {
             //如果不是远程型攻击，或者不在实体中，则成功转攻击行为
             if (!(GetComponent<HeroManager>().attackType == AbilityKind.range ||
@@ -97,12 +97,12 @@ public class BTFightMoveTo : Action
         if (target.transform.position.x > transform.position.x)
         {
             //目标在敌人右侧
-            Zhengfu = 1;
+            direction = 1;
         }
         else
         {
             //目标在敌人左侧
-            Zhengfu = -1;
+            direction = -1;
         }
 
 
@@ -123,7 +123,7 @@ public class BTFightMoveTo : Action
                 timer += Time.deltaTime;
                 if (GetComponent<HeroManager>().attackType == AbilityKind.point_magic || GetComponent<HeroManager>().attackType == AbilityKind.range)
                 {
-                    if (timer >= 1 && Vector3.Distance(new Vector3(transform.position.x, 0, 0), new Vector3(targetPosition.x, 0, 0)) - target.GetComponent<CapsuleCollider>().radius + 4 < GetComponent<HeroManager>().heroUnit.attackRangeSqr)
+                    if (timer >= 1 && Vector3.Distance(new Vector3(transform.position.x, 0, 0), new Vector3(targetPosition.x, 0, 0)) - target.GetComponent<CapsuleCollider>().radius + 4 < GetComponent<HeroManager>().heroUnit.attackRange)
                     {
                         //让敌人面对怪物
                         if (transform.position.x < targetPosition.x)
@@ -140,7 +140,7 @@ public class BTFightMoveTo : Action
                 }
                 if (GetComponent<HeroManager>().knockbackVelocity.magnitude == 0)
                 {
-                    GetComponent<Rigidbody>().velocity = new Vector3(-Zhengfu * GetComponent<HeroManager>().heroUnit.GetValue(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 800, GetComponent<Rigidbody>().velocity.y, 0);
+                    GetComponent<Rigidbody>().velocity = new Vector3(-direction * GetComponent<HeroManager>().heroUnit.GetValue(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 800, GetComponent<Rigidbody>().velocity.y, 0);
                 }
                 GetComponent<HeroManager>().AnimatorHelp.PlayAnimName(Strings.StringTable.MoveAnimName());
 
@@ -160,14 +160,14 @@ public class BTFightMoveTo : Action
 
         //测体距离
         if (Vector3.Distance(new Vector3(transform.position.x, 0, 0), new Vector3(targetPosition.x, 0, 0)) - target.GetComponent<CapsuleCollider>().radius + 4 >=
-            GetComponent<HeroManager>().heroUnit.attackRangeSqr)
+            GetComponent<HeroManager>().heroUnit.attackRange)
         {
             startTimer = false;
             timer = 0;
 
             if (GetComponent<HeroManager>().knockbackVelocity.magnitude == 0)
             {
-                GetComponent<Rigidbody>().velocity = new Vector3(Zhengfu * GetComponent<HeroManager>().heroUnit.GetValue(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 800, GetComponent<Rigidbody>().velocity.y, 0);
+                GetComponent<Rigidbody>().velocity = new Vector3(direction * GetComponent<HeroManager>().heroUnit.GetValue(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 800, GetComponent<Rigidbody>().velocity.y, 0);
             }
             GetComponent<HeroManager>().AnimatorHelp.PlayAnimName(Strings.StringTable.MoveAnimName());
 

@@ -45,14 +45,14 @@ public class BTMoveToSleep : Action {
     }
 
     if (MyTarget.transform.position.x > transform.position.x) {
-      transform.Find(AssetSys.local_scale_right).localScale = new Vector3(1,1,1);
+      transform.Find(HeroMoveNames.BodyNode).localScale = new Vector3(1,1,1);
     } else {
-      transform.Find(AssetSys.local_scale_right).localScale = new Vector3(-1,1,1);
+      transform.Find(HeroMoveNames.BodyNode).localScale = new Vector3(-1,1,1);
     }
 
     if (Vector3.Distance(transform.position, destination) >= heroManager.heroUnit.interactRange) {
-            transform.position = Vector3.MoveTowards(transform.position, new Vector3(destination.x, transform.position.y, transform.position.z), MoveSpeed.Value * 5.5f * (1f + TownMng.Instance.GetParamRate(AssetSys.TrainingBedToSleepTime)) * Time.deltaTime);
-            heroManager.AnimatorHelp.PlayAnimation(AssetSys.Walk);
+            transform.position = Vector3.MoveTowards(transform.position, new Vector3(destination.x, transform.position.y, transform.position.z), MoveSpeed.Value * 5.5f * (1f + TownMng.Instance.GetParamRate(HeroMoveNames.MoveSpeed)) * Time.deltaTime);
+            heroManager.AnimatorHelp.PlayAnimation(HeroMoveNames.Walk);
             if (heroManager.emoji == null) {
               heroManager.SetEmoji( FXController.Instance.fx_emoji_sleepy);
             }
@@ -112,13 +112,13 @@ public class BTMoveToTarget : Action {
     if (Vector3.Distance(new Vector3(transform.position.x,0,0), new Vector3(destination.x, 0,0)) - MyTarget.GetComponent<CapsuleCollider>().radius + 4f >= GetComponent<HeroManager>().heroUnit.AttackRange) {
       if(GetComponent<HeroManager>().knockbackVelocity.magnitude == 0)
           GetComponent<Rigidbody>().velocity = new Vector3(sign * GetComponent<HeroManager>().heroUnit.GetUnitValue("speed") * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0f);
-        GetComponent<HeroManager>().AnimatorHelp.PlayAnimation(AssetSys.Walk);
+        GetComponent<HeroManager>().AnimatorHelp.PlayAnimation(HeroMoveNames.Walk);
     }
 
     if (transform.position.x < destination.x) {
-      transform.Find(AssetSys.local_scale_right).localScale = new Vector3(1,1,1);
+      transform.Find(HeroMoveNames.BodyNode).localScale = new Vector3(1,1,1);
     } else {
-      transform.Find(AssetSys.local_scale_right).localScale = new Vector3(-1,1,1);
+      transform.Find(HeroMoveNames.BodyNode).localScale = new Vector3(-1,1,1);
     }
 
     return TaskStatus.Running;

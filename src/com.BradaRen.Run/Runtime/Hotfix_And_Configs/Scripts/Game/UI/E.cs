@@ -1,7 +1,7 @@
 /// <summary>
 /// 活动事件按钮的ID和名称
 /// </summary>
-public static class E
+public static class ActivityEventLabel
 {
     public static class Localization
     {

@@ -1,7 +1,7 @@
 using Strings;
 
 // Animation names the wait-to-register task plays.
-public static class A
+public static class RegisterAnimNames
 {
     public static readonly string move = StringTable.WalkAnimName();
     public static readonly string idle = StringTable.CachedString1930();

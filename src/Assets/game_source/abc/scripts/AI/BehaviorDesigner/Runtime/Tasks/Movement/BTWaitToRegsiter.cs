@@ -12,13 +12,13 @@ public class BTWaitToRegister : Action
     public SharedVector3 patrolOrigin;
     public SharedVector3 swapBuffer;
     public SharedInt registerIndex;
-    int counnt = -1;
+    int patrolStep = -1;
     [SerializeField] private Vector3 targetPosition;
     private GameObject building;
-    private bool isFight;
+    private bool isSearching;
     private float nextTargetCheckTime;
     float _stopTimer = 5f;
-    float _fighingTimer = 3f;
+    float searchDelay = 3f;
     private float searchRange = 20f;
     int dir = 1;
 
@@ -43,8 +43,8 @@ public class BTWaitToRegister : Action
         GetComponent<HeroManager>()
             .ShowRegisterBubble();
         GetComponent<HeroManager>().AnimatorHelp
-            .PlaySAnimation(A.move);
-        isFight = false;
+            .PlaySAnimation(RegisterAnimNames.move);
+        isSearching = false;
     }
 
 
@@ -52,28 +52,28 @@ public class BTWaitToRegister : Action
     {
         var dir = targetPosition.x > transform.position.x ? 1 : -1;
         GetComponent<Rigidbody>().velocity = new UnityEngine.Vector3(dir *
-                                                                     GetComponent<HeroManager>().heroUnit.GetPropertyValue(SkuPropertyKey.moveSpeed) *
+                                                                     GetComponent<HeroManager>().heroUnit.GetPropertyValue(HeroStatKey.moveSpeed) *
                                                                      Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0);
 
 
-        GetComponent<HeroManager>().AnimatorHelp.PlaySAnimation(A.move);
+        GetComponent<HeroManager>().AnimatorHelp.PlaySAnimation(RegisterAnimNames.move);
 
         transform.Find("visual").localScale = new Vector3(dir , 1, 1);
     }
 
     public override TaskStatus OnUpdate()
     {
-        if (isFight == false)
+        if (isSearching == false)
         {
-            _fighingTimer -= Time.deltaTime;
-            if (_fighingTimer <= 0f)
+            searchDelay -= Time.deltaTime;
+            if (searchDelay <= 0f)
             {
-                isFight = true;
-                _fighingTimer = 3f;
+                isSearching = true;
+                searchDelay = 3f;
             }
             else
             {
-                FightPatrol();
+                Wander();
                 return TaskStatus.Running;
             }
         }
@@ -135,21 +135,21 @@ public class BTWaitToRegister : Action
             }
         }
 
-        FightPatrol();
+        Wander();
         return TaskStatus.Running;
     }
 
-    private void FightPatrol()
+    private void Wander()
     {
         var things = Physics.OverlapSphere(transform.position, GetComponent<HeroManager>().heroUnit.patrolView);
-        if (counnt == -1)
+        if (patrolStep == -1)
         {
-            GetComponent<HeroManager>().AnimatorHelp.PlaySAnimation(A.idle);
+            GetComponent<HeroManager>().AnimatorHelp.PlaySAnimation(RegisterAnimNames.idle);
             _stopTimer -= Time.deltaTime;
             if (_stopTimer <= 0f)
             {
                 _stopTimer = UnityEngine.Random.Range(5f, 7f);
-                this.counnt++;
+                this.patrolStep++;
             }
 
             return;
@@ -158,13 +158,13 @@ public class BTWaitToRegister : Action
                      new Vector3(patrolTarget.Value.x, transform.position.y, transform.position.z)) <
                  5f)
         {
-            GetComponent<HeroManager>().AnimatorHelp.PlaySAnimation(A.idle);
+            GetComponent<HeroManager>().AnimatorHelp.PlaySAnimation(RegisterAnimNames.idle);
             _stopTimer -= Time.deltaTime;
             if (_stopTimer <= 0f)
             {
                 _stopTimer = UnityEngine.Random.Range(5f, 7f);
-                this.counnt++;
-                timerr = 10f;
+                this.patrolStep++;
+                switchTimer = 10f;
                 this.swapBuffer.Value = this.patrolTarget.Value;
                 this.patrolTarget.Value = this.patrolOrigin.Value +
                                           new Vector3(
@@ -187,12 +187,12 @@ public class BTWaitToRegister : Action
 
             GetComponent<Rigidbody>().velocity = new UnityEngine.Vector3(dir *
                                                                          GetComponent<HeroManager>().heroUnit
-                                                                             .GetPropertyValue(SkuPropertyKey.moveSpeed) *
+                                                                             .GetPropertyValue(HeroStatKey.moveSpeed) *
                                                                          Time.fixedDeltaTime * 450f,
                 GetComponent<Rigidbody>().velocity.y, 0);
 
             // 播放动画
-            GetComponent<HeroManager>().AnimatorHelp.PlaySAnimation(A.move);
+            GetComponent<HeroManager>().AnimatorHelp.PlaySAnimation(RegisterAnimNames.move);
 
             if (transform.position.x < patrolTarget.Value.x)
             {
@@ -204,21 +204,21 @@ public class BTWaitToRegister : Action
             }
         }
 
-        timerr -= Time.deltaTime;
-        if (timerr <= 0f)
+        switchTimer -= Time.deltaTime;
+        if (switchTimer <= 0f)
         {
-            this.counnt++;
-            timerr = 10f;
+            this.patrolStep++;
+            switchTimer = 10f;
         }
 
-        if (counnt >= 1)
+        if (patrolStep >= 1)
         {
-            counnt = 0;
+            patrolStep = 0;
         }
     }
 
 
     private float nextCheckinterval = 3f;
 
-    private float timerr = 10f;
+    private float switchTimer = 10f;
 }

@@ -12,13 +12,13 @@ public class BTwait : Action
 
     public override void OnStart()
     {
-        if (GetComponent<HeroManager>().heroUnit.GetPropertyValue(SkuPropertyKey.attackSpeed) == 0)
+        if (GetComponent<HeroManager>().heroUnit.GetPropertyValue(HeroStatKey.attackSpeed) == 0)
         {
             timer = 1f;
         }
         else
         {
-            timer = 1f / GetComponent<HeroManager>().heroUnit.GetPropertyValue(SkuPropertyKey.attackSpeed);
+            timer = 1f / GetComponent<HeroManager>().heroUnit.GetPropertyValue(HeroStatKey.attackSpeed);
         }
 
         _currentWaitTime = Time.time;
@@ -41,7 +41,7 @@ public class BTwait : Action
                 return TaskStatus.Failure;
             }
             if (GetComponent<HeroManager>().attackType == AbilityKind.heal &&
-                hero.heroUnit.hp >= hero.heroUnit.GetPropertyValue(SkuPropertyKey.maxHp))
+                hero.heroUnit.hp >= hero.heroUnit.GetPropertyValue(HeroStatKey.maxHp))
             {
                 return TaskStatus.Failure;
             }
@@ -66,7 +66,7 @@ public class BTwait : Action
 
     public override void OnReset()
     {
-        timer = 1f / GetComponent<HeroManager>().heroUnit.GetPropertyValue(SkuPropertyKey.attackSpeed);
+        timer = 1f / GetComponent<HeroManager>().heroUnit.GetPropertyValue(HeroStatKey.attackSpeed);
     }
 
 

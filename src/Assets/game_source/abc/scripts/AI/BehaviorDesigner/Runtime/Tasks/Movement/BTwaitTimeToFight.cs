@@ -67,7 +67,7 @@ public class BTwaitTimeToFight : Action
 
 
             if (GetComponent<HeroManager>().attackType == AbilityKind.heal &&
-                hero.heroUnit.hp >= hero.heroUnit.GetPropertyValue(SkuPropertyKey.maxHp))
+                hero.heroUnit.hp >= hero.heroUnit.GetPropertyValue(HeroStatKey.maxHp))
             {
                 Debug.Log("目标 " + target.name + " 满血就停止攻击");
 
