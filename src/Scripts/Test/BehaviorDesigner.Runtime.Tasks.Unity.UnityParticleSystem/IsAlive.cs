@@ -21,9 +21,6 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityParticleSystem
 		[NotObfuscatedCause("Because of some type skipping settings.")]
 		private GameObject prevGameObject;
 
-        public IsAlive()
-        {
-        }
 
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override void OnStart()

@@ -27,9 +27,6 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityParticleSystem
             targetGameObject = null;
         }
 
-        public IsPaused()
-        {
-        }
 
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override void OnStart()

@@ -32,9 +32,6 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityParticleSystem
             }
         }
 
-        public IsStopped()
-        {
-        }
 
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override void OnReset()

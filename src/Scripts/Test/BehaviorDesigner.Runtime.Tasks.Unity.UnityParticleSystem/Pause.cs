@@ -22,9 +22,6 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityParticleSystem
 		[NotObfuscatedCause("Because of some type skipping settings.")]
 		private GameObject prevGameObject;
 
-        public Pause()
-        {
-        }
 
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override TaskStatus OnUpdate()

@@ -41,22 +41,18 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform
         public override void OnStart()
         {
             GameObject defaultGameObject = this.GetDefaultGameObject(this.targetGameObject.Value);
-            if ((Object) defaultGameObject != (Object) this.prevGameObject)
+            if (defaultGameObject != this.prevGameObject)
             {
                 this.targetTransform = defaultGameObject.GetComponent<Transform>();
                 this.prevGameObject = defaultGameObject;
             }
         }
 
-        public SetEulerAngles()
-        {
-
-        }
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override void OnReset()
         {
-            this.targetGameObject = (SharedGameObject)null;
-            this.eulerAngles = (SharedVector3)Vector3.zero;
+            this.targetGameObject = null;
+            this.eulerAngles = Vector3.zero;
         }
     }
 }

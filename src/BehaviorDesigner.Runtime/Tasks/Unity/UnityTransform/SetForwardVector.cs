@@ -27,8 +27,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override void OnReset()
         {
-            this.targetGameObject = (SharedGameObject)null;
-            this.position = (SharedVector3)Vector3.zero;
+            this.targetGameObject = null;
+            this.position = Vector3.zero;
         }
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override TaskStatus OnUpdate()
@@ -46,16 +46,12 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform
         public override void OnStart()
         {
             GameObject defaultGameObject = this.GetDefaultGameObject(this.targetGameObject.Value);
-            if ((Object) defaultGameObject != (Object) this.prevGameObject)
+            if (defaultGameObject != this.prevGameObject)
             {
                 this.targetTransform = defaultGameObject.GetComponent<Transform>();
                 this.prevGameObject = defaultGameObject;
             }
         }
 
-        public SetForwardVector()
-        {
-
-        }
     }
 }

@@ -27,14 +27,14 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override void OnReset()
         {
-            this.targetGameObject = (SharedGameObject)null;
-            this.localEulerAngles = (SharedVector3)Vector3.zero;
+            this.targetGameObject = null;
+            this.localEulerAngles = Vector3.zero;
         }
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override void OnStart()
         {
             GameObject defaultGameObject = this.GetDefaultGameObject(this.targetGameObject.Value);
-            if ((Object) defaultGameObject != (Object) this.prevGameObject)
+            if (defaultGameObject != this.prevGameObject)
             {
                 this.targetTransform = defaultGameObject.GetComponent<Transform>();
                 this.prevGameObject = defaultGameObject;
@@ -53,9 +53,5 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform
             return TaskStatus.Success;
         }
 
-        public SetLocalEulerAngles()
-        {
-
-        }
     }
 }

@@ -28,7 +28,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform
         public override void OnStart()
         {
             GameObject defaultGameObject = this.GetDefaultGameObject(this.targetGameObject.Value);
-            if ((Object) defaultGameObject != (Object) this.prevGameObject)
+            if (defaultGameObject != this.prevGameObject)
             {
                 this.targetTransform = defaultGameObject.GetComponent<Transform>();
                 this.prevGameObject = defaultGameObject;
@@ -37,8 +37,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override void OnReset()
         {
-            this.targetGameObject = (SharedGameObject)null;
-            this.localPosition = (SharedVector3)Vector3.zero;
+            this.targetGameObject = null;
+            this.localPosition = Vector3.zero;
         }
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override TaskStatus OnUpdate()
@@ -53,9 +53,5 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform
             return TaskStatus.Success;
         }
 
-        public SetLocalPosition()
-        {
-
-        }
     }
 }

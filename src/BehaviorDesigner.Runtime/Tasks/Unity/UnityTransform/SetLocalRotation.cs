@@ -26,19 +26,15 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override void OnReset()
         {
-            this.targetGameObject = (SharedGameObject)null;
-            this.localRotation = (SharedQuaternion)Quaternion.identity;
+            this.targetGameObject = null;
+            this.localRotation = Quaternion.identity;
         }
 
-        public SetLocalRotation()
-        {
-
-        }
         [NotObfuscatedCause("Because of some type skipping settings.")]
         public override void OnStart()
         {
             GameObject defaultGameObject = this.GetDefaultGameObject(this.targetGameObject.Value);
-            if ((Object) defaultGameObject != (Object) this.prevGameObject)
+            if (defaultGameObject != this.prevGameObject)
             {
                 this.targetTransform = defaultGameObject.GetComponent<Transform>();
                 this.prevGameObject = defaultGameObject;

@@ -40,9 +40,9 @@ namespace BehaviorDesigner.Runtime.Tasks
         [NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
         public override void OnReset()
         {
-            text = (SharedString)Strings.StringTable.GetString114();
-            logError = (SharedBool)false;
-            logTime = (SharedBool)false;
+            text = Strings.StringTable.GetString114();
+            logError = false;
+            logTime = false;
         }
     }
 }

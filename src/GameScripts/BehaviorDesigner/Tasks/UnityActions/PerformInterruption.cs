@@ -38,7 +38,7 @@ namespace BehaviorDesigner.Runtime.Tasks
         public override void OnReset()
         {
             interruptTasks = null;
-            interruptSuccess = (SharedBool)false;
+            interruptSuccess = false;
         }
     }
 }

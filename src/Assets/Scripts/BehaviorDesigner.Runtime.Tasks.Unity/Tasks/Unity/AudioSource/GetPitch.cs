@@ -35,9 +35,6 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityAudioSource
 			return TaskStatus.Success;
 		}
 		
-		public GetPitch()
-		{
-		}
 		
 		[DoNotRename]
 		public override void OnReset()

@@ -31,9 +31,6 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityAudioSource
 			storeValue = 1;
 		}
 		
-		public GetPriority()
-		{
-		}
 		
 		[DoNotRename]
 		public override TaskStatus OnUpdate()

@@ -45,9 +45,6 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityAudioSource
 			return TaskStatus.Success;
 		}
 		
-		public GetSpread()
-		{
-		}
 		
 		[DoNotRename]
 		public override void OnReset()

@@ -45,9 +45,6 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityAudioSource
 			return TaskStatus.Success;
 		}
 		
-		public GetTime()
-		{
-		}
 		
 		[DoNotRename]
 		public override void OnReset()

@@ -38,7 +38,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityAudioSource
 				Debug.LogWarning(StringTable.MissingAudioSourceWarning());
 				return TaskStatus.Failure;
 			}
-			storeValue.Value = (float)audioSource.timeSamples;
+			storeValue.Value = audioSource.timeSamples;
 			return TaskStatus.Success;
 		}
 		
@@ -52,8 +52,5 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityAudioSource
 			}
 		}
 		
-		public GetTimeSamples()
-		{
-		}
 	}
 }

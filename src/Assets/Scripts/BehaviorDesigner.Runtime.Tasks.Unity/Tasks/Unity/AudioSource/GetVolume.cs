@@ -52,8 +52,5 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityAudioSource
 			return TaskStatus.Success;
 		}
 		
-		public GetVolume()
-		{
-		}
 	}
 }

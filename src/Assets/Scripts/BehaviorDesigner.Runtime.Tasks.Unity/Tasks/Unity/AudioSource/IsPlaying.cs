@@ -43,9 +43,6 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityAudioSource
 			}
 		}
 		
-		public IsPlaying()
-		{
-		}
 		
 		[DoNotRename]
 		public override void OnReset()

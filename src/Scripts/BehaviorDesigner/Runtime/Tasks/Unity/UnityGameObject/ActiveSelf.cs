@@ -13,7 +13,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityGameObject
 	{
 		[Tooltip("The GameObject that the task operates on. If null the task GameObject is used.")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public SharedGameObject targetGameObject = default(SharedGameObject);
+		public SharedGameObject targetGameObject;
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override void OnReset()

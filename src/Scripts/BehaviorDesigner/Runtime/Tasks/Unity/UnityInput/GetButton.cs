@@ -1,3 +1,4 @@
+using UnityEngine;
 using OPS.Obfuscator.Attribute;
 
 namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
@@ -13,17 +14,17 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 	{
 		[Tooltip("The name of the button")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public SharedString buttonName = default(SharedString);
+		public SharedString buttonName;
 
 		[RequiredField]
 		[Tooltip("The stored result")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public SharedBool storeResult = default(SharedBool);
+		public SharedBool storeResult;
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override TaskStatus OnUpdate()
 		{
-			storeResult.Value = global::UnityEngine.Input.GetButton(buttonName.Value);
+			storeResult.Value = Input.GetButton(buttonName.Value);
 			return TaskStatus.Success;
 		}
 

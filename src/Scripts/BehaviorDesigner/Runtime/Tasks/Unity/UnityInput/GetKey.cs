@@ -19,19 +19,19 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 		[RequiredField]
 		[Tooltip("The stored result")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public SharedBool storeResult = default(SharedBool);
+		public SharedBool storeResult;
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override void OnReset()
 		{
-			key = default(KeyCode);
+			key = KeyCode.None;
 			storeResult = false;
 		}
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override TaskStatus OnUpdate()
 		{
-			storeResult.Value = global::UnityEngine.Input.GetKey(key);
+			storeResult.Value = Input.GetKey(key);
 			return TaskStatus.Success;
 		}
 	}

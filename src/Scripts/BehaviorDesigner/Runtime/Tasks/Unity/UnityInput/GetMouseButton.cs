@@ -1,3 +1,4 @@
+using UnityEngine;
 using OPS.Obfuscator.Attribute;
 
 namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
@@ -13,12 +14,12 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 	{
 		[Tooltip("The index of the button")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public SharedInt buttonIndex = default(SharedInt);
+		public SharedInt buttonIndex;
 
 		[RequiredField]
 		[Tooltip("The stored result")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public SharedBool storeResult = default(SharedBool);
+		public SharedBool storeResult;
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override void OnReset()
@@ -30,7 +31,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override TaskStatus OnUpdate()
 		{
-			storeResult.Value = global::UnityEngine.Input.GetMouseButton(buttonIndex.Value);
+			storeResult.Value = Input.GetMouseButton(buttonIndex.Value);
 			return TaskStatus.Success;
 		}
 	}

@@ -15,7 +15,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 		[RequiredField]
 		[Tooltip("The stored result")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public SharedVector3 storeResult = default(SharedVector3);
+		public SharedVector3 storeResult;
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override void OnReset()
@@ -26,7 +26,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override TaskStatus OnUpdate()
 		{
-			storeResult.Value = global::UnityEngine.Input.mousePosition;
+			storeResult.Value = Input.mousePosition;
 			return TaskStatus.Success;
 		}
 	}

@@ -1,3 +1,4 @@
+using UnityEngine;
 using OPS.Obfuscator.Attribute;
 
 namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
@@ -13,12 +14,12 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 	{
 		[Tooltip("The name of the button")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public SharedString buttonName = default(SharedString);
+		public SharedString buttonName;
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override TaskStatus OnUpdate()
 		{
-			if (!global::UnityEngine.Input.GetButtonDown(buttonName.Value))
+			if (!Input.GetButtonDown(buttonName.Value))
 			{
 				return TaskStatus.Failure;
 			}

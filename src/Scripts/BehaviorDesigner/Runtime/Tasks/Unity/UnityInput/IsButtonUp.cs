@@ -1,3 +1,4 @@
+using UnityEngine;
 using OPS.Obfuscator.Attribute;
 
 namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
@@ -13,7 +14,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 	{
 		[Tooltip("The name of the button")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public SharedString buttonName = default(SharedString);
+		public SharedString buttonName;
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override void OnReset()
@@ -24,7 +25,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override TaskStatus OnUpdate()
 		{
-			if (!global::UnityEngine.Input.GetButtonUp(buttonName.Value))
+			if (!Input.GetButtonUp(buttonName.Value))
 			{
 				return TaskStatus.Failure;
 			}

@@ -14,12 +14,12 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 	{
 		[Tooltip("The key to test")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public KeyCode key = default(KeyCode);
+		public KeyCode key = KeyCode.None;
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override TaskStatus OnUpdate()
 		{
-			if (!global::UnityEngine.Input.GetKeyDown(key))
+			if (!Input.GetKeyDown(key))
 			{
 				return TaskStatus.Failure;
 			}
@@ -29,7 +29,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override void OnReset()
 		{
-			key = default(KeyCode);
+			key = KeyCode.None;
 		}
 	}
 }

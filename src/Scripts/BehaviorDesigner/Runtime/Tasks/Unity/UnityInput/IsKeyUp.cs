@@ -14,18 +14,18 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 	{
 		[Tooltip("The key to test")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public KeyCode key = default(KeyCode);
+		public KeyCode key = KeyCode.None;
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override void OnReset()
 		{
-			key = default(KeyCode);
+			key = KeyCode.None;
 		}
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override TaskStatus OnUpdate()
 		{
-			if (!global::UnityEngine.Input.GetKeyUp(key))
+			if (!Input.GetKeyUp(key))
 			{
 				return TaskStatus.Failure;
 			}

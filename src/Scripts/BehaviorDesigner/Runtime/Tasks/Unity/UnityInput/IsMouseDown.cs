@@ -1,3 +1,4 @@
+using UnityEngine;
 using OPS.Obfuscator.Attribute;
 
 namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
@@ -13,12 +14,12 @@ namespace BehaviorDesigner.Runtime.Tasks.Unity.UnityInput
 	{
 		[Tooltip("The button index")]
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
-		public SharedInt buttonIndex = default(SharedInt);
+		public SharedInt buttonIndex;
 
 		[NotObfuscatedCauseAttribute("Because of some type skipping settings.")]
 		public override TaskStatus OnUpdate()
 		{
-			if (!global::UnityEngine.Input.GetMouseButtonDown(buttonIndex.Value))
+			if (!Input.GetMouseButtonDown(buttonIndex.Value))
 			{
 				return TaskStatus.Failure;
 			}
