@@ -16,7 +16,7 @@ public class WalkToTargetState : HeroStateBase
     GameObject target;
     float speed;
 
-    public WalkToTargetState(global::FSM owner)
+    public WalkToTargetState(FSM owner)
     {
         fsm = owner;
         hero = owner.heroManager;
@@ -125,7 +125,7 @@ public class KnockedOutState : HeroStateBase
             if (hero.heroUnit.hp >= hero.heroUnit.GetStat(Strings.StringTable.StringAt761()))
             {
                 standingUp = true;
-                hero.AnimatorHelp.PlayOnce(Strings.StringTable.RecoverAnimName(), new System.Action(OnRecovered), true);
+                hero.AnimatorHelp.PlayOnce(Strings.StringTable.RecoverAnimName(), OnRecovered, true);
             }
             return;
         }
@@ -157,19 +157,15 @@ public class KnockedOutState : HeroStateBase
     {
         GameObject result = null;
         float num = float.MaxValue;
-        using (List<GameObject>.Enumerator enumerator = TownMng.Instance.monsters.GetEnumerator())
+        foreach (GameObject gameObject in TownMng.Instance.monsters)
         {
-            while (enumerator.MoveNext())
+            if (!gameObject.GetComponent<MonsterManager>().monsterUnit.isDead && !gameObject.GetComponent<MonsterManager>().monsterUnit.isSlave)
             {
-                GameObject gameObject = enumerator.Current;
-                if (!gameObject.GetComponent<MonsterManager>().monsterUnit.isDead && !gameObject.GetComponent<MonsterManager>().monsterUnit.isSlave)
+                float num2 = Vector3.Distance(hero.transform.position, gameObject.transform.position);
+                if (num2 < num)
                 {
-                    float num2 = Vector3.Distance(hero.transform.position, gameObject.transform.position);
-                    if (num2 < num)
-                    {
-                        num = num2;
-                        result = gameObject;
-                    }
+                    num = num2;
+                    result = gameObject;
                 }
             }
         }
@@ -195,7 +191,7 @@ public class LevelUpState : HeroStateBase
 
     private void OnLevelUpAnimationEnd()
     {
-        if (hero.GetComponent<HeroManager>().fsm.currentState == hero.GetComponent<HeroManager>().fsm.states[NpcBehavior.levelup])
+        if (hero.fsm.currentState == hero.fsm.states[NpcBehavior.levelup])
         {
             hero.fsm.ChangeState(NpcBehavior.patrol);
         }
@@ -208,8 +204,8 @@ public class LevelUpState : HeroStateBase
     public void EnterLevelUp()
     {
         brain.isWorking = true;
-        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_lvup, hero.GetComponent<HeroManager>().bubbleAnchor, 15f);
-        hero.AnimatorHelp.PlayOnce(Strings.StringTable.LevelUpAnimName(), new System.Action(OnLevelUpAnimationEnd), true);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_lvup, hero.bubbleAnchor, 15f);
+        hero.AnimatorHelp.PlayOnce(Strings.StringTable.LevelUpAnimName(), OnLevelUpAnimationEnd, true);
         if (hero.heroUnit.isChild == true)
         {
             hero.fsm.ChangeState(NpcBehavior.patrol);

@@ -139,7 +139,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
     }
 
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because the method might be a animation method.")]
-    public new void ResetTriggers()
+    public void ResetTriggers()
     {
         weapon_col.GetComponent<WeaponCol>().ResetTriggers();
     }
@@ -254,14 +254,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
                 }
                 else if (treeHealTimer >= total)
                 {
-                    if (heroUnit.isDead)
-                    {
-                        heroUnit.hp += partValue;
-                    }
-                    else
-                    {
-                        heroUnit.hp += partValue;
-                    }
+                    heroUnit.hp += partValue;
 
                     if (heroUnit.hp >= heroUnit.ComputeScaledStat(StringTable.StringAt761()))
                     {
@@ -620,7 +613,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
     {
         weapon_col.GetComponent<WeaponCol>().ResetTriggers();
         weapon_col.enabled = true;
-        AnimatorHelp.PlayWithCallback(StringTable.StringAt1340(), new Action(OnWeaponOut), false);
+        AnimatorHelp.PlayWithCallback(StringTable.StringAt1340(), OnWeaponOut, false);
         MatchAttackAnimSpeed();
     }
 
@@ -886,7 +879,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         if (rigidbody != null)
         {
             Vector3 v = rigidbody.velocity;
-            Vector3 newV = new Vector3(v.x, v.y, v.z) + new Vector3(knockbackVelocity.x, knockbackVelocity.y, 0);
+            Vector3 newV = v + new Vector3(knockbackVelocity.x, knockbackVelocity.y, 0);
             rigidbody.velocity = newV;
         }
     }
@@ -1160,14 +1153,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
     {
         SteamAchievementMng.Instance.CountHealClicks();
         if (autoTreeHeal || healClickCooldown > 0) { return; }
-        if (heroUnit.isDead)
-        {
-            heroUnit.hp += 25;
-        }
-        else
-        {
-            heroUnit.hp += 25;
-        }
+        heroUnit.hp += 25;
 
         if (heroUnit.hp > heroUnit.ComputeScaledStat(StringTable.StringAt761()))
         {
@@ -1350,7 +1336,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
     public void JoinTeam()
     {
         GameObject teamHero = TownMng.Instance.GetHeroById(heroUnit.targetTeamHeroGuid).gameObject;
-        Debug.Log(StringTable.CachedString3437() + gameObject.name + StringTable.CachedString3438() + teamHero.GetComponent<HeroManager>().gameObject.name + StringTable.CachedString3439());
+        Debug.Log(StringTable.CachedString3437() + gameObject.name + StringTable.CachedString3438() + teamHero.name + StringTable.CachedString3439());
         if (teamHero.GetComponent<HeroManager>().heroUnit.teamId == -1)
         {
             MainController.Instance.teamManager.CreateTeam(teamHero);
@@ -1441,7 +1427,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
 
     void TickAge()
     {
-        if (GameTime.CurrentTime - heroUnit.born_time >= 86400) // 如果当前时间-出生时间大于一天，年龄+1，重置出生时间
+        if (GameTime.CurrentTime - heroUnit.born_time >= GameTime.SecondsPerGameDay) // 如果当前时间-出生时间大于一天，年龄+1，重置出生时间
         {
             heroUnit.age++;
             SteamAchievementMng.Instance.CheckHeroAge(heroUnit.age);

@@ -9,7 +9,6 @@ public class HeroPatrolState : HeroStateBase
 
     private Vector3 posNow = new Vector3();
     private Vector3 posNext = new Vector3();
-    private Vector3 posTemp = new Vector3();
     private Vector3[] allPoints = new Vector3[2];
 
     private bool isPatrol = false;
@@ -105,8 +104,7 @@ public class HeroPatrolState : HeroStateBase
                     idleTime = Random.Range(1f, 2f);
                     walkOrIdle++;
                     waitForMove = 10f;
-                    (posTemp, posNow) = (posNow, posNext);
-                    posNext = posTemp;
+                    (posNow, posNext) = (posNext, posNow);
                 }
 
             }

@@ -890,7 +890,7 @@ public class BarHeroManager : MonoBehaviour
         }
 
         // 上祭坛后判断是否从阁楼上下来
-        if (success && hero.heroUnit.isInHouse && hero.LeaveHouse(true, false))
+        if (hero.heroUnit.isInHouse && hero.LeaveHouse(true, false))
         {
             // 从阁楼上下来后，排除layer 8的碰撞检测
             Collider heroCol = hero.GetComponent<Collider>();

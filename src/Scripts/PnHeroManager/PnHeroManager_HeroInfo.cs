@@ -116,7 +116,6 @@ public class PnHeroInfo : MonoBehaviour
 
     private bool isBlessCountHovered = false;
     private CanvasGroup canvasGroup;
-    private bool isShow;
     private InfoMouseEvent genePointerHandler;
     private Image blessCountImage;
     private bool _isGenePointerHandlerInitialized;
@@ -160,7 +159,6 @@ public class PnHeroInfo : MonoBehaviour
         canvasGroup.alpha = 0f;
         canvasGroup.interactable = false;
         canvasGroup.blocksRaycasts = false;
-        isShow = true;
         if (blessCountImage == null)
         {
             blessCountImage = btn_bless.GetComponent<Image>();
@@ -323,7 +321,7 @@ public class PnHeroInfo : MonoBehaviour
         }
         #endregion
         #region 岁数
-        string age = cur_hero.heroUnit.age >= 999 ? $"∞" : cur_hero.heroUnit.age.ToString();
+        string age = cur_hero.heroUnit.age >= 999 ? "∞" : cur_hero.heroUnit.age.ToString();
         if (age != shownAge)
         {
             heroAge.GetComponent<TextMeshProUGUI>().text = $"{age} {MainController.Instance.i18N_Controller.I18N_Get("cs_22038", null)}";
@@ -856,7 +854,7 @@ public class PnHeroInfo : MonoBehaviour
         {
             return;
         }
-        if (canEnter && cur_hero.heroUnit.isInHouse && cur_hero.LeaveHouse(true, false))
+        if (cur_hero.heroUnit.isInHouse && cur_hero.LeaveHouse(true, false))
         {
             Collider col = cur_hero.GetComponent<Collider>();
             if (col != null)
@@ -907,7 +905,7 @@ public class PnHeroInfo : MonoBehaviour
         {
             UnityEngine.Debug.LogError(StringTable.trn());
         }
-        UIController.Instance.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(MainController.Instance.i18N_Controller.I18N_Get("40064", null), StringTable.jad(), new Action(onBtnBury), null, 510f);
+        UIController.Instance.pnPopupComfirm.GetComponent<PnPopupComfirm>().Show(MainController.Instance.i18N_Controller.I18N_Get("40064", null), StringTable.jad(), onBtnBury, null, 510f);
     }
 
     private void onBtnBury()

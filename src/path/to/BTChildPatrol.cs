@@ -25,8 +25,6 @@ public class BTChildPatrol : Action
     private float patrolTimeout = 10f;
     private int moveDirection = 1;
 
-    public BTChildPatrol() { }
-
     public override void OnStart()
     {
         maxTurns = Random.Range(3, 7);
@@ -59,17 +57,17 @@ public class BTChildPatrol : Action
             TargetPoint.Value = patrolPoints[1];
             OtherPoint.Value = patrolPoints[0];
         }
-        base.GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxq());
-        base.GetComponent<Collider>().excludeLayers = (LayerMask)768;
+        GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxq());
+        GetComponent<Collider>().excludeLayers = 768;
     }
 
     public override TaskStatus OnUpdate()
     {
-        if (base.GetComponent<HeroManager>().heroUnit.isWaitToRegister)
+        if (GetComponent<HeroManager>().heroUnit.isWaitToRegister)
         {
-            base.GetComponent<HeroManager>().ShowRegisterBubble();
+            GetComponent<HeroManager>().ShowRegisterBubble();
         }
-        if (base.GetComponent<HeroManager>().heroUnit.isInHouse)
+        if (GetComponent<HeroManager>().heroUnit.isInHouse)
         {
             Debug.Log(Strings.StringTable.bxr());
             return TaskStatus.Success;
@@ -110,7 +108,7 @@ public class BTChildPatrol : Action
         {
             if (patrolStep == -1)
             {
-                base.GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
+                GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
                 idleTimer -= Time.deltaTime;
                 if (idleTimer <= 0f)
                 {
@@ -121,7 +119,7 @@ public class BTChildPatrol : Action
             }
             if (Vector3.Distance(transform.position, new Vector3(TargetPoint.Value.x, transform.position.y, transform.position.z)) < 5f)
             {
-                base.GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
+                GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
                 idleTimer -= Time.deltaTime;
                 if (idleTimer <= 0f)
                 {
@@ -136,8 +134,8 @@ public class BTChildPatrol : Action
             else
             {
                 if (TargetPoint.Value.x > transform.position.x) { moveDirection = 1; } else { moveDirection = -1; }
-                base.GetComponent<Rigidbody>().velocity = new Vector3(moveDirection * base.GetComponent<HeroManager>().heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, base.GetComponent<Rigidbody>().velocity.y, 0f);
-                base.GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxq());
+                GetComponent<Rigidbody>().velocity = new Vector3(moveDirection * GetComponent<HeroManager>().heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
+                GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxq());
                 if (transform.position.x < TargetPoint.Value.x)
                 {
                     transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(1f, 1f, 1f);
@@ -168,8 +166,8 @@ public class BTChildPatrol : Action
         if (isResting)
         {
             restTimer += Time.deltaTime;
-            base.GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
-            base.GetComponent<Rigidbody>().velocity = new Vector3(0f, base.GetComponent<Rigidbody>().velocity.y, 0f);
+            GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
+            GetComponent<Rigidbody>().velocity = new Vector3(0f, GetComponent<Rigidbody>().velocity.y, 0f);
             if (restTimer >= restDuration)
             {
                 isResting = false;
@@ -212,12 +210,12 @@ public class BTChildPatrol : Action
                 followSide = -1;
             }
         }
-        float b = base.GetComponent<HeroManager>().heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 2.7f;
+        float b = GetComponent<HeroManager>().heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 2.7f;
         Vector3 c = (a - transform.position).normalized;
         if (Vector3.Distance(transform.position, a) > 5f)
         {
-            base.GetComponent<Rigidbody>().velocity = new Vector3(c.x * b * Time.fixedDeltaTime * 450f, base.GetComponent<Rigidbody>().velocity.y, 0f);
-            base.GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxq());
+            GetComponent<Rigidbody>().velocity = new Vector3(c.x * b * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
+            GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxq());
             if (c.x > 0f)
             {
                 transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(1f, 1f, 1f);
@@ -229,7 +227,7 @@ public class BTChildPatrol : Action
         }
         else
         {
-            base.GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
+            GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
         }
         return TaskStatus.Running;
     }
@@ -237,7 +235,7 @@ public class BTChildPatrol : Action
     private GameObject FindFollowTarget()
     {
         GameObject a = null;
-        string b = base.GetComponent<HeroManager>().heroUnit.id;
+        string b = GetComponent<HeroManager>().heroUnit.id;
         foreach (GameObject f in TownMng.Instance.heros)
         {
             if (f == null || f == gameObject)

@@ -20,15 +20,9 @@ public class FriendshipMng : MonoBehaviour
         }
         else
         {
-            Debug.Log($"FriendshipMng: Awake");
+            Debug.Log("FriendshipMng: Awake");
             Destroy(gameObject);
         }
-    }
-
-    // Update is called once per frame
-    void Update()
-    {
-        
     }
 
     public static FriendshipMng GetInstance()
@@ -48,9 +42,7 @@ public class FriendshipMng : MonoBehaviour
 
     public GameObject SpawnEggWithParents(string parent1Genes, string parent2Genes, string parent1Quality, string parent2Quality, Vector3 pos, float parent1Age, float parent2Age, bool isParent1Rare, bool isParent2Rare)
     {
-        string monster1Gene = parent1Genes;
-        string monster2Gene = parent2Genes;
-        string result = CombineGenes(monster1Gene, monster2Gene);
+        string result = CombineGenes(parent1Genes, parent2Genes);
         Debug.Log($"EGG_INFO: FriendshipMng - CreateEgg: child_monster_eggID = {result}");
         GameObject egg = null;
 
@@ -148,9 +140,7 @@ public class FriendshipMng : MonoBehaviour
 
     public GameObject SpawnEggWithGenes(string parent1Genes, string parent2Genes, string parent1Quality, string parent2Quality, Vector3 pos, float parent1Age, float parent2Age, bool isParent1Rare, bool isParent2Rare)
     {
-        string monster1Gene = parent1Genes;
-        string monster2Gene = parent2Genes;
-        string result = CombineGenes(monster1Gene, monster2Gene);
+        string result = CombineGenes(parent1Genes, parent2Genes);
         Debug.Log($"EGG_INFO: FriendshipMng - CreateEgg_3: child_monster_eggID = {result}");
         GameObject egg = null;
 
@@ -183,9 +173,7 @@ public class FriendshipMng : MonoBehaviour
 
     public GameObject SpawnEggWithTraits(string parent1Genes, string parent2Genes, string parent1Quality, string parent2Quality, Vector3 pos, float parent1Age, float parent2Age, bool isParent1Rare, bool isParent2Rare)
     {
-        string monster1Gene = parent1Genes;
-        string monster2Gene = parent2Genes;
-        string result = CombineGenes(monster1Gene, monster2Gene);
+        string result = CombineGenes(parent1Genes, parent2Genes);
         Debug.Log($"EGG_INFO: FriendshipMng - CreateEgg_4: child_monster_eggID = {result}");
         GameObject egg = null;
 
@@ -218,7 +206,7 @@ public class FriendshipMng : MonoBehaviour
 
     private string CombineGenes(string first, string second)
     {
-        return new string(new System.Collections.Generic.HashSet<char>(first + second).ToArray());
+        return new string(new HashSet<char>(first + second).ToArray());
     }
 
     public void ClearFriendships()

@@ -32,8 +32,6 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
     private GameObject cachedTarget;
 
     private bool showGenesOnHover = false;
-    private float rightPressTimer = 0f;
-    private const float RIGHT_PRESS_INTERVAL = 0.3f;  // 长按右键检测间隔
     private float hpSliderTimer = 0f;  // HP滑动条更新计时器
     private const float HP_SLIDER_UPDATE_INTERVAL = 0.1f;  // HP滑动条更新频率降低至每0.1秒
 
@@ -59,7 +57,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
             // 设置默认图片
             if (img != null)
             {
-                Image image = img.GetComponent<Image>(); ;
+                Image image = img.GetComponent<Image>();
                 if (image != null)
                 {
                     image.sprite = Resources.Load<Sprite>("ArtRes/Unit/Portraits/MA40");
@@ -114,7 +112,7 @@ public class BtnPortrait : MonoBehaviour, IDragHandler, IBeginDragHandler
         
         if (img != null)
         {
-            Image image = img.GetComponent<Image>(); ;
+            Image image = img.GetComponent<Image>();
             if (image != null)
             {
                 image.sprite = Resources.Load<Sprite>("ArtRes/Unit/Portraits/MA40");

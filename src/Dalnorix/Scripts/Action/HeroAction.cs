@@ -54,8 +54,6 @@ public class HeroAction : MonoBehaviour
             return;
         }
         GameObject obj = Instantiate(minionPrefab, transform.position, transform.rotation, MainController.Instance.GameScene.transform.Find("BulletContainer"));
-        obj.transform.parent = MainController.Instance.GameScene.transform.Find("BulletContainer");
-        obj.transform.position = transform.position;
         if (transform.Find(Strings.StringTable.BodyChildName()).localScale.x > 0)
         {
             obj.transform.position += new Vector3(65f, 0, 0);
@@ -65,7 +63,6 @@ public class HeroAction : MonoBehaviour
             obj.transform.position += new Vector3(-65f, 0, 0);
         }
 
-        int minion_num = GetComponent<HeroManager>().minions.Count;
         //设置小怪属性
         float attack = GetComponent<HeroManager>().heroUnit.GetAddAttack("minion") * 0.8f;
         obj.GetComponent<MinionManager>().InitializeMinion(GetComponent<HeroManager>().heroUnit.hp * 0.6f, attack, GetComponent<HeroManager>());
@@ -81,7 +78,7 @@ public class HeroAction : MonoBehaviour
         {
             // 计算子弹批次
             float division = bullet_num + GetComponent<HeroManager>().heroUnit.GetAddBulletNum();
-            float offset = 1f + (i - division / 2) * 0.4f * branching_factor * ((float)3 / division) + Random.Range(-0.3f, 0.3f);
+            float offset = 1f + (i - division / 2) * 0.4f * branching_factor * (3f / division) + Random.Range(-0.3f, 0.3f);
             StartCoroutine(GunAttack(offset, 0.1f * i, Mathf.Pow(0.65f, i)));
         }
     }

@@ -83,6 +83,6 @@ public class BTFightBlade : Action
             Debug.Log(Strings.StringTable.caa());
         }
 
-        AttackDistance = (SharedFloat)GetComponent<HeroManager>().heroUnit.attackRange;
+        AttackDistance = GetComponent<HeroManager>().heroUnit.attackRange;
     }
 }

@@ -72,7 +72,7 @@ public class WaitToRegisterState : HeroStateBase
 			return;
 		}
 		searchTimer += Time.deltaTime;
-		if (!(searchTimer >= searchInterval))
+		if (searchTimer < searchInterval)
 		{
 			Patrol();
 			return;
@@ -81,7 +81,7 @@ public class WaitToRegisterState : HeroStateBase
 		GameObject[] buildings = TownMng.Instance.buildings.ToArray();
 		foreach (GameObject building in buildings)
 		{
-			if (!(building == null))
+			if (building != null)
 			{
 				BuildingController component = building.GetComponent<BuildingController>();
 				if (component != null && component.HasFreeSlot() && component.CanHeroEnter(heroManager.gameObject))
@@ -139,7 +139,7 @@ public class WaitToRegisterState : HeroStateBase
 			{
 				direction = -1;
 			}
-			heroManager.GetComponent<Rigidbody>().velocity = new Vector3((float)direction * heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, heroManager.GetComponent<Rigidbody>().velocity.y, 0f);
+			heroManager.GetComponent<Rigidbody>().velocity = new Vector3(direction * heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, heroManager.GetComponent<Rigidbody>().velocity.y, 0f);
 			heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
 			if (heroManager.transform.position.x < currentTarget.x)
 			{
@@ -174,7 +174,7 @@ public class WaitToRegisterState : HeroStateBase
 	private void MoveTowards(Vector3 a)
 	{
 		int num = ((a.x > heroManager.transform.position.x) ? 1 : (-1));
-		heroManager.GetComponent<Rigidbody>().velocity = new Vector3((float)num * heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, heroManager.GetComponent<Rigidbody>().velocity.y, 0f);
+		heroManager.GetComponent<Rigidbody>().velocity = new Vector3(num * heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, heroManager.GetComponent<Rigidbody>().velocity.y, 0f);
 		heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
 		heroManager.transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(num, 1f, 1f);
 	}

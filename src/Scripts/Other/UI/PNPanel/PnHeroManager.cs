@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -522,11 +521,7 @@ public class PnHeroManager : MonoBehaviour,
         if (loopScrollRect == null)
             return;
         
-        FieldInfo contentField = typeof(UnityEngine.UI.LoopScrollRectBase).GetField("m_Content", BindingFlags.NonPublic | BindingFlags.Instance);
-        if (contentField == null)
-            return;
-        
-        RectTransform content = contentField.GetValue(loopScrollRect) as RectTransform;
+        RectTransform content = loopScrollRect.content;
         if (content == null)
             return;
         
@@ -757,11 +752,7 @@ public class PnHeroManager : MonoBehaviour,
     {
         yield return null;
         
-        FieldInfo contentField = typeof(UnityEngine.UI.LoopScrollRectBase).GetField("m_Content", BindingFlags.NonPublic | BindingFlags.Instance);
-        if (contentField == null)
-            yield break;
-        
-        RectTransform content = contentField.GetValue(loopScrollRect) as RectTransform;
+        RectTransform content = loopScrollRect.content;
         if (content == null)
             yield break;
         
@@ -798,17 +789,7 @@ public class PnHeroManager : MonoBehaviour,
     /// <param name="loopScrollRect">循环滚动视图组件</param>
     private void UpdateVisibleObjects(LoopScrollRect loopScrollRect)
     {
-        FieldInfo contentField = typeof(UnityEngine.UI.LoopScrollRectBase).GetField("m_Content", BindingFlags.NonPublic | BindingFlags.Instance);
-        if (contentField == null)
-        {
-            if (gameObject.activeInHierarchy && enabled && item != null)
-            {
-                loopScrollRect.RefillCells(0, 0f);
-            }
-            return;
-        }
-        
-        RectTransform content = contentField.GetValue(loopScrollRect) as RectTransform;
+        RectTransform content = loopScrollRect.content;
         if (content == null)
         {
             return;

@@ -36,10 +36,6 @@ public class HeroCombatState : HeroStateBase
         this.stopTime = false;
         this.shieldScanTimer = 0f;
         this.monsterInView = true;
-        if (this.heroManager.attackType == AbilityKind.heal || this.heroManager.attackType == AbilityKind.shield)
-        {
-            this.heroManager.GetComponent<CapsuleCollider>().excludeLayers = 1 << 8;
-        }
     }
 
     public HeroCombatState(FSM fsm)
@@ -291,13 +287,12 @@ public class HeroCombatState : HeroStateBase
                 this.shieldScanTimer = 0f;
                 Collider[] array = Physics.OverlapSphere(this.heroManager.transform.position, this.heroManager.heroUnit.patrolView);
                 bool flag = false;
-                Collider[] array2 = array;
-                for (int i = 0; i < array2.Length; i++)
+                for (int i = 0; i < array.Length; i++)
                 {
-                    if (array2[i].gameObject.CompareTag(StringTable.StringAt1201()))
+                    if (array[i].gameObject.CompareTag(StringTable.StringAt1201()))
                     {
-                        MonsterManager component = array2[i].gameObject.GetComponent<MonsterManager>();
-                        if (!(component == null) && !component.isGrab && !component.monsterUnit.isDead && !component.monsterUnit.isSlave)
+                        MonsterManager component = array[i].gameObject.GetComponent<MonsterManager>();
+                        if (component != null && !component.isGrab && !component.monsterUnit.isDead && !component.monsterUnit.isSlave)
                         {
                             flag = true;
                             break;

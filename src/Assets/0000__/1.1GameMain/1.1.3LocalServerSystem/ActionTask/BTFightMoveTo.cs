@@ -34,7 +34,7 @@ public class BTFightMoveTo : Action
         {
             target = null;
         }
-        MoveSpeed = (SharedFloat)GetComponent<HeroManager>().heroUnit.GetValue(Strings.StringTable.GetString293());
+        MoveSpeed = GetComponent<HeroManager>().heroUnit.GetValue(Strings.StringTable.GetString293());
 
         timeout = 3;
 

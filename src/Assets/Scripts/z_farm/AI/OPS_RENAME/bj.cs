@@ -19,13 +19,11 @@ public class HeroFightReadyState : HeroStateBase
     public void OnEnter()
     {
         this.brain.isWorking = true;
-        bool flag = this.heroManager.target != null;
-        if (flag)
+        if (this.heroManager.target != null)
         {
             this.target = this.heroManager.target;
         }
-        bool flag2 = this.target == null;
-        if (flag2)
+        if (this.target == null)
         {
             UnityEngine.Debug.Log(Strings.StringTable.CachedString2896());
             this.hfsm.ChangeState(NpcBehavior.patrol);
@@ -47,43 +45,36 @@ public class HeroFightReadyState : HeroStateBase
         }
         else
         {
-            bool flag2 = this.target.TryGetComponent(out MonsterManager monsterManager2);
-            if (flag2)
+            if (this.target.TryGetComponent(out MonsterManager monsterManager2))
             {
-                bool flag3 = monsterManager2.afw.currentState == monsterManager2.afw.states[MonsterState.grab];
-                if (flag3)
+                if (monsterManager2.afw.currentState == monsterManager2.afw.states[MonsterState.grab])
                 {
                     this.heroManager.target = null;
                     this.hfsm.ChangeState(NpcBehavior.patrol);
                     return false;
                 }
-                bool heroHealth2 = monsterManager2.monsterUnit.isDead;
-                if (heroHealth2)
+                if (monsterManager2.monsterUnit.isDead)
                 {
                     this.heroManager.target = null;
                     this.hfsm.ChangeState(NpcBehavior.patrol);
                     return false;
                 }
             }
-            bool flag4 = this.target.TryGetComponent(out HeroManager heroManager);
-            if (flag4)
+            if (this.target.TryGetComponent(out HeroManager heroManager))
             {
-                bool heroHealth = heroManager.heroUnit.isInHouse;
-                if (heroHealth)
+                if (heroManager.heroUnit.isInHouse)
                 {
                     this.heroManager.target = null;
                     this.hfsm.ChangeState(NpcBehavior.patrol);
                     return false;
                 }
-                bool flag5 = this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.StringAt761());
-                if (flag5)
+                if (this.heroManager.attackType == AbilityKind.heal && heroManager.heroUnit.hp >= heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.StringAt761()))
                 {
                     this.heroManager.target = null;
                     this.hfsm.ChangeState(NpcBehavior.patrol);
                     return false;
                 }
-                bool flag6 = this.heroManager.attackType == AbilityKind.shield && heroManager.heroUnit.isDead;
-                if (flag6)
+                if (this.heroManager.attackType == AbilityKind.shield && heroManager.heroUnit.isDead)
                 {
                     this.heroManager.target = null;
                     this.hfsm.ChangeState(NpcBehavior.patrol);
@@ -114,13 +105,11 @@ public class HeroFightReadyState : HeroStateBase
     public void OnStart()
     {
         this.brain.isWorking = true;
-        bool flag = this.heroManager.target != null;
-        if (flag)
+        if (this.heroManager.target != null)
         {
             this.target = this.heroManager.target;
         }
-        bool flag2 = this.target == null;
-        if (flag2)
+        if (this.target == null)
         {
             UnityEngine.Debug.Log(Strings.StringTable.CachedString2897());
             this.hfsm.ChangeState(NpcBehavior.patrol);
@@ -142,26 +131,22 @@ public class HeroFightReadyState : HeroStateBase
         }
         else
         {
-            bool flag2 = this.target.TryGetComponent(out MonsterManager monsterManager2);
-            if (flag2)
+            if (this.target.TryGetComponent(out MonsterManager monsterManager2))
             {
                 if (monsterManager2.afw.currentState == monsterManager2.afw.states[MonsterState.grab])
                 {
                     UnityEngine.Debug.Log(Strings.StringTable.bzs() + this.target.name + Strings.StringTable.bzt());
                     return false;
                 }
-                bool flag3 = monsterManager2.monsterUnit.isDead;
-                if (flag3)
+                if (monsterManager2.monsterUnit.isDead)
                 {
                     UnityEngine.Debug.LogWarning(Strings.StringTable.bzs() + this.target.name + Strings.StringTable.ccq());
                     return false;
                 }
             }
-            bool flag4 = this.target.TryGetComponent(out HeroManager heroManager);
-            if (flag4)
+            if (this.target.TryGetComponent(out HeroManager heroManager))
             {
-                bool heroHealth = heroManager.heroUnit.isInHouse;
-                if (heroHealth)
+                if (heroManager.heroUnit.isInHouse)
                 {
                     UnityEngine.Debug.Log(Strings.StringTable.bzs() + this.target.name + Strings.StringTable.bzu());
                     return false;
@@ -201,8 +186,7 @@ public class HeroFightReadyState : HeroStateBase
     {
         if (!this.isReady)
         {
-            bool flag = this.TryBeginReady();
-            if (flag)
+            if (this.TryBeginReady())
             {
                 this.isReady = true;
                 this.readyStartTime = UnityEngine.Time.time;
@@ -215,8 +199,7 @@ public class HeroFightReadyState : HeroStateBase
         }
         else
         {
-            bool flag2 = this.IsReadyOver();
-            if (flag2)
+            if (this.IsReadyOver())
             {
                 this.hfsm.ChangeState(NpcBehavior.fight);
             }
@@ -226,13 +209,11 @@ public class HeroFightReadyState : HeroStateBase
     public void OnResume()
     {
         this.brain.isWorking = true;
-        bool flag = this.heroManager.target != null;
-        if (flag)
+        if (this.heroManager.target != null)
         {
             this.target = this.heroManager.target;
         }
-        bool flag2 = this.target == null;
-        if (flag2)
+        if (this.target == null)
         {
             UnityEngine.Debug.Log(Strings.StringTable.CachedString2898());
             this.hfsm.ChangeState(NpcBehavior.patrol);
@@ -247,8 +228,7 @@ public class HeroFightReadyState : HeroStateBase
     {
         if (!this.isReady)
         {
-            bool flag = this.TryBeginReady();
-            if (flag)
+            if (this.TryBeginReady())
             {
                 this.isReady = true;
                 this.readyStartTime = UnityEngine.Time.time;
@@ -261,8 +241,7 @@ public class HeroFightReadyState : HeroStateBase
         }
         else
         {
-            bool flag2 = this.IsReadyOver();
-            if (flag2)
+            if (this.IsReadyOver())
             {
                 this.hfsm.ChangeState(NpcBehavior.fight);
             }
@@ -282,8 +261,7 @@ public class HeroFightReadyState : HeroStateBase
     {
         if (!this.isReady)
         {
-            bool flag = this.TryBeginReady();
-            if (flag)
+            if (this.TryBeginReady())
             {
                 this.isReady = true;
                 this.readyStartTime = UnityEngine.Time.time;
@@ -296,8 +274,7 @@ public class HeroFightReadyState : HeroStateBase
         }
         else
         {
-            bool flag2 = this.IsReadyOver();
-            if (flag2)
+            if (this.IsReadyOver())
             {
                 this.hfsm.ChangeState(NpcBehavior.fight);
             }
@@ -307,13 +284,11 @@ public class HeroFightReadyState : HeroStateBase
     public void OnWake()
     {
         this.brain.isWorking = true;
-        bool flag = this.heroManager.target != null;
-        if (flag)
+        if (this.heroManager.target != null)
         {
             this.target = this.heroManager.target;
         }
-        bool flag2 = this.target == null;
-        if (flag2)
+        if (this.target == null)
         {
             UnityEngine.Debug.Log(Strings.StringTable.CachedString2899());
             this.hfsm.ChangeState(NpcBehavior.patrol);
@@ -327,13 +302,11 @@ public class HeroFightReadyState : HeroStateBase
     public void OnRestart()
     {
         this.brain.isWorking = true;
-        bool flag = this.heroManager.target != null;
-        if (flag)
+        if (this.heroManager.target != null)
         {
             this.target = this.heroManager.target;
         }
-        bool flag2 = this.target == null;
-        if (flag2)
+        if (this.target == null)
         {
             UnityEngine.Debug.Log(Strings.StringTable.caa());
             this.hfsm.ChangeState(NpcBehavior.patrol);

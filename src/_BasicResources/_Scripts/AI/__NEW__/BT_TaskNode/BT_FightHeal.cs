@@ -93,6 +93,6 @@ public class BTFightHeal : Action
             Debug.Log("BTFightHeal会在目标死亡后死亡");
         }
 
-        HealValue = (SharedFloat)GetComponent<HeroManager>().heroUnit.GetAttr(Strings.StringTable.GetString294());
+        HealValue = GetComponent<HeroManager>().heroUnit.GetAttr(Strings.StringTable.GetString294());
     }
 }

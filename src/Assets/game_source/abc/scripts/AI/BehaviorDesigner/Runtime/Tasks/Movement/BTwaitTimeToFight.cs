@@ -11,10 +11,6 @@ public class BTwaitTimeToFight : Action
     private float PauseTime;
     private float timer = 1f;
 
-    public BTwaitTimeToFight()
-    {
-    }
-
     public override void OnReset()
     {
         timer = 1f / GetComponent<HeroManager>().heroUnit.attackSpeed;
