@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using CSVTool;
 
 // The defense waves (DefenseData), keyed by defense id: the monsters (one "id,level,weight" a line), spawn rate,
-// amount, duration, crystal hp, reward, and the crystal's bonus.
+// amount, duration, crystal hp (also its max hp) and reward.
 public static class TownFormulas
 {
     private static readonly CsvTable<Row> table = new CsvTable<Row>("Data/TownFormulas");
@@ -22,6 +22,6 @@ public static class TownFormulas
         public string GetCrystalHp() => Cell("crystal_hp");
         public string GetDropId() => Cell("drop_id");
         public string GetDropCount() => Cell("drop_count");
-        public string GetValue() => Cell("bonus");
+        public string GetValue() => Cell("crystal_hp");
     }
 }

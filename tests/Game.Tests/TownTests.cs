@@ -132,6 +132,10 @@ namespace Game.Tests
             game.Frames(120);                                               // the crystal lands by the altar after 3.5 s
             var crystal = Town.crystal.GetComponent<DefenseEgg>();
             Assert.Equal(1000f, crystal.heroUnit.hp);
+            var bar = UnityEngine.Object.FindObjectOfType<pnCrystalHp>();
+            crystal.heroUnit.hp = 750f;
+            game.Frames(1);
+            Assert.Equal(0.75f, bar.slider.value, 3);                       // its bar shows what is left of its 1000
             crystal.heroUnit.hp = 1e6f;                                     // it holds
             var firstSeenX = new Dictionary<GameObject, float>();           // where each wave monster comes in
             FramesUntil(game, () =>
