@@ -328,8 +328,10 @@ namespace Game.Tests
             game.Frames(1);
             Assert.True(bar == null);
             Assert.True(game.Until(() => boss == null, 60));
-            var loot = TownMng.Instance.items.Skip(items).Select(i => i.GetComponent<ItemManager>().itemUnit.itemID).ToArray();
+            var dropped = TownMng.Instance.items.Skip(items).Select(i => i.GetComponent<ItemManager>().itemUnit).ToArray();
+            var loot = dropped.Select(i => i.itemID).ToArray();
             Assert.All(MonsterDataLookup.Get("BossFlower").GetDropItemId().Split('|'), id => Assert.Contains(id, loot));    // their rates are 1000 per mille
+            Assert.All(dropped, item => Assert.True(item.Quantity >= 1));
         }
 
         [Fact]
