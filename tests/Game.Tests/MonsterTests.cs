@@ -256,6 +256,8 @@ namespace Game.Tests
             var fruit = TownMng.Instance.items.Skip(items).Select(i => i.GetComponent<ItemManager>().itemUnit.itemID).ToArray();
             Assert.Equal(3, fruit.Length);
             Assert.All(fruit, id => Assert.Contains(id, new[] { "20020", "20030", "20031" }));
+            fox.TakeDamage(fox.monsterUnit.maxHp / 6f, FirstHero.gameObject);       // down to two thirds: 80%, 75% and 70% passed
+            Assert.Equal(6, TownMng.Instance.items.Count - items);
         }
 
         [Fact]

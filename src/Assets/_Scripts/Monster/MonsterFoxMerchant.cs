@@ -101,7 +101,7 @@ public class MonsterFoxMerchant : MonsterManager
                 SpawnRandomFruit();
             }
             // 更新记录的血量比例（按对齐到最近阈值）
-            prevBossHpRatio = Mathf.Floor(currentBossHpRatio / thresholdStep) * thresholdStep;
+            prevBossHpRatio -= thresholdsPassed * thresholdStep;   // the last threshold passed
         }
     }
 
