@@ -261,6 +261,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWoundedFoxMerchantPaysOnlyItsNextFruitAfterARelaunch()
+        {
+            var first = Town();
+            var fox = Spawn("FoxMerchant", new Vector3(300, 5, 0));
+            first.Frames(2);
+            fox.TakeDamage(fox.monsterUnit.maxHp / 6f, FirstHero.gameObject);       // 95%, 90% and 85% paid
+            using var game = Relaunch.Again(first);
+            game.Frames(2);
+            fox = TownMng.Instance.monsters.Select(m => m.GetComponent<MonsterManager>()).Single(m => m.monsterID == "FoxMerchant");
+            int items = TownMng.Instance.items.Count;
+            fox.TakeDamage(fox.monsterUnit.maxHp / 6f, FirstHero.gameObject);       // 80%, 75% and 70%
+            Assert.Equal(3, TownMng.Instance.items.Count - items);
+        }
+
+        [Fact]
         public void FoxMerchantComesToATownOfHotLevel120WithALevel2AltarWithinItsTime()
         {
             using var game = Town();

@@ -166,6 +166,12 @@ public class MonsterFoxMerchant : MonsterManager
         }
     }
 
+    public override void RestoreFromSave(MonsterSaveData data)
+    {
+        base.RestoreFromSave(data);
+        ResetHealthRatio();     // the fruit of the health it lost before the save is paid
+    }
+
     public void ResetHealthRatio()
     {
         if (monsterUnit != null && monsterUnit.maxHp > 0)
