@@ -34,7 +34,7 @@ public class PlayerController : MonoBehaviour
             return;
         }
         HeroManager hero = Under<HeroManager>(null);
-        if (hero != null && !hero.heroUnit.isInHouse && !hero.heroUnit.isInBar)
+        if (hero != null && !hero.heroUnit.isInHouse && !hero.heroUnit.isInBar && !hero.heroUnit.isCrystal)
         {
             mouseDownHero = hero.gameObject;
             hero.BeginMouseHold(false);

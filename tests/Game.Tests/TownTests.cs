@@ -136,6 +136,8 @@ namespace Game.Tests
             crystal.heroUnit.hp = 750f;
             game.Frames(1);
             Assert.Equal(0.75f, bar.slider.value, 3);                       // its bar shows what is left of its 1000
+            game.Input.Click(crystal.name);                                 // not a hero to select
+            Assert.Empty(game.GameErrors);
             crystal.heroUnit.hp = 1e6f;                                     // it holds
             var firstSeenX = new Dictionary<GameObject, float>();           // where each wave monster comes in
             FramesUntil(game, () =>
