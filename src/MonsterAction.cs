@@ -287,7 +287,7 @@ public class MonsterAction : MonoBehaviour {
     private bool BackOrFrontCheck(GameObject obj) {
         if (obj.GetComponent<HeroManager>() != null) {
             Transform target;
-            if ((target = obj.transform.Find("Graphic/attack_point1")) != null) {
+            if ((target = obj.transform.Find(StringTable.BodyChildName())) != null) {
                 return target.localScale.x > 0;
             }
         } else if (obj.GetComponent<MonsterManager>() != null) {

@@ -352,6 +352,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheVampireTeleportsBehindTheHeroItPicked()
+        {
+            using var game = Town();
+            var hero = FirstHero;
+            var vampire = Spawn("BossVampire", hero.transform.position + new Vector3(100, 5, 0));
+            game.Frames(1);
+            hero.transform.Find("Body").localScale = Vector3.one;                   // facing right, towards the vampire
+            var action = vampire.GetComponent<MonsterAction>();
+            action.teleportObj = hero.gameObject;
+            action.TeleportToBack();                                                // its clip's event
+            Assert.Equal(hero.transform.position.x - 30f, vampire.transform.position.x, 1);
+        }
+
+        [Fact]
         public void MonsterTasksChaseAndHitOnABehaviorTree()
         {
             using var game = Town();
