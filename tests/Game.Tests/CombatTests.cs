@@ -97,6 +97,33 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
+        // A ranged hero's bullet bursts on its target; the burst hits each monster in it once, though a monster has two
+        // colliders (its hit box and its body).
+        [Fact]
+        public void ARangedHerosBurstHitsEachMonsterInItOnce()
+        {
+            using var game = Fight.NewGame();
+            game.Input.Click("monsterTab");
+            game.Input.Click("toggle_auto");
+            var hero = TownMng.Instance.SpawnHero("1", Fight.Hero.transform.position + new Vector3(400f, 0f, 0f), "0", false, false).GetComponent<HeroManager>();
+            game.Frames(2);
+            hero.heroUnit.AddCappedModifier("EVA", -1f, BuffSource.SpecialAbility, "test");   // no critical hits
+            var monsters = new[] { Fight.Monster("Slime", hero.transform.position.x + 100f, 1e6f), Fight.Monster("Slime", hero.transform.position.x + 115f, 1e6f) };
+            var hits = new System.Collections.Generic.List<float>();
+            float[] hp = monsters.Select(m => m.monsterUnit.hp).ToArray();
+            for (int f = 0; f < 300; f++)
+            {
+                game.Frames(1);
+                for (int i = 0; i < 2; i++)
+                {
+                    if (monsters[i].monsterUnit.hp < hp[i]) hits.Add(hp[i] - monsters[i].monsterUnit.hp);
+                    hp[i] = monsters[i].monsterUnit.hp;
+                }
+            }
+            Assert.True(hits.Count >= 3);
+            Assert.Single(hits.Distinct());                                 // a hit's damage, once each
+        }
+
         [Fact]
         public void ACriticalHitDoublesTheDamageAndShowsTheCriticalNumber()
         {

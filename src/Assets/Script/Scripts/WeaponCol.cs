@@ -66,6 +66,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
         {
             // 傷得    
             heroObj.GetComponent<HeroManager>().AttackMonster(other.gameObject, damageFixMul);
+            collisionTriggers.Add(other.gameObject);     // a monster's second collider is the same monster
             time1 = 0;
         }
     }
