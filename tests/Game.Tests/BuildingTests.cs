@@ -334,6 +334,9 @@ namespace Game.Tests
             Assert.True(turret.data.slime_paotai_data.is_attack_time);
             Assert.True(game.Until(() => slime == null, 5));               // the turret took it in
             Assert.True(game.Until(() => target.monsterUnit.hp < 100000f, 300));
+            game.Frames(1);
+            float shell = float.Parse(turret.data.FindLevelEntry(turret.data.id, turret.data.lv).frc());
+            Assert.Equal(100000f - shell, target.monsterUnit.hp);           // one shell's damage, though a monster has two colliders
             Assert.True(game.Until(() => turret.data.slime_paotai_data.current_type == "", 300));   // spent
             Assert.Empty(game.GameErrors);
         }

@@ -208,6 +208,7 @@ public class CannonCol : MonoBehaviour {
             if (monsterManager.stateMachine == null || monsterManager.stateMachine.currentState == monsterManager.stateMachine.states[MonsterState.grab]) {
                 return;
             }
+            collidedWith.Add(otherGo);
             
             // 如果子弹已经爆炸（isDestoryed=true），对所有怪物都造成伤害
             if (isDestoryed) {
