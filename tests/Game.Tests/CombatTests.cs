@@ -125,6 +125,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AShieldHeroShieldsTheHeroBesideItWhileAMonsterIsNear()
+        {
+            using var game = Fight.NewGame();
+            var ally = Fight.Hero;
+            TownMng.Instance.SpawnHero("7", ally.transform.position + new Vector3(30f, 0f, 0f), "0", false, false);
+            game.Frames(2);
+            Fight.Monster("Slime", ally.transform.position.x + 200f, 1e6f);
+            Assert.True(game.Until(() => ally.heroUnit.IsBuffActive("shield"), 600));
+            Assert.Empty(game.GameErrors);
+        }
+
+        [Fact]
         public void ACriticalHitDoublesTheDamageAndShowsTheCriticalNumber()
         {
             using var game = Fight.NewGame();
