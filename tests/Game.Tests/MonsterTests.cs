@@ -312,12 +312,14 @@ namespace Game.Tests
             Assert.Contains(waits, wait => wait > 140f);    // not always at the two minutes
         }
 
-        [Fact]
-        public void ASummonersAttackBringsAMinionThatFightsItsTargetAndVanishesAfterItsLifetime()
+        [Theory]
+        [InlineData(90f)]
+        [InlineData(-90f)]                                                  // on its left the minion turns, its weapon too
+        public void ASummonersAttackBringsAMinionThatFightsItsTargetAndVanishesAfterItsLifetime(float side)
         {
             using var game = Town();
             var hero = TownMng.Instance.SpawnHero("6", FirstHero.transform.position, "0", false, false).GetComponent<HeroManager>();    // a summoner, as an egg hatches one
-            var monster = Spawn("GreenSlime", hero.transform.position + new Vector3(90, 5, 0));
+            var monster = Spawn("GreenSlime", hero.transform.position + new Vector3(side, 5, 0));
             game.Frames(2);
             monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
             Assert.True(game.Until(() => hero.minions.Count > 0, 150));    // the summon event of its attack clip
