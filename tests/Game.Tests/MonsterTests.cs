@@ -17,6 +17,8 @@ namespace Game.Tests
         }
 
         static PlayerController Hand => MainController.Instance.playerController;
+
+        static string Toast() => Object.FindObjectsOfType<UISceneMsg>().Last().t_msg.GetComponent<TMPro.TextMeshProUGUI>().text;
         static GenMonsterData Gen => MenuDataManager.Instance.genMonsterData;
         static HeroManager FirstHero => TownMng.Instance.heros[0].GetComponent<HeroManager>();
 
@@ -161,6 +163,7 @@ namespace Game.Tests
             game.Input.Click("btn_dif_down");
             game.Input.Click("btn_dif_down");
             Assert.Equal(1, auto.dif_level);
+            Assert.Equal("The difficulty cannot go any further.", Toast());      // at the lowest
 
             int before = TownMng.Instance.monsters.Count;
             Assert.True(game.Until(() => TownMng.Instance.monsters.Count > before, 400));
@@ -178,6 +181,7 @@ namespace Game.Tests
             TownMng.Instance.game_mode = WaveType.Boss;
             game.Input.Click("btn_clear");
             Assert.Contains(monster.gameObject, TownMng.Instance.monsters);
+            Assert.Equal("Monsters cannot be cleared during a boss or defence stage.", Toast());
             TownMng.Instance.game_mode = WaveType.Normal;
             game.Input.Click("btn_clear");
             Assert.DoesNotContain(monster.gameObject, TownMng.Instance.monsters);
