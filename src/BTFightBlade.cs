@@ -24,7 +24,7 @@ public class BTFightBlade : Action
         }
         if (target.TryGetComponent<MonsterManager>(out var mm))
         {
-            if (mm.afw.currentState == mm.afw.states[MonsterState.grab])
+            if (mm.fsm.currentState == mm.fsm.states[MonsterState.grab])
             {
                 Debug.Log(Strings.StringTable.bzs() + target.name + Strings.StringTable.bzt());
                 return TaskStatus.Failure;

@@ -75,9 +75,9 @@ public class BuffManager : MonoBehaviour
 			{
 				float num = buff.duration;
 				MonsterUnit monsterUnit = this.currentUnit as MonsterUnit;
-				if (monsterUnit != null && monsterUnit.IsImmuneBuffC(type))
+				if (monsterUnit != null && monsterUnit.IsCcBuff(type))
 				{
-					num = monsterUnit.ScaleBossStatD(type, buff.duration);
+					num = monsterUnit.ScaleBossCcDuration(type, buff.duration);
 				}
 				existingBuff.remainingTime = num;
 			}
@@ -85,9 +85,9 @@ public class BuffManager : MonoBehaviour
 		else
 		{
 			MonsterUnit monsterUnit2 = this.currentUnit as MonsterUnit;
-			if (monsterUnit2 != null && monsterUnit2.IsImmuneBuffC(type))
+			if (monsterUnit2 != null && monsterUnit2.IsCcBuff(type))
 			{
-				float duration = monsterUnit2.ScaleBossStatD(type, buff.duration);
+				float duration = monsterUnit2.ScaleBossCcDuration(type, buff.duration);
 				buff.duration = duration;
 				buff.remainingTime = duration;
 			}
@@ -122,9 +122,9 @@ public class BuffManager : MonoBehaviour
 			{
 				float num = buff.duration;
 				MonsterUnit monsterUnit = this.currentUnit as MonsterUnit;
-				if (monsterUnit != null && monsterUnit.IsImmuneBuffC(type))
+				if (monsterUnit != null && monsterUnit.IsCcBuff(type))
 				{
-					num = monsterUnit.ScaleBossStatD(type, buff.duration);
+					num = monsterUnit.ScaleBossCcDuration(type, buff.duration);
 				}
 				existingBuff.remainingTime = num;
 			}
@@ -132,9 +132,9 @@ public class BuffManager : MonoBehaviour
 		else
 		{
 			MonsterUnit monsterUnit2 = this.currentUnit as MonsterUnit;
-			if (monsterUnit2 != null && monsterUnit2.IsImmuneBuffC(type))
+			if (monsterUnit2 != null && monsterUnit2.IsCcBuff(type))
 			{
-				float duration = monsterUnit2.ScaleBossStatD(type, buff.duration);
+				float duration = monsterUnit2.ScaleBossCcDuration(type, buff.duration);
 				buff.duration = duration;
 				buff.remainingTime = duration;
 			}

@@ -31,7 +31,7 @@ public class DataRegistry
 		EntryRepository.Load();
 		ExtraTable.Load();
 		QualityDatabase.Load();
-		LevelTable2.Load();
+		GenMonsterLevelTable.Load();
 		BuffDataTable.Load();
 		BuildDataTable.Load();
 		LevelTable.Load();

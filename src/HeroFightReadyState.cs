@@ -47,7 +47,7 @@ public class HeroFightReadyState : HeroStateBase
         {
             if (this.target.TryGetComponent(out MonsterManager monsterManager2))
             {
-                if (monsterManager2.afw.currentState == monsterManager2.afw.states[MonsterState.grab])
+                if (monsterManager2.fsm.currentState == monsterManager2.fsm.states[MonsterState.grab])
                 {
                     this.heroManager.target = null;
                     this.hfsm.ChangeState(NpcBehavior.patrol);
@@ -133,7 +133,7 @@ public class HeroFightReadyState : HeroStateBase
         {
             if (this.target.TryGetComponent(out MonsterManager monsterManager2))
             {
-                if (monsterManager2.afw.currentState == monsterManager2.afw.states[MonsterState.grab])
+                if (monsterManager2.fsm.currentState == monsterManager2.fsm.states[MonsterState.grab])
                 {
                     UnityEngine.Debug.Log(Strings.StringTable.bzs() + this.target.name + Strings.StringTable.bzt());
                     return false;

@@ -94,7 +94,7 @@ public class MenuDataManager : MonoBehaviour
         }
 
         autoGenMonsterData = new AutoGenMonsterData();
-        autoGenMonsterData.LoadUniformSlots();
+        autoGenMonsterData.ResetDefaults();
 
         decorateDataList = new List<DecorateData>();
         for (int i = 0; i < MonsterDataLookup.GetAll().Count; i++)

@@ -321,7 +321,7 @@ public class MinionManager : MonoBehaviour
 		}
 		
 		minionUnit.hp -= amount;
-		RecordDynamicShaderValue();
+		FlashOnHit();
 
 		if (minionUnit.hp <= 0)
 		{
@@ -538,7 +538,7 @@ public class MinionManager : MonoBehaviour
 		}
 	}
 
-	private void RecordDynamicShaderValue()
+	private void FlashOnHit()
 	{
 		imgMaterial.SetFloat("_TakeDamageAmount", 0.8f);
 

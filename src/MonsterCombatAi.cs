@@ -121,7 +121,7 @@ public class MonsterCombatAi : HeroStateBase
 		}
 		else if (this.currentTarget.TryGetComponent(out MonsterManager other))
 		{
-			if (other.afw.currentState == other.afw.states[MonsterState.grab] || other.monsterUnit.isDead)
+			if (other.fsm.currentState == other.fsm.states[MonsterState.grab] || other.monsterUnit.isDead)
 			{
 				return false;
 			}
@@ -167,7 +167,7 @@ public class MonsterCombatAi : HeroStateBase
                         if (component3.taxStation.data.stealTotalCoin < num)
                         {
                             this.currentTarget = null;
-                            this.fsm.bht(MonsterState.patrol);
+                            this.fsm.SetState(MonsterState.patrol);
                             return true;
                         }
 						if (component3.taxStation.data.stealTotalCoin > num)
@@ -202,7 +202,7 @@ public class MonsterCombatAi : HeroStateBase
                     this.monster.GetComponent<CapsuleCollider>().excludeLayers = 768;
 				else
 					this.monster.GetComponent<CapsuleCollider>().excludeLayers = 512;
-				this.fsm.bht(MonsterState.patrol);
+				this.fsm.SetState(MonsterState.patrol);
 			}
 			return true;
 		}
@@ -231,14 +231,14 @@ public class MonsterCombatAi : HeroStateBase
 				if (component.buildingUnit.tax <= 0)
 				{
 					this.currentTarget = null;
-					this.fsm.bht(MonsterState.patrol);
+					this.fsm.SetState(MonsterState.patrol);
 					return false;
 				}
 			}
 			else if (component2 != null && component2.is_cd)
 			{
 				this.currentTarget = null;
-				this.fsm.bht(MonsterState.patrol);
+				this.fsm.SetState(MonsterState.patrol);
 				return false;
 			}
 			return true;
@@ -253,7 +253,7 @@ public class MonsterCombatAi : HeroStateBase
 				return true;
 			}
 			this.currentTarget = null;
-			this.fsm.bht(MonsterState.patrol);
+			this.fsm.SetState(MonsterState.patrol);
 			return false;
 		}
 		if (component != null && component.buildingUnit.tax > 0)
@@ -288,14 +288,14 @@ public class MonsterCombatAi : HeroStateBase
 			if (component.buildingUnit.tax <= 0)
 			{
 				this.currentTarget = null;
-				this.fsm.bht(MonsterState.patrol);
+				this.fsm.SetState(MonsterState.patrol);
 				return false;
 			}
 		}
 		else if (component2 != null && component2.is_cd)
 		{
 			this.currentTarget = null;
-			this.fsm.bht(MonsterState.patrol);
+			this.fsm.SetState(MonsterState.patrol);
 			return false;
 		}
 		return true;
@@ -375,7 +375,7 @@ public class MonsterCombatAi : HeroStateBase
 		}
 		if (this.monster.attackType == AbilityKind.range)
 		{
-			this.monster.PlayAttackAnimationDelta();
+			this.monster.StartRangedAttack();
 			return true;
 		}
 		Debug.LogError(Strings.StringTable.crb());
@@ -426,7 +426,7 @@ public class MonsterCombatAi : HeroStateBase
 		else
 		{
 			this.monster.target = null;
-			this.fsm.bht(MonsterState.patrol);
+			this.fsm.SetState(MonsterState.patrol);
 		}
 	}
 
@@ -613,7 +613,7 @@ public class MonsterCombatAi : HeroStateBase
 		}
 		if (this.monster.attackType == AbilityKind.melee)
 		{
-			this.monster.EnableWeaponColliderChecked();
+			this.monster.StartMeleeAttack();
 			return true;
 		}
 		Debug.LogError(Strings.StringTable.cne());
@@ -658,7 +658,7 @@ public class MonsterCombatAi : HeroStateBase
 		}
 		if (this.monster.attackType == AbilityKind.point_magic)
 		{
-			this.monster.PlayAttackAnimationCombo();
+			this.monster.StartMagicAttack();
 			return true;
 		}
 		Debug.LogError(Strings.StringTable.cnd());
@@ -749,20 +749,20 @@ public class MonsterCombatAi : HeroStateBase
 		if (this.currentTarget == null)
 		{
 			this.monster.target = null;
-			this.fsm.bht(MonsterState.patrol);
+			this.fsm.SetState(MonsterState.patrol);
 			return;
 		}
 		if (!this.IsTargetValid())
 		{
 			this.monster.target = null;
-			this.fsm.bht(MonsterState.patrol);
+			this.fsm.SetState(MonsterState.patrol);
 			return;
 		}
 		this.chaseTimer -= Time.deltaTime;
 		if (this.chaseTimer <= 0f)
 		{
 			this.monster.target = null;
-			this.fsm.bht(MonsterState.patrol);
+			this.fsm.SetState(MonsterState.patrol);
 			return;
 		}
 		Vector3 vector = new Vector3(this.currentTarget.transform.position.x, this.currentTarget.transform.position.y, this.monster.transform.position.z);

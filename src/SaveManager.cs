@@ -1263,7 +1263,7 @@ public class SaveManager : MonoBehaviour
         {
             if (!entry.Key.Contains(StringTable.fgm()))
             {
-                DropRecord record = MonsterDataLookup.gms(entry.Key);
+                DropRecord record = MonsterDataLookup.Get(entry.Key);
                 if (record?.gmg() != StringTable.hls())
                 {
                     if (!string.IsNullOrEmpty(record?.gmg()))
@@ -1292,7 +1292,7 @@ public class SaveManager : MonoBehaviour
             }
         }
 
-        List<DropRecord> records = MonsterDataLookup.gmu();
+        List<DropRecord> records = MonsterDataLookup.GetAll();
         for (int i = 0; i < records.Count; i++)
         {
             if (records[i].gmg() != StringTable.hls())
@@ -1754,7 +1754,7 @@ public class SaveManager : MonoBehaviour
                             monsterObject.GetComponent<MonsterManager>().AnimatorHelp.play(StringTable.cmy(), () =>
                             {
                                 monsterObject.GetComponent<CapsuleCollider>().excludeLayers = (1 << 8) | (1 << 9);
-                                monsterObject.GetComponent<MonsterManager>().DropRewardsGamma();
+                                monsterObject.GetComponent<MonsterManager>().DropRewards();
                                 UnityEngine.Object.Destroy(monsterObject.GetComponent<MonsterManager>().gameObject);
                             }, true);
                         }

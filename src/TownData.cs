@@ -88,7 +88,7 @@ public class TownData
         AccumulatedRiteCount = 0;
         AccumulatedItemId = new SerializableDictionary<string, int>();
         AccumulatedHeroIdSacrifice = new SerializableDictionary<string, int>();
-        foreach (DropRecord record in MonsterDataLookup.gmu())
+        foreach (DropRecord record in MonsterDataLookup.GetAll())
         {
             AccumulatedMonsterIdPurchaseCost[record.gkq()] = 0;
             AccumulatedMonsterIdKilled[record.gkq()] = 0;

@@ -130,7 +130,7 @@ public class DecorateSlimePaotai : DecorateController
 		bullet.GetComponent<CannonCol>().isBulletStart = true;
 		bullet.GetComponent<Rigidbody>().isKinematic = false;
 		bullet.GetComponent<BoxCollider>().enabled = true;
-		bullet.GetComponent<CannonCol>().LaunchAtTargetB(power);
+		bullet.GetComponent<CannonCol>().LaunchAtTarget(power);
 		bullet.GetComponent<CannonCol>().ShowSprite();
 	}
 

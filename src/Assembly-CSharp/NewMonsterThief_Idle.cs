@@ -4,7 +4,7 @@ using UnityEngine;
 /// 小偷怪物死亡状态：掉落荣誉奖励，并在计时结束后移除尸体
 /// </summary>
 [OPS.Obfuscator.Attribute.NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
-public class ThiefDeathState : HeroStateBase
+public class MonsterGrabState : HeroStateBase
 {
     private MonsterBrain 中文_怪物大脑;
     private MonsterFSM 中文_怪物有限状态机;
@@ -19,7 +19,7 @@ public class ThiefDeathState : HeroStateBase
             return;
         if (this.中文_怪物管理器.monsterType != MonsterKind.theif)
         {
-            this.中文_怪物有限状态机.bht(MonsterState.patrol);
+            this.中文_怪物有限状态机.SetState(MonsterState.patrol);
             return;
         }
         if (this.中文_怪物管理器.monsterUnit.isDead)
@@ -65,10 +65,10 @@ public class ThiefDeathState : HeroStateBase
             }
         }
         else
-            this.中文_怪物有限状态机.bht(MonsterState.patrol);
+            this.中文_怪物有限状态机.SetState(MonsterState.patrol);
     }
 
-    public ThiefDeathState(MonsterFSM 中文_状态机)
+    public MonsterGrabState(MonsterFSM 中文_状态机)
     {
         中文_怪物有限状态机 = 中文_状态机;
         中文_怪物管理器 = 中文_状态机.monsterManager;

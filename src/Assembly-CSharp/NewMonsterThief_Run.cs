@@ -4,7 +4,7 @@ using UnityEngine;
 /// 怪物追击状态：在限定时间内朝随机方向冲刺，超时或失去目标后回到巡逻
 /// </summary>
 [OPS.Obfuscator.Attribute.NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
-public class ChaseState : HeroStateBase
+public class MonsterEscapeState : HeroStateBase
 {
     private MonsterBrain 中文_怪物大脑;
     private MonsterFSM 中文_怪物有限状态机;
@@ -14,7 +14,7 @@ public class ChaseState : HeroStateBase
     private float 中文_计时器 = 1.5f;
     private int 中文_方向 = 1;
 
-    public ChaseState(MonsterFSM 中文_状态机)
+    public MonsterEscapeState(MonsterFSM 中文_状态机)
     {
         中文_怪物有限状态机 = 中文_状态机;
         中文_怪物管理器 = 中文_状态机.monsterManager;
@@ -64,7 +64,7 @@ public class ChaseState : HeroStateBase
         {
             中文_怪物管理器.target = null;
             this.中文_通用碰撞设置();
-            中文_怪物有限状态机.bht(MonsterState.patrol);
+            中文_怪物有限状态机.SetState(MonsterState.patrol);
         }
         else
         {
@@ -74,7 +74,7 @@ public class ChaseState : HeroStateBase
                 中文_怪物管理器.target = null;
                 中文_目标 = null;
                 this.中文_通用碰撞设置();
-                中文_怪物有限状态机.bht(MonsterState.patrol);
+                中文_怪物有限状态机.SetState(MonsterState.patrol);
             }
             else
             {

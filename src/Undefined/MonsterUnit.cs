@@ -75,7 +75,7 @@ public class MonsterUnit : MemberUnit
     #endregion
 
     #region 数据表字段
-    public string PipeStatText
+    public string DecorateDropIdText
     {
         get
         {
@@ -83,7 +83,7 @@ public class MonsterUnit : MemberUnit
         }
     }
 
-    public string FloatStatText
+    public string DecorateDropRateText
     {
         get
         {
@@ -91,7 +91,7 @@ public class MonsterUnit : MemberUnit
         }
     }
 
-    public string IntStatText
+    public string DecorateDropKillText
     {
         get
         {
@@ -161,22 +161,22 @@ public class MonsterUnit : MemberUnit
         }
     }
 
-    public string[] SplitPipeStrings()
+    public string[] GetDecorateDropIds()
     {
-        if (PipeStatText == StringTable.StringAt5036() || string.IsNullOrEmpty(PipeStatText))
+        if (DecorateDropIdText == StringTable.StringAt5036() || string.IsNullOrEmpty(DecorateDropIdText))
         {
             return new string[0];
         }
-        return PipeStatText.Split('|');
+        return DecorateDropIdText.Split('|');
     }
 
-    public float[] ParseFloatListPipe()
+    public float[] GetDecorateDropRates()
     {
-        if (FloatStatText == StringTable.StringAt5036() || string.IsNullOrEmpty(FloatStatText))
+        if (DecorateDropRateText == StringTable.StringAt5036() || string.IsNullOrEmpty(DecorateDropRateText))
         {
             return new float[0];
         }
-        string[] parts = FloatStatText.Split('|');
+        string[] parts = DecorateDropRateText.Split('|');
         float[] values = new float[parts.Length];
         for (int i = 0; i < parts.Length; i++)
         {
@@ -185,13 +185,13 @@ public class MonsterUnit : MemberUnit
         return values;
     }
 
-    public int[] ParseIntListPipe()
+    public int[] GetDecorateDropKillCounts()
     {
-        if (IntStatText == StringTable.StringAt5036() || string.IsNullOrEmpty(IntStatText))
+        if (DecorateDropKillText == StringTable.StringAt5036() || string.IsNullOrEmpty(DecorateDropKillText))
         {
             return new int[0];
         }
-        string[] parts = IntStatText.Split('|');
+        string[] parts = DecorateDropKillText.Split('|');
         int[] values = new int[parts.Length];
         for (int i = 0; i < parts.Length; i++)
         {
@@ -202,7 +202,7 @@ public class MonsterUnit : MemberUnit
     #endregion
 
     #region 初始化
-    public void InitFromRecordB(string monsterId, string monsterLevel)
+    public void InitFromTables(string monsterId, string monsterLevel)
     {
         DropRecord record = MonsterDataLookup.GetRecord(monsterId);
         id = monsterId;
@@ -211,7 +211,7 @@ public class MonsterUnit : MemberUnit
         price = int.Parse(record.GetPrice());
         isBoss = bool.Parse(record.GetIsBoss());
         level = monsterLevel;
-        MonsterData data = FindMonsterDataC(monsterId, monsterLevel);
+        MonsterData data = FindMonsterData(monsterId, monsterLevel);
         maxHp = float.Parse(data.GetHp()) * (1f + TownMng.Instance.GetParamRate(StringTable.StringAt8973()));
         hp = maxHp;
         attack = float.Parse(data.GetAttack());
@@ -235,7 +235,7 @@ public class MonsterUnit : MemberUnit
     /// <summary>
     /// 按 怪物ID + 等级 查找数值表
     /// </summary>
-    public MonsterData FindMonsterDataC(string monsterId, string monsterLevel)
+    public MonsterData FindMonsterData(string monsterId, string monsterLevel)
     {
         if (monsterDataByKey == null)
         {
@@ -336,7 +336,7 @@ public class MonsterUnit : MemberUnit
     /// <summary>
     /// Boss 对控制类效果的数值修正
     /// </summary>
-    public float ScaleBossStatD(string statName, float value)
+    public float ScaleBossCcDuration(string statName, float value)
     {
         if (!isBoss)
         {
@@ -412,7 +412,7 @@ public class MonsterUnit : MemberUnit
     /// <summary>
     /// 是否为受递减抗性影响的控制类 Buff
     /// </summary>
-    public bool IsImmuneBuffC(string buffId)
+    public bool IsCcBuff(string buffId)
     {
         return ccBuffIds.Contains(buffId);
     }
@@ -422,7 +422,7 @@ public class MonsterUnit : MemberUnit
     /// </summary>
     public float GetCcResistance(string buffId)
     {
-        if (!IsImmuneBuffC(buffId))
+        if (!IsCcBuff(buffId))
         {
             return 0f;
         }
@@ -441,7 +441,7 @@ public class MonsterUnit : MemberUnit
 
     public void IncreaseCcResistance(string buffId)
     {
-        if (!IsImmuneBuffC(buffId))
+        if (!IsCcBuff(buffId))
         {
             return;
         }
@@ -451,7 +451,7 @@ public class MonsterUnit : MemberUnit
         }
         ccBuffResistanceCount[buffId]++;
     }
-    public bool HasEpitaph(string buffId) => IsImmuneBuffC(buffId);
+    public bool HasEpitaph(string buffId) => IsCcBuff(buffId);
     public float GetEpitaph(string buffId) => GetCcResistance(buffId);
     public void RemoveMonsterEpitaph(string buffId) => IncreaseCcResistance(buffId);
     #endregion

@@ -158,11 +158,11 @@ namespace Game.Tests
             var monster = Fight.Monster("Slime", 700f);
             float hp = hero.heroUnit.hp;
             hero.heroUnit.AddCappedModifier("EVA", 100f, BuffSource.SpecialAbility, "test");
-            monster.ApplyBlowbackAlt(hero.gameObject, 1f);
+            monster.AttackTarget(hero.gameObject, 1f);
             Assert.Equal(hp, hero.heroUnit.hp);
             hero.heroUnit.RemoveModifiersBySource("EVA", BuffSource.SpecialAbility, "test");
             hero.heroUnit.AddCappedModifier("EVA", -1f, BuffSource.SpecialAbility, "test");
-            monster.ApplyBlowbackAlt(hero.gameObject, 1f);
+            monster.AttackTarget(hero.gameObject, 1f);
             Assert.Equal(hp - monster.monsterUnit.ComputeScaledStat("attack"), hero.heroUnit.hp, 3);
         }
 
@@ -377,7 +377,7 @@ namespace Game.Tests
             "slow" => unit.SumModifiers("speedMove") < 0f,
             "stun" or "frozen" => unit.SumModifiers("speedMove") <= -1f,
             "burn" or "poison" => monster.monsterUnit.hp < hp,
-            "fear" => monster.afw.currentState == monster.afw.states[MonsterState.fear],
+            "fear" => monster.fsm.currentState == monster.fsm.states[MonsterState.fear],
             "love" => monster.monsterUnit.isCharm,
             "shield" => unit.AbsorbDamage(10f) == 0f,
             "rage" => unit.SumModifiers("attack") > 0f,

@@ -135,7 +135,7 @@ namespace Game.Tests
             GameObject blueprint = null;
             for (int i = 0; i < 300 && blueprint == null; i++)
             {
-                monster.DropRewardsGamma();
+                monster.DropRewards();
                 blueprint = TownMng.Instance.items.FirstOrDefault(g => g.GetComponent<ItemManager>().itemUnit.itemID == Strings.StringTable.hkn());
             }
             Assert.NotNull(blueprint);

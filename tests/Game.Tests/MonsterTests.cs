@@ -50,7 +50,7 @@ namespace Game.Tests
             Assert.False(bought.isPurchase || bought.isGrab || bought.monsterUnit.isGeneral);
             Assert.NotSame(bought.gameObject, Hand.GrabGobj);
             Assert.True(Hand.GrabGobj.GetComponent<MonsterManager>().isPurchase);
-            Assert.True(game.Until(() => bought.isGround && bought.afw.currentState is MonsterBehaviour2, 30));
+            Assert.True(game.Until(() => bought.isGround && bought.fsm.currentState is MonsterPatrolState, 30));
             float x = bought.transform.position.x;
             Assert.True(game.Until(() => Mathf.Abs(bought.transform.position.x - x) > 20f, 150));
             var next = Hand.GrabGobj;
@@ -70,7 +70,7 @@ namespace Game.Tests
             var monster = Hand.GrabGobj.GetComponent<MonsterManager>();
             game.Input.Click(hero.name);
             bool fought = false;
-            Assert.True(game.Until(() => { fought |= monster != null && monster.afw.currentState is MonsterCombatAi && monster.target == hero.gameObject; return monster == null; }, 1500));
+            Assert.True(game.Until(() => { fought |= monster != null && monster.fsm.currentState is MonsterCombatAi && monster.target == hero.gameObject; return monster == null; }, 1500));
             Assert.True(fought);
             Assert.Equal(1, TownMng.Instance.townData.AccumulatedMonsterIdKilled["GreenSlime"]);
             Assert.Equal(3 + 10, hero.heroUnit.coin);    // the drop and, for a bought monster, its price
@@ -86,7 +86,7 @@ namespace Game.Tests
             game.Frames(2);
             monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
             monster.target = hero.gameObject;
-            monster.afw.SetState(MonsterState.fight);
+            monster.fsm.SetState(MonsterState.fight);
             Assert.True(game.Until(() => hero.heroUnit.hp < 100f, 900));
             Assert.Equal(100f - monster.monsterUnit.attack, hero.heroUnit.hp);
         }
@@ -129,7 +129,7 @@ namespace Game.Tests
             Assert.Equal(1, Gen.level);
             Assert.Equal(50L, TownMng.Instance.CoinCount);
 
-            Gen.level = LevelTable2.GetRows().Count - 1;
+            Gen.level = GenMonsterLevelTable.GetRows().Count - 1;
             game.Frames(1);
             Assert.False(UIController.Instance.pnMonster.GetComponent<PnMonster>().btnLevelUp.interactable);
         }
@@ -222,7 +222,7 @@ namespace Game.Tests
             game.Input.Drag(monster.name, "Altar");
             Assert.False(monster.isGrab);
             Assert.Equal(0f, monster.transform.position.x, 1);
-            Assert.True(game.Until(() => monster.isGround && monster.afw.currentState is MonsterBehaviour2, 30));
+            Assert.True(game.Until(() => monster.isGround && monster.fsm.currentState is MonsterPatrolState, 30));
         }
 
         [Fact]
@@ -256,7 +256,7 @@ namespace Game.Tests
             game.Frames(2);
             int items = TownMng.Instance.items.Count;
             fox.TakeDamage(fox.monsterUnit.maxHp / 6f, FirstHero.gameObject);
-            Assert.IsType<ChaseState>(fox.afw.currentState);
+            Assert.IsType<MonsterEscapeState>(fox.fsm.currentState);
             var fruit = TownMng.Instance.items.Skip(items).Select(i => i.GetComponent<ItemManager>().itemUnit.itemID).ToArray();
             Assert.Equal(3, fruit.Length);
             Assert.All(fruit, id => Assert.Contains(id, new[] { "20020", "20030", "20031" }));
@@ -378,7 +378,7 @@ namespace Game.Tests
             var hero = FirstHero;
             var monster = Spawn("GreenSlime", hero.transform.position + new Vector3(150, 5, 0));
             game.Frames(2);
-            monster.afw.enabled = false;
+            monster.fsm.enabled = false;
             monster.monsterUnit.hp = monster.monsterUnit.maxHp = 1e6f;
             monster.target = hero.gameObject;
             monster.gameObject.AddComponent<BehaviorTree>().SetTasks(new BTMonsterMoveAndAttack(), new BTMonsterMeleeAttack(), new BTMonsterWait());
@@ -393,7 +393,7 @@ namespace Game.Tests
             building.buildingUnit.tax = 100;
             var thief = Spawn("GoblinThief", building.transform.position + new Vector3(120, 5, 0));
             game.Frames(2);
-            thief.afw.enabled = false;
+            thief.fsm.enabled = false;
             thief.target = building.gameObject;
             thief.gameObject.AddComponent<BehaviorTree>().SetTasks(new BTMonsterStealFight());
             Assert.True(game.Until(() => building.buildingUnit.tax < 100, 120));

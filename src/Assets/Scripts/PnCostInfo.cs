@@ -12,7 +12,7 @@ public class PnCostInfo : MonoBehaviour
     public void ShowGenMonsterCost()
     {
         int level = MenuDataManager.Instance.genMonsterData.level;
-        var rows = LevelTable2.GetRows();
+        var rows = GenMonsterLevelTable.GetRows();
         int cost = int.Parse(rows[level].GetCost());
         t_coin.text = cost.ToString();
         t_coin.color = cost <= TownMng.Instance.CoinCount ? ColorPalette.OliveGreen : ColorPalette.ClayRed;

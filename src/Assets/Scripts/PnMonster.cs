@@ -31,7 +31,7 @@ public class PnMonster : MonoBehaviour
         toggle_auto.GetComponent<InfoMouseEvent>().OnEnterChanged += ShowAutoToggleTooltip;
         toggle_auto.GetComponent<InfoMouseEvent>().OnExitChanged += CloseGeneralInfoOnExit;
         toggle_auto.onValueChanged.AddListener(OnToggleAutoChanged);
-        btnLevelUp.onClick.AddListener(() => LevelUpMonster());
+        btnLevelUp.onClick.AddListener(() => LevelUpGenerator());
         btnLevelUp.GetComponent<InfoMouseEvent>().OnEnterChanged += ShowLevelUpCostInfo;
         btnLevelUp.GetComponent<InfoMouseEvent>().OnExitChanged += CloseLevelUpInfoPanels;
         btn_clear.onClick.AddListener(() => OnClearButtonClicked());
@@ -51,11 +51,11 @@ public class PnMonster : MonoBehaviour
     }
 
     /** 升级按钮监听*/
-    public void LevelUpMonster()
+    public void LevelUpGenerator()
     {
-        if (int.Parse(LevelTable2.GetRows()[MenuDataManager.Instance.genMonsterData.level].GetCost()) <= TownMng.Instance.CoinCount)
+        if (int.Parse(GenMonsterLevelTable.GetRows()[MenuDataManager.Instance.genMonsterData.level].GetCost()) <= TownMng.Instance.CoinCount)
         {
-            TownMng.Instance.TrySpendCurrency(StringTable.GetString490(), int.Parse(LevelTable2.GetRows()[MenuDataManager.Instance.genMonsterData.level].GetCost()), StringTable.GetString114());
+            TownMng.Instance.TrySpendCurrency(StringTable.GetString490(), int.Parse(GenMonsterLevelTable.GetRows()[MenuDataManager.Instance.genMonsterData.level].GetCost()), StringTable.GetString114());
             MenuDataManager.Instance.genMonsterData.IncrementLevel();
             UpdateGenInfo();
             CloseLevelUpInfoPanels();
@@ -127,7 +127,7 @@ public class PnMonster : MonoBehaviour
                 child.GetComponent<BarMonsterPurchase>().RefreshMonsterView();
             }
         }
-        if (MenuDataManager.Instance.genMonsterData.level >= LevelTable2.GetRows().Count)
+        if (MenuDataManager.Instance.genMonsterData.level >= GenMonsterLevelTable.GetRows().Count)
         {
             btnLevelUp.interactable = false;
         }
@@ -140,14 +140,14 @@ public class PnMonster : MonoBehaviour
     public void IncreaseDifficulty()
     {
 
-        if (MenuDataManager.Instance.autoGenMonsterData.dif_level < MenuDataManager.Instance.autoGenMonsterData.GetAltarUnitIndex())
+        if (MenuDataManager.Instance.autoGenMonsterData.dif_level < MenuDataManager.Instance.autoGenMonsterData.GetUnlockedMaxDifficulty())
         {
             MenuDataManager.Instance.autoGenMonsterData.dif_level += 1;
             UpdateDifficultyLabel();
         }
         else
         {
-            if (MenuDataManager.Instance.autoGenMonsterData.dif_level < MenuDataManager.Instance.autoGenMonsterData.GetLastEntryLevel())
+            if (MenuDataManager.Instance.autoGenMonsterData.dif_level < MenuDataManager.Instance.autoGenMonsterData.GetMaxDifficulty())
             {
                 UIController.Instance.ShowTip(MainController.Instance.i18N_Controller.GetText("must_upgrade_max_diff", null), StringTable.GetString154(), null, 0f);
             }
@@ -181,7 +181,7 @@ public class PnMonster : MonoBehaviour
         {
             if (child.GetComponent<BarMonsterPurchase>() != null)
             {
-                child.GetComponent<BarMonsterPurchase>().InitCenterView();
+                child.GetComponent<BarMonsterPurchase>().InitCard();
             }
         }
         isUnlockStateInited = true;
@@ -205,7 +205,7 @@ public class PnMonster : MonoBehaviour
 
     private void UpdateLevelUpButtonInteratable()
     {
-        if (MenuDataManager.Instance.genMonsterData.MaxGenCount >= int.Parse(LevelTable2.GetRows()[LevelTable2.GetRows().Count - 1].GetGenCount()))
+        if (MenuDataManager.Instance.genMonsterData.MaxGenCount >= int.Parse(GenMonsterLevelTable.GetRows()[GenMonsterLevelTable.GetRows().Count - 1].GetGenCount()))
         {
             btnLevelUp.interactable = false;
         }

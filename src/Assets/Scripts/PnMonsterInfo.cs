@@ -14,7 +14,7 @@ public class PnMonsterInfo : MonoBehaviour
     public void ShowAttrInfo()
     {
         AutoGenMonsterData data = MenuDataManager.Instance.autoGenMonsterData;
-        t_name.text = data.GetSlotMonsterName(data.dif_level);
+        t_name.text = data.GetDifficultyName(data.dif_level);
         t_speed.text = "+" + data.GetSpawnDelay(data.dif_level);
         t_coin.text = "x" + data.GetSpawnWeight(data.dif_level);
         t_drop.text = "x" + data.GetSpawnInterval(data.dif_level);

@@ -28,7 +28,7 @@ public class pnCrystalHp : MonoBehaviour
 		}
 	}
 
-	public void SetCrystalSecondary(GameObject a)
+	public void SetCrystal(GameObject a)
 	{
 		crystal = a;
 		slider.value = a.GetComponent<HeroManager>().heroUnit.hp / a.GetComponent<HeroManager>().heroUnit.GetStat(Strings.StringTable.StringAt761());

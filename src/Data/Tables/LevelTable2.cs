@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using CSVTool;
 
 // The monster generator's levels, indexed by GenMonsterData.level: upgrade cost, capacity, speed.
-public static class LevelTable2
+public static class GenMonsterLevelTable
 {
-    private static readonly CsvTable<Row> table = new CsvTable<Row>("Data/LevelTable2");
+    private static readonly CsvTable<Row> table = new CsvTable<Row>("Data/GenMonsterLevelTable");
 
     public static void Load() => table.Load();
 

@@ -9,7 +9,6 @@ public static class MonsterDataLookup
     public static void Load() => table.Load();
 
     public static DropRecord Get(string id) => table.Get(id);
-    public static DropRecord gms(string id) => Get(id);
     public static DropRecord Find(string id) => Get(id);
     public static DropRecord GetById(string id) => Get(id);
     public static DropRecord GetData(string id) => Get(id);
@@ -18,7 +17,6 @@ public static class MonsterDataLookup
     public static DropRecord GetMonsterDataByMonsterId(string id) => Get(id);
 
     public static List<DropRecord> GetAll() => table.Rows;
-    public static List<DropRecord> gmu() => GetAll();
     public static List<DropRecord> GetAllRecords() => GetAll();
     public static List<DropRecord> GetAllMonsterData() => GetAll();
     public static List<DropRecord> GetAllMonsterDatas() => GetAll();

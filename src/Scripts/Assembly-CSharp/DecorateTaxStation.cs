@@ -76,7 +76,7 @@ public class DecorateTaxStation : DecorateController
                 theif.transform.position = new Vector3(transform.position.x, transform.position.y + 10, theif.transform.position.z);
                 UIController.Instance.ShowMessage(MainController.Instance.i18N_Controller.GetText(StringTable.ThiefBoundKey(),
                     null), StringTable.GetString158(), null, 0f);
-                theif.GetComponent<MonsterTheif>().ShackleAtTaxStationFull(this);
+                theif.GetComponent<MonsterTheif>().ShackleAtTaxStation(this);
                 TownMng.Instance.townData.IncrementGoblinCatch();
                 SteamAchievementMng.Instance.CheckCatchGoblin();
                 data.monster_bind_guid = theif.GetComponent<MonsterManager>().monsterUnit.guid;

@@ -52,7 +52,7 @@ public class BTBossVampireAttack : BehaviorDesigner.Runtime.Tasks.Action {
                 }
                 else if (this.currentTarget.GetComponent<MonsterManager>() != null) {
                     MonsterManager monsterManager = this.currentTarget.GetComponent<MonsterManager>();
-                    if (monsterManager.afw.currentState == monsterManager.afw.states[MonsterState.grab] || monsterManager.monsterUnit.isDead) {
+                    if (monsterManager.fsm.currentState == monsterManager.fsm.states[MonsterState.grab] || monsterManager.monsterUnit.isDead) {
                         this.GetComponent<MonsterManager>().target = null;
                         return TaskStatus.Failure;
                     }

@@ -83,7 +83,7 @@ public class BTMonsterRangeAttack : Action
             {
                 transform.localScale = new Vector3(-1, 1, 1);
             }
-            float distance = GetClosetPoint(target_, dir);
+            float distance = DistanceToTarget(target_, dir);
             if (transform.GetComponent<MonsterManager>().attackType == AbilityKind.range && distance < transform.GetComponent<MonsterManager>().monsterUnit.nearAttackRange)
             {
                 Debug.Log(distance);
@@ -93,7 +93,7 @@ public class BTMonsterRangeAttack : Action
             {
                 if (transform.GetComponent<MonsterManager>().attackType == AbilityKind.range)
                 {
-                    GetComponent<MonsterManager>().PlayAttackAnimationDelta();
+                    GetComponent<MonsterManager>().StartRangedAttack();
                     return TaskStatus.Success;
                 }
                 else
@@ -108,7 +108,7 @@ public class BTMonsterRangeAttack : Action
 
     }
 
-    private float GetClosetPoint(GameObject target, Vector3 newTargetTr)
+    private float DistanceToTarget(GameObject target, Vector3 newTargetTr)
     {
         var distance = Vector3.Distance(new Vector3(transform.position.x, 0, 0), new Vector3(newTargetTr.x, 0, 0));
         if (target.TryGetComponent(out CapsuleCollider collider))

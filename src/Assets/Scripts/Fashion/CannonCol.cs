@@ -85,7 +85,7 @@ public class CannonCol : MonoBehaviour {
     /// <summary>
     /// 发射炮弹（由炮台调用，传入距离和时间）
     /// </summary>
-    public void LaunchAtTargetB(float timer) {
+    public void LaunchAtTarget(float timer) {
         // 检查是否有CannonObj
         if (CannonObj == null) {
             Destroy(gameObject);

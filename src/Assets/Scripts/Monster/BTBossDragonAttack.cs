@@ -161,7 +161,7 @@ public partial class BTBossDragonAttack : Action
         else if (target.GetComponent<MonsterManager>() != null)
         {
             MonsterManager m = target.GetComponent<MonsterManager>();
-            if (m.afw.currentState == m.afw.states[MonsterState.grab] ||
+            if (m.fsm.currentState == m.fsm.states[MonsterState.grab] ||
                 m.monsterUnit.isDead
                 )
             {

@@ -41,12 +41,12 @@ public class BTMonsterPatrol_theif : Action
             return TaskStatus.Failure;
         }
 
-        triggerEscapeCollider();
+        EscapeIfTargeted();
 
         GetComponent<MonsterTheif>().patrolTimer += Time.deltaTime;
         if (GetComponent<MonsterTheif>().patrolTimer >= GetComponent<MonsterTheif>().patrol_time)
         {
-            SearchForTheLargestConsumingHpRATIO();
+            ChooseTheftTarget();
             GetComponent<MonsterTheif>().patrolTimer = 0;
             return TaskStatus.Running;
         }
@@ -158,7 +158,7 @@ public class BTMonsterPatrol_theif : Action
         }
     }
 
-    private void SearchForTheLargestConsumingHpRATIO()
+    private void ChooseTheftTarget()
     {
         GameObject largestConsumingHpBuilding = null;
         float maxConsumingHpRATIO = 0f; 
@@ -254,7 +254,7 @@ public class BTMonsterPatrol_theif : Action
         GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MyAnimatorHelper.HashWalk);
     }
 
-    public void triggerEscapeCollider()
+    public void EscapeIfTargeted()
     {
         if (GetComponent<MonsterManager>().target != null)
         {

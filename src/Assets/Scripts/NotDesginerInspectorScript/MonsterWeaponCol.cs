@@ -41,7 +41,7 @@ public class MonsterWeaponCol : MonoBehaviour
     /// <param name="other"></param>
     public void HitPointMagic(Collider other)
     {
-        monsterObj.GetComponent<MonsterManager>().ApplyBlowbackAlt(other.gameObject, damagemulti);
+        monsterObj.GetComponent<MonsterManager>().AttackTarget(other.gameObject, damagemulti);
         HaveStayColliderTarget.Add(other.gameObject);
     }
 
@@ -229,7 +229,7 @@ public class MonsterWeaponCol : MonoBehaviour
                 else
                 {
                     ExpandBombRange(other);
-                    monsterCs.ApplyBlowbackAlt(other.gameObject, damagemulti);
+                    monsterCs.AttackTarget(other.gameObject, damagemulti);
                     HaveStayColliderTarget.Add(other.gameObject);
                     GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 0);
                     isRangeHit = true;
@@ -238,7 +238,7 @@ public class MonsterWeaponCol : MonoBehaviour
             //melée attack
             if (attackType == AbilityKind.melee)
             {
-                monsterCs.ApplyBlowbackAlt(other.gameObject, damagemulti);
+                monsterCs.AttackTarget(other.gameObject, damagemulti);
                 SpawnHitParticle(other);
                 HaveStayColliderTarget.Add(other.gameObject);
             }
@@ -346,7 +346,7 @@ public class MonsterWeaponCol : MonoBehaviour
     /// <summary>
     /// 총알 초기화
     /// </summary>
-    public void ResetWeaponStateThree()
+    public void ResetAtOrigin()
     {
         isRangeHit = false;
         GetComponent<BoxCollider>().size = size;
@@ -362,7 +362,7 @@ public class MonsterWeaponCol : MonoBehaviour
             other.gameObject.GetComponent<MinionManager>() != null || (other.gameObject.CompareTag(StringTable.MonsterTag()) && other.gameObject.GetComponent<MonsterManager>().monsterUnit.isCharm == true ||
             (other.gameObject.CompareTag(StringTable.MonsterTag()) && monsterObj.GetComponent<MonsterManager>().monsterUnit.isCharm == true)))
         {
-            monsterObj.GetComponent<MonsterManager>().ApplyBlowbackAlt(other.gameObject, damagemulti);
+            monsterObj.GetComponent<MonsterManager>().AttackTarget(other.gameObject, damagemulti);
             remainTimeL = 0f;
         }
     }

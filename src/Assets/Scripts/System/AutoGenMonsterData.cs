@@ -10,7 +10,7 @@ public class AutoGenMonsterData
 
     public SerializableDictionary<int, string> slot_monster_id;
 
-    public void LoadUniformSlots()
+    public void ResetDefaults()
     {
         //当前怪物生成策略为自适应
         dif_level = 1;
@@ -22,7 +22,7 @@ public class AutoGenMonsterData
         return dif_level;
     }
 
-    public string GetSlotMonsterName(int select_dif_level)
+    public string GetDifficultyName(int select_dif_level)
     {
         return SpawnDataTable.GetLevelData()[select_dif_level].name;
     }
@@ -44,12 +44,12 @@ public class AutoGenMonsterData
     }
     public float GetDiffExtraDropRate(int select_dif_level) => GetSpawnInterval(select_dif_level);
     public float GetExtraDropRate(int select_dif_level) => GetSpawnInterval(select_dif_level);
-    public int GetAltarUnitIndex()
+    public int GetUnlockedMaxDifficulty()
     {
         return int.Parse(SpawnDataTable.GetLevelData()[TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level].select_level);
     }
-    public int GetMaxGenMonsterLevel() => GetAltarUnitIndex();
-    public int GetLastEntryLevel()
+    public int GetMaxGenMonsterLevel() => GetUnlockedMaxDifficulty();
+    public int GetMaxDifficulty()
     {
         return int.Parse(SpawnDataTable.GetLevelData()[SpawnDataTable.GetLevelData().Count - 1].select_level);
     }

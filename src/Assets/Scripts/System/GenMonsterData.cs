@@ -12,14 +12,14 @@ public class GenMonsterData
     {
         get
         {
-            return float.Parse(LevelTable2.GetLevelData()[level].GenMonsterSpeedPerSec);
+            return float.Parse(GenMonsterLevelTable.GetLevelData()[level].GenMonsterSpeedPerSec);
         }
     }
     public int MaxGenCount
     {
         get
         {
-            return int.Parse(LevelTable2.GetLevelData()[level].MaxCount);
+            return int.Parse(GenMonsterLevelTable.GetLevelData()[level].MaxCount);
         }
     }
 

@@ -53,21 +53,20 @@ public class MonsterManager : CreatureManager, ISpriteHeight
 
     [NotObfuscatedCause(
         "Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
-    public MonsterFSM afw;
-    public MonsterFSM fsm => afw;
-    public MonsterFSM FSM => afw;
-    public MonsterFSM monsterFSM => afw;
-    public MonsterFSM monsterFsm => afw;
-    public MonsterFSM MonsterMachine => afw;
-    public MonsterFSM MonsterBehaviour => afw;
-    public MonsterFSM StateMachine => afw;
-    public MonsterFSM stateMachine => afw;
-    public MonsterFSM aiFSM => afw;
-    public MonsterFSM ai => afw;
-    public MonsterFSM agent => afw;
-    public MonsterFSM RFSM => afw;
-    public MonsterFSM fsmBase => afw;
-    public MonsterFSM fsmManager => afw;
+    public MonsterFSM fsm;
+    public MonsterFSM FSM => fsm;
+    public MonsterFSM monsterFSM => fsm;
+    public MonsterFSM monsterFsm => fsm;
+    public MonsterFSM MonsterMachine => fsm;
+    public MonsterFSM MonsterBehaviour => fsm;
+    public MonsterFSM StateMachine => fsm;
+    public MonsterFSM stateMachine => fsm;
+    public MonsterFSM aiFSM => fsm;
+    public MonsterFSM ai => fsm;
+    public MonsterFSM agent => fsm;
+    public MonsterFSM RFSM => fsm;
+    public MonsterFSM fsmBase => fsm;
+    public MonsterFSM fsmManager => fsm;
 
     [NotObfuscatedCause(
         "Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
@@ -216,7 +215,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         }
 
         if (damage <= 0) {
-            ApplyKnockbackDefault(dmgMultiRage, additivePushForce, pos);
+            ApplyKnockback(dmgMultiRage, additivePushForce, pos);
             return;
         }
 
@@ -231,7 +230,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
             }
         }
 
-        ApplyKnockbackDefault(dmgMultiRage, additivePushForce, pos);
+        ApplyKnockback(dmgMultiRage, additivePushForce, pos);
 
         if (monsterUnit.isSlave) {
             SteamAchievementMng.Instance.CountCapturedGoblinHits();
@@ -240,7 +239,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
 
         monsterUnit.hp -= damage;
         if (monsterUnit.hp > 0) {
-            ChangeColorDidHit();
+            FlashOnHit();
         }
 
         if (monsterUnit.hp <= 0 && !monsterUnit.isDead) {
@@ -302,7 +301,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
             transform.Find("Emoji"));
     }
 
-    public void PlayAttackAnimationDelta()
+    public void StartRangedAttack()
     {
         weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
         AnimatorHelp.Play("Attack", -1, 0f);
@@ -352,14 +351,14 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         Destroy(this.gameObject);
     }
 
-    private void ChangeColorDidHit()
+    private void FlashOnHit()
     {
         GameObject gameObject = transform.Find("Visual").gameObject;
         gameObject.GetComponent<SpriteRenderer>().color = new Color(1, 0.3f, 0.3f, 1); // Flash red
         Invoke(nameof(ResetTakeDamageAnim), 0.1f); // Reset after 0.1 seconds
     }
 
-    private void EnableSmoothness()
+    private void DecayKnockback()
     {
         // Gradually reduce the knockback velocity over time using Lerp for smoothness
         if (knockbackVelocity.magnitude > 0.1f) {
@@ -377,7 +376,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         }
     }
 
-    public void ApplyKnockbackDefault(float pushSpeed, float jumpHeight, Vector3 pos)
+    public void ApplyKnockback(float pushSpeed, float jumpHeight, Vector3 pos)
     {
         if (!monsterUnit.isBoss) {
             Vector3 direction = Vector3.zero;
@@ -397,9 +396,9 @@ public class MonsterManager : CreatureManager, ISpriteHeight
     {
     }
 
-    private void CheckDeathBossAchievement()
+    private void OnDeathAnimationEnd()
     {
-        DropRewardsGamma();
+        DropRewards();
         if (monsterUnit.isBoss) {
             SteamAchievementMng.Instance.CheckBossKills(monsterID);
             TownMng.Instance.OnBossDefeated();
@@ -418,7 +417,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         }
     }
 
-    public void EnableWeaponColliderChecked()
+    public void StartMeleeAttack()
     {
         if (weapon_col == null) {
             Debug.LogError(gameObject.name + ":weapon monster disabled");
@@ -446,7 +445,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         rb.velocity = dir * throwForce;
     }
 
-    public void DropRewardsGamma()
+    public void DropRewards()
     {
         foreach (Collider obj in Physics.OverlapSphere(transform.position, 170f)) {
             if (obj.gameObject.CompareTag("Hero")) {
@@ -459,14 +458,14 @@ public class MonsterManager : CreatureManager, ISpriteHeight
                     if (TownMng.Instance.isTrainningChild || !obj.gameObject.GetComponent<HeroManager>().heroUnit.isChild) {
                         if (monsterUnit.isGeneral) {
                             obj.gameObject.GetComponent<HeroManager>().AddCoin(
-                                Mathf.FloorToInt((float)(monsterUnit.drop_coin / CountNearbyHeroesDelta())));
+                                Mathf.FloorToInt((float)(monsterUnit.drop_coin / CountNearbyHeroes())));
                         } else {
                             obj.gameObject.GetComponent<HeroManager>().AddCoin(
-                                Mathf.FloorToInt((float)((monsterUnit.drop_coin + monsterUnit.price) / CountNearbyHeroesDelta())));
+                                Mathf.FloorToInt((float)((monsterUnit.drop_coin + monsterUnit.price) / CountNearbyHeroes())));
                         }
 
                         obj.gameObject.GetComponent<HeroManager>().GainExperience(
-                            monsterUnit.drop_exp / CountNearbyHeroesDelta());
+                            monsterUnit.drop_exp / CountNearbyHeroes());
                     }
                 }
             }
@@ -475,10 +474,10 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         TownMng.Instance.AddHot(monsterUnit.drop_hot);
 
         //generate item by loot table
-        if (monsterUnit.PipeStatText != "0") {
-            string[] item_id = monsterUnit.SplitPipeStrings();
-            float[] rate = monsterUnit.ParseFloatListPipe();
-            int[] enemied = monsterUnit.ParseIntListPipe();
+        if (monsterUnit.DecorateDropIdText != "0") {
+            string[] item_id = monsterUnit.GetDecorateDropIds();
+            float[] rate = monsterUnit.GetDecorateDropRates();
+            int[] enemied = monsterUnit.GetDecorateDropKillCounts();
             int length = Mathf.Min(item_id.Length, Mathf.Min(rate.Length, enemied.Length));
 
             for (int i = 0; i < length; i++) {
@@ -560,10 +559,10 @@ public class MonsterManager : CreatureManager, ISpriteHeight
     public virtual void PlayDeathAnimation()
     {
         GetComponent<CapsuleCollider>().excludeLayers = 1 << 8 | 1 << 9;
-        AnimatorHelp.Play(StringTable.cmy(), CheckDeathBossAchievement, true);
+        AnimatorHelp.Play(StringTable.cmy(), OnDeathAnimationEnd, true);
     }
 
-    public void ApplyBlowbackAlt(GameObject other, float multiplier)
+    public void AttackTarget(GameObject other, float multiplier)
     {
         if (other.GetComponent<HeroManager>() != null && !monsterUnit.isCharm) {
             other.GetComponent<HeroManager>().ReceiveDamage(monsterUnit.ComputeScaledStat(StringTable.GetString358()) * multiplier,
@@ -629,10 +628,10 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         }
     }
 
-    public void PlayAttackAnimationCombo()
+    public void StartMagicAttack()
     {
         weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
-        weapon_col.GetComponent<MonsterWeaponCol>().ResetWeaponStateThree();
+        weapon_col.GetComponent<MonsterWeaponCol>().ResetAtOrigin();
         AnimatorHelp.Play("Attack", -1, 0f);
     }
 
@@ -643,7 +642,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f); // Return to normal
     }
 
-    public int CountNearbyHeroesDelta()
+    public int CountNearbyHeroes()
     {
         int count = 0;
         foreach (Collider col in Physics.OverlapSphere(base.transform.position, 170f)) {
@@ -672,8 +671,8 @@ public class MonsterManager : CreatureManager, ISpriteHeight
                 AnimatorHelp.SetBool("isVulnerable");
             }
 
-            if (afw.currentState != afw.states[MonsterState.grab]) {
-                afw.SetState(MonsterState.grab);
+            if (fsm.currentState != fsm.states[MonsterState.grab]) {
+                fsm.SetState(MonsterState.grab);
             }
 
             GetComponent<CapsuleCollider>().excludeLayers = 0;
@@ -695,7 +694,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
     [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : Is MonoBehaviour Method.")]
     private void FixedUpdate()
     {
-        EnableSmoothness();
+        DecayKnockback();
         ApplyKnockbackVelocity();
     }
 
@@ -731,8 +730,8 @@ public class MonsterManager : CreatureManager, ISpriteHeight
     public virtual void InitializeMonster(string recordId = "0")
     {
         monsterUnit = new MonsterUnit();
-        monsterUnit.InitFromRecordB(monsterID, recordId);
-        afw = GetComponent<MonsterFSM>();
+        monsterUnit.InitFromTables(monsterID, recordId);
+        fsm = GetComponent<MonsterFSM>();
         AnimatorHelp = ComponentExtensions.GetOrAddComponent<AnimatorUtil>(gameObject);
         AnimatorHelp.animator = GetComponent<Animator>();
         spriteMaterial = transform.Find("Visual").GetComponent<SpriteRenderer>().material;

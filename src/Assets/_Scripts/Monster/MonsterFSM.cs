@@ -16,12 +16,12 @@ public class MonsterFSM : MonoBehaviour
     {
         monsterManager = GetComponent<MonsterManager>();
         brain = GetComponent<MonsterBrain>();
-        states[MonsterState.patrol] = new MonsterBehaviour2(this);
+        states[MonsterState.patrol] = new MonsterPatrolState(this);
         states[MonsterState.fight] = new MonsterCombatAi(this);
-        states[MonsterState.escape] = new ChaseState(this);
-        states[MonsterState.grab] = new ThiefDeathState(this);
+        states[MonsterState.escape] = new MonsterEscapeState(this);
+        states[MonsterState.grab] = new MonsterGrabState(this);
         states[MonsterState.fear] = new MonsterFleeState(this);
-        states[MonsterState.idle] = new IdleState3(this);
+        states[MonsterState.idle] = new MonsterIdleState(this);
         states[MonsterState.work] = new WorkingState(this);
         SetState(MonsterState.patrol);
     }
@@ -43,7 +43,6 @@ public class MonsterFSM : MonoBehaviour
         currentState.OnEnter();
     }
 
-    public void bht(MonsterState state) => SetState(state);
     public void ChangeState(MonsterState state) => SetState(state);
     public void Send(MonsterState state) => SetState(state);
     public void TransitionTo(MonsterState state) => SetState(state);

@@ -36,7 +36,7 @@ public class MonsterFoxMerchant : MonsterManager
 
     private void OnCardDeathFinished()
     {
-        DropRewardsGamma();
+        DropRewards();
         if (UnityEngine.Random.value < sickTrapChance)
         {
             SpawnSickTrap();

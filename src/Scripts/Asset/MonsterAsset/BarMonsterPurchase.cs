@@ -14,7 +14,7 @@ public class BarMonsterPurchase : MonoBehaviour
     public GameObject monster_cost;
     private PnMonster pnMonster;
 
-    bool isGetRedDotCom = false;
+    bool isRedDotRegistered = false;
 
     bool isInited = false;
 
@@ -62,7 +62,7 @@ public class BarMonsterPurchase : MonoBehaviour
         if (TownMng.Instance.MonsterUnlockStates[monster_id][0])
         {
             Debug.Log("月度怪物限时解锁，不需要购买直接调用解锁接口。");
-            CanBeUnlockToUnLock();
+            ClaimUnlock();
             return;
         }
         // 检查是否为手动放置模式
@@ -212,7 +212,7 @@ public class BarMonsterPurchase : MonoBehaviour
         }
 
         // 设置鬼火数量文本
-        monster_cost.GetComponent<TextMeshProUGUI>().text = ConstKey.ebp + (int.Parse(MonsterDataLookup.gms(monster_id).gmc()) + int.Parse(MonsterDataLookup.gms(monster_id).glm())).ToString();
+        monster_cost.GetComponent<TextMeshProUGUI>().text = ConstKey.ebp + (int.Parse(MonsterDataLookup.Get(monster_id).gmc()) + int.Parse(MonsterDataLookup.Get(monster_id).glm())).ToString();
 
         // 设置怪物图片
         if (st_lt_monsterImgSprite.TryGetValue(monster_id, out img_monster_sprite))
@@ -221,7 +221,7 @@ public class BarMonsterPurchase : MonoBehaviour
         }
         else
         {
-            img_monster_sprite = Resources.Load<Sprite>(MonsterDataLookup.gms(monster_id).gma());
+            img_monster_sprite = Resources.Load<Sprite>(MonsterDataLookup.Get(monster_id).gma());
             st_lt_monsterImgSprite[monster_id] = img_monster_sprite;
             img_monster.GetComponent<Image>().sprite = img_monster_sprite;
         }
@@ -230,13 +230,13 @@ public class BarMonsterPurchase : MonoBehaviour
         img_monster.GetComponent<Image>().SetNativeSize();
 
         // 更新怪物图片状态
-        GetRedDotOfMonster();
+        RefreshRedDot();
     }
 
     /// <summary>
     /// 初始化
     /// </summary>
-    public void InitCenterView()
+    public void InitCard()
     {
         if (isInited)
         {
@@ -251,7 +251,7 @@ public class BarMonsterPurchase : MonoBehaviour
         // 根据怪物图片设置位置，与怪物等级1，2前置坑图片等尺寸对应，以及根据怪物等级1等设置左下角鬼火消耗数。
         pnMonster = UIController.Instance.pnMonster.GetComponent<PnMonster>();
 
-        img_monster_sprite = Resources.Load<Sprite>(MonsterDataLookup.gms(monster_id).gma());
+        img_monster_sprite = Resources.Load<Sprite>(MonsterDataLookup.Get(monster_id).gma());
         img_monster.GetComponent<Image>().sprite = img_monster_sprite;
         img_monster.GetComponent<Image>().SetNativeSize();
         // 获取图片的宽高
@@ -266,7 +266,7 @@ public class BarMonsterPurchase : MonoBehaviour
         rectTransform.pivot = normalizedPivot;
         img_monster.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
 
-        monster_cost.GetComponent<TextMeshProUGUI>().text = ConstKey.ebp + (int.Parse(MonsterDataLookup.gms(monster_id).gmc()) + int.Parse(MonsterDataLookup.gms(monster_id).glm())).ToString();
+        monster_cost.GetComponent<TextMeshProUGUI>().text = ConstKey.ebp + (int.Parse(MonsterDataLookup.Get(monster_id).gmc()) + int.Parse(MonsterDataLookup.Get(monster_id).glm())).ToString();
 
         this.GetComponent<InfoMouseEvent>().OnEnterChanged += OnMouseEnter;
         this.GetComponent<InfoMouseEvent>().OnExitChanged += OnMouseExit;
@@ -280,7 +280,7 @@ public class BarMonsterPurchase : MonoBehaviour
     /// <summary>
     /// 红点处理
     /// </summary>
-    private void GetRedDotOfMonster()
+    private void RefreshRedDot()
     {
         if (RedDotManager.Instance != null && !string.IsNullOrEmpty(monster_id))
         {
@@ -297,7 +297,7 @@ public class BarMonsterPurchase : MonoBehaviour
     {
         if (pathCom == ConstKey.ebt + monster_id)
         {
-            GetRedDotOfMonster();
+            RefreshRedDot();
         }
     }
 
@@ -333,7 +333,7 @@ public class BarMonsterPurchase : MonoBehaviour
 
     private void RegisterRedDotListener()
     {
-        if (isGetRedDotCom)
+        if (isRedDotRegistered)
         {
             return;
         }
@@ -345,15 +345,15 @@ public class BarMonsterPurchase : MonoBehaviour
             // 获取红点处理，以本组件为监听对象
             RedDotManager.Instance.AddMonsterBar(this);
             RedDotManager.OnRedDotChanged += HandleRedDotChanged;
-            isGetRedDotCom = true;
-            GetRedDotOfMonster();
+            isRedDotRegistered = true;
+            RefreshRedDot();
         }
     }
 
     /// <summary>
     /// 判断怪物是否可解锁，并解锁。
     /// </summary>
-    public void CanBeUnlockToUnLock()
+    public void ClaimUnlock()
     {
         if (!TownMng.Instance.MonsterUnlockStates.ContainsKey(monster_id))
         {

@@ -114,7 +114,7 @@ public class BTMonsterMagicAttack : Action
         {
             if (this.GetComponent<MonsterManager>().attackType == AbilityKind.point_magic)
             {
-                this.GetComponent<MonsterManager>().PlayAttackAnimationCombo();
+                this.GetComponent<MonsterManager>().StartMagicAttack();
                 return TaskStatus.Failure;      
             }
             Debug.LogError("MonsterAttackType類型錯誤，機率是怪怪的");

@@ -47,7 +47,7 @@ public class DecorateData
 
     public string ResidentName
     {
-        get { return MonsterDataLookup.gmu().FirstOrDefault(MatchesId)?.gkq() ?? Strings.StringTable.GetString114(); }
+        get { return MonsterDataLookup.GetAll().FirstOrDefault(MatchesId)?.gkq() ?? Strings.StringTable.GetString114(); }
     }
 
     public string LevelDescription

@@ -111,7 +111,7 @@ public class DefenseEgg : HeroManager
     public void SpawnCrystalHpBar()
     {
         GameObject bar = Instantiate(UIController.Instance.barCrystalHp.gameObject, UIController.Instance.SceneUI.transform);
-        bar.GetComponent<pnCrystalHp>().SetCrystalSecondary(this.gameObject);
+        bar.GetComponent<pnCrystalHp>().SetCrystal(this.gameObject);
     }
 
     public void OnTargetFound(GameObject target)

@@ -17,7 +17,7 @@ public class BTMonsterAdvance : Action
             if (col.gameObject.CompareTag(Strings.StringTable.buf()) && !col.gameObject.GetComponent<MonsterManager>().monsterUnit.isDead && col.gameObject != gameObject)
             {
                 GetComponent<MonsterManager>().target = col.gameObject;
-                GetComponent<MonsterManager>().afw.bht(MonsterState.fight);
+                GetComponent<MonsterManager>().fsm.SetState(MonsterState.fight);
             }
         }
     }
@@ -26,7 +26,7 @@ public class BTMonsterAdvance : Action
     {
         if (GetComponent<MonsterManager>().target != null)
         {
-            GetComponent<MonsterManager>().afw.bht(MonsterState.fight);
+            GetComponent<MonsterManager>().fsm.SetState(MonsterState.fight);
         }
     }
 
@@ -81,7 +81,7 @@ public class BTMonsterAdvance : Action
                     if (dis >= 10 + rad && dis <= crystalAttackDistance + rad && TownMng.Instance.crystal != null)
                     {
                         GetComponent<MonsterManager>().target = TownMng.Instance.crystal;
-                        GetComponent<MonsterManager>().afw.bht(MonsterState.fight);
+                        GetComponent<MonsterManager>().fsm.SetState(MonsterState.fight);
                     }
                 }
             }
@@ -97,7 +97,7 @@ public class BTMonsterAdvance : Action
             if (col.gameObject.CompareTag(Strings.StringTable.bsv()) && !col.gameObject.GetComponent<HeroManager>().isGrab && !col.gameObject.GetComponent<HeroManager>().heroUnit.isChild && !col.gameObject.GetComponent<HeroManager>().heroUnit.isInHouse && !col.gameObject.GetComponent<HeroManager>().heroUnit.isDead && !col.gameObject.GetComponent<HeroManager>().heroUnit.isWaitToRegister && !col.gameObject.GetComponent<HeroManager>().heroUnit.isInAltar && col.gameObject.GetComponent<HeroManager>().fsm.currentState != col.gameObject.GetComponent<HeroManager>().fsm.states[NpcBehavior.build])
             {
                 GetComponent<MonsterManager>().target = col.gameObject;
-                GetComponent<MonsterManager>().afw.bht(MonsterState.fight);
+                GetComponent<MonsterManager>().fsm.SetState(MonsterState.fight);
                 break;
             }
         }
@@ -107,7 +107,7 @@ public class BTMonsterAdvance : Action
     {
         if (GetComponent<MonsterManager>().target != null)
         {
-            GetComponent<MonsterManager>().afw.bht(MonsterState.fight);
+            GetComponent<MonsterManager>().fsm.SetState(MonsterState.fight);
         }
     }
 }

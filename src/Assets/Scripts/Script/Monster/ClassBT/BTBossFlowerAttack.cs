@@ -59,7 +59,7 @@ public class BTBossFlowerAttack : Action
         {
             MonsterManager monster = currentTarget.GetComponent<MonsterManager>();
 
-            if( monster.afw.currentState == monster.afw.states[MonsterState.grab] ||monster.monsterUnit.isDead  ){
+            if( monster.fsm.currentState == monster.fsm.states[MonsterState.grab] ||monster.monsterUnit.isDead  ){
 
                 GetComponent<MonsterManager>().target = null;
             return TaskStatus.Failure;

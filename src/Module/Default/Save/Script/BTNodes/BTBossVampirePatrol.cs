@@ -150,7 +150,7 @@ public class BTBossVampirePatrol : Action
         if (closestTarget != null)
         {
             GetComponent<MonsterManager>().target = closestTarget;
-            GetComponent<MonsterManager>().afw.Send(MonsterState.fight);
+            GetComponent<MonsterManager>().fsm.Send(MonsterState.fight);
         }
     }
 
@@ -210,7 +210,7 @@ public class BTBossVampirePatrol : Action
     {
         if (GetComponent<MonsterManager>().target != null)
         {
-            GetComponent<MonsterManager>().afw.Send(MonsterState.fight);
+            GetComponent<MonsterManager>().fsm.Send(MonsterState.fight);
         }
     }
 
@@ -221,7 +221,7 @@ public class BTBossVampirePatrol : Action
             if (collider.gameObject.CompareTag(TargetType.monsterTag) && !collider.gameObject.GetComponent<MonsterManager>().monsterUnit.isDead && collider.gameObject != this.gameObject)
             {
                 GetComponent<MonsterManager>().target = collider.gameObject;
-                GetComponent<MonsterManager>().afw.Send(MonsterState.fight);
+                GetComponent<MonsterManager>().fsm.Send(MonsterState.fight);
             }
         }
     }

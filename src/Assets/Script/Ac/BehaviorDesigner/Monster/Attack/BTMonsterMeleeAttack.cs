@@ -78,7 +78,7 @@ public class BTMonsterMeleeAttack : Action
         {
             if (transform.GetComponent<MonsterManager>().attackType == MonsterAttackType.Ground)
             {
-                GetComponent<MonsterManager>().EnableWeaponColliderChecked();
+                GetComponent<MonsterManager>().StartMeleeAttack();
 
                 return TaskStatus.Running;
             }

@@ -102,7 +102,7 @@ public class MonsterTheif : MonsterManager
     }
 
     // 设置绑定的税收建筑 
-    public void ShackleAtTaxStationFull(DecorateTaxStation _taxStation)
+    public void ShackleAtTaxStation(DecorateTaxStation _taxStation)
     {
         taxStation = _taxStation;
         AnimatorHelp.PlayTrigger(AnimKey.Fall);

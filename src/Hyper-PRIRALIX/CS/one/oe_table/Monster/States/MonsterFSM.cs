@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class MonsterBehaviour2 : HeroStateBase
+public class MonsterPatrolState : HeroStateBase
 {
   private enum MonsterKind
   {
@@ -24,9 +24,9 @@ public class MonsterBehaviour2 : HeroStateBase
   private float patrolTimeout = 10f;
   private int moveDirection = -1;
   private float crystalRange;
-  private MonsterBehaviour2.MonsterKind mode;
+  private MonsterPatrolState.MonsterKind mode;
 
-  public MonsterBehaviour2(MonsterFSM fsm)
+  public MonsterPatrolState(MonsterFSM fsm)
   {
     this.fsm = fsm;
     this.monster = fsm.monsterManager;
@@ -38,12 +38,12 @@ public class MonsterBehaviour2 : HeroStateBase
   {
     this.brain.isWorking = true;
     this.mode = this.DetermineMode();
-    if (this.mode == MonsterBehaviour2.MonsterKind.Advance)
+    if (this.mode == MonsterPatrolState.MonsterKind.Advance)
     {
       this.crystalRange = UnityEngine.Random.Range(10f, 25f);
       return;
     }
-    if (this.mode == MonsterBehaviour2.MonsterKind.Theif)
+    if (this.mode == MonsterPatrolState.MonsterKind.Theif)
     {
       this.waitTimer = 2.5f;
       this.SetupPatrolPoints();
@@ -68,19 +68,19 @@ public class MonsterBehaviour2 : HeroStateBase
     }
     switch (this.mode)
     {
-      case MonsterBehaviour2.MonsterKind.Advance:
+      case MonsterPatrolState.MonsterKind.Advance:
         this.UpdateAdvance();
         return;
-      case MonsterBehaviour2.MonsterKind.Theif:
+      case MonsterPatrolState.MonsterKind.Theif:
         this.UpdateThief();
         return;
-      case MonsterBehaviour2.MonsterKind.BossFlower:
+      case MonsterPatrolState.MonsterKind.BossFlower:
         this.UpdateBossFlower();
         return;
-      case MonsterBehaviour2.MonsterKind.BossVampire:
+      case MonsterPatrolState.MonsterKind.BossVampire:
         this.UpdateBossVampire();
         return;
-      case MonsterBehaviour2.MonsterKind.FoxMerchant:
+      case MonsterPatrolState.MonsterKind.FoxMerchant:
         this.UpdateFoxMerchant();
         return;
       default:
@@ -102,17 +102,17 @@ public class MonsterBehaviour2 : HeroStateBase
     this.patrolTimeout = 10f;
   }
 
-  private MonsterBehaviour2.MonsterKind DetermineMode()
+  private MonsterPatrolState.MonsterKind DetermineMode()
   {
     if (TownMng.Instance.game_mode == WaveType.Defense && this.monster.monsterType != global::MonsterKind.theif)
-      return MonsterBehaviour2.MonsterKind.Advance;
+      return MonsterPatrolState.MonsterKind.Advance;
     if (this.monster.monsterUnit.id == "BossFlower")
-      return MonsterBehaviour2.MonsterKind.BossFlower;
+      return MonsterPatrolState.MonsterKind.BossFlower;
     if (this.monster.monsterUnit.id == "BossVampire")
-      return MonsterBehaviour2.MonsterKind.BossVampire;
+      return MonsterPatrolState.MonsterKind.BossVampire;
     if (this.monster.monsterUnit.id == "FoxMerchant")
-      return MonsterBehaviour2.MonsterKind.FoxMerchant;
-    return this.monster.monsterType == global::MonsterKind.theif ? MonsterBehaviour2.MonsterKind.Theif : MonsterBehaviour2.MonsterKind.Normal;
+      return MonsterPatrolState.MonsterKind.FoxMerchant;
+    return this.monster.monsterType == global::MonsterKind.theif ? MonsterPatrolState.MonsterKind.Theif : MonsterPatrolState.MonsterKind.Normal;
   }
 
   private void SetupPatrolPoints()
@@ -235,7 +235,7 @@ public class MonsterBehaviour2 : HeroStateBase
     if (gameObject == null)
       return;
     this.monster.target = gameObject;
-    this.fsm.bht(MonsterState.fight);
+    this.fsm.SetState(MonsterState.fight);
   }
 
   private void SearchMonsterTarget()
@@ -245,7 +245,7 @@ public class MonsterBehaviour2 : HeroStateBase
       if (collider.gameObject.CompareTag("Monster") && !collider.gameObject.GetComponent<MonsterManager>().monsterUnit.isDead && collider.gameObject != this.monster.gameObject)
       {
         this.monster.target = collider.gameObject;
-        this.fsm.bht(MonsterState.fight);
+        this.fsm.SetState(MonsterState.fight);
       }
     }
   }
@@ -254,7 +254,7 @@ public class MonsterBehaviour2 : HeroStateBase
   {
     if (this.monster.target == null)
       return;
-    this.fsm.bht(MonsterState.fight);
+    this.fsm.SetState(MonsterState.fight);
   }
 
   private void EscapeIfTargeted()
@@ -263,7 +263,7 @@ public class MonsterBehaviour2 : HeroStateBase
       return;
     UnityEngine.Object.Destroy(FXController.Instance.SpawnUnderParent(FXController.Instance.fx_run_smoke, this.monster.transform), 2f);
     this.monster.GetComponent<CapsuleCollider>().excludeLayers = 768;
-    this.fsm.bht(MonsterState.escape);
+    this.fsm.SetState(MonsterState.escape);
   }
 
   private void ChooseTheftTarget()
@@ -281,7 +281,7 @@ public class MonsterBehaviour2 : HeroStateBase
           {
             this.monster.target = decorate;
             this.monster.GetComponent<CapsuleCollider>().excludeLayers = 768;
-            this.fsm.bht(MonsterState.fight);
+            this.fsm.SetState(MonsterState.fight);
             return;
           }
         }
@@ -304,10 +304,10 @@ public class MonsterBehaviour2 : HeroStateBase
     {
       this.monster.target = gameObject;
       this.monster.GetComponent<CapsuleCollider>().excludeLayers = 768;
-      this.fsm.bht(MonsterState.fight);
+      this.fsm.SetState(MonsterState.fight);
     }
     else
-      this.fsm.bht(MonsterState.patrol);
+      this.fsm.SetState(MonsterState.patrol);
   }
 
   private void UpdateAdvance()
@@ -345,7 +345,7 @@ public class MonsterBehaviour2 : HeroStateBase
         if (num >= 10f + radius && num <= this.crystalRange + radius && TownMng.Instance.crystal != null)
         {
           this.monster.target = TownMng.Instance.crystal;
-          this.fsm.bht(MonsterState.fight);
+          this.fsm.SetState(MonsterState.fight);
         }
       }
     }
