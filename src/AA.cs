@@ -1,7 +1,7 @@
 /// <summary>
 /// 召唤物动画状态名
 /// </summary>
-public static class AA
+public static class MinionAnimNames
 {
     public static string Move() => "Walk";
     public static string Attack() => "Attack";

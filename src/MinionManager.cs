@@ -121,7 +121,7 @@ public class MinionManager : MonoBehaviour
 		{
 			
 			MoveTowards(hero.transform.position, followRange, false);
-			PlayAnim(AA.Move());
+			PlayAnim(MinionAnimNames.Move());
 			return;
 		}
 
@@ -148,11 +148,11 @@ public class MinionManager : MonoBehaviour
 			moveTimeoutTimer = moveTimeoutDuration;
 		}
 		
-		if (GetDistanceToTarget() >= attackRange && AnimatorHelp.drc()!=AA.Attack())
+		if (GetDistanceToTarget() >= attackRange && AnimatorHelp.drc()!=MinionAnimNames.Attack())
 		{
 			currentState = UnitState.Following;
 			MoveTowards(target.transform.position, attackRange, true, 1.5f);
-			PlayAnim(AA.Move());
+			PlayAnim(MinionAnimNames.Move());
 
 			return;
 		}
@@ -281,7 +281,7 @@ public class MinionManager : MonoBehaviour
 
 		if (AnimatorHelp != null)
 		{
-			AnimatorHelp.dqz(AA.Attack());
+			AnimatorHelp.dqz(MinionAnimNames.Attack());
 			SetAttackAnimationSpeed();
 		}
 		else
@@ -292,7 +292,7 @@ public class MinionManager : MonoBehaviour
 
 	public void SetAttackAnimationSpeed()
 	{
-		float dra = GetStateLength(AA.Attack());
+		float dra = GetStateLength(MinionAnimNames.Attack());
 
 
 		if (dra > 1f / attackSpeed)
@@ -343,11 +343,11 @@ public class MinionManager : MonoBehaviour
 	{
 		if (AnimatorHelp!=null)
 		{
-			AnimatorHelp.dre(AA.Death(), Deathcall,true);
+			AnimatorHelp.dre(MinionAnimNames.Death(), Deathcall,true);
 		}
 		else
 		{
-			PlayAnim(AA.Death());
+			PlayAnim(MinionAnimNames.Death());
 			Invoke(nameof(Deathcall),1f);
 		}
 	}
@@ -367,7 +367,7 @@ public class MinionManager : MonoBehaviour
 	{
 		if (currentState == UnitState.Born && isBornFinished == false) return;
 
-		PlayAnim(AA.Idle());
+		PlayAnim(MinionAnimNames.Idle());
 		
 	}
 	
@@ -506,11 +506,11 @@ public class MinionManager : MonoBehaviour
 	{
 		if (AnimatorHelp != null)
 		{
-			AnimatorHelp.dre(AA.Born(), BornFinished,true);
+			AnimatorHelp.dre(MinionAnimNames.Born(), BornFinished,true);
 		}
 		else
 		{
-			PlayAnim(AA.Born());
+			PlayAnim(MinionAnimNames.Born());
 			Invoke(nameof(OnBornAnimationComplete), 1f);
 		}
 

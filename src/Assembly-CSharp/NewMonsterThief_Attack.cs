@@ -6,21 +6,21 @@ using UnityEngine;
 [OPS.Obfuscator.Attribute.NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
 public class MonsterIdleState : HeroStateBase
 {
-    private MonsterBrain 中文_怪物大脑;
-    private MonsterFSM 中文_怪物有限状态机;
-    private MonsterManager 中文_怪物管理器;
+    private MonsterBrain brain;
+    private MonsterFSM fsm;
+    private MonsterManager monster;
 
-    public MonsterIdleState(MonsterFSM 中文_状态机)
+    public MonsterIdleState(MonsterFSM fsm)
     {
-        中文_怪物有限状态机 = 中文_状态机;
-        中文_怪物管理器 = 中文_状态机.monsterManager;
-        中文_怪物大脑 = 中文_状态机.brain;
+        this.fsm = fsm;
+        monster = fsm.monsterManager;
+        brain = fsm.brain;
         Bind(StartWorking, null, StopWorking);
     }
 
     public void StopWorking()
     {
-        中文_怪物大脑.isWorking = false;
+        brain.isWorking = false;
     }
 
     public void OnEnter()
@@ -29,6 +29,6 @@ public class MonsterIdleState : HeroStateBase
 
     public void StartWorking()
     {
-        中文_怪物大脑.isWorking = true;
+        brain.isWorking = true;
     }
 }

@@ -6,29 +6,29 @@ using UnityEngine;
 [OPS.Obfuscator.Attribute.NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
 public class WorkingState : HeroStateBase
 {
-    private MonsterBrain 中文_怪物大脑;
-    private MonsterFSM 中文_怪物有限状态机;
-    private MonsterManager 中文_怪物管理器;
+    private MonsterBrain brain;
+    private MonsterFSM fsm;
+    private MonsterManager monster;
 
     public void StartWork()
     {
-        中文_怪物大脑.isWorking = true;
+        brain.isWorking = true;
     }
 
     public void Stop()
     {
-        中文_怪物大脑.isWorking = false;
+        brain.isWorking = false;
     }
 
     public void OnEnter()
     {
     }
 
-    public WorkingState(MonsterFSM 中文_状态机)
+    public WorkingState(MonsterFSM fsm)
     {
-        中文_怪物有限状态机 = 中文_状态机;
-        中文_怪物管理器 = 中文_状态机.monsterManager;
-        中文_怪物大脑 = 中文_状态机.brain;
+        this.fsm = fsm;
+        monster = fsm.monsterManager;
+        brain = fsm.brain;
         Bind(StartWork, null, Stop);
     }
 }

@@ -6,27 +6,27 @@ using UnityEngine;
 [OPS.Obfuscator.Attribute.NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
 public class MonsterGrabState : HeroStateBase
 {
-    private MonsterBrain 中文_怪物大脑;
-    private MonsterFSM 中文_怪物有限状态机;
-    private MonsterManager 中文_怪物管理器;
-    private const float 中文_尸体消失时间 = 600f;
+    private MonsterBrain brain;
+    private MonsterFSM fsm;
+    private MonsterManager monster;
+    private const float CorpseRemoveTime = 600f;
 
-    public void StopWorking() => this.中文_怪物大脑.isWorking = false;
+    public void StopWorking() => this.brain.isWorking = false;
 
-    public void ProcessThiefLootDefault()
+    public void UpdateAfterRelease()
     {
-        if (this.中文_怪物管理器.isGrab || !this.中文_怪物管理器.isGround)
+        if (this.monster.isGrab || !this.monster.isGround)
             return;
-        if (this.中文_怪物管理器.monsterType != MonsterKind.theif)
+        if (this.monster.monsterType != MonsterKind.theif)
         {
-            this.中文_怪物有限状态机.SetState(MonsterState.patrol);
+            this.fsm.SetState(MonsterState.patrol);
             return;
         }
-        if (this.中文_怪物管理器.monsterUnit.isDead)
+        if (this.monster.monsterUnit.isDead)
         {
-            if (!this.中文_怪物管理器.monsterUnit.is_dropped_honor)
+            if (!this.monster.monsterUnit.is_dropped_honor)
             {
-                this.中文_怪物管理器.monsterUnit.is_dropped_honor = true;
+                this.monster.monsterUnit.is_dropped_honor = true;
                 if (Random.value <= 0.97f)
                 {
                     int num3 = TownMng.Instance.HotLevel;
@@ -38,7 +38,7 @@ public class MonsterGrabState : HeroStateBase
                         num4 = 15;
                     if (num5 > 25)
                         num5 = 25;
-                    TownMng.Instance.SpawnItem(Strings.StringTable.CachedString3158(), Random.Range(num4, num5), this.中文_怪物管理器.transform.position, this.中文_怪物管理器.monsterUnit.id.ToString(), Strings.StringTable.GetString114());
+                    TownMng.Instance.SpawnItem(Strings.StringTable.CachedString3158(), Random.Range(num4, num5), this.monster.transform.position, this.monster.monsterUnit.id.ToString(), Strings.StringTable.GetString114());
                 }
                 else
                 {
@@ -51,30 +51,30 @@ public class MonsterGrabState : HeroStateBase
                         num7 = 100;
                     if (num8 > 150)
                         num8 = 150;
-                    TownMng.Instance.SpawnItem(Strings.StringTable.CachedString3158(), Random.Range(num7, num8), this.中文_怪物管理器.transform.position, this.中文_怪物管理器.monsterUnit.id.ToString(), Strings.StringTable.GetString114());
+                    TownMng.Instance.SpawnItem(Strings.StringTable.CachedString3158(), Random.Range(num7, num8), this.monster.transform.position, this.monster.monsterUnit.id.ToString(), Strings.StringTable.GetString114());
                 }
-                TownMng.Instance.townData.TrySpawnGoblin(this.中文_怪物管理器.transform.position, 0.05f);
+                TownMng.Instance.townData.TrySpawnGoblin(this.monster.transform.position, 0.05f);
             }
-            this.中文_怪物管理器.AnimatorHelp.dqz(Strings.StringTable.cmy());
-            this.中文_怪物管理器.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
-            if (this.中文_怪物管理器.GetComponent<MonsterTheif>().deadTimer >= 中文_尸体消失时间)
+            this.monster.AnimatorHelp.dqz(Strings.StringTable.cmy());
+            this.monster.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
+            if (this.monster.GetComponent<MonsterTheif>().deadTimer >= CorpseRemoveTime)
             {
-                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, this.中文_怪物管理器.gameObject.transform, 15f);
-                this.中文_怪物管理器.DestroySelf();
+                FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, this.monster.gameObject.transform, 15f);
+                this.monster.DestroySelf();
                 return;
             }
         }
         else
-            this.中文_怪物有限状态机.SetState(MonsterState.patrol);
+            this.fsm.SetState(MonsterState.patrol);
     }
 
-    public MonsterGrabState(MonsterFSM 中文_状态机)
+    public MonsterGrabState(MonsterFSM fsm)
     {
-        中文_怪物有限状态机 = 中文_状态机;
-        中文_怪物管理器 = 中文_状态机.monsterManager;
-        中文_怪物大脑 = 中文_状态机.brain;
-        Bind(StartWorking, ProcessThiefLootDefault, StopWorking);
+        this.fsm = fsm;
+        monster = fsm.monsterManager;
+        brain = fsm.brain;
+        Bind(StartWorking, UpdateAfterRelease, StopWorking);
     }
 
-    public void StartWorking() => this.中文_怪物大脑.isWorking = true;
+    public void StartWorking() => this.brain.isWorking = true;
 }

@@ -6,82 +6,82 @@ using UnityEngine;
 [OPS.Obfuscator.Attribute.NotObfuscatedCause("Namespace: Because of the global Namespace obfuscation settings.")]
 public class MonsterEscapeState : HeroStateBase
 {
-    private MonsterBrain 中文_怪物大脑;
-    private MonsterFSM 中文_怪物有限状态机;
-    private MonsterManager 中文_怪物管理器;
-    private GameObject 中文_目标;
-    private float 中文_冲刺速度;
-    private float 中文_计时器 = 1.5f;
-    private int 中文_方向 = 1;
+    private MonsterBrain brain;
+    private MonsterFSM fsm;
+    private MonsterManager monster;
+    private GameObject target;
+    private float dashSpeed;
+    private float dashTimer = 1.5f;
+    private int direction = 1;
 
-    public MonsterEscapeState(MonsterFSM 中文_状态机)
+    public MonsterEscapeState(MonsterFSM fsm)
     {
-        中文_怪物有限状态机 = 中文_状态机;
-        中文_怪物管理器 = 中文_状态机.monsterManager;
-        中文_怪物大脑 = 中文_状态机.brain;
-        Bind(StartChase, IdleMove, StopWorking);
+        this.fsm = fsm;
+        monster = fsm.monsterManager;
+        brain = fsm.brain;
+        Bind(StartEscape, UpdateEscape, StopWorking);
     }
 
     public void StopWorking()
     {
-        中文_怪物大脑.isWorking = false;
-        中文_计时器 = 1.5f;
+        brain.isWorking = false;
+        dashTimer = 1.5f;
     }
 
-    public void StartChase()
+    public void StartEscape()
     {
-        中文_怪物大脑.isWorking = true;
-        中文_目标 = 中文_怪物管理器.target;
-        if (中文_怪物管理器.monsterType == MonsterKind.theif && 中文_怪物管理器.GetComponent<MonsterTheif>() != null && 中文_怪物管理器.GetComponent<MonsterTheif>().monsterUnit.isSlave)
-            中文_计时器 = 0.2f;
-        else if (中文_怪物管理器.monsterType == MonsterKind.fox)
-            中文_计时器 = 0.8f;
+        brain.isWorking = true;
+        target = monster.target;
+        if (monster.monsterType == MonsterKind.theif && monster.GetComponent<MonsterTheif>() != null && monster.GetComponent<MonsterTheif>().monsterUnit.isSlave)
+            dashTimer = 0.2f;
+        else if (monster.monsterType == MonsterKind.fox)
+            dashTimer = 0.8f;
         else
-            中文_计时器 = 1.5f;
-        中文_冲刺速度 = 中文_怪物管理器.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293());
-        中文_方向 = (double) Random.value >= 0.5 ? 1 : -1;
-        if ((UnityEngine.Object) 中文_目标 != (UnityEngine.Object) null)
+            dashTimer = 1.5f;
+        dashSpeed = monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293());
+        direction = (double) Random.value >= 0.5 ? 1 : -1;
+        if ((UnityEngine.Object) target != (UnityEngine.Object) null)
             return;
         Debug.Log((object) Strings.StringTable.caa());
     }
 
-    private void 中文_通用碰撞设置()
+    private void RestoreCollisionLayers()
     {
-        MonsterTheif component = this.中文_怪物管理器.GetComponent<MonsterTheif>();
+        MonsterTheif component = this.monster.GetComponent<MonsterTheif>();
         if ((UnityEngine.Object) component != (UnityEngine.Object) null && component.monsterUnit != null && (component.monsterUnit.isSlave || component.monsterUnit.isDead))
-            中文_怪物管理器.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
-        else if (this.中文_怪物管理器.monsterType == MonsterKind.fox || this.中文_怪物管理器.monsterType == MonsterKind.theif)
-            this.中文_怪物管理器.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 512;
+            monster.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
+        else if (this.monster.monsterType == MonsterKind.fox || this.monster.monsterType == MonsterKind.theif)
+            this.monster.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 512;
         else
-            this.中文_怪物管理器.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 512;
+            this.monster.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 512;
     }
 
-    public void IdleMove()
+    public void UpdateEscape()
     {
-        if (中文_怪物管理器.monsterUnit.isDead)
+        if (monster.monsterUnit.isDead)
             return;
-        if (中文_目标 == null)
+        if (target == null)
         {
-            中文_怪物管理器.target = null;
-            this.中文_通用碰撞设置();
-            中文_怪物有限状态机.SetState(MonsterState.patrol);
+            monster.target = null;
+            this.RestoreCollisionLayers();
+            fsm.SetState(MonsterState.patrol);
         }
         else
         {
-            中文_计时器 -= Time.deltaTime;
-            if (中文_计时器 <= 0f)
+            dashTimer -= Time.deltaTime;
+            if (dashTimer <= 0f)
             {
-                中文_怪物管理器.target = null;
-                中文_目标 = null;
-                this.中文_通用碰撞设置();
-                中文_怪物有限状态机.SetState(MonsterState.patrol);
+                monster.target = null;
+                target = null;
+                this.RestoreCollisionLayers();
+                fsm.SetState(MonsterState.patrol);
             }
             else
             {
-                this.中文_怪物管理器.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
-                this.中文_怪物管理器.transform.localScale = new Vector3((float) (中文_方向 > 0 ? 1 : -1), 1f, 1f);
-                this.中文_怪物管理器.GetComponent<Rigidbody>().velocity = new Vector3(中文_方向 * 中文_怪物管理器.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 1.7f * Time.fixedDeltaTime * 800f, this.中文_怪物管理器.GetComponent<Rigidbody>().velocity.y, 0.0f);
-                中文_怪物管理器.AnimatorHelp.dqz(Strings.StringTable.btx());
+                this.monster.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
+                this.monster.transform.localScale = new Vector3((float) (direction > 0 ? 1 : -1), 1f, 1f);
+                this.monster.GetComponent<Rigidbody>().velocity = new Vector3(direction * monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 1.7f * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
+                monster.AnimatorHelp.dqz(Strings.StringTable.btx());
             }
         }
     }

@@ -15,9 +15,9 @@ public class PnMonsterInfo : MonoBehaviour
     {
         AutoGenMonsterData data = MenuDataManager.Instance.autoGenMonsterData;
         t_name.text = data.GetDifficultyName(data.dif_level);
-        t_speed.text = "+" + data.GetSpawnDelay(data.dif_level);
-        t_coin.text = "x" + data.GetSpawnWeight(data.dif_level);
-        t_drop.text = "x" + data.GetSpawnInterval(data.dif_level);
+        t_speed.text = "+" + data.GetSpawnSpeedBonus(data.dif_level);
+        t_coin.text = "x" + data.GetCoinMultiplier(data.dif_level);
+        t_drop.text = "x" + data.GetDropRateMultiplier(data.dif_level);
         gameObject.SetActive(true);
     }
 

@@ -10,7 +10,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
 
     public float damageFixMul = 1.0f;
     public float bombRangeMulti = 5.0f;
-    bool isRepeat = false;
+    bool isExploded = false;
     Vector3 boxColliderSize;
 
     Vector3 nowVelocity;
@@ -18,7 +18,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
 
     public bool isInstantiate = false;
     public bool isGoblinBullet = false;
-    float time1;
+    float explodeTimer;
     public float bulletDisapearTime = 99;
     public bool isBulletStart = false;
     public Vector3 bulletEndPos;
@@ -67,7 +67,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
             // 傷得    
             heroObj.GetComponent<HeroManager>().AttackMonster(other.gameObject, damageFixMul);
             collisionTriggers.Add(other.gameObject);     // a monster's second collider is the same monster
-            time1 = 0;
+            explodeTimer = 0;
         }
     }
 
@@ -109,7 +109,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
     {
         isInstantiate = false;
         isBulletStart = false;
-        isRepeat = false;
+        isExploded = false;
         isGoblinBullet = false;
         damageFixMul = 1.0f;
         bulletDisapearTime = 99;
@@ -182,10 +182,10 @@ public class WeaponCol : MonoBehaviour, IUpdatable
                 }
 
                 // 由於範圍攻擊碰到地板也會爆炸，所以這邊追加生存時間
-                if (isRepeat)
+                if (isExploded)
                 {
-                    time1 += Time.deltaTime;
-                    if (time1 > 0.3f)
+                    explodeTimer += Time.deltaTime;
+                    if (explodeTimer > 0.3f)
                     {
                         DestroySelf();
                     }
@@ -201,10 +201,10 @@ public class WeaponCol : MonoBehaviour, IUpdatable
                     transform.rotation = Quaternion.Euler(0, 0, tempZ);
                 }
                 // 由於範圍攻擊碰到地板也會爆炸，所以這邊追加生存時間
-                if (isRepeat)
+                if (isExploded)
                 {
-                    time1 += Time.deltaTime;
-                    if (time1 > 0.3f)
+                    explodeTimer += Time.deltaTime;
+                    if (explodeTimer > 0.3f)
                     {
                         DestroySelf();
                     }
@@ -252,7 +252,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
     // 重置精靈位置
     public void ResetAtOrigin()
     {
-        isRepeat = false;
+        isExploded = false;
         GetComponent<BoxCollider>().size = boxColliderSize;
         Disappear();
         GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 0);
@@ -292,11 +292,11 @@ public class WeaponCol : MonoBehaviour, IUpdatable
         {
             if (heroScript.attackType == AbilityKind.range || heroScript.attackType == AbilityKind.point_range)
             {
-                if (!isRepeat)
+                if (!isExploded)
                 {
                     RangeBombStart(other);
                     GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 0f);
-                    isRepeat = true;
+                    isExploded = true;
                     return;
                 }
             }
@@ -349,7 +349,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
 
                 if (heroScript.attackType == AbilityKind.range || heroScript.attackType == AbilityKind.point_range)
                 {
-                    if (isRepeat)
+                    if (isExploded)
                     {
                         RangeCol(other);
                     }
@@ -359,7 +359,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
                         heroScript.AttackMonster(other.gameObject, damageFixMul);
                         collisionTriggers.Add(other.gameObject);
                         GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 0f);
-                        isRepeat = true;
+                        isExploded = true;
                     }
                 }
                 else if (heroScript.attackType == AbilityKind.melee)
@@ -391,7 +391,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
 
         float rushX = heroObj.GetComponent<HeroManager>().target.transform.position.x - transform.position.x;
 
-        nowVelocity = changeVelocity(rushX, speed);
+        nowVelocity = GetLaunchVelocity(rushX, speed);
 
         // X方向要加入不要太遠
         if (heroObj.GetComponent<HeroManager>().target.transform.position.x > transform.position.x)
@@ -421,7 +421,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
         temp.transform.position = pos + new Vector3(0, 0, -3);
     }
 
-    Vector3 changeVelocity(float dis, float vel)
+    Vector3 GetLaunchVelocity(float dis, float vel)
     {
         if (dis < 0)
         {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 public class CannonCol : MonoBehaviour {
     public GameObject CannonObj;
-    private bool isDestoryed;
+    private bool isExploded;
     private Vector3 originalSize;
     public GameObject skillParticlePrefab;
     private float destoryTimer;
@@ -42,7 +42,7 @@ public class CannonCol : MonoBehaviour {
         }
         
         // 如果炮弹爆炸了，开始计时
-        if (isDestoryed) {
+        if (isExploded) {
             fadeEndTimer += Time.deltaTime;
             // 淡出时间完成后销毁
             if (fadeEndTimer > 0.3f) {
@@ -54,7 +54,7 @@ public class CannonCol : MonoBehaviour {
     public void ResetTriggers() => collidedWith.Clear();
 
     public void ResetCannonCenter() {
-        isDestoryed = false;
+        isExploded = false;
         // 恢复原始大小
         BoxCollider col = GetComponent<BoxCollider>();
         if (col != null) {
@@ -210,8 +210,8 @@ public class CannonCol : MonoBehaviour {
             }
             collidedWith.Add(otherGo);
             
-            // 如果子弹已经爆炸（isDestoryed=true），对所有怪物都造成伤害
-            if (isDestoryed) {
+            // 如果子弹已经爆炸（isExploded=true），对所有怪物都造成伤害
+            if (isExploded) {
                 HandleSecondMonsterDamage(other, otherGo);
                 return;
             }
@@ -233,7 +233,7 @@ public class CannonCol : MonoBehaviour {
                 Debug.LogWarning("CannonCol: CannonObj为null");
             }
             // 爆炸
-            isDestoryed = true;
+            isExploded = true;
             return;
         }
     }

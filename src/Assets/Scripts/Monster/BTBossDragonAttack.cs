@@ -17,7 +17,7 @@ public partial class BTBossDragonAttack : Action
         {
             target = GetComponent<MonsterManager>().target;
         }
-        SharedAttackDelay = (SharedFloat)GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(E_Property.Interval);
+        SharedAttackDelay = (SharedFloat)GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(MonsterStatKey.AttackSpeed);
     }
 
     public void ResetWeaponState()

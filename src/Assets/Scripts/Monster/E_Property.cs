@@ -1,7 +1,7 @@
 /// <summary>
 /// 怪物属性键
 /// </summary>
-public static class E_Property
+public static class MonsterStatKey
 {
-    public const string Interval = "speedAttack";
+    public const string AttackSpeed = "speedAttack";
 }

@@ -53,7 +53,7 @@ public class BTMonsterPatrol_theif : Action
 
         if (table == -1)
         {
-            GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MyAnimatorHelper.HashWalk);
+            GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MonsterMoveNames.Walk);
             idleTime -= Time.deltaTime;
             if (idleTime <= 0)
             {
@@ -66,7 +66,7 @@ public class BTMonsterPatrol_theif : Action
 
         if (Vector3.Distance(transform.position, new Vector3(PatrolTarget.x, transform.position.y, transform.position.z)) < 5)
         {
-            GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MyAnimatorHelper.HashWalk);
+            GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MonsterMoveNames.Walk);
             idleTime -= Time.deltaTime;
             if (idleTime <= 0)
             {
@@ -94,19 +94,19 @@ public class BTMonsterPatrol_theif : Action
             {
                 GetComponent<Rigidbody>().velocity =
                     new Vector3(
-                        dirTemp * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(HASH.MoveSpeed) *
+                        dirTemp * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(MonsterMoveStat.MoveSpeed) *
                         Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
             }
 
             if (transform.position.x < PatrolTarget.x)
             {
                 transform.localScale = new Vector3(1, 1, 1);
-                GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MyAnimatorHelper.HashWalk);
+                GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MonsterMoveNames.Walk);
             }
             else
             {
                 transform.localScale = new Vector3(-1, 1, 1);
-                GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MyAnimatorHelper.HashWalk);
+                GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MonsterMoveNames.Walk);
             }
         }
 
@@ -251,7 +251,7 @@ public class BTMonsterPatrol_theif : Action
             PatrolOrigin = randomRoute[0];
         }
 
-        GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MyAnimatorHelper.HashWalk);
+        GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MonsterMoveNames.Walk);
     }
 
     public void EscapeIfTargeted()

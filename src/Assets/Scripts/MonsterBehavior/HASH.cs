@@ -1,7 +1,7 @@
 /// <summary>
 /// 怪物属性键
 /// </summary>
-public static class HASH
+public static class MonsterMoveStat
 {
     public const string MoveSpeed = "speedMove";
 }

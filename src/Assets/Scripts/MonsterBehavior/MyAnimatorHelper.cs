@@ -1,7 +1,7 @@
 /// <summary>
 /// 怪物动画状态名
 /// </summary>
-public static class MyAnimatorHelper
+public static class MonsterMoveNames
 {
-    public const string HashWalk = "Walk";
+    public const string Walk = "Walk";
 }

@@ -27,7 +27,7 @@ public class MonsterWeaponCol : MonoBehaviour
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : The class is a Unity class (MonoBehaviour/...) and the setting 'Obfuscate Public unity fields' is deactivated.")]
     public Vector3 bulletEndPos;
     Vector3 finalPos;
-    float remainTimeL;
+    float explodeTimer;
 
     public void EnableSpriteOnSpawn()
     {
@@ -55,7 +55,7 @@ public class MonsterWeaponCol : MonoBehaviour
         damagemulti = param2;
         float distance = monsterObj.GetComponent<MonsterManager>().target.transform.position.x - transform.position.x;
         float sign = distance > 0 ? 50f : -50f;
-        finalPos = CheckSign(sign, param1);
+        finalPos = GetLaunchVelocity(sign, param1);
         if (monsterObj.GetComponent<MonsterManager>().target.transform.position.x > transform.position.x)
         {
             finalPos = new Vector3(finalPos.x, finalPos.y, 0);
@@ -68,7 +68,7 @@ public class MonsterWeaponCol : MonoBehaviour
     }
 
     //position distance setting and calculation
-    Vector3 CheckSign(float sign, float multi)
+    Vector3 GetLaunchVelocity(float sign, float multi)
     {
         if (sign < 0)
             return new Vector3(-sign * multi, 230f, 0);
@@ -84,7 +84,7 @@ public class MonsterWeaponCol : MonoBehaviour
             return;
         }
         float distance = monsterObj.GetComponent<MonsterManager>().target.transform.position.x - transform.position.x;
-        finalPos = CheckSign(distance, param1);
+        finalPos = GetLaunchVelocity(distance, param1);
         if (monsterObj.GetComponent<MonsterManager>().target.transform.position.x > transform.position.x)
         {
             finalPos = new Vector3(finalPos.x, finalPos.y, 0);
@@ -285,8 +285,8 @@ public class MonsterWeaponCol : MonoBehaviour
 
             if (isRangeHit)
             {
-                remainTimeL += Time.deltaTime;
-                if (remainTimeL > 0.3f)
+                explodeTimer += Time.deltaTime;
+                if (explodeTimer > 0.3f)
                 {
                     Destroy(gameObject);
                 }
@@ -363,7 +363,7 @@ public class MonsterWeaponCol : MonoBehaviour
             (other.gameObject.CompareTag(StringTable.MonsterTag()) && monsterObj.GetComponent<MonsterManager>().monsterUnit.isCharm == true)))
         {
             monsterObj.GetComponent<MonsterManager>().AttackTarget(other.gameObject, damagemulti);
-            remainTimeL = 0f;
+            explodeTimer = 0f;
         }
     }
 }

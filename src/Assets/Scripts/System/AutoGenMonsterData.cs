@@ -26,24 +26,24 @@ public class AutoGenMonsterData
     {
         return SpawnDataTable.GetLevelData()[select_dif_level].name;
     }
-    public float GetSpawnDelay(int select_dif_level)
+    public float GetSpawnSpeedBonus(int select_dif_level)
     {
         return float.Parse(SpawnDataTable.GetLevelData()[select_dif_level].mps);
     }
-    public float GetDifLevelSpeed(int select_dif_level) => GetSpawnDelay(select_dif_level);
-    public float GetDifficultyBonus(int select_dif_level) => GetSpawnDelay(select_dif_level);
-    public float GetSpawnWeight(int select_dif_level)
+    public float GetDifLevelSpeed(int select_dif_level) => GetSpawnSpeedBonus(select_dif_level);
+    public float GetDifficultyBonus(int select_dif_level) => GetSpawnSpeedBonus(select_dif_level);
+    public float GetCoinMultiplier(int select_dif_level)
     {
         return float.Parse(SpawnDataTable.GetLevelData()[select_dif_level].attr);
     }
-    public float GetDiffCoin(int select_dif_level) => GetSpawnWeight(select_dif_level);
-    public float GetCoinRate(int select_dif_level) => GetSpawnWeight(select_dif_level);
-    public float GetSpawnInterval(int select_dif_level)
+    public float GetDiffCoin(int select_dif_level) => GetCoinMultiplier(select_dif_level);
+    public float GetCoinRate(int select_dif_level) => GetCoinMultiplier(select_dif_level);
+    public float GetDropRateMultiplier(int select_dif_level)
     {
         return float.Parse(SpawnDataTable.GetLevelData()[select_dif_level].attr_multi);
     }
-    public float GetDiffExtraDropRate(int select_dif_level) => GetSpawnInterval(select_dif_level);
-    public float GetExtraDropRate(int select_dif_level) => GetSpawnInterval(select_dif_level);
+    public float GetDiffExtraDropRate(int select_dif_level) => GetDropRateMultiplier(select_dif_level);
+    public float GetExtraDropRate(int select_dif_level) => GetDropRateMultiplier(select_dif_level);
     public int GetUnlockedMaxDifficulty()
     {
         return int.Parse(SpawnDataTable.GetLevelData()[TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level].select_level);

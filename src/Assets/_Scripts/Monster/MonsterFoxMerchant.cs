@@ -9,13 +9,13 @@ public class MonsterFoxMerchant : MonsterManager
     private float deathTimer = 0;
     private const float deathDelay = 180;
     private const float sickTrapChance = 0.2f; // 死亡后生成临时传送门的概率
-    private bool isCreditsState = false; // 标记是否处于金币状态
+    private bool leftOnTimeout = false; // 标记是否处于金币状态
     private float prevBossHpRatio = 1f; // 上一次记录的 Boss 血量比例
     private const float thresholdStep = 5f / 100f; // 血量降低5%的触发间隔
 
     public override void PlayDeathAnimation()
     {
-        if (isCreditsState)
+        if (leftOnTimeout)
         {
             // Credits 状态下播放死亡动画后直接销毁
             GetComponent<CapsuleCollider>().excludeLayers = 768;
@@ -118,7 +118,7 @@ public class MonsterFoxMerchant : MonsterManager
         // 达到死亡时间时强制死亡
         if (deathTimer >= deathDelay)
         {
-            isCreditsState = true; // 标记为金币状态
+            leftOnTimeout = true; // 标记为金币状态
             monsterUnit.hp = 0; // 确保血量归零
             monsterUnit.isDead = true;
             buffManager?.ClearActiveBuffs();
@@ -136,12 +136,12 @@ public class MonsterFoxMerchant : MonsterManager
         ResetHealthRatio();
         // 重置死亡计时器
         deathTimer = 0;
-        isCreditsState = false;
+        leftOnTimeout = false;
         // 初始化Boss血量记录
         prevBossHpRatio = 1f;
         // 重置计时器和状态标记
         deathTimer = 0;
-        isCreditsState = false;
+        leftOnTimeout = false;
     }
 
     public override void DestroySelf()

@@ -3,8 +3,8 @@
 /// </summary>
 public static class GameTag
 {
-    public const string fruit = "Item";
-    public const string Cat = "Visual";
-    public const string Game01 = "FX_Point_Top";
-    public const string Game = "";
+    public const string ItemTag = "Item";
+    public const string VisualChild = "Visual";
+    public const string FxPointTop = "FX_Point_Top";
+    public const string EmptyGuid = "";
 }

@@ -42,18 +42,18 @@ public class MonsterTheif : MonsterManager
     private void OnTriggerEnter(Collider other)
     {
         if (monsterType == MonsterKind.theif && monsterUnit.isSlave == true
-             && other.gameObject.tag == GameTag.fruit)
+             && other.gameObject.tag == GameTag.ItemTag)
         {
             ItemManager fruit = other.gameObject.GetComponent<ItemManager>();
             if (fruit != null)
             {
                 string itemID = fruit.itemUnit.itemID;
-                if (itemID != nameof(BuildingID.b_6g)
-                  && itemID != nameof(BuildingID.b_6c)
-                  && itemID != nameof(BuildingID.b_6d))
+                if (itemID != nameof(ThiefIgnoredItem.b_6g)
+                  && itemID != nameof(ThiefIgnoredItem.b_6c)
+                  && itemID != nameof(ThiefIgnoredItem.b_6d))
                 {
                     fruit.OnMouseEnter();
-                    TweenHelper.RewindAndPlayTween(transform.Find(GameTag.Cat).gameObject, MonsterKind.theif.ToString());
+                    TweenHelper.RewindAndPlayTween(transform.Find(GameTag.VisualChild).gameObject, MonsterKind.theif.ToString());
                 }
             }
         }
@@ -62,7 +62,7 @@ public class MonsterTheif : MonsterManager
     //摧毁自身
     public void PlayDestroyFX()
     {
-        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, transform.Find(GameTag.Game01).transform, 15f);
+        FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_monster_born, transform.Find(GameTag.FxPointTop).transform, 15f);
     }
 
     protected override void LateUpdate()
@@ -124,7 +124,7 @@ public class MonsterTheif : MonsterManager
         if (taxStation != null)
         {
             taxStation.theif = null;
-            taxStation.data.monster_bind_guid = GameTag.Game;
+            taxStation.data.monster_bind_guid = GameTag.EmptyGuid;
         }
 
         target = TownMng.Instance.altar;

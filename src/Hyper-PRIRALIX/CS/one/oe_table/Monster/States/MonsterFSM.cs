@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class MonsterPatrolState : HeroStateBase
 {
-  private enum MonsterKind
+  private enum PatrolMode
   {
     Normal = 0,
     Advance = 1,
-    Theif = 2,
+    Thief = 2,
     FoxMerchant = 3,
     BossFlower = 4,
     BossVampire = 5
@@ -24,7 +24,7 @@ public class MonsterPatrolState : HeroStateBase
   private float patrolTimeout = 10f;
   private int moveDirection = -1;
   private float crystalRange;
-  private MonsterPatrolState.MonsterKind mode;
+  private MonsterPatrolState.PatrolMode mode;
 
   public MonsterPatrolState(MonsterFSM fsm)
   {
@@ -38,12 +38,12 @@ public class MonsterPatrolState : HeroStateBase
   {
     this.brain.isWorking = true;
     this.mode = this.DetermineMode();
-    if (this.mode == MonsterPatrolState.MonsterKind.Advance)
+    if (this.mode == MonsterPatrolState.PatrolMode.Advance)
     {
       this.crystalRange = UnityEngine.Random.Range(10f, 25f);
       return;
     }
-    if (this.mode == MonsterPatrolState.MonsterKind.Theif)
+    if (this.mode == MonsterPatrolState.PatrolMode.Thief)
     {
       this.waitTimer = 2.5f;
       this.SetupPatrolPoints();
@@ -68,19 +68,19 @@ public class MonsterPatrolState : HeroStateBase
     }
     switch (this.mode)
     {
-      case MonsterPatrolState.MonsterKind.Advance:
+      case MonsterPatrolState.PatrolMode.Advance:
         this.UpdateAdvance();
         return;
-      case MonsterPatrolState.MonsterKind.Theif:
+      case MonsterPatrolState.PatrolMode.Thief:
         this.UpdateThief();
         return;
-      case MonsterPatrolState.MonsterKind.BossFlower:
+      case MonsterPatrolState.PatrolMode.BossFlower:
         this.UpdateBossFlower();
         return;
-      case MonsterPatrolState.MonsterKind.BossVampire:
+      case MonsterPatrolState.PatrolMode.BossVampire:
         this.UpdateBossVampire();
         return;
-      case MonsterPatrolState.MonsterKind.FoxMerchant:
+      case MonsterPatrolState.PatrolMode.FoxMerchant:
         this.UpdateFoxMerchant();
         return;
       default:
@@ -102,17 +102,17 @@ public class MonsterPatrolState : HeroStateBase
     this.patrolTimeout = 10f;
   }
 
-  private MonsterPatrolState.MonsterKind DetermineMode()
+  private MonsterPatrolState.PatrolMode DetermineMode()
   {
     if (TownMng.Instance.game_mode == WaveType.Defense && this.monster.monsterType != global::MonsterKind.theif)
-      return MonsterPatrolState.MonsterKind.Advance;
+      return MonsterPatrolState.PatrolMode.Advance;
     if (this.monster.monsterUnit.id == "BossFlower")
-      return MonsterPatrolState.MonsterKind.BossFlower;
+      return MonsterPatrolState.PatrolMode.BossFlower;
     if (this.monster.monsterUnit.id == "BossVampire")
-      return MonsterPatrolState.MonsterKind.BossVampire;
+      return MonsterPatrolState.PatrolMode.BossVampire;
     if (this.monster.monsterUnit.id == "FoxMerchant")
-      return MonsterPatrolState.MonsterKind.FoxMerchant;
-    return this.monster.monsterType == global::MonsterKind.theif ? MonsterPatrolState.MonsterKind.Theif : MonsterPatrolState.MonsterKind.Normal;
+      return MonsterPatrolState.PatrolMode.FoxMerchant;
+    return this.monster.monsterType == global::MonsterKind.theif ? MonsterPatrolState.PatrolMode.Thief : MonsterPatrolState.PatrolMode.Normal;
   }
 
   private void SetupPatrolPoints()
