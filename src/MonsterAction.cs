@@ -51,7 +51,7 @@ public class MonsterAction : MonoBehaviour {
     // 延迟射击子弹
     private IEnumerator ShootBulletDelayed(float speed, float delay) {
         yield return new WaitForSeconds(delay);
-        ShootSigleBullet(speed);
+        ShootSingleBullet(speed);
     }
 
     // 附加子弹
@@ -65,7 +65,7 @@ public class MonsterAction : MonoBehaviour {
     // 附加子弹延迟生成
     private IEnumerator ShootExtraBulletDelayed(float speed, float delay, float duration) {
         yield return new WaitForSeconds(delay);
-        ShootExtraSigleBullet(speed, duration);
+        ShootExtraSingleBullet(speed, duration);
     }
 
     // 向目标前进
@@ -219,7 +219,7 @@ public class MonsterAction : MonoBehaviour {
     }
 
     // 单向射击子弹
-    private void ShootSigleBullet(float speed) {
+    private void ShootSingleBullet(float speed) {
         if (GetComponent<MonsterManager>().weapon_col != null && GetComponent<MonsterManager>() != null) {
             GameObject bullet_obj = Instantiate(GetComponent<MonsterManager>().weapon_col.gameObject, MainController.Instance.GameScene.transform.Find("BulletPool"));
             bullet_obj.transform.position = GetComponent<MonsterManager>().weapon_col.transform.position;
@@ -232,7 +232,7 @@ public class MonsterAction : MonoBehaviour {
     }
 
     // 附加子弹生成
-    private void ShootExtraSigleBullet(float speed, float duration) {
+    private void ShootExtraSingleBullet(float speed, float duration) {
         if (GetComponent<MonsterManager>().extra_weapon_col != null && GetComponent<MonsterManager>() != null) {
             GameObject bullet_obj = Instantiate(GetComponent<MonsterManager>().extra_weapon_col.gameObject, MainController.Instance.GameScene.transform.Find("BulletPool"));
             bullet_obj.transform.position = GetComponent<MonsterManager>().extra_weapon_col.transform.position;

@@ -7,7 +7,7 @@ public class BTMonsterMoveAndAttack : Action
 {
 	public SharedFloat ChaseDistance;
 
-	private float radius = 2f;
+	private float chaseTimer = 2f;
 
 	private GameObject targetGO;
 
@@ -29,7 +29,7 @@ public class BTMonsterMoveAndAttack : Action
 
 	public override void OnStart()
 	{
-		radius = 2f;
+		chaseTimer = 2f;
 		if (base.GetComponent<MonsterManager>().target != null)
 		{
 			targetGO = base.GetComponent<MonsterManager>().target;
@@ -82,8 +82,8 @@ public class BTMonsterMoveAndAttack : Action
 			base.GetComponent<MonsterManager>().target = null;
 			return TaskStatus.Failure;
 		}
-		radius -= Time.deltaTime;
-		if (radius <= 0f)
+		chaseTimer -= Time.deltaTime;
+		if (chaseTimer <= 0f)
 		{
 			Debug.Log(StringTable.MoveTimeoutLog());
 			base.GetComponent<MonsterManager>().target = null;

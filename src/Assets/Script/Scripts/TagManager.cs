@@ -4,6 +4,6 @@
 public static class TagManager
 {
     public const string MONSTER = "Monster";
-    public const string MONSTER_FIRE_DISTANCE = "Ground";
+    public const string GROUND = "Ground";
     public const string PLAYER = "Hero";
 }

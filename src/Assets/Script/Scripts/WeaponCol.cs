@@ -216,7 +216,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
 
     void RangeBombStart(Collider other)
     {
-        if (other.gameObject.CompareTag(TagManager.MONSTER) || other.gameObject.CompareTag(TagManager.MONSTER_FIRE_DISTANCE))
+        if (other.gameObject.CompareTag(TagManager.MONSTER) || other.gameObject.CompareTag(TagManager.GROUND))
         {
             // 爆炸範圍
             GetComponent<BoxCollider>().size = new Vector3(GetComponent<BoxCollider>().size.x * bombRangeMulti, GetComponent<BoxCollider>().size.y * bombRangeMulti, GetComponent<BoxCollider>().size.z * bombRangeMulti);
@@ -276,7 +276,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
         }
 
         // 範圍攻擊碰撞
-        if (isGoblinBullet && other.gameObject.CompareTag(TagManager.MONSTER_FIRE_DISTANCE))
+        if (isGoblinBullet && other.gameObject.CompareTag(TagManager.GROUND))
         {
             if (skillParticle != null)
             {
@@ -288,7 +288,7 @@ public class WeaponCol : MonoBehaviour, IUpdatable
             return;
         }
 
-        if (other.gameObject.CompareTag(TagManager.MONSTER_FIRE_DISTANCE))
+        if (other.gameObject.CompareTag(TagManager.GROUND))
         {
             if (heroScript.attackType == AbilityKind.range || heroScript.attackType == AbilityKind.point_range)
             {

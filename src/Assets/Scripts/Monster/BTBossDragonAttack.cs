@@ -8,7 +8,7 @@ public partial class BTBossDragonAttack : Action
 
     public SharedFloat SharedAttackDelay;
     GameObject target;
-    public float attack_Range = 500;
+    public float detectRadius = 500;
     int count;
 
     public override void OnStart()
@@ -31,11 +31,11 @@ public partial class BTBossDragonAttack : Action
     float lastHeavyAttackTime = 0f; // 记录上次使用重击的时间
     public float AttackCooldown = 3f; // 攻击间隔，3秒
 
-    bool ShouldHeavyAttack()
+    bool HasMoreMeleeHeroes()
     {
         int closeEnemies = 0;
         int farEnemies = 0;
-        Collider[] colliders = Physics.OverlapSphere(transform.position, attack_Range);
+        Collider[] colliders = Physics.OverlapSphere(transform.position, detectRadius);
 
         foreach (Collider collider in colliders)
         {
@@ -89,7 +89,7 @@ public partial class BTBossDragonAttack : Action
 
         mgr.AnimatorHelp.playOnce(UnitAniStateName.attack1, tryHitOver, false);
     }
-    public void StartDelayedAttack()
+    public void StartHeavyAttack()
     {
 
 
@@ -214,11 +214,11 @@ public partial class BTBossDragonAttack : Action
                 bool canHit;
                 if (UnityEngine.Random.value < 0.2f)
                 {
-                    canHit=ShouldHeavyAttack() ;
+                    canHit=HasMoreMeleeHeroes() ;
                 }
                 else
                 {
-                   canHit = !ShouldHeavyAttack();
+                   canHit = !HasMoreMeleeHeroes();
                 }
 
                 if (canHit)
@@ -228,7 +228,7 @@ public partial class BTBossDragonAttack : Action
                 }
                 else
                 {
-                    StartDelayedAttack();
+                    StartHeavyAttack();
                     lastHeavyAttackTime = Time.time; // 记录重击时间
                     return TaskStatus.Success;
                 }

@@ -6,7 +6,7 @@ using UnityEngine;
 [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
 public class BTMonsterPatrol_theif : Action
 {
-    private int table = -1;
+    private int patrolStep = -1;
     public Vector3 PatrolTarget;
     public Vector3 PatrolOrigin;
     public Vector3 SwapBuffer;
@@ -51,14 +51,14 @@ public class BTMonsterPatrol_theif : Action
             return TaskStatus.Running;
         }
 
-        if (table == -1)
+        if (patrolStep == -1)
         {
             GetComponent<MonsterManager>().AnimatorHelp.setAnimatorRun(MonsterMoveNames.Walk);
             idleTime -= Time.deltaTime;
             if (idleTime <= 0)
             {
                 idleTime = UnityEngine.Random.Range(1f, 2f);
-                table++;
+                patrolStep++;
             }
 
             return TaskStatus.Running;
@@ -71,7 +71,7 @@ public class BTMonsterPatrol_theif : Action
             if (idleTime <= 0)
             {
                 idleTime = UnityEngine.Random.Range(1f, 2f);
-                table++;
+                patrolStep++;
                 turnTimer = 10;
 
                 SwapBuffer = PatrolTarget;
@@ -113,13 +113,13 @@ public class BTMonsterPatrol_theif : Action
         turnTimer -= Time.deltaTime;
         if (turnTimer <= 0)
         {
-            table++;
+            patrolStep++;
             turnTimer = 10;
         }
 
-        if (table >= 1)
+        if (patrolStep >= 1)
         {
-            table = 0;
+            patrolStep = 0;
             return TaskStatus.Running;
         }
 

@@ -144,10 +144,10 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         rb.useGravity = false;
     }
 
-    private void ShowDamagePopup(float amount, string rotation = "normal", bool isCritical = false)
+    private void ShowDamagePopup(float amount, string damageType = "normal", bool isCritical = false)
     {
         Transform attackAnchor = transform.Find("Visual");
-        DamageTextManager.ShowDamageText(amount, attackAnchor, rotation, isCritical);
+        DamageTextManager.ShowDamageText(amount, attackAnchor, damageType, isCritical);
     }
 
     public void ReloadBossStatsOnSetup()
@@ -191,8 +191,8 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         Destroy(this.gameObject);
     }
 
-    public virtual void TakeDamage(float damage, GameObject hitter = null, float dmgMultiRage = 1f,
-        float additivePushForce = 0, Vector3 pos = default, string rotation = "normal", bool isCritical = false)
+    public virtual void TakeDamage(float damage, GameObject hitter = null, float horForce = 1f,
+        float verForce = 0, Vector3 pos = default, string damageType = "normal", bool isCritical = false)
     {
         if (monsterUnit.isDead) {
             return;
@@ -215,11 +215,11 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         }
 
         if (damage <= 0) {
-            ApplyKnockback(dmgMultiRage, additivePushForce, pos);
+            ApplyKnockback(horForce, verForce, pos);
             return;
         }
 
-        ShowDamagePopup(damage, rotation, isCritical);
+        ShowDamagePopup(damage, damageType, isCritical);
         if (hitter != null) {
             if (target == null || target.GetComponent<BuildingController>() != null) {
                 target = hitter;
@@ -230,7 +230,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
             }
         }
 
-        ApplyKnockback(dmgMultiRage, additivePushForce, pos);
+        ApplyKnockback(horForce, verForce, pos);
 
         if (monsterUnit.isSlave) {
             SteamAchievementMng.Instance.CountCapturedGoblinHits();

@@ -73,19 +73,19 @@ public class MonsterFoxMerchant : MonsterManager
         Debug.Log($"FoxMerchant 生成水果 {fruitId} x{amount}");
     }
 
-    public override void TakeDamage(float damage, GameObject attacker = null, float knockback = 1f,
-        float knockbackForce = 0, Vector3 knockbackDir = default, string targetType = "normal", bool isBoss = false)
+    public override void TakeDamage(float damage, GameObject hitter = null, float horForce = 1f,
+        float verForce = 0, Vector3 pos = default, string damageType = "normal", bool isCritical = false)
     {
         if (monsterUnit == null || monsterUnit.isDead) return;
 
         // 调用基类受伤逻辑
-        base.TakeDamage(damage, attacker, knockback, knockbackForce, knockbackDir, targetType, isBoss);
+        base.TakeDamage(damage, hitter, horForce, verForce, pos, damageType, isCritical);
 
         // Boss 死亡检查
         if (monsterUnit.isDead) return;
 
         // 受击立即撤退
-        if (attacker != null && monsterFSM != null && monsterFSM.currentState != monsterFSM.states[MonsterState.escape])
+        if (hitter != null && monsterFSM != null && monsterFSM.currentState != monsterFSM.states[MonsterState.escape])
         {
             monsterFSM.SetState(MonsterState.escape);
         }

@@ -19,7 +19,7 @@ public class BarMonsterPurchase : MonoBehaviour
     bool isInited = false;
 
 
-    private bool isAvailable = true;
+    private bool isLocked = true;
 
     public bool isUnlocked = false;
     private Dictionary<string, Sprite> st_lt_monsterImgSprite = new Dictionary<string, Sprite>();
@@ -27,15 +27,15 @@ public class BarMonsterPurchase : MonoBehaviour
 
     public string condition_id;
 
-    public bool IsAvailable
+    public bool IsLocked
     {
         get
         {
-            return isAvailable;
+            return isLocked;
         }
         set
         {
-            isAvailable = value;
+            isLocked = value;
             if (value)
             {
                 transform.Find("img_monster/tps_lock_icon").gameObject.SetActive(false);
@@ -140,7 +140,7 @@ public class BarMonsterPurchase : MonoBehaviour
     public bool CheckConditionSatisfied()
     {
         // 检查怪物是否在解锁条件字典中
-        if (!IsAvailable || UnlockConditionMng.Instance.FindMonsterData(monster_id).IsUnlocked())
+        if (!IsLocked || UnlockConditionMng.Instance.FindMonsterData(monster_id).IsUnlocked())
         {
             return true;
         }
@@ -150,7 +150,7 @@ public class BarMonsterPurchase : MonoBehaviour
 
     public void MarkUnlockedWithRedDot()
     {
-        if (!IsAvailable)
+        if (!IsLocked)
         {
             return;
         }
@@ -200,13 +200,13 @@ public class BarMonsterPurchase : MonoBehaviour
         // 根据解锁条件状态，设置条件标志和怪物标记的状态
         if (TownMng.Instance.MonsterUnlockStates[monster_id][1])
         {
-            IsAvailable = true;
+            IsLocked = true;
             transform.Find("img_monster/tps_lock_icon").gameObject.SetActive(false);
             transform.Find("img_monster/img_monsterMask").gameObject.SetActive(true);
         }
         else
         {
-            IsAvailable = false;
+            IsLocked = false;
             transform.Find("img_monster/tps_lock_icon").gameObject.SetActive(true);
             transform.Find("img_monster/img_monsterMask").gameObject.SetActive(false);
         }
@@ -306,7 +306,7 @@ public class BarMonsterPurchase : MonoBehaviour
     /// </summary>
     public void OnMouseEnter()
     {
-        if (IsAvailable)
+        if (IsLocked)
         {
             // 锁定悬停
             UIController.Instance.pnLockInfo.GetComponent<PnLockInfo>().ReopenPanel();

@@ -14,7 +14,7 @@ public class BTBossflowerPatrol : Action
     public Vector3 CurrentPatrolPoint;
     public Vector3 SwapPatrolPoint;
     public int PatrolIndex;
-    private int patrollimitTime = -1;
+    private int patrolPhase = -1;
     private float patrolstayTime = 1.5f;
     private float patrolTurnTime = 10;
     private int facedir = -1;
@@ -178,14 +178,14 @@ public class BTBossflowerPatrol : Action
             FindNearestHero();
 
 
-        if (patrollimitTime == -1)
+        if (patrolPhase == -1)
         {
             GetComponent<MonsterManager>().AnimatorHelp.Play(Strings.StringTable.IdleAnimation());
             patrolstayTime -= Time.deltaTime;
             if (patrolstayTime <= 0)
             {
                 patrolstayTime = Random.Range(1f, 2f);
-                patrollimitTime += 1;
+                patrolPhase += 1;
             }
 
             return TaskStatus.Running;
@@ -201,7 +201,7 @@ public class BTBossflowerPatrol : Action
             if (patrolstayTime <= 0)
             {
                 patrolstayTime = Random.Range(1f, 2f);
-                patrollimitTime += 1;
+                patrolPhase += 1;
                 patrolTurnTime = 10;
                 SwapPatrolPoint = CurrentPatrolPoint;
                 CurrentPatrolPoint = NextPatrolPoint;
@@ -238,13 +238,13 @@ public class BTBossflowerPatrol : Action
         patrolTurnTime -= Time.deltaTime;
         if (patrolTurnTime <= 0)
         {
-            patrollimitTime += 1;
+            patrolPhase += 1;
             patrolTurnTime = 10;
         }
 
-        if (patrollimitTime >= 1)
+        if (patrolPhase >= 1)
         {
-            patrollimitTime = 0;
+            patrolPhase = 0;
             return TaskStatus.Running;
         }
 

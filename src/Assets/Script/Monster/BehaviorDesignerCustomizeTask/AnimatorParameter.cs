@@ -3,6 +3,6 @@
 /// </summary>
 public static class AnimatorParameter
 {
-    public const string isRun = "Run";
-    public const string isDead = "Death";
+    public const string Run = "Run";
+    public const string Death = "Death";
 }

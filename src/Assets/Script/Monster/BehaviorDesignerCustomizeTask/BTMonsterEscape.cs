@@ -51,7 +51,7 @@ public class BTMonsterEscape : Action
             transform.localScale = new Vector3(1, 1, 1);
         }
         GetComponent<Rigidbody>().velocity = new Vector3(face * GetComponent<MonsterManager>().monsterUnit.movespeed * 1.7f * Time.fixedDeltaTime * 800, GetComponent<Rigidbody>().velocity.y, 0f);
-        GetComponent<MonsterManager>().AnimatorHelp.SetAnimatorBool(AnimatorParameter.isRun);
+        GetComponent<MonsterManager>().AnimatorHelp.SetAnimatorBool(AnimatorParameter.Run);
         return TaskStatus.Running;
     }
 

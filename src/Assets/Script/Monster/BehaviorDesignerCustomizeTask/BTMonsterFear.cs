@@ -44,7 +44,7 @@ public class BTMonsterFear : Action
             transform.localScale = new Vector3(-1, 1, 1);
         }
         GetComponent<Rigidbody>().velocity = new Vector3(face * mon.monsterUnit.movespeed * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0f);
-        mon.AnimatorHelp.SetAnimatorBool(AnimatorParameter.isRun);
+        mon.AnimatorHelp.SetAnimatorBool(AnimatorParameter.Run);
         return TaskStatus.Running;
     }
 
@@ -76,6 +76,6 @@ public class BTMonsterFear : Action
             pos.x = MainController.Instance.wallAutoAdapter.Wall_R.transform.position.x - Random.Range(50, 400);
         }
         FearPosition.Value = pos;
-        mon.AnimatorHelp.SetAnimatorBool(AnimatorParameter.isRun);
+        mon.AnimatorHelp.SetAnimatorBool(AnimatorParameter.Run);
     }
 }

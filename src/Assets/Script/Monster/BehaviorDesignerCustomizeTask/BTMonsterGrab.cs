@@ -17,7 +17,7 @@ public class BTMonsterGrab : Action
             {
                 if (GetComponent<MonsterManager>().monsterUnit.isDead)
                 {
-                    GetComponent<MonsterManager>().AnimatorHelp.SetAnimatorBool(AnimatorParameter.isDead);
+                    GetComponent<MonsterManager>().AnimatorHelp.SetAnimatorBool(AnimatorParameter.Death);
                     GetComponent<CapsuleCollider>().excludeLayers = (1 << 8) + (1 << 9);
                     time += Time.deltaTime;
                     if (time >= destroyTime)

@@ -10,7 +10,7 @@ public class BTMonsterStealFight : Action
     public SharedFloat Speed;//速度
     GameObject taxBuilding;//建筑
     bool isOver;//是否偷完了
-    float sue = 1;//偷的时长
+    float stealTimer = 1;//偷的时长
     int direction = 1;
     public override void OnStart()
     {
@@ -27,7 +27,7 @@ public class BTMonsterStealFight : Action
 
         Speed = (SharedFloat)GetComponent<MonsterManager>().monsterUnit.FindAttrOfKeyType(Strings.StringTable.GetString293());//速度
         isOver = false;//是否偷完了
-        sue = 1;
+        stealTimer = 1;
     }
     //OnUpdate 执行体 状态返回
     public override TaskStatus OnUpdate()
@@ -75,8 +75,8 @@ public class BTMonsterStealFight : Action
                             else if (monsterTheif.taxStation.data.stealTotalCoin > samDay)//怪偷取的多 清零并销毁自身
                             {
                                 GetComponent<MonsterManager>().AnimatorHelp.Play(Strings.StringTable.StealFinishAnim());
-                                sue -= Time.deltaTime;
-                                if (sue <= 0)
+                                stealTimer -= Time.deltaTime;
+                                if (stealTimer <= 0)
                                 {
 
                                     monsterTheif.taxStation.data.stealTotalCoin = 0;
@@ -97,8 +97,8 @@ public class BTMonsterStealFight : Action
                 }
 
                 GetComponent<MonsterManager>().AnimatorHelp.Play(Strings.StringTable.StealFinishAnim());
-                sue -= Time.deltaTime;
-                if (sue <= 0)
+                stealTimer -= Time.deltaTime;
+                if (stealTimer <= 0)
                 {
 
                     MonsterTheif MT = GetComponent<MonsterTheif>();

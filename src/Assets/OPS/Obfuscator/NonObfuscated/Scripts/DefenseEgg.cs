@@ -57,8 +57,8 @@ public class DefenseEgg : HeroManager
     public override void ReceiveDamage(
 
     float damage,
-    float critP = 0f,
-    float critD = 0f,
+    float knockX = 0f,
+    float knockY = 0f,
     Vector3 contactPos = default
 
    )

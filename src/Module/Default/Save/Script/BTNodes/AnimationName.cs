@@ -3,6 +3,6 @@
 /// </summary>
 public static class AnimationName
 {
-    public const string sit = "Idle";
+    public const string Idle = "Idle";
     public const string walk = "Walk";
 }

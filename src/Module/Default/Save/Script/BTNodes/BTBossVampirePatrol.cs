@@ -60,7 +60,7 @@ public class BTBossVampirePatrol : Action
         }
         if (state == -1)
         {
-            GetComponent<MonsterManager>().AnimatorHelp.PlayBool(AnimationName.sit);
+            GetComponent<MonsterManager>().AnimatorHelp.PlayBool(AnimationName.Idle);
             stayTime -= Time.deltaTime;
             if (stayTime <= 0)
             {
@@ -73,7 +73,7 @@ public class BTBossVampirePatrol : Action
         {
             if (Vector3.Distance(transform.position, new Vector3(CurrentPatrolPoint.x, transform.position.y, transform.position.z)) < 5)
             {
-                GetComponent<MonsterManager>().AnimatorHelp.PlayBool(AnimationName.sit);
+                GetComponent<MonsterManager>().AnimatorHelp.PlayBool(AnimationName.Idle);
                 stayTime -= Time.deltaTime;
                 if (stayTime <= 0)
                 {

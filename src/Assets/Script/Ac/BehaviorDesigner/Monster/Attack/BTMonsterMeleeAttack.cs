@@ -76,7 +76,7 @@ public class BTMonsterMeleeAttack : Action
         }
         if (UnityEngine.Vector3.Distance(new UnityEngine.Vector3(transform.position.x, 0, 0), new UnityEngine.Vector3(pos.x, 0, 0)) - target.GetComponent<UnityEngine.CapsuleCollider>().radius + 4 < transform.GetComponent<MonsterManager>().monsterUnit.attackRange)
         {
-            if (transform.GetComponent<MonsterManager>().attackType == MonsterAttackType.Ground)
+            if (transform.GetComponent<MonsterManager>().attackType == AbilityKind.melee)
             {
                 GetComponent<MonsterManager>().StartMeleeAttack();
 
