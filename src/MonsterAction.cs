@@ -91,9 +91,6 @@ public class MonsterAction : MonoBehaviour {
     }
 
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because of compatibility component: Unity - Compatibility : Is MonoBehaviour Method.")]
-    void Update() {
-    }
-
     // 向目标冲刺
     [OPS.Obfuscator.Attribute.NotObfuscatedCauseAttribute("Because the method might be a animation method.")]
     public void RunToHero(float run_time) {

@@ -23,10 +23,6 @@ public class MonsterIdleState : HeroStateBase
         brain.isWorking = false;
     }
 
-    public void OnEnter()
-    {
-    }
-
     public void StartWorking()
     {
         brain.isWorking = true;

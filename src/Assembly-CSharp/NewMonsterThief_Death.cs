@@ -20,10 +20,6 @@ public class WorkingState : HeroStateBase
         brain.isWorking = false;
     }
 
-    public void OnEnter()
-    {
-    }
-
     public WorkingState(MonsterFSM fsm)
     {
         this.fsm = fsm;

@@ -1,13 +1,7 @@
 using System;
-using System.Collections.Generic;
-using BehaviorDesigner.Runtime;
-using DG.Tweening;
-using TMPro;
-using BehaviorDesigner.Runtime.Tasks;
 using OPS.Obfuscator.Attribute;
 using Strings;
 using UnityEngine;
-using UnityEngine.Rendering;
 using Random = UnityEngine.Random;
 
 [NotObfuscatedCause("Class: Because of compatibility component: Unity - Compatibility : The class or base class contains some serializeable fields and the 'Serialize Fields' settings is deactivated.")]
@@ -392,10 +386,6 @@ public class MonsterManager : CreatureManager, ISpriteHeight
     }
 
     [NotObfuscatedCause("Because of compatibility component: Unity - Compatibility : Is MonoBehaviour Method.")]
-    private void Awake()
-    {
-    }
-
     private void OnDeathAnimationEnd()
     {
         DropRewards();
@@ -458,10 +448,10 @@ public class MonsterManager : CreatureManager, ISpriteHeight
                     if (TownMng.Instance.isTrainningChild || !obj.gameObject.GetComponent<HeroManager>().heroUnit.isChild) {
                         if (monsterUnit.isGeneral) {
                             obj.gameObject.GetComponent<HeroManager>().AddCoin(
-                                Mathf.FloorToInt((float)(monsterUnit.drop_coin / CountNearbyHeroes())));
+                                monsterUnit.drop_coin / CountNearbyHeroes());
                         } else {
                             obj.gameObject.GetComponent<HeroManager>().AddCoin(
-                                Mathf.FloorToInt((float)((monsterUnit.drop_coin + monsterUnit.price) / CountNearbyHeroes())));
+                                (monsterUnit.drop_coin + monsterUnit.price) / CountNearbyHeroes());
                         }
 
                         obj.gameObject.GetComponent<HeroManager>().GainExperience(
@@ -482,13 +472,13 @@ public class MonsterManager : CreatureManager, ISpriteHeight
 
             for (int i = 0; i < length; i++) {
                 if (!string.IsNullOrEmpty(item_id[i]) &&
-                    TownMng.Instance.townData.AccumulatedMonsterIdKilled[monsterUnit.id.ToString()] > enemied[i] &&
+                    TownMng.Instance.townData.AccumulatedMonsterIdKilled[monsterUnit.id] > enemied[i] &&
                     Random.Range(0, 1000) < rate[i]) {
                     TownMng.Instance.SpawnItem(
                         Strings.StringTable.hkn(),
                         1,
                         transform.position,
-                        monsterUnit.id.ToString(),
+                        monsterUnit.id,
                         item_id[i]
                     );
                 }
@@ -526,7 +516,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
                             item_type[i],
                             int.Parse(amount[i]),
                             transform.position,
-                            monsterUnit.id.ToString(),
+                            monsterUnit.id,
                             ""
                         );
                     }
@@ -613,12 +603,6 @@ public class MonsterManager : CreatureManager, ISpriteHeight
         }
     }
 
-    private void DisableWeaponColliderUnchecked()
-    {
-        weapon_col.enabled = false;
-        weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
-    }
-
     public void SpawnBossHpBar()
     {
         if (monsterUnit.isBoss) {
@@ -645,7 +629,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
     public int CountNearbyHeroes()
     {
         int count = 0;
-        foreach (Collider col in Physics.OverlapSphere(base.transform.position, 170f)) {
+        foreach (Collider col in Physics.OverlapSphere(transform.position, 170f)) {
             if (col.gameObject.CompareTag("Hero")) {
                 HeroManager heroMng = col.gameObject.GetComponent<HeroManager>();
                 if (!heroMng.heroUnit.isInAltar &&
@@ -750,7 +734,7 @@ public class MonsterManager : CreatureManager, ISpriteHeight
     {
         if (rb != null) {
             Vector3 currentVelocity = rb.velocity;
-            Vector3 newVelocity = new Vector3(currentVelocity.x, currentVelocity.y, currentVelocity.z) +
+            Vector3 newVelocity = currentVelocity +
                                   new Vector3(knockbackVelocity.x, knockbackVelocity.y, 0);
             rb.velocity = newVelocity;
         }

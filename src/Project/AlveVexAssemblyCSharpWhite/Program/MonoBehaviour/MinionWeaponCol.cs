@@ -32,10 +32,6 @@ public class MinionWeaponCol : MonoBehaviour
 		this.colliderSize = base.GetComponent<BoxCollider>().size;
 	}
 
-	private void Start()
-	{
-	}
-
 	private void OnTriggerEnter(Collider other)
 	{
 		if (this._triggeredObjects.Contains(other.gameObject))
@@ -53,10 +49,6 @@ public class MinionWeaponCol : MonoBehaviour
 	private void OnCollisionExit(Collision collision)
 	{
 		this._triggeredObjects.Remove(collision.gameObject);
-	}
-
-	private void Update()
-	{
 	}
 
 	public void ResetTriggers()
@@ -125,7 +117,6 @@ public class MinionWeaponCol : MonoBehaviour
 
 	public void ResetBulletCenter()
 	{
-		this._realDead = false;
 		base.GetComponent<BoxCollider>().size = this.colliderSize;
 		this.HideRenderer();
 		base.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 0f);
@@ -154,8 +145,6 @@ public class MinionWeaponCol : MonoBehaviour
 	public Vector3 bulletEndPos;
 
 	private HashSet<GameObject> _triggeredObjects = new HashSet<GameObject>();
-
-	private bool _realDead;
 
 	private Vector3 colliderSize;
 }

@@ -17,7 +17,6 @@ public class MonsterPatrolState : HeroStateBase
   private MonsterManager monster;
   private Vector3 currentPoint;
   private Vector3 nextPoint;
-  private Vector3 swapPoint;
   private int patrolStep = -1;
   private Vector3[] patrolPoints;
   private float waitTimer = 1.5f;
@@ -183,10 +182,10 @@ public class MonsterPatrolState : HeroStateBase
     Vector3 position = this.monster.transform.position;
     foreach (GameObject building in TownMng.Instance.buildings)
     {
-      if (!(building == null))
+      if (building != null)
       {
         BuildingController component = building.GetComponent<BuildingController>();
-        if (!(component == null) && component.buildingUnit != null && component.buildingUnit.is_already_build && component.buildingUnit.residents != null && component.buildingUnit.residents.Count != 0)
+        if (component != null && component.buildingUnit != null && component.buildingUnit.is_already_build && component.buildingUnit.residents != null && component.buildingUnit.residents.Count != 0)
         {
           float magnitude = (position - building.transform.position).magnitude;
           if (magnitude < num)
@@ -274,7 +273,7 @@ public class MonsterPatrolState : HeroStateBase
     {
       foreach (GameObject decorate in TownMng.Instance.decorates)
       {
-        if (!(decorate == null))
+        if (decorate != null)
         {
           DecorateField component = decorate.GetComponent<DecorateField>();
           if (component != null && !component.is_cd)
@@ -386,9 +385,7 @@ public class MonsterPatrolState : HeroStateBase
         this.waitTimer = UnityEngine.Random.Range(1f, 2f);
         ++this.patrolStep;
         this.patrolTimeout = 10f;
-        this.swapPoint = this.currentPoint;
-        this.currentPoint = this.nextPoint;
-        this.nextPoint = this.swapPoint;
+        (this.currentPoint, this.nextPoint) = (this.nextPoint, this.currentPoint);
       }
     }
     else
@@ -444,9 +441,7 @@ public class MonsterPatrolState : HeroStateBase
         this.waitTimer = UnityEngine.Random.Range(1f, 2f);
         ++this.patrolStep;
         this.patrolTimeout = 10f;
-        this.swapPoint = this.currentPoint;
-        this.currentPoint = this.nextPoint;
-        this.nextPoint = this.swapPoint;
+        (this.currentPoint, this.nextPoint) = (this.nextPoint, this.currentPoint);
       }
     }
     else
@@ -508,9 +503,7 @@ public class MonsterPatrolState : HeroStateBase
         this.waitTimer = UnityEngine.Random.Range(1f, 2f);
         ++this.patrolStep;
         this.patrolTimeout = 10f;
-        this.swapPoint = this.currentPoint;
-        this.currentPoint = this.nextPoint;
-        this.nextPoint = this.swapPoint;
+        (this.currentPoint, this.nextPoint) = (this.nextPoint, this.currentPoint);
       }
     }
     else
@@ -570,9 +563,7 @@ public class MonsterPatrolState : HeroStateBase
         this.waitTimer = UnityEngine.Random.Range(1f, 2f);
         ++this.patrolStep;
         this.patrolTimeout = 10f;
-        this.swapPoint = this.currentPoint;
-        this.currentPoint = this.nextPoint;
-        this.nextPoint = this.swapPoint;
+        (this.currentPoint, this.nextPoint) = (this.nextPoint, this.currentPoint);
       }
     }
     else
@@ -632,9 +623,7 @@ public class MonsterPatrolState : HeroStateBase
         this.waitTimer = UnityEngine.Random.Range(1f, 2f);
         ++this.patrolStep;
         this.patrolTimeout = 10f;
-        this.swapPoint = this.currentPoint;
-        this.currentPoint = this.nextPoint;
-        this.nextPoint = this.swapPoint;
+        (this.currentPoint, this.nextPoint) = (this.nextPoint, this.currentPoint);
       }
     }
     else
