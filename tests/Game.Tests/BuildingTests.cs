@@ -367,6 +367,16 @@ namespace Game.Tests
             game.Frames(20);
             Assert.Same(sword, near.decorateStoneSword);
             Assert.Null(far.decorateStoneSword);
+            for (int i = 0; i < 4; i++) Town.SpawnHeroicSpirit2(Town.heros[0].GetComponent<HeroManager>().heroUnit, new Vector3(200f + 20f * i, 0f, 0f), 40f);
+            Town.GemCount = 10;
+            MenuDataManager.Instance.inventoryDataDict["9101"] = MenuDataManager.Instance.inventoryDataDict["9102"] = 10;
+            game.Input.Click(sword.name + "/Sprite");
+            game.Input.Click("LevelUp_Button");
+            Assert.Equal(2, sword.data.lv);
+            Assert.Equal(4, Town.heroicSpirits.Count);                      // a stronger sword keeps the spirits it raised
+            game.Input.Click(sword.name + "/Sprite");
+            game.Input.Click("Recycle_Button");
+            Assert.Empty(Town.heroicSpirits);                               // and they go with it
             Assert.Empty(game.GameErrors);
         }
 

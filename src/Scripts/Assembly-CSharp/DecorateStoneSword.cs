@@ -24,10 +24,6 @@ public class DecorateStoneSword : DecorateController
 
     public override void OnTierLocked()
     {
-        for (int i = 0; i < TownMng.Instance.heroicSpirits.Count; i++)
-        {
-            TownMng.Instance.heroicSpirits[i].GetComponent<HeroManager>().Die();
-        }
     }
 
     void BindNearbyTombs()
@@ -77,7 +73,10 @@ public class DecorateStoneSword : DecorateController
 
     public override void RecycleBuilding()
     {
-        OnTierLocked();
+        foreach (GameObject spirit in TownMng.Instance.heroicSpirits.ToArray())
+        {
+            spirit.GetComponent<HeroManager>().Die();
+        }
         base.RecycleBuilding();
     }
 
