@@ -149,6 +149,12 @@ namespace Game.Tests
             Assert.Equal(house.buildingUnit.CurrentCapacity, house.buildingUnit.residents.Count);
             Assert.True(first.heroUnit.isWaitToRegister);
             Assert.False(second.heroUnit.isWaitToRegister);
+            game.Input.Click("Altar");                                      // a new house still in the hand takes no one
+            game.Input.Click("BuildNewBuilding_Button");
+            var unplaced = Town.buildings.Last().GetComponent<BuildingController>();
+            game.Frames(600);
+            Assert.Empty(unplaced.buildingUnit.residents);
+            Assert.True(first.heroUnit.isWaitToRegister);
             Assert.Empty(game.GameErrors);
         }
 

@@ -656,7 +656,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
 
     public bool HasFreeSlot()
     {
-        return buildingUnit.residents.Count < buildingUnit.CurrentCapacity;
+        return buildingUnit.is_already_build && buildingUnit.residents.Count < buildingUnit.CurrentCapacity;
     }
 
     public bool CanHeroEnter(GameObject target)
