@@ -246,6 +246,22 @@ namespace Game.Tests
             Assert.Empty(game.GameErrors);
         }
 
+        [Fact]
+        public void TheSameAbilityFromTwoDecorationsAddsUpAndAnIdleProducerTakesNoneOfIt()
+        {
+            using var game = NewTown();
+            var hero = Town.heros[0].GetComponent<HeroManager>();          // human, id 0: both give it "fight"
+            Built(20036, 200f);
+            var special = Built(20009, 300f);
+            Built(20003, 400f);                                            // the windmill, idle without its wheat
+            game.Frames(2);
+            Assert.Equal(0.10f, hero.SumAbilityBonus("fight", 0f), 4);
+            game.Input.Click(special.name + "/Sprite");
+            game.Input.Click("Recycle_Button");
+            Assert.Equal(0.05f, hero.SumAbilityBonus("fight", 0f), 4);
+            Assert.Empty(game.GameErrors);
+        }
+
         [Theory]
         [InlineData(20003, "Metadata_windmill", "fight")]
         [InlineData(20004, "Metadata_brewery", "house")]

@@ -317,12 +317,12 @@ public class DecorateBrewery : DecorateController
 		{
 			foreach (GameObject hero in TownMng.Instance.heros)
 			{
-				hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), StringTable.GetString114()));
+				hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
 			}
 		}
 		foreach (GameObject heroicSpirit in TownMng.Instance.heroicSpirits)
 		{
-			heroicSpirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), StringTable.GetString114()));
+			heroicSpirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
 		}
 	}
 
@@ -334,11 +334,11 @@ public class DecorateBrewery : DecorateController
 		}
 		foreach (GameObject hero in TownMng.Instance.heros)
 		{
-			hero.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), StringTable.GetString114()));
+			hero.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
 		}
 		foreach (GameObject heroicSpirit in TownMng.Instance.heroicSpirits)
 		{
-			heroicSpirit.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), StringTable.GetString114()));
+			heroicSpirit.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
 		}
 	}
 

@@ -211,7 +211,7 @@ public class DecorateBigBackpack : DecorateController
                     }
                     if (HeroIds[i] == hero.GetComponent<HeroManager>().heroUnit.id)
                     {
-                        hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",""));
+                        hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",data.id.ToString()));
                         Debug.Log("隨機存檔" + hero.GetComponent<HeroManager>().heroUnit.id + "添加特技" + AbilityIds[i]);
                     }
                 }
@@ -227,7 +227,7 @@ public class DecorateBigBackpack : DecorateController
                     if (string.IsNullOrEmpty(AbilityIds[i]) || string.IsNullOrEmpty(AbilityValues[i])) continue;
                     if (HeroIds[i] == heroicspirit.GetComponent<HeroManager>().heroUnit.id)
                     { 
-                        heroicspirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",""));
+                        heroicspirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",data.id.ToString()));
                         Debug.Log("已变形象" + heroicspirit.GetComponent<HeroManager>().heroUnit.id + "添加特技" + AbilityIds[i]);
                     }
                 }
@@ -537,7 +537,7 @@ public class DecorateBigBackpack : DecorateController
                     if (string.IsNullOrEmpty(AbilityIds[i]) || string.IsNullOrEmpty(AbilityValues[i])) continue;
                     if (HeroIds[i] == hero.GetComponent<HeroManager>().heroUnit.id)
                     { 
-                        hero.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",""));
+                        hero.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",data.id.ToString()));
                     }
                 }
             }
@@ -552,7 +552,7 @@ public class DecorateBigBackpack : DecorateController
                     if (string.IsNullOrEmpty(AbilityIds[i]) || string.IsNullOrEmpty(AbilityValues[i])) continue;
                     if (HeroIds[i] == heroicspirit.GetComponent<HeroManager>().heroUnit.id)
                     { 
-                        heroicspirit.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",""));
+                        heroicspirit.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityIds[i],float.Parse(AbilityValues[i]),int.Parse(data.lv.ToString()),"",data.id.ToString()));
                     }
                 }
             }
