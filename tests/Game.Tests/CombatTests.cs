@@ -250,6 +250,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATowerLevelledUpRechargesInItsNewLevelsTime()
+        {
+            using var game = Fight.NewGame();
+            var hero = Fight.Hero;
+            var tower = Fight.Tower(hero.transform.position.x - 30f, 20044);
+            tower.data.lv = 2;                                              // as its menu's level-up does
+            game.Frames(2);
+            game.Input.Click("20044(Clone)/magic_gobj");
+            game.Input.Click(hero.name);
+            Assert.Equal(40f, tower.data.cd_current, 0);                    // level 1 takes 50 s
+        }
+
+        [Fact]
         public void AMonsterTheFireWallKillsDiesLikeAnyOther()
         {
             using var game = Fight.NewGame();

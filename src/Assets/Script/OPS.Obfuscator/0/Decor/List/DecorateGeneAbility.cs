@@ -204,7 +204,7 @@ public class DecorateMagicTower : DecorateController {
 
     }
 
-    string kjd;
+    string kjd => data.FindLevelEntry(data.id, data.lv).key;
 
     public DecorateMagicTower() {
     }
@@ -236,8 +236,6 @@ public class DecorateMagicTower : DecorateController {
 
     public override void LoadData(DecorateData _data, bool _enter = true) {
         base.LoadData(_data, _enter);
-        kjd = _data.FindLevelEntry(_data.id, _data.lv).key;
-
         Debug.Log("结晶：" + kjd);
         if (_data.cd_current == -1f) {
             LoadCooldownFromData();
