@@ -103,10 +103,7 @@ public class PlayerController : MonoBehaviour
                 GrabGobj = null;
                 mouseDownTomb.ThrowObject();
             }
-            else
-            {
-                mouseDownTomb.OnClickTomb();
-            }
+            mouseDownTomb.OnClickTomb();    // Tomb.Update takes the click back when a press turns into a grab
             mouseDownTomb = null;
         }
         if (pressedPlace != null && pressedPlace == Place())

@@ -403,6 +403,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATombGivesItsGoldOnTheThirdClickThoughItWasMovedBefore()
+        {
+            using var game = NewTown();
+            var tomb = Town.SpawnTomb(10, new Vector3(330f, 0f, 0f), Town.heros[0].GetComponent<HeroManager>().heroUnit);
+            tomb.name = "tomb";
+            game.Frames(30);
+            game.Input.Drag("tomb", "Altar");                                // a drag is no click
+            game.Frames(30);
+            int items = Town.items.Count;
+            game.Input.Click("tomb");
+            game.Input.Click("tomb");
+            Assert.Equal(items, Town.items.Count);
+            game.Input.Click("tomb");
+            Assert.Equal(items + 1, Town.items.Count);
+            Assert.Empty(Town.tombs);
+        }
+
+        [Fact]
         public void TheTownBuffCardsComeInPacksThatDifferReadAndTheChosenPacksBuffsLastTillTheyExpire()
         {
             using var game = NewTown();
