@@ -270,12 +270,15 @@ namespace Game.Tests
             using var game = NewTown();
             var hero = Town.heros[0].GetComponent<HeroManager>();
             Built(id, 300f);
+            var spirit = Town.SpawnHeroicSpirit2(hero.heroUnit, new Vector3(200f, 0f, 0f), 40f).GetComponent<HeroManager>();
             game.Frames(2);
             Assert.Equal(0f, hero.SumAbilityBonus(ability, 0f));
+            Assert.Equal(0f, spirit.SumAbilityBonus(ability, 0f));
             MenuDataManager.Instance.inventoryDataDict[goods] = 1;
             game.Frames(2);
             Assert.False(MenuDataManager.Instance.inventoryDataDict.TryGetValue(goods, out int left) && left > 0);
             Assert.Equal(0.05f, hero.SumAbilityBonus(ability, 0f), 4);
+            Assert.Equal(0.05f, spirit.SumAbilityBonus(ability, 0f), 4);
             Assert.Empty(game.GameErrors);
         }
 

@@ -319,10 +319,10 @@ public class DecorateBrewery : DecorateController
 			{
 				hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
 			}
-		}
-		foreach (GameObject heroicSpirit in TownMng.Instance.heroicSpirits)
-		{
-			heroicSpirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
+			foreach (GameObject heroicSpirit in TownMng.Instance.heroicSpirits)
+			{
+				heroicSpirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityName, float.Parse(AbilityValue), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
+			}
 		}
 	}
 
