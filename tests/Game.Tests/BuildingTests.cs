@@ -474,6 +474,18 @@ namespace Game.Tests
             game.Input.Click("HeroJoin_Button");
             Assert.Equal(2, Town.heros.Count);
             Assert.Equal(10000 - cost, Town.CoinCount);
+            // With auto bless on, a held button recruits while held; its release, a pointer up and then a click as
+            // Unity sends them, recruits no one more.
+            UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.isAutoBless = true;
+            var join = GameObject.Find("HeroJoin_Button");
+            var press = new PointerEventData(EventSystem.current);
+            join.GetComponent<BtnAltarHeroJoin>().OnPointerDown(press);
+            game.Frames(9);
+            Assert.Equal(3, Town.heros.Count);
+            join.GetComponent<BtnAltarHeroJoin>().OnPointerUp(press);
+            foreach (var h in join.GetComponents<IPointerClickHandler>()) h.OnPointerClick(press);
+            Assert.Equal(3, Town.heros.Count);
+            UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.isAutoBless = false;
             game.Input.Click("LevelUp_Button");
             Assert.Equal(1, Altar.altarUnit.level);
             Assert.Equal(1000 - 50, Town.HonorCount);

@@ -8,7 +8,11 @@ public class BtnAltarHeroJoin : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 {
     public void OnClick()
     {
-        if (bWishing) return;
+        if (bWishing)
+        {
+            bWishing = false;    // the click that ends a long press (Unity sends it after OnPointerUp)
+            return;
+        }
         UIController.instance.pnAltar.GetComponent<PnAltarDefault>().ShowPnJoin();
     }
 
@@ -26,6 +30,7 @@ public class BtnAltarHeroJoin : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     public void OnPointerDown(PointerEventData eventData)
     {
         bLongPress = true;
+        bWishing = false;
         //AutoBless Start
         if (UIController.instance.pnSetting.GetComponent<PnSetting>().settingData.isAutoBless)
         {
@@ -79,7 +84,6 @@ public class BtnAltarHeroJoin : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         if (bWishing)
         {
         UIController.instance.pnAltar.GetComponent<PnAltarDefault>().HidePnResult();
-            bWishing = false;
         }
     }
 
