@@ -74,6 +74,7 @@ namespace Example
             menu.egg_hint = Ui("egg_hint", mt);
             menu.img_egg_hint = Ui("img_egg_hint", menu.egg_hint.transform);
             menu.img_egg_hint.AddComponent<InfoMouseEvent>();
+            menu.init();    // its hover texts and the egg toggle, as the scene wires them
             menu.Resident_ScrollVeiw = Ui("Resident_ScrollVeiw", mt);
             menu.Resident_Content = Ui("Resident_Content", menu.Resident_ScrollVeiw.transform);
             menu.Resident_prefab = Ui("Resident_prefab", mt);

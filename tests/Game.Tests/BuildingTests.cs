@@ -210,6 +210,8 @@ namespace Game.Tests
             Assert.Equal(0.1f, hero.SumAbilityBonus("coin_bonus", 0f), 4);
             game.Input.Click("20002(Clone)/Sprite");
             Assert.True(UIController.Instance.pnDecorateDefault.activeSelf);
+            game.Input.Click("pnDecorateDefault/btn_info");                    // the pointer on its info button shows what it does
+            Assert.True(UIController.Instance.pnDecorateInfo.activeSelf);
             game.Input.Click("LevelUp_Button");
             Assert.Equal(2, field.lv);
             Assert.Equal(2, Town.GemCount);
