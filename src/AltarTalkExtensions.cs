@@ -80,7 +80,7 @@ public static class AltarTalkExtensions
                 AltarController component = TownMng.Instance.altar.GetComponent<AltarController>();
                 if (component != null)
                 {
-                    component.xo(speakerName);
+                    component.ChangeAltarDefenseState(speakerName);
                 }
             }
             a.ShowDialogueWithDelay(displayTime, dialogue, default(Color), false, false);

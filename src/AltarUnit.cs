@@ -17,27 +17,27 @@ public class AltarUnit
 
 	public float RiteDuration()
 	{
-		return float.Parse(LevelFormatter.fkm(level.ToString()).fjt());
+		return float.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteTime());
 	}
 
 	public bool IsRiteOpen
 	{
 		get
 		{
-			return (LevelFormatter.fkm(level.ToString()).fjr() == Strings.StringTable.wx());
+			return (AltarLevelTable.GetConfig(level.ToString()).GetRiteState() == Strings.StringTable.wx());
 		}
 	}
 
 	public float RiteSpeed()
 	{
-		return float.Parse(LevelFormatter.fkm(level.ToString()).fjz());
+		return float.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteCd());
 	}
 
 	public float RiteCooldown
 	{
 		get
 		{
-			return float.Parse(LevelFormatter.fkm(level.ToString()).fjz());
+			return float.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteCd());
 		}
 	}
 
@@ -45,7 +45,7 @@ public class AltarUnit
 	{
 		get
 		{
-			return int.Parse(LevelFormatter.fkm(level.ToString()).fjv());
+			return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteCount());
 		}
 	}
 	public bool HasPipeEntry(string a)
@@ -67,19 +67,19 @@ public class AltarUnit
 
 	public int MaxRiteCount()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fjv());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteCount());
 	}
 
 	public int RiteLimit()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fkb());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteLimit());
 	}
 
 	public string RiteData
 	{
 		get
 		{
-			return LevelFormatter.fkm(level.ToString()).fkf();
+			return AltarLevelTable.GetConfig(level.ToString()).GetRiteData();
 		}
 	}
 	public void Initialize(int a)
@@ -94,12 +94,12 @@ public class AltarUnit
 
 	public bool IsRiteLocked()
 	{
-		return (LevelFormatter.fkm(level.ToString()).fjr() == Strings.StringTable.StringAt775());
+		return (AltarLevelTable.GetConfig(level.ToString()).GetRiteState() == Strings.StringTable.StringAt775());
 	}
 
 	public float RiteDelay()
 	{
-		return float.Parse(LevelFormatter.fkm(level.ToString()).fjz());
+		return float.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteCd());
 	}
 	public bool CanPerformRite()
 	{
@@ -113,12 +113,12 @@ public class AltarUnit
 
 	public bool IsRiteFlagged()
 	{
-		return (LevelFormatter.fkm(level.ToString()).fjj() == Strings.StringTable.StringAt776());
+		return (AltarLevelTable.GetConfig(level.ToString()).GetRiteFlag() == Strings.StringTable.StringAt776());
 	}
 
 	public bool IsRiteDisabled()
 	{
-		return (LevelFormatter.fkm(level.ToString()).fjr() == Strings.StringTable.StringAt777());
+		return (AltarLevelTable.GetConfig(level.ToString()).GetRiteState() == Strings.StringTable.StringAt777());
 	}
 	public int CountRites()
 	{
@@ -144,27 +144,27 @@ public class AltarUnit
 
 	public bool IsRiteEnabled()
 	{
-		return (LevelFormatter.fkm(level.ToString()).fjr() == Strings.StringTable.StringAt778());
+		return (AltarLevelTable.GetConfig(level.ToString()).GetRiteState() == Strings.StringTable.StringAt778());
 	}
 
 	public int RiteCapacity()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fjv());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteCount());
 	}
 
 	public int RiteMinimum()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fkb());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteLimit());
 	}
 
 	public bool IsRiteSpecial()
 	{
-		return (LevelFormatter.fkm(level.ToString()).fjj() == Strings.StringTable.StringAt779());
+		return (AltarLevelTable.GetConfig(level.ToString()).GetRiteFlag() == Strings.StringTable.StringAt779());
 	}
 
 	public int RiteSlotWidth()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fjh());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteSlot());
 	}
 	public AltarUnit()
 	{
@@ -172,12 +172,12 @@ public class AltarUnit
 
 	public int RiteBonus()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fjh());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteSlot());
 	}
 
 	public float RiteTimeOffset()
 	{
-		return float.Parse(LevelFormatter.fkm(level.ToString()).fjt());
+		return float.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteTime());
 	}
 	public bool HasExclusiveEntry(string a)
 	{
@@ -205,12 +205,12 @@ public class AltarUnit
 
 	public int RiteWeight()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fjx());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetLevelUpCost());
 	}
 
 	public string RiteNameData()
 	{
-		return LevelFormatter.fkm(level.ToString()).fkf();
+		return AltarLevelTable.GetConfig(level.ToString()).GetRiteData();
 	}
 	public bool HasParenthesizedEntry(string a)
 	{
@@ -231,7 +231,7 @@ public class AltarUnit
 
 	public int RiteTier()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fkb());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteLimit());
 	}
 	public void UseRite()
 	{
@@ -250,20 +250,20 @@ public class AltarUnit
 
 	public int RiteLevelCost()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fjx());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetLevelUpCost());
 	}
 
 	public float RiteTimeBase
 	{
 		get
 		{
-			return float.Parse(LevelFormatter.fkm(level.ToString()).fjt());
+			return float.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteTime());
 		}
 	}
 
 	public int RiteRewardTier()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fkb());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteLimit());
 	}
 	public void ReplenishRite()
 	{
@@ -277,7 +277,7 @@ public class AltarUnit
 	{
 		get
 		{
-			return int.Parse(LevelFormatter.fkm(level.ToString()).fjx());
+			return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetLevelUpCost());
 		}
 	}
 
@@ -288,19 +288,19 @@ public class AltarUnit
 
 	public int RiteStrength()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fjx());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetLevelUpCost());
 	}
 
 	public int RiteSpan()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fjx());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetLevelUpCost());
 	}
 
 	public bool IsRiteSelected
 	{
 		get
 		{
-			return (LevelFormatter.fkm(level.ToString()).fjj() == Strings.StringTable.wx());
+			return (AltarLevelTable.GetConfig(level.ToString()).GetRiteFlag() == Strings.StringTable.wx());
 		}
 	}
 	[JsonIgnore] public bool is_operating => IsRiteSelected;
@@ -329,7 +329,7 @@ public class AltarUnit
 	{
 		get
 		{
-			return int.Parse(LevelFormatter.fkm(level.ToString()).fjh());
+			return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteSlot());
 		}
 	}
 
@@ -344,7 +344,7 @@ public class AltarUnit
 
 	public int RiteRecordCount()
 	{
-		return int.Parse(LevelFormatter.fkm(level.ToString()).fjv());
+		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteCount());
 	}
 	public void ConsumeRiteOnce()
 	{
@@ -374,7 +374,7 @@ public class AltarUnit
 	{
 		get
 		{
-			return int.Parse(LevelFormatter.fkm(level.ToString()).fkb());
+			return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteLimit());
 		}
 	}
 	public void AdvanceLevel()
@@ -399,7 +399,7 @@ public class AltarUnit
 
 	public string RiteDescriptor()
 	{
-		return LevelFormatter.fkm(level.ToString()).fkf();
+		return AltarLevelTable.GetConfig(level.ToString()).GetRiteData();
 	}
 
 	public int CountRiteSegments()

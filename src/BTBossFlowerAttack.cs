@@ -143,7 +143,7 @@ public class BTBossFlowerAttack : Action
         
         Owner.weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
         Owner.weapon_col.enabled = true;
-        Owner.AnimatorHelp.dre(StringTable.btq(), delegate
+        Owner.AnimatorHelp.Play(StringTable.btq(), delegate
         {
 
 
@@ -154,7 +154,7 @@ public class BTBossFlowerAttack : Action
         MonsterManager Owner = GetComponent<MonsterManager>();
 
         Owner.weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
-        Owner.AnimatorHelp.dra(StringTable.bsu(), -1, 0f);
+        Owner.AnimatorHelp.Play(StringTable.bsu(), -1, 0f);
     }
     bool HasMoreMeleeHeroesNearby()
     {

@@ -113,7 +113,7 @@ public class BTBossVampireAttack : BehaviorDesigner.Runtime.Tasks.Action {
     public void ResetAttackState() {
         MonsterManager component = this.GetComponent<MonsterManager>();
         component.weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
-        component.AnimatorHelp.dra("attack2", -1, 0.0f);
+        component.AnimatorHelp.Play("attack2", -1, 0.0f);
     }
 
     private bool MeleeHeroesOutnumberRanged() {
@@ -149,7 +149,7 @@ public class BTBossVampireAttack : BehaviorDesigner.Runtime.Tasks.Action {
             if (component.monsterUnit.isDead) return;
             component.weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
             component.weapon_col.enabled = true;
-            component.AnimatorHelp.dre("attack1", () => {
+            component.AnimatorHelp.Play("attack1", () => {
                 if (component.monsterUnit.isDead) return;
                 component.weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
                 component.weapon_col.enabled = false;
@@ -187,7 +187,7 @@ public class BTBossVampireAttack : BehaviorDesigner.Runtime.Tasks.Action {
                 this.GetComponent<MonsterAction>().teleportObj = teleportTargetObj;
             }
 
-            component.AnimatorHelp.dre("attack2", () => {
+            component.AnimatorHelp.Play("attack2", () => {
                 if (!component) return;
                 component.weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
                 component.weapon_col.enabled = false;

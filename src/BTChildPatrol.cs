@@ -57,7 +57,7 @@ public class BTChildPatrol : Action
             TargetPoint.Value = patrolPoints[1];
             OtherPoint.Value = patrolPoints[0];
         }
-        GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxq());
+        GetComponent<HeroManager>().AnimatorHelp.Play(Strings.StringTable.bxq());
         GetComponent<Collider>().excludeLayers = 768;
     }
 
@@ -108,7 +108,7 @@ public class BTChildPatrol : Action
         {
             if (patrolStep == -1)
             {
-                GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
+                GetComponent<HeroManager>().AnimatorHelp.Play(Strings.StringTable.bxx());
                 idleTimer -= Time.deltaTime;
                 if (idleTimer <= 0f)
                 {
@@ -119,7 +119,7 @@ public class BTChildPatrol : Action
             }
             if (Vector3.Distance(transform.position, new Vector3(TargetPoint.Value.x, transform.position.y, transform.position.z)) < 5f)
             {
-                GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
+                GetComponent<HeroManager>().AnimatorHelp.Play(Strings.StringTable.bxx());
                 idleTimer -= Time.deltaTime;
                 if (idleTimer <= 0f)
                 {
@@ -135,7 +135,7 @@ public class BTChildPatrol : Action
             {
                 if (TargetPoint.Value.x > transform.position.x) { moveDirection = 1; } else { moveDirection = -1; }
                 GetComponent<Rigidbody>().velocity = new Vector3(moveDirection * GetComponent<HeroManager>().heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
-                GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxq());
+                GetComponent<HeroManager>().AnimatorHelp.Play(Strings.StringTable.bxq());
                 if (transform.position.x < TargetPoint.Value.x)
                 {
                     transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(1f, 1f, 1f);
@@ -166,7 +166,7 @@ public class BTChildPatrol : Action
         if (isResting)
         {
             restTimer += Time.deltaTime;
-            GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
+            GetComponent<HeroManager>().AnimatorHelp.Play(Strings.StringTable.bxx());
             GetComponent<Rigidbody>().velocity = new Vector3(0f, GetComponent<Rigidbody>().velocity.y, 0f);
             if (restTimer >= restDuration)
             {
@@ -215,7 +215,7 @@ public class BTChildPatrol : Action
         if (Vector3.Distance(transform.position, a) > 5f)
         {
             GetComponent<Rigidbody>().velocity = new Vector3(c.x * b * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
-            GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxq());
+            GetComponent<HeroManager>().AnimatorHelp.Play(Strings.StringTable.bxq());
             if (c.x > 0f)
             {
                 transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(1f, 1f, 1f);
@@ -227,7 +227,7 @@ public class BTChildPatrol : Action
         }
         else
         {
-            GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.bxx());
+            GetComponent<HeroManager>().AnimatorHelp.Play(Strings.StringTable.bxx());
         }
         return TaskStatus.Running;
     }

@@ -42,7 +42,7 @@ public class BTFear : Action
             GetComponent<Rigidbody>().velocity = new Vector3(facing * heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
         }
 
-        heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
+        heroManager.AnimatorHelp.Play(Strings.StringTable.bzd());
         return TaskStatus.Running;
     }
 
@@ -80,7 +80,7 @@ public class BTFear : Action
             }
 
             Destination.Value = pPos;
-            heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
+            heroManager.AnimatorHelp.Play(Strings.StringTable.bzd());
         }
     }
 }

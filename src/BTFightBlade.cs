@@ -12,7 +12,7 @@ public class BTFightBlade : Action
         target = GetComponent<HeroManager>().target;
         if (target == null)
         {
-            var ac = GetComponent<HeroManager>().AnimatorHelp.drc();
+            var ac = GetComponent<HeroManager>().AnimatorHelp.GetCurrentStateName();
             if (ac.Contains(Strings.StringTable.bzo()) || ac.Contains(Strings.StringTable.bzp()) || ac.Contains(Strings.StringTable.bzq()))
             {
                 return TaskStatus.Running;

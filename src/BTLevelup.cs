@@ -28,7 +28,7 @@ public class BTLevelup : Action
 
         if (Hero != null)
         {
-            Hero.AnimatorHelp.dre(Strings.StringTable.clt(), new System.Action(OnLevelUpAnimationEnd), true);
+            Hero.AnimatorHelp.Play(Strings.StringTable.clt(), new System.Action(OnLevelUpAnimationEnd), true);
         }
 
         if (Hero != null && Hero.heroUnit.isChild)

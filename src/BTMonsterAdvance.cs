@@ -73,7 +73,7 @@ public class BTMonsterAdvance : Action
                     GetComponent<Rigidbody>().velocity = new Vector3(direction * GetComponent<MonsterManager>().monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450, GetComponent<Rigidbody>().velocity.y, 0);
                 }
 
-                GetComponent<MonsterManager>().AnimatorHelp.dqz(Strings.StringTable.btx());
+                GetComponent<MonsterManager>().AnimatorHelp.Play(Strings.StringTable.btx());
                 if (TownMng.Instance.crystal != null)
                 {
                     float rad = TownMng.Instance.crystal.GetComponent<CapsuleCollider>().radius;

@@ -60,7 +60,7 @@ public class BTPatrol : Action
 			NextPatrolPoint = patrolPoints[0];
 		}
 
-		GetComponent<HeroManager>().AnimatorHelp.dqz("anim_walk");
+		GetComponent<HeroManager>().AnimatorHelp.Play("anim_walk");
 
 		if (GetComponent<HeroManager>().attackType == AbilityKind.heal || GetComponent<HeroManager>().attackType == AbilityKind.shield)
 		{
@@ -234,7 +234,7 @@ public class BTPatrol : Action
 
 		if (patrolPhase == -1)
 		{
-			GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.cwg());
+			GetComponent<HeroManager>().AnimatorHelp.Play(Strings.StringTable.cwg());
 			this.waitTimer -= Time.deltaTime;
 			if (this.waitTimer <= 0f)
 			{
@@ -246,7 +246,7 @@ public class BTPatrol : Action
 
 		if (Vector3.Distance(transform.position, new Vector3(CurrentPatrolPoint.x, transform.position.y, transform.position.z)) < 5f)
 		{
-			GetComponent<HeroManager>().AnimatorHelp.dqz(Strings.StringTable.cwg());
+			GetComponent<HeroManager>().AnimatorHelp.Play(Strings.StringTable.cwg());
 			this.waitTimer -= Time.deltaTime;
 			if (this.waitTimer <= 0f)
 			{
@@ -275,7 +275,7 @@ public class BTPatrol : Action
 			{
 				GetComponent<Rigidbody>().velocity = new Vector3(moveDirection * GetComponent<HeroManager>().heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, GetComponent<Rigidbody>().velocity.y, 0f);
 			}
-			GetComponent<HeroManager>().AnimatorHelp.dqz("anim_walk");
+			GetComponent<HeroManager>().AnimatorHelp.Play("anim_walk");
 			if (this.transform.position.x < this.CurrentPatrolPoint.x)
 			{
 				transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(1, 1, 1);

@@ -212,7 +212,7 @@ public class BarMonsterPurchase : MonoBehaviour
         }
 
         // 设置鬼火数量文本
-        monster_cost.GetComponent<TextMeshProUGUI>().text = ConstKey.ebp + (int.Parse(MonsterDataLookup.Get(monster_id).gmc()) + int.Parse(MonsterDataLookup.Get(monster_id).glm())).ToString();
+        monster_cost.GetComponent<TextMeshProUGUI>().text = ConstKey.ebp + (int.Parse(MonsterDataLookup.Get(monster_id).GetPrice()) + int.Parse(MonsterDataLookup.Get(monster_id).GetSlotPrice())).ToString();
 
         // 设置怪物图片
         if (st_lt_monsterImgSprite.TryGetValue(monster_id, out img_monster_sprite))
@@ -221,7 +221,7 @@ public class BarMonsterPurchase : MonoBehaviour
         }
         else
         {
-            img_monster_sprite = Resources.Load<Sprite>(MonsterDataLookup.Get(monster_id).gma());
+            img_monster_sprite = Resources.Load<Sprite>(MonsterDataLookup.Get(monster_id).GetSpritePath());
             st_lt_monsterImgSprite[monster_id] = img_monster_sprite;
             img_monster.GetComponent<Image>().sprite = img_monster_sprite;
         }
@@ -251,7 +251,7 @@ public class BarMonsterPurchase : MonoBehaviour
         // 根据怪物图片设置位置，与怪物等级1，2前置坑图片等尺寸对应，以及根据怪物等级1等设置左下角鬼火消耗数。
         pnMonster = UIController.Instance.pnMonster.GetComponent<PnMonster>();
 
-        img_monster_sprite = Resources.Load<Sprite>(MonsterDataLookup.Get(monster_id).gma());
+        img_monster_sprite = Resources.Load<Sprite>(MonsterDataLookup.Get(monster_id).GetSpritePath());
         img_monster.GetComponent<Image>().sprite = img_monster_sprite;
         img_monster.GetComponent<Image>().SetNativeSize();
         // 获取图片的宽高
@@ -266,7 +266,7 @@ public class BarMonsterPurchase : MonoBehaviour
         rectTransform.pivot = normalizedPivot;
         img_monster.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
 
-        monster_cost.GetComponent<TextMeshProUGUI>().text = ConstKey.ebp + (int.Parse(MonsterDataLookup.Get(monster_id).gmc()) + int.Parse(MonsterDataLookup.Get(monster_id).glm())).ToString();
+        monster_cost.GetComponent<TextMeshProUGUI>().text = ConstKey.ebp + (int.Parse(MonsterDataLookup.Get(monster_id).GetPrice()) + int.Parse(MonsterDataLookup.Get(monster_id).GetSlotPrice())).ToString();
 
         this.GetComponent<InfoMouseEvent>().OnEnterChanged += OnMouseEnter;
         this.GetComponent<InfoMouseEvent>().OnExitChanged += OnMouseExit;

@@ -90,7 +90,7 @@ public class BuildingWorkState : HeroStateBase
         if (Vector3.Distance(this.heroManager.transform.position, vector) >= this.heroManager.heroUnit.interactRange + this.rangeOffset)
         {
             this.heroManager.transform.position = Vector3.MoveTowards(this.heroManager.transform.position, new Vector3(vector.x, this.heroManager.transform.position.y, this.heroManager.transform.position.z), this.moveSpeed * 5.5f * Time.deltaTime);
-            this.heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
+            this.heroManager.AnimatorHelp.Play(Strings.StringTable.bzd());
         }
     }
     public void AbortWork()

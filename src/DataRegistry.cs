@@ -26,7 +26,7 @@ public class DataRegistry
 		DataRecordTable.Load();
 		SupportTable.Load();
 		PrefabCatalog.Load();
-		LevelFormatter.Load();
+		AltarLevelTable.Load();
 		StringRepository.Load();
 		EntryRepository.Load();
 		ExtraTable.Load();

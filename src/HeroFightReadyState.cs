@@ -170,7 +170,7 @@ public class HeroFightReadyState : HeroStateBase
             {
                 this.heroManager.transform.Find(Strings.StringTable.bxy()).localScale = new UnityEngine.Vector3(-1f, 1f, 1f);
             }
-            this.heroManager.AnimatorHelp.dqz(Strings.StringTable.cid());
+            this.heroManager.AnimatorHelp.Play(Strings.StringTable.cid());
             result = true;
         }
         return result;

@@ -19,11 +19,11 @@ public class HeroGrabbedState : HeroStateBase
     {
         if (this.heroManager.heroUnit.isChild)
         {
-            this.heroManager.AnimatorHelp.dqz(Strings.StringTable.bxx());
+            this.heroManager.AnimatorHelp.Play(Strings.StringTable.bxx());
         }
         else
         {
-            this.heroManager.AnimatorHelp.dqz(Strings.StringTable.clb());
+            this.heroManager.AnimatorHelp.Play(Strings.StringTable.clb());
         }
         if (!this.heroManager.isGrab)
         {

@@ -48,7 +48,7 @@ public class ItemManager : MonoBehaviour
                 string decorateId = itemUnit.decorateId;
                 if (string.IsNullOrEmpty(decorateId))
                 {
-                    DropRecord monster = MonsterDataLookup.GetMonster(itemUnit.monster_id);
+                    MonsterRecord monster = MonsterDataLookup.GetMonster(itemUnit.monster_id);
                     if (monster != null && monster.description != ContentTemp.aa.jfw)
                     {
                         decorateId = monster.description.Split('|')[0];

@@ -112,7 +112,7 @@ public class MagicManager : MonoBehaviour
         unit.name = name;
         unit.level = level;
 
-        foreach (BuffDataRow item in BuffDataTable.gkk())
+        foreach (BuffDataRow item in BuffDataTable.GetAll())
         {
             if (item.GetSkillName() == name && item.GetLevel() == level)
             {

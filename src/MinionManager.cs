@@ -88,9 +88,9 @@ public class MinionManager : MonoBehaviour
 		{
 			AnimatorHelp = gameObject.GetOrAddComponent<AnimatorUtil>();
 			
-			if (AnimatorHelp.kmu == null)
+			if (AnimatorHelp.animator == null)
 			{
-				AnimatorHelp.kmu = GetComponent<Animator>();
+				AnimatorHelp.animator = GetComponent<Animator>();
 			}
 		}
 
@@ -148,7 +148,7 @@ public class MinionManager : MonoBehaviour
 			moveTimeoutTimer = moveTimeoutDuration;
 		}
 		
-		if (GetDistanceToTarget() >= attackRange && AnimatorHelp.drc()!=MinionAnimNames.Attack())
+		if (GetDistanceToTarget() >= attackRange && AnimatorHelp.GetCurrentStateName()!=MinionAnimNames.Attack())
 		{
 			currentState = UnitState.Following;
 			MoveTowards(target.transform.position, attackRange, true, 1.5f);
@@ -281,7 +281,7 @@ public class MinionManager : MonoBehaviour
 
 		if (AnimatorHelp != null)
 		{
-			AnimatorHelp.dqz(MinionAnimNames.Attack());
+			AnimatorHelp.Play(MinionAnimNames.Attack());
 			SetAttackAnimationSpeed();
 		}
 		else
@@ -297,11 +297,11 @@ public class MinionManager : MonoBehaviour
 
 		if (dra > 1f / attackSpeed)
 		{
-			AnimatorHelp.drb(dra * attackSpeed*1.2f, false);
+			AnimatorHelp.SetSpeed(dra * attackSpeed*1.2f, false);
 		}
 		else
 		{
-			AnimatorHelp.drb(1f, false);
+			AnimatorHelp.SetSpeed(1f, false);
 		}
 	
 	}
@@ -343,7 +343,7 @@ public class MinionManager : MonoBehaviour
 	{
 		if (AnimatorHelp!=null)
 		{
-			AnimatorHelp.dre(MinionAnimNames.Death(), Deathcall,true);
+			AnimatorHelp.Play(MinionAnimNames.Death(), Deathcall,true);
 		}
 		else
 		{
@@ -375,7 +375,7 @@ public class MinionManager : MonoBehaviour
 	{
 		if (AnimatorHelp != null)
 		{
-			AnimatorHelp.dqz(tmp);
+			AnimatorHelp.Play(tmp);
 			return;
 		}
 
@@ -401,9 +401,9 @@ public class MinionManager : MonoBehaviour
 			AnimatorHelp = gameObject.GetOrAddComponent<AnimatorUtil>();
 		
 		
-		if (AnimatorHelp.kmu==null)
+		if (AnimatorHelp.animator==null)
 		{
-			AnimatorHelp.kmu = animator;
+			AnimatorHelp.animator = animator;
 		}
 
 		if (weapon_col != null && weapon_col.GetComponent<MinionWeaponCol>() != null)
@@ -423,12 +423,12 @@ public class MinionManager : MonoBehaviour
 
 	public float GetClipLength(string anim)
 	{
-		return AnimatorHelp.drh(anim);
+		return AnimatorHelp.GetFloat(anim);
 	}
 
 	public float GetStateLength(string animationName)
 	{
-		return AnimatorHelp.drh(animationName);
+		return AnimatorHelp.GetFloat(animationName);
 	}
 
 	float GetDistanceToTarget()
@@ -506,7 +506,7 @@ public class MinionManager : MonoBehaviour
 	{
 		if (AnimatorHelp != null)
 		{
-			AnimatorHelp.dre(MinionAnimNames.Born(), BornFinished,true);
+			AnimatorHelp.Play(MinionAnimNames.Born(), BornFinished,true);
 		}
 		else
 		{

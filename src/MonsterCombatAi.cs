@@ -172,7 +172,7 @@ public class MonsterCombatAi : HeroStateBase
                         }
 						if (component3.taxStation.data.stealTotalCoin > num)
 						{
-							this.monster.AnimatorHelp.dqz(Strings.StringTable.crd());
+							this.monster.AnimatorHelp.Play(Strings.StringTable.crd());
 							this.stealTimer -= Time.deltaTime;
 							if (!(this.stealTimer > 0f))
 							{
@@ -193,7 +193,7 @@ public class MonsterCombatAi : HeroStateBase
 					Debug.LogError(Strings.StringTable.crf());
 				}
 			}
-			this.monster.AnimatorHelp.dqz(Strings.StringTable.crd());
+			this.monster.AnimatorHelp.Play(Strings.StringTable.crd());
 			this.stealTimer -= Time.deltaTime;
 			if (!(this.stealTimer > 0f))
 			{
@@ -225,7 +225,7 @@ public class MonsterCombatAi : HeroStateBase
                     this.direction * monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 
                         1.15f * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
 			}
-			this.monster.AnimatorHelp.dqz(Strings.StringTable.btx());
+			this.monster.AnimatorHelp.Play(Strings.StringTable.btx());
 			if (component != null)
 			{
 				if (component.buildingUnit.tax <= 0)
@@ -282,7 +282,7 @@ public class MonsterCombatAi : HeroStateBase
 		{
 			this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.direction * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 1.15f * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
 		}
-		this.monster.AnimatorHelp.dqz(Strings.StringTable.btx());
+		this.monster.AnimatorHelp.Play(Strings.StringTable.btx());
 		if (component != null)
 		{
 			if (component.buildingUnit.tax <= 0)
@@ -668,7 +668,7 @@ public class MonsterCombatAi : HeroStateBase
 	private void PlayRangedAttack()
 	{
 		this.monster.weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
-		this.monster.AnimatorHelp.dra(Strings.StringTable.bsu(), -1, 0f);
+		this.monster.AnimatorHelp.Play(Strings.StringTable.bsu(), -1, 0f);
 	}
 
 	private void PlayMeleeAttack(string a)
@@ -684,7 +684,7 @@ public class MonsterCombatAi : HeroStateBase
 		}
 		this.monster.weapon_col.GetComponent<MonsterWeaponCol>().ResetTriggers();
 		this.monster.weapon_col.enabled = true;
-		this.monster.AnimatorHelp.dre(a, delegate
+		this.monster.AnimatorHelp.Play(a, delegate
 		{
 			this.DisableWeaponCollider();
 		}, false);
@@ -722,7 +722,7 @@ public class MonsterCombatAi : HeroStateBase
 		{
 			this.monster.GetComponent<MonsterAction>().teleportObj = gameObject;
 		}
-		this.monster.AnimatorHelp.dre(Strings.StringTable.bvm(), delegate
+		this.monster.AnimatorHelp.Play(Strings.StringTable.bvm(), delegate
 		{
 			this.OnTeleportFinished();
 		}, false);
@@ -730,7 +730,7 @@ public class MonsterCombatAi : HeroStateBase
 
 	private void PlaySpecialAttack()
 	{
-		this.monster.AnimatorHelp.dre(Strings.StringTable.bsx(), delegate
+		this.monster.AnimatorHelp.Play(Strings.StringTable.bsx(), delegate
 		{
 			this.OnSpecialAttackFinished();
 		}, false);
@@ -784,7 +784,7 @@ public class MonsterCombatAi : HeroStateBase
 		if ((this.monster.attackType == AbilityKind.range || this.monster.attackType == AbilityKind.point_magic) && num2 < this.monster.monsterUnit.nearAttackRange)
 		{
 			this.monster.GetComponent<Rigidbody>().velocity = new Vector3(-this.direction * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
-			this.monster.AnimatorHelp.dqz(Strings.StringTable.btx());
+			this.monster.AnimatorHelp.Play(Strings.StringTable.btx());
 			if (this.monster.transform.position.x < vector.x)
 			{
 				this.monster.transform.localScale = new Vector3(-1f, 1f, 1f);
@@ -801,7 +801,7 @@ public class MonsterCombatAi : HeroStateBase
 			{
 				this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.direction * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0f);
 			}
-			this.monster.AnimatorHelp.dqz(Strings.StringTable.btx());
+			this.monster.AnimatorHelp.Play(Strings.StringTable.btx());
 			if (this.monster.transform.position.x < vector.x)
 			{
 				this.monster.transform.localScale = new Vector3(1f, 1f, 1f);

@@ -81,7 +81,7 @@ public class MonsterEscapeState : HeroStateBase
                 this.monster.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
                 this.monster.transform.localScale = new Vector3((float) (direction > 0 ? 1 : -1), 1f, 1f);
                 this.monster.GetComponent<Rigidbody>().velocity = new Vector3(direction * monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * 1.7f * Time.fixedDeltaTime * 800f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
-                monster.AnimatorHelp.dqz(Strings.StringTable.btx());
+                monster.AnimatorHelp.Play(Strings.StringTable.btx());
             }
         }
     }

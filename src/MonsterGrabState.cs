@@ -55,7 +55,7 @@ public class MonsterGrabState : HeroStateBase
                 }
                 TownMng.Instance.townData.TrySpawnGoblin(this.monster.transform.position, 0.05f);
             }
-            this.monster.AnimatorHelp.dqz(Strings.StringTable.cmy());
+            this.monster.AnimatorHelp.Play(Strings.StringTable.cmy());
             this.monster.GetComponent<CapsuleCollider>().excludeLayers = (LayerMask) 768;
             if (this.monster.GetComponent<MonsterTheif>().deadTimer >= CorpseRemoveTime)
             {

@@ -48,14 +48,14 @@ public class MonsterPatrolState : HeroStateBase
       this.SetupPatrolPoints();
       if (this.monster.GetComponent<MonsterTheif>().monsterUnit.isDead)
       {
-        this.monster.AnimatorHelp.dqz("Run");
+        this.monster.AnimatorHelp.Play("Run");
         return;
       }
-      this.monster.AnimatorHelp.dqz("Walk");
+      this.monster.AnimatorHelp.Play("Walk");
       return;
     }
     this.SetupPatrolPoints();
-    this.monster.AnimatorHelp.dqz("Walk");
+    this.monster.AnimatorHelp.Play("Walk");
   }
 
   public void ApplyModeUpdate()
@@ -336,7 +336,7 @@ public class MonsterPatrolState : HeroStateBase
       }
       if (this.monster.knockbackVelocity.magnitude == 0.0f)
         this.monster.GetComponent<Rigidbody>().velocity = new Vector3(this.moveDirection * this.monster.monsterUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, this.monster.GetComponent<Rigidbody>().velocity.y, 0.0f);
-      this.monster.AnimatorHelp.dqz("Walk");
+      this.monster.AnimatorHelp.Play("Walk");
       if (TownMng.Instance.crystal != null)
       {
         float radius = TownMng.Instance.crystal.GetComponent<CapsuleCollider>().radius;
@@ -367,7 +367,7 @@ public class MonsterPatrolState : HeroStateBase
     }
     if (this.patrolStep == -1)
     {
-      this.monster.AnimatorHelp.dqz("Idle");
+      this.monster.AnimatorHelp.Play("Idle");
       this.waitTimer -= Time.deltaTime;
       if (this.waitTimer <= 0.0f)
       {
@@ -378,7 +378,7 @@ public class MonsterPatrolState : HeroStateBase
     }
     if (Vector3.Distance(this.monster.transform.position, new Vector3(this.currentPoint.x, this.monster.transform.position.y, this.monster.transform.position.z)) < 5f)
     {
-      this.monster.AnimatorHelp.dqz("Idle");
+      this.monster.AnimatorHelp.Play("Idle");
       this.waitTimer -= Time.deltaTime;
       if (this.waitTimer <= 0.0f)
       {
@@ -396,12 +396,12 @@ public class MonsterPatrolState : HeroStateBase
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
-        this.monster.AnimatorHelp.dqz("Walk");
+        this.monster.AnimatorHelp.Play("Walk");
       }
       else
       {
         this.monster.transform.localScale = new Vector3(-1f, 1f, 1f);
-        this.monster.AnimatorHelp.dqz("Walk");
+        this.monster.AnimatorHelp.Play("Walk");
       }
     }
     this.patrolTimeout -= Time.deltaTime;
@@ -423,7 +423,7 @@ public class MonsterPatrolState : HeroStateBase
     this.EscapeIfTargeted();
     if (this.patrolStep == -1)
     {
-      this.monster.AnimatorHelp.dqz("Idle");
+      this.monster.AnimatorHelp.Play("Idle");
       this.waitTimer -= Time.deltaTime;
       if (this.waitTimer <= 0.0f)
       {
@@ -434,7 +434,7 @@ public class MonsterPatrolState : HeroStateBase
     }
     if (Vector3.Distance(this.monster.transform.position, new Vector3(this.currentPoint.x, this.monster.transform.position.y, this.monster.transform.position.z)) < 5f)
     {
-      this.monster.AnimatorHelp.dqz("Idle");
+      this.monster.AnimatorHelp.Play("Idle");
       this.waitTimer -= Time.deltaTime;
       if (this.waitTimer <= 0.0f)
       {
@@ -452,12 +452,12 @@ public class MonsterPatrolState : HeroStateBase
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
-        this.monster.AnimatorHelp.dqz("Walk");
+        this.monster.AnimatorHelp.Play("Walk");
       }
       else
       {
         this.monster.transform.localScale = new Vector3(-1f, 1f, 1f);
-        this.monster.AnimatorHelp.dqz("Walk");
+        this.monster.AnimatorHelp.Play("Walk");
       }
     }
     this.patrolTimeout -= Time.deltaTime;
@@ -485,7 +485,7 @@ public class MonsterPatrolState : HeroStateBase
     }
     if (this.patrolStep == -1)
     {
-      this.monster.AnimatorHelp.dqz("Idle");
+      this.monster.AnimatorHelp.Play("Idle");
       this.waitTimer -= Time.deltaTime;
       if (this.waitTimer <= 0.0f)
       {
@@ -496,7 +496,7 @@ public class MonsterPatrolState : HeroStateBase
     }
     if (Vector3.Distance(this.monster.transform.position, new Vector3(this.currentPoint.x, this.monster.transform.position.y, this.monster.transform.position.z)) < 5f)
     {
-      this.monster.AnimatorHelp.dqz("Idle");
+      this.monster.AnimatorHelp.Play("Idle");
       this.waitTimer -= Time.deltaTime;
       if (this.waitTimer <= 0.0f)
       {
@@ -513,12 +513,12 @@ public class MonsterPatrolState : HeroStateBase
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
-        this.monster.AnimatorHelp.dqz("Walk");
+        this.monster.AnimatorHelp.Play("Walk");
       }
       else
       {
         this.monster.transform.localScale = new Vector3(-1f, 1f, 1f);
-        this.monster.AnimatorHelp.dqz("Walk");
+        this.monster.AnimatorHelp.Play("Walk");
       }
     }
     this.patrolTimeout -= Time.deltaTime;
@@ -545,7 +545,7 @@ public class MonsterPatrolState : HeroStateBase
     }
     if (this.patrolStep == -1)
     {
-      this.monster.AnimatorHelp.dqz("Idle");
+      this.monster.AnimatorHelp.Play("Idle");
       this.waitTimer -= Time.deltaTime;
       if (this.waitTimer <= 0.0f)
       {
@@ -556,7 +556,7 @@ public class MonsterPatrolState : HeroStateBase
     }
     if (Vector3.Distance(this.monster.transform.position, new Vector3(this.currentPoint.x, this.monster.transform.position.y, this.monster.transform.position.z)) < 5f)
     {
-      this.monster.AnimatorHelp.dqz("Idle");
+      this.monster.AnimatorHelp.Play("Idle");
       this.waitTimer -= Time.deltaTime;
       if (this.waitTimer <= 0.0f)
       {
@@ -573,12 +573,12 @@ public class MonsterPatrolState : HeroStateBase
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
-        this.monster.AnimatorHelp.dqz("Walk");
+        this.monster.AnimatorHelp.Play("Walk");
       }
       else
       {
         this.monster.transform.localScale = new Vector3(-1f, 1f, 1f);
-        this.monster.AnimatorHelp.dqz("Walk");
+        this.monster.AnimatorHelp.Play("Walk");
       }
     }
     this.patrolTimeout -= Time.deltaTime;
@@ -605,7 +605,7 @@ public class MonsterPatrolState : HeroStateBase
     }
     if (this.patrolStep == -1)
     {
-      this.monster.AnimatorHelp.dqz("Idle");
+      this.monster.AnimatorHelp.Play("Idle");
       this.waitTimer -= Time.deltaTime;
       if (this.waitTimer <= 0.0f)
       {
@@ -616,7 +616,7 @@ public class MonsterPatrolState : HeroStateBase
     }
     if (Vector3.Distance(this.monster.transform.position, new Vector3(this.currentPoint.x, this.monster.transform.position.y, this.monster.transform.position.z)) < 5f)
     {
-      this.monster.AnimatorHelp.dqz("Idle");
+      this.monster.AnimatorHelp.Play("Idle");
       this.waitTimer -= Time.deltaTime;
       if (this.waitTimer <= 0.0f)
       {
@@ -634,12 +634,12 @@ public class MonsterPatrolState : HeroStateBase
       if (this.monster.transform.position.x < this.currentPoint.x)
       {
         this.monster.transform.localScale = new Vector3(1f, 1f, 1f);
-        this.monster.AnimatorHelp.dqz("Walk");
+        this.monster.AnimatorHelp.Play("Walk");
       }
       else
       {
         this.monster.transform.localScale = new Vector3(-1f, 1f, 1f);
-        this.monster.AnimatorHelp.dqz("Walk");
+        this.monster.AnimatorHelp.Play("Walk");
       }
     }
     this.patrolTimeout -= Time.deltaTime;

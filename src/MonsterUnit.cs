@@ -204,7 +204,7 @@ public class MonsterUnit : MemberUnit
     #region 初始化
     public void InitFromTables(string monsterId, string monsterLevel)
     {
-        DropRecord record = MonsterDataLookup.GetRecord(monsterId);
+        MonsterRecord record = MonsterDataLookup.GetRecord(monsterId);
         id = monsterId;
         monsterName = record.GetName();
         guid = System.Guid.NewGuid().ToString();

@@ -37,7 +37,7 @@ public class RageBuff : Buff
         buffName = Strings.StringTable.GetString351();
         isPositive = true;
 
-        foreach (var data in BuffDataTable.GetDatas())
+        foreach (var data in BuffDataTable.GetAll())
         {
             if (data.GetSkillName() == Strings.StringTable.GetString205() && data.GetLevel() == level.ToString())
             {

@@ -27,12 +27,12 @@ public class RitualState : HeroStateBase
 	{
 		Debug.Log(Strings.StringTable.efw());
 		brain.isWorking = true;
-		heroManager.AnimatorHelp.dqz(Strings.StringTable.clb());
+		heroManager.AnimatorHelp.Play(Strings.StringTable.clb());
 	}
 
 	public void UpdateRitual()
 	{
-		heroManager.AnimatorHelp.dqz(Strings.StringTable.clb());
+		heroManager.AnimatorHelp.Play(Strings.StringTable.clb());
 		timer -= Time.deltaTime;
 		if (timer <= 0f)
 		{

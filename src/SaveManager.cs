@@ -1263,12 +1263,12 @@ public class SaveManager : MonoBehaviour
         {
             if (!entry.Key.Contains(StringTable.fgm()))
             {
-                DropRecord record = MonsterDataLookup.Get(entry.Key);
-                if (record?.gmg() != StringTable.hls())
+                MonsterRecord record = MonsterDataLookup.Get(entry.Key);
+                if (record?.GetDrops() != StringTable.hls())
                 {
-                    if (!string.IsNullOrEmpty(record?.gmg()))
+                    if (!string.IsNullOrEmpty(record?.GetDrops()))
                     {
-                        foreach (string part in record.gmg().Split('|'))
+                        foreach (string part in record.GetDrops().Split('|'))
                         {
                             if (!string.IsNullOrEmpty(part.Trim()))
                             {
@@ -1292,16 +1292,16 @@ public class SaveManager : MonoBehaviour
             }
         }
 
-        List<DropRecord> records = MonsterDataLookup.GetAll();
+        List<MonsterRecord> records = MonsterDataLookup.GetAll();
         for (int i = 0; i < records.Count; i++)
         {
-            if (records[i].gmg() != StringTable.hls())
+            if (records[i].GetDrops() != StringTable.hls())
             {
-                foreach (string part in records[i].gmg().Split('|'))
+                foreach (string part in records[i].GetDrops().Split('|'))
                 {
                     if (!string.IsNullOrEmpty(part.Trim()))
                     {
-                        string compositeKey = records[i].gkq() + StringTable.fgm() + part.Trim();
+                        string compositeKey = records[i].GetId() + StringTable.fgm() + part.Trim();
                         if (!MenuDataManager.Instance.monsterDropDict.ContainsKey(compositeKey))
                         {
                             MenuDataManager.Instance.monsterDropDict.Add(compositeKey, false);

@@ -25,7 +25,7 @@ public class ShieldBuff : Buff
         isPositive = true;
         isStackable = true;
         maxStacks = 5;
-        foreach (var item in BuffDataTable.gkk())
+        foreach (var item in BuffDataTable.GetAll())
         {
             if (item.GetSkillName() == StringTable.GetString204())
             {

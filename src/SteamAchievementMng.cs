@@ -536,7 +536,7 @@ public class SteamAchievementMng : MonoBehaviour
                 ReportDecorateMaxLevel();
             }
 
-            if (int.Parse(LevelFormatter.Format(TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString()).Head()) > 0)
+            if (int.Parse(AltarLevelTable.Format(TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString()).GetMonsterBornDelay()) > 0)
             {
                 ReportAltarLevelStep();
             }

@@ -74,7 +74,7 @@ public class StoneMagic : MonoBehaviour, IGrabbable
 				}
 				else
 				{
-					Debug.Log("魔法封技 damage = " + float.Parse(BuffDataTable.getInteruptMagicData()[int.Parse(this.magic_unit.level)].GetDamage()).ToString());
+					Debug.Log("魔法封技 damage = " + float.Parse(BuffDataTable.GetAll()[int.Parse(this.magic_unit.level)].GetDamage()).ToString());
 					MonsterManager component2 = collision.gameObject.GetComponent<MonsterManager>();
 					velocity = this.Body.velocity;
 					float base_damage2 = velocity.magnitude * this.magic_unit.param3;

@@ -88,10 +88,10 @@ public class TownData
         AccumulatedRiteCount = 0;
         AccumulatedItemId = new SerializableDictionary<string, int>();
         AccumulatedHeroIdSacrifice = new SerializableDictionary<string, int>();
-        foreach (DropRecord record in MonsterDataLookup.GetAll())
+        foreach (MonsterRecord record in MonsterDataLookup.GetAll())
         {
-            AccumulatedMonsterIdPurchaseCost[record.gkq()] = 0;
-            AccumulatedMonsterIdKilled[record.gkq()] = 0;
+            AccumulatedMonsterIdPurchaseCost[record.GetId()] = 0;
+            AccumulatedMonsterIdKilled[record.GetId()] = 0;
         }
 
         coin_per_min = 0;

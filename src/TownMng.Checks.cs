@@ -198,7 +198,7 @@ public partial class TownMng : MonoBehaviour
         GameObject tomb = Instantiate(
             Resources.Load<GameObject>(StringTable.TombPrefabPath()),
             MainController.Instance.GameScene.transform.Find(StringTable.TombsRootName()).transform);
-        tomb.GetComponent<Tomb>().SetGoldAndHeroAlt(gold, heroUnit);
+        tomb.GetComponent<Tomb>().SetGoldAndHero(gold, heroUnit);
         tomb.GetComponent<Tomb>().heroUnit = heroUnit;
         tomb.transform.position = position;
         tomb.GetComponent<Rigidbody>().AddForce(new Vector3(-2002f, 7950f, -6139f) * -295f * -3617f, ForceMode.Impulse);

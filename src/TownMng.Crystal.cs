@@ -96,14 +96,14 @@ public partial class TownMng : MonoBehaviour {
 		yield return new WaitForSeconds(3.5f);
 		crystal.transform.parent = MainController.Instance.GameScene.transform.Find(Strings.StringTable.StringAt762());
 		crystal.GetComponent<DefenseEgg>().Initialize(ConfigTable.Get(HotLevel.ToString()).GetDefenseId());
-		crystal.GetComponent<DefenseEgg>().AnimatorHelp.dqz(Strings.StringTable.lip());
+		crystal.GetComponent<DefenseEgg>().AnimatorHelp.Play(Strings.StringTable.lip());
 		crystal.transform.position = new Vector3(altar.transform.position.x + 4f, altar.transform.position.y + 6.4f, 0f);
 	}
 	public int CountFreeResidentSlots2() {
 		int num = 0;
 		foreach (GameObject gameObject in buildings) {
 			if (gameObject != null) {
-				int num2 = gameObject.GetComponent<BuildingController>().buildingUnit.nkc - gameObject.GetComponent<BuildingController>().buildingUnit.residents.Count;
+				int num2 = gameObject.GetComponent<BuildingController>().buildingUnit.CurrentCapacity - gameObject.GetComponent<BuildingController>().buildingUnit.residents.Count;
 				if (num2 > 0) {
 					num += num2;
 				}

@@ -177,8 +177,8 @@ public partial class TownMng : MonoBehaviour
     }
     private string RollWeightedEntry()
     {
-        var level = LevelFormatter.fkl(Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString());
-        string type = level.fkd();
+        var level = AltarLevelTable.GetConfig(Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString());
+        string type = level.GetRecruitGroup();
         Debug.Log("Boss pool for level " + type);
 
         Dictionary<string, int> dayPeakMonsters = new Dictionary<string, int>();
@@ -629,7 +629,7 @@ public partial class TownMng : MonoBehaviour
         {
             if (building == null)
                 continue;
-            capacity = capacity + building.GetComponent<BuildingController>().buildingUnit.nkc;
+            capacity = capacity + building.GetComponent<BuildingController>().buildingUnit.CurrentCapacity;
         }
         return capacity;
     }
@@ -641,7 +641,7 @@ public partial class TownMng : MonoBehaviour
         {
             if (building == null)
                 continue;
-            if (building.GetComponent<BuildingController>().buildingUnit.residents.Count < building.GetComponent<BuildingController>().buildingUnit.nkc)
+            if (building.GetComponent<BuildingController>().buildingUnit.residents.Count < building.GetComponent<BuildingController>().buildingUnit.CurrentCapacity)
             {
                 hasFree = true;
             }

@@ -54,7 +54,7 @@ public partial class TownMng : MonoBehaviour
 
 	private string RollRecruitQuality()
 	{
-		string text = LevelFormatter.ForLevel(Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString()).GetRecruitGroup();
+		string text = AltarLevelTable.ForLevel(Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString()).GetRecruitGroup();
 		Debug.Log(StringTable.RecruitGroupLog() + text);
 		Dictionary<string, int> dictionary = new Dictionary<string, int>();
 		foreach (ProbabilityEntry entry in ProbabilityTable.GetAll())
@@ -518,7 +518,7 @@ public partial class TownMng : MonoBehaviour
 	public GameObject SpawnTomb(int num, Vector3 vector3, HeroUnit heroUnit)
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>(StringTable.TombPrefabPath()), MainController.Instance.GameScene.transform.Find(StringTable.StringAt762()).transform);
-		gameObject.GetComponent<Tomb>().SetGoldAndHeroAlt(num, heroUnit);
+		gameObject.GetComponent<Tomb>().SetGoldAndHero(num, heroUnit);
 		gameObject.GetComponent<Tomb>().heroUnit = heroUnit;
 		gameObject.transform.position = vector3;
 		gameObject.GetComponent<Rigidbody>().AddForce(new Vector3(0f, 1f, 0f) * 10000f * 16f, ForceMode.Impulse);

@@ -90,7 +90,7 @@ public partial class TownMng : MonoBehaviour
 	public void EnterDefenseMode()
 	{
 		this.game_mode = WaveType.Defense;
-		this.altarController.xo(StringTable.mha());
+		this.altarController.ChangeAltarDefenseState(StringTable.mha());
 		this.boss_time_max = defenseData.FindRecordById(ConfigTable.Get(HotLevel.ToString()).GetDefenseId()).duration;
 		this.boss_time_remain = boss_time_max;
 		HotPoints = 5318f;
@@ -449,7 +449,7 @@ public partial class TownMng : MonoBehaviour
 		{
 			if (!(i == null))
 			{
-				num += i.GetComponent<BuildingController>().buildingUnit.nkc;
+				num += i.GetComponent<BuildingController>().buildingUnit.CurrentCapacity;
 			}
 		}
 

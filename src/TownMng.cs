@@ -522,7 +522,7 @@ public partial class TownMng : MonoBehaviour
     {
         foreach (var building in buildings)
         {
-            if (building.GetComponent<BuildingController>().buildingUnit.residents.Count < building.GetComponent<BuildingController>().buildingUnit.nkc)
+            if (building.GetComponent<BuildingController>().buildingUnit.residents.Count < building.GetComponent<BuildingController>().buildingUnit.CurrentCapacity)
             {
                 GameObject EMPTY_ROOM_ARROW = FXController.Instance.SpawnUnderParent(
                     FXController.Instance.fx_empty_room_arrow,

@@ -11,7 +11,6 @@ public class UIController : MonoBehaviour
     public static UIController instance => Instance;
     public static UIController Ins => Instance;
     public static UIController Inst => Instance;
-    public static UIController gUIController => Instance;
 
     // 浮动提示的预制体（UISceneMsg）
     private const string SceneMsgPrefabPath = "Prefabs/UI/UISceneMsg";

@@ -112,7 +112,7 @@ public class UISceneTop : MonoBehaviour
     /// </summary>
     public void SetNextBoss(string guardianId)
     {
-        DropRecord boss = MonsterDataLookup.Get(guardianId);
+        MonsterRecord boss = MonsterDataLookup.Get(guardianId);
         text_next_boss.text = boss != null ? MainController.Instance.i18N_Controller.Translate(boss.GetName(), text_next_boss.gameObject) : guardianId;
     }
 

@@ -106,7 +106,7 @@ public class WaitToRegisterState : HeroStateBase
 	{
 		if (patrolStep == -1)
 		{
-			heroManager.AnimatorHelp.dqz(Strings.StringTable.cwg());
+			heroManager.AnimatorHelp.Play(Strings.StringTable.cwg());
 			waitTimer -= Time.deltaTime;
 			if (waitTimer <= 0f)
 			{
@@ -117,7 +117,7 @@ public class WaitToRegisterState : HeroStateBase
 		}
 		if (Vector3.Distance(heroManager.transform.position, new Vector3(currentTarget.x, heroManager.transform.position.y, heroManager.transform.position.z)) < 5f)
 		{
-			heroManager.AnimatorHelp.dqz(Strings.StringTable.cwg());
+			heroManager.AnimatorHelp.Play(Strings.StringTable.cwg());
 			waitTimer -= Time.deltaTime;
 			if (waitTimer <= 0f)
 			{
@@ -140,7 +140,7 @@ public class WaitToRegisterState : HeroStateBase
 				direction = -1;
 			}
 			heroManager.GetComponent<Rigidbody>().velocity = new Vector3(direction * heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, heroManager.GetComponent<Rigidbody>().velocity.y, 0f);
-			heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
+			heroManager.AnimatorHelp.Play(Strings.StringTable.bzd());
 			if (heroManager.transform.position.x < currentTarget.x)
 			{
 				heroManager.transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(1f, 1f, 1f);
@@ -175,7 +175,7 @@ public class WaitToRegisterState : HeroStateBase
 	{
 		int num = ((a.x > heroManager.transform.position.x) ? 1 : (-1));
 		heroManager.GetComponent<Rigidbody>().velocity = new Vector3(num * heroManager.heroUnit.ComputeScaledStat(Strings.StringTable.GetString293()) * Time.fixedDeltaTime * 450f, heroManager.GetComponent<Rigidbody>().velocity.y, 0f);
-		heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
+		heroManager.AnimatorHelp.Play(Strings.StringTable.bzd());
 		heroManager.transform.Find(Strings.StringTable.bxy()).localScale = new Vector3(num, 1f, 1f);
 	}
 
@@ -207,7 +207,7 @@ public class WaitToRegisterState : HeroStateBase
 			nextTarget = leftPoint;
 		}
 		heroManager.ShowRegisterBubble();
-		heroManager.AnimatorHelp.dqz(Strings.StringTable.bzd());
+		heroManager.AnimatorHelp.Play(Strings.StringTable.bzd());
 		patrolStarted = false;
 	}
 }

@@ -99,7 +99,7 @@ public class WallAutoAdapter : MonoBehaviour
 
     public void RefreshWallLayout()
     {
-        this.wallPositionMultiFix = float.Parse(LevelFormatter.ChangeToSE(TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString()).calc());
+        this.wallPositionMultiFix = float.Parse(AltarLevelTable.GetConfig(TownMng.Instance.altar.GetComponent<AltarController>().altarUnit.level.ToString()).GetWallScale());
 
         var resloX = (int)MainController.Instance.resolutionChange.fix_user_resolution.x;
         var resloY = (int)MainController.Instance.resolutionChange.fix_user_resolution.y;

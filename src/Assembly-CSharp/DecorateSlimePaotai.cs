@@ -33,7 +33,7 @@ public class DecorateSlimePaotai : DecorateController
 			{
 				if (id == Strings.StringTable.gmn())
 				{
-					value = float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).frg());
+					value = float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).GetParam4());
 					if (UnityEngine.Random.value < (float)this.data.lv * 0.025f && !component.monsterUnit.isBoss)
 					{
 						Buff fear = new FearBuff(2f, null);
@@ -43,7 +43,7 @@ public class DecorateSlimePaotai : DecorateController
 			}
 			else
 			{
-				value = float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).fre());
+				value = float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).GetParam3());
 				if (UnityEngine.Random.value < (float)this.data.lv * 0.025f && !component.monsterUnit.isBoss)
 				{
 					Buff frozen = new FrozenBuff(2f, false, 1, FXController.Instance.fx_buff_frozen);
@@ -53,7 +53,7 @@ public class DecorateSlimePaotai : DecorateController
 		}
 		else
 		{
-			value = float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).frc());
+			value = float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).GetParam2());
 			if (UnityEngine.Random.value < (float)this.data.lv * 0.015f)
 			{
 				Buff poison = new PoisonBuff(5f, (float)this.data.lv * 15f, true, 10, FXController.Instance.fx_buff_poison);
@@ -65,7 +65,7 @@ public class DecorateSlimePaotai : DecorateController
 
 	public void AcquireTargetInRange()
 	{
-		foreach (Collider collider in Physics.OverlapSphere(base.transform.position, float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).fra())))
+		foreach (Collider collider in Physics.OverlapSphere(base.transform.position, float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).GetParam1())))
 		{
 			if (collider.gameObject.CompareTag(Strings.StringTable.buf()) && !collider.gameObject.GetComponent<MonsterManager>().isGrab && !(collider.gameObject.GetComponent<MonsterManager>().monsterUnit.hp <= 0f) && !collider.gameObject.GetComponent<MonsterManager>().monsterUnit.isDead && !collider.gameObject.GetComponent<MonsterManager>().monsterUnit.isSlave)
 			{
@@ -85,7 +85,7 @@ public class DecorateSlimePaotai : DecorateController
 		}
 		if (this.data.cd_current <= 0f && this.data.slime_paotai_data.is_attack_time)
 		{
-			this.animatorHelp.dqz(Strings.StringTable.gmo());
+			this.animatorHelp.Play(Strings.StringTable.gmo());
 			this.data.slime_paotai_data.is_attack_time = false;
 			this.data.slime_paotai_data.current_type = Strings.StringTable.GetString114();
 			this.data.cd_current = -1f;
@@ -100,7 +100,7 @@ public class DecorateSlimePaotai : DecorateController
 			this.AcquireTargetInRange();
 			return;
 		}
-		if (Math.Abs(this.target.transform.position.x - base.transform.position.x) > float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).fra()) || this.target.GetComponent<MonsterManager>().monsterUnit.hp <= 0f || this.target.GetComponent<MonsterManager>().monsterUnit.isDead || this.target.GetComponent<MonsterManager>().monsterUnit.isSlave || this.target.GetComponent<MonsterManager>().isGrab)
+		if (Math.Abs(this.target.transform.position.x - base.transform.position.x) > float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).GetParam1()) || this.target.GetComponent<MonsterManager>().monsterUnit.hp <= 0f || this.target.GetComponent<MonsterManager>().monsterUnit.isDead || this.target.GetComponent<MonsterManager>().monsterUnit.isSlave || this.target.GetComponent<MonsterManager>().isGrab)
 		{
 			this.target = null;
 			return;
@@ -181,7 +181,7 @@ public class DecorateSlimePaotai : DecorateController
 					{
 						if (slimeType.Length == 0)
 						{
-							this.animatorHelp.dqz(Strings.StringTable.gmo());
+							this.animatorHelp.Play(Strings.StringTable.gmo());
 							this.data.cd_current = -1f;
 							this.data.slime_paotai_data.is_attack_time = false;
 						}
@@ -196,7 +196,7 @@ public class DecorateSlimePaotai : DecorateController
 						slime.GetComponent<MonsterManager>().DestroySelf();
 						this.fx_slime_fragment.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetTexture(Strings.StringTable.goe(), this.yellow_fragment);
 					}
-					this.animatorHelp.dqz(Strings.StringTable.gol());
+					this.animatorHelp.Play(Strings.StringTable.gol());
 					this.data.slime_paotai_data.bullet_num = 3;
 					this.data.slime_paotai_data.shoot_interval = 3f;
 					this.weapon_col.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(Strings.StringTable.gom());
@@ -212,7 +212,7 @@ public class DecorateSlimePaotai : DecorateController
 					slime.GetComponent<MonsterManager>().DestroySelf();
 					this.fx_slime_fragment.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetTexture(Strings.StringTable.goe(), this.blue_fragment);
 				}
-				this.animatorHelp.dqz(Strings.StringTable.goi());
+				this.animatorHelp.Play(Strings.StringTable.goi());
 				this.data.slime_paotai_data.bullet_num = 3;
 				this.data.slime_paotai_data.shoot_interval = 3f;
 				this.weapon_col.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(Strings.StringTable.goj());
@@ -228,7 +228,7 @@ public class DecorateSlimePaotai : DecorateController
 				slime.GetComponent<MonsterManager>().DestroySelf();
 				this.fx_slime_fragment.GetComponent<ParticleSystem>().GetComponent<Renderer>().material.SetTexture(Strings.StringTable.goe(), this.green_fragment);
 			}
-			this.animatorHelp.dqz(Strings.StringTable.gof());
+			this.animatorHelp.Play(Strings.StringTable.gof());
 			this.data.slime_paotai_data.bullet_num = 3;
 			this.data.slime_paotai_data.shoot_interval = 3f;
 			this.weapon_col.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(Strings.StringTable.gog());
@@ -251,7 +251,7 @@ public class DecorateSlimePaotai : DecorateController
 
 	public void ResetCooldownAndStart()
 	{
-		this.data.cd_current = float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).fri());
+		this.data.cd_current = float.Parse(this.data.FindLevelEntry(this.data.id, this.data.lv).GetParam5());
 		this.data.slime_paotai_data.is_attack_time = true;
 	}
 

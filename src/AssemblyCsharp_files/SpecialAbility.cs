@@ -67,11 +67,11 @@ public class SpecialAbility
             }
             try
             {
-                foreach (AbilityRecord record in AbilityTable.fro())
+                foreach (AbilityRecord record in AbilityTable.GetAll())
                 {
-                    if (record.fre().Contains(id) && record.fqm() == level.ToString())
+                    if (record.GetParam3().Contains(id) && record.GetLevel() == level.ToString())
                     {
-                        cachedDescription = record.frg().Split('|')[0];
+                        cachedDescription = record.GetParam4().Split('|')[0];
                         cachedDescriptionFileLevel = text;
                         return cachedDescription;
                     }

@@ -78,7 +78,7 @@ public class Tomb : MonoBehaviour, ISpriteHeight
         click_time = 0;
         if (decorateStoneSword != null)
         {
-            TryRecruitAlt();
+            RecruitSpirit();
         }
         else
         {
@@ -122,7 +122,7 @@ public class Tomb : MonoBehaviour, ISpriteHeight
             ClearTint();
     }
 
-    public void TryRecruitAlt()
+    public void RecruitSpirit()
     {
         if (TownMng.Instance.heroicSpirits.Count < int.Parse(decorateStoneSword.SecondDataField))
         {
@@ -144,7 +144,6 @@ public class Tomb : MonoBehaviour, ISpriteHeight
         MainController.Instance.playerController.GrabGobj = gameObject;
     }
 
-    public void SetGoldAndHeroAlt(int gold, HeroUnit heroUnit) => SetGoldAndHero(gold, heroUnit);
 
     public void SetGoldAndHero(int gold, HeroUnit heroUnit)
     {

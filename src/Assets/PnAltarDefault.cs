@@ -47,7 +47,7 @@ public class PnAltarDefault : MonoBehaviour
         t_level.text = "Lv." + unit.level;
         t_rite.text = unit.current_rite_count + "/" + unit.rite_count;
         t_recruit_cost.text = TownMng.Instance.GetRecruitCost().ToString();
-        bool isMax = unit.level >= LevelFormatter.GetAllConfigs().Count - 1;
+        bool isMax = unit.level >= AltarLevelTable.GetAllConfigs().Count - 1;
         t_upgrade_cost.text = isMax ? "MAX" : unit.RiteBaseWeight.ToString();
         if (pn_result.activeSelf)
         {

@@ -13,7 +13,7 @@ public class PnAltarLvupInfo : MonoBehaviour
     public void ShowPanel()
     {
         AltarUnit unit = TownMng.Instance.altar.GetComponent<AltarController>().altarUnit;
-        bool isMax = unit.level >= LevelFormatter.GetAllConfigs().Count - 1;
+        bool isMax = unit.level >= AltarLevelTable.GetAllConfigs().Count - 1;
         t_level.text = isMax ? "Lv." + unit.level : "Lv." + unit.level + " → Lv." + (unit.level + 1);
         t_cost.text = isMax ? "MAX" : unit.RiteBaseWeight.ToString();
         t_rite_count.text = unit.rite_count.ToString();

@@ -66,9 +66,9 @@ public class PnDecorateInfo : MonoBehaviour
     else
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vir());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vis() + decorateData.lv.ToString();
-    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vit());
+    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.Get(decorateData.id.ToString()).GetCoinCost()).ToString(), Strings.StringTable.vit());
     this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.viu());
-    if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()))
+    if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.Get(decorateData.id.ToString()).GetCoinCost()))
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
     else
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
@@ -97,9 +97,9 @@ public class PnDecorateInfo : MonoBehaviour
     else
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.viw());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vix() + decorateData.lv.ToString();
-    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.srg());
+    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.Get(decorateData.id.ToString()).GetCoinCost()).ToString(), Strings.StringTable.srg());
     this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.srg());
-    if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()))
+    if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.Get(decorateData.id.ToString()).GetCoinCost()))
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
     else
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
@@ -128,9 +128,9 @@ public class PnDecorateInfo : MonoBehaviour
     else
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vjd());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vje() + decorateData.lv.ToString();
-    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjf());
+    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.Get(decorateData.id.ToString()).GetCoinCost()).ToString(), Strings.StringTable.vjf());
     this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vjg());
-    if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()))
+    if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.Get(decorateData.id.ToString()).GetCoinCost()))
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
     else
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
@@ -239,9 +239,9 @@ public class PnDecorateInfo : MonoBehaviour
     else
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vjo());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vjp() + decorateData.lv.ToString();
-    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjq());
+    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.Get(decorateData.id.ToString()).GetCoinCost()).ToString(), Strings.StringTable.vjq());
     this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vjr());
-    if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()))
+    if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.Get(decorateData.id.ToString()).GetCoinCost()))
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
     else
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
@@ -270,9 +270,9 @@ public class PnDecorateInfo : MonoBehaviour
     else
       this.t_lock_desc.GetComponent<TextMeshProUGUI>().text = MainController.Instance.i18N_Controller.Translate(Strings.StringTable.vjx());
     this.LevelLabel.GetComponent<TextMeshProUGUI>().text = Strings.StringTable.vjy() + decorateData.lv.ToString();
-    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()).ToString(), Strings.StringTable.vjz());
+    this.t_coin_require.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(int.Parse(BuildDataTable.Get(decorateData.id.ToString()).GetCoinCost()).ToString(), Strings.StringTable.vjz());
     this.t_coin_current.GetComponent<TextMeshProUGUI>().text = CommonUtility.FormatAbbreviatedNumber(TownMng.Instance.CoinCount.ToString(), Strings.StringTable.vka());
-    if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.fqa(decorateData.id.ToString()).fpo()))
+    if (TownMng.Instance.CoinCount < int.Parse(BuildDataTable.Get(decorateData.id.ToString()).GetCoinCost()))
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.ClayRed;
     else
       this.t_coin_current.GetComponent<TextMeshProUGUI>().color = ColorPalette.OliveGreen;
@@ -296,11 +296,11 @@ public class PnDecorateInfo : MonoBehaviour
   {
     foreach (Transform t in this.require_item_content)
       UnityEngine.Object.Destroy((UnityEngine.Object) t.gameObject);
-    BuildDefinition buildDefinition = BuildDataTable.fqa(decorateData.id.ToString());
-    if (!string.IsNullOrEmpty(buildDefinition.fpq()) && !string.IsNullOrEmpty(buildDefinition.fps()))
+    BuildDefinition buildDefinition = BuildDataTable.Get(decorateData.id.ToString());
+    if (!string.IsNullOrEmpty(buildDefinition.GetMaterials()) && !string.IsNullOrEmpty(buildDefinition.GetMaterialCounts()))
     {
-      string[] strArray1 = buildDefinition.fpq().Split('|', StringSplitOptions.None);
-      string[] strArray2 = buildDefinition.fps().Split('|', StringSplitOptions.None);
+      string[] strArray1 = buildDefinition.GetMaterials().Split('|', StringSplitOptions.None);
+      string[] strArray2 = buildDefinition.GetMaterialCounts().Split('|', StringSplitOptions.None);
       int num = Mathf.Min(strArray1.Length, strArray2.Length);
       for (int index = 0; index < num; ++index)
       {

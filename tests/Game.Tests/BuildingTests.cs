@@ -362,7 +362,7 @@ namespace Game.Tests
             Assert.True(game.Until(() => slime == null, 5));               // the turret took it in
             Assert.True(game.Until(() => target.monsterUnit.hp < 100000f, 300));
             game.Frames(1);
-            float shell = float.Parse(turret.data.FindLevelEntry(turret.data.id, turret.data.lv).frc());
+            float shell = float.Parse(turret.data.FindLevelEntry(turret.data.id, turret.data.lv).GetParam2());
             Assert.Equal(100000f - shell, target.monsterUnit.hp);           // one shell's damage, though a monster has two colliders
             Assert.True(game.Until(() => turret.data.slime_paotai_data.current_type == "", 300));   // spent
             Assert.Empty(game.GameErrors);
@@ -526,7 +526,7 @@ namespace Game.Tests
             Assert.Single(Town.heros);
             Assert.Equal(0, Altar.altarUnit.level);
             Town.HonorCount = 100000;
-            int top = LevelFormatter.GetAllConfigs().Count - 1;
+            int top = AltarLevelTable.GetAllConfigs().Count - 1;
             Altar.altarUnit.level = top;
             game.Input.Click("LevelUp_Button");
             Assert.Equal(top, Altar.altarUnit.level);

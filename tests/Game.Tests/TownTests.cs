@@ -271,7 +271,7 @@ namespace Game.Tests
             Assert.Contains(ConfigTable.GetAll(), r => r.GetStageType() == "Defense");                // all rows
             Assert.Equal("BossFlower", MonsterDataSource.GetAll().First(r => r.GetKey() == "BossFlower|0").GetMonsterId()); // "id|level"
             Assert.Equal("100", StatDatabase.Get("0_1").GetBaseHp());                               // "id_level"
-            Assert.Equal("20013", AbilityTable.frm("20013_1").fqq());                               // "id_lv"
+            Assert.Equal("20013", AbilityTable.Get("20013_1").GetDecorateId());                               // "id_lv"
             Assert.Equal(new[] { "0", "1", "2", "3" }, HeroTable.GetAll().Keys.Take(4));   // as a dictionary
             var defense = ScriptableObject.CreateInstance<DefenseData>();                           // cells over several lines
             defense.LoadItems();

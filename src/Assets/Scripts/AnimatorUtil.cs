@@ -7,7 +7,6 @@ using UnityEngine;
 public class AnimatorUtil : MonoBehaviour
 {
     public Animator animator;
-    public Animator kmu { get => animator; set => animator = value; }
     public Animator animator2 { get => animator; set => animator = value; }
     public Animator anim { get => animator; set => animator = value; }
     public Animator _Animator { get => animator; set => animator = value; }
@@ -24,7 +23,6 @@ public class AnimatorUtil : MonoBehaviour
         currentState = state;
         animator.Play(state);
     }
-    public void dqz(string state) => Play(state);
     public void play(string state) => Play(state);
     public void ChangeState(string state) => Play(state);
     public void UpdateSpeed(string state) => Play(state);
@@ -51,7 +49,6 @@ public class AnimatorUtil : MonoBehaviour
         currentState = state;
         animator.Play(state, layer, normalizedTime);
     }
-    public void dra(string state, int layer, float normalizedTime) => Play(state, layer, normalizedTime);
     public void playIgnore(string state, int layer, float normalizedTime) => Play(state, layer, normalizedTime);
     public void PlayState(string state, int layer, float normalizedTime) => Play(state, layer, normalizedTime);
 
@@ -67,7 +64,6 @@ public class AnimatorUtil : MonoBehaviour
     public void play(string state, Action onEnd, bool restart) => Play(state, onEnd, restart);
     public void PlayOnce(string state, Action onEnd, bool restart) => Play(state, onEnd, restart);
     public void playOnce(string state, Action onEnd, bool restart) => Play(state, onEnd, restart);
-    public void dre(string state, Action onEnd, bool restart = true) => Play(state, onEnd, restart);
     public void PlayAniForce(string state, Action onEnd, bool restart) => Play(state, onEnd, restart);
     public void PlayWithCallback(string state, Action onEnd, bool restart) => Play(state, onEnd, restart);
     public void PlayAnimation(string state, Action onEnd, bool restart) => Play(state, onEnd, restart);
@@ -78,7 +74,6 @@ public class AnimatorUtil : MonoBehaviour
     public void SetAnimatorTrigger(string state, int layer, float normalizedTime) => Play(state, layer, normalizedTime);
 
     public string GetCurrentStateName() => currentState;
-    public string drc() => GetCurrentStateName();
     public string GetNowState() => GetCurrentStateName();
     public string GetCurStateString() => GetCurrentStateName();
     public string CheckCurrentStateName() => GetCurrentStateName();
@@ -86,14 +81,12 @@ public class AnimatorUtil : MonoBehaviour
 
     // Length in seconds of a state's clip (the stand-in's clips last one second at speed 1).
     public float GetFloat(string state) => animator == null ? 0f : animator.GetCurrentAnimatorStateInfo(0).length;
-    public float drh(string state) => GetFloat(state);
 
     public void SetSpeed(float speed, bool onlyIfDifferent)
     {
         if (animator == null || (onlyIfDifferent && animator.speed == speed)) return;
         animator.speed = speed;
     }
-    public void drb(float speed, bool onlyIfDifferent) => SetSpeed(speed, onlyIfDifferent);
 
     void Update()
     {

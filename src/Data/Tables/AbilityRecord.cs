@@ -5,18 +5,18 @@ using CSVTool;
 // (DecorateData.ReadEntryStatsA: scale, buff key or cooldown, kind, detail A, detail B).
 public class AbilityRecord : CsvRow
 {
-    public string fqi() => Cell("key");
-    public string key => fqi();
-    public string fqq() => Cell("decorate");
-    public string fqm() => Cell("lv");
-    public string fqo() => Cell("max_lv");
-    public string fqs() => Cell("cost");
-    public string fqu() => Cell("items");
-    public string fqw() => Cell("item_counts");
-    public string fqy() => Cell("desc");
-    public string fra() => Cell("p1");
-    public string frc() => Cell("p2");
-    public string fre() => Cell("p3");
-    public string frg() => Cell("p4");
-    public string fri() => Cell("p5");
+    public string GetKey() => Cell("key");
+    public string key => GetKey();
+    public string GetDecorateId() => Cell("decorate");
+    public string GetLevel() => Cell("lv");
+    public string GetMaxLevel() => Cell("max_lv");
+    public string GetCost() => Cell("cost");
+    public string GetItems() => Cell("items");
+    public string GetItemCounts() => Cell("item_counts");
+    public string GetDesc() => Cell("desc");
+    public string GetParam1() => Cell("p1");
+    public string GetParam2() => Cell("p2");
+    public string GetParam3() => Cell("p3");
+    public string GetParam4() => Cell("p4");
+    public string GetParam5() => Cell("p5");
 }

@@ -8,6 +8,6 @@ public static class AbilityTable
 
     public static void Load() => table.Load();
 
-    public static AbilityRecord frm(string key) => table.Get(key);
-    public static List<AbilityRecord> fro() => table.Rows;
+    public static AbilityRecord Get(string key) => table.Get(key);
+    public static List<AbilityRecord> GetAll() => table.Rows;
 }

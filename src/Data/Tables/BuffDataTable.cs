@@ -9,10 +9,7 @@ public static class BuffDataTable
 
     public static void Load() => table.Load();
 
-    public static BuffDataRow gki(string key) => table.Get(key);
-    public static BuffDataRow getConstStr(string key) => gki(key);
+    public static BuffDataRow Get(string key) => table.Get(key);
 
-    public static List<BuffDataRow> gkk() => table.Rows;
-    public static List<BuffDataRow> GetDatas() => gkk();
-    public static List<BuffDataRow> getInteruptMagicData() => gkk();
+    public static List<BuffDataRow> GetAll() => table.Rows;
 }

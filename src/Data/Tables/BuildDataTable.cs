@@ -8,7 +8,6 @@ public static class BuildDataTable
     public static void Load() => table.Load();
 
     public static BuildDefinition Get(string id) => table.Get(id);
-    public static BuildDefinition fqa(string id) => Get(id);
     public static BuildDefinition Find(string id) => Get(id);
     public static BuildDefinition GetById(string id) => Get(id);
     public static BuildDefinition GetDecorateByDecorateId(string id) => Get(id);

@@ -7,12 +7,10 @@ public class BuildDefinition : CsvRow
     public string GetName() => Cell("name");
     public string GetNameKey() => GetName();
     public string decorate_name => GetName();
-    public string fpo() => Cell("coin");
+    public string GetCoinCost() => Cell("coin");
     public string GetTabletCost() => Cell("tablet");
     public string GetMaterials() => Cell("materials");
-    public string fpq() => GetMaterials();
     public string GetMaterialCounts() => Cell("material_counts");
-    public string fps() => GetMaterialCounts();
     public string GetPrefabPath() => Cell("prefab");
     public string GetBlueprintPrefabPath() => Cell("blueprint");
     public string GetSpritePath() => Cell("sprite");

@@ -2,10 +2,9 @@ using CSVTool;
 
 // A monster of MonsterDataLookup. Lists are "|"-separated; "0" means none. Rates are per mille. The decoration drops
 // (blueprints) come with the kill count that each needs; the item drops are what the kill spawns.
-public class DropRecord : CsvRow
+public class MonsterRecord : CsvRow
 {
     public string GetId() => Cell("id");
-    public string gkq() => GetId();
     public string GetIndex() => GetId();
     public string GetSlotKey() => GetId();
     public string monster_id => GetId();
@@ -15,8 +14,7 @@ public class DropRecord : CsvRow
     public string show_name => GetName();
 
     public string GetPrice() => Cell("price");
-    public string gmc() => GetPrice();
-    public string glm() => Cell("slot_price");
+    public string GetSlotPrice() => Cell("slot_price");
     public string GetIsBoss() => Cell("boss");
     public string GetDefaultBuffId() => Cell("buff");
     public string GetFirst_ACTION() => Cell("first_action");
@@ -24,10 +22,9 @@ public class DropRecord : CsvRow
     public string GetPrefabPath() => Cell("prefab");
     public string GetPrefabName() => GetPrefabPath();
     public string GetIcon() => GetPrefabPath();
-    public string gma() => Cell("sprite");
+    public string GetSpritePath() => Cell("sprite");
 
     public string GetDrops() => Cell("drop_decorate");
-    public string gmg() => GetDrops();
     public string drop_decorate_id => GetDrops();
     public string description => GetDrops();
     public string GetStringParams() => GetDrops();

@@ -47,7 +47,7 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 		data = newData;
 		_material = sprite.GetComponent<SpriteRenderer>().material;
 		animatorHelp = ComponentExtensions.GetOrAddComponent<AnimatorUtil>(gameObject);
-		animatorHelp.kmu = GetComponent<Animator>();
+		animatorHelp.animator = GetComponent<Animator>();
 
 		if (newData.is_build && notify) {
 			OnBuilt();

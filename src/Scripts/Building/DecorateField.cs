@@ -26,14 +26,14 @@ public class DecorateField : DecorateController {
 			is_cd = true;
 			data.cd_current -= Time.deltaTime;
 			btn_harvest.SetActive(false);
-			animatorHelp.dqz(StringTable.ghw());
+			animatorHelp.Play(StringTable.ghw());
 		}
 
 		if (data.cd_current <= 0) {
 			is_cd = false;
 			data.cd_current = 0;
 			btn_harvest.SetActive(true);
-			animatorHelp.dqz(StringTable.ghx());
+			animatorHelp.Play(StringTable.ghx());
 		}
 
 		if (_isBigger) {
@@ -67,20 +67,20 @@ public class DecorateField : DecorateController {
 
 	public void ReloadCooldownDefault() {
 		string entryKey = data.GetEntryKey(data.id, data.lv);
-		AbilityRecord record = AbilityTable.frm(entryKey);
+		AbilityRecord record = AbilityTable.Get(entryKey);
 		if (record == null) {
 			Debug.LogError(string.Format(StringTable.gin(), entryKey, data.id, data.lv));
 			data.cd_current = 0;
 			return;
 		}
 
-		if (string.IsNullOrEmpty(record.frc())) {
+		if (string.IsNullOrEmpty(record.GetParam2())) {
 			Debug.LogError(string.Format(StringTable.gio(), entryKey, data.id, data.lv));
 			data.cd_current = 0;
 			return;
 		}
 
-		data.cd_current = float.Parse(record.frc());
+		data.cd_current = float.Parse(record.GetParam2());
 	}
 
 	public void SetLightBiggerFalse() {

@@ -292,9 +292,9 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     /// </summary>
     public void init_level()
     {
-        altarTrans.localPosition = new Vector3(0,float.Parse(LevelFormatter.GetConfig(altarUnit.level.ToString()).GetRiteHeight()), 0f);
+        altarTrans.localPosition = new Vector3(0,float.Parse(AltarLevelTable.GetConfig(altarUnit.level.ToString()).GetRiteHeight()), 0f);
         
-        this.GetComponent<BoxCollider>().center = new Vector3(0f,float.Parse(LevelFormatter.GetConfig(altarUnit.level.ToString()).GetRiteHeight()) + 33f,0);
+        this.GetComponent<BoxCollider>().center = new Vector3(0f,float.Parse(AltarLevelTable.GetConfig(altarUnit.level.ToString()).GetRiteHeight()) + 33f,0);
     }
 
     #endregion
@@ -509,7 +509,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     /// </summary>
     public void levelup()
     {
-        if (altarUnit.level >= LevelFormatter.GetAllConfigs().Count - 1)
+        if (altarUnit.level >= AltarLevelTable.GetAllConfigs().Count - 1)
         {
             UIController.Instance.PopupMessage(MainController.Instance.i18N_Controller.GetContent("hint_17"), StringTable.GetString154(), null, 0f);
             return;
@@ -531,7 +531,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         show_upgrade_and_repair_info();
         
         SteamAchievementMng.Instance.CheckAltarLevel(altarUnit.level.ToString());
-        if (Int32.Parse(LevelFormatter.GetConfig(altarUnit.level.ToString()).GetMonsterBornDelay()) > 0)
+        if (Int32.Parse(AltarLevelTable.GetConfig(altarUnit.level.ToString()).GetMonsterBornDelay()) > 0)
         {
             SteamAchievementMng.Instance.ReportAltarLevelStep();
         }
@@ -1100,7 +1100,6 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     }
 
     public void ChangeAltarDefenseState(string state) => SetState(state);
-    public void xo(string state) => ChangeAltarDefenseState(state);
     public void SetTipBoard(string state) => ChangeAltarDefenseState(state);
     public void OnTrySetText(string state) => ChangeAltarDefenseState(state);
     public void ShowMessage(string state) => ChangeAltarDefenseState(state);

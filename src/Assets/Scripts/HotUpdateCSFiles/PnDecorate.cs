@@ -90,7 +90,7 @@ public class PnDecorate : MonoBehaviour
 
     public void ShowUpgradeTooltip()
     {
-        if (MenuDataManager.Instance.pnDecorateData.lv >= jg.fov().Count)
+        if (MenuDataManager.Instance.pnDecorateData.lv >= LevelTable.GetAll().Count)
         {
             UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(false, false, false, MainController.Instance.i18N_Controller.TryTranslate(Strings.StringTable.sv(), null), Strings.StringTable.GetString114(), lvup_btn.transform.position, null);
             return;
@@ -111,15 +111,15 @@ public class PnDecorate : MonoBehaviour
         }
 
 
-        int coinCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).GetCoinCost());
+        int coinCost = int.Parse(LevelTable.Get(tmpLvupIndex.ToString()).GetCoinCost());
         if (tmpLvupIndex > 28)
         {
-            int gemCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).GetGemCost());
+            int gemCost = int.Parse(LevelTable.Get(tmpLvupIndex.ToString()).GetGemCost());
             UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, false, true, CommonUtility.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), CommonUtility.FormatAbbreviatedNumber(gemCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
         }
         else
         {
-            int tabletCost = int.Parse(jg.fot(tmpLvupIndex.ToString()).GetTabletCost());
+            int tabletCost = int.Parse(LevelTable.Get(tmpLvupIndex.ToString()).GetTabletCost());
             UIController.Instance.pnGeneralInfo.GetComponent<PnGeneralInfo>().ApplyPanelLayout(true, true, false, CommonUtility.FormatAbbreviatedNumber(coinCost.ToString(), Strings.StringTable.srg()), CommonUtility.FormatAbbreviatedNumber(tabletCost.ToString(), Strings.StringTable.srg()), lvup_btn.transform.position, null);
         }
     }
@@ -209,7 +209,7 @@ public class PnDecorate : MonoBehaviour
         //更新其他东西
         UpdateConsumeText();
 
-        if (MenuDataManager.Instance.pnDecorateData.lv >= jg.fov().Count)
+        if (MenuDataManager.Instance.pnDecorateData.lv >= LevelTable.GetAll().Count)
         {
             lvup_btn.GetComponent<Button>().interactable = false;
             return;
@@ -249,7 +249,7 @@ public class PnDecorate : MonoBehaviour
     public void OnUpgradeClicked()
     {
         //检测满级的 提前返回
-        if (MenuDataManager.Instance.pnDecorateData.lv >= jg.fov().Count)
+        if (MenuDataManager.Instance.pnDecorateData.lv >= LevelTable.GetAll().Count)
         {
             UIController.Instance.ShowTips(MainController.Instance.i18N_Controller.TryTranslate(Strings.StringTable.sv(), null), Strings.StringTable.se(), null, 0f);
             return;
@@ -269,34 +269,34 @@ public class PnDecorate : MonoBehaviour
             return;
         }
 
-        bool isTcomeep = TownMng.Instance.CanMeetLimit(Strings.StringTable.sw(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetCoinCost()), Strings.StringTable.GetString114());
+        bool isTcomeep = TownMng.Instance.CanMeetLimit(Strings.StringTable.sw(), int.Parse(LevelTable.Get(tmpLvupIndex.ToString()).GetCoinCost()), Strings.StringTable.GetString114());
         bool isPropenough;
         if (tmpLvupIndex > 28)
         {
-            isPropenough = TownMng.Instance.CanMeetLimit(Strings.StringTable.StringAt1017(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetGemCost()), Strings.StringTable.GetString114());
+            isPropenough = TownMng.Instance.CanMeetLimit(Strings.StringTable.StringAt1017(), int.Parse(LevelTable.Get(tmpLvupIndex.ToString()).GetGemCost()), Strings.StringTable.GetString114());
         }
         else
         {
-            isPropenough = TownMng.Instance.CanMeetLimit(Strings.StringTable.hkq(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetTabletCost()), Strings.StringTable.GetString114());
+            isPropenough = TownMng.Instance.CanMeetLimit(Strings.StringTable.hkq(), int.Parse(LevelTable.Get(tmpLvupIndex.ToString()).GetTabletCost()), Strings.StringTable.GetString114());
         }
 
 
         if (isTcomeep && isPropenough)
         {
             //钱砖
-            TownMng.Instance.TrySpendCurrency(Strings.StringTable.sw(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetCoinCost()), Strings.StringTable.GetString114());
+            TownMng.Instance.TrySpendCurrency(Strings.StringTable.sw(), int.Parse(LevelTable.Get(tmpLvupIndex.ToString()).GetCoinCost()), Strings.StringTable.GetString114());
             //宝石砖
             if (tmpLvupIndex > 28)
             {
-                TownMng.Instance.TrySpendCurrency(Strings.StringTable.StringAt1017(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetGemCost()), Strings.StringTable.GetString114());
+                TownMng.Instance.TrySpendCurrency(Strings.StringTable.StringAt1017(), int.Parse(LevelTable.Get(tmpLvupIndex.ToString()).GetGemCost()), Strings.StringTable.GetString114());
             }
             else
             {
-                TownMng.Instance.TrySpendCurrency(Strings.StringTable.hkq(), int.Parse(jg.fot(tmpLvupIndex.ToString()).GetTabletCost()), Strings.StringTable.GetString114());
+                TownMng.Instance.TrySpendCurrency(Strings.StringTable.hkq(), int.Parse(LevelTable.Get(tmpLvupIndex.ToString()).GetTabletCost()), Strings.StringTable.GetString114());
             }
             MenuDataManager.Instance.pnDecorateData.lv += 1;
 
-            if (MenuDataManager.Instance.pnDecorateData.lv >= jg.fov().Count)
+            if (MenuDataManager.Instance.pnDecorateData.lv >= LevelTable.GetAll().Count)
             {
                 SteamAchievementMng.Instance.ReportDecorateMaxLevel();
             }

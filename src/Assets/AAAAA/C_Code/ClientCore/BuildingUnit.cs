@@ -55,7 +55,6 @@ public class BuildingUnit{
     [JsonIgnore] public int Capacity => CurrentCapacity;
     [JsonIgnore] public int MaxResidents => CurrentCapacity;
     [JsonIgnore] public int default_residents_num => CurrentCapacity;
-    [JsonIgnore] public int nkc => CurrentCapacity;
     [JsonIgnore] public int residentCount => CurrentCapacity;
     [JsonIgnore] public int maxLevel => CurrentCost;
     [JsonIgnore] public List<int> levels => UpgradeCosts;

@@ -71,7 +71,7 @@ public class BtnEggHatch : MonoBehaviour
             return;
         }
 
-        UIController.Instance.pnEggHatchInfo.GetComponent<PnEggHatchInfo>().eox(egg);
+        UIController.Instance.pnEggHatchInfo.GetComponent<PnEggHatchInfo>().ShowPanel(egg);
     }
 
 

@@ -8,7 +8,7 @@ public class PnEggHatchInfo : MonoBehaviour
 {
     public TextMeshProUGUI t_state;
 
-    public void eox(EggManager egg)
+    public void ShowPanel(EggManager egg)
     {
         EggUnit unit = egg.eggUnit;
         t_state.text = unit.isHatchFinished ? unit.egg_gene : CommonUtility.FormatMinutesSeconds(Mathf.Max(0f, egg.hatchDuration - unit.hatch_time));

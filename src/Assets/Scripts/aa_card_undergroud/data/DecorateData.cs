@@ -47,7 +47,7 @@ public class DecorateData
 
     public string ResidentName
     {
-        get { return MonsterDataLookup.GetAll().FirstOrDefault(MatchesId)?.gkq() ?? Strings.StringTable.GetString114(); }
+        get { return MonsterDataLookup.GetAll().FirstOrDefault(MatchesId)?.GetId() ?? Strings.StringTable.GetString114(); }
     }
 
     public string LevelDescription
@@ -57,7 +57,7 @@ public class DecorateData
 
     public float LevelScale
     {
-        get { return float.Parse(AbilityTable.frm(this.GetEntryKey(this.id, this.lv)).fra()); }
+        get { return float.Parse(AbilityTable.Get(this.GetEntryKey(this.id, this.lv)).GetParam1()); }
     }
 
     private static Dictionary<string, AbilityRecord> entryCache = new Dictionary<string, AbilityRecord>();
@@ -71,15 +71,15 @@ public class DecorateData
             
         entryCache.Clear();
         maxLevelCache.Clear();
-        var rows = AbilityTable.fro();
+        var rows = AbilityTable.GetAll();
         foreach (var row in rows)
         {
-            string compositeKey = row.fqq() + Strings.StringTable.fgm() + row.fqm();
+            string compositeKey = row.GetDecorateId() + Strings.StringTable.fgm() + row.GetLevel();
             entryCache[compositeKey] = row;
-            int lvValue = int.Parse(row.fqm());
-            if (!maxLevelCache.ContainsKey(row.fqq()) || maxLevelCache[row.fqq()] < lvValue)
+            int lvValue = int.Parse(row.GetLevel());
+            if (!maxLevelCache.ContainsKey(row.GetDecorateId()) || maxLevelCache[row.GetDecorateId()] < lvValue)
             {
-                maxLevelCache[row.fqq()] = lvValue;
+                maxLevelCache[row.GetDecorateId()] = lvValue;
             }
         }
         
@@ -103,8 +103,8 @@ public class DecorateData
         AbilityRecord row = GetCachedEntry(a, b);
         if (row != null)
         {
-            string[] strArray = row.fqu().Split('|');
-            string[] strArray2 = row.fqw().Split('|');
+            string[] strArray = row.GetItems().Split('|');
+            string[] strArray2 = row.GetItemCounts().Split('|');
             for (int i = 0; i < strArray.Length; i++)
             {
                 if (!string.IsNullOrEmpty(strArray[i]))
@@ -120,8 +120,8 @@ public class DecorateData
 
     public Dictionary<string, int> ReadPipeCounts(int a)
     {
-        string[] strArray = AbilityTable.frm(this.GetEntryKey(this.id, a)).fqu().Split('|');
-        string[] strArray2 = AbilityTable.frm(this.GetEntryKey(this.id, a)).fqw().Split('|');
+        string[] strArray = AbilityTable.Get(this.GetEntryKey(this.id, a)).GetItems().Split('|');
+        string[] strArray2 = AbilityTable.Get(this.GetEntryKey(this.id, a)).GetItemCounts().Split('|');
         Dictionary<string, int> dictionary = new Dictionary<string, int>();
         for (int i = 0; i < strArray.Length; i++)
         {
@@ -159,9 +159,9 @@ public class DecorateData
         return Strings.StringTable.ww();
     }
 
-    private bool MatchesId(DropRecord a)
+    private bool MatchesId(MonsterRecord a)
     {
-        return a.gmg() == this.id.ToString();
+        return a.GetDrops() == this.id.ToString();
     }
 
     public string GetRequiredCoins(int a) => GetEntryTitle(a);
@@ -177,14 +177,14 @@ public class DecorateData
             return Strings.StringTable.ww();
         }
 
-        AbilityRecord row = AbilityTable.frm(entryKey);
+        AbilityRecord row = AbilityTable.Get(entryKey);
         if (row == null)
         {
             UnityEngine.Debug.LogError(Strings.StringTable.jgp() + entryKey);
             return Strings.StringTable.ww();
         }
         
-        return row.fqs();
+        return row.GetCost();
     }
 
     public int ReadMaxLevelInt()
@@ -202,7 +202,7 @@ public class DecorateData
 
     public string GetEntryDescription(int a)
     {
-        return GetCachedEntry(this.id, a)?.fqy() ?? Strings.StringTable.ggp();
+        return GetCachedEntry(this.id, a)?.GetDesc() ?? Strings.StringTable.ggp();
     }
 
     public int MaxLevel
@@ -210,9 +210,9 @@ public class DecorateData
         get
         {
             AbilityRecord item = GetCachedEntry(this.id, this.lv);
-            if (item != null && !string.IsNullOrEmpty(item.fqo()))
+            if (item != null && !string.IsNullOrEmpty(item.GetMaxLevel()))
             {
-                return int.Parse(item.fqo());
+                return int.Parse(item.GetMaxLevel());
             }
             
             UnityEngine.Debug.LogError(string.Format(Strings.StringTable.jgz(), this.id, this.lv));
@@ -233,18 +233,18 @@ public class DecorateData
         AbilityRecord row = GetCachedEntry(this.id, this.lv);
         if (row != null)
         {
-            scaleText = row.fra();
-            buffKey = row.frc();
-            kind = row.fre();
-            detailA = row.frg();
-            detailB = row.fri();
+            scaleText = row.GetParam1();
+            buffKey = row.GetParam2();
+            kind = row.GetParam3();
+            detailA = row.GetParam4();
+            detailB = row.GetParam5();
         }
         if (kind == Strings.StringTable.GetString212())
         {
-            kind = BuffDataTable.gki(buffKey).GetAttackMultiplier();
-            detailA = BuffDataTable.gki(buffKey).GetAttackSpeedMultiplier();
-            detailB = BuffDataTable.gki(buffKey).GetCooldown();
-            buffKey = BuffDataTable.gki(buffKey).GetDuration();
+            kind = BuffDataTable.Get(buffKey).GetAttackMultiplier();
+            detailA = BuffDataTable.Get(buffKey).GetAttackSpeedMultiplier();
+            detailB = BuffDataTable.Get(buffKey).GetCooldown();
+            buffKey = BuffDataTable.Get(buffKey).GetDuration();
         }
         return new string[] { scaleText, buffKey, kind, detailA, detailB };
     }
@@ -253,12 +253,12 @@ public class DecorateData
 
     public float ReadScaledValueC()
     {
-        return float.Parse(BuffDataTable.gki(AbilityTable.frm(this.GetEntryKey(this.id, this.lv)).frc()).GetRadius()) * 50f;
+        return float.Parse(BuffDataTable.Get(AbilityTable.Get(this.GetEntryKey(this.id, this.lv)).GetParam2()).GetRadius()) * 50f;
     }
 
     public string GetEntryKey(int a, int b)
     {
-        return GetCachedEntry(a, b)?.fqi() ?? Strings.StringTable.ggp();
+        return GetCachedEntry(a, b)?.GetKey() ?? Strings.StringTable.ggp();
     }
 
     public AbilityRecord FindLevelEntry(int a, int b)

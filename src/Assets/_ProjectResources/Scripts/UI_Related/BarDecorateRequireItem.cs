@@ -23,7 +23,7 @@ public class BarDecorateRequireItem : MonoBehaviour
     private List<string> findWhatMonsterUseSkill(string item_id)
     {
         List<string> stringList = new List<string>();
-        foreach (DropRecord monsterBaseBasicData in MonsterDataLookup.GetAllMonsterDatas())
+        foreach (MonsterRecord monsterBaseBasicData in MonsterDataLookup.GetAllMonsterDatas())
         {
             if (!string.IsNullOrEmpty(monsterBaseBasicData.talent))
             {

@@ -248,10 +248,10 @@ public class DecorateMagicTower : DecorateController {
             return;
         }
         Debug.Log(kjd);
-        UIController.gUIController.UIMagic.GetComponent<UIMagic>().BeginCast(BuffDataTable.getConstStr(kjd).GetSkillName(), this);
+        UIController.Instance.UIMagic.GetComponent<UIMagic>().BeginCast(BuffDataTable.Get(kjd).GetSkillName(), this);
     }
     public void LoadCooldownFromData() {
-        data.cd_current = float.Parse(BuffDataTable.getConstStr(kjd).GetCooldown());
+        data.cd_current = float.Parse(BuffDataTable.Get(kjd).GetCooldown());
     }
 }
 
