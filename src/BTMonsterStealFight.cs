@@ -156,7 +156,7 @@ public class BTMonsterStealFight : Action
                     else
                     {
                         GetComponent<MonsterTheif>().taxStation.data.stealTotalCoin += bC.buildingUnit.tax;
-                        bC.OnNightTick();
+                        bC.OnClick();
                     }
 
                     isOver = true;

@@ -69,7 +69,7 @@ public class BtnCreateEgg : MonoBehaviour
 				FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_spirite, component.hero2.transform, 15f);
 				component.fx_lightning_r.SetActive(value: false);
 			}
-			component.CreateNewHeroEgg();
+			component.BlessWithSacrifice();
 			TownMng.Instance.townData.IncrementRiteCount();
 			SteamAchievementMng.Instance.CheckRiteCount();
 			TownMng.Instance.townData.IncrementBlessRiteCount();
@@ -86,8 +86,8 @@ public class BtnCreateEgg : MonoBehaviour
 			component.fx_lightning_l.SetActive(value: false);
 			component.fx_lightning_r.SetActive(value: false);
 			component.fx_book.SetActive(value: false);
-			component.GetSpecialHeroForEgg();
-			component.ActiveRandomHeroUpgradeBook();
+			component.OnClickAltarCreateEgg();
+			component.UpdateLightningBook();
 			TownMng.Instance.townData.IncrementRiteCount();
 			SteamAchievementMng.Instance.CheckRiteCount();
 			GetComponent<InfoMouseEvent>().IsPointerInside = false;

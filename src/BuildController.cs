@@ -52,7 +52,7 @@ public class BuildController : MonoBehaviour
         }
 
         IBuildingPlacer placer = building.GetComponent<IBuildingPlacer>();
-        placer.SetPlacementSpeed(0.5f);
+        placer.SetAlpha(0.5f);
 
         PlayerInputHandler input = MainController.Instance.playerInputHandler;
         if (!listenersAdded)
@@ -121,7 +121,7 @@ public class BuildController : MonoBehaviour
         {
             placer.PlaceBuilding(pos);
         }
-        placer.SetPlacementSpeed(1f);
+        placer.SetAlpha(1f);
         ExitBuildingEditMode();
         if (placer.GetBuildType() == BuildType.Decorate)
         {
@@ -155,7 +155,7 @@ public class BuildController : MonoBehaviour
             if (isReplace)
             {
                 placer.SetPreviewPosition(startPosition);
-                placer.SetPlacementSpeed(1f);
+                placer.SetAlpha(1f);
             }
             else
             {

@@ -136,16 +136,16 @@ public class DecorateBar : DecorateController
 
 	public override void OnBuilt()
 	{
-		OnTierLocked();
+		RemoveEffect();
 	}
 
-	public override void OnTierLocked()
+	public override void RemoveEffect()
 	{
 	}
 
 	public override void RebuildState()
 	{
-		OnTierLocked();
+		RemoveEffect();
 		OnBuilt();
 	}
 

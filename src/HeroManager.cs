@@ -295,7 +295,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
         {
             if (heroUnit.isInAltar)
             {
-                TownMng.Instance.altar.GetComponent<AltarController>().DeleteHero(gameObject);
+                TownMng.Instance.altar.GetComponent<AltarController>().TakeHeroOffAltar(gameObject);
             }
             FollowMouseWhileHeld();
             Vector3 newMousePos = MainController.Instance.playerController.mousePosition;
@@ -518,12 +518,12 @@ public class HeroManager : CreatureManager, ISpriteHeight
             }
             return;
         }
-        if (heroUnit.exp >= heroUnit.MaxStack && heroUnit.level < AssignedBuilding.buildingUnit.maxLevel)
+        if (heroUnit.exp >= heroUnit.MaxStack && heroUnit.level < AssignedBuilding.buildingUnit.MaxHeroLevel)
         {
             LevelUp();
             return;
         }
-        if (heroUnit.exp >= heroUnit.MaxStack && heroUnit.level >= AssignedBuilding.buildingUnit.maxLevel)
+        if (heroUnit.exp >= heroUnit.MaxStack && heroUnit.level >= AssignedBuilding.buildingUnit.MaxHeroLevel)
         {
             heroUnit.exp = heroUnit.MaxStack;
         }
@@ -1196,7 +1196,7 @@ public class HeroManager : CreatureManager, ISpriteHeight
             AltarController altarController = TownMng.Instance.altar.GetComponent<AltarController>();
             if (altarController != null)
             {
-                altarController.DeleteHero(gameObject);
+                altarController.TakeHeroOffAltar(gameObject);
             }
         }
         if (AssignedBuilding != null)

@@ -273,7 +273,7 @@ public class MonsterCombatAi : HeroStateBase
 				int num3 = (int)((float)component.buildingUnit.tax * (1f + float.Parse(this.monster.GetComponent<MonsterTheif>().taxStation.data.ReadEntryStatsA()[3]) / 100f));
 				Debug.Log(Strings.StringTable.CachedString3113() + num3);
 				this.monster.GetComponent<MonsterTheif>().taxStation.data.stealTotalCoin += num3;
-				component.OnNightTick();
+				component.OnClick();
 			}
 			this.hasStolen = true;
 			return true;

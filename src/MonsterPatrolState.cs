@@ -124,7 +124,7 @@ public class MonsterPatrolState : HeroStateBase
       if (component != null && component.buildingUnit != null)
       {
         Vector3 position = buildingObj.transform.position;
-        float num = component.buildingUnit.CapacityLimit + 100f;
+        float num = component.buildingUnit.PatrolRadius + 100f;
         this.patrolPoints[0] = position + new Vector3(UnityEngine.Random.Range(-num, -num * 0.3f), 0.0f, 0.0f);
         this.patrolPoints[1] = position + new Vector3(UnityEngine.Random.Range(num * 0.3f, num), 0.0f, 0.0f);
         this.patrolPoints[0].y = this.monster.transform.position.y;

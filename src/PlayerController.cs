@@ -165,11 +165,11 @@ public class PlayerController : MonoBehaviour
         }
         else if (place is DecorateController decorate)
         {
-            decorate.PlayConfirmSound();
+            decorate.OnClickDecorate();
         }
         else
         {
-            ((BuildingController)place).OnNightTick();
+            ((BuildingController)place).OnClick();
         }
     }
 

@@ -37,7 +37,7 @@ public class PnBuildingDefault : MonoBehaviour
         BuildingUnit unit = building.buildingUnit;
         t_level.text = "Lv." + unit.level;
         t_residents.text = unit.residents.Count + "/" + unit.CurrentCapacity;
-        t_tax.text = unit.tax + "/" + unit.CurrentIncome;
+        t_tax.text = unit.tax + "/" + unit.TaxCap;
     }
 
     /// <summary>
@@ -52,7 +52,7 @@ public class PnBuildingDefault : MonoBehaviour
             return;
         }
         int level = unit.level;
-        building.CompleteConstruction();
+        building.StartUpgrade();
         if (unit.level == level)
         {
             UIController.Instance.ShowSimplePanel(MainController.Instance.i18N_Controller.GetLanguage_CommonStr(CommonStr.resources_not_enough, null), UIController.tiptexttype.WARNING, null, 0f);

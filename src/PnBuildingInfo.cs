@@ -18,10 +18,10 @@ public class PnBuildingInfo : MonoBehaviour
         bool isMax = unit.level >= unit.levels.Count;
         int next = isMax ? unit.level : unit.level + 1;
         t_level.text = isMax ? "Lv." + unit.level : "Lv." + unit.level + " → Lv." + next;
-        t_coin_cost.text = isMax ? "MAX" : unit.CurrentOutput.ToString();
-        t_power_cost.text = isMax ? "MAX" : unit.CurrentTime.ToString();
+        t_coin_cost.text = isMax ? "MAX" : unit.CoinCost.ToString();
+        t_power_cost.text = isMax ? "MAX" : unit.HonorCost.ToString();
         t_capacity.text = unit.CurrentCapacity + " → " + unit.UpgradeCapacities[next - 1];
-        t_hero_level.text = unit.CurrentCost + " → " + unit.UpgradeCosts[next - 1];
+        t_hero_level.text = unit.MaxHeroLevel + " → " + unit.MaxHeroLevels[next - 1];
         gameObject.SetActive(true);
     }
 

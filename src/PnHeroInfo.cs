@@ -1244,7 +1244,7 @@ public class PnHeroInfo : MonoBehaviour
 
     public void OnBtnDebugLvAddClick()
     {
-        if (debug_hero.heroUnit.level >= debug_hero.AssignedBuilding.buildingUnit.maxLevel)
+        if (debug_hero.heroUnit.level >= debug_hero.AssignedBuilding.buildingUnit.MaxHeroLevel)
         {
             UIController.Instance.PopUpDialog(MainController.Instance.i18N_Controller.I18N_Get("00023", null), StringTable.GetString154(), null, 0f);
             return;

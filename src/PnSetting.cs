@@ -114,7 +114,7 @@ public class PnSetting : MonoBehaviour
         AltarController altar = TownMng.Instance.altar.GetComponent<AltarController>();
         if (altar.altarUnit.level >= 3)
         {
-            altar.show_level_3();
+            altar.ApplyAltarSkin();
         }
     }
 

@@ -1430,11 +1430,11 @@ public class SaveManager : MonoBehaviour
         // 清理现有数据
         if (TownMng.Instance.altar.GetComponent<AltarController>().hero1 != null)
         {
-            TownMng.Instance.altar.GetComponent<AltarController>().InvokeAltarHeroInteract_Interface(TownMng.Instance.altar.GetComponent<AltarController>().hero1);
+            TownMng.Instance.altar.GetComponent<AltarController>().TakeHeroOffAltar(TownMng.Instance.altar.GetComponent<AltarController>().hero1);
         }
         if (TownMng.Instance.altar.GetComponent<AltarController>().hero2 != null)
         {
-            TownMng.Instance.altar.GetComponent<AltarController>().InvokeAltarHeroInteract_Interface(TownMng.Instance.altar.GetComponent<AltarController>().hero2);
+            TownMng.Instance.altar.GetComponent<AltarController>().TakeHeroOffAltar(TownMng.Instance.altar.GetComponent<AltarController>().hero2);
         }
         for (int i = TownMng.Instance.buildings.Count - 1; i >= 0; i--)
         {
@@ -1627,7 +1627,7 @@ public class SaveManager : MonoBehaviour
             BuildingUnit buildingUnit = save.buildingUnit;
             GameObject house = TownMng.Instance.SpawnBuilding(buildingUnit.id.ToString(), buildingUnit.build_pos, false);
             house.transform.parent = MainController.Instance.GameScene.transform.Find(StringTable.StringAt1018());
-            house.GetComponent<BuildingController>().SetBuildingUnitB(buildingUnit);
+            house.GetComponent<BuildingController>().SetBuildingUnit(buildingUnit);
             TownMng.Instance.ReRegisterUnit(house, buildingUnit.guid);
             house.GetComponent<BuildingController>().RefreshSprite(false);
         }

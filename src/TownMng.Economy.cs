@@ -654,7 +654,7 @@ public partial class TownMng : MonoBehaviour
     public void StartBossMode3()
     {
         game_mode = WaveType.Boss;
-        altarController.SetTipBoard("Declaration of War!");
+        altarController.SetState("Declaration of War!");
         boss_time_max = float.Parse(ConfigTable.Get(HotLevel.ToString()).GetBossTime());
         boss_time_remain = boss_time_max;
         HotPoints = -9198f;
@@ -833,7 +833,7 @@ public partial class TownMng : MonoBehaviour
     public GameObject SpawnBuilding2(string buildingId, Vector3 position, bool refresh = true)
     {
         GameObject building = Instantiate(Resources.Load<GameObject>(StringTable.lyr() + buildingId), position, transform.rotation, MainController.Instance.GameScene.transform.Find(StringTable.lys()));
-        building.GetComponent<BuildingController>().InitializeFromGuid(buildingId);
+        building.GetComponent<BuildingController>().InitializeFromId(buildingId);
         building.GetComponent<BuildingController>().RefreshSprite(refresh);
         buildings.Add(building);
         RegisterObject(building);

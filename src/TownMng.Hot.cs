@@ -53,7 +53,7 @@ public partial class TownMng : MonoBehaviour{
             }
         }
 
-        building_controller.AssignHeroResidentC(resident_manager.heroUnit);
+        building_controller.AssignHeroResident(resident_manager.heroUnit);
     }
 
     public EggManager FindEgg(string instanceId){

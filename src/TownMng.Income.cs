@@ -583,7 +583,7 @@ public partial class TownMng : MonoBehaviour
 				}
 			}
 		}
-		component.AssignHeroResidentC(component2.heroUnit);
+		component.AssignHeroResident(component2.heroUnit);
 	}
 
 	public void RemoveOnBuildingChanged(Action value)
@@ -647,7 +647,7 @@ public partial class TownMng : MonoBehaviour
 	public GameObject SpawnBuilding3(string building_id, Vector3 vector3, bool isEnable = true)
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>(StringTable.BuildingPrefabPath() + building_id), vector3, base.transform.rotation, MainController.Instance.GameScene.transform.Find(StringTable.BuildingLayerName()));
-		gameObject.GetComponent<BuildingController>().InitializeFromGuid(building_id);
+		gameObject.GetComponent<BuildingController>().InitializeFromId(building_id);
 		gameObject.GetComponent<BuildingController>().RefreshSprite(isEnable);
 		this.buildings.Add(gameObject);
 		this.RegisterObject(gameObject);

@@ -170,7 +170,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
     public void StartBossMode4()
     {
         game_mode = WaveType.Boss;
-        altarController.DisableAltarColliderForSeconds("进入 BOSS 界面");
+        altarController.SetState("进入 BOSS 界面");
 
         boss_time_max = float.Parse(ConfigTable.GetRecord(HotLevel.ToString()).GetBossTime());
         boss_time_remain = boss_time_max;
@@ -599,7 +599,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
                 return;
             }
         }
-        decorateController.AssignHeroResidentC(heroManager.heroUnit);
+        decorateController.AssignHeroResident(heroManager.heroUnit);
     }
 
     public void ShowCoinGain(int value, UnityEngine.GameObject go_from)
@@ -673,7 +673,7 @@ public partial class TownMng : UnityEngine.MonoBehaviour
                 return;
             }
         }
-        decorateController.AssignHeroResidentC(heroManager.heroUnit);
+        decorateController.AssignHeroResident(heroManager.heroUnit);
     }
 
     public Dictionary<string, System.Collections.Generic.List<bool>> MonsterUnlockStates

@@ -219,7 +219,7 @@ public partial class TownMng : MonoBehaviour
     public void StartBossMode()
     {
         game_mode = WaveType.Boss;
-        altarController.ShowMessage("");
+        altarController.SetState("");
         boss_time_max = float.Parse(ConfigTable.Get(HotLevel.ToString()).GetBossTimeLimit());
         boss_time_remain = boss_time_max;
         HotPoints = 0;
@@ -778,7 +778,7 @@ public partial class TownMng : MonoBehaviour
     {
         var building = Instantiate(Resources.Load<GameObject>("Prefabs/Buildings/" + id), position,
             transform.rotation, MainController.Instance.GameScene.transform.Find("Vfx/building"));
-        building.GetComponent<BuildingController>().InitializeFromGuid(id);
+        building.GetComponent<BuildingController>().InitializeFromId(id);
         building.GetComponent<BuildingController>().RefreshSprite(isShowTip);
 
         buildings.Add(building);

@@ -658,6 +658,6 @@ public partial class TownMng : MonoBehaviour
 			}
 		}
 
-		bC.AssignHeroResidentC(hM.heroUnit);
+		bC.AssignHeroResident(hM.heroUnit);
 	}
 }

@@ -175,7 +175,7 @@ public partial class TownMng : MonoBehaviour
     public void StartBossMode2()
     {
         game_mode = WaveType.Boss;
-        altarController.OnTrySetText("今天是你第一次和哈库叔叔打招呼的日子");
+        altarController.SetState("今天是你第一次和哈库叔叔打招呼的日子");
         boss_time_max = float.Parse(ConfigTable.GetRow(HotLevel.ToString()).GetBossTime());
         boss_time_remain = boss_time_max;
         HotPoints = -191f;

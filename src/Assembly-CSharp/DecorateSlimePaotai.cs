@@ -265,7 +265,7 @@ public class DecorateSlimePaotai : DecorateController
 				return;
 			}
 			this.ApplyAbsorbedSlimeType(slime);
-			this.SendTownNotice();
+			this.PlayShake();
 		}
 	}
 

@@ -67,7 +67,7 @@ public class PnAltarDefault : MonoBehaviour
     /// <summary>
     /// 招募英雄（祭坛上有被祝福的英雄且开启自动祝福时：祝福）
     /// </summary>
-    public void ShowPnJoin()
+    public void Recruit()
     {
         altar.OnClickAutoBless();
         RefreshData();
@@ -76,7 +76,7 @@ public class PnAltarDefault : MonoBehaviour
     /// <summary>
     /// 长按招募按钮：连续祈愿，直到松开
     /// </summary>
-    public void ShowPnWishing()
+    public void StartWishing()
     {
         pn_wishing.SetActive(true);
         if (wishingRoutine != null)

@@ -39,7 +39,7 @@ public class DecorateWindmill : DecorateController
         }
         else
         {
-            OnTierLocked();
+            RemoveEffect();
             Debug.Log("Has Cost");
         }
     }
@@ -93,7 +93,7 @@ public class DecorateWindmill : DecorateController
     /// <summary>
     /// Teams deduct the capacity
     /// </summary>
-    public override void OnTierLocked()
+    public override void RemoveEffect()
     {
         foreach (GameObject hero1 in TownMng.Instance.heros)
         {
@@ -110,7 +110,7 @@ public class DecorateWindmill : DecorateController
 
     public override void OnBuilt()
     {
-        OnTierLocked();
+        RemoveEffect();
         if (IsHarvesting)
         {
             foreach (GameObject hero in TownMng.Instance.heros)
@@ -131,7 +131,7 @@ public class DecorateWindmill : DecorateController
 
     public override void RebuildState()
     {
-        OnTierLocked();
+        RemoveEffect();
         OnBuilt();
     }
 

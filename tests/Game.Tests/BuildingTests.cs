@@ -123,7 +123,7 @@ namespace Game.Tests
             Assert.Equal(10000, Town.CoinCount);
             // The build time shrinks with the residents who help: level 1 reads the first stamina.
             unit.level = 1;
-            Assert.Equal(unit.UpgradeStaminas[0] * (1f - 1f / unit.CurrentCapacity), House.ComputeBuildTime(), 4);
+            Assert.Equal(unit.BuildTimes[0] * (1f - 1f / unit.CurrentCapacity), House.ComputeBuildTime(), 4);
         }
 
         [Fact]
@@ -132,7 +132,7 @@ namespace Game.Tests
             using var game = NewTown();
             var house = House;
             var strong = Hero("1", 200f, "strong");
-            strong.heroUnit.level = house.buildingUnit.CurrentCost + 1;
+            strong.heroUnit.level = house.buildingUnit.MaxHeroLevel + 1;
             house.TryAssignHero(strong.gameObject);
             Assert.DoesNotContain(strong.heroUnit.guid, house.buildingUnit.residents);
             var second = Hero("1", 250f, "second");
@@ -552,7 +552,7 @@ namespace Game.Tests
             b.heroUnit.isBlessed = false;
             Assert.True(Altar.CheckHeroAndSetToAltar(b.gameObject));
             Assert.False(Altar.CheckHeroAndSetToAltar(c.gameObject));      // full
-            Altar.InvokeAltarHeroInteract_Interface(a.gameObject);
+            Altar.TakeHeroOffAltar(a.gameObject);
             Assert.Null(Altar.hero1);
             Assert.False(a.heroUnit.isInAltar);
         }

@@ -575,9 +575,9 @@ namespace Game.Tests
             using var game = new Game().Start();
             game.Frames(5);
             var capped = FirstHero();
-            while (capped.heroUnit.level < House().buildingUnit.maxLevel) capped.LevelUp();
+            while (capped.heroUnit.level < House().buildingUnit.MaxHeroLevel) capped.LevelUp();
             capped.GainExperience(capped.heroUnit.MaxStack * 2);
-            Assert.Equal(House().buildingUnit.maxLevel, capped.heroUnit.level);
+            Assert.Equal(House().buildingUnit.MaxHeroLevel, capped.heroUnit.level);
             Assert.Equal(capped.heroUnit.MaxStack, capped.heroUnit.exp);
             var homeless = Summon(300f, false, "2");
             homeless.GainExperience(homeless.heroUnit.MaxStack * 2);

@@ -16,7 +16,7 @@ public class DecorateSpecialAbility : DecorateController
 
     public override void RebuildState()
     {
-        OnTierLocked();
+        RemoveEffect();
         OnBuilt();
     }
 
@@ -29,7 +29,7 @@ public class DecorateSpecialAbility : DecorateController
 
     }
 
-    public override void OnTierLocked()
+    public override void RemoveEffect()
     {
         foreach (GameObject hero in TownMng.Instance.heros)
         {
@@ -55,7 +55,7 @@ public class DecorateSpecialAbility : DecorateController
 
     public override void OnBuilt()
     {
-        OnTierLocked();
+        RemoveEffect();
         foreach (GameObject hero in TownMng.Instance.heros)
         {
             for (int i = 0; i < HeroIds.Length; i++)
@@ -87,7 +87,7 @@ public class DecorateSpecialAbility : DecorateController
 
     public override void RecycleBuilding()
     {
-        OnTierLocked();
+        RemoveEffect();
         base.RecycleBuilding();
     }
 

@@ -22,7 +22,7 @@ public class DecorateStoneSword : DecorateController
         }
     }
 
-    public override void OnTierLocked()
+    public override void RemoveEffect()
     {
     }
 

@@ -39,7 +39,7 @@ public class DecorateTaxStation : DecorateController
         if (target.GetComponent<MonsterManager>()?.monsterType == MonsterKind.theif)
         {
             BindThiefCore(target);
-            SendTownNotice();
+            PlayShake();
         }
         else
         {

@@ -9,7 +9,7 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 	private Material _material;
 
 	public void ShowHighlight() {
-		ExitPlacementMode();
+		HighlightOn();
 	}
 
 	public virtual void PlaceBuilding(Vector3 position) {
@@ -26,7 +26,7 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 	public virtual void Update() {
 	}
 
-	public void ExitPlacementMode() {
+	public void HighlightOn() {
 		_material.SetFloat(StringTable.GetString363(), 1f);
 	}
 
@@ -56,14 +56,14 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 	}
 
 	public void OnMouseEnter() {
-		ExitPlacementMode();
+		HighlightOn();
 	}
 
 	public void OnMouseExit() {
-		UpdatePlacement();
+		HighlightOff();
 	}
 
-	public void UpdatePlacement() {
+	public void HighlightOff() {
 		_material.SetFloat(StringTable.GetString363(), 0f);
 	}
 
@@ -89,7 +89,7 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 		}
 	}
 
-	public void SetPlacementSpeed(float alpha) {
+	public void SetAlpha(float alpha) {
 		sprite.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, alpha);
 	}
 
@@ -97,7 +97,7 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 	}
 
 	public virtual void RebuildState() {
-		OnTierLocked();
+		RemoveEffect();
 		OnBuilt();
 	}
 
@@ -105,7 +105,7 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 		UIController.Instance.pnDecorateDefault.GetComponent<PnDecorateDefault>().ShowBuildingInfo(this);
 	}
 
-	public virtual void SendTownNotice() {
+	public virtual void PlayShake() {
 		TweenHelper.RewindAndPlayTween(gameObject, StringTable.wy());
 	}
 
@@ -120,15 +120,15 @@ public class DecorateController : MonoBehaviour, IBuildingPlacer {
 	}
 
 	public virtual void RecycleBuilding() {
-		OnTierLocked();
+		RemoveEffect();
 	}
 
-	public virtual void PlayConfirmSound() {
+	public virtual void OnClickDecorate() {
 		AudioManager.Instance.PlaySfx(StringTable.StringAt821(), 1f, null);
-		SendTownNotice();
+		PlayShake();
 		ShowDecorateMenu();
 	}
 
-	public virtual void OnTierLocked() {
+	public virtual void RemoveEffect() {
 	}
 }

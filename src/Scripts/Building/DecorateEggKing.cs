@@ -12,8 +12,8 @@ public class DecorateEggKing : DecorateController {
 		Debug.Log(StringTable.ghe());
 	}
 
-	public override void PlayConfirmSound() {
-		base.PlayConfirmSound();
+	public override void OnClickDecorate() {
+		base.OnClickDecorate();
 		SteamAchievementMng.Instance.CountEggKingClicks();
 	}
 
@@ -29,7 +29,7 @@ public class DecorateEggKing : DecorateController {
 		}
 	}
 
-	public override void OnTierLocked() {
+	public override void RemoveEffect() {
 		TownMng.Instance.isThirdTierUnlock = false;
 		Debug.Log(StringTable.ghl());
 	}
@@ -39,7 +39,7 @@ public class DecorateEggKing : DecorateController {
 	}
 
 	public override void RecycleBuilding() {
-		OnTierLocked();
+		RemoveEffect();
 		base.RecycleBuilding();
 	}
 }

@@ -37,7 +37,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     public RuntimeAnimatorController altar_skin_animator;
     public Animator current_altar_animator;
     
-    public bool isAlatarSkin;
+    public bool isAltarSkin;
 
     private Vector3 originalAltarPosition; // 原始祭坛位置
     
@@ -63,7 +63,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         defaultAltarObject.SetActive(true);
         skinAltarObject.SetActive(false);
         
-        isAlatarSkin = false;
+        isAltarSkin = false;
 
         current_altar_animator.runtimeAnimatorController = altar_animator;
 
@@ -79,7 +79,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
 
     void Update()
     {
-        UpdateSigilSkillSigilProcessAndShowFx();
+        UpdateRiteReady();
         UpdateBossSummonProgress();
         
         if (altarUnit.CDphase)
@@ -119,7 +119,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     #endregion
 
     #region 祭坛界面逻辑
-    private void Checkout_HeroinAltar(GameObject hero)
+    private void PlaceHeroOnAltar(GameObject hero)
     {
         bool isLeftHero = hero1 == null;
         if (isLeftHero)
@@ -173,11 +173,11 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         }
     }
 
-    public void show_level_3()
+    public void ApplyAltarSkin()
     {
-        isAlatarSkin = UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.devSupportAltarSkin;
+        isAltarSkin = UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.devSupportAltarSkin;
 
-        if (isAlatarSkin)
+        if (isAltarSkin)
         {
             FXController.Instance.SpawnWithOffset(FXController.Instance.fx_smoke, transform.Find("faction_3_lv2_img"), new Vector3(0, 0, 0));
             
@@ -234,7 +234,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     {
     }
 
-    public void SetPlacementSpeed(float speed)
+    public void SetAlpha(float speed)
     {
     }
 
@@ -251,24 +251,24 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     {
     }
 
-    public void ExitPlacementMode()
+    public void HighlightOn()
     {
         spriteMaterial.SetFloat(StringTable.GetString363(), 1f);
     }
 
-    public void UpdatePlacement()
+    public void HighlightOff()
     {
         spriteMaterial.SetFloat(StringTable.GetString363(), 0f);
     }
 
     public void ExitPlacement_Interface()
     {
-        ExitPlacementMode();
+        HighlightOn();
     }
 
     public void UpdatePlacement_Interface()
     {
-        UpdatePlacement();
+        HighlightOff();
     }
 
     #endregion
@@ -305,13 +305,13 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         if (TownMng.Instance.game_mode == GameMode.Normal)
         {
             TweenHelper.RewindAndPlayTween(
-                altarTrans.Find("AltarImg" + ((isAlatarSkin == true) ? "_skin" : "")).gameObject, "fx_smoke");
+                altarTrans.Find("AltarImg" + ((isAltarSkin == true) ? "_skin" : "")).gameObject, "fx_smoke");
         }
 
         if (TownMng.Instance.game_mode != GameMode.Normal)
         {
             TweenHelper.SwapAnimatorForTween( this.gameObject.GetComponent<Animator>() , 
-                altarTrans.Find("AltarImg" + ((isAlatarSkin == true) ? "_skin" : "")).gameObject, "fx_gout_blackdragondemon_gather");
+                altarTrans.Find("AltarImg" + ((isAltarSkin == true) ? "_skin" : "")).gameObject, "fx_gout_blackdragondemon_gather");
             return;
         }
 
@@ -393,7 +393,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     #region Btn
     public void OnClickAutoBless()
     {
-        if (hasCostableBlessHero() && UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.isAutoBless)
+        if (HasBlessedHero() && UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.isAutoBless)
         {
             RiteAutoBlessHero();
             if (hero1 != null)
@@ -416,7 +416,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         TownMng.Instance.townData.IncrementSummonHeroCount();
     }
 
-    public void OnClickAltarRiteBtn_in_PnAltarRite()
+    public void BlessWithSacrifice()
     {
         if (hero1.GetComponent<HeroManager>().heroUnit.isBlessed)
         {
@@ -556,7 +556,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         if (canbreak)
         {
             hero.GetComponent<HeroAction>().StopTween();
-            Checkout_HeroinAltar(hero);
+            PlaceHeroOnAltar(hero);
             if (UIController.Instance.pnAltar.activeSelf)
             {
                 UIController.Instance.pnAltar.GetComponent<PnAltarDefault>().RefreshData();
@@ -572,7 +572,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         }
     }
     
-    public void InvokeAltarHeroInteract_Interface(GameObject hero)
+    public void TakeHeroOffAltar(GameObject hero)
     {
         Debug.Log("英雄触碰祭坛：");
         if (hero != hero1 && hero != hero2)
@@ -654,7 +654,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     /// 检查是否英雄可以进行仪式
     /// </summary>
     /// <returns></returns>
-    public bool hasCostableBlessHero()
+    public bool HasBlessedHero()
     {
         if (hero1 != null && hero1.GetComponent<HeroManager>().heroUnit.isBlessed)
         {
@@ -719,7 +719,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
             AltarUnit.RiteKey.Mystery
         };
         string geneType = geneOptions[UnityEngine.Random.Range(0, geneOptions.Length)];
-        string description = get_hero_bless(geneType);
+        string description = GetBlessStat(geneType);
 
         if (string.IsNullOrEmpty(description))
         {
@@ -799,7 +799,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         {
             // 随机选择基因类型
             string geneType = geneOptions[UnityEngine.Random.Range(0, geneOptions.Length)];
-            string description = get_hero_bless(geneType);
+            string description = GetBlessStat(geneType);
             
             if (string.IsNullOrEmpty(description))
             {
@@ -866,7 +866,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         foreach (char gene in raceLabel)
         {
             string geneType = gene.ToString();
-            string description = get_hero_bless(geneType);
+            string description = GetBlessStat(geneType);
             if (string.IsNullOrEmpty(description))
             {
                 continue;
@@ -907,7 +907,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     #endregion
 
     #region 工具方法
-    private string get_hero_bless(string geneType)
+    private string GetBlessStat(string geneType)
     {
         switch (geneType)
         {
@@ -985,7 +985,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     /// <summary>
     /// 开启祭祀过程
     /// </summary>
-    public void UpdateSigilSkillSigilProcessAndShowFx()
+    public void UpdateRiteReady()
     {
         if (hero1 == null || hero2 == null)
         {
@@ -1100,10 +1100,6 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     }
 
     public void ChangeAltarDefenseState(string state) => SetState(state);
-    public void SetTipBoard(string state) => ChangeAltarDefenseState(state);
-    public void OnTrySetText(string state) => ChangeAltarDefenseState(state);
-    public void ShowMessage(string state) => ChangeAltarDefenseState(state);
-    public void DisableAltarColliderForSeconds(string state) => ChangeAltarDefenseState(state);
 
     public void PlaySpecialAnimation()
     {
@@ -1115,11 +1111,6 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         SetState("默认");
     }
 
-    public void ActiveRandomHeroUpgradeBook()
-    {
-        UpdateLightningBook();
-    }
-
     public void Init() => init_default();
     public void xl() => init_default();
     public void ResetBuff(AltarUnit unit) => init(unit);
@@ -1128,12 +1119,9 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     public bool AddHero(GameObject hero) => CheckHeroAndSetToAltar(hero);
     public bool setAltar(GameObject hero) => CheckHeroAndSetToAltar(hero);
     public bool placeHeroInAltarPosition(GameObject hero) => CheckHeroAndSetToAltar(hero);
-    public void RemoveHero(GameObject hero) => InvokeAltarHeroInteract_Interface(hero);
-    public void DeleteHero(GameObject hero) => InvokeAltarHeroInteract_Interface(hero);
-    public void DownAltar(GameObject hero) => InvokeAltarHeroInteract_Interface(hero);
-    public void removeInAltar(GameObject hero) => InvokeAltarHeroInteract_Interface(hero);
+    public void RemoveHero(GameObject hero) => TakeHeroOffAltar(hero);
+    public void DownAltar(GameObject hero) => TakeHeroOffAltar(hero);
+    public void removeInAltar(GameObject hero) => TakeHeroOffAltar(hero);
     public void addTimesPlusTo(GameObject hero, int count) => RiteByRandomGene(hero, count);
-    public void CreateNewHeroEgg() => OnClickAltarRiteBtn_in_PnAltarRite();
-    public void GetSpecialHeroForEgg() => OnClickAltarCreateEgg();
     #endregion
 }

@@ -126,7 +126,7 @@ public class PnBuildingPortrait : MonoBehaviour
         if (refreshCounter >= RefreshInterval)
         {
             refreshCounter = 0;
-            if (building.GetComponent<BuildingController>().buildingUnit.residentCount != residents_frame.Count)
+            if (building.GetComponent<BuildingController>().buildingUnit.CurrentCapacity != residents_frame.Count)
             {
                 RebuildResidentFrames();
             }
@@ -275,7 +275,7 @@ public class PnBuildingPortrait : MonoBehaviour
         }
 
         residents_frame.Clear();
-        residentsNumTemp = building.GetComponent<BuildingController>().buildingUnit.residentCount;
+        residentsNumTemp = building.GetComponent<BuildingController>().buildingUnit.CurrentCapacity;
 
         if (residents_frame.Count < residentsNumTemp)
         {

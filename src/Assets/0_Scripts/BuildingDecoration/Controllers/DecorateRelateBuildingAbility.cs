@@ -5,7 +5,7 @@ using Debug = UnityEngine.Debug;
 
 public class DecorateRelateBuildingAbility : DecorateController
 {
-    public override void OnTierLocked()
+    public override void RemoveEffect()
     {
         if (string.IsNullOrEmpty(abilityId) || string.IsNullOrEmpty(abilityValue))
         {
@@ -44,7 +44,7 @@ public class DecorateRelateBuildingAbility : DecorateController
 
     public override void OnBuilt()
     {
-        OnTierLocked();
+        RemoveEffect();
 
         RefreshTargetBuildings();
 
@@ -181,7 +181,7 @@ public class DecorateRelateBuildingAbility : DecorateController
     public override void RecycleBuilding()
     {
         base.RecycleBuilding();
-        OnTierLocked();
+        RemoveEffect();
     }
 
     string abilityValue => data.ReadEntryStatsA()[3];

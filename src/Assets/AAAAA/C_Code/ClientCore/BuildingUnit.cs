@@ -20,21 +20,21 @@ public class BuildingUnit{
     [JsonIgnore]
     private int cachedTax = -1;
     [JsonIgnore]
-    private float cachedCapacityLimit = -1f;
+    private float cachedPatrolRadius = -1f;
 
     [JsonIgnore]
-    List<int> _upgrade_costs;
+    List<int> _max_hero_levels;
     [JsonIgnore]
     List<int> _upgrade_capacities;
 
     [JsonIgnore]
-    List<int> _upgrade_times;
+    List<int> _honor_costs;
     [JsonIgnore]
-    List<float> _upgrade_staminas;
+    List<float> _build_times;
     [JsonIgnore]
-    List<int> _upgrade_incomes;
+    List<int> _tax_caps;
     [JsonIgnore]
-    List<int> _upgrade_outputs;
+    List<int> _coin_costs;
 
     [JsonIgnore]
     int cached_id = -1;
@@ -46,39 +46,37 @@ public class BuildingUnit{
     public float stamina_recovery_speed = 5f;
 
     public int CurrentCapacity { get { return UpgradeCapacities[level - 1]; } }
-    public int CurrentCost { get { return UpgradeCosts[level - 1]; } }
-    public int CurrentIncome { get { return UpgradeIncomes[level - 1]; } }
-    public int CurrentTime { get { return UpgradeTimes[level - 1]; } }
-    public float CurrentStamina { get { return UpgradeStaminas[level - 1]; } }
-    public int CurrentOutput { get { return UpgradeOutputs[level - 1]; } }
+    public int MaxHeroLevel { get { return MaxHeroLevels[level - 1]; } }
+    public int TaxCap { get { return TaxCaps[level - 1]; } }
+    public int HonorCost { get { return HonorCosts[level - 1]; } }
+    public float CurrentBuildTime { get { return BuildTimes[level - 1]; } }
+    public int CoinCost { get { return CoinCosts[level - 1]; } }
     [JsonIgnore] public int capacity => CurrentCapacity;
     [JsonIgnore] public int Capacity => CurrentCapacity;
     [JsonIgnore] public int MaxResidents => CurrentCapacity;
     [JsonIgnore] public int default_residents_num => CurrentCapacity;
-    [JsonIgnore] public int residentCount => CurrentCapacity;
-    [JsonIgnore] public int maxLevel => CurrentCost;
-    [JsonIgnore] public List<int> levels => UpgradeCosts;
-    [JsonIgnore] public int taxMax => CurrentIncome;
-    [JsonIgnore] public float housePatrolRadius => CapacityLimit;
+    [JsonIgnore] public List<int> levels => MaxHeroLevels;
+    [JsonIgnore] public int taxMax => TaxCap;
+    [JsonIgnore] public float housePatrolRadius => PatrolRadius;
 
     public List<int> UpgradeCapacities { get { if (_upgrade_capacities == null || cached_id != id) {
                 _upgrade_capacities = BuildingDataTable.GetById(id.ToString()).GetUpgradeCapacity().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
             } return _upgrade_capacities; }  }
-    public List<int> UpgradeTimes { get { if (_upgrade_times == null || cached_id != id) {
-                _upgrade_times = BuildingDataTable.GetById(id.ToString()).GetHonorCosts().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
-            } return _upgrade_times; }  }
-    public List<int> UpgradeCosts { get { if (_upgrade_costs == null || cached_id != id) {
-                _upgrade_costs = BuildingDataTable.GetById(id.ToString()).GetMaxHeroLevels().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList(); cached_id = id;
-            } return _upgrade_costs; }  }
-    public List<int> UpgradeIncomes { get { if (_upgrade_incomes == null || cached_id != id) {
-                _upgrade_incomes = BuildingDataTable.GetById(id.ToString()).GetTaxCaps().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
-            } return _upgrade_incomes; }  }
-    public List<int> UpgradeOutputs { get { if (_upgrade_outputs == null || cached_id != id) {
-                _upgrade_outputs = BuildingDataTable.GetById(id.ToString()).GetCoinCosts().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
-            } return _upgrade_outputs; }  }
-    public List<float> UpgradeStaminas { get { if (_upgrade_staminas == null || cached_id != id) {
-                _upgrade_staminas = BuildingDataTable.GetById(id.ToString()).GetUpgradeStamina().Split(new char[] { '|' }).ToList().Select(float.Parse).ToList();
-            } return _upgrade_staminas; }  }
+    public List<int> HonorCosts { get { if (_honor_costs == null || cached_id != id) {
+                _honor_costs = BuildingDataTable.GetById(id.ToString()).GetHonorCosts().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
+            } return _honor_costs; }  }
+    public List<int> MaxHeroLevels { get { if (_max_hero_levels == null || cached_id != id) {
+                _max_hero_levels = BuildingDataTable.GetById(id.ToString()).GetMaxHeroLevels().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList(); cached_id = id;
+            } return _max_hero_levels; }  }
+    public List<int> TaxCaps { get { if (_tax_caps == null || cached_id != id) {
+                _tax_caps = BuildingDataTable.GetById(id.ToString()).GetTaxCaps().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
+            } return _tax_caps; }  }
+    public List<int> CoinCosts { get { if (_coin_costs == null || cached_id != id) {
+                _coin_costs = BuildingDataTable.GetById(id.ToString()).GetCoinCosts().Split(new char[] { '|' }).ToList().Select(int.Parse).ToList();
+            } return _coin_costs; }  }
+    public List<float> BuildTimes { get { if (_build_times == null || cached_id != id) {
+                _build_times = BuildingDataTable.GetById(id.ToString()).GetUpgradeStamina().Split(new char[] { '|' }).ToList().Select(float.Parse).ToList();
+            } return _build_times; }  }
 
     public int TaxValue { get {
             if (cachedTax == -1 || cached_id != id) {
@@ -86,22 +84,22 @@ public class BuildingUnit{
             }
             return cachedTax; }  }
 
-    public float CapacityLimit { get {
-            if (cachedCapacityLimit < 0f || cached_id != id) {
+    public float PatrolRadius { get {
+            if (cachedPatrolRadius < 0f || cached_id != id) {
                 var cell_str = BuildingDataTable.GetById(id.ToString());
                 if(cell_str != null && !string.IsNullOrEmpty(cell_str.GetCapacityLimit())){
                     float _float;
                     if(float.TryParse(cell_str.GetCapacityLimit(), out _float)){
-                        cachedCapacityLimit = _float;
+                        cachedPatrolRadius = _float;
                     }else{
-                        cachedCapacityLimit = 150f;
+                        cachedPatrolRadius = 150f;
                     }
                 }else{
-                    cachedCapacityLimit = 150f;
+                    cachedPatrolRadius = 150f;
                 }
                 cached_id = id;
             }
-            return cachedCapacityLimit; }  }
+            return cachedPatrolRadius; }  }
 
     public void Initialize(string _id){
         var cell_str = BuildingDataTable.GetById(_id);

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 internal interface IBuildingPlacer
 {
-    void SetPlacementSpeed(float speed);
+    void SetAlpha(float speed);
 
     /// <summary>放置建筑</summary>
     void PlaceBuilding(Vector3 position);
@@ -21,7 +21,7 @@ internal interface IBuildingPlacer
 
     void EnterPlacementMode();
 
-    void ExitPlacementMode();
+    void HighlightOn();
 
-    void UpdatePlacement();
+    void HighlightOff();
 }

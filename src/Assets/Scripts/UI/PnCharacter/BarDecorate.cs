@@ -147,7 +147,7 @@ public class BarDecorate : MonoBehaviour
 
             if (data.is_build)
             {
-                TownMng.Instance.FindDecorate(data.id.ToString()).GetComponent<DecorateController>().OnTierLocked();
+                TownMng.Instance.FindDecorate(data.id.ToString()).GetComponent<DecorateController>().RemoveEffect();
             }
 
             TownMng.Instance.TrySpendCurrency("tablet", int.Parse(MenuDataManager.Instance.FindDecorateById(data.id).GetEntryTitle(data.lv)), "tablet");

@@ -126,20 +126,20 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
         isPortraitAlways = false;
     }
 
-    public void InitializeFromGuid(string buildingGuid)
+    public void InitializeFromId(string buildingId)
     {
-        if (string.IsNullOrEmpty(buildingGuid))
+        if (string.IsNullOrEmpty(buildingId))
         {
             Debug.LogError(StringTable.StringAt789() + gameObject.name + StringTable.StringAt799());
             return;
         }
         buildingUnit = new BuildingUnit();
-        buildingUnit.Initialize(buildingGuid);
+        buildingUnit.Initialize(buildingId);
         guid = buildingUnit.guid;
         ApplyPortraitSetting();
     }
 
-    public void SetBuildingUnitB(BuildingUnit unit)
+    public void SetBuildingUnit(BuildingUnit unit)
     {
         if (unit == null)
         {
@@ -154,7 +154,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
     /// <summary>
     /// 隐藏增强标志
     /// </summary>
-    public void HideEnhanceIndicatorB()
+    public void HideEnhanceIndicator()
     {
         if (enhanceIndicator != null)
         {
@@ -176,7 +176,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
     /// <summary>
     /// 设置金币
     /// </summary>
-    public void UpdateCoinHintAlt()
+    public void UpdateCoinHint()
     {
         if (buildingUnit.tax > 0)
         {
@@ -190,7 +190,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
 
     public void UpdateTaxWaitFlag()
     {
-        if (buildingUnit.tax >= buildingUnit.CurrentIncome)
+        if (buildingUnit.tax >= buildingUnit.TaxCap)
         {
             buildingUnit.needWaitingForTakeTax = true;
         }
@@ -203,7 +203,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
     public void OnUpdate()
     {
         UpdateTaxWaitFlag();
-        UpdateCoinHintAlt();
+        UpdateCoinHint();
         UpdateSleepEffect();
         TickBuildTimer();
     }
@@ -318,7 +318,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
             //假如达到上线，Over Limit
             UIController.Instance.TipsWarning(MainController.Instance.i18N_Controller.GetI18NText(StringTable.StringAt812(), null), StringTable.GetString154(), heroObject.transform.Find(StringTable.GetString287()), 0f);
         }
-        UpdatePlacement();
+        HighlightOff();
     }
 
     public void RegisterOccupant(MemberUnit member)
@@ -386,7 +386,6 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
     }
 
     public void RemoveHero(HeroUnit hero) => EvictHeroResident(hero);
-    public void onDownGL(HeroUnit hero) => EvictHeroResident(hero);
 
     public void EvictHeroResident(HeroUnit hero)
     {
@@ -423,7 +422,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
         pnp.RebuildResidentFrames();
     }
 
-    public void AssignHeroResidentC(HeroUnit hero)
+    public void AssignHeroResident(HeroUnit hero)
     {
         if (buildingUnit == null)
         {
@@ -567,7 +566,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
         OnBuildingCompleted?.Invoke();
     }
 
-    public void OnNightTick()
+    public void OnClick()
     {
         AudioManager.Instance.PlaySfx(StringTable.StringAt821(), 1f, null);
         TweenHelper.RewindAndPlayTween(transform.Find((buildingUnit.level - 1).ToString()).gameObject, StringTable.GetString596());
@@ -609,7 +608,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
             CollectTax(false);
             return;
         }
-        OpenBuildingPanelB();
+        OpenBuildingPanel();
     }
 
     public void CollectTax(bool is_silent = false)
@@ -679,24 +678,24 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
             Debug.LogError(StringTable.StringAt804());
             return false;
         }
-        return monobe.heroUnit.level <= buildingUnit.CurrentCost;
+        return monobe.heroUnit.level <= buildingUnit.MaxHeroLevel;
     }
 
-    public void CompleteConstruction()
+    public void StartUpgrade()
     {
-        if (!TownMng.Instance.CanMeetLimit(StringTable.GetString490(), buildingUnit.CurrentOutput, StringTable.GetString114())
-            || !TownMng.Instance.CanMeetLimit(StringTable.StringAt1017(), buildingUnit.CurrentTime, StringTable.GetString114()))
+        if (!TownMng.Instance.CanMeetLimit(StringTable.GetString490(), buildingUnit.CoinCost, StringTable.GetString114())
+            || !TownMng.Instance.CanMeetLimit(StringTable.StringAt1017(), buildingUnit.HonorCost, StringTable.GetString114()))
         {
             return;
         }
-        TownMng.Instance.TrySpendCurrency(StringTable.GetString490(), buildingUnit.CurrentOutput, StringTable.GetString114());
-        TownMng.Instance.TrySpendCurrency(StringTable.StringAt1017(), buildingUnit.CurrentTime, StringTable.GetString114());
+        TownMng.Instance.TrySpendCurrency(StringTable.GetString490(), buildingUnit.CoinCost, StringTable.GetString114());
+        TownMng.Instance.TrySpendCurrency(StringTable.StringAt1017(), buildingUnit.HonorCost, StringTable.GetString114());
         buildingUnit.AdvanceLevel();
         SteamAchievementMng.Instance.CheckBuildingLevel(buildingUnit.level.ToString());
         AudioManager.Instance.PlaySfx(StringTable.StringAt1040(), 1f, null);
         buildingUnit.isBuild = true;
         RefreshSprite(true);
-        ResetBuildTimeB();
+        ResetBuildTime();
         UIController.Instance.pnAltarTalk.GetComponent<PnAltarTalk>().ShowDialogueWithDelay(1f, MainController.Instance.i18N_Controller.Translate(StringTable.StringAt1041(), null), default(Color), false, false);
         Debug.Log(StringTable.StringAt1042() + buildingUnit.residents.Count.ToString());
 
@@ -715,7 +714,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
         OnBuildingUpgraded?.Invoke();
     }
 
-    public void ResetBuildTimeB()
+    public void ResetBuildTime()
     {
         buildingUnit.build_time = ComputeBuildTime();
     }
@@ -730,7 +729,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
             ratio = 1f - (float)residentCount / (float)capacity;
             ratio = Mathf.Max(0f, ratio);
         }
-        return ratio * buildingUnit.UpgradeStaminas[buildingUnit.level - 1];
+        return ratio * buildingUnit.BuildTimes[buildingUnit.level - 1];
     }
 
     public void TickBuildTimer()
@@ -846,7 +845,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
         UIController.Instance.TipsWarning(MainController.Instance.i18N_Controller.GetI18NText(StringTable.StringAt812(), null), StringTable.GetString154(), null, 0f);
     }
 
-    public void OpenBuildingPanelB()
+    public void OpenBuildingPanel()
     {
         Debug.Log(StringTable.StringAt1126());
         UIController.Instance.hideTestTip();
@@ -865,14 +864,14 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
         Debug.Log(StringTable.StringAt1150());
         UIController.Instance.hideTestTip();
         UIController.Instance.ShowPortrait(this, 0f);
-        ExitPlacementMode();
+        HighlightOn();
     }
 
     public void OpenPanelZero()
     {
         UIController.Instance.hideTestTip();
         UIController.Instance.ShowPortrait(this, 0f);
-        ExitPlacementMode();
+        HighlightOn();
     }
 
     public void ShowPanelFaint()
@@ -884,13 +883,13 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
     {
         Debug.Log(StringTable.StringAt891());
         UIController.Instance.hideTestTip();
-        UpdatePlacement();
+        HighlightOff();
     }
 
     public void ClosePanelD()
     {
         UIController.Instance.hideTestTip();
-        UpdatePlacement();
+        HighlightOff();
     }
 
     public void PlaceBuilding(Vector3 position)
@@ -924,7 +923,7 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
         Debug.LogError(StringTable.StringAt1080());
     }
 
-    public void SetPlacementSpeed(float alpha)
+    public void SetAlpha(float alpha)
     {
         for (int i = 0; i < this.transform.childCount; ++i)
         {
@@ -965,12 +964,12 @@ public class BuildingController : MonoBehaviour, IBuildingPlacer, IUpdatable
         RefreshSprite(false);
     }
 
-    public void ExitPlacementMode()
+    public void HighlightOn()
     {
         spriteMaterial.SetFloat(StringTable.GetString363(), 1f);
     }
 
-    public void UpdatePlacement()
+    public void HighlightOff()
     {
         spriteMaterial.SetFloat(StringTable.GetString363(), 0f);
     }

@@ -68,7 +68,7 @@ public class DecorateBrewery : DecorateController
 			Debug.Log(StringTable.GetString4208());
 			return;
 		}
-		OnTierLocked();
+		RemoveEffect();
 		Debug.Log(StringTable.GetString4209());
 	}
 
@@ -123,7 +123,7 @@ public class DecorateBrewery : DecorateController
 			wheat_consume.transform.Find(StringTable.GetString4176()).gameObject.SetActive(value: false);
 			wheat_consume.transform.Find(StringTable.GetString4177()).gameObject.SetActive(value: true);
 			sprite.GetComponent<SpriteRenderer>().sprite = sprite_Brewery_empty;
-			OnTierLocked();
+			RemoveEffect();
 		}
 	}
 
@@ -160,7 +160,7 @@ public class DecorateBrewery : DecorateController
 			wheat_consume.transform.Find(StringTable.GetString4195()).gameObject.SetActive(value: false);
 			wheat_consume.transform.Find(StringTable.GetString4196()).gameObject.SetActive(value: true);
 			sprite.GetComponent<SpriteRenderer>().sprite = sprite_Brewery_empty;
-			OnTierLocked();
+			RemoveEffect();
 		}
 	}
 
@@ -193,7 +193,7 @@ public class DecorateBrewery : DecorateController
 			wheat_consume.transform.Find(StringTable.GetString4186()).gameObject.SetActive(value: false);
 			wheat_consume.transform.Find(StringTable.GetString4187()).gameObject.SetActive(value: true);
 			sprite.GetComponent<SpriteRenderer>().sprite = sprite_Brewery_empty;
-			OnTierLocked();
+			RemoveEffect();
 		}
 	}
 
@@ -295,19 +295,19 @@ public class DecorateBrewery : DecorateController
 
 	public override void RebuildState()
 	{
-		OnTierLocked();
+		RemoveEffect();
 		OnBuilt();
 	}
 
 	public void OnBrewRefresh()
 	{
-		OnTierLocked();
+		RemoveEffect();
 		OnBuilt();
 	}
 
 	public override void OnBuilt()
 	{
-		OnTierLocked();
+		RemoveEffect();
 		if (string.IsNullOrEmpty(AbilityName) || string.IsNullOrEmpty(AbilityValue))
 		{
 			Debug.LogError(StringTable.GetString4158() + AbilityName + StringTable.GetString4159() + AbilityValue);
@@ -326,7 +326,7 @@ public class DecorateBrewery : DecorateController
 		}
 	}
 
-	public override void OnTierLocked()
+	public override void RemoveEffect()
 	{
 		if (string.IsNullOrEmpty(AbilityName) || string.IsNullOrEmpty(AbilityValue))
 		{
@@ -344,7 +344,7 @@ public class DecorateBrewery : DecorateController
 
 	public void ApplyAbilityWithTiming()
 	{
-		OnTierLocked();
+		RemoveEffect();
 		if (string.IsNullOrEmpty(AbilityName) || string.IsNullOrEmpty(AbilityValue))
 		{
 			Debug.LogError(StringTable.GetString4163() + AbilityName + StringTable.GetString4164() + AbilityValue);

@@ -13,7 +13,7 @@ public class DecorateTrainningChild : DecorateController
     [NotObfuscatedCause("Because the method might be a method called through reflection.")]
     public override void RecycleBuilding()
     {
-        OnTierLocked();
+        RemoveEffect();
         base.RecycleBuilding();
     }
 
@@ -40,7 +40,7 @@ public class DecorateTrainningChild : DecorateController
         }
     }
 
-    public override void OnTierLocked()
+    public override void RemoveEffect()
     {
         TownMng.Instance.isTrainningChild = false;
         Debug.Log("培训保育区结束业务");

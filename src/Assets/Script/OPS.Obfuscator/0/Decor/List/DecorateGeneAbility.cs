@@ -14,7 +14,7 @@ public class DecorateGeneAbility : DecorateController {
         base.Update();
     }
 
-    public override void OnTierLocked() {
+    public override void RemoveEffect() {
         if (string.IsNullOrEmpty(tag1) || string.IsNullOrEmpty(addPropsValue) || string.IsNullOrEmpty(faField)) {
             return;
         }
@@ -34,7 +34,7 @@ public class DecorateGeneAbility : DecorateController {
 
     [NotObfuscatedCauseAttribute("Because the method might be a method called through reflection.")]
     public override void RecycleBuilding() {
-        OnTierLocked();
+        RemoveEffect();
         base.RecycleBuilding();
     }
 
@@ -46,7 +46,7 @@ public class DecorateGeneAbility : DecorateController {
     }
 
     public override void RebuildState() {
-        OnTierLocked();
+        RemoveEffect();
         OnBuilt();
     }
 
@@ -56,7 +56,7 @@ public class DecorateGeneAbility : DecorateController {
     string addPropsValue => data.ReadEntryStatsA()[3];
 
     public override void OnBuilt() {
-        OnTierLocked();
+        RemoveEffect();
 
         if (string.IsNullOrEmpty(tag1) || string.IsNullOrEmpty(addPropsValue) || string.IsNullOrEmpty(faField)) {
             Debug.LogError("装饰物填表错误！faName为" + tag1 + "; value为" + addPropsValue + "；faField为" + faField+ "desc为" + nadesc);
@@ -83,7 +83,7 @@ public class DecorateGeneAbility : DecorateController {
 [NotObfuscatedCauseAttribute("Namespace: Because of the global Namespace obfuscation settings.")]
 [NotObfuscatedCauseAttribute("Namespace: Obfuscation of MonoBehaviours in Unity Assemblies got deactivated by settings.")]
 public class DecorateGlobalAbility : DecorateController {
-    public override void OnTierLocked() {
+    public override void RemoveEffect() {
         if (string.IsNullOrEmpty(tag2) || string.IsNullOrEmpty(addPropsValue)) {
             return;
         }
@@ -97,7 +97,7 @@ public class DecorateGlobalAbility : DecorateController {
     }
 
     public override void RebuildState() {
-        OnTierLocked();
+        RemoveEffect();
         OnBuilt();
     }
 
@@ -118,7 +118,7 @@ public class DecorateGlobalAbility : DecorateController {
     }
 
     public override void OnBuilt() {
-        OnTierLocked();
+        RemoveEffect();
 
         if (string.IsNullOrEmpty(tag2) || string.IsNullOrEmpty(addPropsValue)) {
             Debug.LogError("全局装饰物增加属性，填表错误！faName为" + tag2 + "; value为" + addPropsValue);
@@ -151,7 +151,7 @@ public class DecorateHealTree : DecorateController {
     public override void LoadData(DecorateData _data, bool _enter = true) {
         base.LoadData(_data, _enter);
     }
-    public override void OnTierLocked() {
+    public override void RemoveEffect() {
         TownMng.Instance.treeHeal_is_active = false;
     }
 

@@ -108,7 +108,7 @@ public class DecorateBigBackpack : DecorateController
     /// </summary>
     public void ApplyBonusAbilities()
     {
-        OnTierLocked();
+        RemoveEffect();
         if (!JoinEggEnabled)
         {
             Debug.Log("装备效果不具备");
@@ -191,7 +191,7 @@ public class DecorateBigBackpack : DecorateController
     
     public override void OnBuilt()
     {
-        OnTierLocked();
+        RemoveEffect();
         if (!JoinEggEnabled)
         {
             Debug.Log("装备效果不具备");
@@ -238,7 +238,7 @@ public class DecorateBigBackpack : DecorateController
 
     public void ApplyBuffAbilities()
     {
-        OnTierLocked();
+        RemoveEffect();
         if (!JoinEggEnabled)
         {
             Debug.Log(StringTable.gbm());
@@ -285,7 +285,7 @@ public class DecorateBigBackpack : DecorateController
 
     public void ApplyDebuffAbilities()
     {
-        OnTierLocked();
+        RemoveEffect();
         if (!JoinEggEnabled)
         {
             Debug.Log(StringTable.gbz());
@@ -332,7 +332,7 @@ public class DecorateBigBackpack : DecorateController
 
     public void ApplyDefenseAbilities()
     {
-        OnTierLocked();
+        RemoveEffect();
         if (!JoinEggEnabled)
         {
             Debug.Log(StringTable.gcn());
@@ -383,7 +383,7 @@ public class DecorateBigBackpack : DecorateController
     }
     public void ResetBaseStateFinal()
     {
-        base.PlayConfirmSound();
+        base.OnClickDecorate();
     }
 
     #region 移除
@@ -460,31 +460,31 @@ public class DecorateBigBackpack : DecorateController
     
     public void ReapplyAndRecycle()
     {
-        OnTierLocked();
+        RemoveEffect();
         base.RecycleBuilding();
     }
     
     public void ResetBaseAgain()
     {
-        base.PlayConfirmSound();
+        base.OnClickDecorate();
     }
     
     public void RecycleWithAbilities()
     {
-        OnTierLocked();
+        RemoveEffect();
         base.RecycleBuilding();
     }
     
     public void ApplyAndRecycle()
     {
-        OnTierLocked();
+        RemoveEffect();
         base.RecycleBuilding();
     }
     
     
     public void ResetBaseLast()
     {
-        base.PlayConfirmSound();
+        base.OnClickDecorate();
     }
     
     public void RefreshFromUpdate()
@@ -494,7 +494,7 @@ public class DecorateBigBackpack : DecorateController
     
     public void ResetBaseState()
     {
-        base.PlayConfirmSound();
+        base.OnClickDecorate();
     }
     public void OnDataRefreshed(DecorateData a, bool b = true)
     {
@@ -515,18 +515,18 @@ public class DecorateBigBackpack : DecorateController
         base.Update();
     }
 
-    public override void PlayConfirmSound()
+    public override void OnClickDecorate()
     {
-        base.PlayConfirmSound();
+        base.OnClickDecorate();
     }
     
     public override void RecycleBuilding()
     {
-        OnTierLocked();
+        RemoveEffect();
         base.RecycleBuilding();
     }
 
-    public override void OnTierLocked()
+    public override void RemoveEffect()
     {
         foreach (GameObject hero in TownMng.Instance.heros)
         {

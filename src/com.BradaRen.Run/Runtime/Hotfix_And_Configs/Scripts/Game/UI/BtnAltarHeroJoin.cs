@@ -13,7 +13,7 @@ public class BtnAltarHeroJoin : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             bWishing = false;    // the click that ends a long press (Unity sends it after OnPointerUp)
             return;
         }
-        UIController.instance.pnAltar.GetComponent<PnAltarDefault>().ShowPnJoin();
+        UIController.instance.pnAltar.GetComponent<PnAltarDefault>().Recruit();
     }
 
     Coroutine coroutineLongPress;
@@ -49,7 +49,7 @@ public class BtnAltarHeroJoin : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         if (bLongPress)
         {
             bWishing = true;
-            UIController.instance.pnAltar.GetComponent<PnAltarDefault>().ShowPnWishing();
+            UIController.instance.pnAltar.GetComponent<PnAltarDefault>().StartWishing();
         }
     }
 
