@@ -179,22 +179,6 @@ public class AltarUnit
 	{
 		return float.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteTime());
 	}
-	public bool HasExclusiveEntry(string a)
-	{
-		if (string.IsNullOrEmpty(RiteData))
-		{
-			return false;
-		}
-		string[] b = RiteData.Split('!');
-		foreach (string str in b)
-		{
-			if (str.Trim() == a)
-			{
-				return true;
-			}
-		}
-		return false;
-	}
 	public void ConsumeRite()
 	{
 		if (current_rite_count > 0)
@@ -212,23 +196,6 @@ public class AltarUnit
 	{
 		return AltarLevelTable.GetConfig(level.ToString()).GetRiteData();
 	}
-	public bool HasParenthesizedEntry(string a)
-	{
-		if (string.IsNullOrEmpty(RiteData))
-		{
-			return false;
-		}
-		string[] b = RiteData.Split(')');
-		foreach (string str in b)
-		{
-			if (str.Trim() == a)
-			{
-				return true;
-			}
-		}
-		return false;
-	}
-
 	public int RiteTier()
 	{
 		return int.Parse(AltarLevelTable.GetConfig(level.ToString()).GetRiteLimit());
@@ -315,16 +282,6 @@ public class AltarUnit
 		public const string Wisdom = "C";
 		public const string Mystery = "D";
 	}
-	public void ResetWithDefaults(int a)
-	{
-		level = a;
-		currentRiteReadyProcess = 7156f;
-		riteReady = false;
-		CDphase = false;
-		riteCDremaining = -3776f;
-		current_rite_count = RiteCount;
-	}
-
 	public int RiteSlotIndex
 	{
 		get
@@ -353,23 +310,6 @@ public class AltarUnit
 			current_rite_count--;
 		}
 	}
-	public bool HasBackspaceEntry(string a)
-	{
-		if (string.IsNullOrEmpty(RiteData))
-		{
-			return false;
-		}
-		string[] b = RiteData.Split('\b');
-		foreach (string str in b)
-		{
-			if (str.Trim() == a)
-			{
-				return true;
-			}
-		}
-		return false;
-	}
-
 	public int RiteIndexLimit
 	{
 		get

@@ -98,13 +98,13 @@ public class DecorateWindmill : DecorateController
         foreach (GameObject hero1 in TownMng.Instance.heros)
         {
             hero1.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityAttr, float.Parse(AbilityAttrValue),
-                int.Parse(data.lv.ToString()), Strings.StringTable.GetString114(), data.id.ToString()));
+                data.lv, Strings.StringTable.GetString114(), data.id.ToString()));
         }
 
         foreach (GameObject hero2 in TownMng.Instance.heroicSpirits)
         {
             hero2.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityAttr, float.Parse(AbilityAttrValue),
-                int.Parse(data.lv.ToString()), Strings.StringTable.GetString114(), data.id.ToString()));
+                data.lv, Strings.StringTable.GetString114(), data.id.ToString()));
         }
     }
 
@@ -116,14 +116,14 @@ public class DecorateWindmill : DecorateController
             foreach (GameObject hero in TownMng.Instance.heros)
             {
                 hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityAttr, float.Parse(AbilityAttrValue),
-                    int.Parse(data.lv.ToString()), Strings.StringTable.GetString114(), data.id.ToString()));
+                    data.lv, Strings.StringTable.GetString114(), data.id.ToString()));
                 Debug.Log("Windmill ability added to hero " + hero.GetComponent<HeroManager>().heroUnit.id + " : " + AbilityAttr);
             }
 
             foreach (GameObject spirit in TownMng.Instance.heroicSpirits)
             {
                 spirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityAttr, float.Parse(AbilityAttrValue),
-                    int.Parse(data.lv.ToString()), Strings.StringTable.GetString114(), data.id.ToString()));
+                    data.lv, Strings.StringTable.GetString114(), data.id.ToString()));
                 Debug.Log("Windmill ability added to heroic spirit " + spirit.GetComponent<HeroManager>().heroUnit.id + " : " + AbilityAttr);
             }
         }

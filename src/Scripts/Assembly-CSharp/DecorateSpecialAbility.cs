@@ -37,7 +37,7 @@ public class DecorateSpecialAbility : DecorateController
             {
                 if (!string.IsNullOrEmpty(HeroIds[i]) && i < AbilityNames.Length && i < AbilityValues.Length && !string.IsNullOrEmpty(AbilityNames[i]) && !string.IsNullOrEmpty(AbilityValues[i]) && HeroIds[i] == hero.GetComponent<HeroManager>().heroUnit.id)
                 {
-                    hero.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityNames[i], float.Parse(AbilityValues[i]), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
+                    hero.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityNames[i], float.Parse(AbilityValues[i]), data.lv, StringTable.GetString114(), data.id.ToString()));
                 }
             }
         }
@@ -47,7 +47,7 @@ public class DecorateSpecialAbility : DecorateController
             {
                 if (!string.IsNullOrEmpty(HeroIds[i]) && i < AbilityNames.Length && i < AbilityValues.Length && !string.IsNullOrEmpty(AbilityNames[i]) && !string.IsNullOrEmpty(AbilityValues[i]) && HeroIds[i] == heroicSpirit.GetComponent<HeroManager>().heroUnit.id)
                 {
-                    heroicSpirit.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityNames[i], float.Parse(AbilityValues[i]), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
+                    heroicSpirit.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(AbilityNames[i], float.Parse(AbilityValues[i]), data.lv, StringTable.GetString114(), data.id.ToString()));
                 }
             }
         }
@@ -68,7 +68,7 @@ public class DecorateSpecialAbility : DecorateController
                     }
                     else if (HeroIds[i] == hero.GetComponent<HeroManager>().heroUnit.id)
                     {
-                        hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityNames[i], float.Parse(AbilityValues[i]), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
+                        hero.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityNames[i], float.Parse(AbilityValues[i]), data.lv, StringTable.GetString114(), data.id.ToString()));
                     }
                 }
             }
@@ -79,7 +79,7 @@ public class DecorateSpecialAbility : DecorateController
             {
                 if (!string.IsNullOrEmpty(HeroIds[i]) && i < AbilityNames.Length && i < AbilityValues.Length && !string.IsNullOrEmpty(AbilityNames[i]) && !string.IsNullOrEmpty(AbilityValues[i]) && HeroIds[i] == heroicSpirit.GetComponent<HeroManager>().heroUnit.id)
                 {
-                    heroicSpirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityNames[i], float.Parse(AbilityValues[i]), int.Parse(data.lv.ToString()), StringTable.GetString114(), data.id.ToString()));
+                    heroicSpirit.GetComponent<HeroManager>().AddAbility(new SpecialAbility(AbilityNames[i], float.Parse(AbilityValues[i]), data.lv, StringTable.GetString114(), data.id.ToString()));
                 }
             }
         }

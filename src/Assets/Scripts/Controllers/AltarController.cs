@@ -73,10 +73,6 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         AnimatorHelp.animator2 = altarTrans.GetComponent<Animator>();
     }
 
-    void Start()
-    {
-    }
-
     void Update()
     {
         UpdateRiteReady();
@@ -1111,15 +1107,11 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         SetState("默认");
     }
 
-    public void Init() => init_default();
-    public void xl() => init_default();
-    public void ResetBuff(AltarUnit unit) => init(unit);
     public bool addAltar(GameObject hero) => Check_Hero_CanbeInAltar(hero);
     public bool addInAltar(GameObject hero) => Check_Hero_CanbeInAltar(hero);
     public bool AddHero(GameObject hero) => CheckHeroAndSetToAltar(hero);
     public bool setAltar(GameObject hero) => CheckHeroAndSetToAltar(hero);
     public bool placeHeroInAltarPosition(GameObject hero) => CheckHeroAndSetToAltar(hero);
-    public void RemoveHero(GameObject hero) => TakeHeroOffAltar(hero);
     public void DownAltar(GameObject hero) => TakeHeroOffAltar(hero);
     public void removeInAltar(GameObject hero) => TakeHeroOffAltar(hero);
     public void addTimesPlusTo(GameObject hero, int count) => RiteByRandomGene(hero, count);

@@ -28,7 +28,7 @@ public class DecorateRelateBuildingAbility : DecorateController
                 }
 
                 string effectSourceId = data.id.ToString();
-                heroManager.RemoveAbility(new SpecialAbility(abilityId, float.Parse(abilityValue), int.Parse(data.lv.ToString()), abilityParam,
+                heroManager.RemoveAbility(new SpecialAbility(abilityId, float.Parse(abilityValue), data.lv, abilityParam,
                     effectSourceId));
             }
         }
@@ -70,7 +70,7 @@ public class DecorateRelateBuildingAbility : DecorateController
                 }
 
                 string effectSourceId = data.id.ToString();
-                heroManager.AddAbility(new SpecialAbility(abilityId, float.Parse(abilityValue), int.Parse(data.lv.ToString()), abilityParam,
+                heroManager.AddAbility(new SpecialAbility(abilityId, float.Parse(abilityValue), data.lv, abilityParam,
                     effectSourceId));
             }
         }
@@ -139,7 +139,7 @@ public class DecorateRelateBuildingAbility : DecorateController
                     continue;
                 }
 
-                heroManager.RemoveAbility(new SpecialAbility(abilityId, float.Parse(abilityValue), int.Parse(data.lv.ToString()), abilityParam,
+                heroManager.RemoveAbility(new SpecialAbility(abilityId, float.Parse(abilityValue), data.lv, abilityParam,
                     effectSourceId));
             }
         }

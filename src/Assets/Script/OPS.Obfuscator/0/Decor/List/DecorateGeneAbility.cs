@@ -20,13 +20,13 @@ public class DecorateGeneAbility : DecorateController {
         }
         foreach (var go in TownMng.Instance.heros) {
             if (go.GetComponent<HeroManager>().heroUnit.tag.Contains(faField)) {
-                go.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(tag1, float.Parse(addPropsValue), int.Parse(data.lv.ToString()), nadesc, data.id.ToString()));
+                go.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(tag1, float.Parse(addPropsValue), data.lv, nadesc, data.id.ToString()));
             }
         }
 
         foreach (var go in TownMng.Instance.heroicSpirits) {
             if (go.GetComponent<HeroManager>().heroUnit.tag.Contains(faField)) {
-                go.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(tag1, float.Parse(addPropsValue), int.Parse(data.lv.ToString()), nadesc, data.id.ToString()));
+                go.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(tag1, float.Parse(addPropsValue), data.lv, nadesc, data.id.ToString()));
             }
         }
     }
@@ -64,13 +64,13 @@ public class DecorateGeneAbility : DecorateController {
         }
         foreach (var go in TownMng.Instance.heros) {
             if (go.GetComponent<HeroManager>().heroUnit.tag.Contains(faField)) {
-                go.GetComponent<HeroManager>().AddAbility(new SpecialAbility(tag1, float.Parse(addPropsValue), int.Parse(data.lv.ToString()), nadesc, data.id.ToString()));
+                go.GetComponent<HeroManager>().AddAbility(new SpecialAbility(tag1, float.Parse(addPropsValue), data.lv, nadesc, data.id.ToString()));
             }
         }
 
         foreach (var go in TownMng.Instance.heroicSpirits) {
             if (go.GetComponent<HeroManager>().heroUnit.tag.Contains(faField)) {
-                go.GetComponent<HeroManager>().AddAbility(new SpecialAbility(tag1, float.Parse(addPropsValue), int.Parse(data.lv.ToString()), nadesc, data.id.ToString()));
+                go.GetComponent<HeroManager>().AddAbility(new SpecialAbility(tag1, float.Parse(addPropsValue), data.lv, nadesc, data.id.ToString()));
             }
         }
     }
@@ -88,11 +88,11 @@ public class DecorateGlobalAbility : DecorateController {
             return;
         }
         foreach (var go in TownMng.Instance.heros) {
-            go.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(tag2, float.Parse(addPropsValue), int.Parse(data.lv.ToString()), Strings.StringTable.GetString114(), data.id.ToString()));
+            go.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(tag2, float.Parse(addPropsValue), data.lv, Strings.StringTable.GetString114(), data.id.ToString()));
         }
 
         foreach (var go in TownMng.Instance.heroicSpirits) {
-            go.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(tag2, float.Parse(addPropsValue), int.Parse(data.lv.ToString()), Strings.StringTable.GetString114(), data.id.ToString()));
+            go.GetComponent<HeroManager>().RemoveAbility(new SpecialAbility(tag2, float.Parse(addPropsValue), data.lv, Strings.StringTable.GetString114(), data.id.ToString()));
         }
     }
 
@@ -125,11 +125,11 @@ public class DecorateGlobalAbility : DecorateController {
             return;
         }
         foreach (var go in TownMng.Instance.heros) {
-            go.GetComponent<HeroManager>().AddAbility(new SpecialAbility(tag2, float.Parse(addPropsValue), int.Parse(data.lv.ToString()), Strings.StringTable.GetString114(), data.id.ToString()));
+            go.GetComponent<HeroManager>().AddAbility(new SpecialAbility(tag2, float.Parse(addPropsValue), data.lv, Strings.StringTable.GetString114(), data.id.ToString()));
         }
 
         foreach (var go in TownMng.Instance.heroicSpirits) {
-            go.GetComponent<HeroManager>().AddAbility(new SpecialAbility(tag2, float.Parse(addPropsValue), int.Parse(data.lv.ToString()), Strings.StringTable.GetString114(), data.id.ToString()));
+            go.GetComponent<HeroManager>().AddAbility(new SpecialAbility(tag2, float.Parse(addPropsValue), data.lv, Strings.StringTable.GetString114(), data.id.ToString()));
         }
     }
 
