@@ -266,27 +266,3 @@ public class DecorateData
         return GetCachedEntry(a, b);
     }
 }
-
-
-[Serializable]
-public class DecorateSlimePaotaiData
-{
-    public bool is_attack_time;
-    public float shoot_time;
-    public string current_type = Strings.StringTable.GetString114();
-    public int bullet_num = 1;
-    public float shoot_interval = 3f;
-}
-
-[Serializable]
-public class DecorateBigBackpackData
-{
-    public bool isJoinEgg = true;
-}
-
-
-[Serializable]
-public class DecorateBarData
-{
-    public List<string> residents = new List<string>();
-}
