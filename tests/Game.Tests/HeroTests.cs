@@ -621,8 +621,9 @@ namespace Game.Tests
             hero.heroUnit.stamina = 0f;
             hero.fsm.ChangeState(NpcBehavior.sleep);
             hero.EnterHouse();
+            Vector3 asleep = hero.transform.position;
             game.Input.Drag(hero.name, "Altar");
-            Assert.Null(MainController.Instance.playerController.GrabGobj);
+            Assert.Equal(asleep.x, hero.transform.position.x, 1f);         // not carried off to the altar
             Assert.True(hero.heroUnit.isInHouse);
         }
 

@@ -143,6 +143,7 @@ namespace Game.Tests
             using var first = new Game().Start();
             first.Frames(10);
             TownMng.Instance.AddCoin(50);
+            string hero = TownMng.Instance.heros[0].GetComponent<HeroManager>().heroUnit.guid;
             using var game = Relaunch.Again(first, () =>
             {
                 byte[] bytes = File.ReadAllBytes(Relaunch.SlotFile(0));
@@ -153,6 +154,7 @@ namespace Game.Tests
             Assert.Contains(game.Errors, e => e.Contains("校验失败"));
             Assert.Equal(0, MainController.Instance.saveManager.currentSlot);
             Assert.Equal(300, TownMng.Instance.CoinCount);
+            Assert.NotNull(TownMng.Instance.GetHeroById(hero));                // the town of the backup, not a new one
         }
 
         [Fact]
