@@ -113,8 +113,6 @@ namespace Example
             lvup.t_coin_current = BText("t_coin_current", lvup.transform);
             lvup.require_item_prefab = info.require_item_prefab;
 
-            // The coin button beside the sun (wired in the inspector): collects every building's tax and ripe fields.
-            main.btnSun.btn_coin.GetComponent<Button>().onClick.AddListener(main.GetComponent<TownMng>().CollectAllIncome);
 
             // The rite button over the altar, shown while two heroes stand on it.
             ui.BtnCreateEgg = Button<BtnCreateEgg>("BtnCreateEgg", sceneUI).gameObject;

@@ -186,8 +186,6 @@ namespace Example
             var townMng = mainGo.AddComponent<TownMng>();
             townMng.altar = altarGo;
             townMng.genMonsterPos = genMonsterPos;
-            townMng.defenseGenMonsterPos_l = genMonsterPos.Find("left");
-            townMng.defenseGenMonsterPos_r = genMonsterPos.Find("right");
             foreach (var popup in new[] { "add_honor_prefab", "add_coin_prefab", "add_gem_prefab" })
                 Ui(popup, sceneUI).AddComponent<TMPro.TextMeshProUGUI>();
             townMng.add_honor_prefab = sceneUI.Find("add_honor_prefab").gameObject;
@@ -240,8 +238,6 @@ namespace Example
             ui.pnAltarTalk = Panel<PnAltarTalk>("pnAltarTalk", sceneUI);
             ui.ScreenGuidArrow = Panel<SceneGuidArrow>("ScreenGuidArrow", sceneUI);
             ui.UIMagic = Panel<UIMagic>("UIMagic", sceneUI);
-            ui.barBossHp = Resources.Load<GameObject>("Prefabs/UI/BarBossHp");
-            ui.barCrystalHp = Resources.Load<GameObject>("Prefabs/UI/BarCrystalHp");
             ui.pnMonster = Panel<PnMonster>("pnMonster", sceneUI);
             ui.pnCodex = Panel<PnCodex>("pnCodex", sceneUI);
             ui.pnCodex.GetComponent<PnCodex>().codexUnitPrefab = Resources.Load<GameObject>("Prefabs/UI/BarCodexUnit").GetComponent<BarCodexUnit>();
@@ -342,7 +338,7 @@ namespace Example
             // Panels start hidden, as in the scene file; the game opens them. The resource bar and the rite board over the
             // altar (which shows its parts itself) stay.
             foreach (Transform panel in sceneUI)
-                if ((panel.name.StartsWith("pn") && panel.name != "pnResource" && panel.name != "pnAltarRite") || panel.name.StartsWith("bar")) panel.gameObject.SetActive(false);
+                if (panel.name.StartsWith("pn") && panel.name != "pnResource" && panel.name != "pnAltarRite") panel.gameObject.SetActive(false);
         }
     }
 }

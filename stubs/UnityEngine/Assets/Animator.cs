@@ -19,7 +19,6 @@ namespace UnityEngine
         Dictionary<string, AnimationEvent[]> events;   // a state's clip events, from the prefab description
         string[] loops;                                // the states whose clips loop
         float passed;                                  // the normalizedTime up to which the current state's events are sent
-        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get => _controller; set => _controller = value; }
 
@@ -40,9 +39,7 @@ namespace UnityEngine
                 crc ^= b;
                 for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
             }
-            int h = (int)~crc;
-            lock (names) names[h] = name;
-            return h;
+            return (int)~crc;
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -93,24 +90,10 @@ namespace UnityEngine
             if (!received) Debug.LogError("'" + gameObject.name + "' AnimationEvent '" + e.functionName + "' on animation '" + stateName + "' has no receiver! Are you missing a component?");
         }
 
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
-            Play(NameOf(stateNameHash), layer, normalizedTime);
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) =>
-            Play(stateName, layer, normalizedTimeOffset);
-
-        static string NameOf(int hash) { lock (names) return names.TryGetValue(hash, out var n) ? n : hash.ToString(); }
-
         void Set(string name, object value) => parameters[StringToHash(name)] = value;
 
         public void SetTrigger(string name) => Set(name, true);
-        public void ResetTrigger(string name) => Set(name, false);
-        public void SetBool(string name, bool value) => Set(name, value);
-        public bool GetBool(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is bool b && b;
         public void SetFloat(string name, float value) => Set(name, value);
-        public float GetFloat(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => Set(name, value);
-        public int GetInteger(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is int i ? i : 0;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(stateName, NormalizedTime);
     }
@@ -133,8 +116,5 @@ namespace UnityEngine
         public bool IsName(string name) => name == this.name || name == "Base Layer." + this.name;
         public float normalizedTime => time;
         public float length => 1f;
-        public bool loop => false;
-        public int shortNameHash => Animator.StringToHash(name);
-        public int fullPathHash => Animator.StringToHash("Base Layer." + name);
     }
 }

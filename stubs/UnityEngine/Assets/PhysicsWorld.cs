@@ -13,7 +13,7 @@ namespace UnityEngine
 
         static PhysicsWorld() => Host.Player.Resetting += () => pairs.Clear();
 
-        // Called by the host loop once per fixed step, before FixedUpdate.
+        // Called by the host loop once per fixed step, after FixedUpdate.
         internal static void Step(float dt)
         {
             foreach (var rb in Rigidbody.Live())

@@ -26,24 +26,22 @@ namespace UnityEngine
 
         public void StopAllCoroutines() => Coroutines.StopAll(this);
 
-        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Add(this, methodName, time, repeatRate);
+        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time);
 
         public void CancelInvoke() => Invokes.Cancel(this, null);
 
         public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
     }
 
-    // Pending Invoke/InvokeRepeating calls, run after Update when their (scaled) time has come.
+    // Pending Invoke calls, run after Update when their (scaled) time has come.
     internal static class Invokes
     {
-        sealed class Entry { public MonoBehaviour target; public string method; public double due; public float repeat; public bool cancelled; }
+        sealed class Entry { public MonoBehaviour target; public string method; public double due; public bool cancelled; }
 
         static readonly List<Entry> entries = new List<Entry>();
 
-        internal static void Add(MonoBehaviour target, string method, float time, float repeat) =>
-            entries.Add(new Entry { target = target, method = method, due = Time.timeAsDouble + time, repeat = repeat });
+        internal static void Add(MonoBehaviour target, string method, float time) =>
+            entries.Add(new Entry { target = target, method = method, due = Time.timeAsDouble + time });
 
         internal static void Cancel(MonoBehaviour target, string method)
         {
@@ -60,7 +58,7 @@ namespace UnityEngine
             {
                 if (e.cancelled || e.due > now) continue;
                 if (e.target.destroyed) { e.cancelled = true; continue; }
-                if (e.repeat > 0f) e.due += e.repeat; else e.cancelled = true;
+                e.cancelled = true;
                 var m = Messages.Find(e.target.GetType(), e.method, null);
                 if (m is null || m.GetParameters().Length != 0)
                 {

@@ -81,12 +81,6 @@ namespace UnityEngine
         public static int NameToLayer(string layerName) =>
             layerName != null && layers.TryGetValue(layerName, out int l) ? l : -1;
 
-        public static string LayerToName(int layer)
-        {
-            foreach (var kv in layers) if (kv.Value == layer) return kv.Key;
-            return "";
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int m = 0;

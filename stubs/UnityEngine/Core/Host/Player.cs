@@ -29,7 +29,6 @@ namespace UnityEngine.Host
         internal static event Action Resetting;
 
         public static float DeltaTime { get; set; } = DefaultDeltaTime;
-        public static int FrameCount => Time.frameCount;
         public static bool QuitRequested { get; internal set; }
 
         // A scene that SceneManager.LoadScene can load; its build index is the order of registration.
@@ -155,7 +154,6 @@ namespace UnityEngine.Host
             Resetting?.Invoke();
         }
 
-        // Input for the coming frame: the key goes down in the next frame and comes up in the one after.
         // For a scene builder: these fields of a component stay None (null), as an unassigned inspector field does,
         // instead of getting a blank placeholder.
         public static void KeepNull(Component component, params string[] fields)
@@ -163,6 +161,7 @@ namespace UnityEngine.Host
             foreach (var f in fields) Serializer.KeepNull(component, f);
         }
 
+        // Input for the coming frame: the key goes down in the next frame and comes up in the one after.
         public static void PressKey(KeyCode key) => Input.pendingPresses.Add(key);
         public static void SetMouse(Vector3 screenPosition) => Input.mousePos = screenPosition;
         public static void SetMouseButton(int button, bool down) => Input.mouseWanted[button] = down;
