@@ -369,9 +369,9 @@ public class HeroManager : CreatureManager, ISpriteHeight
         }
         float bonus = SumAbilityBonus(StringTable.CachedString3370(), 0f);
         heroUnit.stamina += staminaReduceFix * AssignedBuilding.buildingUnit.stamina_recovery_speed * (1f + bonus) * (1f - TownMng.Instance.GetParamRate(StringTable.CachedString3371()));
-        if (heroUnit.stamina >= heroUnit.ReachRange)
+        if (heroUnit.stamina >= heroUnit.MaxStamina)
         {
-            heroUnit.stamina = heroUnit.ReachRange;
+            heroUnit.stamina = heroUnit.MaxStamina;
             if (!heroUnit.isInBar)
             {
                 LeaveHouse(false, false);

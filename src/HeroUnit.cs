@@ -173,7 +173,7 @@ public class HeroUnit : MemberUnit
         if (x == StringTable.StaminaStatKey())
             return stamina;
         if (x == StringTable.ReachStatKey())
-            return ReachRange;
+            return MaxStamina;
         if (x == StringTable.BuffChanceStatKey())
             return buff_chance;
         if (x == StringTable.TrainingStatKey())
@@ -664,7 +664,7 @@ public class HeroUnit : MemberUnit
         return cachedQualityRecord;
     }
 
-    public float ReachRange
+    public float MaxStamina
     {
         get
         {

@@ -477,7 +477,7 @@ public class PnHeroInfo : MonoBehaviour
         }
         #endregion
         #region SP
-        heroSp.GetComponent<Slider>().value = cur_hero.heroUnit.stamina / cur_hero.heroUnit.ReachRange;
+        heroSp.GetComponent<Slider>().value = cur_hero.heroUnit.stamina / cur_hero.heroUnit.MaxStamina;
         #endregion
         #region Coin
         heroCoin.GetComponent<Slider>().value = (float)cur_hero.heroUnit.coin / cur_hero.heroUnit.ProductionRate;
@@ -1238,7 +1238,7 @@ public class PnHeroInfo : MonoBehaviour
 
     public void OnBtnDebugSpFullClick()
     {
-        debug_hero.heroUnit.stamina = debug_hero.heroUnit.ReachRange;
+        debug_hero.heroUnit.stamina = debug_hero.heroUnit.MaxStamina;
         RequestRefresh();
     }
 

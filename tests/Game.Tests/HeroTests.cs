@@ -76,7 +76,7 @@ namespace Game.Tests
             Assert.Equal("WalkToTargetState", State(hero));
             Assert.Equal(House().transform.position.x, hero.transform.position.x);
             Assert.True(game.Until(() => !hero.heroUnit.isInHouse, 900));
-            Assert.Equal(hero.heroUnit.ReachRange, hero.heroUnit.stamina);
+            Assert.Equal(hero.heroUnit.MaxStamina, hero.heroUnit.stamina);
             Assert.Equal("HeroPatrolState", State(hero));
             Assert.Empty(game.GameErrors);
         }
