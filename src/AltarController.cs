@@ -389,9 +389,10 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
     #region Btn
     public void OnClickAutoBless()
     {
+        bool summoned;
         if (HasBlessedHero() && UIController.Instance.pnSetting.GetComponent<PnSetting>().settingData.isAutoBless)
         {
-            RiteAutoBlessHero();
+            summoned = RiteAutoBlessHero();
             if (hero1 != null)
             {
                 FXController.Instance.SpawnAtTransformWithDepth(FXController.Instance.fx_spirite, h2_anchor.transform, 15f);
@@ -404,9 +405,12 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         }
         else
         {
+            int heroCount = TownMng.Instance.heros.Count;
             TownMng.Instance.RecruitHero();
+            summoned = TownMng.Instance.heros.Count > heroCount;
         }
         UIController.Instance.pnAltar.GetComponent<PnAltarDefault>().RefreshData();
+        if (!summoned) return;    // refused: no coins, no honor or no room
         OnHeroRecruited?.Invoke();
         
         TownMng.Instance.townData.IncrementSummonHeroCount();
@@ -683,12 +687,12 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         MainController.Instance.hintController.StopAltarLoop();
     }
 
-    private void RiteAutoBlessHero()
+    private bool RiteAutoBlessHero()
     {
         if (!TownMng.Instance.TrySpendCurrency(StringTable.AltarCurrencyKey(), TownMng.Instance.GetRecruitCost(), StringTable.GetString114()))
         {
             UIController.Instance.PopupMessage(MainController.Instance.i18N_Controller.GetContent(StringTable.RiteCostHintKey()), StringTable.GetString154(), null, 0f);
-            return;
+            return false;
         }
 
         GameObject heroToUse = null;
@@ -704,7 +708,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         if (heroToUse == null)
         {
             Debug.LogWarning(StringTable.NoBlessedHeroLog());
-            return;
+            return false;
         }
 
         HeroUnit selectedHeroUnit = heroToUse.GetComponent<HeroManager>().heroUnit;
@@ -720,7 +724,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         if (string.IsNullOrEmpty(description))
         {
             Debug.LogWarning("New_RitеBySpecificGene: Gene '" + geneType + StringTable.GeneMissingSuffix());
-            return;
+            return false;
         }
 
         if (!selectedHeroUnit.geneBlessCount.ContainsKey(geneType))
@@ -734,7 +738,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
         if (geneConfig == null)
         {
             Debug.LogWarning("New_RitеBySpecificGene: Gene config not found for " + geneType + StringTable.GeneConfigMissingSuffix());
-            return;
+            return false;
         }
 
         float upperLimit = Single.Parse(geneConfig.GetUpperLimit());
@@ -753,6 +757,7 @@ public class AltarController : MonoBehaviour, IBuildingPlacer
 
         UIController.Instance.PopupMessage(mission, "hint_title_1", heroToUse.transform.Find("AltarImg"), 1f);
         PlayBlessFeedback(heroToUse);
+        return true;
     }
 
     public void RiteByRandomGene(GameObject hero, int count)

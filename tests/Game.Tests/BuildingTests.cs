@@ -520,10 +520,12 @@ namespace Game.Tests
             using var game = NewTown();
             Town.CoinCount = 0;
             Town.HonorCount = 0;
+            int summoned = Town.townData.AccumulatedSummonHeroCount;
             game.Input.Click("Altar");
             game.Input.Click("HeroJoin_Button");
             game.Input.Click("LevelUp_Button");
             Assert.Single(Town.heros);
+            Assert.Equal(summoned, Town.townData.AccumulatedSummonHeroCount);     // a refused recruit summons no one
             Assert.Equal(0, Altar.altarUnit.level);
             Town.HonorCount = 100000;
             int top = AltarLevelTable.GetAllConfigs().Count - 1;
