@@ -38,7 +38,7 @@ public class DecorateMagicTower : DecorateController {
 
     }
 
-    string kjd => data.FindLevelEntry(data.id, data.lv).key;
+    string abilityKey => data.FindLevelEntry(data.id, data.lv).key;
 
     public DecorateMagicTower() {
     }
@@ -70,7 +70,7 @@ public class DecorateMagicTower : DecorateController {
 
     public override void LoadData(DecorateData _data, bool _enter = true) {
         base.LoadData(_data, _enter);
-        Debug.Log("结晶：" + kjd);
+        Debug.Log("结晶：" + abilityKey);
         if (_data.cd_current == -1f) {
             LoadCooldownFromData();
         }
@@ -81,10 +81,10 @@ public class DecorateMagicTower : DecorateController {
         if (data.cd_current > 0) {
             return;
         }
-        Debug.Log(kjd);
-        UIController.Instance.UIMagic.GetComponent<UIMagic>().BeginCast(BuffDataTable.Get(kjd).GetSkillName(), this);
+        Debug.Log(abilityKey);
+        UIController.Instance.UIMagic.GetComponent<UIMagic>().BeginCast(BuffDataTable.Get(abilityKey).GetSkillName(), this);
     }
     public void LoadCooldownFromData() {
-        data.cd_current = float.Parse(BuffDataTable.Get(kjd).GetCooldown());
+        data.cd_current = float.Parse(BuffDataTable.Get(abilityKey).GetCooldown());
     }
 }

@@ -292,12 +292,12 @@ public class MinionManager : MonoBehaviour
 
 	public void SetAttackAnimationSpeed()
 	{
-		float dra = GetStateLength(MinionAnimNames.Attack());
+		float clipLength = GetStateLength(MinionAnimNames.Attack());
 
 
-		if (dra > 1f / attackSpeed)
+		if (clipLength > 1f / attackSpeed)
 		{
-			AnimatorHelp.SetSpeed(dra * attackSpeed*1.2f, false);
+			AnimatorHelp.SetSpeed(clipLength * attackSpeed*1.2f, false);
 		}
 		else
 		{
