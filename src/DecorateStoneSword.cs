@@ -22,10 +22,6 @@ public class DecorateStoneSword : DecorateController
         }
     }
 
-    public override void RemoveEffect()
-    {
-    }
-
     void BindNearbyTombs()
     {
         {
