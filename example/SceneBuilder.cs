@@ -125,7 +125,8 @@ namespace Example
             var ground = Obj("Ground", town);
             ground.tag = "Ground";
             var groundBox = ground.AddComponent<BoxCollider>();
-            groundBox.size = new Vector3(4000f, 40f, 200f);
+            // It reaches far past the walls: a unit thrown out lands on it, and WallAutoAdapter brings it back in.
+            groundBox.size = new Vector3(20000f, 40f, 200f);
             groundBox.center = new Vector3(0f, -20f, 0f);
             var plots = Obj("Buildings", town).transform;
             for (int i = 2; i <= 29; i++) Obj("plot_" + i, plots, -900f + i * 60f, 0f);

@@ -254,6 +254,28 @@ namespace Game.Tests
             Assert.Equal(0f, hero.GetComponent<Rigidbody>().velocity.y, 1);
         }
 
+        [Fact]
+        public void AHeroThrownFarPastTheRightWallStandsInsideTheWallsAgainWithinTenSeconds()
+        {
+            using var game = new Game().Start();
+            game.Frames(5);
+            var hero = FirstHero();
+            float wallR = GameObject.Find("Wall_R").transform.position.x;
+            for (int i = 0; i < 6 && hero.transform.position.x <= wallR; i++)
+            {
+                game.Input.Throw(hero.name, 300f, 150f);
+                game.Frames(60);
+            }
+            Assert.True(hero.transform.position.x > wallR);
+            for (int i = 0; i < 2; i++)                                         // from beyond the wall, twice: out past x 2000
+            {
+                game.Input.Throw(hero.name, 300f, 150f);
+                game.Frames(60);
+            }
+            // It lands on the ground, and WallAutoAdapter's ten-second check brings it back in.
+            Assert.True(game.Until(() => hero.transform.position.x < wallR && Mathf.Abs(hero.transform.position.y) < 5f, 300));
+        }
+
         // ---- the info panel and the hero list ----
 
         static PnHeroInfo Info => UIController.Instance.pnHeroInfo.GetComponent<PnHeroInfo>();
