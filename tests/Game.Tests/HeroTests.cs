@@ -267,12 +267,10 @@ namespace Game.Tests
                 game.Frames(60);
             }
             Assert.True(hero.transform.position.x > wallR);
-            for (int i = 0; i < 2; i++)                                         // from beyond the wall, twice: out past x 2000
-            {
-                game.Input.Throw(hero.name, 300f, 150f);
-                game.Frames(60);
-            }
-            // It lands on the ground, and WallAutoAdapter's ten-second check brings it back in.
+            game.Input.Throw(hero.name, 300f, 150f);                             // from beyond the wall, twice: out past x 2000
+            game.Frames(60);
+            game.Input.Throw(hero.name, 300f, 150f);
+            // It lands on the ground, and WallAutoAdapter's ten-second check brings it back in within ten seconds.
             Assert.True(game.Until(() => hero.transform.position.x < wallR && Mathf.Abs(hero.transform.position.y) < 5f, 300));
         }
 
